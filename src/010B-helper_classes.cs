@@ -1,0 +1,296 @@
+using System.Collections.Generic;
+
+internal class MethodDetails : _g3143
+{
+    public MethodDetails(string name, int index, bool isFunction, string returnType, string typeArguments, string modifiers, string declaration, int parameterCount, int requiredParameterCount, List<MethodParameter> parameters)
+    {
+        Name = name;
+        Index = index;
+        IsFunction = isFunction;
+        ParameterCount = parameterCount;
+        RequiredParameterCount = requiredParameterCount;
+        Parameters = parameters;
+        ReturnType = returnType;
+        TypeArguments = typeArguments;
+        Modifiers = modifiers;
+        Declaration = declaration;
+    }
+    public string Name {get; private set;}
+    public int Index {get; private set;}
+    public readonly bool IsFunction;
+    public readonly int ParameterCount;
+    public readonly int RequiredParameterCount;
+    public readonly List<MethodParameter> Parameters;
+    public readonly string ReturnType;
+    public readonly string TypeArguments;
+    public readonly string Modifiers;
+    public readonly string Declaration;
+}
+
+internal class EnumConverter
+{
+    private _g386 underlyingType;
+    private string underlyingTypeName = "";
+    private string lastValue = "";
+
+    public EnumConverter() {}
+
+    public void Reset()
+    {
+        // Until ConvertHeader runs, lastValue is "-1", so the first member without an explicit
+        // value is numbered from -1 onward, and the first one gets whatever _g2128._g2167 derives
+        // from "-1".
+        lastValue = "-1";
+        underlyingTypeName = "";
+    }
+
+    public void ConvertHeader(ref string line, string leadingText)
+    {
+        lastValue = "-1";
+        if(leadingText.Length > 0)
+            _g3933._g3957(ref line);
+        // The Shadows modifier has no Python equivalent, so a warning is raised and the keyword is
+        // removed before the header is rebuilt.
+        if(_g3054._g3109(line, _g3180._g3293, 0, true) > -1)
+        {
+            _g2045._g2068(_g422.NoEquivalentToShadows);
+            line = _g3054._g3103(line, _g3180._g3293 + " ", "", false, true);
+        }
+        // Without an explicit underlying type, the enum is treated as Int. That choice decides how
+        // ConvertMember's _g3442._g3492 call handles member values.
+        int pos = _g3054._g3109(line, _g3180._g3185, 0, true);
+        if(pos > -1)
+        {
+            underlyingTypeName = line.Substring(pos + _g3180._g3185.Length).Trim();
+            underlyingType = _g2636._g2706(underlyingTypeName);
+        }
+        else
+        {
+            underlyingTypeName = "";
+            underlyingType = _g386.Int;
+        }
+        // The header is rebuilt as a Python class deriving from Enum. Any "As type" clause is
+        // dropped from the output line but kept in underlyingTypeName.
+        line = _g3054._g3077(line) + "class " + _g3638._g3708(line) + "(Enum):";
+    }
+
+    public void ConvertMember(ref string line, List<string> lines, int lineIndex)
+    {
+        _g3442._g3492(ref line, lines, lineIndex, underlyingType);
+        // A member with a trailing comma is followed by more members on later lines, so only that
+        // case scans ahead.
+        bool endsWithoutComma = !_g846._g851(line, ',');
+        bool isFlags = false;
+        // If any later member before the block end has an explicit "=", the enum counts as flags.
+        // Unvalued members then get "= 0" instead of an auto-incremented value.
+        if(!endsWithoutComma)
+            for(int i = lineIndex + 1; i < lines.Count; i++)
+            {
+                if(_g3054._g3085(lines[i], 0, _g3180._g3207, true, false, true))
+                    break;
+                if(lines[i].IndexOf('=') > -1)
+                {
+                    isFlags = true;
+                    break;
+                }
+            }
+        
+        if(Options._g1966._g1980)
+        {
+            string memberName = _g1842._g1851(line, 0);
+            line = _g3054._g3103(line, memberName, memberName.ToUpper(), false, true);
+        }
+        // Trailing commas and spaces are stripped so that an appended " = n" sits directly after
+        // the member name or value.
+        line = line.TrimEnd(new char[] {',', ' '});
+        int equalsPos = line.IndexOf('=');
+        // An explicit value becomes the base for numbering the next unvalued members. For example,
+        // "B = 5" followed by "C" gives C the value derived from "5".
+        if(equalsPos > -1)
+            lastValue = line.Substring(equalsPos + 1).TrimStart();
+        else if(isFlags)
+        {
+            lastValue = "0";
+            line += " = 0";
+        }
+        else if(lastValue.Length > 0)
+        {
+            string nextValue = _g2128._g2167(lastValue);
+            line += " = " + nextValue;
+            lastValue = nextValue;
+        }
+    }
+}
+
+internal static class HelperCodeRegistry
+{
+    private class HelperEntry
+    {
+        private readonly string className;
+        public readonly string Text;
+        public string FileName;
+
+        public HelperEntry(string className, string fileName, string text)
+        {
+            this.className = className;
+            FileName = fileName;
+            Text = text;
+        }
+
+        public bool IsUsed {get; private set;}
+
+        public void MarkUsed()
+        {
+            // The class name is passed on only when App._g4 is set. The MainFunction entry has an
+            // empty class name and is never passed.
+            IsUsed = true;
+            if(App._g4 && className.Length > 0)
+                _g284._g287(className);
+        }
+
+        public void Reset()
+        {
+            IsUsed = false;
+        }
+
+        public void SetFileName(string fileName)
+        {
+            FileName = fileName;
+        }
+    }
+
+    private static readonly Dictionary<_g3989, HelperEntry> entries;
+    private static string moduleName;
+    private static string mainFunctionText;
+
+    static HelperCodeRegistry()
+    {
+        entries = new Dictionary<_g3989, HelperEntry>();
+        Initialize();
+    }
+
+    private static void Initialize()
+    {
+        entries.Clear();
+        entries.Add(_g3989.RefObject, new HelperEntry(HelperClassesVBToPython.RefObjectClassName, "helper_ref_object" + App._g99, HelperClassesVBToPython.RefObjectText));
+        entries.Add(_g3989.TryParseHelper, new HelperEntry(HelperClassesVBToPython.TryParseHelperClassName, "helper_try_parse" + App._g99, HelperClassesVBToPython.TryParseHelperText));
+        entries.Add(_g3989.DisposableInterface, new HelperEntry(HelperClassesVBToPython.DisposableInterfaceClassName, "helper_disposable" + App._g99, HelperClassesVBToPython.DisposableInterfaceClassText));
+        // The MainFunction entry has no text or file name of its own. AddMainFunction supplies
+        // both, and its text comes from mainFunctionText instead.
+        entries.Add(_g3989.MainFunction, new HelperEntry("", "", ""));
+    }
+
+    internal static void MarkUsed(_g3989 helper)
+    {
+        if(entries.ContainsKey(helper))
+            entries[helper].MarkUsed();
+    }
+
+    internal static bool IsUsed(_g3989 helper)
+    {
+        return entries.ContainsKey(helper) && entries[helper].IsUsed;
+    }
+
+    public static void ResetAll()
+    {
+        foreach(_g3989 key in entries.Keys)
+            entries[key].Reset();
+    }
+
+    public static void SetFileName(_g3989 helper, string fileName)
+    {
+        if(entries.ContainsKey(helper))
+            entries[helper].SetFileName(fileName);
+    }
+
+    /// <summary>
+    /// Each used helper is appended once and then reset, so a second call adds nothing until
+    /// MarkUsed is called again.
+    /// </summary>
+    internal static void AppendHelpers(ref string code)
+    {
+        foreach(_g3989 key in entries.Keys)
+        {
+            if(entries[key].IsUsed)
+            {
+                string text;
+                if(key == _g3989.MainFunction)
+                    text = "\r\n\r\n# Main function added by " + App.ProductName + ":";
+                else
+                    text = "\r\n\r\n# Helper class added by " + App.ProductName + ":";
+                if(key == _g3989.MainFunction)
+                    text += "\r\n\r\n" + mainFunctionText;
+                else
+                    text += "\r\n\r\n" + entries[key].Text;
+                code += text;
+                entries[key].Reset();
+            }
+        }
+    }
+
+    public static void WriteHelperFiles(string folder)
+    {
+        // Only one kind of trailing separator is trimmed, so no doubled separator appears when the
+        // file name is joined on.
+        if(_g846._g851(folder, '\\'))
+            folder = folder.TrimEnd(new char[] {'\\'});
+        else if(_g846._g851(folder, '/'))
+            folder = folder.TrimEnd(new char[] {'/'});
+
+        foreach(_g3989 key in entries.Keys)
+        {
+            // Unlike AppendHelpers, writing files does not reset the used flags.
+            if(entries[key].IsUsed)
+            {
+                string path = folder + System.IO.Path.DirectorySeparatorChar + entries[key].FileName;
+                string contents;
+                if(key == _g3989.MainFunction)
+                    contents = mainFunctionText + "\r\n";
+                else
+                    contents = entries[key].Text + "\r\n";
+                _g1077._g1089(path, contents, new System.Text.UTF8Encoding(_g1077._g1085));
+            }
+        }
+    }
+
+    internal static bool AnyUsed
+    {
+        get
+        {
+            foreach(_g3989 key in entries.Keys)
+                if(entries[key].IsUsed)
+                    return true;
+            return false;
+        }
+    }
+
+    /// <summary>
+    /// If Main takes parameters, the generated entry point calls it with an empty list.
+    /// </summary>
+    public static void AddMainFunction(int mainParameterCount)
+    {
+        mainFunctionText = "";
+        moduleName = _g4099._g3862._g2233();
+        // An empty module name is replaced by "snippet" only when App._g4 is set. Otherwise the
+        // file name becomes "helper__main" plus the extension.
+        if(App._g4 && moduleName.Length == 0)
+            moduleName = "snippet";
+        MarkUsed(_g3989.MainFunction);
+        SetFileName(_g3989.MainFunction, "helper_" + moduleName.ToLower() + "_main" + App._g99);
+
+        string className = _g4099._g3862._g2242;
+        if(className.Length > 0)
+            className += ".";
+
+        mainFunctionText += "def main():";
+        if(mainParameterCount == 0)
+            mainFunctionText += "\r\n" + _g3144._g3156 + className + "Main()";
+        else
+            mainFunctionText += "\r\n" + _g3144._g3156 + className + "Main([])";
+        mainFunctionText += "\r\n";
+        mainFunctionText += "\r\nif __name__ == \"__main__\":";
+        mainFunctionText += "\r\n" + _g3144._g3156 + "main()";
+        if(!App._g4)
+            mainFunctionText += "\r\n";
+    }
+}

@@ -1,0 +1,280 @@
+using System.Collections.Generic;
+
+internal static class TypeDefaults
+{
+    public static string DefaultValue(_g386 type)
+    {
+        // Every type matched by _g2636._g2692 defaults to "0" before the switch is reached.
+        if(_g2636._g2692(type))
+            return "0";
+        switch(type)
+        {
+            case _g386.String:
+                return "None";
+            case _g386.Double:
+                return "0";
+            case _g386.Float:
+                return "0";
+            case _g386.Boolean:
+                return "False";
+            case _g386.Object:
+                return "None";
+            case _g386.Char:
+                return "'\\0'";
+            case _g386.Decimal:
+                return "0";
+            case _g386.IntPtr:
+                return "0";
+            case _g386.UIntPtr:
+                return "0";
+            // Date yields C#-style "new" syntax rather than a Python expression.
+            case _g386.Date:
+                return "new System.DateTime()";
+            default:
+                return "None";
+        }
+    }
+
+    /// <summary>
+    /// If skipIntrinsic is false, any type that _g2636._g2706 recognises is handled by the enum
+    /// overload first. Only unrecognised names fall through to the checks below.
+    /// </summary>
+    public static string DefaultValue(string typeName, string typeArguments, bool skipIntrinsic)
+    {
+        if(!skipIntrinsic)
+        {
+            _g386 type = _g2636._g2706(typeName);
+            if(type != _g386.None)
+                return DefaultValue(type);
+        }
+        if(typeName == "System.Numerics.BigInteger" || typeName == "BigInteger")
+            return "0";
+        // Nullable defaults to "None" only when type arguments are present.
+        if(typeName == "System.Nullable" && typeArguments.Length > 0)
+            return "None";
+        if(_g1049._g144(typeName))
+            return "new " + typeName + "()";
+        if(_g1049._g139(typeName))
+            return "0";
+        return "None";
+    }
+
+    public static void ParseParameter(string parameterText, out string passing, out string name, out string typeName, out string arraySuffix, out bool isOptional, out bool isParamArray, out string attributes)
+    {
+        attributes = "";
+        arraySuffix = "";
+        parameterText = parameterText.Trim();
+        // A parameter counts as a tuple when it contains "(" and the keyword held in _g3180._g3185
+        // is followed by " (". Attribute and array-suffix extraction are skipped for tuples.
+        var isTuple = parameterText.IndexOf('(') > -1 && _g3054._g3108(parameterText, _g3180._g3185 + " (", 0, false, true) > -1;
+        if(isTuple)
+            _g2045._g2068(_g422.TupleVariable);
+        if(!isTuple)
+            _g3933._g3967(ref parameterText, out attributes, true, -1, -1);
+
+        if(_g3054._g3109(parameterText, _g3180._g3273 + " ", 0, true) > -1)
+        {
+            isOptional = true;
+            parameterText = _g3054._g3102(parameterText, _g3180._g3273 + " ", "", false, false, true);
+            // The default value after "=" is discarded, so only the name and type remain to be
+            // split. An "=" at position 0 is left in place.
+            int equalsPos = parameterText.IndexOf('=');
+            if(equalsPos > 0)
+                parameterText = parameterText.Substring(0, equalsPos).Trim();
+        }
+        else 
+            isOptional = false;
+
+        if(_g3054._g3109(parameterText, _g3180._g3279, 0, true) > -1)
+        {
+            isParamArray = true;
+            parameterText = _g3054._g3102(parameterText, _g3180._g3279 + " ", "", false, false, true);
+        }
+        else
+            isParamArray = false;
+
+        // If the text has neither passing keyword, _g3180._g3187 is prefixed. After that, arr[0]
+        // is always a passing keyword and arr[1] is the name.
+        if(!_g3054._g3085(parameterText, 0, _g3180._g3186, false, false, true) && !_g3054._g3085(parameterText, 0, _g3180._g3187, false, false, true))
+            parameterText = _g3180._g3187 + " " + parameterText;
+
+        if(!isTuple)
+            _g3442._g3538(ref parameterText, out arraySuffix, "");
+        
+        string[] arr = _g3054._g3105(parameterText, ' ', false);
+        if(arr[0].Trim() == _g3180._g3186)
+            passing = "ref";
+        else
+            passing = "";
+        // Four tokens means passing keyword, name, "As" and type. Any other count keeps the name
+        // and falls back to the type "Object".
+        if(arr.Length == 4)
+        {
+            name = arr[1].Trim();
+            typeName = arr[3].Trim();
+        }
+        else
+        {
+            name = arr[1].Trim();
+            typeName = "Object";
+        }
+    }
+
+    public static bool FindBlockEnd(ref string line, List<string> lines, int lineIndex, out int endIndex)
+    {
+        endIndex = -1;
+        bool isFunctionLambda, isSubLambda;
+        // This returns true only when the line ends with an open multi-line lambda header. Other
+        // lines leave endIndex at -1.
+        if(EndsWithLambdaHeader(line, out isFunctionLambda, out isSubLambda))
+        {
+            if(_g3054._g3085(line, 0, _g3180._g3247, true, false, true) || _g3054._g3085(line, 0, _g3180._g3205, true, false, true))
+            {
+                int indentation = 1;
+                for(int i = lineIndex + 1; i < lines.Count; i++)
+                {
+                    string current = lines[i].Trim();
+                    // Blank lines, lines starting with _g292._g294 (matched at the start of the
+                    // trimmed line), lines starting with "#" and "ignore" placeholder lines are
+                    // not counted.
+                    if(current.Length > 0 && !_g3054._g3085(current, 0, _g292._g294, false, true, true) && current.TrimStart()[0] != '#' && current != "ignore")
+                    {
+                        string comment;
+                        _g292._g299(ref current, out comment);
+                        // If App._g64 is set after the comment split, the search stops with false.
+                        if(App._g64)
+                            return false;
+                        if(_g3054._g3085(current, 0, _g3180._g3247, false, false, true))
+                            indentation++;
+                        else if(_g3054._g3085(current, 0, _g3180._g3212, false, false, true))
+                        {
+                            indentation--;
+                            // A depth counter starting at 1 lets nested blocks of the same kind
+                            // close without ending the search. The outer block ends when the count
+                            // returns to 0.
+                            if(indentation == 0)
+                            {
+                                endIndex = i;
+                                return true;
+                            }
+                        }
+                    }
+                }
+            }
+            else if(_g3054._g3085(line, 0, _g3180._g3306, true, false, true))
+            {
+                int indentation = 1;
+            	for(int i = lineIndex + 1; i < lines.Count; i++)
+            	{
+                    string current = lines[i].Trim();
+                    if(current.Length > 0 && !_g3054._g3085(current, 0, _g292._g294, false, true, true) && current.TrimStart()[0] != '#' && current != "ignore")
+                    {
+                        string comment;
+                        _g292._g299(ref current, out comment);
+                        if(App._g64)
+                            return false;
+                        if(_g3054._g3085(current, 0, _g3180._g3306, false, false, true))
+                            indentation++;
+                        else if(_g3054._g3085(current, 0, _g3180._g3225, false, false, true))
+                        {
+                            indentation--;
+                            if(indentation == 0)
+                            {
+                                endIndex = i;
+                                return true;
+                            }
+                        }
+                    }
+                }
+            }
+            else if(_g3054._g3085(line, 0, _g3180._g3203, true, false, true) || _g3054._g3085(line, 0, _g3180._g3202, true, false, true))
+            {
+                int indentation = 1;
+                for(int i = lineIndex + 1; i < lines.Count; i++)
+                {
+                    string current = lines[i].Trim();
+                    if(current.Length > 0 && !_g3054._g3085(current, 0, _g292._g294, false, true, true) && current.TrimStart()[0] != '#' && current != "ignore")
+                    {
+                        string comment;
+                        _g292._g299(ref current, out comment);
+                        if(App._g64)
+                            return false;
+                        if(_g3054._g3085(current, 0, _g3180._g3201, false, false, true))
+                            indentation++;
+                        else if(_g3054._g3085(current, 0, _g3180._g3256, false, false, true))
+                        {
+                            indentation--;
+                            if(indentation == 0)
+                            {
+                                endIndex = i;
+                                return true;
+                            }
+                        }
+                    }
+                }
+            }
+            else
+            {
+                int indentation = 1;
+                for(int i = lineIndex + 1; i < lines.Count; i++)
+                {
+                    string current = lines[i].Trim();
+                    if(current.Length > 0 && !_g3054._g3085(current, 0, _g292._g294, false, true, true) && current.TrimStart()[0] != '#' && current != "ignore")
+                    {
+                        string comment;
+                        _g292._g299(ref current, out comment);
+                        if(App._g64)
+                            return false;
+                        bool closed = false;
+                        if(isFunctionLambda && _g3054._g3085(current, 0, _g3180._g3209, false, false, true))
+                        {
+                            indentation--;
+                            closed = true;
+                        }
+                        else if(isSubLambda && _g3054._g3085(current, 0, _g3180._g3220, false, false, true))
+                        {
+                            indentation--;
+                            closed = true;
+                        }
+
+                        // A nested lambda header raises the depth. A line that both closes one
+                        // lambda and opens another therefore keeps the depth the same.
+                        if(EndsWithLambdaHeader(current, out bool _, out bool _))
+                            indentation++;
+                        else if(closed && indentation == 0)
+                        {
+                            endIndex = i;
+                            return true;
+                        }
+                    }
+                }
+            }
+        }
+        
+        return false;
+    }
+
+    private static bool EndsWithLambdaHeader(string line, out bool isFunction, out bool isSub)
+    {
+        isFunction = false;
+        isSub = false;
+        if(_g846._g851(line, ')'))
+        {
+            // pos is the opening parenthesis that matches the final ")". Without a text before it
+            // (pos 0 or not found), the line is not a header.
+            int pos = _g350._g363(line, line.Length - 1);
+            if(pos > 0)
+            {
+                string header = line.Substring(0, pos).TrimEnd();
+                // A header followed by its matching End keyword is a one-line lambda, not an open
+                // block.
+                isFunction = _g3054._g3086(header, -1, _g3180._g3244, false, false, true) && !_g3054._g3086(header, -1, _g3180._g3209, false, false, true);
+                isSub = !isFunction && _g3054._g3086(header, -1, _g3180._g3298, false, false, true) && !_g3054._g3086(header, -1, _g3180._g3220, false, false, true);
+                if(isFunction || isSub)
+                    return true;
+            }
+        }
+
+        return false;
+    }
+}

@@ -1,0 +1,3667 @@
+internal static class _g3342
+{
+	private const string ColonMarker = "Quorvex_temp_colon";
+	private const string DashMarker = "Quorvex_temp_dash";
+
+	private const string MultilineMarker = "QuorvexTempMultiline";
+	public const string Copyright_LorriVik_g3346 = "QuorvexTempMultilineOpenTag";
+	public const string _g3347 = "QuorvexTempMultilineCloseTag";
+	public const string _g3348 = "QuorvexTempMultilineSlashRSlashN";
+	public const string _g3349 = "QuorvexTempMultilineDoubleQuote";
+	public const string _g3350 = "QuorvexTempMultilineStringLiteralLineJoin";
+	private const string PlaceholderMarker = "quorvex_temp";
+	private static readonly char[] TypeCharacters = {'%', '&', '#', '!', '@', '$'};
+	private static readonly char[] ConcatenationOperators = {'+', '&'};
+	private static readonly System.Collections.Generic.List<string> Vb6Statements = new System.Collections.Generic.List<string> {"Set", "Let", "Kill", "Close", "Open"};
+
+	private static readonly System.Collections.Generic.HashSet<string> EscapedNames = new System.Collections.Generic.HashSet<string>();
+	private static readonly System.Collections.Generic.HashSet<string> AllNames = new System.Collections.Generic.HashSet<string>(System.StringComparer.OrdinalIgnoreCase);
+
+	/// <summary>
+	/// Tracks what kind of xml construct the join loop in _g3364 is reading. Version and comment
+	/// states end at their closing tag. Hierarchy ends when the root element closes.
+	/// </summary>
+	private enum XmlLiteralState
+	{
+		VersionState,
+		CommentState,
+		HierarchyState,
+		NoState
+	}
+
+	static _g3342()
+	{
+		// Names listed in _g2010 but not in _g2009 must always be escaped with '@' when they
+		// appear. "system" is added so a local named system does not clash with the System
+		// namespace.
+		foreach (string type in _g1983._g2010)
+			if (!_g1983._g2009.Contains(type))
+			{
+				EscapedNames.Add(type);
+				AllNames.Add(type);
+			}
+		EscapedNames.Add("system");
+		AllNames.Add("system");
+	}
+
+
+	public static void _g3357()
+	{
+	}
+
+	/// <summary>
+	/// True only for names in AllNames that are not escaped. With the current constructor both sets
+	/// hold the same entries, so this is false for every name that is present.
+	/// </summary>
+	public static bool _g3358(string name)
+	{
+		return AllNames.Contains(name) && !EscapedNames.Contains(name);
+	}
+
+	private static int placeholderCount = 0;
+	private static readonly System.Collections.Generic.Dictionary<string, string> placeholders = new System.Collections.Generic.Dictionary<string, string>();
+
+	/// <summary>
+	/// Removes escaping square brackets from identifiers and prefixes names that need it with '@'.
+	/// </summary>
+	private static void EscapeKeywords(ref string line)
+	{
+		int Start = -1;
+		while ((Start = _g3054._g3108(line, '[', Start + 1)) > -1)
+		{
+			if (App._g64)
+				return;
+			int End = _g350._g358(line, Start);
+
+			if (End > -1)
+			{
+				string newText = line.Substring(Start + 1, End - Start - 1);
+
+				if (_g1842._g1847(newText))
+				{
+					if (Start > 0 && (newText == _g3180._g3199 || newText == _g3180._g3227))
+					{
+						// String may be part of As Delegate or As Enum
+						string before = line.Substring(0, Start).TrimEnd();
+						if (_g3054.Copyright_LorriVik_g3086(before, -1, "As", false, false, true) || 
+						    _g3054.Copyright_LorriVik_g3086(before, -1, "Is", false, false, true) || 
+						    _g3054.Copyright_LorriVik_g3086(before, -1, "New", false, false, true) || 
+						    _g3054.Copyright_LorriVik_g3086(before, -1, "Of", false, false, true))
+						{
+							if (newText == _g3180._g3199)
+								line = Copyright_LorriVik_g846._g848(line, Start, End + 1 - Start, "System.Delegate");
+							else if (newText == _g3180._g3227)
+								line = Copyright_LorriVik_g846._g848(line, Start, End + 1 - Start, "System.Enum");
+							// The replacement has no brackets, so the search carries on from Start
+							// + 1 and does not find this spot again.
+							continue;
+						}
+					}
+
+					// We remove the bracket.
+					line = line.Remove(End, 1);
+					line = line.Remove(Start, 1);
+					if (_g1983._g2012(newText))
+						line = line.Substring(0, Start) + "@" + line.Substring(Start).TrimStart();
+					else if (_g1983.Copyright_LorriVik_g2001(newText))
+					{
+						// A name that is a target keyword but a type or an enum-like member access
+						// ("Name.") is not escaped. This also applies when it follows As or New.
+						if (!Copyright_LorriVik_g2636._g2703(newText) && newText != _g3180._g3227 ||
+						    (End - 1 >= line.Length || line[End - 1] != '.' || !char.IsUpper(newText[0])) &&
+						    !_g3054.Copyright_LorriVik_g3086(line, Start - 1, " As ", false, false, false) &&
+						    !_g3054.Copyright_LorriVik_g3086(line, Start - 1, " New ", false, false, false))
+							line = line.Substring(0, Start) + "@" + line.Substring(Start).TrimStart();
+					}
+				}
+			}
+		}
+
+		foreach (string strToAt in EscapedNames)
+		{
+			int Start2 = -1;
+			while ((Start2 = _g3054._g3108(line, strToAt, Start2 + 1, false, true)) > -1)
+			{
+				line = line.Insert(Start2, "@");
+				// Moves past the inserted '@' so the same name is not escaped twice.
+				Start2++;
+			}
+		}
+
+		if (line.IndexOf('.') > -1)
+		{
+			foreach (string strToAt in _g1983._g2009)
+			{
+				int Start3 = -1;
+				while ((Start3 = _g3054._g3108(line, "." + strToAt, Start3 + 1, false, false)) > -1)
+				{
+					if (App._g64)
+						return;
+					// ".GetType" is a method call in both languages and is never escaped.
+					if (strToAt == "gettype")
+						continue;
+					string before = line.Substring(0, Start3);
+					if (_g3054.Copyright_LorriVik_g3086(before, -1, "System", false, false, false) || _g3054.Copyright_LorriVik_g3086(before, -1, "System.Reflection", false, false, false))
+						continue;
+					// Me.New, MyBase.New and MyClass.New are constructor calls, not a member named
+					// new.
+					if (strToAt == "new" && (_g3054.Copyright_LorriVik_g3086(before, -1, "Me", false, false, false) || _g3054.Copyright_LorriVik_g3086(before, -1, "MyBase", false, false, false) || _g3054.Copyright_LorriVik_g3086(before, -1, "MyClass", false, false, false)))
+						continue;
+					string keyword = line.Substring(Start3 + 1, strToAt.Length);
+					line = Copyright_LorriVik_g846._g848(line, Start3 + 1, strToAt.Length, "@" + keyword);
+					// Moves past the inserted '@' so the search continues after it.
+					Start3++;
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// True when the line starts with REM as a comment keyword. REM followed by a letter, digit or
+	/// underscore is an identifier like "Remove", not a comment.
+	/// </summary>
+	private static bool IsRemComment(string line)
+	{
+		if (_g3054._g3085(line, 0, "REM", true, false, false))
+		{
+			string rest = line.Trim();
+			if (rest.Length == 3)
+				return true;
+			if (char.IsWhiteSpace(rest[3]))
+				return true;
+			if (_g1842._g1845(rest[3]) || char.IsDigit(rest[3]) || rest[3] == '_')
+				return false;
+			else
+				return true;
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Splits a declaration with several variables, such as "Dim a As Integer, b As String". The
+	/// part before the first top-level comma stays in line. The rest goes into newLine, led by the
+	/// keyword and modifiers. When the first part has no As but the second has, the second's type
+	/// is copied onto the first. Lines with an assignment from a From or Aggregate query are left
+	/// unchanged.
+	/// </summary>
+	public static void
+		Copyright_LorriVik_g3361(string keyword, ref string line,
+			out string newLine)
+	{
+		newLine = "";
+		if (line.IndexOf('=') > -1)
+			if (_g3054._g3109(line, "=from", 0, false) > -1 ||
+			    _g3054._g3109(line, "=aggregate", 0, false) > -1)
+				// Don't convert
+				return;
+			else if
+				(_g3054._g3109(line, "= from", 0, false) > -1 ||
+				 _g3054._g3109(line, "= aggregate", 0, false) > -1)
+				// Don't convert
+				return;
+
+		int Index = FindDeclarationSplitComma(line);
+
+		if (Index > 0)
+		{
+			string type = "";
+			string seek = keyword;
+			int keyLoc = _g3054._g3108(line, seek, 0, false, true);
+			bool search = true;
+			// Walks past modifier keywords after the declaring keyword to find where the variable
+			// list starts. type becomes the whole prefix, for example "Private Shared".
+			do
+			{
+				int startIndex = keyLoc + seek.Length;
+				seek = _g1842.Copyright_LorriVik_g1851(line, startIndex);
+
+				if (seek.Length == 0)
+				{
+					type = keyword;
+					search = false;
+				}
+				else if (seek == _g3180._g3293 || seek == _g3180.Copyright_LorriVik_g3286 || seek == _g3180._g3192 || seek == _g3180._g3294 || seek == _g3180._g3308)
+				{
+					keyLoc = _g3054._g3108(line, seek, startIndex, false, true);
+				}
+				else
+				{
+					keyLoc = _g3054._g3108(line, seek, startIndex, false, true);
+					type = line.Substring(0, keyLoc).Trim();
+					search = false;
+				}
+
+				if (App._g64)
+					return;
+			} while (search);
+
+
+			string initialization = line.Substring(Index + 1).Trim();
+			line = line.Substring(0, Index).TrimEnd(' ');
+			// For example "Dim a, b As Integer" gives "Dim a As Integer" and newLine "Dim b As
+			// Integer", since VB gives a the type of b.
+			if (_g3054._g3108(line, " " + _g3180._g3185 + " ", 0, false, true) == -1)
+			{
+				int typeIndex = _g3054._g3108(initialization, " " + _g3180._g3185 + " ", 0, false, true);
+				if (typeIndex > -1)
+				{
+					string nextSection = _g3054._g3105(initialization.Substring(typeIndex), ',', false)[0];
+					line = line + nextSection;
+				}
+			}
+			newLine = _g3054._g3080 + type + " " + initialization;
+		}
+	}
+
+
+	/// <summary>
+	/// Splits a multi-variable declaration led by either of the two keywords in _g3288 and _g3287
+	/// into two lines. The second line is inserted after index, and index is moved to it.
+	/// </summary>
+	public static void _g3362(ref string line, System.Collections.Generic.List<string> lines, ref int index)
+	{
+		if (line.IndexOf(',') == -1)
+			return;
+		if (Copyright_LorriVik_g846._g857(line, _g3180._g3287) > -1)
+		{
+			if (_g3054._g3085(line, 0, _g3180._g3288, true, false, true))
+			{
+				int Index = FindDeclarationSplitComma(line);
+				if (Index > 0)
+				{
+					string initialization = line.Substring(Index + 1).Trim();
+					line = line.Substring(0, Index).TrimEnd(' ');
+					string indent = _g3054._g3080;
+					index++;
+					lines.Insert(index, indent + _g3180._g3288 + " " + initialization);
+				}
+			}
+			else if (_g3054._g3085(line, 0, _g3180._g3287, true, false, true))
+			{
+				int Index = FindDeclarationSplitComma(line);
+				if (Index > 0)
+				{
+					string initialization = line.Substring(Index + 1).Trim();
+					line = line.Substring(0, Index).TrimEnd(' ');
+					string indent = _g3054._g3080;
+					index++;
+					lines.Insert(index, indent + _g3180._g3287 + " " + initialization);
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Returns the first comma outside parentheses, braces and string literals, or -1. The search
+	/// starts at 1, so a comma at index 0 is never returned.
+	/// </summary>
+	private static int FindDeclarationSplitComma(string line)
+	{
+		int Start = 0;
+		while ((Start = line.IndexOf(',', Start + 1)) > 0)
+		{
+			if (!_g350._g369(line, Start, _g348.Round) && !_g350._g369(line, Start, _g348.Curly) && !_g3054._g3115(line, Start))
+				return Start;
+		}
+		return -1;
+	}
+
+	/// <summary>
+	/// Runs the cleanup pass over the source and returns the normalized code.
+	/// </summary>
+	public static string _g3364(string source, out int lineCount, bool forDocumentation, bool reserved, string fileName)
+	{
+		int Time = System.Environment.TickCount;
+		lineCount = 0;
+
+		_g2542._g3049(ref source);
+
+		var Lines = new System.Collections.Generic.List<string>(_g3054.Copyright_LorriVik_g3081(source));
+		if (App.Copyright_LorriVik_g21)
+		{
+			int Start = -1;
+			// This loop only returns on cancel or breaks. Its result is not used further here.
+			while ((Start = Copyright_LorriVik_g846._g857(source, _g3180._g3249 + " System.Collections", Start + 1)) > -1)
+			{
+				if (App._g64)
+					return "";
+
+				int end = Start + (_g3180._g3249 + " System.Collections").Length;
+				if (end < source.Length && _g3054._g3124(source, end) != '.')
+					break;
+			}
+		}
+
+		var result = new System.Text.StringBuilder();
+
+		bool InLineJoin = false;
+		string State = "";
+
+		int BlankLineCount = 0;
+		int ConvertedCommentCount = 0;
+		bool inEnum = false;
+		bool isQueryContinuation = false;
+		bool isAttributeContinuation = false;
+
+		bool timingEnabled = _g1022._g1038;
+		string Log = "";
+		int i = -1;
+		// The loop uses an explicit index because Lines grows while it runs. Inserted lines are
+		// visited, and lines marked "ignore" are skipped.
+		while (i < Lines.Count - 1)
+		{
+			if (App._g64)
+				return "";
+
+			_g2045._g2060();
+
+			string strLine = "";
+			try
+			{
+				i++;
+				int insertIndex = i;
+				// Zero-width spaces and carriage returns are removed from the end so that trailing
+				// checks like " _" see the real last character.
+				Log = Lines[i].TrimEnd('\r', '\u200B');
+
+				if (Log == "ignore")
+					// Ignore because line was a partial translation of last
+					continue;
+
+				// A line that still has a '\r' holds two lines, and the second part is split off
+				// as the next entry.
+				int sublineIndex = Log.IndexOf('\r');
+				if (sublineIndex > -1)
+				{
+					insertIndex++;
+					Lines.Insert(insertIndex, Log.Substring(sublineIndex + 1));
+					Log = Log.Substring(0, sublineIndex);
+				}
+
+				// The last line read is stored so the catch handler can print it unconverted.
+				App.Copyright_LorriVik_g1 = Log;
+
+
+				if (timingEnabled)
+					_g1022._g1040(Log, "CleanupPass", fileName, false);
+
+				bool lineDone = false;
+				bool wasJoined = false;
+				bool isXmlLiteral = false;
+
+				if (!InLineJoin && Log.Length > 0)
+				{
+					// Xml namespace imports have no equivalent in the target, so the line is
+					// commented out with a warning.
+					if (_g3054._g3085(Log, 0, _g3180._g3249 + " <", true, true, true) || _g3054._g3085(Log, 0, _g3180._g3249 + "<", true, true, true))
+					{
+						_g2045._g2068(_g422.TargetLanguageDoesNotAllowImportingXMLNamespaces);
+						Log = _g292.Copyright_LorriVik_g301(Log);
+						lineDone = true;
+					}
+					else if (_g3054._g3085(Log, 0, _g3180._g3249 + " ", true, false, false) && Log.IndexOf(',') > -1)
+					{
+						int keyLoc = _g3054._g3108(Log, _g3180._g3249 + " ", 0, false, false);
+						// An import that lists several namespaces becomes one import per
+						// namespace. The original line is dropped with continue.
+						string[] namespaces = _g3054._g3105(Log.Substring(keyLoc + (_g3180._g3249 + " ").Length).Trim(), ',', false);
+						if (namespaces.Length > 1)
+						{
+							string indent = _g3054._g3077(Log);
+
+							for (int j2 = 0; j2 < namespaces.Length; j2++)
+							{
+								insertIndex++;
+								Lines.Insert(insertIndex, indent + _g3180._g3249 + " " + namespaces[j2].Trim());
+							}
+							continue;
+						}
+					}
+				}
+
+				if (InLineJoin)
+				{
+					// Joined text is not a comment or a statement-start candidate, so the comment
+					// and REM checks below are skipped for it.
+					wasJoined = true;
+
+					// Replace indent with new indent.
+					_g3054.Copyright_LorriVik_g3111(ref Log);
+
+					// replace tabs with the new indent
+					Log = _g3054._g3102(Log, "\t", _g3144.Copyright_LorriVik_g3156, true, false, true);
+
+					// No space is put after a '.' or '(' at the end of the earlier part, since
+					// "a." + "b" must become "a.b".
+					if (_g3054.Copyright_LorriVik_g3086(State, -1, '.', true) || _g3054.Copyright_LorriVik_g3086(State, -1, '(', true))
+						// don't add a space after a line ending in a period or an open parenthesis
+						Log = State.TrimEnd() + Log.Trim();
+					else if
+						(_g3054._g3085(Log, 0, '.', true) &&
+						!_g3054.Copyright_LorriVik_g3086(State, -1, ',', true) && !_g3054.Copyright_LorriVik_g3086(State, -1, '{', true))
+					{
+						// A keyword before a leading '.' keeps the space, so it is not glued onto
+						// the member. Otherwise the parts are joined with no space.
+						string previousWord = _g1842._g1849(State.TrimEnd(), -1);
+						if (previousWord.Length > 0 &&
+						    _g1983.Copyright_LorriVik_g2001(previousWord))
+							Log = State + Log.Trim();
+						// make sure we do not add space 
+						else
+							Log = State.TrimEnd() + Log.Trim();
+					}
+					else
+						Log = State + Log.Trim();
+
+					InLineJoin = false;
+				}
+
+				// Remove tabs
+				if (!lineDone && !wasJoined && Log.Length > 0)
+				{
+					// Tabs in a comment line are only replaced in the indent, so tabs inside the
+					// comment text stay.
+					if (_g3054._g3085(Log, 0, _g292._g293, true, true, true))
+					{
+						if (Copyright_LorriVik_g846._g857(Log, "\t") > -1)
+						{
+							int indent = Log.Length - Log.TrimStart().Length;
+							Log = Log.Substring(0, indent).Replace("\t", _g3144.Copyright_LorriVik_g3156) + Log.Substring(indent);
+						}
+					}
+					else
+						Log = _g3054._g3102(Log, "\t", _g3144.Copyright_LorriVik_g3156, true, false, true);
+				}
+
+				// if line is a comment, ok change comment symbol
+				if (!lineDone && !wasJoined && _g3054._g3085(Log, 0, _g292._g293, true, true, true))
+				{
+					// "'''" is a documentation comment and "''''" is not. Both change the marker,
+					// but only the plain comment path removes empty content.
+					if (_g3054._g3085(Log, 0, "'''", true, true, true) && !_g3054._g3085(Log, 0, "''''", true, true, true))
+					{
+						ConvertedCommentCount++;
+						Log = _g3054._g3102(Log, _g292._g293, _g292._g295, false, false, true);
+					}
+					else
+					{
+						_g2542._g3047(ref Log);
+						// A comment that is empty after processing is dropped completely.
+						if (Log.Trim().Length == 0)
+							continue;
+						ConvertedCommentCount++;
+						Log = _g3054._g3102(Log, _g292._g293, _g292._g295, false, false, true);
+					}
+					lineDone = true;
+				}
+
+				if (!lineDone && !wasJoined && IsRemComment(Log))
+				{
+					// change rem into a comment by getting rid of rem and adding the comment symbol
+					int remLoc = _g3054._g3109(Log, "rem", 0, false);
+					if (remLoc > -1)
+					{
+						Log = Copyright_LorriVik_g846._g848(Log, remLoc, 3, _g292._g295);
+						// The REM keyword is replaced by the comment marker, and one following
+						// space is removed. The marker is assumed to carry its own spacing.
+						if (remLoc + _g292._g295.Length < Log.Length && char.IsWhiteSpace(Log[remLoc + _g292._g295.Length]))
+						{
+							// replace whitespace with the space needed after the comment symbol
+							Log = Log.Remove(remLoc + _g292._g295.Length, 1);
+						}
+
+						ConvertedCommentCount++;
+						lineDone = true;
+					}
+				}
+
+				if (!lineDone)
+				{
+					if (!wasJoined)
+						_g3054.Copyright_LorriVik_g3111(ref Log);
+
+					if (Log.Length > 0)
+					{
+						// Either handler can take over the line, for example by rewriting Lines,
+						// and then the rest of the pipeline is skipped.
+						Copyright_LorriVik_g2246._g2248(Log, Lines, i, out bool continueProcess);
+						if (continueProcess)
+							continue;
+
+						Copyright_LorriVik_g2246._g2249(Log, Lines, i, out continueProcess);
+						if (continueProcess)
+							continue;
+
+						// For a line with an interpolated string, the trailing comment is split
+						// off only after the multiline join. Quotes in holes could otherwise be
+						// taken for its start.
+						bool hasInterpolatedString = _g3054._g3108(Log, "$\"", 0, false, true) > -1;
+
+						if (!hasInterpolatedString)
+							_g292._g299(ref Log, out strLine);
+
+						JoinMultilineStringLiterals(ref Log, Lines, i, out bool inMultiLineString, out bool notClosed);
+
+						if (notClosed)
+						{
+							_g2045._g2068(_g422.StringLiteralCloseNotFound);
+							// Remove the tags because they are no longer needed.
+							Log = Log.Replace(
+								Copyright_LorriVik_g3346, "").Replace(
+								_g3347, "").Replace(
+								_g3348, "").Replace(
+								_g3349, "").Replace(
+								_g3350, "\r\n");
+							Log = _g292._g295 + Log;
+							lineDone = true;
+						}
+						else if (hasInterpolatedString)
+						{
+							_g688._g690(ref Log, Lines, i);
+							_g292._g299(ref Log, out strLine);
+						}
+					}
+				}
+
+				if (!lineDone)
+				{
+					// An underscore before a following comment is removed, because joining would
+					// swallow the comment.
+					if (_g3054.Copyright_LorriVik_g3086(Log, -1, '_', true))
+					{
+						// line continuation
+						if (Log.Trim() == "_")
+							Log = "";
+						else if (_g3054.Copyright_LorriVik_g3086(Log, Log.Length - 1, " _", true, true, true))
+						{
+							// if the next line is a comment the continuation character is dropped
+							if (i + 1 < Lines.Count && (_g3054._g3085(Lines[i + 1], 0, _g292._g293, true, true, true) || IsRemComment(Lines[i + 1])))
+								Log = Log.TrimEnd(' ', '_');
+							else
+							{
+								// multi lined statements are joined. Line continuations are not used.
+								InLineJoin = true;
+								// The continuation is saved and the line is not written. The next
+								// turn of the loop appends the next line to State.
+								State = Log.TrimEnd(' ').TrimEnd('_');
+								continue;
+							}
+						}
+					}
+					else if (!_g3054._g3085(Log, 0, '<', true))
+					{
+						int xmllit = _g3054._g3108(Log, '<', 0);
+						if (xmllit > 0)
+						{
+							if (_g3054._g3085(Log, xmllit, "<![CDATA[", true, true, true))
+							{
+								// Index of the last '[' of "<![CDATA[", so the content starts at
+								// xmllitQEnd + 1.
+								int xmllitQEnd = xmllit + "<![CDATA[".Length - 1;
+								int closeLoc = Copyright_LorriVik_g846._g857(Log, "]]>", xmllitQEnd);
+								if (closeLoc > -1)
+								{
+									if (App._g9)
+									{
+										// closeEnd is the index of the final '>' of "]]>". The
+										// replaced length is closeEnd - xmllit + 1, which covers
+										// the section from "<" to ">".
+										int closeEnd = closeLoc + 2;
+										string cdata = '"' + Log.Substring(xmllitQEnd + 1, closeLoc - xmllitQEnd - 1) + '"';
+										Log = Copyright_LorriVik_g846._g848(Log, xmllit, closeEnd - xmllit + 1, "new System.Xml.XmlDocument().CreateCDataSection(" + cdata + ")");
+									}
+								}
+								else
+								{
+									// The CDATA section runs past this line. The following lines
+									// are consumed up to and including the one holding "]]>". Text
+									// after the close is moved onto this line, and every consumed
+									// line is marked "ignore".
+									for (int j = i + 1; j < Lines.Count; j++)
+									{
+										string line = Lines[j].TrimEnd();
+
+										closeLoc = Copyright_LorriVik_g846._g857(line, "]]>", 0);
+										if (closeLoc > -1)
+										{
+											int closeEnd = closeLoc + 2;
+
+											// move any line stuff to this converted line
+											if (closeEnd < line.Length - 1)
+												Log += line.Substring(closeEnd + 1);
+
+											Lines[j] = "ignore";
+											break;
+										}
+
+										Lines[j] = "ignore";
+									}
+								}
+							}
+							else
+							{
+								char previous = _g3054.Copyright_LorriVik_g3126(Log, xmllit - 1);
+
+								bool isBlock = _g350._g369(Log, xmllit, _g348.Round);
+								// '<' is only taken as the start of an xml literal inside
+								// parentheses when it follows '(' or ',' on a line that is not a
+								// declaration. In a declaration a '<' after a comma is likely an
+								// attribute or a generic.
+								bool isParen = previous != '=' && isBlock && (previous == '(' || previous == ',') && (_g3054._g3109(Log, "function", 0, false) == -1 && _g3054._g3109(Log, "sub", 0, false) == -1 && _g3054._g3109(Log, "property", 0, false) == -1 && _g3054._g3109(Log, "operator", 0, false) == -1 && _g3054._g3109(Log, "delegate", 0, false) == -1) && _g3054._g3109(Log, "event", 0, false) == -1;
+
+								if (previous == '=' || isParen || _g3054.Copyright_LorriVik_g3086(Log, xmllit - 1, "select", true, false, false) || _g3054.Copyright_LorriVik_g3086(Log, xmllit - 1, "return", true, false, false))
+								{
+									// it is xml literal
+									XmlLiteralState _state = XmlLiteralState.NoState;
+									// done ends the join loop. xmlModifyIndex is where the next
+									// '<' search starts once a version line or comment has closed.
+									// markculprit is set when the literal starts with an embedded
+									// expression instead of a named root element.
+									bool done = false;
+									int xmlModifyIndex = 0;
+									bool markculprit = false;
+									string rootElement = "";
+
+									isXmlLiteral = true;
+									// Markers are applied to each piece as it is joined, and
+									// removed once in the finally block below.
+									_g3377(ref Log);
+									try
+									{
+										// ctr == i is the current line. Each later ctr is appended
+										// to Log and marked "ignore" until the literal is
+										// complete.
+										for (int ctr = i; ctr < Lines.Count; ctr++)
+										{
+											if (ctr > i)
+											{
+												// A trailing underscore is an explicit continuation.
+												// It is dropped because the lines are joined here
+												// anyway.
+												bool endsWithUnderscore = _g3054.Copyright_LorriVik_g3086(Log, -1, '_', true);
+												if (endsWithUnderscore)
+													Log = Log.TrimEnd('_', ' ');
+
+												bool notLineJoin = false;
+												// A following line that does not start a new tag is
+												// joined with a space, so the words on both sides
+												// stay apart.
+												if (!_g3054._g3085(Lines[ctr], 0, '<', true))
+												{
+													// attach next line to Log with a space
+													Log += " ";
+													notLineJoin = true;
+												}
+
+												bool queryContinuation = false;
+												bool attributeContinuation = false;
+												bool isOperator;
+												if (endsWithUnderscore)
+													isOperator = false;
+												else if (Copyright_LorriVik_g846.Copyright_LorriVik_g851(Log, '>'))
+													isOperator = false;
+												else
+													isOperator = IsImplicitLineContinuation(Log, Lines, ctr, ref queryContinuation, ref attributeContinuation);
+
+												if (!notLineJoin && (endsWithUnderscore || isOperator))
+													Log += " ";
+
+												// attach current line to Log
+												Log += Lines[ctr].Trim();
+												_g3377(ref Log);
+
+												// ignore joined line
+												Lines[ctr] = "ignore";
+											}
+
+											if (xmlModifyIndex < Log.Length)
+											{
+												// A new '<' is only looked for after the first step
+												// moved the search point, or when none was found
+												// yet. This keeps the original position for the
+												// first element.
+												if (xmllit == -1 || xmlModifyIndex > 0)
+													xmllit = _g3054._g3108(Log, '<', xmlModifyIndex);
+											}
+
+											if (_state == XmlLiteralState.NoState)
+											{
+												// There is no character after '<' yet, so the state
+												// stays open until more lines are joined.
+												if (xmllit < Log.Length - 1)
+												{
+													if (Log[xmllit + 1] == '?')
+														// we have xml info
+														_state = XmlLiteralState.VersionState;
+													else if (_g3054._g3085(Log, xmllit + 1, "!--", true, true, true))
+														// xml comment
+														_state = XmlLiteralState.CommentState;
+													else
+														// xml statement
+														_state = XmlLiteralState.HierarchyState;
+												}
+												else
+													// keep searching for state change
+													_state = XmlLiteralState.NoState;
+
+												if (_state == XmlLiteralState.HierarchyState)
+												{
+													// exceptions for embedded code
+													if (_g3054._g3085(Log, xmllit, "<<%=", true, true, true) || _g3054._g3085(Log, xmllit, "<<%:", true, true, true))
+														markculprit = true;
+													else
+													{
+														rootElement = _g1842._g1852(Log, xmllit + 1);
+														// The root name is searched again after xmllit so
+														// that its end index can be checked for a
+														// self-closing "/>".
+														int rootElementEndingIndex = Copyright_LorriVik_g846._g857(Log, rootElement, xmllit + 1) + rootElement.Length;
+														if (_g3054._g3085(Log, rootElementEndingIndex, "/>", true, true, true))
+															done = true;
+													}
+												}
+											}
+
+											// a version declaration or comment finishes with its closing tag
+											if (_state == XmlLiteralState.VersionState || _state == XmlLiteralState.CommentState)
+											{
+												string xmllitTag;
+												if (_state == XmlLiteralState.VersionState)
+													xmllitTag = "?>";
+												else
+													xmllitTag = "-->";
+
+												int tagEndingIndex = _g3054._g3108(Log, xmllitTag, xmllit, false, true);
+												if (tagEndingIndex > -1)
+												{
+													xmlModifyIndex = tagEndingIndex;
+													_state = XmlLiteralState.NoState;
+													// Text after the closing "?>" or "-->" that starts
+													// with '<' carries the literal on. Any other text
+													// ends it.
+													if (tagEndingIndex + xmllitTag.Length < Log.Length)
+													{
+														if (_g3054._g3124(Log, tagEndingIndex + xmllitTag.Length) == '<')
+															xmllit = _g3054._g3108(Log, '<', tagEndingIndex);
+														else
+															done = true;
+													}
+													else
+													{
+														// Must be a partial xml literal
+														int nextLineIndex = _g2353._g2405(Lines, ctr + 1);
+														// The construct closes at the end of the line. The
+														// literal goes on only if the next non-skipped line
+														// starts with '<'.
+														if (nextLineIndex > -1)
+														{
+															if (!_g3054._g3085(Lines[nextLineIndex], 0, '<', true))
+																done = true;
+														}
+														else
+															done = true;
+													}
+												}
+											}
+
+											// rules for hierarchy only
+											if (_state == XmlLiteralState.HierarchyState)
+											{
+												if (markculprit)
+												{
+													if (Copyright_LorriVik_g846._g854(Log, "/>"))
+													{
+														// if the xml literal is part of an expression, then
+														// it doesn't finish on this line.
+														int nextLineIndex = _g2353._g2405(Lines, ctr + 1);
+														// When the next line does not start with '<', the
+														// self-closing tag ends the expression.
+														if (nextLineIndex <= -1 || !_g3054._g3085(Lines[nextLineIndex], 0, '<', true))
+															done = true;
+													}
+												}
+												else
+												{
+													// a hierarchy finishes on the closing tag of its root element
+													int rootElementClosingCount = _g3054.Copyright_LorriVik_g3121(Log, "</" + rootElement + ">");
+													int rootElementMismatchOpeningCount = 0;
+													if (rootElementClosingCount > 0)
+													{
+														rootElementMismatchOpeningCount = _g3054.Copyright_LorriVik_g3121(Log, "<" + rootElement + ">");
+														rootElementMismatchOpeningCount -= _g3054.Copyright_LorriVik_g3121(Log, ".<" + rootElement + ">");
+													}
+													int rootElementOpeningCount = _g3054.Copyright_LorriVik_g3121(Log, "<" + rootElement + " ");
+													rootElementOpeningCount -= _g3054.Copyright_LorriVik_g3121(Log, ".<" + rootElement + " ");
+
+													int endTag = _g3054._g3108(Log, "/>", xmllit + 1, false, true);
+													// A single root with attributes that closes itself,
+													// where the "/>" matches the root's own '<'.
+													if (rootElementOpeningCount == 1 && rootElementClosingCount == 0 && endTag > -1 && xmllit == _g350._g363(Log, endTag + 1))
+														done = true;
+													// first element is open bracket and next element is closing root
+													else if (rootElementOpeningCount == 1 && rootElementClosingCount == 1 && rootElementMismatchOpeningCount == 0)
+														done = true;
+													// equal number
+													else if (rootElementClosingCount > 0 && (rootElementMismatchOpeningCount + rootElementOpeningCount) == rootElementClosingCount)
+														done = true;
+												}
+											}
+
+											// Abort line joining.
+											if (done)
+												break;
+										}
+									}
+									finally
+									{
+										// Markers come out even when an exception leaves the loop,
+										// so the text logged by the outer catch is readable.
+										_g3378(ref Log);
+									}
+
+									_g2045._g2068(_g422.NoEquivalentToXMLLiterals);
+									// The target has no xml literals, so the whole joined literal
+									// is emitted as a comment after the warning.
+									Log = "//" + Log;
+								}
+							}
+						}
+					}
+				}
+
+				if (!lineDone && !wasJoined)
+				{
+					// A line with only whitespace or NUL characters counts as blank and is written
+					// as empty.
+					if (Log.Trim().Length == 0)
+					{
+						BlankLineCount++;
+						lineDone = true;
+					}
+					else if (Log.Trim().Trim('\0').Length == 0)
+					{
+						// deal with blank line with null characters
+						Log = "";
+						BlankLineCount++;
+						lineDone = true;
+					}
+				}
+
+				if (!lineDone)
+				{
+					ConvertXmlAxisProperties(ref Log);
+
+					// An implicit continuation is saved like an explicit one, with a trailing
+					// space to separate the joined parts.
+					if (IsImplicitLineContinuation(Log, Lines, i, ref isQueryContinuation, ref isAttributeContinuation))
+					{
+						InLineJoin = true;
+						State = Log + " ";
+						continue;
+					}
+
+					App.Copyright_LorriVik_g1 = Log;
+
+					_g2542._g3047(ref Log);
+
+					// Comment cleanup can leave nothing, for example a lone quote followed by
+					// blanks, and such a line is dropped.
+					if (Log.Trim().Length == 0)
+						// In case the line was ' followed by blanks
+						continue;
+
+					FixKeywordCasing(ref Log);
+					_g3144.Copyright_LorriVik_g3171(ref Log);
+
+					if (forDocumentation && _g2353._g2433(ref Log))
+						lineDone = true;
+				}
+
+				if (!lineDone)
+				{
+					// Attribute targets are written as "Assembly:" so the colon split below can
+					// exclude them.
+					Log = _g3054._g3103(Log, "Assembly :", "Assembly:", false, false);
+
+					if (Log.IndexOf('=') > -1)
+					{
+						// Spacing around = and <> before True, False, Nothing, Count and Length is
+						// made uniform so later passes can match one form. A named argument ":="
+						// is put back after each replacement.
+						if (Copyright_LorriVik_g846._g857(Log, "True") > -1)
+						{
+							Log = _g3054._g3102(Log, "=True", " = True", true, true, true);
+							Log = _g3054._g3102(Log, ": = True", ":=True", true, true, true);
+							Log = _g3054._g3102(Log, "  = True", " = True", true, true, true);
+							Log = _g3054._g3102(Log, " =True", " = True", true, true, true);
+						}
+						if (Copyright_LorriVik_g846._g857(Log, "False") > -1)
+						{
+							Log = _g3054._g3102(Log, "=False", " = False", true, true, true);
+							Log = _g3054._g3102(Log, ": = False", ":=False", true, true, true);
+							Log = _g3054._g3102(Log, "  = False", " = False", true, true, true);
+							Log = _g3054._g3102(Log, " =False", " = False", true, true, true);
+						}
+						if (Copyright_LorriVik_g846._g857(Log, "Nothing") > -1)
+						{
+							Log = _g3054._g3102(Log, "=Nothing", " = Nothing", true, true, true);
+							Log = _g3054._g3102(Log, ": = Nothing", ":=Nothing", true, true, true);
+							Log = _g3054._g3102(Log, "  = Nothing", " = Nothing", true, true, true);
+							Log = _g3054._g3102(Log, " =Nothing", " = Nothing", true, true, true);
+						}
+						if (Log.IndexOf('0') > -1)
+						{
+							if (Copyright_LorriVik_g846.Copyright_LorriVik_g856(Log, "Count") > -1)
+							{
+								Log = _g3054._g3102(Log, "Count=0", "Count = 0", true, true, false);
+								Log = _g3054._g3102(Log, "Count =0", "Count = 0", true, true, false);
+								Log = _g3054._g3102(Log, "Count= 0", "Count = 0", true, true, false);
+							}
+							if (Copyright_LorriVik_g846.Copyright_LorriVik_g856(Log, "Length") > -1)
+							{
+								Log = _g3054._g3102(Log, "Length=0", "Length = 0", true, true, false);
+								Log = _g3054._g3102(Log, "Length =0", "Length = 0", true, true, false);
+								Log = _g3054._g3102(Log, "Length= 0", "Length = 0", true, true, false);
+							}
+						}
+					}
+
+					// same for >
+					if (Log.IndexOf('>') > -1)
+					{
+						if (Copyright_LorriVik_g846._g857(Log, "True") > -1)
+						{
+							Log = _g3054._g3102(Log, "<>True", " <> True", true, true, true);
+							Log = _g3054._g3102(Log, "  <> True", " <> True", true, true, true);
+							Log = _g3054._g3102(Log, " <>True", " <> True", true, true, true);
+						}
+						if (Copyright_LorriVik_g846._g857(Log, "False") > -1)
+						{
+							Log = _g3054._g3102(Log, "<>False", " <> False", true, true, true);
+							Log = _g3054._g3102(Log, "  <> False", " <> False", true, true, true);
+							Log = _g3054._g3102(Log, " <>False", " <> False", true, true, true);
+						}
+						if (Copyright_LorriVik_g846._g857(Log, "Nothing") > -1)
+						{
+							Log = _g3054._g3102(Log, "<>Nothing", " <> Nothing", true, true, true);
+							Log = _g3054._g3102(Log, "  <> Nothing", " <> Nothing", true, true, true);
+							Log = _g3054._g3102(Log, " <>Nothing", " <> Nothing", true, true, true);
+						}
+						if (Log.IndexOf('0') > -1)
+						{
+							if (Copyright_LorriVik_g846.Copyright_LorriVik_g856(Log, "Count") > -1)
+							{
+								Log = _g3054._g3102(Log, "Count<>0", "Count <> 0", true, true, false);
+								Log = _g3054._g3102(Log, "Count <>0", "Count <> 0", true, true, false);
+								Log = _g3054._g3102(Log, "Count<> 0", "Count <> 0", true, true, false);
+								Log = _g3054._g3102(Log, "Count>0", "Count > 0", true, true, false);
+								Log = _g3054._g3102(Log, "Count >0", "Count > 0", true, true, false);
+								Log = _g3054._g3102(Log, "Count> 0", "Count > 0", true, true, false);
+							}
+							if (Copyright_LorriVik_g846.Copyright_LorriVik_g856(Log, "Length") > -1)
+							{
+								Log = _g3054._g3102(Log, "Length<>0", "Length <> 0", true, true, false);
+								Log = _g3054._g3102(Log, "Length <>0", "Length <> 0", true, true, false);
+								Log = _g3054._g3102(Log, "Length<> 0", "Length <> 0", true, true, false);
+								Log = _g3054._g3102(Log, "Length>0", "Length > 0", true, true, false);
+								Log = _g3054._g3102(Log, "Length >0", "Length > 0", true, true, false);
+								Log = _g3054._g3102(Log, "Length> 0", "Length > 0", true, true, false);
+							}
+						}
+					}
+
+					_g2353._g2394(ref Log);
+
+					// Remove Dim when it accompanies another modifier
+					if (Copyright_LorriVik_g846._g857(Log, _g3180._g3200) > -1)
+					{
+						Log = _g3054._g3103(Log, _g3180.Copyright_LorriVik_g3281 + " " + _g3180._g3200, _g3180.Copyright_LorriVik_g3281, false, true);
+						Log = _g3054._g3103(Log, _g3180._g3200 + " " + _g3180.Copyright_LorriVik_g3281, _g3180.Copyright_LorriVik_g3281, false, true);
+						Log = _g3054._g3103(Log, _g3180._g3284 + " " + _g3180._g3200, _g3180._g3284, false, true);
+						Log = _g3054._g3103(Log, _g3180._g3200 + " " + _g3180._g3284, _g3180._g3284, false, true);
+						Log = _g3054._g3103(Log, _g3180._g3243 + " " + _g3180._g3200, _g3180._g3243, false, true);
+						Log = _g3054._g3103(Log, _g3180._g3200 + " " + _g3180._g3243, _g3180._g3243, false, true);
+						Log = _g3054._g3103(Log, _g3180._g3283 + " " + _g3180._g3200, _g3180._g3283, false, true);
+						Log = _g3054._g3103(Log, _g3180._g3200 + " " + _g3180._g3283, _g3180._g3283, false, true);
+						Log = _g3054._g3103(Log, _g3180._g3294 + " " + _g3180._g3200, _g3180._g3294, false, true);
+						Log = _g3054._g3103(Log, _g3180._g3200 + " " + _g3180._g3294, _g3180._g3294, false, true);
+						Log = _g3054._g3103(Log, _g3180._g3308 + " " + _g3180._g3200, _g3180._g3308, false, true);
+						Log = _g3054._g3103(Log, _g3180._g3200 + " " + _g3180._g3308, _g3180._g3308, false, true);
+						Log = _g3054._g3103(Log, _g3180.Copyright_LorriVik_g3286 + " " + _g3180._g3200, _g3180.Copyright_LorriVik_g3286, false, true);
+						Log = _g3054._g3103(Log, _g3180._g3200 + " " + _g3180.Copyright_LorriVik_g3286, _g3180.Copyright_LorriVik_g3286, false, true);
+						Log = _g3054._g3103(Log, _g3180._g3293 + " " + _g3180._g3200, _g3180._g3293, false, true);
+						Log = _g3054._g3103(Log, _g3180._g3200 + " " + _g3180._g3293, _g3180._g3293, false, true);
+					}
+
+					// Track whether we are inside an enum block
+					if (!inEnum && _g3638.Copyright_LorriVik_g3671(Log))
+					{
+						// An Enum declaration is only tracked when it has no modifiers, or the
+						// access and shadowing modifiers listed here.
+						int index = _g3054._g3109(Log, _g3180._g3227, 0, true);
+						string beginning = Log.Substring(0, index).Trim();
+
+						if (beginning.Length == 0 || beginning == _g3180._g3284 || beginning == _g3180.Copyright_LorriVik_g3281 || beginning == _g3180._g3243 || beginning == _g3180._g3283 || beginning == _g3180.Copyright_LorriVik_g3281 + " " + _g3180._g3283 || beginning == _g3180._g3283 + " " + _g3180._g3243)
+							inEnum = true;
+					}
+					else if (inEnum && Log.Trim() == _g3180._g3207)
+					{
+						inEnum = false;
+					}
+
+					if (Log.IndexOf('(') > -1)
+						Log = _g3054._g3102(Log, "( Of", "(Of", true, false, true);
+
+					// preprocessor directives
+					if (_g3054._g3085(Log, 0, '#', true))
+					{
+						_g3933._g3947(ref Log);
+						if (Log.Length == 0)
+							continue;
+						if (_g3054._g3085(Log, 0, _g292._g295, true, true, true) || (App._g9 || App.Copyright_LorriVik_g21) && (_g3054._g3085(Log, 0, "#pragma warning", true, true, true) || _g3054._g3085(Log, 0, "#pragma warning", true, true, true)))
+							lineDone = true;
+						else if (App._g9)
+						{
+							if (_g3054._g3085(Log, 0, "#region", true, true, true) || _g3054._g3085(Log, 0, "#endregion", true, true, true))
+								lineDone = true;
+						}
+						else if (App.Copyright_LorriVik_g21)
+						{
+							if (_g3054._g3085(Log, 0, "#pragma region", true, true, true) || _g3054._g3085(Log, 0, "#pragma endregion", true, true, true))
+								lineDone = true;
+						}
+					}
+				}
+
+				if (!lineDone)
+				{
+					if (!isXmlLiteral)
+						SplitSingleLineIf(ref Log, ref insertIndex, Lines);
+
+					// statements separated by a colon are moved to their own line
+					int colonIndex = _g3054._g3108(Log, ':', 0);
+					// A colon inside an angle bracket or an xml literal is not a statement
+					// separator.
+					if (colonIndex > 0 && !isXmlLiteral && !_g350._g369(Log, colonIndex, _g348.Angle))
+					{
+						// A trailing colon on a label is kept, but on an ordinary statement it is
+						// dropped.
+						if (colonIndex == Log.Length - 1)
+						{
+							string strToCheck = Log.Substring(0, colonIndex).Trim();
+
+							if ((!_g1842._g1847(strToCheck) || _g1983.Copyright_LorriVik_g2001(strToCheck)) && !_g2128._g2132(strToCheck))
+							    Log = Log.TrimEnd(':').TrimEnd();
+						}
+						else if (_g3054._g3108(Log, "Assembly:", 0, false, false) == -1 && _g3054._g3124(Log, colonIndex + 1) != '=' && !_g3638.Copyright_LorriVik_g3696(Log, colonIndex))
+						{
+							bool skipColonHandling = false;
+							string nextStatement = Log.Substring(colonIndex + 1).Trim();
+							string before = Log.Substring(0, colonIndex).TrimEnd();
+							// Handles "Dim x: x = 5". The second statement is folded into the
+							// declaration, then any further colon is handled as usual.
+							if (_g3054._g3085(Log, 0, _g3180._g3200, true, false, true) && before.IndexOf('=') == -1)
+							{
+								int declarationIndex = _g3054._g3109(Log, _g3180._g3200, 0, true);
+								string varName = _g1842.Copyright_LorriVik_g1851(Log, declarationIndex + _g3180._g3200.Length);
+								if (Copyright_LorriVik_g846._g852(Copyright_LorriVik_g846._g847(nextStatement), varName + "="))
+								{
+									// rewrite 'Dim x: x = 5' as 'Dim x = 5'
+									int varNameIndex = Copyright_LorriVik_g846._g857(Log, varName, colonIndex);
+									Log = Log.Remove(varNameIndex, varName.Length);
+									Log = Log.Remove(colonIndex, 1);
+									_g3054.Copyright_LorriVik_g3111(ref Log);
+
+									colonIndex = _g3054._g3108(Log, ':', 0);
+									if (colonIndex > -1 && _g3054._g3124(Log, colonIndex + 1) != '=' && !_g3638.Copyright_LorriVik_g3696(Log, colonIndex))
+										nextStatement = Log.Substring(colonIndex + 1).Trim();
+									else
+										skipColonHandling = true;
+								}
+							}
+							if (!skipColonHandling)
+							{
+								// A leading label keeps its colon, and the statement after it goes
+								// to the next line.
+								if (_g1842._g1847(before.Trim()) && !_g1983.Copyright_LorriVik_g2001(before.Trim()))
+									// keep the label
+									Log = Log.Substring(0, colonIndex + 1);
+								else
+									Log = Log.Substring(0, colonIndex).TrimEnd(' ');
+
+								string newLog = _g3054._g3077(Log) + nextStatement;
+								// An End If split off from a single-line form loses one indent
+								// level, to line up with its If.
+								if (nextStatement == _g3180._g3212 && Copyright_LorriVik_g846._g852(newLog, _g3144.Copyright_LorriVik_g3156))
+									newLog = newLog.Substring(_g3144.Copyright_LorriVik_g3156.Length);
+								insertIndex++;
+								Lines.Insert(insertIndex, newLog);
+							}
+						}
+					}
+
+					MoveModifiersToFront(ref Log);
+					EscapeKeywords(ref Log);
+
+					// hexadecimal and binary literals
+					if (Log.IndexOf('&') > -1)
+					{
+						if (Copyright_LorriVik_g846.Copyright_LorriVik_g856(Log, "&H") > -1)
+						{
+							Log = _g3054._g3102(Log, "&H", "0x", true, true, false);
+							int hexStart = -1;
+							while ((hexStart = _g3054._g3108(Log, "0x", hexStart + 1, true, true)) > -1)
+							{
+								if (App._g64)
+									return "";
+								int hexLength = _g2128._g2190(Log.Substring(hexStart));
+								if (Log.Length > hexStart + hexLength)
+								{
+									int suffixIndex = hexStart + hexLength;
+									string suffix = Log[suffixIndex].ToString().ToUpper();
+									if (suffix == "I" || suffix == "S")
+										Log = Log.Remove(suffixIndex, 1);
+								}
+							}
+						}
+
+						_g2128.Copyright_LorriVik_g2181(ref Log);
+
+						if (Copyright_LorriVik_g846.Copyright_LorriVik_g856(Log, "&B") > -1)
+						{
+							Log = _g3054._g3102(Log, "&B0", "0b0", true, true, false);
+							Log = _g3054._g3102(Log, "&B1", "0b1", true, true, false);
+						}
+
+						int ampIndex = -1;
+						while ((ampIndex = _g3054._g3108(Log, '&', ampIndex + 1)) > -1)
+						{
+							if (App._g64)
+								return "";
+							// A '&' glued to a name or digit is spaced out as an operator. In one
+							// target "&O" stays together as an octal prefix.
+							if (ampIndex < Log.Length - 1 && (_g1842._g1843(Log[ampIndex + 1]) || char.IsDigit(Log[ampIndex + 1])))
+							{
+								if (App._g9)
+								{
+									if (Log[ampIndex + 1] != 'O' && Log[ampIndex + 1] != 'o')
+										Log = Log.Insert(ampIndex + 1, " ");
+								}
+								else
+									Log = Log.Insert(ampIndex + 1, " ");
+							}
+						}
+					}
+
+					if (Log.IndexOf('.') > -1 && Copyright_LorriVik_g846.Copyright_LorriVik_g856(Log, "Global") > -1)
+					{
+						// "Global." becomes a temporary scope name, except before System or
+						// Microsoft where it is just removed. "Namespace Global." is shielded by
+						// renaming it first and putting it back last.
+						Log = _g3054._g3103(Log, "Global .", "Global.", true, false);
+						Log = _g3054._g3103(Log, "Namespace Global.", "Namespace xGlobal.", false, false);
+						Log = _g3054._g3103(Log, "Global.", "QuorvexGlobalScope.", true, true);
+						Log = _g3054._g3103(Log, "QuorvexGlobalScope.System", "System", true, true);
+						Log = _g3054._g3103(Log, "QuorvexGlobalScope.Microsoft", "Microsoft", true, true);
+						Log = _g3054._g3103(Log, "Namespace xGlobal.", "Namespace Global.", false, false);
+					}
+
+					ConvertDateLiteralsAndTypeSuffixes(ref Log);
+
+					if (Log.IndexOf('^') > -1)
+					{
+						if (_g3054._g3108(Log, "Operator ^", 0, false, true) == -1 && _g3054._g3108(Log, "Operator^", 0, false, true) == -1)
+						{
+							// "x ^= y" becomes "x = x ^ y" before the '^' is converted.
+							int Index = _g3054._g3108(Log, "^=", 0, false, true);
+							if (Index > -1)
+							{
+								string ending = _g2353._g2417(Log, Index, Copyright_LorriVik_g2351.None).Trim();
+								Log = Copyright_LorriVik_g846._g848(Log, Index, 2, " = " + ending + " ^ ");
+								_g3054.Copyright_LorriVik_g3111(ref Log);
+							}
+							ConvertExponentiation(ref Log);
+						}
+					}
+
+					// Enum member lines only get casts and attribute handling. The general
+					// statement passes below are skipped for them.
+					if (inEnum)
+					{
+						ConvertCTypeCalls(ref Log);
+						if (App._g22 && Log.IndexOf('(') > -1)
+						{
+							_g2104._g2125(ref Log, "CShort", "short", true);
+							_g2104._g2125(ref Log, "CInt", "int", true);
+							_g2104._g2125(ref Log, "CLng", "long", true);
+							_g2104._g2125(ref Log, "CByte", "byte", true);
+							_g2104._g2125(ref Log, "CSByte", "sbyte", true);
+							_g2104._g2125(ref Log, "CUShort", "ushort", true);
+							_g2104._g2125(ref Log, "CUInt", "uint", true);
+							_g2104._g2125(ref Log, "CULng", "ulong", true);
+						}
+
+						if (_g3054._g3085(Log, 0, '<', true))
+						{
+							_g3933._g3942(ref Log);
+							_g544._g552(ref Log);
+						}
+						lineDone = true;
+					}
+				}
+
+				if (!lineDone)
+				{
+					// VB's True converts to -1 for signed types and to the maximum value for
+					// unsigned ones, and False converts to 0.
+					if (Log.IndexOf('(') > -1 && Copyright_LorriVik_g846._g857(Log, "True") > -1)
+					{
+						Log = _g3054._g3103(Log, "CShort(True)", "-1", true, true);
+						Log = _g3054._g3103(Log, "CInt(True)", "-1", true, true);
+						Log = _g3054._g3103(Log, "CLng(True)", "-1", true, true);
+						Log = _g3054._g3103(Log, "CSByte(True)", "-1", true, true);
+						Log = _g3054._g3103(Log, "CDec(True)", "-1", true, true);
+						Log = _g3054._g3103(Log, "CDbl(True)", "-1", true, true);
+						Log = _g3054._g3103(Log, "CSng(True)", "-1", true, true);
+
+						Log = _g3054._g3103(Log, "CUShort(True)", "UShort.MaxValue", true, true);
+						Log = _g3054._g3103(Log, "CUInt(True)", "UInteger.MaxValue", true, true);
+						Log = _g3054._g3103(Log, "CULng(True)", "ULong.MaxValue", true, true);
+						Log = _g3054._g3103(Log, "CByte(True)", "Byte.MaxValue", true, true);
+					}
+					if (Log.IndexOf('(') > -1 && Copyright_LorriVik_g846._g857(Log, "False") > -1)
+					{
+						Log = _g3054._g3103(Log, "CShort(False)", "0", true, true);
+						Log = _g3054._g3103(Log, "CUShort(False)", "0", true, true);
+						Log = _g3054._g3103(Log, "CInt(False)", "0", true, true);
+						Log = _g3054._g3103(Log, "CUInt(False)", "0", true, true);
+						Log = _g3054._g3103(Log, "CLng(False)", "0", true, true);
+						Log = _g3054._g3103(Log, "CULng(False)", "0", true, true);
+						Log = _g3054._g3103(Log, "CSByte(False)", "0", true, true);
+						Log = _g3054._g3103(Log, "CByte(False)", "0", true, true);
+						Log = _g3054._g3103(Log, "CDec(False)", "0", true, true);
+						Log = _g3054._g3103(Log, "CDbl(False)", "0", true, true);
+						Log = _g3054._g3103(Log, "CSng(False)", "0", true, true);
+					}
+
+					// Same rule for CType(True|False, T) with a numeric target type.
+					if (Copyright_LorriVik_g846._g857(Log, _g3180.Copyright_LorriVik_g3196) > -1)
+					{
+						int castIndex = -1;
+						while ((castIndex = _g3054._g3109(Log, _g3180.Copyright_LorriVik_g3196 + "(", castIndex + 1, true)) > -1)
+						{
+							int openPar = Log.IndexOf('(', castIndex);
+							int closePar = _g350._g358(Log, openPar);
+							if (closePar > -1)
+							{
+								string[] args = _g3054._g3105(_g350.Copyright_LorriVik_g356(Log, openPar, closePar), ',', false);
+								if (args.Length == 2)
+								{
+									string booleanValue = args[0].Trim();
+									string targetType = args[1].Trim();
+									if (_g3054._g3084(booleanValue, "True"))
+									{
+										Copyright_LorriVik_g386 numericType = Copyright_LorriVik_g2636.Copyright_LorriVik_g2706(targetType);
+										if (Copyright_LorriVik_g2636.Copyright_LorriVik_g2701(numericType))
+											Log = Copyright_LorriVik_g846._g848(Log, castIndex, closePar + 1 - castIndex, targetType + ".MaxValue");
+										else if (Copyright_LorriVik_g2636._g2692(numericType))
+											Log = Copyright_LorriVik_g846._g848(Log, castIndex, closePar + 1 - castIndex, "-1");
+									}
+									else if (_g3054._g3084(booleanValue, "False") && Copyright_LorriVik_g2636._g2692(targetType))
+										Log = Copyright_LorriVik_g846._g848(Log, castIndex, closePar + 1 - castIndex, "0");
+								}
+							}
+						}
+					}
+
+					if (IsVb6Statement(Log))
+					{
+						// don't allow statements which are incompatible with VB.NET
+						_g2045._g2068(_g422.AppConvertsFromVBDotNetNotVB6);
+					}
+
+					_g3442._g1949(ref Log);
+
+					if (Log.IndexOf('(') > -1)
+					{
+						if (Copyright_LorriVik_g846._g857(Log, "System.Drawing.Font(") > -1 || _g3054._g3108(Log, "new Font(", 0, false, false) > -1)
+						{
+							// "12!" inside a Font call is a Single literal, so the type character
+							// becomes the F suffix.
+							Log = Log.Replace("!,", "F,");
+							Log = Log.Replace("!)", "F)");
+						}
+
+						Log = _g3054._g3103(Log, "Nullable(Of ", "System.Nullable(Of ", true, false);
+					}
+
+					if (Log.IndexOf('.') > -1 && _g3054._g3109(Log, "MyClass.", 0, true) > -1)
+						_g2045._g2068(_g422.MyClassKeyword);
+
+					_g3442._g3479(ref Log);
+
+					Log = _g3054._g3103(Log, _g3180.Copyright_LorriVik_g3276 + " ", "", false, true);
+					_g3933._g3942(ref Log);
+					_g544._g552(ref Log);
+
+					_g2104._g2124(ref Log, "CObj", 1, true);
+
+					if (Log.IndexOf('=') > -1)
+					{
+						Log = _g3054._g3102(Log, " =new ", " = new ", true, false, true);
+						Log = _g3054._g3102(Log, "=new ", " = new ", true, false, true);
+					}
+
+					ConvertDictionaryAccess(ref Log);
+					ConvertNullableTypes(ref Log);
+
+					// When the statement was split into an If block, the current line is dropped.
+					// Its pieces were inserted after it.
+					ConvertNullConditional(ref Log, Lines, ref insertIndex, out bool wasSplit);
+					if (wasSplit)
+						continue;
+
+					_g3369(ref Log);
+
+					if (_g3054.Copyright_LorriVik_g3086(Log, Log.Length - 1, "Class MyApplication", true, true, true))
+					{
+						int j = _g2353._g2405(Lines, i + 1);
+						if (j > -1 && Lines[j].Trim() == _g3180.Copyright_LorriVik_g3206)
+						{
+							Log = _g292.Copyright_LorriVik_g301(Log);
+							Lines[j] = _g292._g293 + _g3054._g3135(Lines[j].TrimEnd('\r'));
+							lineDone = true;
+						}
+					}
+				}
+
+				if (!lineDone)
+				{
+					Log = _g3054._g3102(Log, "{ }", "{}", true, false, true);
+					Log = _g3054._g3102(Log, "< >", "<>", true, false, true);
+
+					if (Log.IndexOf('=') > -1)
+					{
+						// "=<" and "=>" become "<=" and ">=". "<=%" is put back to "=<%" so that
+						// embedded xml expressions stay intact.
+						Log = _g3054._g3102(Log, "=<", "<=", true, false, true);
+						Log = _g3054._g3102(Log, "<=%", "=<%", true, false, true);
+						Log = _g3054._g3102(Log, "=>", ">=", true, false, true);
+						Log = _g3054._g3102(Log, "< =", "<=", true, false, true);
+						Log = _g3054._g3102(Log, "> =", ">=", true, false, true);
+						Log = _g3054._g3102(Log, ": =", ":=", true, false, true);
+					}
+
+					Log = _g3054._g3102(Log, ") (", ")(", true, false, true);
+					Log = _g3054._g3102(Log, "( ", "(", true, false, true);
+					Log = _g3054._g3102(Log, " )", ")", true, false, true);
+					Log = _g3054._g3102(Log, " ,", ",", true, false, true);
+					Log = _g3054._g3102(Log, ")As", ") As", true, false, true);
+
+					if (Log.IndexOf('.') > -1)
+					{
+						Log = _g3054._g3103(Log, "System.EventArgs", "System.EventArgs", false, false);
+
+						Log = _g3054._g3103(Log, "String.Empty", "String.Empty", true, false);
+						Log = _g3054._g3103(Log, "Boolean.FalseString", "Boolean.FalseString", true, false);
+						Log = _g3054._g3103(Log, "Boolean.TrueString", "Boolean.TrueString", true, false);
+
+
+						if (Copyright_LorriVik_g846.Copyright_LorriVik_g856(Log, "Convert") > -1)
+						{
+							Log = _g3054._g3102(Log, "Convert.ToInt16", "Convert.ToInt16", true, false, false);
+							Log = _g3054._g3102(Log, "Convert.ToInt32", "Convert.ToInt32", true, false, false);
+							Log = _g3054._g3102(Log, "Convert.ToInt64", "Convert.ToInt64", true, false, false);
+							Log = _g3054._g3102(Log, "Convert.ToUInt16", "Convert.ToUInt16", true, false, false);
+							Log = _g3054._g3102(Log, "Convert.ToUInt32", "Convert.ToUInt32", true, false, false);
+							Log = _g3054._g3102(Log, "Convert.ToUInt64", "Convert.ToUInt64", true, false, false);
+							Log = _g3054._g3102(Log, "Convert.ToString", "Convert.ToString", true, false, false);
+							Log = _g3054._g3102(Log, "Convert.ToDecimal", "Convert.ToDecimal", true, false, false);
+							Log = _g3054._g3102(Log, "Convert.ToBoolean", "Convert.ToBoolean", true, false, false);
+							Log = _g3054._g3102(Log, "Convert.ToDouble", "Convert.ToDouble", true, false, false);
+							Log = _g3054._g3102(Log, "Convert.ToSingle", "Convert.ToSingle", true, false, false);
+							Log = _g3054._g3102(Log, "Convert.ToByte", "Convert.ToByte", true, false, false);
+							Log = _g3054._g3102(Log, "Convert.ToSByte", "Convert.ToSByte", true, false, false);
+							Log = _g3054._g3102(Log, "Convert.ToChar", "Convert.ToChar", true, false, false);
+							Log = _g3054._g3102(Log, "Convert.ToDateTime", "Convert.ToDateTime", true, false, false);
+						}
+
+						Log = _g3054._g3102(Log, "console.", "Console.", true, false, false);
+						Log = _g3054._g3102(Log, ".writeline(", ".WriteLine(", true, false, false);
+						Log = _g3054._g3102(Log, ".readline()", ".ReadLine()", true, false, false);
+
+						if (Copyright_LorriVik_g846.Copyright_LorriVik_g856(Log, "System") > -1)
+						{
+							Log = _g3054._g3102(Log, "System.", "System.", true, false, false);
+							Log = _g3054._g3102(Log, "System.CodeDom", "System.CodeDom", true, false, false);
+							Log = _g3054._g3102(Log, "System.Collections", "System.Collections", true, false, false);
+							Log = _g3054._g3102(Log, "System.Collections.Generic", "System.Collections.Generic", true, false, false);
+							Log = _g3054._g3102(Log, "System.ComponentModel", "System.ComponentModel", true, false, false);
+							Log = _g3054._g3102(Log, "System.Configuration", "System.Configuration", true, false, false);
+							Log = _g3054._g3102(Log, "System.Data", "System.Data", true, false, false);
+							Log = _g3054._g3102(Log, "System.Design", "System.Design", true, false, false);
+							Log = _g3054._g3102(Log, "System.Diagnostics", "System.Diagnostics", true, false, false);
+							Log = _g3054._g3102(Log, "System.DirectoryServices", "System.DirectoryServices", true, false, false);
+							Log = _g3054._g3102(Log, "System.Drawing", "System.Drawing", true, false, false);
+							Log = _g3054._g3102(Log, "System.EnterpriseServices", "System.EnterpriseServices", true, false, false);
+							Log = _g3054._g3102(Log, "System.Globalization", "System.Globalization", true, false, false);
+							Log = _g3054._g3102(Log, "System.IO", "System.IO", true, false, false);
+							Log = _g3054._g3102(Log, "System.Linq", "System.Linq", true, false, false);
+							Log = _g3054._g3102(Log, "System.Management", "System.Management", true, false, false);
+							Log = _g3054._g3102(Log, "System.Messaging", "System.Messaging", true, false, false);
+							Log = _g3054._g3102(Log, "System.Net", "System.Net", true, false, false);
+							Log = _g3054._g3102(Log, "System.Reflection", "System.Reflection", true, false, false);
+							Log = _g3054._g3102(Log, "System.Resources", "System.Resources", true, false, false);
+							Log = _g3054._g3102(Log, "System.Runtime", "System.Runtime", true, false, false);
+							Log = _g3054._g3102(Log, "System.Runtime.InteropServices", "System.Runtime.InteropServices", true, false, false);
+							Log = _g3054._g3102(Log, "System.Runtime.Remoting", "System.Runtime.Remoting", true, false, false);
+							Log = _g3054._g3102(Log, "System.Runtime.Serialization", "System.Runtime.Serialization", true, false, false);
+							Log = _g3054._g3102(Log, "System.Security", "System.Security", true, false, false);
+							Log = _g3054._g3102(Log, "System.ServiceProcess", "System.ServiceProcess", true, false, false);
+							Log = _g3054._g3102(Log, "System.Text", "System.Text", true, false, false);
+							Log = _g3054._g3102(Log, "System.Threading", "System.Threading", true, false, false);
+							Log = _g3054._g3102(Log, "System.Threading.Tasks", "System.Threading.Tasks", true, false, false);
+							Log = _g3054._g3102(Log, "System.Timers", "System.Timers", true, false, false);
+							Log = _g3054._g3102(Log, "System.Web", "System.Web", true, false, false);
+							Log = _g3054._g3102(Log, "System.Web.Services", "System.Web.Services", true, false, false);
+							Log = _g3054._g3102(Log, "System.Web.UI", "System.Web.UI", true, false, false);
+							Log = _g3054._g3102(Log, "System.Windows", "System.Windows", true, false, false);
+							Log = _g3054._g3102(Log, "System.Windows.Forms", "System.Windows.Forms", true, false, false);
+							Log = _g3054._g3102(Log, "System.Xml", "System.Xml", true, false, false);
+						}
+					}
+
+					if (Copyright_LorriVik_g846._g857(Log, _g3180._g3272) > -1)
+					{
+						Log = _g3054._g3103(Log, "Operator&", "Operator & ", false, true);
+						Log = _g3054._g3103(Log, "Operator^", "Operator ^", false, true);
+						Log = _g3054._g3103(Log, "Operator+", "Operator +", false, true);
+						Log = _g3054._g3103(Log, "Operator-", "Operator -", false, true);
+						Log = _g3054._g3103(Log, "Operator*", "Operator *", false, true);
+						Log = _g3054._g3103(Log, "Operator/", "Operator /", false, true);
+						Log = _g3054._g3103(Log, "Operator\\", "Operator \\", false, true);
+						Log = _g3054._g3103(Log, "Operator=", "Operator =", false, true);
+						Log = _g3054._g3103(Log, "Operator<", "Operator <", false, true);
+						Log = _g3054._g3103(Log, "Operator>", "Operator >", false, true);
+					}
+
+					if (Log.IndexOf('(') > -1)
+					{
+						if (Log.IndexOf('\"') > -1)
+						{
+							Log = _g3054._g3103(Log, "CChar(\"\")", "vbNullChar", true, false);
+							Log = _g3054._g3103(Log, "System.Convert.ToChar(\"\")", "vbNullChar", true, false);
+							Log = _g3054._g3103(Log, "Convert.ToChar(\"\")", "vbNullChar", true, false);
+							if (Copyright_LorriVik_g846._g857(Log, _g3180.Copyright_LorriVik_g3196) > -1)
+							{
+								Log = _g3054._g3103(Log, "CType(\"\", Char)", "vbNullChar", true, false);
+								Log = _g3054._g3103(Log, "CType(\"\",Char)", "vbNullChar", true, false);
+								Log = _g3054._g3103(Log, "CType(\"\", System.Char)", "vbNullChar", true, false);
+								Log = _g3054._g3103(Log, "CType(\"\",System.Char)", "vbNullChar", true, false);
+							}
+						}
+						ConvertCTypeCalls(ref Log);
+					}
+
+					// A statement that lists several targets after the keyword in _g3267 gets one
+					// extra copy of the keyword line for each comma.
+					if (_g3054._g3085(Log, 0, _g3180._g3267, true, false, true) && Log.Trim() != _g3180._g3267)
+					{
+						int startA = _g3054._g3109(Log, _g3180._g3267, 0, true) + _g3180._g3267.Length;
+						int commaCount = _g3054._g3122(Log.Substring(startA).Trim(), ',');
+
+						if (commaCount > 0)
+						{
+							for (int x = 1; x <= commaCount; x++)
+							{
+								insertIndex++;
+								Lines.Insert(insertIndex, _g3054._g3077(Log) + _g3180._g3267);
+							}
+						}
+					}
+
+					Log = _g3054._g3102(Log, "From {}", "", true, false, true);
+					Log = _g3054._g3102(Log, "From{}", "", true, false, true);
+
+					if (App._g22 || App.Copyright_LorriVik_g21)
+					{
+						ConvertNullableConstructors(ref Log);
+					}
+
+					Log = _g3054._g3102(Log, _g3180._g3295 + " " + _g3180._g3200, _g3180._g3295, false, false, true);
+					Log = _g3054._g3102(Log, _g3180._g3200 + " " + _g3180._g3295, _g3180._g3295, false, false, true);
+
+					ConvertTypeCharacters(ref Log);
+				}
+
+				// Output lines are joined with CRLF, and no separator goes before the first one.
+				_g2045.Copyright_LorriVik_g2061(result);
+				if (result.Length == 0)
+					result.Append(Log);
+				else
+					result.Append("\r\n" + Log);
+
+				// A trailing comment split off earlier is added back to the end of the converted
+				// line.
+				if (strLine.Length > 0)
+				{
+					_g2542._g3047(ref strLine);
+					if (strLine.Length > 0)
+					{
+						result.Append(" " + _g292._g295 + strLine);
+						strLine = "";
+					}
+				}
+			}
+			catch
+			{
+				// One failing line does not stop the pass. The last raw line stored in App is
+				// written instead.
+				_g2045._g2069(result, _g2044.Task, "The following line could not be converted:");
+				result.Append("\r\n" + App.Copyright_LorriVik_g1);
+			}
+		}
+
+		// The source ended in the middle of a continuation, so the pending text is written with
+		// the last line added.
+		if (InLineJoin)
+		{
+			// catch ending join
+			_g2045.Copyright_LorriVik_g2061(result);
+			result.Append("\r\n" + State + Log.Trim());
+		}
+
+		// For example, 100 lines with 10 blank and 5 comment lines give 85.
+		lineCount = Lines.Count - (BlankLineCount + ConvertedCommentCount);
+
+		if (timingEnabled)
+			_g1022._g1039(fileName, System.Environment.TickCount - Time, "CP");
+
+		return result.ToString();
+	}
+
+	/// <summary>
+	/// Turns "#...#" date literals into DateTime constructor calls. Dates with four-digit year
+	/// first become (year, month, day). Month-first dates become (year, month, day[, hour, minute,
+	/// second]), with 12-hour times moved to 24-hour. Other forms fall back to Convert.ToDateTime.
+	/// After that, numeric type characters after literals become suffix letters.
+	/// </summary>
+	private static void ConvertDateLiteralsAndTypeSuffixes(ref string line)
+	{
+		// replace #.../.../...# with a convertible form
+
+		int Start = -1;
+		while ((Start = _g3054._g3108(line, "#", Start + 1, true, true)) > -1)
+		{
+			if (App._g64)
+				return;
+			// The next '#' closes the literal. A lone '#' gives end -1 and is left as it is.
+			int end = _g3054._g3108(line, "#", Start + 1, true, true);
+			if (end > Start)
+			{
+				string datePart = line.Substring(Start + 1, end - Start - 1);
+				if (_g3638._g3697(datePart))
+				{
+					string[] parts;
+					if (datePart.IndexOf('-') > -1)
+						parts = datePart.Split('-');
+					else
+						parts = datePart.Split('/');
+
+					bool YMD;
+					// A four-character first part marks year-first order, for example "2020-1-31".
+					if (parts[0].Length == 4)
+						YMD = true;
+					else
+						YMD = false;
+					if (parts.Length == 3)
+					{
+						if (YMD)
+						{
+							string Year = parts[0].Trim();
+							string Month = parts[1].Trim();
+							string Day = parts[2].Trim();
+							line = Copyright_LorriVik_g846._g848(line, Start, end - Start + 1, "new System.DateTime(" + Year + ", " + Month + ", " + Day + ")");
+						}
+						else
+						{
+							// Leading zeros are cut from month and day so that "08" does not
+							// become an invalid octal-looking literal in the target. A value of
+							// "0" or "00" becomes empty, which only invalid dates have.
+							string Month = parts[0].Trim().TrimStart('0');
+							string Day = parts[1].Trim().TrimStart('0');
+							string Rest = parts[2].Trim();
+							// More than four characters after the day means a time follows the
+							// year. For example "1/2/2003 3:04:05 PM" gives Year "2003" and Time
+							// "3:04:05 PM". The date separator must sit at index 4.
+							if (Rest.Length > 4)
+							{
+								string Year = Rest.Substring(0, 4);
+								string Time = Rest.Substring(5).Trim();
+								bool AM = Copyright_LorriVik_g846._g855(Time, "am");
+								// AM and PM are tested on the end of the time, and only one can be
+								// true.
+								bool PM = !AM && Copyright_LorriVik_g846._g855(Time, "pm");
+								if (AM)
+									Time = Time.Substring(0, Time.Length - "am".Length);
+								else if (PM)
+									Time = Time.Substring(0, Time.Length - "pm".Length);
+								string[] TimeParts = _g3054._g3105(Time, ':', false);
+								if (TimeParts.Length == 2 || TimeParts.Length == 3)
+								{
+									string Hour = TimeParts[0].Trim();
+									int numHour = _g2128._g2155(Hour);
+									if (AM)
+									{
+										// 12 AM is hour 0.
+										if (numHour == 12)
+											Hour = "0";
+									}
+									else if (PM)
+									{
+										// PM hours below 12 get 12 added, so 3 PM is 15 and 12 PM
+										// stays 12.
+										if (numHour < 12)
+											Hour = (numHour + 12).ToString();
+									}
+									// Leading zeros are cut so "07" becomes "7", but a full zero
+									// must stay "0".
+									if (Hour == "00")
+										Hour = "0";
+									else if (Hour != "0")
+										Hour = Hour.TrimStart('0');
+
+									string minute = TimeParts[1].Trim();
+									if (minute == "00")
+										minute = "0";
+									else if (minute != "0")
+										minute = minute.TrimStart('0');
+
+									string seconds;
+									if (TimeParts.Length == 3)
+									{
+										seconds = TimeParts[2].Trim();
+										if (seconds == "00")
+											seconds = "0";
+										else if (seconds != "0")
+											seconds = seconds.TrimStart('0');
+									}
+									else
+										seconds = "0";
+
+									line = Copyright_LorriVik_g846._g848(line, Start, end - Start + 1, "new System.DateTime(" + Year + ", " + Month + ", " + Day + ", " + Hour + ", " + minute + ", " + seconds + ")");
+								}
+							}
+							else
+							{
+								string Year = Rest;
+								line = Copyright_LorriVik_g846._g848(line, Start, end - Start + 1, "new System.DateTime(" + Year + ", " + Month + ", " + Day + ")");
+							}
+						}
+					}
+					else
+						line = Copyright_LorriVik_g846._g848(line, Start, end - Start + 1, "System.Convert.ToDateTime(\"" + datePart + "\")");
+				}
+			}
+
+		}
+
+
+		if (line.IndexOfAny(TypeCharacters) > -1)
+		{
+			for (int j = 0; j < TypeCharacters.Length; j++)
+			{
+				// '$' is never a numeric suffix, so it is skipped here. ConvertTypeCharacters
+				// handles it on identifiers.
+				if (TypeCharacters[j] != '$')
+				{
+					Start = -1;
+					while ((Start = _g3054._g3108(line, TypeCharacters[j], Start + 1)) > 0)
+					{
+						if (App._g64)
+							return;
+						// Only a character glued to a numeric literal is a suffix. For example
+						// "10&" becomes "10L", and "1.5#" becomes "1.5R". After a space, '&' is
+						// concatenation.
+						if (line[Start - 1] != ' ' && _g2128._g2129(_g3054._g3130(line.Substring(0, Start))))
+						{
+							// numeric literal type suffixes
+							if (TypeCharacters[j] == '&')
+								line = Copyright_LorriVik_g846._g849(line, Start, 'L');
+							else if (TypeCharacters[j] == '#')
+								line = Copyright_LorriVik_g846._g849(line, Start, 'R');
+							else if (TypeCharacters[j] == '!')
+								line = Copyright_LorriVik_g846._g849(line, Start, 'F');
+							else if (TypeCharacters[j] == '@')
+								line = Copyright_LorriVik_g846._g849(line, Start, 'D');
+							else if (TypeCharacters[j] == '%')
+								line = Copyright_LorriVik_g846._g849(line, Start, 'I');
+							else
+								line = line.Remove(Start, 1);
+						}
+					}
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Removes type characters from identifiers. In declarations and parameter lists the matching "
+	/// As Type" is added; for example "Dim s$" becomes "Dim s As String". On plain uses the
+	/// character is just dropped. A '&amp;' followed by an operand is concatenation and is kept.
+	/// </summary>
+	private static void ConvertTypeCharacters(ref string line)
+	{
+		if (line.IndexOfAny(TypeCharacters) > -1)
+		{
+			for (int i = 0; i < TypeCharacters.Length; i++)
+			{
+				int index = -1;
+				while ((index = _g3054._g3108(line, TypeCharacters[i], index + 1)) > 0)
+				{
+					if (App._g64)
+						return;
+					// Only a type character right after an identifier character is handled, so '&'
+					// after a space, quote or digit is left alone.
+					if (_g1842._g1844(line[index - 1]))
+					{
+						string identifier = _g1842._g1848(line, index - 1);
+						if (identifier.Length > 0)
+						{
+							int identifierIndex = Copyright_LorriVik_g846._g859(line, identifier, index);
+							if (identifierIndex > 0)
+							{
+								string typeBefore = line.Substring(0, identifierIndex).Trim();
+								// The identifier is a procedure name. A type character on a
+								// function adds the return type after its parameter list; without
+								// parentheses it goes right after the name.
+								if (_g3054.Copyright_LorriVik_g3086(typeBefore, -1, _g3180._g3298, false, false, true) || _g3054.Copyright_LorriVik_g3086(typeBefore, -1, _g3180._g3244, false, false, true) || _g3054.Copyright_LorriVik_g3086(typeBefore, -1, _g3180._g3282, false, false, true) || _g3054.Copyright_LorriVik_g3086(typeBefore, -1, _g3180._g3272, false, false, true))
+								{
+									if (_g3054._g3124(line, index + 1) == '(')
+									{
+										int startPar = line.IndexOf('(', index + 1);
+										int endPar = _g350._g358(line, startPar);
+										if (endPar > -1)
+										{
+											string paramType = GetTypeCharacterType(TypeCharacters[i]);
+											if (paramType.Length > 0)
+											{
+												line = line.Insert(endPar + 1, " " + _g3180._g3185 + " " + paramType);
+											}
+										}
+									}
+									else
+									{
+										string paramType = GetTypeCharacterType(TypeCharacters[i]);
+										if (paramType.Length > 0)
+										{
+											line = line.Insert(index + 1, " " + _g3180._g3185 + " " + paramType);
+										}
+									}
+								}
+								else if (_g3054.Copyright_LorriVik_g3086(typeBefore, -1, _g3180._g3200, false, false, true) || _g3054.Copyright_LorriVik_g3086(typeBefore, -1, _g3180._g3192, false, false, true) || _g3054.Copyright_LorriVik_g3086(typeBefore, -1, _g3180._g3295, false, false, true) || _g3054.Copyright_LorriVik_g3086(typeBefore, -1, _g3180._g3294, false, false, true) || _g3054.Copyright_LorriVik_g3086(typeBefore, -1, _g3180.Copyright_LorriVik_g3286, false, false, true) || _g3054.Copyright_LorriVik_g3086(typeBefore, -1, _g3180.Copyright_LorriVik_g3281, false, false, true) || _g3054.Copyright_LorriVik_g3086(typeBefore, -1, _g3180._g3284, false, false, true) || _g3054.Copyright_LorriVik_g3086(typeBefore, -1, _g3180._g3283, false, false, true) || _g3054.Copyright_LorriVik_g3086(typeBefore, -1, _g3180._g3243, false, false, true) || _g3054.Copyright_LorriVik_g3086(typeBefore, -1, _g3180._g3187, false, false, true) || _g3054.Copyright_LorriVik_g3086(typeBefore, -1, _g3180.Copyright_LorriVik_g3186, false, false, true))
+								{
+									string paramType = GetTypeCharacterType(TypeCharacters[i]);
+									if (paramType.Length > 0)
+										line = line.Insert(index + 1, " " + _g3180._g3185 + " " + paramType);
+								}
+								else if (Copyright_LorriVik_g846.Copyright_LorriVik_g851(typeBefore, '(') || Copyright_LorriVik_g846.Copyright_LorriVik_g851(typeBefore, ','))
+								{
+									if (_g3054._g3109(line, _g3180._g3298, 0, true) > -1 || _g3054._g3109(line, _g3180._g3244, 0, true) > -1 || _g3054._g3109(line, _g3180._g3282, 0, true) > -1 || _g3054._g3109(line, _g3180._g3272, 0, true) > -1)
+									{
+										string type = GetTypeCharacterType(TypeCharacters[i]);
+										if (type.Length > 0)
+											line = line.Insert(index + 1, " " + _g3180._g3185 + " " + type);
+									}
+									else if (Copyright_LorriVik_g846.Copyright_LorriVik_g851(typeBefore, ',') && !_g350._g369(line, index, _g348.Round) && (_g3054._g3085(typeBefore, 0, _g3180._g3200, false, false, true) || _g3054._g3085(typeBefore, 0, _g3180._g3192, false, false, true) || _g3054._g3085(typeBefore, 0, _g3180._g3295, false, false, true) || _g3054._g3085(typeBefore, 0, _g3180._g3294, false, false, true) || _g3054._g3085(typeBefore, 0, _g3180.Copyright_LorriVik_g3286, false, false, true) || _g3054._g3085(typeBefore, 0, _g3180.Copyright_LorriVik_g3281, false, false, true) || _g3054._g3085(typeBefore, 0, _g3180._g3284, false, false, true) || _g3054._g3085(typeBefore, 0, _g3180._g3283, false, false, true) || _g3054._g3085(typeBefore, 0, _g3180._g3243, false, false, true)))
+									{
+										string type = GetTypeCharacterType(TypeCharacters[i]);
+										if (type.Length > 0)
+											line = line.Insert(index + 1, " " + _g3180._g3185 + " " + type);
+									}
+								}
+								else if (TypeCharacters[i] == '&')
+								{
+									char next = _g3054._g3124(line, index + 1);
+									if (_g1842._g1843(next) || char.IsDigit(next))
+										// it's an operator
+										continue;
+									else if (next == '(')
+									{
+										int openPar = line.IndexOf('(', index + 1);
+										if (_g3054._g3124(line, openPar + 1) != ')')
+											// it's an operator
+											continue;
+									}
+								}
+							}
+							// Every branch that does not continue reaches here. The type character
+							// is removed after any " As Type" was added after it, so index still
+							// points at it.
+							line = line.Remove(index, 1);
+						}
+					}
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Maps a type character to its type name. Characters without a mapping give an empty string,
+	/// and then no As clause is added.
+	/// </summary>
+	private static string GetTypeCharacterType(char typeCharacter)
+	{
+		switch (typeCharacter)
+		{
+			case '$':
+				return "String";
+			case '%':
+				return "Integer";
+			case '&':
+				return "Long";
+			case '#':
+				return "Double";
+			case '!':
+				return "Single";
+			case '@':
+				return "Decimal";
+			default:
+				return "";
+		}
+	}
+
+	/// <summary>
+	/// Rewrites "New System.Nullable(Of T)(value)". After "As" it becomes "As System.Nullable(Of T)
+	/// = value". Anywhere else it becomes just the value, or null when there are no arguments. A
+	/// collection initializer that follows "{" is left alone.
+	/// </summary>
+	private static void ConvertNullableConstructors(ref string line)
+	{
+		int Start = -1;
+		while ((Start = _g3054._g3109(line, "new System.Nullable", Start + 1, true)) > 0)
+		{
+			if (_g3054._g3124(line, Start + "new System.Nullable".Length) == '(')
+			{
+				int firstPar = line.IndexOf('(', Start);
+				if (_g3054._g3085(line, firstPar, "(Of ", false, false, true))
+				{
+					int secondParEnd = _g350._g358(line, firstPar);
+					if (secondParEnd > -1 && secondParEnd + 1 < line.Length && _g3054._g3124(line, secondParEnd + 1) == '(')
+					{
+						int firstValPar = line.IndexOf('(', secondParEnd + 1);
+						int firstValParEnd = _g350._g358(line, firstValPar);
+						if (firstValParEnd > -1)
+						{
+							if (firstValParEnd + 1 >= line.Length || _g3054._g3124(line, firstValParEnd + 1) != '{')
+							{
+								string typeStr = line.Substring(firstPar, secondParEnd + 1 - firstPar);
+								string firstValue = _g350.Copyright_LorriVik_g356(line, firstValPar, firstValParEnd);
+								bool hasFirstValue = firstValue.Length > 0;
+
+								if (!hasFirstValue)
+								{
+									// In an "As New ..." clause, the initial value is moved into
+									// an " = value" assignment. The arguments are removed first,
+									// then the "new " keyword, so the earlier indexes stay valid.
+									if (_g3054.Copyright_LorriVik_g3086(line, Start - 1, _g3180._g3185, true, false, true))
+									{
+										line = line.Insert(firstValParEnd + 1, " = null");
+										// remove the arguments
+										line = line.Remove(firstValPar, firstValParEnd + 1 - firstValPar);
+										// remove the new keyword
+										line = line.Remove(Start, "new".Length + 1);
+
+									}
+									else
+										line = Copyright_LorriVik_g846._g848(line, Start, firstValParEnd + 1 - Start, "null");
+								}
+								else
+								{
+									if (_g3054.Copyright_LorriVik_g3086(line, Start - 1, _g3180._g3185, true, false, true))
+									{
+										line = line.Insert(firstValParEnd + 1, " = " + firstValue);
+										// remove the arguments
+										line = line.Remove(firstValPar, firstValParEnd + 1 - firstValPar);
+										// remove the new keyword
+										line = line.Remove(Start, "new".Length + 1);
+
+									}
+									else
+										line = Copyright_LorriVik_g846._g848(line, Start, firstValParEnd + 1 - Start, firstValue);
+								}
+								// "Dim x = New System.Nullable(Of T)(v)" has been reduced to "Dim
+								// x = v". The nullable type is kept by inserting an As clause
+								// before the '=', and only outside any bracket.
+								if (_g3054._g3085(line, 0, _g3180._g3200 + " ", true, false, true) && _g3054.Copyright_LorriVik_g3126(line, Start - 1) == '=' && _g350._g373(line, line.LastIndexOf('=', Start - 1)) == _g348.None)
+								{
+									int equalIndex = line.LastIndexOf('=', Start);
+									string prevWord1 = _g1842._g1849(line, equalIndex - 1);
+									if (prevWord1.Length > 0)
+									{
+										int prevWord1Loc = Copyright_LorriVik_g846._g859(line, prevWord1, equalIndex);
+
+										string prevWord2 = _g1842._g1849(line, prevWord1Loc - 1);
+										if (_g3054._g3084(prevWord2, _g3180._g3200))
+										{
+											// declare the variable with the nullable type
+											line = line.Insert(equalIndex, " As System.Nullable" + typeStr + " ");
+											_g3054.Copyright_LorriVik_g3111(ref line);
+										}
+									}
+								}
+							}
+						}
+					}
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Doubles backslashes inside string literals.
+	/// </summary>
+	public static void _g3369(ref string line)
+	{
+		// Starting at -2 makes the first search begin at 0. Each later search skips two
+		// characters, so a backslash just doubled is not found again. The > 0 test means a
+		// backslash at index 0 is never handled.
+		int Start = -2;
+		while ((Start = line.IndexOf('\\', Start + 2)) > 0)
+		{
+			if (App._g64)
+				return;
+
+			if (_g3054._g3115(line, Start))
+			{
+				int end = _g3054.Copyright_LorriVik_g3101(line, Start);
+
+				if (!_g3370(line, end))
+					line = Copyright_LorriVik_g846._g849(line, Start, "\\\\");
+			}
+		}
+	}
+
+	/// <summary>
+	/// True when the text just after index starts with the multiline open marker. This means the
+	/// literal at index came from a multiline join.
+	/// </summary>
+	public static bool _g3370(string line, int index)
+	{
+		return index > -1 && _g3054._g3085(line, index + 1, Copyright_LorriVik_g3346, false, true, true);
+	}
+
+	/// <summary>
+	/// Rewrites "CType(value, Type)" for common numeric, string, boolean, char, date and decimal
+	/// types into the matching conversion function. For example "CType(x, Int32)" becomes
+	/// "CInt(x)". Other target types and calls with more or fewer than two arguments are left
+	/// unchanged.
+	/// </summary>
+	private static void ConvertCTypeCalls(ref string line)
+	{
+		if (line.IndexOf('(') > -1)
+		{
+			int Start = -1;
+			while ((Start = _g3054._g3109(line, _g3180.Copyright_LorriVik_g3196, Start + 1, true)) > -1)
+			{
+				if (App._g64)
+					return;
+				if (_g3054._g3124(line, Start + _g3180.Copyright_LorriVik_g3196.Length) == '(')
+				{
+					int firstPar = line.IndexOf('(', Start);
+					int secondPar = _g350._g358(line, firstPar);
+					if (secondPar > -1)
+					{
+						string validFunctionCall = _g350.Copyright_LorriVik_g356(line, firstPar, secondPar);
+						if (validFunctionCall.Length > 0)
+						{
+							string[] arguments = _g3054._g3105(validFunctionCall, ',', false);
+							if (arguments.Length == 2)
+							{
+								switch (arguments[1].Trim().ToLower())
+								{
+									case "integer":
+									case "int32":
+									case "system.int32":
+										line = Copyright_LorriVik_g846._g848(line, Start, secondPar + 1 - Start, "CInt(" + arguments[0].Trim() + ")");
+										break;
+									case "long":
+									case "int64":
+									case "system.int64":
+										line = Copyright_LorriVik_g846._g848(line, Start, secondPar + 1 - Start, "CLng(" + arguments[0].Trim() + ")");
+										break;
+									case "short":
+									case "int16":
+									case "system.int16":
+										line = Copyright_LorriVik_g846._g848(line, Start, secondPar + 1 - Start, "CShort(" + arguments[0].Trim() + ")");
+										break;
+									case "uinteger":
+									case "uint32":
+									case "system.uint32":
+										line = Copyright_LorriVik_g846._g848(line, Start, secondPar + 1 - Start, "CUInt(" + arguments[0].Trim() + ")");
+										break;
+									case "ulong":
+									case "uint64":
+									case "system.uint64":
+										line = Copyright_LorriVik_g846._g848(line, Start, secondPar + 1 - Start, "CULng(" + arguments[0].Trim() + ")");
+										break;
+									case "ushort":
+									case "uint16":
+									case "system.uint16":
+										line = Copyright_LorriVik_g846._g848(line, Start, secondPar + 1 - Start, "CUShort(" + arguments[0].Trim() + ")");
+										break;
+									case "double":
+									case "system.double":
+										line = Copyright_LorriVik_g846._g848(line, Start, secondPar + 1 - Start, "CDbl(" + arguments[0].Trim() + ")");
+										break;
+									case "single":
+									case "system.single":
+										line = Copyright_LorriVik_g846._g848(line, Start, secondPar + 1 - Start, "CSng(" + arguments[0].Trim() + ")");
+										break;
+									case "byte":
+									case "system.byte":
+										line = Copyright_LorriVik_g846._g848(line, Start, secondPar + 1 - Start, "CByte(" + arguments[0].Trim() + ")");
+										break;
+									case "sbyte":
+									case "system.sbyte":
+										line = Copyright_LorriVik_g846._g848(line, Start, secondPar + 1 - Start, "CSByte(" + arguments[0].Trim() + ")");
+										break;
+									case "string":
+									case "system.string":
+										line = Copyright_LorriVik_g846._g848(line, Start, secondPar + 1 - Start, "CStr(" + arguments[0].Trim() + ")");
+										break;
+									case "boolean":
+									case "system.boolean":
+										line = Copyright_LorriVik_g846._g848(line, Start, secondPar + 1 - Start, "CBool(" + arguments[0].Trim() + ")");
+										break;
+									case "char":
+									case "system.char":
+										line = Copyright_LorriVik_g846._g848(line, Start, secondPar + 1 - Start, "CChar(" + arguments[0].Trim() + ")");
+										break;
+									case "date":
+									case "datetime":
+									case "system.datetime":
+										line = Copyright_LorriVik_g846._g848(line, Start, secondPar + 1 - Start, "CDate(" + arguments[0].Trim() + ")");
+										break;
+									case "decimal":
+									case "system.decimal":
+										line = Copyright_LorriVik_g846._g848(line, Start, secondPar + 1 - Start, "CDec(" + arguments[0].Trim() + ")");
+										break;
+								}
+							}
+						}
+					}
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Detects statements that exist only in VB6 form files or VB6 syntax. Set, Let, Kill, Close
+	/// and Open count when followed by a word. "BEGIN", "Unload Me" and "VERSION &lt;digit&gt;"
+	/// headers also count.
+	/// </summary>
+	private static bool IsVb6Statement(string line)
+	{
+		foreach (string element in Vb6Statements)
+		{
+			if (_g3054._g3085(line, 0, element + " ", true, true, true))
+			{
+				int letLoc = Copyright_LorriVik_g846._g857(line, element);
+				if (_g1842._g1843(_g3054._g3124(line, letLoc + element.Length)))
+					// VB6 feature missing in VB.NET
+					return true;
+			}
+		}
+
+		if (line.Trim() == "BEGIN")
+			return true;
+
+		if (line.Trim() == "Unload Me")
+			return true;
+
+		if (Copyright_LorriVik_g846._g852(line, "VERSION "))
+		{
+			int versionLoc = Copyright_LorriVik_g846._g857(line, "VERSION ");
+			if (char.IsDigit(_g3054._g3124(line, versionLoc + "VERSION ".Length)))
+				return true;
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Converts the string concatenation operators so that literal operands are concatenated as strings.
+	/// </summary>
+	public static void _g3373(ref string line)
+	{
+		int Start = -1;
+		while ((Start = line.IndexOfAny(ConcatenationOperators, Start + 1)) > -1)
+		{
+			if (App._g64)
+				return;
+			if (!_g3054.Copyright_LorriVik_g3116(line, Start) && Start > 0 && Start < line.Length - 1)
+			{
+				string rightOperand = _g2353._g2418(line, Start + 1, Copyright_LorriVik_g2351.None).Trim();
+				int rightOperandIndex = Copyright_LorriVik_g846._g857(line, rightOperand, Start + 1);
+				bool rightOperandIsLiteral = rightOperand.Length > 0 && Copyright_LorriVik_g2636._g2678(rightOperand);
+				// Handles a compound "&=" or "+=" with a literal on the right. The literal becomes
+				// a string: a char literal loses its c suffix, anything else gets .ToString(). The
+				// operator becomes '&'.
+				if (rightOperandIsLiteral && _g3054._g3124(line, Start + 1) == '=')
+				{
+					if (_g3054._g3088(rightOperand))
+						line = Copyright_LorriVik_g846._g848(line, rightOperandIndex, rightOperand.Length, rightOperand.TrimEnd('c', 'C'));
+					else
+						line = Copyright_LorriVik_g846._g848(line, rightOperandIndex, rightOperand.Length, rightOperand + ".ToString()");
+
+					if (line[Start] == '+')
+						line = Copyright_LorriVik_g846._g849(line, Start, '&');
+				}
+				else
+				{
+					string leftOperand = "";
+					int leftOperandIndex = -1;
+					bool leftOperandIsLiteral = false;
+					if (rightOperandIsLiteral)
+					{
+						leftOperand = _g2353._g2417(line, Start, Copyright_LorriVik_g2351.None).Trim();
+						leftOperandIndex = Copyright_LorriVik_g846._g859(line, leftOperand, Start - 1);
+
+						// The left operand is itself preceded by '&', so this is part of a chain
+						// already seen as a concatenation. Only the operator is changed.
+						if (leftOperandIndex > 0 && _g3054.Copyright_LorriVik_g3126(line, leftOperandIndex - 1) == '&')
+						{
+							if (line[Start] == '+')
+								line = Copyright_LorriVik_g846._g849(line, Start, '&');
+							continue;
+						}
+
+						leftOperandIsLiteral = leftOperand.Length > 0 && Copyright_LorriVik_g2636._g2678(leftOperand);
+					}
+
+					if ((leftOperandIsLiteral || rightOperandIsLiteral) && line[Start] == '+')
+						line = Copyright_LorriVik_g846._g849(line, Start, '&');
+
+					if (leftOperandIsLiteral && rightOperandIsLiteral)
+					{
+						if (_g3054._g3088(rightOperand))
+							line = Copyright_LorriVik_g846._g848(line, rightOperandIndex, rightOperand.Length, rightOperand.TrimEnd('c', 'C'));
+						else
+						{
+							line = Copyright_LorriVik_g846._g848(line, rightOperandIndex, rightOperand.Length, rightOperand + ".ToString()");
+							// Start is moved by the inserted text so that the search resumes after
+							// this operator, not on it again.
+							Start += ".ToString()".Length;
+						}
+
+						if (_g3054._g3088(leftOperand))
+							line = Copyright_LorriVik_g846._g848(line, leftOperandIndex, leftOperand.Length, leftOperand.TrimEnd('c', 'C'));
+						else
+						{
+							line = Copyright_LorriVik_g846._g848(line, leftOperandIndex, leftOperand.Length, leftOperand + ".ToString()");
+							Start += ".ToString()".Length;
+						}
+					}
+				}
+			}
+		}
+
+		if (_g3054._g3108(line, '&', 0) == -1)
+			// don't bother fixing because no concatenation operator
+			return;
+
+		// Surround arithmetic expressions next to a concatenation operator with parentheses so that
+		// the arithmetic is evaluated before the concatenation.
+		if (_g3054._g3108(line, '+', 0) > -1)
+		{
+			Start = -1;
+			while ((Start = _g3054._g3108(line, '&', Start + 1)) > -1)
+			{
+				if (App._g64)
+					return;
+				if (Start == line.Length - 1)
+					break;
+				if (Start + 1 >= line.Length || line[Start + 1] != '=')
+				{
+					// There is a '+' to the left of this '&'. The left side is walked back through
+					// arithmetic operators to find the start of the expression to wrap.
+					if (_g3054._g3112(line, '+', Start) > -1)
+					{
+						// arithmetic to the left
+						if (line[Start - 1] != ' ')
+						{
+							// force a space before the & so our logic will work in handling this case
+							line = line.Insert(Start, " ");
+							// Start follows the inserted space so it still points at the '&'.
+							Start++;
+						}
+
+						bool wrapLeft = false;
+						int beginInvalidArgs = -1;
+						int findAmp = Start;
+						while (true)
+						{
+							string leftOperand = _g2353._g2417(line, findAmp - 1, Copyright_LorriVik_g2351.None).Trim();
+							if (leftOperand.Length == 0)
+								break;
+							if (Copyright_LorriVik_g846._g850(leftOperand, '"') || Copyright_LorriVik_g846.Copyright_LorriVik_g851(leftOperand, '"'))
+							{
+								// string operands are left as they are
+								wrapLeft = false;
+								break;
+							}
+							int leftOperandIndex = Copyright_LorriVik_g846._g859(line, leftOperand, findAmp);
+							char previous = _g3054.Copyright_LorriVik_g3126(line, leftOperandIndex - 1);
+
+							if (leftOperandIndex - 1 > 0 && (previous == '+' || previous == '-' || previous == '*' || previous == '/'))
+							{
+								// Check the previous operand
+								wrapLeft = true;
+								// Steps left to the previous arithmetic operator and takes the
+								// operand before it. This repeats until an operand is not preceded
+								// by an operator.
+								findAmp = _g3054._g3112(line, previous, leftOperandIndex);
+								if (App._g64)
+									return;
+								continue;
+							}
+
+							if (wrapLeft)
+								// Use this leftOperand spot as the beginning of the parenthesis
+								beginInvalidArgs = leftOperandIndex;
+							break;
+						}
+						if (wrapLeft)
+						{
+							// The closing parenthesis goes in first, at the later index, so the
+							// index for the opening parenthesis stays valid.
+							line = line.Insert(Start - 1, ")");
+							line = line.Insert(beginInvalidArgs, "(");
+						}
+					}
+
+					if (_g3054._g3108(line, '+', Start) > -1)
+					{
+						// arithmetic to the right
+						if (line[Start + 1] != ' ')
+						{
+							// force a space after the & so our logic will work in handling this case
+							line = line.Insert(Start + 1, " ");
+						}
+
+						bool wrapRight = false;
+						int endInvalidArgs = -1;
+						int findOperator = Start;
+						while (true)
+						{
+							string rightOperand = _g2353._g2418(line.Substring(findOperator + 1), -1, Copyright_LorriVik_g2351.None).Trim();
+							if (rightOperand.Length == 0)
+								break;
+							if (Copyright_LorriVik_g846._g850(rightOperand, '"') || Copyright_LorriVik_g846.Copyright_LorriVik_g851(rightOperand, '"'))
+							{
+								// string operands are left as they are
+								wrapRight = false;
+								break;
+							}
+
+							int rightOperandIndex = _g3054._g3108(line, rightOperand, findOperator, false, false);
+							char next = _g3054._g3124(line, rightOperandIndex + rightOperand.Length);
+							if (rightOperandIndex - 1 > 0 && (next == '+' || next == '-' || next == '*' || next == '/'))
+							{
+								// Check the next operand
+								wrapRight = true;
+								findOperator = _g3054._g3108(line, next, rightOperandIndex + rightOperand.Length);
+								if (App._g64)
+									return;
+								continue;
+							}
+
+							if (wrapRight)
+								endInvalidArgs = rightOperandIndex + rightOperand.Length;
+							break;
+						}
+						// Wraps only when the operand runs past "& ", that is at least one
+						// character after Start + 2. The closing parenthesis goes in first for the
+						// same index reason.
+						if (wrapRight && endInvalidArgs > Start + 2)
+						{
+							line = line.Insert(endInvalidArgs, ")");
+							line = line.Insert(Start + 2, "(");
+						}
+					}
+				}
+			}
+		}
+
+		// integer literals concatenated with & are converted to strings
+		int converted = -1;
+		while ((converted = _g3054._g3108(line, '&', converted + 1)) > -1)
+		{
+			if (App._g64)
+				return;
+			if (converted == line.Length - 1)
+				break;
+
+			if (converted < line.Length - 1 && char.IsDigit(_g3054._g3124(line, converted + 1)))
+			{
+				// get the integer
+				string intlit = _g2353._g2418(line, converted, Copyright_LorriVik_g2351.None).Trim();
+
+				if (intlit.Length > 0 && _g2128._g2130(intlit))
+				{
+					int intLitIndex = Copyright_LorriVik_g846._g857(line, intlit, converted + 1);
+
+					// The integer must start right after "& ", a single space after the '&', or it
+					// is not a plain literal operand.
+					if (intLitIndex == converted + 2)
+					{
+						int totalAdded = intLitIndex + intlit.Length;
+						if (totalAdded < line.Length)
+						{
+							char c = _g3054._g3124(line, totalAdded);
+							// An integer followed by arithmetic is part of a larger expression,
+							// already wrapped above, so it is left as it is.
+							switch (c)
+							{
+								case '*':
+								case '+':
+								case '-':
+								case '/':
+									continue;
+							}
+						}
+
+						line = line.Insert(intLitIndex + intlit.Length, ".ToString()");
+					}
+				}
+			}
+			if (converted > 0)
+			{
+				// this part processes forms like 3 & x
+				char digit = _g3054.Copyright_LorriVik_g3126(line, converted - 1);
+				if (char.IsDigit(digit))
+				{
+					int oldIndex = line.LastIndexOf(digit, converted - 1);
+
+					// Handles "3 & x": the digit sits two characters before the '&', with a single
+					// space between.
+					if (oldIndex == converted - 2)
+					{
+						string intlit = _g2353._g2417(line, converted, Copyright_LorriVik_g2351.None).Trim();
+
+						if (intlit.Length > 0 && _g2128._g2130(intlit))
+						{
+							int intLitIndex = Copyright_LorriVik_g846._g859(line, intlit, converted);
+
+							if (intLitIndex > 0)
+							{
+								char previous = _g3054.Copyright_LorriVik_g3126(line, intLitIndex - 1);
+								switch (previous)
+								{
+									case '*':
+									case '+':
+									case '-':
+									case '/':
+										continue;
+								}
+							}
+
+							// insert the .ToString() at end of literal and also
+							// move ahead to avoid infinite loop.
+							line = line.Insert(oldIndex + 1, ".ToString()");
+							// Moves past the inserted text, or the same '&' would be found again
+							// with the index off by the insertion.
+							converted += ".ToString()".Length;
+						}
+					}
+				}
+			}
+		}
+
+		// now fix case where both operands are non-expressions
+		line = _g3054._g3102(line, "&", "+", true, false, true);
+	}
+
+	/// <summary>
+	/// Moves access and other modifiers to the front of a declaration, after any leading attribute.
+	/// Two fixed modifier pairs are first reordered into their canonical order. When a modifier
+	/// pair is already in front, keyWord stays empty and nothing moves.
+	/// </summary>
+	private static void MoveModifiersToFront(ref string line)
+	{
+		line = _g3054._g3102(line, _g3180._g3243 + " " + _g3180._g3283, _g3180._g3283 + " " + _g3180._g3243, false, false, true);
+		line = _g3054._g3102(line, _g3180._g3283 + " " + _g3180.Copyright_LorriVik_g3281, _g3180.Copyright_LorriVik_g3281 + " " + _g3180._g3283, false, false, true);
+
+		string Tempvar = line.Trim();
+
+		string attrPrefix;
+		bool hasAttribute = _g3638._g3649(line);
+		if (hasAttribute)
+		{
+			int ind = line.IndexOf('<');
+			int ind2 = _g350._g379(line, ind);
+			attrPrefix = line.Substring(ind, 1 + ind2 - ind);
+			Tempvar = line.Substring(ind2 + 1).Trim();
+			// The line is only an attribute, so there is nothing to reorder.
+			if (Tempvar.Length == 0)
+				return;
+		}
+		else
+			attrPrefix = "";
+
+		string keyWord;
+		if (_g3054._g3108(Tempvar, " " + _g3180._g3284 + " ", 0, false, true) > -1)
+			keyWord = _g3180._g3284 + " ";
+		else if (_g3054._g3108(Tempvar, " " + _g3180.Copyright_LorriVik_g3281 + " ", 0, false, true) > -1)
+			keyWord = _g3180.Copyright_LorriVik_g3281 + " ";
+		else if (_g3054._g3108(Tempvar, " " + _g3180._g3283 + " " + _g3180._g3243 + " ", 0, false, true) > -1)
+			keyWord = _g3180._g3283 + " " + _g3180._g3243 + " ";
+		else if (_g3054._g3108(Tempvar, " " + _g3180.Copyright_LorriVik_g3281 + " " + _g3180._g3283 + " ", 0, false, true) > -1)
+			keyWord = _g3180.Copyright_LorriVik_g3281 + " " + _g3180._g3283 + " ";
+		else if (_g3054._g3108(Tempvar, " " + _g3180._g3243 + " ", 0, false, true) > -1)
+		{
+			if (_g3054._g3108(Tempvar, _g3180._g3283 + " " + _g3180._g3243, 0, false, true) == -1)
+				keyWord = _g3180._g3243 + " ";
+			else
+				keyWord = "";
+		}
+		else if (_g3054._g3108(Tempvar, " " + _g3180._g3283 + " ", 0, false, true) > -1)
+		{
+			if (_g3054._g3108(Tempvar, _g3180._g3283 + " " + _g3180._g3243, 0, false, true) == -1 && _g3054._g3108(Tempvar, _g3180.Copyright_LorriVik_g3281 + " " + _g3180._g3283, 0, false, true) == -1)
+				keyWord = _g3180._g3283 + " ";
+			else
+				keyWord = "";
+		}
+		else
+			keyWord = "";
+
+		// move the modifier to the front of the declaration
+		if (keyWord.Length > 0)
+		{
+			if (hasAttribute)
+			{
+				Tempvar = _g3054._g3102(Tempvar, keyWord, "", false, false, true);
+				line = _g3054._g3077(line) + attrPrefix + " " + keyWord + Tempvar;
+			}
+			else
+			{
+				line = _g3054._g3102(line, keyWord, "", false, false, true);
+				line = _g3054._g3077(line) + keyWord + line.Trim();
+			}
+		}
+	}
+
+	/// <summary>
+	/// Splits single-line If, Else and ElseIf forms into block form. Statements after Then or Else
+	/// go onto new indented lines, and End If is added when needed. New lines are inserted after
+	/// index, which is moved forward. A lambda "If(...) Then" form is split the same way with an
+	/// End line. "ElseIf" is written as "Else If" while working, so both forms match, and is put
+	/// back on every exit.
+	/// </summary>
+	private static void SplitSingleLineIf(ref string line, ref int index, System.Collections.Generic.List<string> lines)
+	{
+		line = _g3054._g3103(line, "ElseIf", "Else If", true, true);
+
+		int thenIndex = _g3054._g3109(line, _g3180._g3300, 0, true);
+
+		string objectName = "";
+		int choicePos = -1;
+		if (line.IndexOf('(') > -1)
+		{
+			choicePos = _g3054._g3109(line, _g3180._g3244 + "(", 0, true);
+			if (choicePos > -1)
+				objectName = _g3180._g3244;
+			else
+			{
+				choicePos = _g3054._g3109(line, _g3180._g3298 + "(", 0, true);
+				if (choicePos > -1)
+					objectName = _g3180._g3298;
+			}
+		}
+
+		if (choicePos > -1)
+		{
+			if (thenIndex == -1)
+			{
+				// A lambda header without Then is left alone. ElseIf is put back before the early
+				// return.
+				line = _g3054._g3103(line, "Else If", "ElseIf", true, true);
+				return;
+			}
+			int openParen = line.IndexOf('(', choicePos);
+			int closeParen = _g350._g358(line, openParen);
+			if (closeParen > -1 && closeParen + 1 < line.Length)
+			{
+				string restOfStrLit = line.Substring(closeParen + 1).TrimStart();
+				if (_g3054._g3085(restOfStrLit, 0, _g3180._g3247, false, false, true))
+				{
+					line = line.Substring(0, closeParen + 1);
+					int thirdParenCount = 0;
+					// Closing parentheses at the end of the single-line body belong to the
+					// enclosing expression, not to the body. They are counted, removed, and put
+					// back on a separate line after the End line.
+					while (Copyright_LorriVik_g846.Copyright_LorriVik_g851(restOfStrLit, ')'))
+					{
+						if (App._g64)
+							return;
+						if (_g350._g363(restOfStrLit, restOfStrLit.Length - 1) != -1)
+							break;
+						restOfStrLit = restOfStrLit.Substring(0, restOfStrLit.Length - 1).TrimEnd();
+						thirdParenCount++;
+					}
+
+					// move the single line statement to its own block
+					string spaces = _g3054._g3077(line);
+					index++;
+					lines.Insert(index, spaces + _g3144.Copyright_LorriVik_g3156 + restOfStrLit);
+
+					index++;
+					lines.Insert(index, spaces + "End " + objectName);
+
+					if (thirdParenCount > 0)
+					{
+						index++;
+						lines.Insert(index, spaces + _g3054._g3132(thirdParenCount, ")"));
+					}
+				}
+			}
+		}
+
+		if (_g3054._g3085(line, 0, _g3180._g3247, true, false, true) || _g3054._g3085(line, 0, "Else If", true, false, true))
+		{
+			if (thenIndex == -1)
+				line = line + " " + _g3180._g3300;
+			else if (!_g3054.Copyright_LorriVik_g3086(line, line.Length - 1, _g3180._g3300, true, false, true))
+			{
+				string restOfStrLit = line.Substring(thenIndex + _g3180._g3300.Length).Trim();
+
+				line = line.Substring(0, thenIndex + _g3180._g3300.Length).TrimEnd();
+
+				bool needsEndIf;
+				// "Then: stmt" means the If was already written as a block, so no End If is added.
+				if (Copyright_LorriVik_g846._g850(restOfStrLit, ':'))
+				{
+					restOfStrLit = restOfStrLit.Substring(1).TrimStart();
+					needsEndIf = false;
+				}
+				else
+					needsEndIf = true;
+
+				string firstLine = _g3054._g3077(line) + _g3144.Copyright_LorriVik_g3156 + restOfStrLit;
+				string secondLine = "";
+				if (needsEndIf)
+				{
+					// an Else part goes onto its own line
+					int thenCount = _g3054.Copyright_LorriVik_g3121(firstLine, _g3180._g3300);
+					// More Else than Then in the body means an Else belongs to this If. It is
+					// moved to its own line.
+					if (_g3054.Copyright_LorriVik_g3121(firstLine, _g3180._g3204) > thenCount)
+					{
+						int elseLoc = _g3054._g3113(firstLine, _g3180._g3204, -1, true);
+						secondLine = _g3054._g3077(line) + firstLine.Substring(elseLoc);
+						firstLine = firstLine.Substring(0, elseLoc).TrimEnd();
+					}
+				}
+
+				index++;
+				lines.Insert(index, firstLine);
+
+				if (secondLine.Length > 0)
+				{
+					index++;
+					lines.Insert(index, secondLine);
+				}
+
+				// End If is only added for a plain If, not an ElseIf, and not when the body
+				// already ends with End If.
+				if (needsEndIf && _g3054._g3085(line, 0, _g3180._g3247, true, false, true) && !_g3054.Copyright_LorriVik_g3086(firstLine, firstLine.Length - 1, _g3180._g3212, true, false, true))
+				{
+					index++;
+					lines.Insert(index, _g3054._g3077(line) + _g3180._g3212);
+				}
+			}
+		}
+
+		int elseIndex = _g3054._g3109(line, _g3180._g3204, 0, true);
+		// The Else check skips lines that start with the keyword kept in _g3189, and an Else that
+		// sits inside square brackets (an escaped name).
+		if (elseIndex > -1 && !_g3054._g3085(line, 0, _g3180._g3189, true, false, true) && !_g350._g369(line, elseIndex, _g348.Square))
+		{
+			if (_g3054._g3085(line, 0, _g3180._g3204, true, false, true) && line.Trim() != _g3180._g3204 && !_g3054._g3085(line, 0, "Else If", true, false, true))
+			{
+				string restOfStrLit = line.Substring(elseIndex + _g3180._g3204.Length).Trim();
+				line = line.Substring(0, elseIndex + _g3180._g3204.Length).TrimEnd();
+
+				if (Copyright_LorriVik_g846._g850(restOfStrLit, ':'))
+				{
+					restOfStrLit = restOfStrLit.Substring(1);
+				}
+
+				string newline = _g3054._g3077(line) + _g3144.Copyright_LorriVik_g3156 + restOfStrLit;
+				index++;
+				lines.Insert(index, newline);
+			}
+			else
+			{
+				// Searches for Else past the indent and at least one character in. A line starting
+				// with Else was handled above.
+				int indentLength = line.Length - line.TrimStart().Length;
+				elseIndex = _g3054._g3109(line, _g3180._g3204, indentLength + 1, true);
+
+				int colonIndex = _g3054._g3108(line, ':', 0);
+				if (elseIndex > -1)
+				{
+					// Else after a colon statement separator is left for the colon splitting in
+					// _g3364.
+					if (colonIndex == -1 || colonIndex > elseIndex)
+					{
+						string restOfStrLit = line.Substring(elseIndex).Trim();
+						line = line.Substring(0, elseIndex).TrimEnd();
+						string newline = _g3054._g3077(line) + restOfStrLit;
+
+						if (Copyright_LorriVik_g846._g852(newline, _g3144.Copyright_LorriVik_g3156))
+						{
+							newline = newline.Substring(_g3144.Copyright_LorriVik_g3156.Length);
+						}
+
+						index++;
+						lines.Insert(index, newline);
+					}
+				}
+			}
+		}
+		line = _g3054._g3103(line, "Else If", "ElseIf", true, true);
+	}
+
+	/// <summary>
+	/// Rewrites xml axis properties. ".@attr" and ".@&lt;attr&gt;" become Attribute("attr"), or
+	/// SetAttributeValue when assigned. Reads are wrapped in DirectCast(..., String).
+	/// "...&lt;e&gt;" becomes Descendants("e") and ".&lt;e&gt;" becomes Elements("e"), and an index
+	/// right after these gets .ElementAtOrDefault. "Foo" is a temporary name used only while the
+	/// assignment is found.
+	/// </summary>
+	private static void ConvertXmlAxisProperties(ref string line)
+	{
+		if (line.IndexOf('.') > -1)
+		{
+			int Start = -1;
+			while ((Start = _g3054._g3108(line, ".@", Start + 1, true, true)) > -1)
+			{
+				if (App._g64)
+					return;
+
+				string varAttr;
+				if (_g3054._g3124(line, Start + ".@".Length) == '<')
+				{
+					int varAttrStart = line.IndexOf('<', Start);
+					int varAttrEnd = _g350._g358(line, varAttrStart);
+					varAttr = _g350.Copyright_LorriVik_g356(line, varAttrStart, varAttrEnd);
+					// Only a well-formed ".@<name>" is converted; anything else is left unchanged.
+					if (varAttr.Length == 0 || !_g3054._g3085(line, Start, ".@<" + varAttr + ">", true, true, true))
+						continue;
+					line = Copyright_LorriVik_g846._g848(line, Start + 1, varAttrEnd - Start, "Foo");
+				}
+				else
+				{
+					varAttr = _g1842.Copyright_LorriVik_g1851(line, Start + 2);
+					if (varAttr.Length == 0 || !_g3054._g3085(line, Start, ".@" + varAttr, true, true, true))
+						continue;
+					line = Copyright_LorriVik_g846._g848(line, Start + 1, 1 + varAttr.Length, "Foo");
+				}
+
+				string assignment;
+				string assignedValue;
+				if (_g2104._g2115(line, "Foo", Start + 1, out assignment, out assignedValue))
+				{
+					// Everything after the attribute is the assignment, so the line is cut there
+					// and rebuilt as a call.
+					line = line.Substring(0, Start + 1) + "SetAttributeValue(\"" + varAttr + "\", " + assignment + ")";
+				}
+				else
+				{
+					string validWordBefore = _g2353._g2417(line, Start, Copyright_LorriVik_g2351.None);
+
+					if (validWordBefore.Length > 0)
+					{
+						int validWordBeforeIndex = Copyright_LorriVik_g846._g859(line, validWordBefore, Start);
+						line = line.Insert(Start + 1 + "Foo".Length, ", String)");
+						line = line.Insert(validWordBeforeIndex, "DirectCast(");
+						// Start is moved by the inserted "DirectCast(" so it still points at the
+						// '.' before the temporary name.
+						Start += "DirectCast(".Length;
+					}
+
+					line = Copyright_LorriVik_g846._g848(line, Start + 1, "Foo".Length, "Attribute(\"" + varAttr + "\")");
+				}
+			}
+		}
+
+		if (line.IndexOf('.') > -1)
+		{
+			int Start = -1;
+			while ((Start = _g3054._g3108(line, "...<", Start + 1, true, true)) > -1)
+			{
+				if (App._g64)
+					return;
+				// "...<" starts with the three dots, so the '<' is at Start + 3.
+				int openAngle = Start + 3;
+				int closeAngle = _g350._g358(line, openAngle);
+
+				if (closeAngle > -1)
+				{
+					string elementName = _g350.Copyright_LorriVik_g356(line, openAngle, closeAngle);
+					if (elementName.Length > 0)
+					{
+						line = Copyright_LorriVik_g846._g848(line, Start + 1, closeAngle - Start, "Descendants(\"" + elementName + "\")");
+					}
+				}
+			}
+		}
+
+		if (line.IndexOf('(') > -1)
+		{
+			int Start = -1;
+			while ((Start = _g3054._g3108(line, "Descendants(", Start + 1, false, true)) > -1)
+			{
+				if (App._g64)
+					return;
+				int openPar = line.IndexOf('(', Start);
+				int closePar = _g350._g358(line, openPar);
+
+				if (closePar > -1 && closePar + 1 < line.Length && _g3054._g3124(line, closePar + 1) == '(')
+				{
+					line = line.Insert(closePar + 1, ".ElementAtOrDefault");
+				}
+			}
+		}
+
+		if (line.IndexOf('.') > -1)
+		{
+			int Start = -1;
+			while ((Start = _g3054._g3108(line, ".<", Start + 1, true, true)) > -1)
+			{
+				if (App._g64)
+					return;
+				int openAngle = Start + 1;
+				int closeAngle = _g350._g358(line, openAngle);
+				if (closeAngle > -1)
+				{
+					string elementName = _g350.Copyright_LorriVik_g356(line, openAngle, closeAngle);
+					if (elementName.Length > 0)
+					{
+						line = Copyright_LorriVik_g846._g848(line, Start + 1, closeAngle - Start, "Elements(\"" + elementName + "\")");
+					}
+				}
+			}
+		}
+
+		if (line.IndexOf('(') > -1)
+		{
+			int Start = -1;
+			while ((Start = _g3054._g3108(line, "Elements(", Start + 1, false, true)) > -1)
+			{
+				if (App._g64)
+					return;
+				int openPar = line.IndexOf('(', Start);
+				int closePar = _g350._g358(line, openPar);
+
+				if (closePar > -1 && closePar + 1 < line.Length && _g3054._g3124(line, closePar + 1) == '(')
+				{
+					line = line.Insert(closePar + 1, ".ElementAtOrDefault");
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Replaces colons and dashes with temporary markers while an xml literal is joined.
+	/// </summary>
+	public static void _g3377(ref string line)
+	{
+		line = _g3054._g3102(line, ":", ColonMarker, true, true, true);
+		line = _g3054._g3102(line, "-", DashMarker, true, true, true);
+
+		// Embedded expressions written as "<%:" must keep their colon, so that marker is undone
+		// right away.
+		line = _g3054._g3102(line, "%" + ColonMarker, "%:", true, true, true);
+
+		// keep xml comment delimiters intact
+		line = _g3054._g3102(line, "!" + DashMarker + DashMarker, "!--", true, true, true);
+		line = _g3054._g3102(line, DashMarker + DashMarker + ">", "-->", true, true, true);
+	}
+
+	/// <summary>
+	/// Reverses _g3377. It must run after every call to _g3377, or the marker text stays in the
+	/// output.
+	/// </summary>
+	public static void _g3378(ref string line)
+	{
+		line = line.Replace(ColonMarker, ":");
+		line = line.Replace(DashMarker, "-");
+	}
+
+	/// <summary>
+	/// Changes the dictionary lookup "a!key" into "a[\"key\"]". A line starting with '#' is a
+	/// directive and is not examined. A '!' after a numeric operand or with nothing before it is a
+	/// Single type character and is skipped. "?!" goes through, as it is a null-conditional lookup.
+	/// </summary>
+	private static void ConvertDictionaryAccess(ref string line)
+	{
+		if (_g3054._g3085(line, 0, '#', true))
+			// Preprocessed directives are not examined.
+			return;
+
+		int Start = -1;
+		while ((Start = _g3054._g3108(line, '!', Start + 1)) > -1)
+		{
+			if (App._g64)
+				return;
+
+			if (Start + 1 == line.Length)
+				break;
+			if (Start <= 0 || _g3054.Copyright_LorriVik_g3126(line, Start - 1) != '?')
+			{
+				string idBefore = _g2353._g2417(line, Start, Copyright_LorriVik_g2351.None).Trim();
+				if (idBefore.Length > 0 && _g2128._g2130(idBefore) || idBefore.Length == 0)
+					continue;
+			}
+
+			string idAfter = _g1842.Copyright_LorriVik_g1851(line, Start + 1);
+			if (idAfter.Length > 0)
+			{
+				// A space after '!' is removed first, so the replaced length of 1 + idAfter.Length
+				// covers the name.
+				if (line[Start + 1] == ' ')
+					line = line.Remove(Start + 1, 1);
+				line = Copyright_LorriVik_g846._g848(line, Start, 1 + idAfter.Length, "[\"" + idAfter + "\"]");
+			}
+		}
+	}
+
+	/// <summary>
+	/// Turns "T?" into System.Nullable(Of T). Null-conditional "?." and "?[" are skipped. "x?(..)"
+	/// is only a nullable when it is followed by As, follows New or As, or is an array in a
+	/// declaration, where just the '?' is removed. "Dim x? = literal" gets an As clause with the
+	/// type read from the literal.
+	/// </summary>
+	private static void ConvertNullableTypes(ref string line)
+	{
+		int Start = -1;
+		while ((Start = _g3054._g3108(line, '?', Start + 1)) > -1)
+		{
+			if (App._g64)
+				return;
+			if (Start + 1 < line.Length)
+			{
+				char next = _g3054._g3124(line, Start + 1);
+				if (next == '.' || next == '[')
+					// null-conditional member access
+					continue;
+				if (next == '(')
+				{
+					bool isNullableType = false;
+					int openParentheses = line.IndexOf('(', Start + 1);
+					int endParentheses = _g350._g378(line, openParentheses);
+					if (endParentheses > -1)
+					{
+						if (endParentheses + 1 < line.Length && _g3054._g3085(line, endParentheses + 1, _g3180._g3185, true, false, true))
+							isNullableType = true;
+						else
+						{
+							string idBeforeParentheses = _g1842._g1849(line, Start - 1);
+							if (idBeforeParentheses.Length > 0)
+							{
+								int idIndex = Copyright_LorriVik_g846._g859(line, idBeforeParentheses, Start);
+								string nextToLast = _g1842._g1849(line, idIndex - 1);
+								if (nextToLast.Length > 0)
+								{
+									if (_g3054._g3084(nextToLast, "new") || nextToLast == _g3180._g3185)
+										isNullableType = true;
+									else if (nextToLast == _g3180._g3200 || nextToLast == _g3180._g3295 || nextToLast == _g3180._g3284 || nextToLast == _g3180.Copyright_LorriVik_g3281 || nextToLast == _g3180._g3283 || nextToLast == _g3180._g3243 || nextToLast == _g3180._g3294 || nextToLast == _g3180.Copyright_LorriVik_g3286)
+									{
+										line = line.Remove(Start, 1);
+										// In an array declaration like "Dim a?(3)" only the '?' is
+										// removed. The method returns right after, so the line is
+										// not scanned again.
+										return;
+									}
+								}
+							}
+						}
+					}
+					if (!isNullableType)
+						continue;
+				}
+			}
+
+			if (!_g350._g369(line, Start, _g348.Angle))
+			{
+				if (Start + 1 < line.Length)
+				{
+					int possibleOpenBlockIndex = Start + 1;
+					char possibleOpenBlock = _g3054._g3124(line, Start + 1);
+					if (possibleOpenBlock == '(')
+					{
+						int openParenthesis = line.IndexOf('(', Start);
+						int endParentheses = _g350._g358(line, openParenthesis);
+						if (endParentheses > -1 && endParentheses + 1 < line.Length)
+							possibleOpenBlockIndex = endParentheses + 1;
+					}
+					else if (possibleOpenBlock == '=')
+					{
+						string token = _g1842._g1849(line, Start - 1);
+						if (token.Length > 0)
+						{
+							int tokenStart = Copyright_LorriVik_g846._g859(line, token, Start);
+
+							string leftToken = line.Substring(0, tokenStart).Trim();
+							if (leftToken == _g3180._g3200 || leftToken == _g3180._g3295)
+							{
+								int equalLoc = line.IndexOf('=', Start + 1);
+								string numType;
+								string newNum;
+								string newConvert;
+								// When the initializer is not a numeric literal the type cannot be
+								// worked out, so this '?' is left unchanged.
+								if (!Copyright_LorriVik_g2636._g153(line.Substring(equalLoc + 1).Trim(), out numType, out newNum, out newConvert, false, false))
+									continue;
+
+								// declare the nullable type from the initializer
+								line = line.Insert(Start + 1, " As System.Nullable(Of " + numType + ")");
+								line = line.Remove(Start, 1);
+								continue;
+							}
+						}
+					}
+					if (_g3054._g3085(line, possibleOpenBlockIndex, _g3180._g3185, true, false, true))
+					{
+						int seenAs = _g3054._g3108(line, _g3180._g3185, possibleOpenBlockIndex, false, true);
+						string rest = _g2353._g2418(line, seenAs + _g3180._g3185.Length, Copyright_LorriVik_g2351.None);
+
+						int restOffset = Copyright_LorriVik_g846._g857(line, rest, seenAs + _g3180._g3185.Length);
+
+						// "x? As T" becomes "x As System.Nullable(Of T)". The type is replaced
+						// before the '?' is removed, because the removal moves the later indexes.
+						line = Copyright_LorriVik_g846._g848(line, restOffset, rest.Length, "System.Nullable(Of " + rest + ")");
+						line = line.Remove(Start, 1);
+						continue;
+					}
+				}
+
+				if (_g3054.Copyright_LorriVik_g3126(line, Start - 1) == ')')
+				{
+					int prevClosePar = line.LastIndexOf(')', Start - 1);
+					int prevOpenPar = _g350._g363(line, prevClosePar);
+					if (prevOpenPar > -1)
+					{
+						string expr = _g1842._g1849(line, prevOpenPar - 1);
+						if (expr.Length > 0)
+						{
+							int exprStart = Copyright_LorriVik_g846._g859(line, expr, prevOpenPar);
+							// In each wrapping, the '?' is swapped for ')' first and
+							// "System.Nullable(Of " goes in last, at the earlier index, so Start
+							// stays valid.
+							line = line.Remove(Start, 1);
+							line = line.Insert(Start, ")");
+							line = line.Insert(exprStart, "System.Nullable(Of ");
+						}
+					}
+				}
+				else
+				{
+					// insert nullable
+					string expr = _g1842._g1849(line, Start - 1);
+					if (expr.Length > 0)
+					{
+						int exprStart = Copyright_LorriVik_g846._g859(line, expr, Start);
+						line = line.Remove(Start, 1);
+						line = line.Insert(Start, ")");
+						line = line.Insert(exprStart, "System.Nullable(Of ");
+					}
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Returns whether the line contains a multiline string literal marker.
+	/// </summary>
+	public static bool Copyright_LorriVik_g3381(string line)
+	{
+		return Copyright_LorriVik_g846._g857(line, MultilineMarker) > -1;
+	}
+
+	/// <summary>
+	/// Finds string literals that do not close on this line and pulls the following lines into
+	/// them. Each pulled line is joined with the line-join marker, and the source line is set to
+	/// "ignore" so the main loop skips it. The open and close markers are put around the joined
+	/// content. Leaves notClosed true when the input ends before the literal closes.
+	/// </summary>
+	private static void JoinMultilineStringLiterals(ref string line, System.Collections.Generic.List<string> lines, int index, out bool isMultiline, out bool notClosed)
+	{
+		isMultiline = false;
+		notClosed = false;
+
+		// A line with no quote has no literal to join, and the placeholder table is left
+		// untouched.
+		if (line.IndexOf('"') == -1)
+			return;
+
+		try
+		{
+			// Lines already pulled into one literal must not be read again for a later literal on
+			// the same line, so the next read starts after them.
+			int searchIndex = index + 1;
+			int end = -1;
+			int start;
+			while ((start = _g3054._g3108(line, "\"", end + 1, false, true)) > -1)
+			{
+				if (App._g64)
+					return;
+				bool isInterpolation = start > 0 && line[start - 1] == '$';
+				if (isInterpolation)
+				{
+					end = FindInterpolatedStringEnd(ref line, start);
+				}
+				else
+				{
+					end = _g3054._g3120(line, start);
+				}
+				// end <= start means no closing quote was found after this opening quote.
+				if (end <= start)
+				{
+					// multiline with no close
+					// go until there is a close tag
+					line = line.Insert(start + 1, Copyright_LorriVik_g3346);
+					int i;
+					string strLit;
+					for (i = searchIndex; i < lines.Count; i++)
+					{
+						strLit = lines[i].TrimEnd('\r');
+						line = line + _g3350 + strLit;
+						isMultiline = true;
+						lines[i] = "ignore";
+
+						// An empty line cannot close the literal, so the search for the end is
+						// skipped for it. The line is still joined so the blank line stays in the
+						// text.
+						if (strLit.Length > 0)
+						{
+							if (isInterpolation)
+							{
+								end = FindInterpolatedStringEnd(ref line, start);
+							}
+							else
+							{
+								end = _g3054._g3120(line, start);
+							}
+							if (end > -1)
+							{
+								searchIndex = i + 1;
+								break;
+							}
+						}
+					}
+
+					// The input ended inside the literal. The caller flags the line and comments
+					// it out.
+					if (end == -1)
+					{
+						notClosed = true;
+						return;
+					}
+					line = line.Insert(end, _g3347);
+					// end is moved past the inserted marker so that it still points at the closing
+					// quote.
+					end += _g3347.Length;
+
+					// remove concatenations with empty strings
+					int findAddBlankStringLiteral = -1;
+					while ((findAddBlankStringLiteral = _g3054._g3108(line, "+ \"\" +", findAddBlankStringLiteral + 1, false, true)) > -1)
+					{
+						if (App._g64)
+							return;
+						line = Copyright_LorriVik_g846._g848(line, findAddBlankStringLiteral, "+ \"\" +".Length, "+");
+						// Each replacement shortens the line by 4 characters ("+ \"\" +" is 6, "+"
+						// is 1... minus), and end is moved back by the same amount to keep
+						// pointing at the closing quote.
+						end -= ("+ \"\" +".Length - "+".Length);
+					}
+
+					findAddBlankStringLiteral = -1;
+					while ((findAddBlankStringLiteral = _g3054._g3108(line, "& \"\" &", findAddBlankStringLiteral + 1, false, true)) > -1)
+					{
+						if (App._g64)
+							return;
+						line = Copyright_LorriVik_g846._g848(line, findAddBlankStringLiteral, "& \"\" &".Length, "&");
+						end -= ("& \"\" &".Length - "&".Length);
+					}
+
+					// mark escaped double quotes
+					int findBlankStrLiteral = start;
+					// Doubled quotes inside the joined literal are escaped quotes. They are marked
+					// so that later passes do not see them as the end of the literal. Marks stop
+					// at end, so quotes after the literal are left alone.
+					while (findBlankStrLiteral + 2 < line.Length && (findBlankStrLiteral = Copyright_LorriVik_g846._g857(line, "\"\"", findBlankStrLiteral + 2)) > -1)
+					{
+						if (App._g64)
+							return;
+						if (findBlankStrLiteral + 1 >= end)
+							break;
+						line = Copyright_LorriVik_g846._g848(line, findBlankStrLiteral, 2, _g3349);
+						// The marker is longer than the two quotes it replaces, so end moves
+						// forward by the difference.
+						end += (_g3349.Length - 2);
+					}
+				}
+			}
+		}
+		finally
+		{
+			foreach (string key in placeholders.Keys)
+			{
+				line = line.Replace(key, placeholders[key]);
+			}
+
+			// The placeholder table and counter are static and shared. Resetting them here keeps
+			// each call on its own numbering.
+			placeholderCount = 0;
+			placeholders.Clear();
+		}
+	}
+
+	/// <summary>
+	/// Finds the closing quote of an interpolated string that starts at start. A doubled quote is
+	/// an escaped quote and is stepped over. A quote inside a {...} hole is hidden by swapping the
+	/// hole for a numbered placeholder, so the search can go on past it. The line is changed in
+	/// place, and the caller must put the placeholders back.
+	/// </summary>
+	private static int FindInterpolatedStringEnd(ref string line, int start)
+	{
+		int index = start;
+		while ((index = line.IndexOf('"', index + 1)) > -1)
+		{
+			// Two quotes in a row are one escaped quote inside the literal, so the index moves
+			// past the pair and the search goes on.
+			if (index < line.Length - 1 && line[index + 1] == '"')
+				index++;
+			else
+			{
+				// The nearest '{' before this quote decides whether the quote sits inside an
+				// interpolation hole. A brace at or before start belongs to code outside the
+				// literal.
+				int insideBracketIndex = line.LastIndexOf('{', index);
+				if (insideBracketIndex > start)
+				{
+					// "{{" is an escaped brace, not a hole, so the quote found here really closes
+					// the string.
+					if (line[insideBracketIndex - 1] == '{')
+					{
+						return index;
+					}
+					
+					int insideBracketEndIndex = _g350._g358(line, insideBracketIndex);
+					// The hole's closing brace lies after this quote, so the quote belongs to an
+					// expression inside the hole and is not the end of the string.
+					if (insideBracketEndIndex > -1 && insideBracketEndIndex > index)
+					{
+						// replace the interpolated expression with a placeholder so that
+						// quotes inside it are not taken as the end of the string
+						placeholderCount++;
+						// The marker sits on both sides of the counter. With only one side, "...1"
+						// would match the start of "...10". For example, the third hole becomes
+						// marker + "3" + marker.
+						string replaceTxt = PlaceholderMarker + placeholderCount.ToString() + PlaceholderMarker;
+
+						int length = 1 + insideBracketEndIndex - insideBracketIndex;
+
+						// Dictionary.Add throws on a duplicate key. The counter only grows until
+						// the finally block in JoinMultilineStringLiterals resets it together with
+						// the dictionary, so keys do not repeat within one call.
+						placeholders.Add(replaceTxt, line.Substring(insideBracketIndex, length));
+						line = Copyright_LorriVik_g846._g848(line, insideBracketIndex, length, replaceTxt);
+						// The search resumes at the last character of the placeholder, so the next
+						// IndexOf starts right after it.
+						index = insideBracketIndex + replaceTxt.Length - 1;
+					}
+					else
+					{
+						return index;
+					}
+				}
+				else
+				{
+					return index;
+				}
+			}
+		}
+
+		// -1 means the literal does not close on this text. The caller then joins the next source
+		// line and tries again.
+		return -1;
+	}
+
+	/// <summary>
+	/// Rewrites null-conditional access. When the chain starts the statement it becomes an If ...
+	/// &lt;&gt; Nothing block over three new lines, and wasSplit is set so the caller drops the
+	/// current line. Inside an expression it becomes a conditional that yields the null value kept
+	/// in _g1983._g2025 when the receiver equals it.
+	/// </summary>
+	private static void ConvertNullConditional(ref string line, System.Collections.Generic.List<string> lines, ref int index, out bool wasSplit)
+	{
+		wasSplit = false;
+		int Start = -1;
+		while ((Start = _g3054._g3108(line, '?', Start + 1)) > -1)
+		{
+			if (App._g64)
+				return;
+			if (Start + 1 > line.Length - 1)
+				break;
+			if (line[Start + 1] == '.' || line[Start + 1] == '(' || line[Start + 1] == '[')
+			{
+				int closeParen = FindNullConditionalEnd(line, Start);
+				if (closeParen > -1)
+				{
+					string argument = _g2353._g2417(line, Start, Copyright_LorriVik_g2351.None);
+
+					if (argument.Length == 0)
+						break;
+					int argumentIndex = Copyright_LorriVik_g846._g859(line, argument, Start);
+					line = line.Remove(Start, 1);
+					// The '?' was removed, so the end index moves back by one.
+					closeParen -= 1;
+					int length = 1 + closeParen - argumentIndex;
+					string methodCallPart = line.Substring(argumentIndex, length);
+
+					// convert variable?.method() into a check against Nothing
+					if (line.Substring(0, argumentIndex).Trim().Length == 0)
+					{
+						string spaces = _g3054._g3077(line);
+
+						lines.Insert(++index, spaces + "If " + argument + " <> Nothing Then");
+						lines.Insert(++index, spaces + _g3144.Copyright_LorriVik_g3156 + methodCallPart);
+						lines.Insert(++index, spaces + "End If");
+						wasSplit = true;
+					}
+					else if (methodCallPart.IndexOf('?') > -1)
+					{
+						line = Copyright_LorriVik_g846._g848(line, argumentIndex, length, "(" + argument + " = " + _g1983._g2025 + " ? " + _g1983._g2025 + " : (" + methodCallPart + "))");
+					}
+					else
+						line = Copyright_LorriVik_g846._g848(line, argumentIndex, length, "(" + argument + " = " + _g1983._g2025 + " ? " + _g1983._g2025 + " : " + methodCallPart + ")");
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Returns the index of the last character of a member chain after '?'. The chain covers
+	/// ".name", generic "(Of ...)", argument lists and chained '?'. It stops at the first character
+	/// that does not continue the chain, or at an unmatched parenthesis, returning how far it had
+	/// got.
+	/// </summary>
+	private static int FindNullConditionalEnd(string line, int start)
+	{
+		int lastIndexEnd = start, resultEnd = start;
+		char openBlock = _g3054._g3124(line, start + 1);
+		while (true)
+		{
+			if (App._g64)
+				return lastIndexEnd;
+
+			if (openBlock == '.')
+			{
+				int openIndex = line.IndexOf(openBlock, lastIndexEnd + 1);
+				string nextIdentifier = _g1842._g1852(line, openIndex + 1);
+				if (nextIdentifier.Length == 0)
+					return resultEnd;
+
+				lastIndexEnd = openIndex + nextIdentifier.Length;
+				if (lastIndexEnd == line.Length - 1)
+					return lastIndexEnd;
+
+				resultEnd = lastIndexEnd;
+				openBlock = _g3054._g3124(line, lastIndexEnd + 1);
+				if (openBlock == '(' && _g3054._g3085(line, lastIndexEnd + 1, "(Of ", true, true, true))
+				{
+					// generics part
+					int methodOf = line.IndexOf(openBlock, lastIndexEnd + 1);
+					int methodOfEnd = _g350._g358(line, methodOf);
+					if (methodOfEnd == -1)
+						return lastIndexEnd;
+					lastIndexEnd = methodOfEnd;
+					if (lastIndexEnd == line.Length - 1)
+						return lastIndexEnd;
+					resultEnd = methodOfEnd;
+					openBlock = _g3054._g3124(line, methodOfEnd + 1);
+				}
+				if (openBlock == '(')
+				{
+					// arguments part
+					int methodMarker = line.IndexOf(openBlock, lastIndexEnd + 1);
+					int methodEnd = _g350._g358(line, methodMarker);
+					if (methodEnd == -1)
+						return lastIndexEnd;
+					lastIndexEnd = methodEnd;
+					if (lastIndexEnd == line.Length - 1)
+						return lastIndexEnd;
+					resultEnd = methodEnd;
+					openBlock = _g3054._g3124(line, methodEnd + 1);
+				}
+			}
+			else if (openBlock == '(')
+			{
+				// method call
+				int methodMarker = line.IndexOf(openBlock, lastIndexEnd + 1);
+				int methodEnd = _g350._g358(line, methodMarker);
+				if (methodEnd == -1)
+					return lastIndexEnd;
+				lastIndexEnd = methodEnd;
+				if (lastIndexEnd == line.Length - 1)
+					return lastIndexEnd;
+				resultEnd = methodEnd;
+				openBlock = _g3054._g3124(line, methodEnd + 1);
+			}
+			else if (openBlock == '?')
+			{
+				// chained conditional
+				lastIndexEnd = line.IndexOf(openBlock, lastIndexEnd + 1);
+				if (lastIndexEnd == line.Length - 1)
+					return lastIndexEnd;
+
+				resultEnd = lastIndexEnd;
+				openBlock = _g3054._g3124(line, lastIndexEnd + 1);
+			}
+			else
+				break;
+		}
+
+		return resultEnd;
+	}
+
+	/// <summary>
+	/// Decides whether a line goes on onto the next one without an explicit " _". The check looks
+	/// at the trailing character, at a trailing operator keyword, and at the start of the next
+	/// non-skipped line. Returning true makes the caller join the next line. Blank lines that are
+	/// skipped in between are marked "ignore".
+	/// </summary>
+	private static bool IsImplicitLineContinuation(string line, System.Collections.Generic.List<string> lines, int index, ref bool isQueryContinuation, ref bool isAttributeContinuation)
+	{
+		if (line.Length == 0)
+			return false;
+
+		char lastChar = line[line.Length - 1];
+
+		switch (lastChar)
+		{
+			case '_':
+				// An underscore after a space is an explicit continuation, which the caller has
+				// already handled. An underscore glued to a word is part of an identifier and
+				// falls through to the other checks.
+				int prevSpace = line.LastIndexOf('_');
+				if (prevSpace > 0 && line[prevSpace - 1] == ' ')
+					return false;
+				break;
+			case ',':
+			case '.':
+				// A trailing comma or period only continues the line when the helper's test passes
+				// on the trimmed line with ".".
+				if (_g3054._g3095(line.Trim(), "."))
+					return true;
+				return false;
+			case '(':
+			case '{':
+				return true;
+			case '+':
+				return true;
+			case '&':
+				// "x &" continues the line. A '&' glued to a word may be a type character, except
+				// right after a closing quote.
+				if (line.Length < 2 || char.IsWhiteSpace(line[line.Length - 2]) || line[line.Length - 2] == '"')
+					return true;
+				break;
+			case '*':
+			case '-':
+			case '/':
+			case '<':
+			case '\\':
+			case '^':
+				return true;
+			case '=':
+				return true;
+			case '%':
+				// A '%' after whitespace is a modulo-like operator. Glued to a word it is a type
+				// character.
+				if (line.Length < 2 || char.IsWhiteSpace(line[line.Length - 2]))
+					return true;
+				break;
+			case '>':
+				// A line that starts with '<' and ends with '>' is an attribute on its own line,
+				// which applies to the next line. Assembly and Module attributes stand alone, so
+				// they are not joined.
+				if (_g3054._g3085(line, 0, '<', true))
+				{
+					if (_g3054._g3108(line, "Assembly:", 0, false, false) == -1 && _g3054._g3108(line, "Module:", 0, false, false) == -1)
+					{
+						isAttributeContinuation = true;
+						return true;
+					}
+				}
+				else if (line.Length - 2 > -1)
+				{
+					char beforeLast = _g3054.Copyright_LorriVik_g3126(line, line.Length - 2);
+					// Lines ending in "/>", "-->" or "%>" end a tag or embedded expression, not a
+					// comparison.
+					if (beforeLast != '/' && beforeLast != '%') // avoid -->  and %>
+					{
+						int opBeforeIndex = _g350._g363(line, line.Length - 1);
+						// With no matching '<' before it, the '>' is a comparison operator waiting
+						// for its right operand.
+						if (opBeforeIndex == -1)
+							return true;
+						else if (opBeforeIndex == line.Length - 2)
+							// empty angle brackets
+							return true;
+
+						char opAfter = _g3054._g3124(line, opBeforeIndex + 1);
+
+						if (opAfter == '%' || opAfter == '/')
+							break;
+
+						char opBefore = _g3054.Copyright_LorriVik_g3126(line, opBeforeIndex - 1);
+
+
+						// ".<name>" is an axis property and "=<...>" is an xml value, so the line
+						// is complete.
+						if (opBefore == '.' || opBefore == '=')
+							break;
+
+						return true;
+					}
+				}
+				break;
+		}
+		// Each keyword operator at the end of the line continues it, unless it follows '.' and is
+		// therefore a member name, such as "obj.Is".
+		if (_g3054.Copyright_LorriVik_g3086(line, -1, _g3180._g3274, false, false, true) && !_g3054.Copyright_LorriVik_g3086(line, -1, ".or", false, false, false) ||
+		    _g3054.Copyright_LorriVik_g3086(line, -1, _g3180._g3275, false, false, true) && !_g3054.Copyright_LorriVik_g3086(line, -1, ".orelse", false, false, false) ||
+		    _g3054.Copyright_LorriVik_g3086(line, -1, _g3180._g3183, false, false, true) && !_g3054.Copyright_LorriVik_g3086(line, -1, ".and", false, false, false) ||
+		    _g3054.Copyright_LorriVik_g3086(line, -1, _g3180._g3184, false, false, true) && !_g3054.Copyright_LorriVik_g3086(line, -1, ".andalso", false, false, false) ||
+		    _g3054.Copyright_LorriVik_g3086(line, -1, _g3180.Copyright_LorriVik_g3311, false, false, true) && !_g3054.Copyright_LorriVik_g3086(line, -1, ".xor", false, false, false) ||
+		    _g3054.Copyright_LorriVik_g3086(line, -1, _g3180._g3253, false, false, true) && !_g3054.Copyright_LorriVik_g3086(line, -1, ".is", false, false, false) ||
+		    _g3054.Copyright_LorriVik_g3086(line, -1, _g3180._g3254, false, false, true) && !_g3054.Copyright_LorriVik_g3086(line, -1, ".isnot", false, false, false) ||
+		    _g3054.Copyright_LorriVik_g3086(line, -1, _g3180._g3250, false, false, true) && !_g3054.Copyright_LorriVik_g3086(line, -1, ".in", false, false, false) ||
+		    _g3054.Copyright_LorriVik_g3086(line, -1, "Of", false, false, true) && !_g3054.Copyright_LorriVik_g3086(line, -1, ".of", false, false, false) ||
+		    _g3054.Copyright_LorriVik_g3086(line, -1, "Mod", false, false, true) && !_g3054.Copyright_LorriVik_g3086(line, -1, ".mod", false, false, false) ||
+		    _g3054.Copyright_LorriVik_g3086(line, -1, "Like", false, false, true) && !_g3054.Copyright_LorriVik_g3086(line, -1, ".like", false, false, false))
+			return true;
+
+		if (index + 1 < lines.Count)
+		{
+			int nextLine = _g2353._g2405(lines, index + 1);
+			if (nextLine > -1)
+			{
+				bool skipNextLine = false;
+				// A For Each header whose In keyword is on the next line.
+				if (_g3054._g3085(line, 0, _g3180._g3242, true, false, true) &&
+				    (lines[nextLine].Trim() == _g3180._g3250 || _g3054._g3085(lines[nextLine], 0, _g3180._g3250 + " ", true, false, false)))
+				{
+					// In keyword on the next line
+					skipNextLine = true;
+				}
+				else
+				{
+					// The next line starts with a closing bracket or brace, so the current line is
+					// unfinished. This assumes nextLine points at a line that is not blank, or
+					// TrimStart()[0] would throw.
+					char start = lines[nextLine].TrimStart()[0];
+					if (start == ')' || start == '>' || start == '{' || start == '}')
+					{
+						skipNextLine = true;
+					}
+					else if (_g3054._g3109(line, "from", 0, false) > -1 && !_g3054._g3085(line, 0, "from", true, false, false) || _g3054._g3109(line, "aggregate", 0, false) > -1 && !_g3054._g3085(line, 0, "aggregate", true, false, false))
+					{
+						if (_g3054.Copyright_LorriVik_g3086(line, -1, _g3180._g3300, false, false, true))
+							return false;
+
+						string previousWord = _g1842._g1849(line, -1);
+						bool isKeyword = previousWord.Length > 0 && _g1983._g2003(previousWord);
+						string nextWord = _g1842._g1852(lines[nextLine], 0);
+
+						// These keywords can end a query clause, so a line ending in one of them
+						// is not joined on that basis alone. "Group" is joined only when the next
+						// line also starts with a query keyword.
+						if (isKeyword && previousWord != "Distinct" && previousWord != "Ascending" && previousWord != "Descending" && previousWord != "Count" && previousWord != "Order" && previousWord != "Sum" && previousWord != "Average" && previousWord != "Max" && previousWord != "Min" &&
+						    (previousWord != "Group" || nextWord.Length > 0 && _g1983._g2003(nextWord)))
+						{
+							isQueryContinuation = true;
+							skipNextLine = true;
+						}
+						else if (nextWord.Length > 0 && _g1983._g2003(nextWord))
+						{
+							// "Select Case" on the next line starts a new statement, not a query
+							// Select.
+							if (nextWord != "Select" || !_g3054._g3085(lines[nextLine], 0, "Select Case", true, false, false))
+							{
+								// The keyword checked here on the next line is only joined after
+								// Take or Skip.
+								if (nextWord != _g3180.Copyright_LorriVik_g3306 || previousWord == "Take" || previousWord == "Skip")
+								{
+									skipNextLine = true;
+									isQueryContinuation = true;
+								}
+							}
+						}
+					}
+				}
+
+				if (skipNextLine)
+				{
+					if (nextLine > index + 1)
+					{
+						// ignore skipped lines
+						for (int i = index + 1; i < nextLine; i++)
+						{
+							lines[i] = "ignore";
+						}
+					}
+					return true;
+				}
+			}
+		}
+
+		return false;
+	}
+
+	/// <summary>
+	/// Fixes the casing of keywords
+	/// </summary>
+	private static void FixKeywordCasing(ref string line)
+	{
+		line = _g3054._g3103(line, "redim preserve", "ReDim Preserve", true, false);
+		line = _g3054._g3103(line, "custom event", "Custom Event", true, false);
+		line = _g3054._g3103(line, "do until", "Do Until", true, false);
+		line = _g3054._g3103(line, "loop until", "Loop Until", true, false);
+		line = _g3054._g3103(line, "iterator function", "Iterator Function", true, false);
+		line = _g3054._g3103(line, "iterator property", "Iterator Property", true, false);
+
+		bool hasOpenSquareBrace = line.IndexOf('[') > -1;
+		bool hasBang = line.IndexOf('!') > -1;
+
+		foreach (string functionName in _g1983._g2014)
+		{
+			int Start = -1;
+			while ((Start = _g3054._g3109(line, functionName, Start + 1, false)) > -1)
+			{
+				if (hasOpenSquareBrace && ((Start > 0 && line[Start - 1] == '[') || (Start + functionName.Length < line.Length && line[Start + functionName.Length] == ']')))
+					// escaped name
+					continue;
+
+				if (hasBang && Start > 0 && line[Start - 1] == '!')
+					continue;
+
+				line = Copyright_LorriVik_g846._g848(line, Start, functionName.Length, functionName);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Rewrites '^' as exponentiation for the target: "**" for one target, otherwise a Pow call on
+	/// base and exponent. "x ^= y" is first expanded to "x = x ^ y". Operator declarations of '^'
+	/// are skipped.
+	/// </summary>
+	private static void ConvertExponentiation(ref string line)
+	{
+		int Start = -1;
+		while (line.Length > Start + 1 && (Start = _g3054._g3108(line, "^", Start + 1, true, true)) > -1)
+		{
+			if (App._g64)
+				return;
+			// "Operator ^" declares the operator and is not an expression.
+			if (_g3054._g3084(_g1842._g1848(line, Start - 1), _g3180._g3272))
+				continue;
+
+			// Gets the base.
+			string firstValue = _g2353._g2417(line, Start, Copyright_LorriVik_g2351.UnaryOps);
+			if (firstValue.Trim().Length != 0)
+			{
+				if (Start + 1 < line.Length && line[Start + 1] == '=')
+				{
+					// x ^= y becomes x = x ^ y
+					line = line.Substring(0, Start).TrimEnd() + " = " + firstValue.Trim() + " ^ " + line.Substring(Start + 2).TrimStart();
+				}
+				// This target has its own power operator, so only the symbol changes.
+				if (App._g23)
+					line = Copyright_LorriVik_g846._g849(line, Start, "**");
+				else
+				{
+					// Gets the exponent.
+					string lastValue = _g2353._g2418(line, Start + "^".Length - 1, Copyright_LorriVik_g2351.UnaryOps);
+					if (lastValue.Trim().Length != 0)
+					{
+						// The span from the base start to the exponent end is found before the
+						// operands are reworked, so the replacement covers the original text.
+						int firstStart = Copyright_LorriVik_g846._g859(line, firstValue, Start);
+						int lastEnd = Copyright_LorriVik_g846._g857(line, lastValue, Start) + lastValue.Length;
+
+						firstValue = _g2353._g2428(firstValue.Trim());
+						lastValue = _g2353._g2428(lastValue.Trim());
+
+						if (App._g9)
+						{
+							line = Copyright_LorriVik_g846._g848(line, firstStart, lastEnd - firstStart, "System.Math.Pow(" + firstValue + ", " + lastValue + ")");
+						}
+						else if (App.Copyright_LorriVik_g21)
+						{
+							line = Copyright_LorriVik_g846._g848(line, firstStart, lastEnd - firstStart, "Math.Pow(" + firstValue + ", " + lastValue + ")");
+						}
+						else if (App._g22)
+						{
+							line = Copyright_LorriVik_g846._g848(line, firstStart, lastEnd - firstStart, "Math.pow(" + firstValue + ", " + lastValue + ")");
+						}
+					}
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,1205 @@
+using System;
+using System.Collections.Generic;
+
+class _g4159 : _g769
+{
+    private readonly _g3908       _valueConverter;
+    private readonly bool              _hasTypeMapping;
+    private readonly _g3978             _customTypeMapping;
+    private readonly _g3978             _genericTypeMapping;
+    private readonly bool              _isSimpleValueType;
+    private readonly bool              _isInterface;
+    private readonly List<_g2252>      _baseMembers;
+    private readonly bool              _isNullable;
+    private readonly bool              _isString;
+    private readonly bool              _isComplexType;
+    private readonly bool              _isObject;
+    private readonly bool              _isChar;
+    private readonly bool              _isBoolean;
+    private readonly bool              _isKnownCollection;
+
+    private bool _isDictionary;
+    private bool _isHashtable;
+    private bool _isConcurrentDictionary;
+
+    private readonly bool _hasUnitType;
+
+    private readonly List<Copyright_LorriVik_g561> _simpleImports = new List<Copyright_LorriVik_g561>();
+
+    private bool _isList;
+    private bool _isCollection;
+    private bool _isEnumerable;
+
+    private _g4159 _arrayObjectType;
+    private _g4159 _elementType;
+    private _g4159 _indexerType;
+
+    public readonly int _g4179;
+
+    public bool _g4184 { get; private set; }
+
+    public readonly string _g4180 = "";
+
+    public readonly bool Copyright_LorriVik_g4181;
+
+    public readonly bool _g4182;
+
+    public readonly bool _g4183;
+
+    public readonly bool _g3010;
+
+    private static List<_g2252> _arrayMembersCache;
+
+    private static bool _isResolvingIndexerType;
+
+    /// <summary>
+    /// Builds a type descriptor from a type name, an optional generic argument string and an
+    /// optional array suffix. The flags set here decide which rewrite path _g4195 takes for each
+    /// use of a variable of this type. Empty strings mean no type arguments and not an array.
+    /// </summary>
+    public _g4159(string typeName, string typeArguments, string arraySuffix, _g734 context, bool isDeclaration)
+    {
+      _g778 = context;
+
+      if (typeArguments.Length > 0)
+      {
+        _g672 = typeArguments;
+        _g267 = _g1814._g1823(_g672);
+      }
+
+      if (arraySuffix.Length > 0)
+      {
+        _g2629 = true;
+        string xml = arraySuffix;
+        _g304._g309(ref xml);
+        _g334 = xml;
+        _g2628 = _g3054._g3122(_g334, '[');
+      }
+
+      _g333 = typeName;
+
+      // Looks up the type in the known declarations. At most one of the base, unit, generic and
+      // struct results drives the branches below, and the generic and struct names are empty
+      // strings when not found.
+      _g773(isDeclaration, out var voBaseType, out var voUnitType, out var voGenericTypeName, out var voStructTypeName);
+
+      _g414 voInterfaceType = null;
+      if (voBaseType != null)
+      {
+        voInterfaceType = voBaseType.Copyright_LorriVik_g266;
+        if (voInterfaceType != null)
+        {
+          _g4180 = voInterfaceType._g417;
+          _g4179 = voInterfaceType._g267;
+        }
+      }
+      else if (voUnitType != null && voUnitType.Copyright_LorriVik_g266 != null)
+      {
+        _g4180 = voUnitType.Copyright_LorriVik_g266._g268;
+        _g4179 = voUnitType.Copyright_LorriVik_g266._g267;
+      }
+
+      Copyright_LorriVik_g4181 = isDeclaration;
+
+      _hasUnitType = voUnitType != null;
+
+      Copyright_LorriVik_g386 vmPredefinedType = Copyright_LorriVik_g2636.Copyright_LorriVik_g2706(_g333);
+
+      var voConvertToFloat   = false;
+      var voConvertToDouble  = false;
+      var voConvertToDecimal = false;
+      var voIsPrimitiveType  = false;
+
+      // The predefined-type check comes first, so built-ins never fall through to the enum,
+      // interface or collection detection below.
+      if (Copyright_LorriVik_g2636._g2692(vmPredefinedType))
+      {
+        voIsPrimitiveType = true;
+      }
+      else if (vmPredefinedType != Copyright_LorriVik_g386.NotApplicable)
+      {
+        if (vmPredefinedType == Copyright_LorriVik_g386.Char)
+        {
+          _isChar = true;
+        }
+        else if (vmPredefinedType == Copyright_LorriVik_g386.Float)
+        {
+          voConvertToFloat = true;
+        }
+        else if (vmPredefinedType == Copyright_LorriVik_g386.Double)
+        {
+          voConvertToDouble = true;
+        }
+        else if (vmPredefinedType == Copyright_LorriVik_g386.Boolean)
+        {
+          _isBoolean = true;
+        }
+        else if (vmPredefinedType == Copyright_LorriVik_g386.Decimal)
+        {
+          voConvertToDecimal = true;
+        }
+        else if (vmPredefinedType == Copyright_LorriVik_g386.Object)
+        {
+          _isObject = true;
+        }
+        else if (vmPredefinedType == Copyright_LorriVik_g386.String)
+        {
+          _isString = true;
+        }
+      }
+      else if (voUnitType != null && voUnitType._g265 == _g387.EnumType)
+      {
+        _g2630 = true;
+      }
+      else if (voBaseType != null && voBaseType._g265 == _g387.EnumType)
+      {
+        _g2630 = true;
+      }
+      else if (voBaseType != null && voBaseType._g265 == _g387.InterfaceType)
+      {
+        _isInterface = true;
+      }
+      else
+      {
+        string vmEnumName;
+        // A name is treated as an enum from the enum table only when no other lookup produced a
+        // base, generic or struct type. This keeps declared classes that share an enum's name from
+        // being treated as enums.
+        if (voBaseType == null && voGenericTypeName.Length == 0 && voStructTypeName.Length == 0 &&
+            _g3549._g139(_g333, out vmEnumName))
+        {
+          _g2630 = true;
+        }
+        else if (_g333 == "IEnumerator" || _g333 == "System.Collections.Generic.IEnumerator" || _g333 == "System.Collections.IEnumerator")
+        {
+          _g3010 = true;
+        }
+        else if (voGenericTypeName.Length > 0 && voGenericTypeName == "System.Nullable")
+        {
+          _isNullable = true;
+          // Nullable(Of Decimal) keeps the decimal conversion, so values still go through the
+          // decimal conversion.
+          if (_g672.Length > 0 && Copyright_LorriVik_g2636.Copyright_LorriVik_g2706(_g1814._g1829(_g672)) == Copyright_LorriVik_g386.Decimal)
+          {
+            voConvertToDecimal = true;
+          }
+        }
+        else
+        {
+          AddTypeFlags(_g333, _g267);
+          if (voGenericTypeName.Length == 0)
+          {
+            AddInterfaceFlags(voInterfaceType, _g333, _g267, voBaseType != null);
+          }
+        }
+      }
+
+      // Char, Boolean and the float, double and decimal conversions count as simple value types
+      // along with primitives. This is what later skips element resolution and marks the type as
+      // not complex.
+      if ((voIsPrimitiveType || _isChar || _isBoolean) || voConvertToFloat || voConvertToDouble || voConvertToDecimal)
+      {
+        _isSimpleValueType = true;
+      }
+
+      if (!_isString && !_isSimpleValueType && !_g2630)
+      {
+        _isComplexType = true;
+      }
+
+      if (voIsPrimitiveType || _isSimpleValueType || Copyright_LorriVik_g2636._g2703(_g333))
+      {
+        _g4183 = false;
+      }
+      else if (_g2630)
+      {
+        _g4183 = false;
+      }
+      else
+      {
+        if (voUnitType != null && voUnitType._g265 == _g387.DotNetStructType)
+        {
+          if (voStructTypeName.Length > 0)
+          {
+            _g4183 = true;
+          }
+          else
+          {
+            _g4183 = false;
+          }
+        }
+        else if (Copyright_LorriVik_g4201._g3862._g144(_g333))
+        {
+          _g4183 = true;
+        }
+        else
+        {
+          _g4183 = false;
+        }
+
+        // Type mappings are looked up only for types not already marked by the struct or custom
+        // check above. Custom, generic and struct mappings are mutually exclusive, chosen by which
+        // lookup produced a name.
+        if (_g4183 == false)
+        {
+          if (voGenericTypeName.Length > 0)
+          {
+            _genericTypeMapping = Copyright_LorriVik_g3861._g3862._g3867(voGenericTypeName, _g267);
+            _hasTypeMapping = (_genericTypeMapping != null);
+          }
+          else if (voStructTypeName.Length > 0)
+          {
+            _genericTypeMapping = Copyright_LorriVik_g3861._g3862._g3868(voStructTypeName, _g267);
+            _hasTypeMapping = (_genericTypeMapping != null);
+          }
+          else
+          {
+            _customTypeMapping = Copyright_LorriVik_g4201._g3862._g4224(typeName, _g267);
+            _hasTypeMapping = (_customTypeMapping != null);
+          }
+        }
+
+        if (_hasTypeMapping == false)
+        {
+          // A non-generic name recognised as a known collection is flagged without collecting
+          // member data. Any other type gathers member data from the first matching source.
+          if (_g672.Length == 0 && _g3638._g3695(typeName))
+          {
+            Copyright_LorriVik_g2631 = true;
+            _isKnownCollection = true;
+          }
+          else
+          {
+            if (voGenericTypeName.Length > 0)
+            {
+              _g685 = Copyright_LorriVik_g3861._g3862._g137(voGenericTypeName, _g267);
+            }
+            else if (voStructTypeName.Length > 0)
+            {
+              _g685 = Copyright_LorriVik_g3861._g3862._g138(voStructTypeName, _g267);
+            }
+            else if (voBaseType != null)
+            {
+              _g685 = Copyright_LorriVik_g4201._g3862._g204(voBaseType._g268, _g267);
+            }
+            else
+            {
+              _g685 = _g1049.Copyright_LorriVik_g136(typeName, _g267);
+            }
+
+            // A non-null but empty member list counts as having no members.
+            Copyright_LorriVik_g2631 = (_g685 != null && _g685.Count > 0);
+          }
+        }
+      }
+
+      if (voBaseType != null)
+      {
+        _baseMembers = voBaseType._g835;
+      }
+      else if (voUnitType != null)
+      {
+        _baseMembers = voUnitType._g262;
+      }
+
+      _valueConverter = new _g3908(_g333, _g672, _g334);
+
+      // An array type builds a second descriptor for the same name with no suffix. That descriptor
+      // describes the object reached after indexing, so a[i] converts as the element.
+      if (_g334.Length > 0)
+      {
+        _arrayObjectType = new _g4159(typeName, _g672, "", _g778, isDeclaration);
+      }
+      else if (_isSimpleValueType == false && _isString == false && _hasTypeMapping == false && _g2630 == false && _isNullable == false)
+      {
+        ResolveElementTypes(isDeclaration, _isKnownCollection);
+      }
+
+      // Arrays, types with member data and strings all count as indexable.
+      _g4182 = (_g2629 || Copyright_LorriVik_g2631 || _isString);
+    }
+
+    public bool _g4185 => _g4182;
+
+    /// <summary>
+    /// Custom mappings win over generic ones when both are present. Returns false and sets
+    /// typeMapping to null when no mapping applies.
+    /// </summary>
+    public bool Copyright_LorriVik_g4186(out _g3978 typeMapping)
+    {
+      if (_hasTypeMapping)
+      {
+        if (_customTypeMapping != null)
+        {
+          typeMapping = _customTypeMapping;
+          return true;
+        }
+        if (_genericTypeMapping != null)
+        {
+          typeMapping = _genericTypeMapping;
+          return true;
+        }
+
+        typeMapping = null;
+        return false;
+      }
+
+      typeMapping = null;
+      return false;
+    }
+
+		/// <summary>
+		/// Collects collection flags and simple imports from an interface and its parents.
+		/// Namespaces starting with "System." are not expanded further, so only user-declared
+		/// hierarchies are walked.
+		/// </summary>
+		private void AddInterfaceFlags(_g414 interfaceType, string typeName, int typeArgumentCount, bool hasBaseType)
+    {
+      if (interfaceType != null)
+      {
+        AddTypeFlags(interfaceType._g417, interfaceType._g267);
+
+        if (Copyright_LorriVik_g846._g852(interfaceType._g417, "System.") == false)
+        {
+          if (Copyright_LorriVik_g4201._g3862._g2282(interfaceType._g417, interfaceType._g267, out var voParentBaseType))
+          {
+            var vrInterfaceNamespaces = new HashSet<_g414>();
+            Copyright_LorriVik_g4201._g3862._g2287(voParentBaseType._g268, voParentBaseType._g267, vrInterfaceNamespaces);
+            foreach (var voInterfaceNamespace in vrInterfaceNamespaces)
+            {
+              AddTypeFlags(voInterfaceNamespace._g417, voInterfaceNamespace._g267);
+            }
+
+            // When this application flag is set, recursion into the parent interface chain stops
+            // after the first level.
+            if (App._g64)
+            {
+              return;
+            }
+
+            AddInterfaceFlags(voParentBaseType.Copyright_LorriVik_g266, voParentBaseType._g268, voParentBaseType._g267, true);
+          }
+          else
+          {
+            var vrNamespaces = Copyright_LorriVik_g3861._g3862._g147(interfaceType._g417, interfaceType._g267);
+            if (vrNamespaces != null)
+            {
+              foreach (_g687 voNamespace in vrNamespaces)
+              {
+                AddTypeFlags(voNamespace._g268, voNamespace._g267);
+              }
+            }
+          }
+        }
+      }
+
+      if (hasBaseType)
+      {
+        var vrInterfaceNamespaces = new HashSet<_g414>();
+        Copyright_LorriVik_g4201._g3862.Copyright_LorriVik_g2286(typeName, typeArgumentCount, vrInterfaceNamespaces);
+        foreach (var voInterfaceNamespace in vrInterfaceNamespaces)
+        {
+          AddTypeFlags(voInterfaceNamespace._g417, voInterfaceNamespace._g267);
+
+          if (Copyright_LorriVik_g846._g852(voInterfaceNamespace._g417, "System.") == false)
+          {
+            var vrNamespaces = Copyright_LorriVik_g3861._g3862._g147(voInterfaceNamespace._g417, voInterfaceNamespace._g267);
+            if (vrNamespaces != null)
+            {
+              foreach (_g687 voNamespace in vrNamespaces)
+              {
+                AddTypeFlags(voNamespace._g268, voNamespace._g267);
+              }
+            }
+          }
+        }
+      }
+      else if (Copyright_LorriVik_g846._g852(typeName, "System.") == false)
+      {
+        var vrNamespaces = Copyright_LorriVik_g3861._g3862._g147(typeName, typeArgumentCount);
+        if (vrNamespaces != null)
+        {
+          foreach (_g687 voNamespace in vrNamespaces)
+          {
+            AddTypeFlags(voNamespace._g268, voNamespace._g267);
+          }
+        }
+      }
+    }
+
+    /// <summary>
+    /// Sets at most one of the list, dictionary, collection or enumerable flags per call. Repeated
+    /// calls from interface walking can set several of them across calls, and _g4195 checks them in
+    /// the order list, enumerable, dictionary, collection. Unrecognised names add simple imports
+    /// instead, possibly duplicating entries.
+    /// </summary>
+    private void AddTypeFlags(string typeName, int typeArgumentCount)
+    {
+      if (_g304._g328(typeName))
+      {
+        _isList = true;
+        _g4184 = true;
+      }
+      else if (_g304._g329(typeName))
+      {
+        _isDictionary  = true;
+        _g4184 = true;
+
+        if (typeName == "Hashtable" || typeName == "System.Collections.Hashtable")
+        {
+          _isHashtable = true;
+        }
+        else if (typeName == "ConcurrentDictionary" || typeName == "System.Collections.Concurrent.ConcurrentDictionary")
+        {
+          _isConcurrentDictionary = true;
+        }
+      }
+      else
+      {
+        switch (typeName)
+        {
+          case "ICollection":
+          case "System.Collections.Generic.ICollection":
+            _isCollection = true;
+            break;
+
+          case "IEnumerable":
+          case "System.Collections.Generic.IEnumerable":
+          case "System.Collections.IEnumerable":
+            _isEnumerable = true;
+            break;
+
+          default:
+            var vrVBSimpleImports = Copyright_LorriVik_g4201._g3862._g4219(typeName, typeArgumentCount, out _);
+            if (vrVBSimpleImports != null)
+            {
+              _simpleImports.AddRange(vrVBSimpleImports);
+            }
+            break;
+        }
+      }
+    }
+
+    /// <summary>
+    /// Lazily loads and caches System.Array members once for all instances. If the lookup leaves
+    /// the list null, the lookup is repeated on the next access.
+    /// </summary>
+    private static List<_g2252> ArrayMembers {
+      get {
+        if (_arrayMembersCache == null)
+        {
+          Copyright_LorriVik_g3861._g3862._g133("System.Array", 0, out _arrayMembersCache);
+        }
+        return _arrayMembersCache;
+      }
+    }
+
+    public bool Copyright_LorriVik_g4191 => _elementType != null && _elementType._g2630;
+
+    /// <summary>
+    /// Reports the type reached through the indexer, or two levels deep when asked and available.
+    /// Without an indexer type it returns false with empty strings.
+    /// </summary>
+    public override bool _g770(bool useNestedIndexerType, out string typeName, out string typeArguments, out string arraySuffix)
+    {
+      if (_indexerType != null) {
+			  if (useNestedIndexerType && _indexerType._indexerType != null) {
+				  typeName = _indexerType._indexerType._g333;
+				  typeArguments               = _indexerType._indexerType._g672;
+				  arraySuffix               = "";
+			  } else {
+				  typeName = _indexerType._g333;
+				  typeArguments               = _indexerType._g672;
+				  arraySuffix               = "";
+			  }
+        return true;
+      }
+
+      typeName = "";
+      typeArguments               = "";
+      arraySuffix               = "";
+      return false;
+    }
+
+    private void ResolveElementTypes(bool isDeclaration, bool isKnownCollection)
+    {
+      // Generic types that take an element type build a descriptor for the first type argument.
+      // That argument is skipped when it is empty or contains '(', which keeps nested generic
+      // argument lists from being parsed as an element.
+      if (_g672.Length > 0)
+      {
+        _g2627 = _g2353._g2374(_g333);
+
+        if (_g2627)
+        {
+          var vmRank = _g1814._g1829(_g672);
+          if (vmRank.Length == 0)
+          {
+            _g2627 = false;
+          }
+          else if (Copyright_LorriVik_g846._g850(vmRank, '('))
+          {
+            _g2627 = false;
+          }
+          else
+          {
+            Copyright_LorriVik_g2631 = true;
+            _g2353._g2393(vmRank, out var voChars, out var voCapitalChars, out var voUnderscoreChars);
+            _elementType = new _g4159(voChars, voCapitalChars, voUnderscoreChars, new _g734(), isDeclaration);
+          }
+        }
+      }
+      else if (Copyright_LorriVik_g2631 && !isKnownCollection && !_isResolvingIndexerType && _g685 != null)
+      {
+        _g685[0]._g657(out var voFileName, out var voNamespace, out var voParentClass);
+        var vmSnakeCaseFileName = _g2353.Copyright_LorriVik_g2401(voFileName);
+
+        // Set before the nested construction and read by ResolveElementTypes, so a type whose
+        // indexer type resolves back to its own source file does not recurse again. It is static,
+        // so it covers only one resolution chain at a time.
+        _isResolvingIndexerType = _g333 == vmSnakeCaseFileName || Copyright_LorriVik_g846._g854(_g333, "." + vmSnakeCaseFileName); // if called recursively break cycle
+
+        try
+        {
+          _g3750._g3757(ref voNamespace, ref voParentClass);
+          _indexerType = new _g4159(voFileName, voNamespace, voParentClass, new _g734(), isDeclaration);
+        }
+        finally
+        {
+          _isResolvingIndexerType = false;
+        }
+      }
+    }
+
+		/// <summary>
+		/// Consumes one index after position and returns the type it yields, appending the consumed
+		/// text to token. On no match it returns null with adjustmentType None, and position and
+		/// token are left unchanged.
+		/// </summary>
+		private _g4159 GetIndexedType(ref string line, ref string token, ref int position, out _g2625 adjustmentType)
+    {
+      adjustmentType = _g2625.None;
+
+      if (_g2629)
+      {
+        if (position < line.Length && _g3054._g3124(line, position) == '[')
+        {
+          var vmStartBracket = line.IndexOf('[', position);
+
+          var vmNextChar = _g3054._g3124(line, vmStartBracket + 1);
+          // Empty brackets, a bare comma or a nested '[' do not count as an index. For example,
+          // a[] or a[,] is a declaration shape, not an element access.
+          if (vmNextChar != ']' && vmNextChar != ',' && vmNextChar != '[')
+          {
+            var vmEndBracket = _g350._g377(line, vmStartBracket, _g2628, out var voCurlyBracketsCount);
+            if (vmEndBracket > -1)
+            {
+              _g3442._g3527(ref line, _g2628, vmStartBracket, ref vmEndBracket);
+
+              position = vmEndBracket + 1;
+
+              // The matching bracket is found with the array rank. The element type is returned
+              // only when the counted groups equal the rank, so a[1] on a two-dimensional array is
+              // not treated as reaching the element.
+              if (voCurlyBracketsCount == _g2628)
+              {
+                token += line.Substring(vmStartBracket, 1 + vmEndBracket - vmStartBracket);
+
+                if (_arrayObjectType != null)
+                {
+                  adjustmentType = _g2625.ArrayObjectType;
+                  return _arrayObjectType;
+                }
+              }
+            }
+          }
+        }
+      }
+      else if (_g2627)
+      {
+        if (_elementType == null)
+        {
+          return null;
+        }
+
+        if (position < line.Length)
+        {
+          if (_g3054._g3124(line, position) == '[')
+          {
+            var vmStartBracket = line.IndexOf('[', position);
+
+            var vmEndBracket = _g350._g358(line, vmStartBracket);
+            if (vmEndBracket > -1)
+            {
+              token += line.Substring(position, 1 + vmEndBracket - position);
+
+              position = vmEndBracket + 1;
+              adjustmentType = _g2625._g2364;
+
+              return _elementType;
+            }
+          }
+          else if (_g3054._g3085(line, position, ".get(", false, true, true))
+          {
+            var vmArgumentStartBracket = line.IndexOf('(', position);
+
+            var vmArgumentEndBracket = _g350._g358(line, vmArgumentStartBracket);
+            if (vmArgumentEndBracket > -1)
+            {
+              token += line.Substring(position, 1 + vmArgumentEndBracket - position);
+
+              position = vmArgumentEndBracket + 1;
+              adjustmentType = _g2625._g2364;
+
+              return _elementType;
+            }
+          }
+        }
+      }
+      else if (_indexerType != null)
+      {
+        if (position < line.Length && (_g3054._g3085(line, position, ".get(", false, true, true)))
+        {
+          var vmStartBracket = line.IndexOf('(', position);
+
+          var vmNextChar = _g3054._g3124(line, vmStartBracket + 1);
+          // An empty .get() has no key, so it is not an indexer access.
+          if (vmNextChar != ')')
+          {
+            var vmEndBracket = _g350._g358(line, vmStartBracket);
+            if (vmEndBracket > -1)
+            {
+              token += line.Substring(position, 1 + vmEndBracket - position);
+
+              position = vmEndBracket + 1;
+              adjustmentType = _g2625.NonGenericTypeWithIndexer;
+
+              return _indexerType;
+            }
+          }
+        }
+      }
+
+      return null;
+    }
+
+    public void _g4195(ref string line, string declaredTypeName, bool skipDeclarationCheck, ref int tokenStart, ref int tokenEnd, string context, out bool isHandled, out bool replacedMemberAccess)
+    {
+      isHandled = false;
+      replacedMemberAccess = false;
+
+      var vmReplacementType   = _g333;
+      var vmReplacementFile   = _g672;
+      var vmReplacementAssemblyAttributeName = _g334;
+
+      _g4159 voObjectType;
+      if (_g1814._g1818(context, _g778, declaredTypeName, ref vmReplacementType, ref vmReplacementFile, ref vmReplacementAssemblyAttributeName, false))
+      {
+        voObjectType = new _g4159(vmReplacementType, vmReplacementFile, vmReplacementAssemblyAttributeName, new _g734(), false);
+      }
+      else
+      {
+        voObjectType = this;
+      }
+
+      var vmParenthesizedNonconstruct = _g2353._g2388(line, tokenStart, tokenEnd);
+      // A token wrapped in parentheses is widened by one character on each side for the rewriters.
+      // The finally block narrows it back, so callers get offsets on the original token even if a
+      // rewrite throws.
+      if (vmParenthesizedNonconstruct)
+      {
+        // expand the range so that we can check the characters after and before
+        tokenEnd = tokenEnd + 1;
+        tokenStart         = tokenStart - 1;
+      }
+
+      try
+      {
+        var vmToken = line.Substring(tokenStart, tokenEnd - tokenStart);
+
+        var vmFirstIteration = true;
+        // The loop walks a chain of indexed accesses such as a[1][2] or x.get(k).get(j). It starts
+        // with the declared type and keeps going while the current type is an array, has an
+        // element type or has an indexer type. GetIndexedType advances tokenEnd and returns the
+        // next type, and it returns null to end the loop when no further index follows.
+        while (vmFirstIteration || voObjectType._g2627 || voObjectType._indexerType != null || voObjectType._g2629)
+        {
+          bool vmIsFirstObject;
+          if (vmFirstIteration)
+          {
+            vmIsFirstObject = true;
+            vmFirstIteration = false;
+          }
+          else
+          {
+            vmIsFirstObject = false;
+            // From the second pass onward, the type comes from the index expression just consumed.
+            // vmToken grows to include that index text, so later rewrites see the whole access
+            // path.
+            voObjectType = voObjectType.GetIndexedType(ref line, ref vmToken, ref tokenEnd, out var voTokenAdjustmentType);
+            if (voObjectType == null)
+            {
+              break;
+            }
+          }
+
+          // The value conversion for the current type runs before any array or collection rewrite,
+          // so it sees the token in its current shape.
+          voObjectType._valueConverter._g3932(ref line, context, ref tokenStart, ref tokenEnd);
+
+          if (voObjectType._g2629)
+          {
+            ConvertArrayAccess(ref line, vmToken, voObjectType._g333, voObjectType._g672 ,voObjectType._g334, voObjectType._g2628, skipDeclarationCheck, ref tokenStart, ref tokenEnd);
+
+            if (tokenEnd < line.Length && _g3054._g3124(line, tokenEnd) == '.')
+            {
+              if (_g3442.Copyright_LorriVik_g2261(ref line, vmToken, "System.Array",ArrayMembers, tokenStart, tokenEnd))
+              {
+                replacedMemberAccess = true;
+              }
+              break;
+            }
+
+            // An array with nothing after it keeps looping, so a following index can select the
+            // element object type. An array followed by '.' breaks, because members of
+            // System.Array are handled once and end the chain.
+            continue;
+          }
+
+          if (voObjectType._hasTypeMapping)
+          {
+            if ((voObjectType._customTypeMapping != null) || (voObjectType._genericTypeMapping != null))
+            {
+              // For a mapped type, only an assignment recognised as a delegate target stops the
+              // loop. Otherwise the loop continues, and because a mapped type is never an array,
+              // indexed type or indexer owner, the while condition then ends it.
+              if (TryConvertDelegateAssignment(ref line, tokenStart, tokenEnd, voObjectType, voObjectType._g333, voObjectType._g672))
+              {
+                break;
+              }
+              else
+              {
+                continue;
+              }
+            }
+          }
+
+          if (voObjectType._isKnownCollection)
+          {
+            ConvertKnownCollectionAccess(ref line, vmToken, ref tokenStart, ref tokenEnd);
+          }
+          else if (voObjectType.Copyright_LorriVik_g2631 && voObjectType._g685 != null && voObjectType._hasUnitType == false && voObjectType._g4184 == false)
+          {
+            if (!voObjectType.Copyright_LorriVik_g4181)
+            {
+              foreach (Copyright_LorriVik_g651 voMemberData in voObjectType._g685)
+              {
+                voMemberData._g660(ref line, vmToken, ref tokenStart, ref tokenEnd);
+              }
+            }
+          }
+          else
+          {
+            if (voObjectType._simpleImports != null)
+            {
+              var vmCurrentModuleNamespaceCommentIndicatorsCount = 0;
+              _g554._g560(ref line, vmToken, voObjectType._g333, voObjectType._simpleImports, null, ref vmCurrentModuleNamespaceCommentIndicatorsCount, ref tokenStart, ref tokenEnd);
+            }
+
+            if (voObjectType._isComplexType)
+            {
+              _g1928._g1947(ref line, vmToken, ref tokenStart, ref tokenEnd);
+            }
+
+            if (voObjectType._isString)
+            {
+              _g3442._g3508(ref line, vmToken, ref tokenStart, ref tokenEnd);
+              _g304._g320(ref line, vmToken, ref tokenStart, ref tokenEnd);
+            }
+            else if (voObjectType._isChar)
+            {
+              _g3442._g3450(ref line, vmToken, ref tokenStart, ref tokenEnd);
+            }
+            else if (voObjectType._isObject)
+            {
+              _g3442._g3510(ref line, tokenStart, tokenEnd);
+              _g3442.Copyright_LorriVik_g3511(ref line, vmToken, ref tokenStart, ref tokenEnd);
+            }
+            else if (vmIsFirstObject && line.IndexOf('.') > -1 && voObjectType._baseMembers != null && _g3442.Copyright_LorriVik_g2261(ref line, vmToken, voObjectType._g333, voObjectType._baseMembers, tokenStart, tokenEnd))
+            {
+              replacedMemberAccess = true;
+              break;
+            }
+
+            if (voObjectType._g2630)
+            {
+              _g3442._g3460(ref line, ref tokenStart, ref tokenEnd);
+            }
+            else if (voObjectType._isList)
+            {
+              _g304.Copyright_LorriVik_g326(ref line, vmToken, ref tokenStart, ref tokenEnd);
+
+              if (tokenEnd < line.Length && _g3054._g3085(line, tokenEnd, ".append(", false, true, true))
+              {
+                var vmStartBracket = line.IndexOf('(', tokenEnd);
+                var vmEndBracket = _g350._g358(line, vmStartBracket);
+                if (vmEndBracket > -1)
+                {
+                  var vmString = _g350.Copyright_LorriVik_g356(line, vmStartBracket, vmEndBracket);
+                  // An append is converted only when it has exactly one top-level argument and an
+                  // element type is known. Multi-argument or empty calls are left untouched.
+                  if (vmString.Length > 0 && _g3054._g3105(vmString, ',', false).Length == 1 && voObjectType._elementType != null)
+                  {
+                    var vmReplacementValue = vmString;
+                    if (vmReplacementValue.Length > 0 && voObjectType._elementType._valueConverter._g3924(ref vmReplacementValue, context, skipDeclarationCheck, false))
+                    {
+                      line = Copyright_LorriVik_g846._g848(line, vmStartBracket + 1, vmEndBracket - vmStartBracket - 1, vmReplacementValue);
+                    }
+                  }
+                }
+              }
+              else if (tokenEnd < line.Length && _g3054._g3085(line, tokenEnd, ".insert(", false, true, true))
+              {
+                var vmStartBracket = line.IndexOf('(', tokenEnd);
+                var vmEndBracket = _g350._g358(line, vmStartBracket);
+                if (vmEndBracket > -1)
+                {
+                  var vmString = _g350.Copyright_LorriVik_g356(line, vmStartBracket, vmEndBracket);
+                  if (vmString.Length > 0)
+                  {
+                    var voParameters = _g3054._g3105(vmString, ',', false);
+                    if (voParameters.Length == 2 && voObjectType._elementType != null)
+                    {
+                      // VB Insert(index, item) and Python insert(index, item) share the same
+                      // order. Only the item, the second argument, goes through the element
+                      // converter, and the index is kept as is.
+                      var vmReplacementValue = voParameters[1].Trim(); // in Python this is the second argument
+                      if (vmReplacementValue.Length > 0 && voObjectType._elementType._valueConverter._g3924(ref vmReplacementValue, context, skipDeclarationCheck, false))
+                      {
+                        line = Copyright_LorriVik_g846._g848(line, vmStartBracket + 1, vmEndBracket - vmStartBracket - 1, voParameters[0].Trim() + ", " + vmReplacementValue); // in Python this is the first argument
+                      }
+                    }
+                  }
+                }
+              }
+            }
+            else if (voObjectType._isEnumerable)
+            {
+              _g304._g324(ref line, vmToken, ref tokenStart, ref tokenEnd);
+            }
+            else if (voObjectType._isDictionary)
+            {
+              _g304._g327(ref line, vmToken, ref tokenStart, ref tokenEnd, voObjectType._isConcurrentDictionary, voObjectType._isHashtable);
+            }
+            else if (voObjectType._isCollection)
+            {
+              _g304._g325(ref line, vmToken, ref tokenStart, ref tokenEnd);
+            }
+          }
+        }
+      }
+      finally
+      {
+        // This undoes the widening above. It runs after any rewrite, so the net change in
+        // tokenStart and tokenEnd still reflects changes in line length.
+        if (vmParenthesizedNonconstruct)
+        {
+          tokenStart = tokenStart + 1;
+          tokenEnd = tokenEnd - 1;
+        }
+      }
+    }
+
+		/// <summary>
+		/// Rewrites "x = handler" for a delegate-mapped type into a call to the mapped wrapper, for
+		/// example "x = Wrapper(func, self)" or "x = Wrapper(lambda a : body, None)". It returns
+		/// false for comparisons with "==", for left sides other than the bare type name, and for
+		/// values it cannot classify.
+		/// </summary>
+		private static bool TryConvertDelegateAssignment(ref string line, int tokenStart, int tokenEnd, _g4159 objectType, string typeName, string typeArguments)
+    {
+      if (tokenEnd >= line.Length)
+      {
+        return false;
+      }
+
+      if (_g3054._g3124(line, tokenEnd) == '=')
+      {
+        var vmAssignmentCharacter = line.IndexOf('=', tokenEnd);
+
+        // A second '=' marks a comparison rather than an assignment.
+        if (line[1 + vmAssignmentCharacter] == '=')
+        {
+          return false;
+        }
+        else if ((line.Substring(0, tokenStart).Trim().Length > 0) && (line.Substring(0, tokenStart).Trim() != (typeName + typeArguments)))
+        {
+          return false;
+        }
+
+        if (_g3054._g3124(line, vmAssignmentCharacter + 1) == '(')
+        {
+          var vmOpenBracket = line.IndexOf('(', vmAssignmentCharacter + 1);
+          var vmCloseBracket = _g350._g358(line, vmOpenBracket);
+          // Outer parentheses are dropped only when they close exactly at the end of the line. The
+          // closing one is removed first, so the opening index stays valid.
+          if (vmCloseBracket > 0 && vmCloseBracket + 1 == line.Length)
+          {
+            line = line.Remove(vmCloseBracket, 1);
+            line = line.Remove(vmOpenBracket, 1);
+          }
+        }
+
+        var vmLeftOverNextToken       = _g1842._g1852(line, vmAssignmentCharacter + 1);
+        var vmLambdaCharacter        = -1;
+        var vmParametersString        = "";
+        var voReplacedParametersString = false;
+        var vmNewValue          = "";
+        var vmLambdaExpressionContainsKeyword = false;
+        var vmLambdaExpression          = "";
+        var vmIsAddressOf          = false;
+        if (vmLeftOverNextToken == "new")
+        {
+          var vmCharacter = Copyright_LorriVik_g846._g857(line, "new", vmAssignmentCharacter + 1);
+          _g544._g550(line, vmCharacter, out vmNewValue, out vmIsAddressOf, out var voEndIndex, out var voEndStatementIndex, out var voLambdaExpression);
+
+          if (vmNewValue.Length > 0)
+          {
+            voReplacedParametersString = true;
+          }
+          else if (voLambdaExpression)
+          {
+            vmLambdaCharacter = Copyright_LorriVik_g846._g857(line, "=>", voEndIndex);
+            if (voEndStatementIndex > -1)
+            {
+              vmLambdaExpressionContainsKeyword = true;
+            }
+          }
+          else { return false; }
+        }
+        else
+        {
+          if (vmLeftOverNextToken == _g3180._g3182)
+          {
+            var vmNextNonWhiteSpaceCharacter = _g3054._g3109(line, _g3180._g3182, vmAssignmentCharacter + 1, true) + _g3180._g3182.Length;
+            vmNewValue = _g1842._g1852(line, vmNextNonWhiteSpaceCharacter);
+            voReplacedParametersString = true;
+            vmIsAddressOf = true;
+          }
+          if (vmNewValue.Length == 0)
+          {
+            if (vmLeftOverNextToken.Length == 0)
+            {
+              if (_g3054._g3124(line, vmAssignmentCharacter + 1) == '(')
+              {
+                var vmOpenBracket = line.IndexOf('(', vmAssignmentCharacter + 1);
+                var vmCloseBracket = _g350._g358(line, vmOpenBracket);
+                if (vmCloseBracket > -1 && vmCloseBracket < line.Length - 1)
+                {
+                  if (_g3054._g3085(line, vmCloseBracket + 1, "=>", true, true, true))
+                  {
+                    vmLambdaCharacter            = Copyright_LorriVik_g846._g857(line, "=>", vmCloseBracket + 1);
+                    // The lambda counts as having a body only if at least one character follows
+                    // "=>" beyond the next position.
+                    vmLambdaExpressionContainsKeyword = (vmLambdaCharacter + 2 < line.Length - 1);
+                    var vmArguments = line.Substring(vmOpenBracket + 1, vmCloseBracket - vmOpenBracket - 1);
+                    if (vmArguments.Length > 0)
+                    {
+                      var voArguments = _g3054._g3105(vmArguments, ',', false);
+                      vmParametersString = "";
+                      for (var viIndex = 0; viIndex < voArguments.Length; viIndex++)
+                      {
+                        if (viIndex > 0)
+                        {
+                          vmParametersString += ", ";
+                        }
+
+                        var vmArgument = _g1842._g1849(voArguments[viIndex].Trim(), -1);
+                        vmParametersString += vmArgument;
+                      }
+                    }
+                  }
+                  else { return false; }
+                }
+              }
+            }
+            else
+            {
+              var vmConstructCharacter = Copyright_LorriVik_g846._g857(line, vmLeftOverNextToken, vmAssignmentCharacter + 1) + vmLeftOverNextToken.Length;
+              if (_g3054._g3085(line, vmConstructCharacter, "=>", true, true, true))
+              {
+                vmLambdaCharacter            = Copyright_LorriVik_g846._g857(line, "=>", vmConstructCharacter);
+                vmLambdaExpressionContainsKeyword = (vmLambdaCharacter + 2 < line.Length - 1);
+                vmParametersString          = vmLeftOverNextToken;
+              }
+            }
+
+            if (vmLambdaCharacter == -1 && Copyright_LorriVik_g846._g854(line.Substring(vmAssignmentCharacter + 1).TrimEnd(';', ' '), vmLeftOverNextToken))
+            {
+              vmNewValue          = vmLeftOverNextToken;
+              voReplacedParametersString = true;
+            }
+          }
+        }
+
+        if (vmLambdaCharacter > -1 && vmLambdaExpressionContainsKeyword)
+        {
+          GetLambdaBody(line, vmLambdaCharacter, out vmLambdaExpression);
+          voReplacedParametersString = true;
+        }
+
+        if (voReplacedParametersString)
+        {
+          string vmFunctionToCall;
+          if (objectType._customTypeMapping != null)
+          {
+            vmFunctionToCall = objectType._customTypeMapping._g268;
+          }
+          else if (objectType._genericTypeMapping != null)
+          {
+            vmFunctionToCall = objectType._genericTypeMapping._g268;
+          }
+          else
+          {
+            vmFunctionToCall = typeName;
+          }
+
+          if (vmNewValue.Length > 0)
+          {
+            var vmLeftOverCurrentModuleName = _g4099._g3862._g2233();
+            // Unqualified names that pass the check are prefixed with the current module name. A
+            // "this." prefix is replaced by the module name, or simply dropped when there is none.
+            if (vmNewValue.IndexOf('.') == -1)
+            {
+              if (vmLeftOverCurrentModuleName.Length > 0 && _g1842._g1847(vmNewValue))
+              {
+                vmNewValue = vmLeftOverCurrentModuleName + "." + vmNewValue;
+              }
+            }
+            else if (Copyright_LorriVik_g846._g852(vmNewValue, "this."))
+            {
+              if (vmLeftOverCurrentModuleName.Length > 0)
+              {
+                vmNewValue = vmLeftOverCurrentModuleName + "." + vmNewValue.Substring("this.".Length);
+              }
+              else
+              {
+                vmNewValue = vmNewValue.Substring("this.".Length);
+              }
+            }
+
+            // AddressOf targets that pass this lookup get None as the bound object. All other
+            // function values bind to self.
+            if (vmIsAddressOf && Copyright_LorriVik_g4201._g3862._g2340(vmNewValue))
+            {
+              line = line.Substring(0, vmAssignmentCharacter + 1) + " " + vmFunctionToCall + "(" + vmNewValue + ", None)";
+            }
+            else
+            {
+              line = line.Substring(0, vmAssignmentCharacter + 1) + " " + vmFunctionToCall + "(" + vmNewValue + ", self)";
+            }
+          }
+          else if (vmLambdaExpression.Length > 0)
+          {
+            if (vmParametersString.Length > 0)
+            {
+              line = line.Substring(0, vmAssignmentCharacter + 1) + " " + vmFunctionToCall + "(lambda " + vmParametersString + " : " + vmLambdaExpression + ", None)";
+            }
+            else
+            {
+              line = line.Substring(0, vmAssignmentCharacter + 1) + " " + vmFunctionToCall + "(lambda : " + vmLambdaExpression + ", None)";
+            }
+          }
+          return true;
+        }
+      }
+      return false;
+    }
+
+		/// <summary>
+		/// Extracts the lambda body after "=&gt;". When the lambda sits inside round brackets, the
+		/// body ends at the matching bracket and only the first top-level comma-separated part is
+		/// kept. Otherwise it runs to the end of the line, minus any trailing ';'.
+		/// </summary>
+		private static void GetLambdaBody(string line, int lambdaIndex, out string lambdaBody)
+    {
+      var vmRightOfLambda = lambdaIndex + 2;
+      if (_g350._g369(line, lambdaIndex, _g348.Round))
+      {
+        var vmStartBracket = _g350._g357(line, lambdaIndex, _g348.Round);
+        var vmEndBracket = _g350._g358(line, vmStartBracket);
+        if (vmEndBracket > -1)
+        {
+          var voString = line.Substring(vmRightOfLambda, vmEndBracket - vmRightOfLambda).Trim();
+          var voParameters = _g3054._g3105(voString, ',', false);
+          lambdaBody = voParameters[0];
+        }
+        else
+        {
+          lambdaBody = line.Substring(vmRightOfLambda).Trim().TrimEnd(';');
+        }
+      }
+      else
+      {
+        lambdaBody = line.Substring(vmRightOfLambda).Trim().TrimEnd(';');
+      }
+    }
+
+		private static void ConvertArrayAccess(ref string line, string token, string typeName, string typeArguments, string arraySuffix, int arrayRank, bool skipDeclarationCheck, ref int tokenStart, ref int tokenEnd)
+    {
+      // When the declaration check rewrites the line, the token is found again from the start of
+      // the line, because its offsets may have moved.
+      if (!skipDeclarationCheck && _g3442.Copyright_LorriVik_g3451(ref line, token, tokenStart, typeName, typeArguments))
+      {
+        tokenStart = _g3054._g3109(line, token, 0, true);
+        tokenEnd = tokenStart + token.Length;
+      }
+
+      if (tokenEnd < line.Length && _g3054._g3124(line, tokenEnd) == '(')
+      {
+        var vmStartBracket = line.IndexOf('(', tokenEnd);
+
+        // An empty "()" after an array is left as is. Only indexed calls are converted to bracket
+        // form with the array rank.
+        if (_g3054._g3124(line, vmStartBracket + 1) == ')')
+        {
+          return; // do nothing, as there are no indices
+        }
+        else
+        {
+          _g3442._g3529(ref line, vmStartBracket, arrayRank);
+        }
+      }
+
+      _g304._g308(ref line, token, ref tokenStart, ref tokenEnd);
+    }
+
+		private static void ConvertKnownCollectionAccess(ref string line, string token, ref int tokenStart, ref int tokenEnd)
+    {
+      _g3442._g3488(ref line, token, ref tokenStart, ref tokenEnd, 1, 1, "Item", false, false, true, false, false);
+
+      if (tokenEnd < line.Length && _g3054._g3085(line, tokenEnd, ".Add", false, false, false))
+      {
+        var vmStartBracket = line.IndexOf('(', tokenEnd);
+
+        if (vmStartBracket > -1)
+        {
+          var voParameters = _g350._g355(line, vmStartBracket);
+          var vmParameters = voParameters;
+
+          var voArguments = _g3054._g3105(voParameters, ',', false);
+          // Pads Add calls that have fewer than four arguments with trailing null arguments, so
+          // the call always carries four. For example, Add(k) becomes Add(k, null, null, null).
+          if (voArguments.Length < 4)
+          {
+            for (var i = 4 - voArguments.Length; i >= 1; i--)
+            {
+              vmParameters += ", null";
+            }
+
+            line = Copyright_LorriVik_g846._g848(line, 1 + vmStartBracket, voParameters.Length, vmParameters);
+          }
+        }
+      }
+    }
+}
