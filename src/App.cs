@@ -4,6 +4,7 @@ using System.IO;
 using System.Diagnostics;
 using System.Collections.Generic;
 using System.Text;
+using Language = CodeLanguage;
 
 public static class App
 {
@@ -60,6 +61,19 @@ public static class App
 	public static readonly bool UsesJava = JavaCode || JavaConversion;
 	public static readonly bool UsesCSharp = CSharpCode || CSharpConversion;
 	public static readonly bool JavaOrCPlusVersion = JavaToCSharpVersion || JavaToVBVersion || CSharpToJavaVersion || VBToJavaVersion || JavaToCPlusVersion || CSharpToCPlusVersion || VBToCPlusVersion;
+	/// <summary>
+	/// Features of the other editions; the options file keeps their sections only where one is on.
+	/// </summary>
+	public static readonly bool IsCS2PYActive = CSharpToPythonVersion;
+	public static readonly bool IsBasicComboActive = false;
+	public static readonly bool IsToolkitActive = false;
+	public static readonly bool IsStronglyTypeActive = false;
+	public static readonly bool IsFluentActive = false;
+	public static readonly bool IsLINQQueryActive = false;
+	public static readonly bool IsRegexActive = false;
+	public static readonly bool IsCSLProjectConvertActive = false;
+	public static readonly bool IsExpressionTreeActive = false;
+	public static readonly bool IgnoreBlockComments = !UsesCSharp && !UsesJava && !UsesCPlus;
 	public static string CompanyName => "Corvane Labs";
 
 	public static string ProductName
@@ -700,6 +714,11 @@ public static class App
 	private static bool CustomConversionInUse;
 	private static bool customConversionInUse;
 	private static bool customUnconvertedNodes;
+
+	public static string SourceLanguageName => SourceStr;
+	public static string TargetLanguageName => TargetStr;
+	public static string HelpFilePath => HelpPathFileName;
+	public static string UserProfile => UserDataFolder;
 
 	private static string userDataFolder;
 	public static string UserDataFolder

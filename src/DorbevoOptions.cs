@@ -7,14 +7,10 @@ using System.Linq;
 using System.Text;
 using Dorbevo_VB_Converter_To_Cs;
 using Dorbevo_VB_Converter_To_Cs.Classes;
-using Dorbevo_VB_Converter_To_Cs.Classes.C_Sharp;
-using Dorbevo_VB_Converter_To_Cs.Classes.VB_Snippet;
-using Dorbevo_VB_Converter_To_Cs.Classes.Vb_To_Python;
-using Dorbevo_VB_Converter_To_Cs.Main;
-using Dorbevo_VB_Converter_To_Cs.Main.Forms;
 using Dorbevo_VB_Converter_To_Cs.Main.Project;
 using Dorbevo_VB_Converter_To_Cs.Main.Settings;
 using Dorbevo_VB_Converter_To_Cs.Main.Snippet;
+using AppOptions = DorbevoOptions;
 
 public static class DorbevoOptions
 {

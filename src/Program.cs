@@ -1,0 +1,41 @@
+using System;
+using System.Windows.Forms;
+
+/// <summary>
+/// The start of the program. Its members are FormHelper's main window, console mode and
+/// converting flag under the names the conversion code uses.
+/// </summary>
+internal static class Program
+{
+	public static frmMain MainForm
+	{
+		get => FormHelper.MainForm;
+		set => FormHelper.MainForm = value;
+	}
+
+	public static bool IsCommandLine
+	{
+		get => FormHelper.ConsoleMode;
+		set => FormHelper.ConsoleMode = value;
+	}
+
+	public static bool IsConverting
+	{
+		get => FormHelper.IsConverting;
+		set => FormHelper.IsConverting = value;
+	}
+
+	public static void BeginModalOperation() => FormHelper.BeginWaitCursor();
+
+	public static void EndModalOperation() => FormHelper.EndWaitCursor();
+
+	[STAThread]
+	private static void Main(string[] args)
+	{
+		App.RestoreRegistration(out _);
+		Application.EnableVisualStyles();
+		Application.SetCompatibleTextRenderingDefault(false);
+		MainForm = new frmMain();
+		Application.Run(MainForm);
+	}
+}

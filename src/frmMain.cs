@@ -1,0 +1,154 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+
+/// <summary>
+/// The main window: the VB source box on the left, the Python box on the right, the commands in
+/// the menu and the progress of a folder or project conversion in the status bar.
+/// </summary>
+internal class frmMain : Form
+{
+	internal readonly RichTextBox SourceBox = new RichTextBox { Dock = DockStyle.Fill, AcceptsTab = true, WordWrap = false, Font = new Font(FontFamily.GenericMonospace, 10f) };
+	internal readonly RichTextBox TargetBox = new RichTextBox { Dock = DockStyle.Fill, WordWrap = false, Font = new Font(FontFamily.GenericMonospace, 10f) };
+	private readonly MenuStrip menu = new MenuStrip();
+	private readonly ToolStripMenuItem saveItem;
+	private readonly ToolStripProgressBar progressBar = new ToolStripProgressBar { Visible = false };
+	private readonly ToolStripStatusLabel passLabel = new ToolStripStatusLabel();
+	private readonly ToolStripStatusLabel fileLabel = new ToolStripStatusLabel();
+	private readonly ToolStripStatusLabel countLabel = new ToolStripStatusLabel();
+
+	public frmMain()
+	{
+		Text = App.ProductName + " " + App.Version;
+		Size = new Size(1000, 650);
+		StartPosition = FormStartPosition.CenterScreen;
+
+		ToolStripMenuItem fileMenu = new ToolStripMenuItem("&File");
+		fileMenu.DropDownItems.Add("&Open " + App.SourceLanguageName + " File...", null, (s, e) => OpenSourceFile());
+		saveItem = (ToolStripMenuItem)fileMenu.DropDownItems.Add("&Save " + App.TargetLanguageName + " File...", null, (s, e) => SaveTargetFile());
+		fileMenu.DropDownItems.Add("E&xit", null, (s, e) => Close());
+		ToolStripMenuItem samplesMenu = new ToolStripMenuItem("S&amples");
+		foreach (Sample sample in Enum.GetValues(typeof(Sample)))
+			samplesMenu.DropDownItems.Add(Samples.DisplayedName(sample), null, (s, e) => LoadSample(sample));
+		ToolStripMenuItem helpMenu = new ToolStripMenuItem("&Help");
+		helpMenu.DropDownItems.Add("&Help", null, (s, e) => FormHelper.ShowHelp());
+		menu.Items.AddRange(new ToolStripItem[] { fileMenu, samplesMenu, helpMenu });
+
+		SplitContainer split = new SplitContainer { Dock = DockStyle.Fill };
+		Load += (s, e) => split.SplitterDistance = split.Width / 2;
+		split.Panel1.Controls.Add(SourceBox);
+		split.Panel2.Controls.Add(TargetBox);
+		SourceBox.DoubleClick += (s, e) => FormHelper.SyncCaretPosition(SourceBox, TargetBox);
+		TargetBox.DoubleClick += (s, e) => FormHelper.SyncCaretPosition(TargetBox, SourceBox);
+		SourceBox.TextChanged += (s, e) => RefreshControls();
+		TargetBox.TextChanged += (s, e) => RefreshControls();
+
+		StatusStrip status = new StatusStrip();
+		status.Items.AddRange(new ToolStripItem[] { passLabel, fileLabel, progressBar, countLabel });
+
+		Controls.Add(split);
+		Controls.Add(status);
+		Controls.Add(menu);
+		MainMenuStrip = menu;
+		FormHelper.ApplyTheme(this);
+		RestoreLayout();
+		FormClosing += (s, e) => SaveLayout();
+	}
+
+	public void LoadSample(Sample sample)
+	{
+		Samples.GetSourceAndTarget(sample, out string source, out _);
+		Text = App.ProductName + " " + App.Version + " - " + Samples.DisplayedName(sample).Replace("&&", "&");
+		ShowSource(source);
+		TargetBox.Clear();
+	}
+
+	/// <summary>
+	/// Lines may end in "\r" alone, as the samples' do; the boxes take them as "\n".
+	/// </summary>
+	private static string BoxLines(string code) => code.Replace("\r\n", "\n").Replace('\r', '\n');
+
+	public void ShowSource(string code) => FormHelper.HighlightSyntax(SourceBox, BoxLines(code), SyntaxScanner.VBKeywords, SyntaxScanner.VBTypes, "'", CodeLanguage.VBCode);
+
+	public void ShowTarget(string code) => FormHelper.HighlightSyntax(TargetBox, BoxLines(code), SyntaxScanner.PythonKeywords, SyntaxScanner.PythonTypes, "#", CodeLanguage.PythonCode);
+
+	private void OpenSourceFile()
+	{
+		string fileName = FormHelper.GetOpenFileName("Open " + App.SourceLanguageName + " File", App.SourceLanguageName + " files (*" + App.SourceFileExt + ")|*" + App.SourceFileExt + "|All files (*.*)|*.*", App.SourceFileExt, "", "", this);
+		if (fileName.Length > 0)
+			ShowSource(File.ReadAllText(fileName));
+	}
+
+	private void SaveTargetFile()
+	{
+		string fileName = FormHelper.GetSaveFileName("Save " + App.TargetLanguageName + " File", App.TargetLanguageName + " files (*" + App.TargetFileExt + ")|*" + App.TargetFileExt, App.TargetFileExt, "", "", this);
+		if (fileName.Length > 0)
+			File.WriteAllText(fileName, TargetBox.Text);
+	}
+
+	/// <summary>
+	/// Puts the window back where the last session left it.
+	/// </summary>
+	public void RestoreLayout()
+	{
+		Rectangle bounds = new Rectangle((int)mzRegistry.RestoreLong("MainLeft", Left), (int)mzRegistry.RestoreLong("MainTop", Top), (int)mzRegistry.RestoreLong("MainWidth", Width), (int)mzRegistry.RestoreLong("MainHeight", Height));
+		if (Screen.AllScreens.Length > 0 && Array.Exists(Screen.AllScreens, screen => screen.WorkingArea.IntersectsWith(bounds)))
+			Bounds = bounds;
+		if (mzRegistry.RestoreBool("MainMaximized", false))
+			WindowState = FormWindowState.Maximized;
+	}
+
+	private void SaveLayout()
+	{
+		mzRegistry.SaveBool("MainMaximized", WindowState == FormWindowState.Maximized);
+		Rectangle bounds = WindowState == FormWindowState.Normal ? Bounds : RestoreBounds;
+		mzRegistry.SaveLong("MainLeft", bounds.Left);
+		mzRegistry.SaveLong("MainTop", bounds.Top);
+		mzRegistry.SaveLong("MainWidth", bounds.Width);
+		mzRegistry.SaveLong("MainHeight", bounds.Height);
+	}
+
+	/// <summary>
+	/// Commands are open only while no folder or project conversion runs, and Save only when
+	/// there is converted code.
+	/// </summary>
+	public void RefreshControls()
+	{
+		menu.Enabled = !progressBar.Visible;
+		saveItem.Enabled = TargetBox.TextLength > 0;
+	}
+
+	public void ShowMainWindow()
+	{
+		Show();
+		Activate();
+	}
+
+	public void BeginProgress(int maximum)
+	{
+		progressBar.Maximum = Math.Max(maximum, 1);
+		progressBar.Value = 0;
+		progressBar.Visible = true;
+		RefreshControls();
+	}
+
+	public void SetProgressMaximum(int maximum) => progressBar.Maximum = Math.Max(maximum, 1);
+
+	public void SetPassText(string text) => passLabel.Text = text;
+
+	public void SetFileText(string text) => fileLabel.Text = text;
+
+	public void SetFileCount(int count)
+	{
+		progressBar.Value = Math.Min(count, progressBar.Maximum);
+		countLabel.Text = count + " / " + progressBar.Maximum;
+	}
+
+	public void EndProgress()
+	{
+		progressBar.Visible = false;
+		passLabel.Text = fileLabel.Text = countLabel.Text = "";
+		RefreshControls();
+	}
+}
