@@ -288,6 +288,16 @@ internal static class FormHelper
 		}
 
 		}
+		/// <summary>
+		/// Shows the dialog's help button, which Windows draws only without the minimize and
+		/// maximize boxes.
+		/// </summary>
+		public static void OpenHelpPageByButton(Form form)
+		{
+			form.HelpButton = true;
+			form.MaximizeBox = false;
+			form.MinimizeBox = false;
+		}
 		public static void OpenUrl(string url)
 		{
 			Process.Start(new ProcessStartInfo(url) {UseShellExecute = true});
@@ -525,12 +535,12 @@ internal static class FormHelper
 		// later offsets must match the box's own character positions.
 		code = box.Text;
 
-		Color keywordColor = SnippetColors.GetColor(SnippetColorItem.KeywordItems);
-		Color typeColor = SnippetColors.GetColor(SnippetColorItem.TypeItems);
-		Color commentColor = SnippetColors.GetColor(SnippetColorItem.CommentItems);
-		Color stringColor = SnippetColors.GetColor(SnippetColorItem.StringLiteralItems);
-		Color includeColor = SnippetColors.GetColor(SnippetColorItem.IncludeFilesOrModuleNames);
-		Color preprocessorColor = SnippetColors.GetColor(SnippetColorItem.PreprocessorTermItems);
+		Color keywordColor = DorbevoOptions.GetColorForItem(SnippetColorItem.KeywordItems);
+		Color typeColor = DorbevoOptions.GetColorForItem(SnippetColorItem.TypeItems);
+		Color commentColor = DorbevoOptions.GetColorForItem(SnippetColorItem.CommentItems);
+		Color stringColor = DorbevoOptions.GetColorForItem(SnippetColorItem.StringLiteralItems);
+		Color includeColor = DorbevoOptions.GetColorForItem(SnippetColorItem.IncludeFilesOrModuleNames);
+		Color preprocessorColor = DorbevoOptions.GetColorForItem(SnippetColorItem.PreprocessorTermItems);
 
 		if (language == CodeLanguage.PythonCode)
 		{

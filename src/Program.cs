@@ -33,6 +33,7 @@ internal static class Program
 	private static void Main(string[] args)
 	{
 		App.RestoreRegistration(out _);
+		System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(DorbevoOptions).TypeHandle);
 		Application.EnableVisualStyles();
 		Application.SetCompatibleTextRenderingDefault(false);
 		MainForm = new frmMain();

@@ -34,6 +34,12 @@ internal static class StringSearch
 		return !wholeWord || value.Length == 0 || !IsWordChar(value[0]) || start == 0 || !IsWordChar(text[start - 1]);
 	}
 
+	public static bool EndsWith(string text, string value) => IsMatchEndingAt(text, text.Length - 1, value, false, false, false);
+
+	public static bool EndsWithIgnoreCase(string text, string value) => IsMatchEndingAt(text, text.Length - 1, value, false, true, false);
+
+	public static bool CompareIgnoreCase(string text, string value) => string.Equals(text, value, StringComparison.OrdinalIgnoreCase);
+
 	/// <summary>
 	/// True when the character at the index follows an odd run of backslashes.
 	/// </summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
 
 internal struct TokenSpan
 {
@@ -68,12 +67,4 @@ internal static class SyntaxScanner
 			firstWord = false;
 		}
 	}
-}
-
-/// <summary>
-/// The colours of the syntax colouring, as the options file keeps them.
-/// </summary>
-internal static class SnippetColors
-{
-	public static Color GetColor(SnippetColorItem item) => DorbevoOptions.GetColorForItem(item);
 }

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
+using Dorbevo_VB_Converter_To_Cs.Main.Settings;
 
 /// <summary>
 /// The main window: the VB source box on the left, the Python box on the right, the commands in
@@ -31,9 +32,15 @@ internal class frmMain : Form
 		ToolStripMenuItem samplesMenu = new ToolStripMenuItem("S&amples");
 		foreach (Sample sample in Enum.GetValues(typeof(Sample)))
 			samplesMenu.DropDownItems.Add(Samples.DisplayedName(sample), null, (s, e) => LoadSample(sample));
+		ToolStripMenuItem optionsMenu = new ToolStripMenuItem("&Options");
+		optionsMenu.DropDownItems.Add("&Miscellaneous Options...", null, (s, e) => ShowOptionsDialog(new LorriVik.frmMiscOptions()));
+		optionsMenu.DropDownItems.Add("&Default Shared Assemblies...", null, (s, e) => ShowOptionsDialog(new VBConversions.CodeConversion.Python.frmAssumedAssemblies()));
+		optionsMenu.DropDownItems.Add("&Export Options...", null, (s, e) => ExportOptions());
+		optionsMenu.DropDownItems.Add("&Import Options...", null, (s, e) => ImportOptions());
+		optionsMenu.DropDownItems.Add("&Reset Options to Defaults...", null, (s, e) => ResetOptions());
 		ToolStripMenuItem helpMenu = new ToolStripMenuItem("&Help");
 		helpMenu.DropDownItems.Add("&Help", null, (s, e) => FormHelper.ShowHelp());
-		menu.Items.AddRange(new ToolStripItem[] { fileMenu, samplesMenu, helpMenu });
+		menu.Items.AddRange(new ToolStripItem[] { fileMenu, samplesMenu, optionsMenu, helpMenu });
 
 		SplitContainer split = new SplitContainer { Dock = DockStyle.Fill };
 		Load += (s, e) => split.SplitterDistance = split.Width / 2;
@@ -85,6 +92,59 @@ internal class frmMain : Form
 		string fileName = FormHelper.GetSaveFileName("Save " + App.TargetLanguageName + " File", App.TargetLanguageName + " files (*" + App.TargetFileExt + ")|*" + App.TargetFileExt, App.TargetFileExt, "", "", this);
 		if (fileName.Length > 0)
 			File.WriteAllText(fileName, TargetBox.Text);
+	}
+
+	public frmMain OptionsForm => this;
+
+	/// <summary>
+	/// Applies the options' colour map to the code in both boxes.
+	/// </summary>
+	public void MoveMapToManagedCode()
+	{
+		ShowSource(SourceBox.Text);
+		ShowTarget(TargetBox.Text);
+	}
+
+	public void SaveMapToSettingsFile() => DorbevoOptions.Export();
+
+	private void ShowOptionsDialog(Form dialog)
+	{
+		using (dialog)
+			if (dialog.ShowDialog(this) == DialogResult.OK)
+				DorbevoOptions.Export();
+	}
+
+	private const string OptionsFilter = "Options files (*" + DorbevoOptions.OptionsFileExtension + ")|*" + DorbevoOptions.OptionsFileExtension;
+
+	private void ExportOptions()
+	{
+		string fileName = FormHelper.GetSaveFileName("Export Options", OptionsFilter, DorbevoOptions.OptionsFileExtension, UserSettings.LastDirectory, "", this);
+		if (fileName.Length > 0)
+			DorbevoOptions.Export(fileName);
+	}
+
+	/// <summary>
+	/// Only a file with the options extension is read; the imported options become the current ones.
+	/// </summary>
+	private void ImportOptions()
+	{
+		string fileName = FormHelper.GetOpenFileName("Import Options", OptionsFilter + "|All files (*.*)|*.*", DorbevoOptions.OptionsFileExtension, UserSettings.LastDirectory, "", this);
+		if (fileName.Length == 0)
+			return;
+		if (DorbevoOptions.ReadyToImportWithFileExtensionCheck(fileName))
+			DorbevoOptions.Export();
+		else
+			frmMsgBox.ShowWarning("The file " + fileName + " is not an options file.");
+	}
+
+	/// <summary>
+	/// The current options are saved to a file of the user's choice before the defaults replace them.
+	/// </summary>
+	private void ResetOptions()
+	{
+		string fileName = FormHelper.GetSaveFileName("Save the Current Options Before the Reset", OptionsFilter, DorbevoOptions.OptionsFileExtension, UserSettings.LastDirectory, "", this);
+		if (fileName.Length > 0)
+			DorbevoOptions.SetOptionsStringToFile(fileName);
 	}
 
 	/// <summary>

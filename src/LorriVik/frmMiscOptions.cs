@@ -16,7 +16,7 @@ namespace LorriVik
 
             // Add any initialization after the InitializeComponent() call.
             this.Text = "Miscellaneous Options";
-            FormUtilities.InitializeForm(this);
+            FormHelper.ApplyTheme(this);
             if (Options.Dest.UseSlashNLineEndings)
             {
                 this.optSlashN.Checked = true;
@@ -92,7 +92,7 @@ namespace LorriVik
         protected override void OnHelpButtonClicked(System.ComponentModel.CancelEventArgs e)
         {
             base.OnHelpButtonClicked(e);
-            FormUtilities.ShowHelp("misc-options");
+            FormHelper.ShowHelp("misc-options");
             // Cancelling stops the form from switching to its own help cursor mode once the help
             // page has been shown.
             e.Cancel = true;

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.Versioning;
 using System.Windows.Forms;
+using StringUtil = StringSearch;
+using CommonMethods = StringSearch;
 
 namespace VBConversions.CodeConversion.Python
 {
@@ -16,7 +18,7 @@ namespace VBConversions.CodeConversion.Python
 		{
 			InitializeComponent();
 			Text = "Default Shared Assemblies";
-			FormsUtil.OpenHelpPageByButton(this);
+			FormHelper.OpenHelpPageByButton(this);
 
 			// Set while the radio button is checked below, so the CheckedChanged handlers return
 			// early and don't clear and refill the list before SetSnippetAssembies runs once.
@@ -43,9 +45,9 @@ namespace VBConversions.CodeConversion.Python
 			lsvSnippetAndFolderAssemblies.Columns[0].Width = (int)(lsvSnippetAndFolderAssemblies.Width * 0.95); // "95%" doesn't work.
 
 			if (Options.Instance.FrameworkForProject == TargetFramework.DotNetFramework) 
-				SetSnippetAssembies(ConverterOptions.InitialAssumedDotNetFrameworkAssembliesForSnippetAndFolderConversion);
+				SetSnippetAssembies(DorbevoOptions.NetFrameworkSnippetAssemblies);
 			else if (Options.Instance.FrameworkForProject == TargetFramework.DotNetCore)
-				SetSnippetAssembies(ConverterOptions.InitialAssumedDotNetCoreAssembliesForSnippetAndFolderConversion);
+				SetSnippetAssembies(DorbevoOptions.NetCoreSnippetAssemblies);
 
 			cmdDeleteSnippetAndFolderAssembly.Enabled = false;
 
@@ -54,7 +56,7 @@ namespace VBConversions.CodeConversion.Python
 
 			// Edits on the .NET Core tab change this dictionary directly, and OK passes it back to
 			// ConverterOptions.
-			_sdkDictionary = ConverterOptions.DotNetCoreProjectSDKDictionary;
+			_sdkDictionary = DorbevoOptions.NewNetCoreSdkDictionary;
 			foreach (var item in _sdkDictionary.Keys)
 				lsvDotNetCoreProjectSDKs.Items.Add(new ListViewItem(item));
 
@@ -67,7 +69,7 @@ namespace VBConversions.CodeConversion.Python
 
 			// Despite its name, this field holds the .NET Framework project SDKs and their GAC
 			// assemblies.
-			_coreAssemblyDictionary = ConverterOptions.DotNetFrameworkProjectSDKDictionary;
+			_coreAssemblyDictionary = DorbevoOptions.NewNetFrameworkSdkDictionary;
 			foreach (var item in _coreAssemblyDictionary.Keys)
 				lsvDotNetFrameworkProjectSDKs.Items.Add(new ListViewItem(item));
 
@@ -220,19 +222,19 @@ namespace VBConversions.CodeConversion.Python
 			if (optDotNetFrameworkAssemblies.Checked)
 			{
 				Options.Instance.FrameworkForProject = TargetFramework.DotNetFramework;
-				ConverterOptions.SetAssumedDotNetFrameworkAssembliesForSnippetAndFolderConversion(assemblies);
+				DorbevoOptions.SetDotNetSnippetAssemblies(assemblies);
 			}
 			else if (optDotNetCoreAssemblies.Checked)
 			{
 				Options.Instance.FrameworkForProject = TargetFramework.DotNetCore;
-				ConverterOptions.SetAssumedDotNetCoreAssembliesForSnippetAndFolderConversion(assemblies);
+				DorbevoOptions.SetNetCoreSnippetAssemblies(assemblies);
 			}
 
 			Program.MainForm.OptionsForm.MoveMapToManagedCode();
 			Program.MainForm.OptionsForm.SaveMapToSettingsFile();
 
-			ConverterOptions.SetDotNetCoreProjectSDKSAndAssumedAssemblies(_sdkDictionary);
-			ConverterOptions.SetDotNetFrameworkProjectSDKSAndAssumedAssembliesDictionary(_coreAssemblyDictionary);
+			DorbevoOptions.SetNetCoreSdks(_sdkDictionary);
+			DorbevoOptions.SetNetFrameworkSdks(_coreAssemblyDictionary);
 
 			DialogResult = DialogResult.OK;
 			Close();
@@ -250,7 +252,7 @@ namespace VBConversions.CodeConversion.Python
 		protected override void OnHelpButtonClicked(CancelEventArgs e)
 		{
 			base.OnHelpButtonClicked(e);
-			FormsUtil.ViewWebHelpPage("default-shared-assemblies");
+			FormHelper.ShowHelp("default-shared-assemblies");
 			e.Cancel = true;
 		}
 
@@ -269,9 +271,9 @@ namespace VBConversions.CodeConversion.Python
 			lsvSnippetAndFolderAssemblies.Items.Clear();
 
 			if (optDotNetFrameworkAssemblies.Checked) 
-				SetSnippetAssembies(ConverterOptions.InitialAssumedDotNetFrameworkAssembliesForSnippetAndFolderConversion);
+				SetSnippetAssembies(DorbevoOptions.NetFrameworkSnippetAssemblies);
 			else if (optDotNetCoreAssemblies.Checked)
-				SetSnippetAssembies(ConverterOptions.InitialAssumedDotNetCoreAssembliesForSnippetAndFolderConversion);
+				SetSnippetAssembies(DorbevoOptions.NetCoreSnippetAssemblies);
 
 			cmdDeleteSnippetAndFolderAssembly.Enabled = false;
 		}
@@ -286,9 +288,9 @@ namespace VBConversions.CodeConversion.Python
 			lsvSnippetAndFolderAssemblies.Items.Clear();
 
 			if (optDotNetFrameworkAssemblies.Checked) 
-				SetSnippetAssembies(ConverterOptions.InitialAssumedDotNetFrameworkAssembliesForSnippetAndFolderConversion);
+				SetSnippetAssembies(DorbevoOptions.NetFrameworkSnippetAssemblies);
 			else if (optDotNetCoreAssemblies.Checked)
-				SetSnippetAssembies(ConverterOptions.InitialAssumedDotNetCoreAssembliesForSnippetAndFolderConversion);
+				SetSnippetAssembies(DorbevoOptions.NetCoreSnippetAssemblies);
 
 			cmdDeleteSnippetAndFolderAssembly.Enabled = false;
 		}
@@ -398,7 +400,7 @@ namespace VBConversions.CodeConversion.Python
 			}
 
 			// The full file path is stored, not a bare assembly name as on the other tabs.
-			var filename = FormsUtil.ShowOpenFileDialog("Select a .NET Core Shared Assembly", "", ".dll",
+			var filename = FormHelper.GetOpenFileName("Select a .NET Core Shared Assembly", "", ".dll",
 				AssemblyDirectories.DotNetCoreSharedAssemblyFolder, "", this);
 
 			// An empty file name means the dialog was cancelled.
