@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Text;
 using Language = CodeLanguage;
 
-public static class App
+public static partial class App
 {
 	public const string Version = "23.3.26";
 	private const int ExpectedLimitedMilestone = 100;

@@ -1,4 +1,4 @@
-internal static class HelperClassesVBToPython
+internal static partial class HelperClassesVBToPython
 {
     /// <summary>
     /// The name of this Python helper class.
