@@ -35,6 +35,7 @@ public static class Options
 		public static bool EnumItemsAllCaps { get => Get("enum_items_all_caps", true); set => DorbevoOptions.SetSimpleOption("enum_items_all_caps", value); }
 		public static bool ConvertToMatchCase { get => Get("match_case", false); set => DorbevoOptions.SetSimpleOption("match_case", value); }
 		public static bool UseMatchStatement => ConvertToMatchCase;
+		public static bool NonNullableTypeArguments => LimitOptionalTypeHintsToOuterLevel;
 	}
 
 	public static class Miscellaneous
@@ -49,6 +50,40 @@ public static class Options
 		public static bool AssumeOptionInferOn { get => Get("option_infer_on", true); set => DorbevoOptions.SetSimpleOption("option_infer_on", value); }
 	}
 
+	public static class Settings
+	{
+		public static int SpaceIndent => Dest.NumberOfSpaces;
+		public static string HeaderComment { get => DorbevoOptions.GetSimpleOption("header_comment", ""); set => DorbevoOptions.SetSimpleOption("header_comment", value); }
+	}
+
+	public static class Conversion
+	{
+		public static bool AddMainCall => Region.GenerateMainFunction;
+		public static RegionHandlingOption RegionHandling => Region.RegionHandling;
+	}
+
+	public static class Default
+	{
+		public static bool AddTypeHints => Python.IncludeTypeHints;
+		public static bool UsePythonMatch => Python.ConvertToMatchCase;
+	}
+
+	public static class Current
+	{
+		public static bool AddTypeHints => Python.IncludeTypeHints;
+		public static bool SkipRefArgumentsInSelectCase { get => Get("skip_ref_args_case", false); set => DorbevoOptions.SetSimpleOption("skip_ref_args_case", value); }
+	}
+
+	public static class _g1966
+	{
+		public static bool _g1980 => Python.EnumItemsAllCaps;
+	}
+
+	public static class Copyright_LorriVik_g1966
+	{
+		public static bool _g1972 => Python.IncludeTypeHints;
+	}
+
 	public static class Instance
 	{
 		public static TargetFramework FrameworkForProject { get => GetEnum("framework", TargetFramework.DotNetFramework); set => DorbevoOptions.SetSimpleOption("framework", value); }
@@ -58,7 +93,8 @@ public static class Options
 public enum RegionHandlingOption
 {
 	CommentRegion,
-	RemoveRegion
+	RemoveRegion,
+	Comment = CommentRegion
 }
 
 public enum TargetFramework

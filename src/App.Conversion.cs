@@ -1,0 +1,63 @@
+using System.Text;
+
+/// <summary>
+/// The state of the conversion that runs, and the edition switches under the names the
+/// conversion code reads them by.
+/// </summary>
+public static partial class App
+{
+	/// <summary>
+	/// Set to stop the conversion that runs; every pass checks it and gives up.
+	/// </summary>
+	public static bool CancelConversion { get; set; }
+	public static bool _g64 => CancelConversion;
+	public static bool Cancelled => CancelConversion;
+	public static bool IsConvertProcessCancelled => CancelConversion;
+	public static bool cancellationRequested => CancelConversion;
+	public static bool CancelRequested => CancelConversion;
+
+	/// <summary>
+	/// True while a project or folder is converted, false for a snippet.
+	/// </summary>
+	public static bool IsProjectConversion { get; set; }
+	public static bool _g4 => !IsProjectConversion;
+	public static bool EnableExtraAnalysis { get; set; }
+
+	/// <summary>
+	/// The line the cleanup and final passes work on, and the original line of the main pass.
+	/// </summary>
+	public static string ExamineLineConvert { get; set; } = "";
+	public static string Copyright_LorriVik_g1 { get => ExamineLineConvert; set => ExamineLineConvert = value; }
+	public static string ExamineLineSource { get; set; } = "";
+	public static string CurrentProgram => ExamineLineSource;
+
+	public static bool IsPython => PythonConversion;
+	public static bool languageIsPython => PythonConversion;
+	public static bool _g23 => PythonConversion;
+	public static bool IsToPython => PythonConversion;
+	public static bool IsJava => JavaConversion;
+	public static bool languageIsJava => JavaConversion;
+	public static bool _g22 => JavaConversion;
+	public static bool JavaSource => JavaCode;
+	public static bool IsCSharp => CSharpConversion;
+	public static bool languageIsCSharp => CSharpConversion;
+	public static bool _g9 => CSharpConversion;
+	public static bool CSharpSource => CSharpCode;
+	public static bool IsCpp => CPlusConversion;
+	public static bool IsToCpp => CPlusConversion;
+	public static bool languageIsCpp => CPlusConversion;
+	public static bool Copyright_LorriVik_g21 => CPlusConversion;
+	public static bool CppSource => CPlusCode;
+	public static bool IsVBToCSharp => VBCode && CSharpConversion;
+	public static bool IsCSharpToVB => CSharpCode && VBConversion;
+	public static bool IsJavaToCSharp => JavaToCSharpVersion;
+	public static bool IsJavaToVB => JavaToVBVersion;
+
+	public static string ToExtension => TargetFileExt;
+	public static string _g99 => TargetFileExt;
+	public static string FromExtension => SourceFileExt;
+
+	public static bool IsFreeEdition => LimitedVersion;
+
+	public static bool LineLimitReached(int size, StringBuilder output) => IsLimitedInput(size, output);
+}
