@@ -6,7 +6,7 @@ using System;
 /// without case, and wholeWord requires that a value ending in a word character is not followed
 /// (or, for IsMatchEndingAt, preceded) by another.
 /// </summary>
-internal static class StringSearch
+internal static partial class StringSearch
 {
 	public static bool IsWordChar(char c) => char.IsLetterOrDigit(c) || c == '_';
 
@@ -23,8 +23,13 @@ internal static class StringSearch
 		return !wholeWord || value.Length == 0 || !IsWordChar(value[value.Length - 1]) || after >= text.Length || !IsWordChar(text[after]);
 	}
 
+	/// <summary>
+	/// An endIndex of -1 (or past the end) means the end of the text.
+	/// </summary>
 	public static bool IsMatchEndingAt(string text, int endIndex, string value, bool skipWhitespace, bool ignoreCase, bool wholeWord)
 	{
+		if (endIndex == -1 || endIndex >= text.Length)
+			endIndex = text.Length - 1;
 		if (skipWhitespace)
 			while (endIndex >= 0 && (text[endIndex] == ' ' || text[endIndex] == '\t'))
 				endIndex--;
@@ -55,17 +60,19 @@ internal static class StringSearch
 
 	/// <summary>
 	/// Finds the value outside double-quoted literals; a doubled quote inside a literal closes and
-	/// reopens it, so it stays inside.
+	/// reopens it, so it stays inside. A value starting with a quote matches an opening quote.
 	/// </summary>
 	public static int IndexOfOutsideLiterals(string text, string value, int startIndex, bool ignoreCase, bool wholeWord)
 	{
+		if (text == null || value == null)
+			return -1;
 		bool inLiteral = false;
 		for (int pos = 0; pos < text.Length; pos++)
 		{
+			if (!inLiteral && pos >= startIndex && IsMatchAt(text, pos, value, false, ignoreCase, wholeWord) && (!wholeWord || !IsWordChar(value[0]) || pos == 0 || !IsWordChar(text[pos - 1])))
+				return pos;
 			if (text[pos] == '"')
 				inLiteral = !inLiteral;
-			else if (!inLiteral && pos >= startIndex && IsMatchAt(text, pos, value, false, ignoreCase, wholeWord) && (!wholeWord || !IsWordChar(value[0]) || pos == 0 || !IsWordChar(text[pos - 1])))
-				return pos;
 		}
 		return -1;
 	}
