@@ -2,7 +2,7 @@
 /// Converts a value that is assigned to, initialised as or compared with a declared type so it fits
 /// that type, adding casts, default values or "new" wrappers where needed.
 /// </summary>
-internal class InitializerValueConverter : VariableTypeDescriptor {
+internal partial class InitializerValueConverter : VariableTypeDescriptor {
     private readonly RegisteredType _enumFullTypeNameLookup;
     private readonly RegisteredType _otherTypeFullTypeNameLookup;
     private readonly string _defaultInitializationString;

@@ -2728,7 +2728,7 @@ internal static class PythonConversion
                 endOfEnum = true;
                 isStatement = false;
                 data.InsideEnum = false;
-                data.EnumConverter.EndEnum();
+                data.EnumConverter.Reset();
                 return;
 
             case StatementKind.EndNamespace:
@@ -3154,7 +3154,7 @@ internal static class PythonConversion
     /// Conversion state for one file or fragment. Each conditional-compilation branch works on its
     /// own copy, made by Clone.
     /// </summary>
-    internal class ConversionData
+    internal class ConversionData : PythonConverter.ConversionState
     {
         public int BlockDepth;
         public bool InClassHeader;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
+using StmtComponent = SelectBlockInfo;
 
-internal static partial class TokenCopier
+internal static partial class TransFunctions
 {
 	public static void ConvertCaseStatement(ref string expression, Stack<StmtComponent> stmtComponents, out bool isCaseElse)
 	{
@@ -157,7 +158,7 @@ internal static partial class TokenCopier
 				if (JavaCharIterator.CharAt(expression, index + 1) == '=')
 					expression = StringTools.Replace(expression, index, "\\=".Length, " = " + secondOperand + " TangibleIntDiv ");
 				else
-					expression = StringTools.Insert(expression, index, " TangibleIntDiv ");
+					expression = StringTools.Replace(expression, index, 1, " TangibleIntDiv ");
 
 				JavaCharIterator.RemoveExtraSpaces(ref expression);
 			}

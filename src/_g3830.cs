@@ -76,11 +76,11 @@ internal class _g3830 : Copyright_LorriVik_g2906
     {
         captured = false;
         string text = line.TrimStart(new char[0]);
-        if (!_g3054._g3085(text, 0, this._g292._g295, true, true, true))
+        if (!_g3054._g3085(text, 0, _g292._g295, true, true, true))
         {
-            this._g292._g299(ref text, out string _);
+            _g292._g299(ref text, out string _);
         }
-        if (this.Copyright_LorriVik_g2931 && text != this._g3180._g3219)
+        if (this.Copyright_LorriVik_g2931 && text != _g3180._g3219)
         {
             this.setterLines.Add(line);
             captured = true;
@@ -142,7 +142,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
                 string text = lines[i].TrimEnd(new char[0]);
                 string text2 = text.TrimStart(new char[0]);
                 string _ = default(string);
-                this._g292._g299(ref text2, out _);
+                _g292._g299(ref text2, out _);
                 // A getter start flushes the pending loose lines to outsideLines, so they end up
                 // outside the property body.
                 if (!flag3 && _g3638._g3690(text2))
@@ -154,7 +154,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
                     list.Clear();
                     flag = true;
                 }
-                else if (!flag3 && text2 == this._g3180.Copyright_LorriVik_g3211)
+                else if (!flag3 && text2 == _g3180.Copyright_LorriVik_g3211)
                 {
                     flag = false;
                     flag3 = true;
@@ -167,7 +167,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
                 }
                 else
                 {
-                    if (!flag4 && text2 == this._g3180._g3219)
+                    if (!flag4 && text2 == _g3180._g3219)
                     {
                         flag2 = false;
                         flag4 = true;
@@ -177,7 +177,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
                         // When the end line is reached after a getter or setter was seen, the held
                         // lines go back in right after it, in their original order, and the scan
                         // stops.
-                        if ((flag3 || flag4) && text2 == this._g3180._g3217)
+                        if ((flag3 || flag4) && text2 == _g3180._g3217)
                         {
                             int num = 0;
                             foreach (string value in list)
@@ -252,11 +252,11 @@ internal class _g3830 : Copyright_LorriVik_g2906
         for (int j = lineIndex + 1; j < lines.Count; j++)
         {
             string text6 = lines[j].Trim();
-            if (_g3054._g3085(text6, 0, this._g3180._g3217, false, false, true) || text6 == this._g3180._g3245)
+            if (_g3054._g3085(text6, 0, _g3180._g3217, false, false, true) || text6 == _g3180._g3245)
             {
                 break;
             }
-            if (text6 == this._g3180._g3284 + " " + this._g3180._g3245 || text6 == this._g3180.Copyright_LorriVik_g3281 + " " + this._g3180._g3245 || text6 == this._g3180._g3243 + " " + this._g3180._g3245 || text6 == this._g3180._g3283 + " " + this._g3180._g3245 || text6 == this._g3180._g3283 + " " + this._g3180._g3243 + " " + this._g3180._g3245)
+            if (text6 == _g3180._g3284 + " " + _g3180._g3245 || text6 == _g3180.Copyright_LorriVik_g3281 + " " + _g3180._g3245 || text6 == _g3180._g3243 + " " + _g3180._g3245 || text6 == _g3180._g3283 + " " + _g3180._g3245 || text6 == _g3180._g3283 + " " + _g3180._g3243 + " " + _g3180._g3245)
             {
                 text5 = _g3638.Copyright_LorriVik_g3701(text6);
                 break;
@@ -264,7 +264,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
         }
         if (text5.Length > 0)
         {
-            this._g3933._g3957(ref line);
+            _g3933._g3957(ref line);
         }
     }
 
@@ -284,11 +284,11 @@ internal class _g3830 : Copyright_LorriVik_g2906
                 lineIndex = lineIndex + 1;
                 if (this._g2913)
                 {
-                    lines.Insert(lineIndex, this._g3180._g3244 + " get(" + this.Copyright_LorriVik_g2921 + ") As " + text);
+                    lines.Insert(lineIndex, _g3180._g3244 + " get(" + this.Copyright_LorriVik_g2921 + ") As " + text);
                 }
                 else
                 {
-                    lines.Insert(lineIndex, this._g3180._g3262 + " " + this._g3180._g3244 + " get(" + this.Copyright_LorriVik_g2921 + ") As " + text);
+                    lines.Insert(lineIndex, _g3180._g3262 + " " + _g3180._g3244 + " get(" + this.Copyright_LorriVik_g2921 + ") As " + text);
                 }
             }
             else
@@ -300,11 +300,11 @@ internal class _g3830 : Copyright_LorriVik_g2906
                     lineIndex = lineIndex + 1;
                     if (this._g2913)
                     {
-                        lines.Insert(lineIndex, this._g3180._g3244 + " " + _g1855._g1872(this._g2923) + "(" + this.Copyright_LorriVik_g2921 + ") As " + text);
+                        lines.Insert(lineIndex, _g3180._g3244 + " " + _g1855._g1872(this._g2923) + "(" + this.Copyright_LorriVik_g2921 + ") As " + text);
                     }
                     else
                     {
-                        lines.Insert(lineIndex, this._g3180._g3262 + " " + this._g3180._g3244 + " " + _g1855._g1872(this._g2923) + "(" + this.Copyright_LorriVik_g2921 + ") As " + text);
+                        lines.Insert(lineIndex, _g3180._g3262 + " " + _g3180._g3244 + " " + _g1855._g1872(this._g2923) + "(" + this.Copyright_LorriVik_g2921 + ") As " + text);
                     }
                 }
                 else
@@ -312,11 +312,11 @@ internal class _g3830 : Copyright_LorriVik_g2906
                     lineIndex = lineIndex + 1;
                     if (this._g2913)
                     {
-                        lines.Insert(lineIndex, this._g3180._g3244 + " " + _g1855._g1872(this._g2923) + "() As " + text);
+                        lines.Insert(lineIndex, _g3180._g3244 + " " + _g1855._g1872(this._g2923) + "() As " + text);
                     }
                     else
                     {
-                        lines.Insert(lineIndex, this._g3180._g3262 + " " + this._g3180._g3244 + " " + _g1855._g1872(this._g2923) + "() As " + text);
+                        lines.Insert(lineIndex, _g3180._g3262 + " " + _g3180._g3244 + " " + _g1855._g1872(this._g2923) + "() As " + text);
                     }
                 }
             }
@@ -332,11 +332,11 @@ internal class _g3830 : Copyright_LorriVik_g2906
             // the header.
             if (this._g2913)
             {
-                lines.Insert(lineIndex, this._g3180._g3298 + " set(" + this.Copyright_LorriVik_g2921 + ", ByVal value As " + this._g2918 + this._g2920 + this._g2919 + ")");
+                lines.Insert(lineIndex, _g3180._g3298 + " set(" + this.Copyright_LorriVik_g2921 + ", ByVal value As " + this._g2918 + this._g2920 + this._g2919 + ")");
             }
             else
             {
-                lines.Insert(lineIndex, ((this._g2910.Length > 0) ? (this._g2910 + " ") : "") + this._g3180._g3262 + " " + this._g3180._g3298 + " set(" + this.Copyright_LorriVik_g2921 + ", ByVal value As " + this._g2918 + this._g2920 + this._g2919 + ")");
+                lines.Insert(lineIndex, ((this._g2910.Length > 0) ? (this._g2910 + " ") : "") + _g3180._g3262 + " " + _g3180._g3298 + " set(" + this.Copyright_LorriVik_g2921 + ", ByVal value As " + this._g2918 + this._g2920 + this._g2919 + ")");
             }
         }
         else
@@ -346,11 +346,11 @@ internal class _g3830 : Copyright_LorriVik_g2906
                 lineIndex = lineIndex + 1;
                 if (this._g2913)
                 {
-                    lines.Insert(lineIndex, this._g3180._g3298 + " " + _g1855._g1875(this._g2923) + "(" + this.Copyright_LorriVik_g2921 + ", ByVal value As " + this._g2918 + this._g2920 + this._g2919 + ")");
+                    lines.Insert(lineIndex, _g3180._g3298 + " " + _g1855._g1875(this._g2923) + "(" + this.Copyright_LorriVik_g2921 + ", ByVal value As " + this._g2918 + this._g2920 + this._g2919 + ")");
                 }
                 else
                 {
-                    lines.Insert(lineIndex, ((this._g2910.Length > 0) ? (this._g2910 + " ") : "") + this._g3180._g3262 + " " + this._g3180._g3298 + " " + _g1855._g1875(this._g2923) + "(" + this.Copyright_LorriVik_g2921 + ", ByVal value As " + this._g2918 + this._g2920 + this._g2919 + ")");
+                    lines.Insert(lineIndex, ((this._g2910.Length > 0) ? (this._g2910 + " ") : "") + _g3180._g3262 + " " + _g3180._g3298 + " " + _g1855._g1875(this._g2923) + "(" + this.Copyright_LorriVik_g2921 + ", ByVal value As " + this._g2918 + this._g2920 + this._g2919 + ")");
                 }
             }
             else
@@ -358,11 +358,11 @@ internal class _g3830 : Copyright_LorriVik_g2906
                 lineIndex = lineIndex + 1;
                 if (this._g2913)
                 {
-                    lines.Insert(lineIndex, this._g3180._g3298 + " " + _g1855._g1875(this._g2923) + "(ByVal value As " + this._g2918 + this._g2920 + this._g2919 + ")");
+                    lines.Insert(lineIndex, _g3180._g3298 + " " + _g1855._g1875(this._g2923) + "(ByVal value As " + this._g2918 + this._g2920 + this._g2919 + ")");
                 }
                 else
                 {
-                    lines.Insert(lineIndex, ((this._g2910.Length > 0) ? (this._g2910 + " ") : "") + this._g3180._g3262 + " " + this._g3180._g3298 + " " + _g1855._g1875(this._g2923) + "(ByVal value As " + this._g2918 + this._g2920 + this._g2919 + ")");
+                    lines.Insert(lineIndex, ((this._g2910.Length > 0) ? (this._g2910 + " ") : "") + _g3180._g3262 + " " + _g3180._g3298 + " " + _g1855._g1875(this._g2923) + "(ByVal value As " + this._g2918 + this._g2920 + this._g2919 + ")");
                 }
             }
         }
@@ -402,7 +402,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
         {
             if (this._g167)
             {
-                text3 = text2 + " " + this._g3180._g3294 + " ";
+                text3 = text2 + " " + _g3180._g3294 + " ";
             }
             else
             {
@@ -413,7 +413,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
         {
             if (this._g167)
             {
-                text3 = this._g3180._g3294 + " ";
+                text3 = _g3180._g3294 + " ";
             }
             else
             {
@@ -422,26 +422,26 @@ internal class _g3830 : Copyright_LorriVik_g2906
         }
         if (this.Copyright_LorriVik_g2916)
         {
-            text3 = text3 + this._g3180._g3277 + " ";
+            text3 = text3 + _g3180._g3277 + " ";
         }
         if (this.Copyright_LorriVik_g2911)
         {
-            text3 = text3 + this._g3180.Copyright_LorriVik_g3271 + " ";
+            text3 = text3 + _g3180.Copyright_LorriVik_g3271 + " ";
         }
         if (this._g2912)
         {
-            text3 = text3 + this._g3180._g3278 + " ";
+            text3 = text3 + _g3180._g3278 + " ";
         }
         if (this._g2915)
         {
-            text3 = text3 + this._g3180._g3262 + " ";
+            text3 = text3 + _g3180._g3262 + " ";
         }
         string text4 = this.Copyright_LorriVik_g2921;
         // Default values are removed from the parameter text, because the setter adds value after
         // those parameters. For example "a As Integer = 1, b" becomes "a As Integer, b".
         if (this._g2940)
         {
-            text4 = _g3054._g3103(text4, this._g3180._g3273 + " ", "", true, true);
+            text4 = _g3054._g3103(text4, _g3180._g3273 + " ", "", true, true);
             int num;
             while ((num = text4.IndexOf('=')) > -1)
             {
@@ -516,9 +516,9 @@ internal class _g3830 : Copyright_LorriVik_g2906
     private void ConvertOperatorDeclaration(ref string line)
     {
         string text = _g3638.Copyright_LorriVik_g3681(line);
-        if ((_g3054._g3084(text, "CType") && _g3054._g3109(line, "Widening Operator", 0, true) > -1) || _g3054._g3084(text, "Like") || _g3054._g3084(text, "IsTrue") || _g3054._g3084(text, "IsFalse") || _g3054._g3109(line, this._g3180._g3272 + " \\", 0, true) > -1 || _g3054._g3109(line, this._g3180._g3272 + " ^", 0, true) > -1)
+        if ((_g3054._g3084(text, "CType") && _g3054._g3109(line, "Widening Operator", 0, true) > -1) || _g3054._g3084(text, "Like") || _g3054._g3084(text, "IsTrue") || _g3054._g3084(text, "IsFalse") || _g3054._g3109(line, _g3180._g3272 + " \\", 0, true) > -1 || _g3054._g3109(line, _g3180._g3272 + " ^", 0, true) > -1)
         {
-            this._g2045._g2068(_g422.OperatorOverloadNotConverted);
+            _g2045._g2068(_g422.OperatorOverloadNotConverted);
             return;
         }
         _g554._g555(ref line);
@@ -536,33 +536,33 @@ internal class _g3830 : Copyright_LorriVik_g2906
         this.Copyright_LorriVik_g2941(line, attributeText, inInterface, suppressShared, inModule);
         _g3442._g3539(ref line);
         line = _g3054._g3103(line, "Async", "async", false, true);
-        this._g3933._g3948(ref line, out var _);
+        _g3933._g3948(ref line, out var _);
         // Modifier keywords are removed here, but their flags are kept so the setter header can
         // restore them later.
         if (this._g2915)
         {
-            line = _g3054._g3103(line, this._g3180._g3262 + " ", "", false, true);
+            line = _g3054._g3103(line, _g3180._g3262 + " ", "", false, true);
         }
         if (this._g2912)
         {
-            line = _g3054._g3103(line, this._g3180._g3278 + " ", "", false, true);
+            line = _g3054._g3103(line, _g3180._g3278 + " ", "", false, true);
         }
         if (this.Copyright_LorriVik_g2911)
         {
-            line = _g3054._g3103(line, this._g3180.Copyright_LorriVik_g3271 + " ", "", false, true);
+            line = _g3054._g3103(line, _g3180.Copyright_LorriVik_g3271 + " ", "", false, true);
         }
         if (this.Copyright_LorriVik_g2916)
         {
-            line = _g3054._g3103(line, this._g3180._g3277 + " ", "", false, true);
+            line = _g3054._g3103(line, _g3180._g3277 + " ", "", false, true);
         }
-        line = _g3054._g3103(line, this._g3180._g3199 + " ", "delegate ", false, true);
+        line = _g3054._g3103(line, _g3180._g3199 + " ", "delegate ", false, true);
         bool markStatic = false;
         // A shared or module Main keeps its attributes but is never marked static.
         if ((this._g167 || inModule) && !inInterface && (_g3054._g3109(line, "Sub Main", 0, false) > -1 || (_g3054._g3109(line, "Function Main", 0, false) > -1 && _g3054._g3109(line, "As Integer", 0, true) > -1)))
         {
             if (attributeText.Length > 0)
             {
-                this._g3933._g3957(ref line);
+                _g3933._g3957(ref line);
             }
         }
         else
@@ -570,14 +570,14 @@ internal class _g3830 : Copyright_LorriVik_g2906
             if (attributeText.Length > 0)
             {
                 markStatic = false;
-                this._g3933._g3957(ref line);
+                _g3933._g3957(ref line);
             }
             else
             {
                 markStatic = (this._g2924 && (inModule || this._g167));
             }
         }
-        if (inModule && !inInterface && !suppressShared && _g3054._g3109(line, this._g3180._g3294 + " ", 0, true) == -1)
+        if (inModule && !inInterface && !suppressShared && _g3054._g3109(line, _g3180._g3294 + " ", 0, true) == -1)
         {
             _g3442._g3497(ref line, markStatic);
         }
@@ -585,7 +585,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
         {
             if (this._g167)
             {
-                line = _g3054._g3103(line, this._g3180._g3294 + " ", "", false, true);
+                line = _g3054._g3103(line, _g3180._g3294 + " ", "", false, true);
             }
         }
         _g3442._g3520(ref line);
@@ -598,14 +598,14 @@ internal class _g3830 : Copyright_LorriVik_g2906
         // converted before the parameters are processed.
         if (text.Trim().IndexOf('<') > -1)
         {
-            this._g3933._g3543(ref text);
+            _g3933._g3543(ref text);
             line = line.Substring(0, num2 + 2) + text;
         }
         if (num2 >= num)
         {
             int num3 = 1 + num2 - num;
             this.Copyright_LorriVik_g2921 = line.Substring(num, num3);
-            string convertedParameters = this._g3933._g3963(this.Copyright_LorriVik_g2921, out var hasOptional, convertDefaults, parameterComments, context);
+            string convertedParameters = _g3933._g3963(this.Copyright_LorriVik_g2921, out var hasOptional, convertDefaults, parameterComments, context);
             this._g3835 = hasOptional;
             // Instance members and non-delegates get "self" as their first parameter, both when
             // the parameter list is empty and when it is not.
@@ -629,23 +629,23 @@ internal class _g3830 : Copyright_LorriVik_g2906
         }
         if (this._g403)
         {
-            int num4 = _g3054._g3109(line, this._g3180.Copyright_LorriVik_g3286 + " ", 0, true);
+            int num4 = _g3054._g3109(line, _g3180.Copyright_LorriVik_g3286 + " ", 0, true);
             // A modifier found inside round brackets does not count. With neither modifier, the
             // property has both a getter and a setter.
             if (num4 > -1 && !_g350._g369(line, num4, _g348.Round))
             {
                 this._g2938 = true;
                 this._g2939 = false;
-                line = _g3054._g3103(line, this._g3180.Copyright_LorriVik_g3286 + " ", "", false, true);
+                line = _g3054._g3103(line, _g3180.Copyright_LorriVik_g3286 + " ", "", false, true);
             }
             else
             {
-                int num5 = _g3054._g3109(line, this._g3180._g3310 + " ", 0, true);
+                int num5 = _g3054._g3109(line, _g3180._g3310 + " ", 0, true);
                 if (num5 > -1 && !_g350._g369(line, num5, _g348.Round))
                 {
                     this._g2939 = true;
                     this._g2938 = false;
-                    line = _g3054._g3103(line, this._g3180._g3310 + " ", "", false, true);
+                    line = _g3054._g3103(line, _g3180._g3310 + " ", "", false, true);
                 }
                 else
                 {
@@ -659,14 +659,14 @@ internal class _g3830 : Copyright_LorriVik_g2906
             if (this._g2925)
             {
                 // VB operator tokens are mapped to Python ones: Mod becomes % and = becomes ==.
-                line = _g3054._g3103(line, this._g3180._g3272 + " Mod", this._g3180._g3272 + " %", false, true);
-                line = _g3054._g3103(line, this._g3180._g3272 + " =", this._g3180._g3272 + " ==", false, true);
+                line = _g3054._g3103(line, _g3180._g3272 + " Mod", _g3180._g3272 + " %", false, true);
+                line = _g3054._g3103(line, _g3180._g3272 + " =", _g3180._g3272 + " ==", false, true);
             }
             else
             {
                 if (!this.Copyright_LorriVik_g401)
                 {
-                    line = _g3054._g3103(line, this._g3180._g3298 + " ", "def ", false, true);
+                    line = _g3054._g3103(line, _g3180._g3298 + " ", "def ", false, true);
                 }
             }
         }
@@ -690,8 +690,8 @@ internal class _g3830 : Copyright_LorriVik_g2906
             // commented out with the _g295 prefix, and the method returns early.
             if (returnsTuple)
             {
-                this._g2045._g2068(_g422.TupleReturningMethod);
-                line = this._g292._g295 + App.Copyright_LorriVik_g1;
+                _g2045._g2068(_g422.TupleReturningMethod);
+                line = _g292._g295 + App.Copyright_LorriVik_g1;
                 if (lines != null)
                 {
                     int num6 = _g3750.Copyright_LorriVik_g3766(lines, lineIndex);
@@ -699,7 +699,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
                     {
                         for (int i = lineIndex + 1; i <= num6; i++)
                         {
-                            lines[i] = this._g292._g295 + lines[i];
+                            lines[i] = _g292._g295 + lines[i];
                         }
                     }
                 }
@@ -724,10 +724,10 @@ internal class _g3830 : Copyright_LorriVik_g2906
                     this.ConvertOperatorDeclaration(ref line);
                 } else if (this.Copyright_LorriVik_g401)
                 {
-                    line = _g3054._g3102(line, this._g3180._g3244, "def", false, false, true);
+                    line = _g3054._g3102(line, _g3180._g3244, "def", false, false, true);
                 } else
                 {
-                    line = _g3054._g3102(line, this._g3180._g3282, "def", false, false, true);
+                    line = _g3054._g3102(line, _g3180._g3282, "def", false, false, true);
                 }
             }
             else
@@ -736,7 +736,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
                 this._g2920 = _g1814.Copyright_LorriVik_g1831(text2);
                 if (this._g2920.Length > 0)
                 {
-                    this._g3933._g3967(ref text2, out string genericPart, true, -1, -1);
+                    _g3933._g3967(ref text2, out string genericPart, true, -1, -1);
                     this._g2935 = genericPart;
                 }
                 else
@@ -772,12 +772,12 @@ internal class _g3830 : Copyright_LorriVik_g2906
                     this.ConvertOperatorDeclaration(ref line);
                 } else if (this.Copyright_LorriVik_g401)
                 {
-                    line = _g3054._g3102(line, this._g3180._g3244, "def", false, false, true);
+                    line = _g3054._g3102(line, _g3180._g3244, "def", false, false, true);
                 } else if (this._g403)
                 {
-                    line = _g3054._g3102(line, this._g3180._g3282, "def", false, false, true);
+                    line = _g3054._g3102(line, _g3180._g3282, "def", false, false, true);
                 }
-                line = _g3054._g3102(line, this._g3180._g3185 + " " + text3, "", false, false, true).TrimEnd(' ');
+                line = _g3054._g3102(line, _g3180._g3185 + " " + text3, "", false, false, true).TrimEnd(' ');
             }
             this._g2918 = text2;
             this.returnConverter = new _g3908(this._g2933, this._g2935, this.Copyright_LorriVik_g2936);
@@ -790,7 +790,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
                     if (_g3638._g3673(line))
                     {
                         this._g2917 = true;
-                        line = _g3054._g3103(line, this._g3180._g3198 + " ", "", false, true);
+                        line = _g3054._g3103(line, _g3180._g3198 + " ", "", false, true);
                     }
                     else
                     {
@@ -818,7 +818,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
         // operators are skipped.
         if (!this._g2924 && !this._g403 && !this._g2925 && this._g2923.Length > 0 && Copyright_LorriVik_g4201._g3862._g2315(this._g2923) > 1)
         {
-            this._g2045._g2068(_g422.MethodOverloads);
+            _g2045._g2068(_g422.MethodOverloads);
         }
         // An abstract or interface method gets a body of "pass" followed by its end line.
         // Inserting both at lineIndex+1 in reverse order puts "pass" first.

@@ -32,6 +32,7 @@ internal class frmMain : Form
 		ToolStripMenuItem samplesMenu = new ToolStripMenuItem("S&amples");
 		foreach (Sample sample in Enum.GetValues(typeof(Sample)))
 			samplesMenu.DropDownItems.Add(Samples.DisplayedName(sample), null, (s, e) => LoadSample(sample));
+		ToolStripMenuItem convertItem = new ToolStripMenuItem("&Convert", null, (s, e) => ConvertSource()) { ShortcutKeys = Keys.F5 };
 		ToolStripMenuItem optionsMenu = new ToolStripMenuItem("&Options");
 		optionsMenu.DropDownItems.Add("&Miscellaneous Options...", null, (s, e) => ShowOptionsDialog(new LorriVik.frmMiscOptions()));
 		optionsMenu.DropDownItems.Add("&Default Shared Assemblies...", null, (s, e) => ShowOptionsDialog(new VBConversions.CodeConversion.Python.frmAssumedAssemblies()));
@@ -40,7 +41,7 @@ internal class frmMain : Form
 		optionsMenu.DropDownItems.Add("&Reset Options to Defaults...", null, (s, e) => ResetOptions());
 		ToolStripMenuItem helpMenu = new ToolStripMenuItem("&Help");
 		helpMenu.DropDownItems.Add("&Help", null, (s, e) => FormHelper.ShowHelp());
-		menu.Items.AddRange(new ToolStripItem[] { fileMenu, samplesMenu, optionsMenu, helpMenu });
+		menu.Items.AddRange(new ToolStripItem[] { fileMenu, samplesMenu, convertItem, optionsMenu, helpMenu });
 
 		SplitContainer split = new SplitContainer { Dock = DockStyle.Fill };
 		Load += (s, e) => split.SplitterDistance = split.Width / 2;
@@ -79,6 +80,26 @@ internal class frmMain : Form
 	public void ShowSource(string code) => FormHelper.HighlightSyntax(SourceBox, BoxLines(code), SyntaxScanner.VBKeywords, SyntaxScanner.VBTypes, "'", CodeLanguage.VBCode);
 
 	public void ShowTarget(string code) => FormHelper.HighlightSyntax(TargetBox, BoxLines(code), SyntaxScanner.PythonKeywords, SyntaxScanner.PythonTypes, "#", CodeLanguage.PythonCode);
+
+	/// <summary>
+	/// Converts the code in the source box and shows the result, with its notes, in the target box.
+	/// </summary>
+	public void ConvertSource()
+	{
+		if (FormHelper.IsConverting)
+			return;
+		FormHelper.IsConverting = true;
+		FormHelper.BeginWaitCursor();
+		try
+		{
+			ShowTarget(PythonConverter.ConvertSnippet(SourceBox.Text));
+		}
+		finally
+		{
+			FormHelper.EndWaitCursor();
+			FormHelper.IsConverting = false;
+		}
+	}
 
 	private void OpenSourceFile()
 	{

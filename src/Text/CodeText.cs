@@ -123,6 +123,29 @@ internal static class Numbers
 /// </summary>
 internal static class CodeGenerator
 {
+	/// <summary>
+	/// Conditional compilation: each branch of an #If converts from the state the #If started
+	/// with, and after #End If the state of the last branch goes on.
+	/// </summary>
+	public static void HandleDirective(string directive, List<string> lines, int lineIndex, Stack<PythonConversion.ConversionData> dataStack, ref PythonConversion.ConversionData data, Stack<TypeContext> typeStack)
+	{
+		if (StringSearch.IsMatchAt(directive, 0, "#If", false, true, true))
+		{
+			dataStack.Push(data.Clone);
+			typeStack.Push(TypeContext.Instance.Clone);
+		}
+		else if (dataStack.Count > 0 && (StringSearch.IsMatchAt(directive, 0, "#Else", false, true, true) || StringSearch.IsMatchAt(directive, 0, "#ElseIf", false, true, true)))
+		{
+			data = dataStack.Peek().Clone;
+			TypeContext.Instance = typeStack.Peek().Clone;
+		}
+		else if (dataStack.Count > 0 && StringSearch.IsMatchAt(directive, 0, "#End If", false, true, true))
+		{
+			dataStack.Pop();
+			typeStack.Pop();
+		}
+	}
+
 	public static string Indent => StringSearch.IndentUnit;
 	public const string SelectVariableName = "select_value";
 	public const string InitializeFieldsMethod = "_initialize_instance_fields";
@@ -232,4 +255,9 @@ internal static class CollectionHelper
 	/// A new list with the items, each passed through copyItem when one is given.
 	/// </summary>
 	public static List<T> Clone<T>(List<T> list, Func<T, T> copyItem) => list?.Select(item => copyItem == null ? item : copyItem(item)).ToList();
+
+	/// <summary>
+	/// A new stack with the items in the same order, each passed through copyItem when one is given.
+	/// </summary>
+	public static Stack<T> Clone<T>(Stack<T> stack, Func<T, T> copyItem) => stack == null ? null : new Stack<T>(stack.Reverse().Select(item => copyItem == null ? item : copyItem(item)));
 }

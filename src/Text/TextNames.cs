@@ -58,6 +58,15 @@ internal static class _g3054
 
 internal static class StringHelper
 {
+	public static string LineRelative(int lineIndex) => PythonCode.LineRelative(lineIndex);
+	public static int IndexOfChar(string text, char value) => text.IndexOf(value);
+	public static bool StartsWithWord(string text, int index, string value, bool skipWhitespace, bool ignoreCase, bool wholeWord) => S.IsMatchAt(text, index, value, skipWhitespace, ignoreCase, wholeWord);
+	public static bool IsStringLiteral(string text) => S.IsStringLiteral(text);
+	/// <summary>
+	/// A one-character literal, with or without the c suffix: "a" or "a"c.
+	/// </summary>
+	public static bool IsCharLiteral(string text) => S.IsCharLiteral(text) || S.IsCharLiteral(text.Trim() + "c");
+	public static bool HasCharAt(string text, int index, char value, bool skipWhitespace) => S.IsMatchEndingAt(text, index, value, skipWhitespace);
 	public static char CharAt(string text, int index) => S.CharAt(text, index);
 	public static char CharAtOrDefault(string text, int index) => S.CharAt(text, index);
 	public static string CurrentIndentation { get => S.CurrentIndentation; set => S.CurrentIndentation = value; }
@@ -147,7 +156,6 @@ internal static class StringTools
 	/// </summary>
 	public static int IndexOf(string text, string value, int index) => S.LastIndexOf(text, value, index);
 	public static int IndexOfPostIndex(string text, string value, int index) => TextUtil.IndexOfOrdinal(text, value, Math.Min(index + 1, text.Length));
-	public static string Insert(string text, int index, string value) => S.ReplaceRange(text, index, 0, value);
 	public static string Replace(string text, int start, int length, string replacement) => S.ReplaceRange(text, start, length, replacement);
 }
 
@@ -269,7 +277,7 @@ internal static class StringHelper_Object
 	public static bool StartsEndsWithCurlyOrParen(string text) => text.Length > 1 && (text[0] == '(' || text[0] == '{') && S.MatchingBracket(text, 0) == text.Length - 1;
 }
 
-internal static class _g2353
+internal static partial class _g2353
 {
 	public static int _g2405(List<string> lines, int start) => S.NextLineIndex(lines, start, false);
 	public static string _g2417(string text, int index, OperatorLevel level) => S.ExpressionBefore(text, index, level);
@@ -279,6 +287,10 @@ internal static class _g2353
 
 internal static class TextHelper
 {
+	public static bool EndsWith(string text, string value) => S.EndsWith(text, value);
+	public static string ReplaceRange(string text, int start, int length, string replacement) => S.ReplaceRange(text, start, length, replacement);
+	public static int IndexOfFrom(string text, string value, int startIndex) => TextUtil.IndexOfOrdinal(text, value, startIndex);
+	public static int LastIndexOfFrom(string text, string value, int startIndex) => S.LastIndexOf(text, value, startIndex);
 	public static bool Contains(string text, string value) => S.Contains(text, value);
 	public static bool EndsWith(string text, char value) => S.EndsWith(text, value);
 	public static int IndexOf(string text, string value) => TextUtil.IndexOfOrdinal(text, value);
@@ -341,6 +353,7 @@ internal static class IndexOf
 
 internal static class BracketHelper
 {
+	public static int FindMatchingCloseBracket(string text, int index) => S.MatchingBracket(text, index);
 	public static int FindClosingBracket(string text, int index) => S.MatchingBracket(text, index);
 	public static int FindEnclosingBracket(string text, int index, BracketKind kind) => S.EnclosingBracket(text, index, kind);
 	public static int FindOpeningBracket(string text, int index) => S.MatchingBracket(text, index);
@@ -349,7 +362,7 @@ internal static class BracketHelper
 	public static string GetBracketContentsAt(string text, int open) => S.BracketContents(text, open);
 }
 
-internal static class Statements
+internal static partial class Statements
 {
 	public static int GetNextCodeLineIndex(List<string> lines, int start, bool skipComments) => S.NextLineIndex(lines, start, skipComments);
 	public static string GetVarOrInstantiationOrFunctionEnd(string text, int index, OperatorLevel level) => S.ExpressionBefore(text, index, level);

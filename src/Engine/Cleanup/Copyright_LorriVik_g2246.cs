@@ -1,0 +1,72 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Statements that the cleanup pass expands into several lines before it cleans them. A handler
+/// that expands its line inserts the new lines after index, where the pass reads them next, and
+/// sets handled, so the pass drops the original line. A trailing comment goes to the last new
+/// line. A line that is continued on the next one is left until the pass has joined it.
+/// </summary>
+internal static class Copyright_LorriVik_g2246
+{
+	/// <summary>
+	/// "ReDim a(1), b(2)" becomes one ReDim (or ReDim Preserve) line per array.
+	/// </summary>
+	public static void _g2248(string line, List<string> lines, int index, out bool handled)
+	{
+		handled = false;
+		if (line.IndexOf(',') == -1 || !SplitStatement(line, out string code, out string comment))
+			return;
+		string statement = code.TrimStart();
+		// The split only knows the keywords in their usual casing.
+		foreach (string keyword in new[] {_g3180._g3288, _g3180._g3287})
+			if (_g3054._g3085(statement, 0, keyword, false, true, true))
+			{
+				statement = keyword + statement.Substring(keyword.Length);
+				break;
+			}
+		int last = index;
+		_g3342._g3362(ref statement, lines, ref last);
+		if (last == index)
+			return;
+		string indent = _g3054._g3077(line);
+		lines[last] = indent + lines[last].TrimStart() + comment;
+		lines.Insert(index + 1, indent + statement.Trim());
+		handled = true;
+	}
+
+	/// <summary>
+	/// "Erase a, b" sets each array to Nothing, one assignment line per array.
+	/// </summary>
+	public static void _g2249(string line, List<string> lines, int index, out bool handled)
+	{
+		handled = false;
+		if (line.IndexOf("Erase", System.StringComparison.OrdinalIgnoreCase) == -1 || !SplitStatement(line, out string code, out string comment))
+			return;
+		string statement = code.Trim();
+		if (!_g3054._g3085(statement, 0, "Erase ", false, true, false))
+			return;
+		string[] arrays = _g3054._g3105(statement.Substring("Erase ".Length).Trim(), ',', false);
+		string indent = _g3054._g3077(line);
+		for (int i = 0; i < arrays.Length; i++)
+			lines.Insert(index + 1 + i, indent + arrays[i].Trim() + " = Nothing" + (i == arrays.Length - 1 ? comment : ""));
+		handled = arrays.Length > 0;
+	}
+
+	/// <summary>
+	/// Separates the trailing comment, kept with its marker and spacing, from the code. False when
+	/// the code goes on on the next line (" _" or a trailing comma).
+	/// </summary>
+	private static bool SplitStatement(string line, out string code, out string comment)
+	{
+		code = line;
+		_g292._g299(ref code, out string commentText);
+		if (commentText.Length == 0)
+			comment = "";
+		else if (line.StartsWith(code, System.StringComparison.Ordinal))
+			comment = line.Substring(code.Length);
+		else
+			comment = " " + _g292._g293 + commentText;
+		string end = code.TrimEnd();
+		return !end.EndsWith(",") && !end.EndsWith(" _") && end != "_";
+	}
+}

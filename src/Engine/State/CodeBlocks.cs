@@ -1,0 +1,258 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using ConversionData = PythonConversion.ConversionData;
+
+/// <summary>
+/// Block layout and the expression forms of the main and final passes that need no other state:
+/// indentation from the block depth, "pass" in empty blocks, type variables, and the operator,
+/// literal and conditional-expression rewrites.
+/// </summary>
+internal static partial class CodeBlocks
+{
+    private static readonly string[] continuationWords = { "Else", "ElseIf", "Catch", "Finally", "Case" };
+
+    /// <summary>
+    /// The indentation of a line at the current block depth. A line that continues its block
+    /// (Else, ElseIf, Catch, Finally, and Case when the Select becomes an if chain) stands one
+    /// level out, where the block's header is.
+    /// </summary>
+    public static string InsertSpaceIndent(string line, ConversionData data)
+    {
+        int depth = data.BlockDepth;
+        string trimmed = line.TrimStart();
+        string word = continuationWords.FirstOrDefault(w => ModelLexer.StartsWithWord(trimmed, w));
+        if (depth > 0 && word != null && (word != "Case" || !Options.Python.UseMatchStatement))
+            depth--;
+        return new string(' ', Options.Settings.SpaceIndent * depth);
+    }
+
+    /// <summary>
+    /// Adds "pass" to a block whose body is empty, as Python needs.
+    /// </summary>
+    public static void MarkBlock(List<string> lines, int lineIndex, BlockKind kind) => PythonPostProcessing.TestAndAddPass(lines, lineIndex, kind);
+
+    public static void AddTypeParameters(HashSet<string> typeParameters, List<string> names)
+    {
+        if (names != null)
+            typeParameters.UnionWith(names.Where(n => n.Length > 0));
+    }
+
+    /// <summary>
+    /// Adds the type parameters of the method whose header TypeContext.BeginMethod just read.
+    /// </summary>
+    public static void BeginMethodTypeParameters(HashSet<string> typeParameters)
+    {
+        MemberSymbol member = TypeContext.Instance.CurrentMember;
+        if (member != null)
+            AddTypeParameters(typeParameters, member.TypeParameters);
+    }
+
+    /// <summary>
+    /// With type hints on, each type parameter of the file becomes a module-level TypeVar, above
+    /// the code and below the imports, which are inserted after this.
+    /// </summary>
+    public static void AddTypeVariableDeclarations(ConversionData data, StringBuilder output)
+    {
+        if (!Options.Python.AddTypeHints || data.TypeParameters.Count == 0)
+            return;
+        output.Insert(0, "\r\n");
+        foreach (string name in data.TypeParameters.OrderByDescending(n => n, StringComparer.Ordinal))
+            output.Insert(0, name + " = TypeVar(\"" + name + "\")\r\n");
+        data.UsesGeneric = true;
+    }
+
+    /// <summary>
+    /// Writes what is still held back when the file ends: the comments waiting for a type header's
+    /// colon or a constructor's base call, and lines waiting to follow a statement.
+    /// </summary>
+    public static void AddFileFooter(ConversionData data, StringBuilder output)
+    {
+        if (data.PendingInlineComment.Length > 0)
+            output.Append(" " + CommentHelper.CommentMarker + data.PendingInlineComment);
+        output.Append(data.PendingComments);
+        if (data.PendingLines != null)
+        {
+            foreach (string line in data.PendingLines)
+                output.Append("\r\n" + line);
+            data.PendingLines.Clear();
+        }
+        data.PendingInlineComment = "";
+        data.PendingComments = "";
+    }
+
+    /// <summary>
+    /// Converts one generated VB statement inside the current conversion.
+    /// </summary>
+    public static string ConvertSingleStatement(string statement, bool insideMethod, ConversionData data, bool flushNotes) => PythonConversion.PerformPythonAdjustments(statement, insideMethod, data, flushNotes);
+
+    public static void ConvertOperators(ref string line) => CodeModel.Instance.ConvertOperatorCalls(ref line);
+
+    public static void ConvertBooleanOperators(ref string line) => PythonPostProcessing.LogicalOperators(ref line);
+
+    public static void ConvertComparisonChains(ref string line) => PythonPostProcessing.RelationalOperatorChaining(ref line);
+
+    /// <summary>
+    /// VB's string compound assignment and C-style increments: "s &amp;= t" becomes "s += t",
+    /// "i++" becomes "i += 1".
+    /// </summary>
+    public static void ConvertIncrementOperators(ref string line)
+    {
+        line = ReplaceOutsideLiterals(line, "&=", "+=");
+        string trimmed = line.TrimEnd().TrimEnd(';');
+        foreach (string op in new[] { "++", "--" })
+        {
+            if (trimmed.EndsWith(op) && trimmed.Length > 2 && ModelLexer.IsPart(trimmed[trimmed.Length - 3]))
+                line = trimmed.Substring(0, trimmed.Length - 2).TrimEnd() + " " + op[0] + "= 1";
+        }
+    }
+
+    /// <summary>
+    /// VB's concatenation operator: "a &amp; b" becomes "a + b". "&amp;&amp;", "&amp;=" and the
+    /// &amp;H / &amp;O / &amp;B literal prefixes are left alone.
+    /// </summary>
+    public static void ConvertConcatenation(ref string line)
+    {
+        for (int i = 0; i < line.Length; i++)
+        {
+            char c = line[i];
+            if (c == '"' || c == '\'')
+                i = ModelLexer.SkipLiteral(line, i) - 1;
+            else if (c == '&')
+            {
+                char next = i + 1 < line.Length ? line[i + 1] : ' ';
+                char previous = i > 0 ? line[i - 1] : ' ';
+                if (next == '&' || next == '=' || previous == '&' || ("HhOoBb".IndexOf(next) > -1 && !ModelLexer.IsPart(previous) && previous != ')' && i + 2 < line.Length && Uri.IsHexDigit(line[i + 2])))
+                {
+                    if (next == '&')
+                        i++;
+                    continue;
+                }
+                line = line.Substring(0, i) + "+" + line.Substring(i + 1);
+            }
+        }
+    }
+
+    /// <summary>
+    /// VB character literals lose their suffix: "\"a\"c" becomes "\"a\"".
+    /// </summary>
+    public static void ConvertCharacterLiterals(ref string line)
+    {
+        for (int i = 0; i < line.Length; i++)
+        {
+            if (line[i] != '"')
+                continue;
+            i = ModelLexer.SkipLiteral(line, i);
+            if (i < line.Length && (line[i] == 'c' || line[i] == 'C') && (i + 1 == line.Length || !ModelLexer.IsPart(line[i + 1])))
+                line = line.Remove(i, 1);
+            i--;
+        }
+    }
+
+    /// <summary>
+    /// If(c, a, b) and IIf(c, a, b) become "a if c else b", and C-style "c ? a : b" is handed to
+    /// the post-processing step. A conditional nested in another expression is parenthesized, and
+    /// so is a condition that is not a single name or call.
+    /// </summary>
+    public static void ConvertTernaryExpressions(ref string line)
+    {
+        ConvertIfCalls(ref line, 3, parts => Operand(parts[1]) + " if " + Operand(parts[0]) + " else " + Operand(parts[2]));
+        PythonPostProcessing.TernaryOperatorToConditionalExpression(ref line);
+    }
+
+    /// <summary>
+    /// If(a, b) becomes "a if a is not None else b".
+    /// </summary>
+    public static void ConvertNullCoalescing(ref string line)
+    {
+        ConvertIfCalls(ref line, 2, parts => Operand(parts[0]) + " if " + Operand(parts[0]) + " is not None else " + Operand(parts[1]));
+    }
+
+    private static string Operand(string text)
+    {
+        text = text.Trim();
+        if (text.Length == 0 || text.StartsWith("(") && ModelLexer.MatchClose(text, 0) == text.Length - 1)
+            return text;
+        for (int i = 0; i < text.Length; i++)
+        {
+            char c = text[i];
+            if (c == '"' || c == '\'')
+                i = ModelLexer.SkipLiteral(text, i) - 1;
+            else if (c == '(' || c == '[')
+                i = Math.Max(i, ModelLexer.MatchClose(text, i));
+            else if (c == ' ')
+                return "(" + text + ")";
+        }
+        return text;
+    }
+
+    /// <summary>
+    /// Rewrites each If(...)/IIf(...) call with the given argument count, innermost first, and
+    /// parenthesizes the result unless it is the whole value of the statement.
+    /// </summary>
+    private static void ConvertIfCalls(ref string line, int argumentCount, Func<List<string>, string> build)
+    {
+        for (int guard = 0; guard < 64; guard++)
+        {
+            int found = -1, open = -1, close = -1;
+            int i = 0;
+            while (ModelLexer.NextIdentifier(line, ref i, out int start))
+            {
+                string word = line.Substring(start, i - start);
+                int paren = ModelLexer.NextNonSpace(line, i);
+                int previous = ModelLexer.PrevNonSpace(line, start);
+                // An If at the start of a statement, or after Else, is the If statement.
+                if ((word == "If" || word.Equals("IIf", StringComparison.OrdinalIgnoreCase)) && paren > -1 && line[paren] == '(' && previous > -1 && line[previous] != '.' && !ModelLexer.WordBefore(line, start).Equals("Else", StringComparison.OrdinalIgnoreCase))
+                {
+                    int end = ModelLexer.MatchClose(line, paren);
+                    if (end > -1 && ModelLexer.SplitTopLevel(line.Substring(paren + 1, end - paren - 1), ',').Count == argumentCount && !ContainsIfCall(line.Substring(paren + 1, end - paren - 1), argumentCount))
+                    {
+                        found = start;
+                        open = paren;
+                        close = end;
+                        break;
+                    }
+                }
+            }
+            if (found < 0)
+                return;
+            string result = build(ModelLexer.SplitTopLevel(line.Substring(open + 1, close - open - 1), ','));
+            string before = line.Substring(0, found).TrimEnd();
+            bool whole = close == line.TrimEnd().Length - 1 && (before.EndsWith("=") || ModelLexer.StartsWithWord(before.TrimStart(), "Return") && before.Trim().Length == "Return".Length || before.Trim().Length == 0);
+            line = line.Substring(0, found) + (whole ? result : "(" + result + ")") + line.Substring(close + 1);
+        }
+    }
+
+    private static bool ContainsIfCall(string text, int argumentCount)
+    {
+        int i = 0;
+        while (ModelLexer.NextIdentifier(text, ref i, out int start))
+        {
+            string word = text.Substring(start, i - start);
+            int paren = ModelLexer.NextNonSpace(text, i);
+            if ((word == "If" || word.Equals("IIf", StringComparison.OrdinalIgnoreCase)) && paren > -1 && text[paren] == '(')
+            {
+                int end = ModelLexer.MatchClose(text, paren);
+                if (end > -1 && ModelLexer.SplitTopLevel(text.Substring(paren + 1, end - paren - 1), ',').Count == argumentCount)
+                    return true;
+            }
+        }
+        return false;
+    }
+
+    private static string ReplaceOutsideLiterals(string line, string find, string replacement)
+    {
+        for (int i = 0; i < line.Length; i++)
+        {
+            if (line[i] == '"' || line[i] == '\'')
+                i = ModelLexer.SkipLiteral(line, i) - 1;
+            else if (string.CompareOrdinal(line, i, find, 0, find.Length) == 0)
+            {
+                line = line.Substring(0, i) + replacement + line.Substring(i + find.Length);
+                i += replacement.Length - 1;
+            }
+        }
+        return line;
+    }
+}

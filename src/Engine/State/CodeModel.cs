@@ -1,0 +1,451 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using MK = MemberSymbol.MemberKind;
+
+/// <summary>
+/// What is known of the code's types and members. Scan records the declarations of a file before
+/// its main pass, so that members used before their declaration, overloads and constructors are
+/// known; headers met during the pass are recorded as well. The Convert methods rewrite member
+/// references in a line: instance members get "this.", shared and module members their type's
+/// Python path, private members their underscore, properties their get_/set_ calls, and calls
+/// their named and omitted arguments resolved.
+/// </summary>
+internal sealed partial class CodeModel
+{
+    public static CodeModel Instance { get; } = new CodeModel();
+
+    private readonly Dictionary<string, TypeSymbol> types = new Dictionary<string, TypeSymbol>(StringComparer.OrdinalIgnoreCase);
+    private readonly Dictionary<string, List<TypeSymbol>> typesByName = new Dictionary<string, List<TypeSymbol>>(StringComparer.OrdinalIgnoreCase);
+    private List<TypeSymbol> modules;
+    private bool scanned, operatorsDeclared;
+
+    /// <summary>
+    /// The members declared outside any type, as in a snippet. They are converted like the members
+    /// of a class.
+    /// </summary>
+    public TypeSymbol FileType { get; private set; } = new TypeSymbol();
+
+    private TypeSymbol Current => TypeContext.Instance.CurrentType ?? FileType;
+
+    public TypeSymbol CurrentType => Current;
+
+    public MemberSymbol CurrentMember => TypeContext.Instance.CurrentMember;
+
+    /// <summary>
+    /// Forgets every type, for a new conversion. Call it before scanning the files of one.
+    /// </summary>
+    public void Clear()
+    {
+        Forget();
+        scanned = false;
+    }
+
+    private void Forget()
+    {
+        types.Clear();
+        typesByName.Clear();
+        modules = null;
+        operatorsDeclared = false;
+        FileType = new TypeSymbol();
+        ScopeTracker.ResetFile();
+    }
+
+    /// <summary>
+    /// Starts a main pass over a file: each declaration is met again in order. Without a scan the
+    /// model holds only what the previous file's pass recorded, which is forgotten.
+    /// </summary>
+    internal void BeginFile()
+    {
+        if (!scanned)
+            Forget();
+        foreach (MemberSymbol member in types.Values.SelectMany(t => t.All).Concat(FileType.All))
+            member.Entered = false;
+    }
+
+    private IEnumerable<TypeSymbol> Modules => modules ?? (modules = types.Values.Where(t => t.IsModule).ToList());
+
+    public void RegisterType(string qualifiedName, int typeParameterCount, HashSet<MemberSignature> members) => Register(qualifiedName, typeParameterCount, members, null, null);
+
+    /// <summary>
+    /// Returns the type registered under the name, creating it when needed. A member set passed in
+    /// becomes the type's set and receives the members already known.
+    /// </summary>
+    internal TypeSymbol Register(string qualifiedName, int typeParameterCount, HashSet<MemberSignature> members, TypeSymbol outer, string pythonPath, TypeSymbol created = null)
+    {
+        if (!types.TryGetValue(qualifiedName, out TypeSymbol symbol))
+        {
+            symbol = created ?? new TypeSymbol();
+            symbol.FullName = qualifiedName;
+            symbol.Name = qualifiedName.Substring(qualifiedName.LastIndexOf('.') + 1);
+            symbol.PythonPath = symbol.Name;
+            types[qualifiedName] = symbol;
+            if (!typesByName.TryGetValue(symbol.Name, out List<TypeSymbol> sameName))
+                typesByName[symbol.Name] = sameName = new List<TypeSymbol>();
+            sameName.Add(symbol);
+        }
+        modules = null;
+        symbol.TypeParameterCount = typeParameterCount;
+        if (members != null && members != symbol.Members)
+        {
+            members.UnionWith(symbol.Members);
+            symbol.Members = members;
+        }
+        if (outer != null)
+            symbol.Outer = outer;
+        if (pythonPath != null)
+            symbol.PythonPath = pythonPath;
+        return symbol;
+    }
+
+    /// <summary>
+    /// Finds a type by its qualified or simple name. Generic arguments and array brackets are
+    /// ignored; among types with the same simple name, one nested in the current type wins.
+    /// </summary>
+    public TypeSymbol FindType(string name)
+    {
+        name = BaseTypeName(name);
+        if (name.Length == 0)
+            return null;
+        if (types.TryGetValue(name, out TypeSymbol symbol))
+            return symbol;
+        string simple = name.Substring(name.LastIndexOf('.') + 1);
+        TypeSymbol found = null;
+        if (!typesByName.TryGetValue(simple, out List<TypeSymbol> candidates))
+            return null;
+        foreach (TypeSymbol type in candidates)
+        {
+            if (name == simple || type.PythonPath.EndsWith(name, StringComparison.OrdinalIgnoreCase))
+            {
+                if (found == null || Encloses(type.Outer, Current))
+                    found = type;
+            }
+        }
+        return found;
+    }
+
+    private static bool Encloses(TypeSymbol outer, TypeSymbol type)
+    {
+        for (; type != null; type = type.Outer)
+        {
+            if (type == outer)
+                return true;
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// "System.Collections.Generic.List(Of Integer)()" gives "System.Collections.Generic.List".
+    /// </summary>
+    internal static string BaseTypeName(string name)
+    {
+        name = (name ?? "").Trim();
+        if (ModelLexer.StartsWithWord(name, "New"))
+            name = name.Substring(3).Trim();
+        int cut = name.IndexOfAny(new[] { '(', '<', '[', '?', ' ', '{' });
+        return cut > -1 ? name.Substring(0, cut) : name;
+    }
+
+    #region Members
+
+    private static MemberSymbol FindMember(TypeSymbol type, string name, Func<MemberSymbol, bool> filter, int depth = 0)
+    {
+        if (type == null || depth > 16)
+            return null;
+        foreach (MemberSymbol member in type.Named(name))
+        {
+            if (filter == null || filter(member))
+                return member;
+        }
+        foreach (string baseName in type.BaseTypes)
+        {
+            MemberSymbol member = FindMember(Instance.FindType(baseName), name, filter, depth + 1);
+            if (member != null)
+                return member;
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// The member a bare name reaches from the current code: a member of the current type or its
+    /// bases, a shared member of an enclosing type, a member of any module, or a member declared
+    /// outside types. Parameters and locals hide members.
+    /// </summary>
+    private MemberSymbol FindInScope(string name, Func<MemberSymbol, bool> filter)
+    {
+        if (IsLocalName(name))
+            return null;
+        for (TypeSymbol type = Current; type != null; type = type.Outer)
+        {
+            MemberSymbol member = FindMember(type, name, filter);
+            if (member != null && (type == Current || member.IsShared || type.IsModule || member.Kind == MK.Constant))
+                return member;
+        }
+        foreach (TypeSymbol type in Modules)
+        {
+            if (type != Current)
+            {
+                MemberSymbol member = FindMember(type, name, m => !m.IsPrivate && (filter == null || filter(m)));
+                if (member != null)
+                    return member;
+            }
+        }
+        return Current != FileType ? FindMember(FileType, name, filter) : null;
+    }
+
+    /// <summary>
+    /// What goes in front of a member reached by its bare name: "this." for instance members, the
+    /// owner's Python path for shared and module members and constants.
+    /// </summary>
+    private string Qualifier(MemberSymbol member)
+    {
+        TypeSymbol owner = member.Owner;
+        if (owner == null || owner == FileType || owner.PythonPath.Length == 0 || (!member.IsShared && !owner.IsModule && member.Kind != MK.Constant))
+            return "this.";
+        return owner.PythonPath + ".";
+    }
+
+    /// <summary>
+    /// Declares the member read from a header line in the type, or finds its declaration there: the
+    /// first one with the same signature that the pass has not met yet.
+    /// </summary>
+    internal MemberSymbol EnterMember(TypeSymbol type, string header)
+    {
+        List<MemberSymbol> read = ReadMembers(header, type, type.Kind == TypeKind.InterfaceType);
+        if (read.Count == 0 || read[0].Kind == MK.Field || read[0].Kind == MK.Constant)
+            return null;
+        MemberSymbol member = read[0];
+        List<MemberSymbol> candidates = type.Named(member.Name).OrderBy(m => m.Kind == member.Kind ? 0 : 1).ToList();
+        MemberSymbol known = candidates.FirstOrDefault(m => !m.Entered && m.SameSignature(member))
+            ?? candidates.FirstOrDefault(m => !m.Entered && m.Parameters.Count == member.Parameters.Count)
+            ?? candidates.FirstOrDefault(m => !m.Entered);
+        if (known == null)
+        {
+            type.Members.Add(member);
+            known = member;
+        }
+        operatorsDeclared |= known.Kind == MK.Operator;
+        known.Entered = true;
+        return known;
+    }
+
+    public bool TryGetRenamedMethod(out string newName, out RenameKind renameKind)
+    {
+        MemberSymbol member = CurrentMember;
+        renameKind = member != null ? member.Rename : RenameKind.None;
+        newName = member != null ? member.PythonName : "";
+        return member != null && member.Kind == MK.Method && newName != member.Name;
+    }
+
+    /// <summary>
+    /// Records how the members with this name in the current type were renamed.
+    /// </summary>
+    public void RegisterRename(string name, RenameKind renameKind)
+    {
+        foreach (MemberSymbol member in Current.Named(name))
+            member.Rename = renameKind;
+    }
+
+    public int OverloadCount(string name) => Current.Named(name).Count(m => m.Kind == MK.Method);
+
+    public bool _g2312(out string newName, out RenameKind renameKind) => TryGetRenamedMethod(out newName, out renameKind);
+
+    public int _g2315(string name) => OverloadCount(name);
+
+    public void _g4218(string name, RenameKind renameKind) => RegisterRename(name, renameKind);
+
+    public bool IsLocal(string name) => IsLocalName(name);
+
+    public bool IsField(string name) => FindInScope(name, m => m.IsValue) != null;
+
+    public bool IsProperty(string name) => FindInScope(name, m => m.Kind == MK.Property) != null;
+
+    public bool IsMethod(string name) => FindInScope(name, m => m.Kind == MK.Method) != null;
+
+    /// <summary>
+    /// True when evaluating the expression calls a method or a property getter of the code, so
+    /// it should be evaluated only once.
+    /// </summary>
+    public bool IsMethodCall(string expression)
+    {
+        int i = 0;
+        while (ModelLexer.NextIdentifier(expression, ref i, out int start))
+        {
+            Ref reference = ReadRef(expression, start, i);
+            MemberSymbol member = reference.IsQualified ? FindMember(Resolve(reference.Qualifier, out _), reference.Name, null) : FindInScope(reference.Name, null);
+            if (member != null && (member.Kind == MK.Method || member.Kind == MK.Property))
+                return true;
+        }
+        return false;
+    }
+
+    public void AddLocal(string name, int level, string typeName, string typeArguments, bool isLoopVariable, string arrayBrackets, bool isConstant, bool isReference) => VariableTracker.Current.AddVariable(name, level, typeArguments, arrayBrackets, isLoopVariable, typeName, isConstant, isReference);
+
+    /// <summary>
+    /// Finds the delegate type declared with this name, or records it from the declaration's
+    /// parameter list as a type nested in the current one.
+    /// </summary>
+    public DelegateSymbol FindDelegate(string name, IEnumerable<string> parameters)
+    {
+        DelegateSymbol symbol = FindType(name) as DelegateSymbol;
+        string names = string.Join(", ", (parameters ?? Enumerable.Empty<string>()).Select(p => ReadParameter(p).Name).Where(n => n.Length > 0));
+        if (symbol == null)
+        {
+            TypeSymbol outer = TypeContext.Instance.CurrentType;
+            string path = outer != null ? outer.PythonPath + "." + name : name;
+            string qualified = TypeContext.Instance.NamespaceDepth == 0 ? name : TypeContext.Instance.QualifiedNamespace + "." + name;
+            symbol = Register(qualified, 0, null, outer, path, new DelegateSymbol()) as DelegateSymbol;
+            if (symbol == null)
+                return null;
+        }
+        if (names.Length > 0 || symbol.Parameters.Length == 0)
+            symbol.Parameters = "(" + names + ")";
+        return symbol;
+    }
+
+    #endregion
+
+    #region Local variables
+
+    private bool IsLocalName(string name) => LocalType(name) != null;
+
+    /// <summary>
+    /// The declared type of a parameter of the current member or of a tracked local, "" when it has
+    /// none, or null when the name is neither.
+    /// </summary>
+    private string LocalType(string name)
+    {
+        MemberSymbol.Parameter parameter = CurrentMember?.FindParameter(name);
+        if (parameter != null)
+            return parameter.TypeName;
+        // Inside a type but outside its members there are no locals, and inside a function its own
+        // name is the VB6 result variable.
+        if (CurrentMember == null ? TypeContext.Instance.CurrentType != null : string.Equals(name, CurrentMember.Name, StringComparison.OrdinalIgnoreCase))
+            return null;
+        VariableInfo variable = VariableTracker.Current.Find(name);
+        return variable == null ? null : variable.TypeName ?? "";
+    }
+
+    #endregion
+
+    #region Expression types
+
+    /// <summary>
+    /// The type of an expression such as "this", "x", "x.y(1)" or "New T()", when the code model
+    /// knows it. typeAccess is true when the expression names a type, so what follows it is shared.
+    /// </summary>
+    internal TypeSymbol Resolve(string expression, out bool typeAccess)
+    {
+        typeAccess = false;
+        expression = (expression ?? "").Trim();
+        if (expression.Length == 0 || expression.Length > 200)
+            return null;
+        string key = expression;
+        if (ScopeTracker.TryGetResolved(key, out TypeSymbol cached, out typeAccess))
+            return cached;
+        TypeSymbol result = ResolveUncached(expression, out typeAccess);
+        ScopeTracker.StoreResolved(key, result, typeAccess);
+        return result;
+    }
+
+    private TypeSymbol ResolveUncached(string expression, out bool typeAccess)
+    {
+        typeAccess = false;
+        if (ModelLexer.StartsWithWord(expression, "New"))
+            return FindType(expression);
+        int groups = 0;
+        while (expression.EndsWith(")"))
+        {
+            int open = ModelLexer.MatchOpen(expression, expression.Length - 1);
+            if (open < 0)
+                return null;
+            if (open == 0)
+                return Resolve(expression.Substring(1, expression.Length - 2), out typeAccess);
+            expression = expression.Substring(0, open).TrimEnd();
+            groups++;
+        }
+        int dot = LastTopLevelDot(expression);
+        string name = expression.Substring(dot + 1).Trim();
+        if (dot < 0)
+        {
+            if (name == "this" || name == "Me" || name == "MyClass")
+                return Current;
+            if (name == "base" || name == "MyBase")
+                return FindType(Current.BaseTypes.FirstOrDefault());
+            string local = LocalType(name);
+            if (local != null)
+                return ElementOrDefault(FindType(local), groups > 0, false);
+            MemberSymbol member = FindInScope(name, null);
+            if (member != null)
+                return MemberType(member, groups > 0);
+            typeAccess = groups == 0;
+            return FindType(name);
+        }
+        TypeSymbol owner = Resolve(expression.Substring(0, dot), out bool ownerIsType);
+        if (owner == null)
+        {
+            typeAccess = groups == 0;
+            return FindType(expression);
+        }
+        MemberSymbol found = FindMember(owner, name, null);
+        if (found != null)
+            return MemberType(found, groups > 0);
+        TypeSymbol nested = FindType(owner.PythonPath + "." + name);
+        typeAccess = nested != null && ownerIsType;
+        return nested;
+    }
+
+    private TypeSymbol MemberType(MemberSymbol member, bool indexed)
+    {
+        bool takesArguments = member.IsCallable || (member.Kind == MK.Property && member.Parameters.Count > 0);
+        return ElementOrDefault(FindType(member.TypeName), indexed && !takesArguments, member.IsArray);
+    }
+
+    /// <summary>
+    /// The type an index into a value gives: the element of an array, or what the type's default
+    /// property returns.
+    /// </summary>
+    private TypeSymbol ElementOrDefault(TypeSymbol type, bool indexed, bool isArray)
+    {
+        if (!indexed || isArray || type == null)
+            return type;
+        MemberSymbol property = type.DefaultProperty;
+        return property != null ? FindType(property.TypeName) : null;
+    }
+
+    private static int LastTopLevelDot(string s)
+    {
+        int depth = 0;
+        for (int i = s.Length - 1; i >= 0; i--)
+        {
+            char c = s[i];
+            if (c == ')' || c == ']')
+                depth++;
+            else if (c == '(' || c == '[')
+                depth--;
+            else if (c == '.' && depth == 0 && i > 0 && s[i - 1] != '.')
+                return i;
+        }
+        return -1;
+    }
+
+    /// <summary>
+    /// The declared type name of a variable, field or property expression, "" when unknown.
+    /// </summary>
+    internal string TypeNameOf(string expression)
+    {
+        expression = expression.Trim();
+        int dot = LastTopLevelDot(expression);
+        string name = expression.Substring(dot + 1).Trim();
+        if (dot < 0)
+        {
+            string local = LocalType(name);
+            if (local != null)
+                return local;
+            return FindInScope(name, null)?.TypeName ?? "";
+        }
+        return FindMember(Resolve(expression.Substring(0, dot), out _), name, null)?.TypeName ?? "";
+    }
+
+    #endregion
+}

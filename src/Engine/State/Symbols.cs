@@ -1,0 +1,155 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+/// <summary>
+/// A member's name and parameter types. The sets of these that RegisterType and BeginType share
+/// hold the declarations themselves (MemberSymbol), one entry per declaration, so two overloads
+/// with the same parameter types still count twice.
+/// </summary>
+internal class MemberSignature
+{
+    public string Name = "";
+    public List<string> ParameterTypes = new List<string>();
+
+    public bool SameSignature(MemberSignature other) => string.Equals(Name, other.Name, StringComparison.OrdinalIgnoreCase) && ParameterTypes.SequenceEqual(other.ParameterTypes, StringComparer.OrdinalIgnoreCase);
+}
+
+internal sealed class MemberSymbol : MemberSignature
+{
+    public enum MemberKind { Field, Constant, Method, Property, Event, Operator, Constructor, EnumMember }
+
+    public sealed class Parameter
+    {
+        public string Name = "";
+        public string TypeName = "";
+        public string DefaultValue = "";
+        public bool IsOptional, IsByRef, IsParamArray, IsArray;
+    }
+
+    public MemberKind Kind;
+    public string Access = "";
+    public bool IsShared, IsDefault, IsReadOnly, IsWriteOnly, IsAbstract, IsArray, IsFunction;
+    public string TypeName = "";
+    /// <summary>
+    /// The first interface member named in the Implements clause, as written ("I.M").
+    /// </summary>
+    public string ImplementedName = "";
+    public List<Parameter> Parameters = new List<Parameter>();
+    public List<string> TypeParameters = new List<string>();
+    public TypeSymbol Owner;
+    public RenameKind Rename;
+    internal bool Entered;
+
+    public bool IsPrivate => string.Equals(Access, "Private", StringComparison.OrdinalIgnoreCase);
+
+    public bool IsCallable => Kind == MemberKind.Method || Kind == MemberKind.Operator || Kind == MemberKind.Constructor;
+
+    public bool IsValue => Kind == MemberKind.Field || Kind == MemberKind.Constant || Kind == MemberKind.EnumMember;
+
+    public int RequiredCount => Parameters.Count(p => !p.IsOptional && !p.IsParamArray);
+
+    /// <summary>
+    /// The name the member has in Python: private members get the underscore prefix the options ask
+    /// for, constants and enum members may be upper-cased, properties are read through their getter.
+    /// </summary>
+    public string PythonName
+    {
+        get
+        {
+            switch (Kind)
+            {
+                case MemberKind.Constructor:
+                    return "__init__";
+                case MemberKind.Operator:
+                    return CodeModel.OperatorMethodName(Name, Parameters.Count == 1);
+                case MemberKind.Property:
+                    return GetterName;
+                case MemberKind.EnumMember:
+                    return Options.Python.EnumItemsAllCaps ? Name.ToUpperInvariant() : Name;
+                case MemberKind.Constant:
+                    return PrivatePrefix + (Options.Python.ConstantsAllCaps ? Name.ToUpperInvariant() : Name);
+                default:
+                    return PrivatePrefix + Name;
+            }
+        }
+    }
+
+    private string PrivatePrefix => IsPrivate ? new string('_', Math.Max(0, Options.Python.PrivateUnderscores)) : "";
+
+    /// <summary>
+    /// A default property (VB indexer) is read with get(...) and written with set(...).
+    /// </summary>
+    public string GetterName => IsDefault ? "get" : _g1855._g1872(Name);
+
+    public string SetterName => IsDefault ? "set" : "" + _g1855._g1875(Name);
+
+    public Parameter FindParameter(string name) => Parameters.FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase));
+}
+
+internal class TypeSymbol
+{
+    public string Name = "";
+    public string FullName = "";
+
+    /// <summary>
+    /// How Python reaches the type: namespace classes and enclosing types, then the name.
+    /// </summary>
+    public string PythonPath = "";
+
+    public TypeKind Kind = TypeKind.ClassType;
+    public bool IsModule, IsAbstract, IsEnum;
+    public int TypeParameterCount;
+    public TypeSymbol Outer;
+    public HashSet<MemberSignature> Members = new HashSet<MemberSignature>();
+    public List<string> BaseTypes = new List<string>();
+    public Dictionary<string, List<string>> BaseTypeArguments = new Dictionary<string, List<string>>();
+
+    public IEnumerable<MemberSymbol> All => Members.OfType<MemberSymbol>();
+
+    public int ConstructorCount => All.Count(m => m.Kind == MemberSymbol.MemberKind.Constructor && !m.IsShared);
+
+    public MemberSymbol DefaultProperty => All.FirstOrDefault(m => m.IsDefault && m.Kind == MemberSymbol.MemberKind.Property);
+
+    /// <summary>
+    /// The members of this type with the name, in declaration order, without base types.
+    /// </summary>
+    public IEnumerable<MemberSymbol> Named(string name) => All.Where(m => string.Equals(m.Name, name, StringComparison.OrdinalIgnoreCase));
+}
+
+/// <summary>
+/// A delegate type, written as a small class whose invoke passes its arguments on.
+/// Parameters is the Python parameter list with its parentheses, for example "(i)".
+/// </summary>
+internal sealed class DelegateSymbol : TypeSymbol
+{
+    public string Parameters = "()";
+    public bool IsFunction;
+}
+
+/// <summary>
+/// A local variable or parameter as the variable tracker records it. PythonName is set only when
+/// the variable has to be written under another name.
+/// </summary>
+internal sealed class VariableInfo
+{
+    public string Name = "";
+    public int Level;
+    public string TypeName = "";
+    public string TypeArguments = "";
+    public string ArrayBrackets = "";
+    public bool IsLoopVariable, IsConstant;
+    public string PythonName = "";
+}
+
+/// <summary>
+/// Where a statement stands, so that a statement generated for it (a ByRef holder, a temporary)
+/// can be put before or after it: a plain statement, a condition of a block header, inside a loop.
+/// </summary>
+internal sealed class StatementContext
+{
+    public bool IsStatement = true;
+    public bool IsCondition;
+    public bool InLoop;
+    public string Indentation = "";
+}

@@ -1,0 +1,21 @@
+// The other names of the shared enums and converters, for every file that calls them so.
+global using BlockType = BlockKind;
+global using OffsetType = BlockKind;
+global using HeaderKind = LineKind;
+global using BasicType = BuiltInType;
+global using VariableType = BuiltInType;
+global using ExpressionType = BuiltInType;
+global using _g386 = BuiltInType;
+global using Copyright_LorriVik_g386 = BuiltInType;
+global using _g3989 = HelperClass;
+global using _g4200 = RenameKind;
+global using NoteType = ConversionMessageType;
+global using _g422 = ConversionMessageType;
+global using WarningMessages = ConversionMessageType;
+global using ConversionMessages = ConversionMessageType;
+global using LogStyle = ConversionMessageType;
+global using CsToVbTransformation = ConversionMessageType;
+global using StatementConverter = TransFunctions;
+global using _g3442 = TransFunctions;
+global using RegionOption = RegionHandlingOption;
+global using _g2044 = MessageSeverity;
