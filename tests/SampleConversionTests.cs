@@ -6,6 +6,13 @@ public class SampleConversionTests
 
 	[Theory]
 	[InlineData(Sample.Enums)]
+	[InlineData(Sample.WhileLoops)]
+	[InlineData(Sample.ForLoops)]
+	[InlineData(Sample.TryCatchFinally)]
+	[InlineData(Sample.Collections)]
+	[InlineData(Sample.NamedArguments)]
+	[InlineData(Sample.OptionalParameters)]
+	[InlineData(Sample.StringFunctions)]
 	public void SampleConvertsToItsTarget(Sample sample)
 	{
 		App.LimitedVersion = false;

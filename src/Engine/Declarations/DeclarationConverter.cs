@@ -36,7 +36,7 @@ static partial class HelperClassesVBToPython
     public static void _g3942(ref string line) => ReplaceKeywords(ref line);
     public static void _g3947(ref string line) => PreProcessPreprocessorDirectives(ref line);
     public static void _g3948(ref string line, out string typeParameters) => SetObjectReferenceCreation(ref line, out typeParameters);
-    public static void _g3957(ref string line) => RemoveAttributes(ref line);
+    public static void _g3957(ref string line) => RemoveModifiers(ref line);
     public static string _g3963(string parameters, out bool hasOptional, bool recordParameters, List<string> refParameters, PythonConversion.ConversionData data) => ConvertParameterList(parameters, out hasOptional, recordParameters, refParameters, data);
     public static bool _g3967(ref string text, out string typeArguments, bool removeOnly, int start, int limit) => ExtractTypeArguments(ref text, out typeArguments, removeOnly, start, limit);
 
