@@ -172,7 +172,8 @@ internal static class FormHelper
 					{
 						// Process id -1 attaches to the console of the parent process, so Console
 						// output reaches the shell that started the tool.
-						AttachConsole(-1);
+						if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+							AttachConsole(-1);
 					}
 			}
 		}

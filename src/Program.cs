@@ -34,6 +34,13 @@ internal static class Program
 	{
 		App.RestoreRegistration(out _);
 		System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(DorbevoOptions).TypeHandle);
+		// "<from> <to>": a folder, project or solution is converted on the console, with no window.
+		if (args.Length == 2)
+		{
+			IsCommandLine = true;
+			VBtoPython.CommandLineInterface.Convert(System.IO.Path.GetFullPath(args[0]), System.IO.Path.GetFullPath(args[1]));
+			return;
+		}
 		Application.EnableVisualStyles();
 		Application.SetCompatibleTextRenderingDefault(false);
 		MainForm = new frmMain();

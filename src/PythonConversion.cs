@@ -424,13 +424,12 @@ internal static class PythonConversion
     private static bool ConvertStatementLine(ref string line, LineState state, ConversionData data, StringBuilder convertedCode, List<string> lines, int lineIndex, bool isFragment, List<string> refParameters, Dictionary<string, int> localCounts)
     {
         ConvertBlockStatement(ref line, data, out bool isBlockStatement, out bool skipLine, convertedCode, lines, lineIndex, ref state.InsertIndex, out state.EndOfMethod, out state.EndOfClass, out state.EndOfStructure, out state.EndOfInterface, out state.EndOfEnum, out state.EndOfNamespace, ref state.IsStatement, ref state.OpensBlock, ref state.ContinuesBlock, ref state.ClosedBlock, refParameters, localCounts);
-        if (skipLine)
-            return true;
-
         // BlockDepth goes down once for any block or type closed by this line. It never goes below
         // zero.
         if ((state.ClosedBlock != BlockType.None | state.EndOfMethod | state.EndOfClass | state.EndOfStructure | state.EndOfInterface | state.EndOfEnum | state.EndOfNamespace) && data.BlockDepth > 0)
             data.BlockDepth -= 1;
+        if (skipLine)
+            return true;
 
         if (data.CurrentMethod.IsConstructor)
         {

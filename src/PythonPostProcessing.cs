@@ -354,6 +354,9 @@ internal static class PythonPostProcessing
         var index = -1;
         while ((index = StringHelper.IndexOf(code, '!', index + 1)) > -1)
         {
+            // "!=" is the comparison, not a negation.
+            if (code[index + 1] == '=')
+                continue;
             // "!(" becomes "not(". The parentheses already group the operand, and Python accepts
             // "not(" as written.
             if (code[index + 1] == '(')

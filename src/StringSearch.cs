@@ -71,7 +71,9 @@ internal static partial class StringSearch
 		{
 			if (!inLiteral && pos >= startIndex && IsMatchAt(text, pos, value, false, ignoreCase, wholeWord) && (!wholeWord || !IsWordChar(value[0]) || pos == 0 || !IsWordChar(text[pos - 1])))
 				return pos;
-			if (text[pos] == '"')
+			if (inLiteral && text[pos] == '\\' && BackslashEscapes)
+				pos++;
+			else if (text[pos] == '"')
 				inLiteral = !inLiteral;
 		}
 		return -1;

@@ -28,6 +28,8 @@ internal class frmMain : Form
 		ToolStripMenuItem fileMenu = new ToolStripMenuItem("&File");
 		fileMenu.DropDownItems.Add("&Open " + App.SourceLanguageName + " File...", null, (s, e) => OpenSourceFile());
 		saveItem = (ToolStripMenuItem)fileMenu.DropDownItems.Add("&Save " + App.TargetLanguageName + " File...", null, (s, e) => SaveTargetFile());
+		fileMenu.DropDownItems.Add("Convert &Folder or Project...", null, (s, e) => ConvertFolderOrProject());
+		fileMenu.DropDownItems.Add("Show Conversion &Messages...", null, (s, e) => ShowConversionMessages());
 		fileMenu.DropDownItems.Add("E&xit", null, (s, e) => Close());
 		ToolStripMenuItem samplesMenu = new ToolStripMenuItem("S&amples");
 		foreach (Sample sample in Enum.GetValues(typeof(Sample)))
@@ -62,6 +64,9 @@ internal class frmMain : Form
 		FormHelper.ApplyTheme(this);
 		RestoreLayout();
 		FormClosing += (s, e) => SaveLayout();
+		// Escape stops a folder or project conversion.
+		KeyPreview = true;
+		KeyDown += (s, e) => App.CancelConversion |= e.KeyCode == Keys.Escape && progressBar.Visible;
 	}
 
 	public void LoadSample(Sample sample)
@@ -113,6 +118,31 @@ internal class frmMain : Form
 		string fileName = FormHelper.GetSaveFileName("Save " + App.TargetLanguageName + " File", App.TargetLanguageName + " files (*" + App.TargetFileExt + ")|*" + App.TargetFileExt, App.TargetFileExt, "", "", this);
 		if (fileName.Length > 0)
 			File.WriteAllText(fileName, TargetBox.Text);
+	}
+
+	/// <summary>
+	/// The source is a project or solution file, or a folder of source files; the target folder
+	/// must not be the source folder or lie within it.
+	/// </summary>
+	private void ConvertFolderOrProject()
+	{
+		string fromPath = frmMsgBox.ShowPrompt(this, "Convert a project or solution file? Choose No to convert a folder of " + App.SourceLanguageName + " files.", true)
+			? FormHelper.GetOpenFileName("Convert a Project or Solution", "Projects and solutions (*.vbproj;*.sln)|*.vbproj;*.sln", ".vbproj", UserSettings.LastDirectory, "", this)
+			: FormHelper.SelectFolder("Select the folder of " + App.SourceLanguageName + " files to convert.", UserSettings.LastDirectory, false, this);
+		if (fromPath.Length == 0)
+			return;
+		string sourceFolder = Directory.Exists(fromPath) ? fromPath : Path.GetDirectoryName(fromPath);
+		UserSettings.LastDirectory = sourceFolder;
+		string toPath = FormHelper.SelectFolder("Select the folder for the " + App.TargetLanguageName + " files.", Path.GetDirectoryName(sourceFolder) ?? "", true, this);
+		if (FormHelper.ValidateTargetFolder(toPath, sourceFolder))
+			VBtoPython.CommandLineInterface.Convert(fromPath, toPath);
+	}
+
+	private void ShowConversionMessages()
+	{
+		string folder = FormHelper.SelectFolder("Select a folder of converted " + App.TargetLanguageName + " files.", UserSettings.LastDirectory, false, this);
+		if (folder.Length > 0)
+			VBtoPython.CommandLineInterface.ShowConversionMessages(folder);
 	}
 
 	public frmMain OptionsForm => this;

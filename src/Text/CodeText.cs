@@ -15,7 +15,16 @@ internal static class CommentHelper
 	public const string CommentMarker = "//";
 	public const string DocCommentMarker = CommentMarker + "''";
 
-	public static string CommentOut(string line) => StringSearch.LeadingWhitespace(line) + CommentMarker + line.TrimStart();
+	/// <summary>
+	/// The comment marker of the text between the cleanup pass and the main pass, for comment lines
+	/// written into it (InstanceFields); the main pass turns them into Python comments.
+	/// </summary>
+	public const string LinePrefix = CommentMarker;
+
+	/// <summary>
+	/// The line as a comment with the marker at column 0, the code keeping its indentation after it.
+	/// </summary>
+	public static string CommentOut(string line) => CommentMarker + line;
 
 	public static void ExtractInlineComment(ref string line, out string comment) => SplitComment(ref line, out comment, CommentMarker);
 

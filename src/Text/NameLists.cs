@@ -8,7 +8,7 @@ using System.Linq;
 /// </summary>
 internal static class _g1983
 {
-	private static readonly string[] VBKeywords = ("AddHandler AddressOf Alias And AndAlso As Boolean ByRef Byte ByVal Call Case Catch CBool CByte CChar CDate CDbl CDec Char CInt Class CLng CObj Const Continue CSByte CShort CSng CStr CType CUInt CULng CUShort Date Decimal Declare Default Delegate Dim DirectCast Do Double Each Else ElseIf End EndIf Enum Erase Error Event Exit False Finally For Friend Function Get GetType GetXMLNamespace Global GoSub GoTo Handles If Implements Imports In Inherits Integer Interface Is IsNot Let Lib Like Long Loop Me Mod Module MustInherit MustOverride MyBase MyClass NameOf Namespace Narrowing New Next Not Nothing NotInheritable NotOverridable Object Of On Operator Option Optional Or OrElse Overloads Overridable Overrides ParamArray Partial Private Property Protected Public RaiseEvent ReadOnly ReDim REM RemoveHandler Resume Return SByte Select Set Shadows Shared Short Single Static Step Stop String Structure Sub SyncLock Then Throw To True Try TryCast TypeOf UInteger ULong UShort Using Variant Wend When While Widening With WithEvents WriteOnly Xor").Split(' ');
+	private static readonly string[] VBKeywords = ("AddHandler AddressOf Alias And AndAlso As Boolean ByRef Byte ByVal Call Case Catch CBool CByte CChar CDate CDbl CDec Char CInt Class CLng CObj Const Continue CSByte CShort CSng CStr CType CUInt CULng CUShort Date Decimal Declare Default Delegate Dim DirectCast Do Double Each Else ElseIf End EndIf Enum Erase Error Event Exit False Finally For Friend Function Get GetType GetXmlNamespace Global GoSub GoTo Handles If Implements Imports In Inherits Integer Interface Is IsNot Let Lib Like Long Loop Me Mod Module MustInherit MustOverride MyBase MyClass NameOf Namespace Narrowing New Next Not Nothing NotInheritable NotOverridable Object Of On Operator Option Optional Or OrElse Overloads Overridable Overrides ParamArray Partial Private Property Protected Public RaiseEvent ReadOnly ReDim REM RemoveHandler Resume Return SByte Select Set Shadows Shared Short Single Static Step Stop String Structure Sub SyncLock Then Throw To True Try TryCast TypeOf UInteger ULong UShort Using Variant Wend When While Widening With WithEvents WriteOnly Xor").Split(' ');
 
 	/// <summary>
 	/// The Visual Basic reserved words in lower case, matched without case.
@@ -27,9 +27,10 @@ internal static class _g1983
 	private static readonly HashSet<string> QueryKeywords = new HashSet<string>("Aggregate Ascending Average By Count Descending Distinct Equals From Group In Into Join Let Max Min On Order Select Skip Sum Take Where While".Split(' '), StringComparer.OrdinalIgnoreCase);
 
 	/// <summary>
-	/// Built-in functions written in their usual casing, which the cleanup pass restores.
+	/// The reserved words and the built-in functions in their usual casing, which the cleanup pass
+	/// (FixKeywordCasing) restores.
 	/// </summary>
-	public static readonly string[] _g2014 = "CBool CByte CChar CDate CDbl CDec CInt CLng CObj CSByte CShort CSng CStr CUInt CULng CUShort CType DirectCast TryCast GetType IIf Asc AscW Chr ChrW Len Mid UCase LCase InStr InStrRev LBound UBound IsNothing IsNumeric IsDBNull MsgBox".Split(' ');
+	public static readonly string[] _g2014 = VBKeywords.Concat("IIf Asc AscW Chr ChrW Len Mid UCase LCase InStr InStrRev LBound UBound IsNothing IsNumeric IsDBNull MsgBox".Split(' ')).ToArray();
 
 	/// <summary>
 	/// The null literal written into the null-conditional rewrite.

@@ -186,12 +186,21 @@ internal static partial class StringSearch
 	}
 
 	/// <summary>
+	/// True while the text is past the cleanup pass, which doubles every backslash in a literal:
+	/// a backslash in a literal then escapes the next character (the main pass writes a doubled
+	/// quote as \"). Before it a backslash is an ordinary character, as in "C:\".
+	/// </summary>
+	public static bool BackslashEscapes { get; set; }
+
+	/// <summary>
 	/// Index of the quote that closes the literal opened at open, or -1 when it is not closed.
 	/// </summary>
 	public static int LiteralEndFrom(string text, int open)
 	{
 		for (int pos = open + 1; pos < text.Length; pos++)
-			if (text[pos] == '"')
+			if (text[pos] == '\\' && BackslashEscapes)
+				pos++;
+			else if (text[pos] == '"')
 			{
 				if (pos + 1 < text.Length && text[pos + 1] == '"')
 					pos++;

@@ -5,7 +5,7 @@ global using Copyright_LorriVik_g2351 = OperatorLevel;
 global using ChangeToType = OperatorLevel;
 global using OperatorPrecedence = OperatorLevel;
 global using FindParsingDirection = OperatorLevel;
-global using Comments = CodeComment;
+global using Comments = CommentHelper;
 global using _g846 = Copyright_LorriVik_g846;
 using System;
 using System.Collections.Generic;
@@ -423,4 +423,9 @@ internal static class _g1077
 internal static class StringMethods
 {
 	public static bool StartsWith(string text, string value) => S.StartsWith(text, value);
+}
+
+internal static class StringUtilities
+{
+	public static string ReplaceStart(string text, string find, string replacement, bool skipWhitespace, bool ignoreCase, bool wholeWord) => S.IsMatchAt(text, 0, find, skipWhitespace, ignoreCase, wholeWord) ? replacement + text.Substring(find.Length) : text;
 }

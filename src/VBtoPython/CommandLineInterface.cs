@@ -227,7 +227,7 @@ namespace VBtoPython
                                 // projects, presumably so it can show what is already converted.
                                 GetOutputFiles(solutionDir, out var allOutputFilePaths);
 
-                                using (var projectPickerDialog = new ProjectPickerDialog(projectFilePaths, allOutputFilePaths))
+                                using (var projectPickerDialog = new ProjectPickerDialog(projectFilePaths, allOutputFilePaths, solutionDir))
                                 {
                                     projectPickerDialog.ShowDialog(Program.MainForm);
                                 }
@@ -243,14 +243,14 @@ namespace VBtoPython
                         MessageBoxes.Show(Program.MainForm, "The file " + fromFile + " was not found.");
                     }
                 }
-                else if (Directory.Exists(fromPath))
+                else
                 {
                     GetInputAndOutputFiles(fromPath, toPath, out var originalDirPaths, out var allPythonDirPaths);
                     // An empty list means GetInputAndOutputFiles already showed a message, so
                     // nothing more is shown here.
                     if (originalDirPaths.Count > 0)
                     {
-                        using (var projectPickerDialog = new ProjectPickerDialog(originalDirPaths, allPythonDirPaths))
+                        using (var projectPickerDialog = new ProjectPickerDialog(originalDirPaths, allPythonDirPaths, toPath))
                         {
                             projectPickerDialog.ShowDialog(Program.MainForm);
                         }

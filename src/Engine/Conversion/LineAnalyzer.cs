@@ -609,7 +609,8 @@ internal static class DeclarationHelper
     /// <summary>
     /// An ordinary statement in Python form: VB6's Let and Set assignments lose their keyword,
     /// the compound operators Python spells differently are rewritten, and "Erase a, b" sets each
-    /// array to None, one line each (the others are inserted after this one).
+    /// array to None, one line each (the others are inserted after this one). "ReDim x(3)" of a
+    /// known array assigns a new one (ConvertReDim).
     /// </summary>
     public static void ConvertAssignmentStatement(ref string line, List<string> lines, ref int insertIndex)
     {
@@ -618,6 +619,7 @@ internal static class DeclarationHelper
         Match vb6 = Regex.Match(text, @"^(Let|Set)\s+(\w[\w.]*\s*(\(.*\))?\s*=[^=].*)$", RegexOptions.IgnoreCase);
         if (vb6.Success)
             text = vb6.Groups[2].Value;
+        ConvertReDim(ref text);
         Match erase = Regex.Match(text, @"^Erase\s+(.+)$", RegexOptions.IgnoreCase);
         if (erase.Success)
         {
@@ -633,6 +635,24 @@ internal static class DeclarationHelper
                 text = text.Substring(0, position).TrimEnd() + " " + pair.Item2 + " " + text.Substring(position + pair.Item1.Length).TrimStart();
         }
         line = indent + text;
+    }
+
+    /// <summary>
+    /// "ReDim x(3)" becomes "x = [0 for _ in range(4)]", a new array of the element type x was
+    /// declared with; a jagged array keeps its inner arrays unset. "ReDim Preserve x(3)" becomes
+    /// "ReDim Preserve x": a Python list has no fixed size to keep, and the main pass marks the
+    /// line as not converted, as it marks a ReDim whose array is unknown.
+    /// </summary>
+    private static void ConvertReDim(ref string text)
+    {
+        Match redim = Regex.Match(text, @"^ReDim\s+(Preserve\s+)?([\w.]+)\s*(\(.*\))$", RegexOptions.IgnoreCase);
+        if (!redim.Success || BracketHelper.FindClosingBracket(text, redim.Groups[3].Index) != text.Length - 1)
+            return;
+        string name = redim.Groups[2].Value;
+        if (redim.Groups[1].Success)
+            text = Keywords.ReDimPreserve + " " + name;
+        else if (VariableTracker.Current.Find(name) is VariableInfo array || VariableTracker.Current.TryGetField(name, out _, out _) && (array = null) == null)
+            text = name + " = " + ArrayCreation.CreateEmptyArray("[" + redim.Groups[3].Value.Substring(1, redim.Groups[3].Length - 2) + "]" + string.Concat(ExpressionHelpers.BracketGroups(array.ArrayBrackets).Skip(1).Select(group => "[]")), Declarations.GetDefaultValue(array.TypeName, array.TypeArguments, false));
     }
 
     /// <summary>

@@ -142,6 +142,19 @@ internal static class PythonConverter
         string code = _g3342._g3364(vbCode, out _, false, false, filePath);
         if (App.CancelConversion)
             return "";
+        try
+        {
+            StringSearch.BackslashEscapes = true;
+            return ConvertPasses(code, filePath, snippet);
+        }
+        finally
+        {
+            StringSearch.BackslashEscapes = false;
+        }
+    }
+
+    private static string ConvertPasses(string code, string filePath, bool snippet)
+    {
         bool statementsOnly = StatementsOnly(code);
         // The fields a snippet declares outside any type are set in an __init__ at the top, as the
         // main pass does for a project file.

@@ -135,7 +135,7 @@ internal class MethodState : _g3830
                 next++;
             if (next <= end && exit.IsMatch(lines[next].Trim()))
             {
-                lines[i] = match.Groups[1].Value + "Return " + match.Groups[2].Value;
+                lines[i] = match.Groups[1].Value + "return " + match.Groups[2].Value;
                 if (lines[next].Trim().StartsWith("Exit", StringComparison.OrdinalIgnoreCase))
                     lines[next] = "ignore";
             }

@@ -29,9 +29,10 @@ internal static partial class CodeBlocks
     }
 
     /// <summary>
-    /// Adds "pass" to a block whose body is empty, as Python needs.
+    /// Adds "pass" to a block whose body is empty, as Python needs. The post-processing test
+    /// knows an If block by OffsetType.None (None is no block elsewhere, so the kinds stay apart).
     /// </summary>
-    public static void MarkBlock(List<string> lines, int lineIndex, BlockKind kind) => PythonPostProcessing.TestAndAddPass(lines, lineIndex, kind);
+    public static void MarkBlock(List<string> lines, int lineIndex, BlockKind kind) => PythonPostProcessing.TestAndAddPass(lines, lineIndex, kind == BlockKind.IfBlock ? OffsetType.None : kind);
 
     public static void AddTypeParameters(HashSet<string> typeParameters, List<string> names)
     {

@@ -297,6 +297,8 @@ internal sealed partial class CodeModel
     /// </summary>
     public void ConvertMembers(ref string line, bool isDeclaration)
     {
+        if (isDeclaration && CurrentMember == null)
+            ConvertDeclaredName(ref line);
         Rewrite(ref line, isDeclaration, true, (Ref reference, ref string text, out int resume) =>
         {
             resume = reference.End;
@@ -304,20 +306,55 @@ internal sealed partial class CodeModel
             if (reference.IsQualified)
             {
                 member = FindMember(Resolve(reference.Qualifier, out _), reference.Name, m => m.IsValue);
-                if (member == null || member.PythonName == reference.Name)
+                if (member == null || (member.PythonName == reference.Name && !IsElementAccess(member, reference)))
                     return false;
-                text = Splice(text, reference.Start, reference.End, member.PythonName);
-                resume = reference.Start + member.PythonName.Length;
-                return true;
+                return WriteMember(ref text, reference, member, member.PythonName, out resume);
             }
             member = FindInScope(reference.Name, m => m.Kind == MK.Field || m.Kind == MK.Constant);
             if (member == null || (reference.Open > -1 && !member.IsArray && FindType(member.TypeName) is DelegateSymbol))
                 return false;
-            string replacement = Qualifier(member) + member.PythonName;
-            text = Splice(text, reference.Start, reference.End, replacement);
-            resume = reference.Start + replacement.Length;
-            return true;
+            return WriteMember(ref text, reference, member, Qualifier(member) + member.PythonName, out resume);
         });
+    }
+
+    /// <summary>
+    /// An array field with an index list, other than the bounds of a ReDim.
+    /// </summary>
+    private static bool IsElementAccess(MemberSymbol member, Ref reference) => member.IsArray && reference.Open > -1 && !string.Equals(reference.PreviousWord, "ReDim", StringComparison.OrdinalIgnoreCase) && !string.Equals(reference.PreviousWord, "Preserve", StringComparison.OrdinalIgnoreCase);
+
+    /// <summary>
+    /// Writes name over the reference; an array field's element access "(i, j)" becomes "[i][j]",
+    /// and the walk goes on inside the indexes.
+    /// </summary>
+    private static bool WriteMember(ref string text, Ref reference, MemberSymbol member, string name, out int resume)
+    {
+        int end = reference.End;
+        resume = reference.Start + name.Length;
+        if (IsElementAccess(member, reference))
+        {
+            name += "[" + string.Join("][", ModelLexer.SplitTopLevel(reference.Arguments(text), ',').Select(index => index.Trim())) + "]";
+            end = reference.Close + 1;
+            resume++;
+        }
+        text = Splice(text, reference.Start, end, name);
+        return true;
+    }
+
+    /// <summary>
+    /// A field or constant declared at type level, converted to "Name = value" or "Name: hint =
+    /// value", gets its Python name, as its uses do (a private prefix, an upper-cased constant).
+    /// </summary>
+    private void ConvertDeclaredName(ref string line)
+    {
+        int start = line.Length - line.TrimStart().Length, end = start;
+        while (end < line.Length && ModelLexer.IsPart(line[end]))
+            end++;
+        int next = ModelLexer.NextNonSpace(line, end);
+        if (end == start || next < 0 || (line[next] != '=' && line[next] != ':'))
+            return;
+        MemberSymbol member = Current.Named(line.Substring(start, end - start)).FirstOrDefault(m => m.Kind == MK.Field || m.Kind == MK.Constant);
+        if (member != null)
+            line = Splice(line, start, end, member.PythonName);
     }
 
     /// <summary>

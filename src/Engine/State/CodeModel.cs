@@ -221,6 +221,7 @@ internal sealed partial class CodeModel
             ?? candidates.FirstOrDefault(m => !m.Entered);
         if (known == null)
         {
+            member.Generated = scanned;
             type.Members.Add(member);
             known = member;
         }

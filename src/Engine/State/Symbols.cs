@@ -40,6 +40,11 @@ internal sealed class MemberSymbol : MemberSignature
     public TypeSymbol Owner;
     public RenameKind Rename;
     internal bool Entered;
+    /// <summary>
+    /// Met by the main pass but not by the scan: a member the conversion wrote itself, such as the
+    /// constructor PythonConversion.AddDefaultConstructor adds for the field initializers.
+    /// </summary>
+    internal bool Generated;
 
     public bool IsPrivate => string.Equals(Access, "Private", StringComparison.OrdinalIgnoreCase);
 
@@ -107,7 +112,7 @@ internal class TypeSymbol
 
     public IEnumerable<MemberSymbol> All => Members.OfType<MemberSymbol>();
 
-    public int ConstructorCount => All.Count(m => m.Kind == MemberSymbol.MemberKind.Constructor && !m.IsShared);
+    public int ConstructorCount => All.Count(m => m.Kind == MemberSymbol.MemberKind.Constructor && !m.IsShared && !m.Generated);
 
     public MemberSymbol DefaultProperty => All.FirstOrDefault(m => m.IsDefault && m.Kind == MemberSymbol.MemberKind.Property);
 

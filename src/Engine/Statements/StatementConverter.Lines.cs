@@ -128,18 +128,15 @@ static partial class TransFunctions
         }
     }
 
-    /// <summary>Removes line-continuation underscores left inside a joined line.</summary>
+    /// <summary>
+    /// Removes a line-continuation underscore left at the end of the line. An underscore within
+    /// the line is a name the conversion wrote, as in "[0 for _ in range(2)]".
+    /// </summary>
     public static void ConvertLineContinuations(ref string line)
     {
-        int index = 0;
-        while ((index = Find(line, "_", index, true, false)) > -1)
-        {
-            if (index > 0 && line[index - 1] == ' ')
-                line = line.Remove(index - 1, 2);
-            else
-                index++;
-        }
         line = line.TrimEnd();
+        if (line.EndsWith(" _", StringComparison.Ordinal))
+            line = line.Substring(0, line.Length - 2).TrimEnd();
     }
 
     /// <summary>"Public Property Foo As Integer = 1" is written as the field "Public Foo As Integer = 1".</summary>

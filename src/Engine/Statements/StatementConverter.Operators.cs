@@ -494,13 +494,20 @@ static partial class TransFunctions
         line = ReplaceWords(line, "AddressOf ", "");
     }
 
-    /// <summary>CType, DirectCast, the C* conversion functions and System.Convert calls.</summary>
+    /// <summary>
+    /// CType, DirectCast, the C* conversion functions and System.Convert calls. A C* function whose
+    /// type has no Python conversion (CChar, CObj, CDate) keeps only its argument, as CType and
+    /// DirectCast do for such a type.
+    /// </summary>
     public static void ConvertCasts(ref string line)
     {
         ConvertCType(ref line);
         ConvertDirectCast(ref line);
         ConvertExplicitCastExpressions(ref line);
         ConvertNonExplicitCastMethods(ref line);
+        foreach (string function in _g3480)
+            if (CastConverter.CastFor(function).Length == 0)
+                _g2104._g2124(ref line, function, 1, true);
     }
 
     /// <summary>

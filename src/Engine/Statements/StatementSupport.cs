@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 /// <summary>
 /// The local-variable registry as the statement converter reads it. It keeps no state of its own:
@@ -151,7 +152,8 @@ internal static partial class _g2353
 {
     /// <summary>
     /// Runs of spaces between tokens become one space; the indentation, string literals and a
-    /// trailing comment keep theirs.
+    /// trailing comment keep theirs. A space between a name and its "(" goes, as in VB's own
+    /// layout ("CInt (x)" is "CInt(x)"); after a keyword such as If, And or Set it stays.
     /// </summary>
     public static void _g2394(ref string line)
     {
@@ -170,11 +172,15 @@ internal static partial class _g2353
                 result.Append(line, i, line.Length - i);
                 break;
             }
+            else if (line[i] == ' ' && i + 1 < line.Length && line[i + 1] == '(' && IsCallName(StringSearch.WordBefore(result.ToString(), -1, false)))
+                continue;
             else if (line[i] != ' ' || result[result.Length - 1] != ' ')
                 result.Append(line[i]);
         }
         line = result.ToString();
     }
+
+    private static bool IsCallName(string word) => word.Length > 0 && !char.IsDigit(word[0]) && (!_g1983.Copyright_LorriVik_g2001(word) || _g1983._g2014.Contains(word, StringComparer.OrdinalIgnoreCase)) && !_g1983._g2003(word);
 
     /// <summary>
     /// A documentation build keeps comment lines as they are; true when the line is one.
