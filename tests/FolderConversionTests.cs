@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using VBtoPython;
+using Xunit;
+
+public class FolderConversionTests
+{
+	private static string NewFolder()
+	{
+		string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+		Directory.CreateDirectory(folder);
+		return folder;
+	}
+
+	private static string ConvertOnConsole(string from, string to)
+	{
+		TextWriter console = Console.Out;
+		StringWriter output = new StringWriter();
+		Console.SetOut(output);
+		App.LimitedVersion = false;
+		Program.IsCommandLine = true;
+		try
+		{
+			CommandLineInterface.Convert(from, to);
+		}
+		finally
+		{
+			Program.IsCommandLine = false;
+			Console.SetOut(console);
+		}
+		return output.ToString();
+	}
+
+	private static string WriteSources(string folder)
+	{
+		Directory.CreateDirectory(Path.Combine(folder, "Sub"));
+		File.WriteAllText(Path.Combine(folder, "Counter.vb"), "Public Class Counter\r\n    Private total As Integer\r\n    Public Sub Add(ByVal n As Integer)\r\n        total = total + n\r\n    End Sub\r\nEnd Class\r\n");
+		File.WriteAllText(Path.Combine(folder, "Sub", "Greeter.vb"), "Module Greeter\r\n    Sub Hello()\r\n        Exit Try\r\n    End Sub\r\nEnd Module\r\n");
+		return folder;
+	}
+
+	[Fact]
+	public void FolderOfVbFilesBecomesPyFiles()
+	{
+		string from = WriteSources(NewFolder()), to = NewFolder();
+		string output = ConvertOnConsole(from, to);
+		Assert.True(File.Exists(Path.Combine(to, "Counter.py")));
+		Assert.True(File.Exists(Path.Combine(to, "Sub", "Greeter.py")));
+		Assert.Contains("Counter.vb", output);
+		Assert.Contains("class Counter", File.ReadAllText(Path.Combine(to, "Counter.py")));
+	}
+
+	[Fact]
+	public void ProjectFileConvertsTheFilesItLists()
+	{
+		string from = WriteSources(NewFolder()), to = NewFolder();
+		File.WriteAllText(Path.Combine(from, "App.vbproj"), "<Project ToolsVersion=\"15.0\"><ItemGroup><Compile Include=\"Counter.vb\" /></ItemGroup></Project>");
+		ConvertOnConsole(Path.Combine(from, "App.vbproj"), to);
+		Assert.True(File.Exists(Path.Combine(to, "Counter.py")));
+		Assert.False(File.Exists(Path.Combine(to, "Sub", "Greeter.py")));
+	}
+
+	[Fact]
+	public void ConversionMessagesOfTheOutputAreListed()
+	{
+		string from = WriteSources(NewFolder()), to = NewFolder();
+		ConvertOnConsole(from, to);
+		using (new ConversionMessagesDialog(new List<string> { Path.Combine(to, "Sub", "Greeter.py") }, out bool noRemainingMessages))
+			Assert.False(noRemainingMessages);
+		using (new ConversionMessagesDialog(new List<string> { Path.Combine(to, "Counter.py") }, out bool noRemainingMessages))
+			Assert.True(noRemainingMessages);
+	}
+
+	[Fact]
+	public void MissingPathsEmptyFoldersAndOtherProjectsGiveTheirMessages()
+	{
+		string to = NewFolder(), missing = Path.Combine(to, "missing");
+		Assert.Contains("The path " + missing + " was not found.", ConvertOnConsole(missing, to));
+		string empty = NewFolder();
+		Assert.Contains("did not contain any original source code files", ConvertOnConsole(empty, to));
+		string solution = Path.Combine(empty, "All.sln");
+		File.WriteAllText(Path.Combine(empty, "Lib.csproj"), "<Project Sdk=\"Microsoft.NET.Sdk\" />");
+		File.WriteAllText(solution, "Project(\"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}\") = \"Lib\", \"Lib.csproj\", \"{11111111-1111-1111-1111-111111111111}\"\r\nEndProject\r\n");
+		Assert.Contains(ErrorMessages.UnsupportedProjectType, ConvertOnConsole(solution, to));
+		Assert.Empty(Directory.GetFiles(to, "*.py"));
+	}
+}
