@@ -230,12 +230,13 @@ internal static class Operators
 	}
 
 	/// <summary>
-	/// True when the '=' at index compares: it is no part of another operator, and it is not the
-	/// statement's first '=' outside brackets unless the statement starts with a condition keyword.
+	/// True when the '=' at index compares: it is no part of another operator (nor of a lambda's
+	/// "=>"), and it is not the statement's first '=' outside brackets unless the statement starts
+	/// with a condition keyword.
 	/// </summary>
 	public static bool IsComparisonEquals(string line, int index, int firstEqual)
 	{
-		if (index <= 0 || index >= line.Length || "=!<>:+-*/\\^&|%".IndexOf(line[index - 1]) > -1 || StringSearch.CharAt(line, index + 1) == '=')
+		if (index <= 0 || index >= line.Length || "=!<>:+-*/\\^&|%".IndexOf(line[index - 1]) > -1 || "=>".IndexOf(StringSearch.CharAt(line, index + 1)) > -1)
 			return false;
 		return index != firstEqual || ConditionKeywords.Contains(StringSearch.WordAt(line, 0, false));
 	}

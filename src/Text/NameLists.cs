@@ -27,10 +27,15 @@ internal static class _g1983
 	private static readonly HashSet<string> QueryKeywords = new HashSet<string>("Aggregate Ascending Average By Count Descending Distinct Equals From Group In Into Join Let Max Min On Order Select Skip Sum Take Where While".Split(' '), StringComparer.OrdinalIgnoreCase);
 
 	/// <summary>
+	/// The built-in functions: a "(" after one is its argument list.
+	/// </summary>
+	private static readonly string[] Functions = "CBool CByte CChar CDate CDbl CDec CInt CLng CObj CSByte CShort CSng CStr CUInt CULng CUShort CType DirectCast TryCast GetType IIf Asc AscW Chr ChrW Len Mid UCase LCase InStr InStrRev LBound UBound IsNothing IsNumeric IsDBNull MsgBox".Split(' ');
+
+	/// <summary>
 	/// The reserved words and the built-in functions in their usual casing, which the cleanup pass
 	/// (FixKeywordCasing) restores.
 	/// </summary>
-	public static readonly string[] _g2014 = VBKeywords.Concat("IIf Asc AscW Chr ChrW Len Mid UCase LCase InStr InStrRev LBound UBound IsNothing IsNumeric IsDBNull MsgBox".Split(' ')).ToArray();
+	public static readonly string[] _g2014 = VBKeywords.Union(Functions).ToArray();
 
 	/// <summary>
 	/// The null literal written into the null-conditional rewrite.
@@ -42,4 +47,6 @@ internal static class _g1983
 	public static bool _g2003(string word) => QueryKeywords.Contains(word);
 
 	public static bool _g2012(string word) => _g2010.Contains(word);
+
+	public static bool IsBuiltInFunction(string word) => Functions.Contains(word, StringComparer.OrdinalIgnoreCase);
 }

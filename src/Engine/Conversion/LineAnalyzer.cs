@@ -651,8 +651,8 @@ internal static class DeclarationHelper
         string name = redim.Groups[2].Value;
         if (redim.Groups[1].Success)
             text = Keywords.ReDimPreserve + " " + name;
-        else if (VariableTracker.Current.Find(name) is VariableInfo array || VariableTracker.Current.TryGetField(name, out _, out _) && (array = null) == null)
-            text = name + " = " + ArrayCreation.CreateEmptyArray("[" + redim.Groups[3].Value.Substring(1, redim.Groups[3].Length - 2) + "]" + string.Concat(ExpressionHelpers.BracketGroups(array.ArrayBrackets).Skip(1).Select(group => "[]")), Declarations.GetDefaultValue(array.TypeName, array.TypeArguments, false));
+        else if (VariableTracker.Current.FindDeclared(name) is VariableInfo array)
+            text = name + " = " + ArrayCreation.CreateEmptyArray(redim.Groups[3].Value + string.Concat(ExpressionHelpers.BracketGroups(array.ArrayBrackets).Skip(1).Select(group => "[]")), Declarations.GetDefaultValue(array.TypeName, array.TypeArguments, false));
     }
 
     /// <summary>

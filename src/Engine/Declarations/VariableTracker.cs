@@ -84,6 +84,11 @@ internal sealed class VariableTracker
         fields[name] = new FieldEntry { TypeName = typeName, TypeArguments = typeArguments, ArrayBrackets = arrayBrackets, OwnerTypeName = ownerTypeName, IsShared = isShared, IsConstant = isConstant, IsProperty = isProperty };
     }
 
+    /// <summary>
+    /// The local or parameter of the name, else the field (as a VariableInfo); null for neither.
+    /// </summary>
+    public VariableInfo FindDeclared(string name) => Find(name) ?? (fields.TryGetValue(name, out FieldEntry field) ? new VariableInfo { Name = name, TypeName = field.TypeName, TypeArguments = field.TypeArguments, ArrayBrackets = field.ArrayBrackets } : null);
+
     public bool TryGetField(string name, out string typeName, out FieldKind kind)
     {
         bool found = fields.TryGetValue(name, out FieldEntry field);

@@ -95,12 +95,10 @@ internal static partial class CodeBlocks
     public static void ConvertComparisonChains(ref string line) => PythonPostProcessing.RelationalOperatorChaining(ref line);
 
     /// <summary>
-    /// VB's string compound assignment and C-style increments: "s &amp;= t" becomes "s += t",
-    /// "i++" becomes "i += 1".
+    /// C-style increments: "i++" becomes "i += 1".
     /// </summary>
     public static void ConvertIncrementOperators(ref string line)
     {
-        line = ReplaceOutsideLiterals(line, "&=", "+=");
         string trimmed = line.TrimEnd().TrimEnd(';');
         foreach (string op in new[] { "++", "--" })
         {
@@ -110,10 +108,19 @@ internal static partial class CodeBlocks
     }
 
     /// <summary>
-    /// VB's concatenation operator: "a &amp; b" becomes "a + b". "&amp;&amp;", "&amp;=" and the
-    /// &amp;H / &amp;O / &amp;B literal prefixes are left alone.
+    /// VB's compound concatenation: "s &amp;= t" becomes "s += t". The binary "&amp;" was made "+"
+    /// when the line was prepared (ConvertConcatenationOperator), so an "&amp;" left here is the
+    /// bitwise And the logical-operator step wrote.
     /// </summary>
-    public static void ConvertConcatenation(ref string line)
+    public static void ConvertConcatenation(ref string line) => line = ReplaceOutsideLiterals(line, "&=", "+=");
+
+    /// <summary>
+    /// VB's concatenation operator: "a &amp; b" becomes "a + b". It runs as a line is prepared,
+    /// before the main pass writes "&amp;" as the C-like form of And. "&amp;&amp;", "&amp;=", the
+    /// &amp;H / &amp;O / &amp;B literal prefixes and the name of an "Operator &amp;" declaration are
+    /// left alone.
+    /// </summary>
+    public static void ConvertConcatenationOperator(ref string line)
     {
         for (int i = 0; i < line.Length; i++)
         {
@@ -124,7 +131,7 @@ internal static partial class CodeBlocks
             {
                 char next = i + 1 < line.Length ? line[i + 1] : ' ';
                 char previous = i > 0 ? line[i - 1] : ' ';
-                if (next == '&' || next == '=' || previous == '&' || ("HhOoBb".IndexOf(next) > -1 && !ModelLexer.IsPart(previous) && previous != ')' && i + 2 < line.Length && Uri.IsHexDigit(line[i + 2])))
+                if (next == '&' || next == '=' || previous == '&' || ("HhOoBb".IndexOf(next) > -1 && !ModelLexer.IsPart(previous) && previous != ')' && i + 2 < line.Length && Uri.IsHexDigit(line[i + 2])) || ModelLexer.WordBefore(line, i - 1).Equals(Keywords.Operator, StringComparison.OrdinalIgnoreCase))
                 {
                     if (next == '&')
                         i++;

@@ -484,8 +484,9 @@ internal sealed partial class CodeModel
     #region Assignments
 
     /// <summary>
-    /// Delegates: "New D(AddressOf m)" becomes "D(Owner.m, this)", and any other value assigned to
-    /// a delegate-typed target is wrapped as "D(value, null)", since a lambda binds its own
+    /// Delegates: "New D(AddressOf m)" becomes "D(Owner.m, this)", and so does a bare name that is
+    /// no known variable, taken as a method as C# takes a method group. Any other value assigned
+    /// to a delegate-typed target is wrapped as "D(value, null)", since a lambda binds its own
     /// arguments.
     /// </summary>
     public void ConvertAssignments(ref string line, string typeName, StringBuilder output, List<string> lines, int lineIndex, ref int insertIndex, bool isDeclaration, out bool handled, Dictionary<string, int> localCounts, ConversionData data)
@@ -505,7 +506,8 @@ internal sealed partial class CodeModel
         string value = line.Substring(equals + 1).Trim();
         if (symbol == null || value.Length == 0 || value == "null" || value.StartsWith(symbol.PythonPath + "(", StringComparison.OrdinalIgnoreCase))
             return;
-        string wrapped = ModelLexer.StartsWithWord(value, "AddressOf") ? MethodReference(value.Substring("AddressOf".Length).Trim()) : value + ", null";
+        string method = ModelLexer.StartsWithWord(value, "AddressOf") ? value.Substring("AddressOf".Length).Trim() : StringSearch.IsIdentifier(value, true) && TypeNameOf(value).Length == 0 ? value : null;
+        string wrapped = method != null ? MethodReference(method) : value + ", null";
         line = line.Substring(0, equals + 1) + " " + symbol.PythonPath + "(" + wrapped + ")";
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 /// <summary>
 /// Whole-line preparation of the main pass, declaration helpers, and the method-header steps the
@@ -14,11 +15,14 @@ static partial class TransFunctions
 
     /// <summary>
     /// Early rewrites every code line needs: the If operator becomes IIf, so only the If statement
-    /// starts with If, and Me and MyBase become this and base.
+    /// starts with If, VB's "&amp;" concatenation becomes "+" (later steps write "&amp;" for And),
+    /// and Me and MyBase become this and base.
     /// </summary>
     public static void PrepareLine(ref string line)
     {
         ConvertIfOperator(ref line);
+        CodeBlocks.ConvertConcatenationOperator(ref line);
+        ConvertSingleLineLambdas(ref line);
         line = ReplaceWords(line, "Me", "this");
         line = ReplaceWords(line, "MyBase", "base");
     }
@@ -33,6 +37,32 @@ static partial class TransFunctions
             int count = close < 0 ? 0 : StringHelper.SplitOutsideBrackets(line.Substring(index + 3, close - index - 3), ',', false).Length;
             if (count == 2 || count == 3)
                 line = line.Insert(index, "I");
+        }
+    }
+
+    /// <summary>
+    /// A single-line lambda, "Function(x) x * 2" or "Sub(s) Show(s)", takes the arrow form
+    /// "(x) => x * 2" that the final pass makes a Python lambda; parameters keep only their names.
+    /// A lambda header with nothing after its parameter list (or only an As clause) opens a
+    /// multi-line lambda and is left alone.
+    /// </summary>
+    private static void ConvertSingleLineLambdas(ref string line)
+    {
+        foreach (string keyword in new[] { "Function", "Sub" })
+        {
+            for (int index = Find(line, keyword, 0, true, false); index > -1; index = Find(line, keyword, index + 1, true, false))
+            {
+                int open = index + keyword.Length;
+                while (open < line.Length && line[open] == ' ')
+                    open++;
+                int close = open < line.Length && line[open] == '(' ? BracketHelper.FindClosingBracket(line, open) : -1;
+                string body = close < 0 ? "" : line.Substring(close + 1).Trim();
+                if (body.Length == 0 || StartsWord(body, "As") || (index > 0 && line[index - 1] == '.'))
+                    continue;
+                IEnumerable<string> names = StringHelper.SplitOutsideBrackets(line.Substring(open + 1, close - open - 1), ',', true).Where(p => p.Length > 0)
+                    .Select(p => System.Text.RegularExpressions.Regex.Match(p, @"^(?:(?:ByVal|ByRef|ParamArray)\s+)*\[?(\w+)").Groups[1].Value);
+                line = line.Substring(0, index) + "(" + string.Join(", ", names) + ") =>" + line.Substring(close + 1);
+            }
         }
     }
 
@@ -209,7 +239,7 @@ static partial class TransFunctions
         lines.Insert(++insertIndex, indent + (Find(head, "Shared", 0, true, false) > -1 ? "Private Shared " : "Private ") + field + " As " + type + initializer);
         lines.Insert(++insertIndex, indent + head + " " + name + " As " + propertyType + implements);
         lines.Insert(++insertIndex, indent + unit + "Get");
-        lines.Insert(++insertIndex, indent + unit + unit + "Return " + field);
+        lines.Insert(++insertIndex, indent + unit + unit + "return " + field);
         lines.Insert(++insertIndex, indent + unit + "End Get");
         if (Find(head, "ReadOnly", 0, true, false) < 0)
         {

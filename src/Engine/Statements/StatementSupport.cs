@@ -172,7 +172,7 @@ internal static partial class _g2353
                 result.Append(line, i, line.Length - i);
                 break;
             }
-            else if (line[i] == ' ' && i + 1 < line.Length && line[i + 1] == '(' && IsCallName(StringSearch.WordBefore(result.ToString(), -1, false)))
+            else if (line[i] == ' ' && i + 1 < line.Length && line[i + 1] == '(' && IsCallName(NameBefore(result.ToString())))
                 continue;
             else if (line[i] != ' ' || result[result.Length - 1] != ' ')
                 result.Append(line[i]);
@@ -180,7 +180,17 @@ internal static partial class _g2353
         line = result.ToString();
     }
 
-    private static bool IsCallName(string word) => word.Length > 0 && !char.IsDigit(word[0]) && (!_g1983.Copyright_LorriVik_g2001(word) || _g1983._g2014.Contains(word, StringComparer.OrdinalIgnoreCase)) && !_g1983._g2003(word);
+    /// <summary>
+    /// The name the text ends with; a type character glued to it ("x%") is not part of the name.
+    /// </summary>
+    private static string NameBefore(string text)
+    {
+        if (text.Length > 1 && "%&#!@$".IndexOf(text[text.Length - 1]) > -1 && StringSearch.IsWordChar(text[text.Length - 2]))
+            text = text.Substring(0, text.Length - 1);
+        return StringSearch.WordBefore(text, -1, false);
+    }
+
+    private static bool IsCallName(string word) => word.Length > 0 && !char.IsDigit(word[0]) && (!_g1983.Copyright_LorriVik_g2001(word) || _g1983.IsBuiltInFunction(word)) && !_g1983._g2003(word);
 
     /// <summary>
     /// A documentation build keeps comment lines as they are; true when the line is one.

@@ -17,8 +17,9 @@ internal static class TypeHelper
 
     /// <summary>
     /// The type an expression shows by its form alone, without looking up names: a literal's type,
-    /// Boolean for a comparison (or AndAlso, OrElse, Is, Like) outside brackets, String for a "&amp;"
-    /// join, or the target of a conversion function (CInt(...), str(...)) around the whole text.
+    /// Boolean for a comparison (or AndAlso, OrElse, Is, Like) outside brackets, String for a "+"
+    /// join with a string literal (VB's "&amp;" is "+" by now; "&amp;" is the bitwise And), or the
+    /// target of a conversion function (CInt(...), str(...)) around the whole text.
     /// An object creation, a conditional "c ? a : b" and anything else give None.
     /// </summary>
     public static BuiltInType GetLiteralType(string expression)
@@ -34,12 +35,13 @@ internal static class TypeHelper
             return type;
         if (text.StartsWith("new ", StringComparison.Ordinal))
             return BuiltInType.None;
-        bool comparison = false, join = false;
+        bool comparison = false, join = false, literal = false;
         for (int pos = 0, depth = 0; pos < text.Length; pos++)
         {
             char c = text[pos], next = StringSearch.CharAt(text, pos + 1);
             if (c == '"')
             {
+                literal |= depth == 0;
                 if ((pos = StringSearch.LiteralEndFrom(text, pos)) < 0)
                     break;
             }
@@ -55,9 +57,10 @@ internal static class TypeHelper
                 pos++;
             else if ("<>=".IndexOf(c) > -1 || c == '!' && next == '=' || StringSearch.IsWordStart(text, pos) && BooleanOperators.Contains(StringSearch.WordAt(text, pos, false)))
                 comparison = true;
-            else if (c == '&' && !char.IsLetterOrDigit(next))
+            else if (c == '+' && next != '=')
                 join = true;
         }
+        join &= literal;
         if (comparison || join)
             return comparison ? BuiltInType.Boolean : BuiltInType.String;
         int open = text.IndexOf('(');
