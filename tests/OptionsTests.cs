@@ -2,8 +2,19 @@ using System.IO;
 using System.Windows.Forms;
 using Xunit;
 
-public class OptionsTests
+public class OptionsTests : System.IDisposable
 {
+	/// <summary>
+	/// An options file with no settings puts every simple option back to its default.
+	/// </summary>
+	public void Dispose()
+	{
+		string file = TempFile(DorbevoOptions.OptionsFileExtension);
+		File.WriteAllText(file, "<options>\r\n</options>");
+		DorbevoOptions.ImportFromFile(file, out _);
+		File.Delete(file);
+	}
+
 	private static string TempFile(string extension) => Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + extension);
 
 	[Fact]

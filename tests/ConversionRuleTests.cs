@@ -1,0 +1,66 @@
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+public class ConversionRuleTests
+{
+	private static string Convert(string vb)
+	{
+		App.LimitedVersion = false;
+		return PythonConverter.ConvertSnippet(vb).Replace("\r\n", "\n");
+	}
+
+	[Fact]
+	public void OwnClassConvertsToPythonThatCompiles()
+	{
+		string python = Convert("Public Class Counter\r\n    ' counts things\r\n    Private total As Integer\r\n\r\n    Public Sub Add(ByVal n As Integer)\r\n        For i As Integer = 1 To n\r\n            total = total + i ' running sum\r\n        Next\r\n    End Sub\r\nEnd Class\r\n");
+		Assert.Contains("for i in range(1, n + 1):", python);
+		string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".py");
+		File.WriteAllText(file, python);
+		using (Process compile = Process.Start(new ProcessStartInfo("python3", "-m py_compile \"" + file + "\"") { UseShellExecute = false }))
+		{
+			compile.WaitForExit();
+			Assert.Equal(0, compile.ExitCode);
+		}
+	}
+
+	[Fact]
+	public void ContinuedLinesAreJoined()
+	{
+		string python = Convert("Dim total As Integer = 1 + _\r\n    2\r\nDim s As String = \"a\" &\r\n    \"b\"\r\n");
+		Assert.Contains("total = 1 + 2\n", python);
+		Assert.Contains("s = \"a\" + \"b\"", python);
+	}
+
+	[Fact]
+	public void CommentsBecomePythonComments()
+	{
+		string python = Convert("' a comment\r\nx = 1 ' trailing\r\nREM old style\r\n");
+		Assert.Equal("# a comment\nx = 1 # trailing\n#old style", python.TrimEnd('\n'));
+	}
+
+	[Fact]
+	public void NoteStandsOnceAboveItsLineWithTheOriginal()
+	{
+		string python = Convert("Try\r\n    Exit Try\r\nCatch\r\nEnd Try\r\n");
+		string note = "#VB TO PYTHON CONVERTER TASK: 'Exit Try' statements have no equivalent in Python:\n#ORIGINAL LINE: Exit Try\n    Exit Try";
+		Assert.Contains(note, python);
+		Assert.Equal(python.IndexOf("TASK:"), python.LastIndexOf("TASK:"));
+	}
+
+	[Fact]
+	public void FreeEditionConvertsNoCodeLine()
+	{
+		try
+		{
+			App.LimitedVersion = true;
+			string python = PythonConverter.ConvertSnippet("Dim total As Integer = 1 + 2\r\n");
+			Assert.DoesNotContain("total = 1 + 2", python);
+			Assert.Contains("could not be converted", python);
+		}
+		finally
+		{
+			App.LimitedVersion = false;
+		}
+	}
+}
