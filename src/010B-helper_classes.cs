@@ -248,6 +248,8 @@ internal static class HelperCodeRegistry
                     contents = mainFunctionText + "\r\n";
                 else
                     contents = entries[key].Text + "\r\n";
+                if(Options.Dest.UseSlashNLineEndings)
+                    contents = contents.Replace("\r\n", "\n");
                 _g1077._g1089(path, contents, new System.Text.UTF8Encoding(_g1077._g1085));
             }
         }

@@ -15,6 +15,13 @@ public static partial class App
 	public static bool IsConvertProcessCancelled => CancelConversion;
 	public static bool cancellationRequested => CancelConversion;
 	public static bool CancelRequested => CancelConversion;
+	public static bool IsCancelled => CancelConversion;
+	public static bool IsCanceling => CancelConversion;
+
+	/// <summary>
+	/// The path of the file being converted, "" for a snippet.
+	/// </summary>
+	public static string CurrentFileName { get; set; } = "";
 
 	/// <summary>
 	/// True while a project or folder is converted, false for a snippet.

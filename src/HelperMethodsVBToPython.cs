@@ -19,6 +19,10 @@ internal static class HelperMethodsVBToPython
             case "System.String":
                 converted_to = "str";
                 break;
+            case "Object":
+            case "System.Object":
+                converted_to = "object";
+                break;
             case "Integer":
             case "Int32":
             case "System.Int32":
@@ -103,6 +107,7 @@ internal static class HelperMethodsVBToPython
                 else if (IsDelegateType(typeName, TypeArgumentParser.CountTypeArguments(typeArguments)))
                 {
                     converted_to = "Callable";
+                    type_args = FrameworkDelegates.CallableArguments(typeName, type_args);
                     if (requiredImports != null)
                     {
                         requiredImports.NeedsCallableImport = true;

@@ -392,7 +392,7 @@ internal static class PythonConversion
         // The IndexOf check is a quick filter before the LineStartsWith test.
         if (line.IndexOf('#') > -1 && StringHelper.LineStartsWith(line, 0, '#', true))
         {
-            ConvertPreprocessorLine(ref line, ref data, convertedCode, lines, lineIndex, dataStack, typeStack, ref state.IsStatement, out bool removeLine);
+            ConvertPreprocessorLine(ref line, ref data, convertedCode, lines, ref lineIndex, dataStack, typeStack, ref state.IsStatement, out bool removeLine);
             return removeLine;
         }
 
@@ -1067,6 +1067,8 @@ internal static class PythonConversion
             }
 
             StatementConverter.ConvertSelect(ref line, lines, lineIndex, data.SelectBlocks, data.WithExpressions, ref state.OpensBlock, out bool convertedToIf);
+            if (!convertedToIf)
+                data.BlockDepth++;
             data.OpenBlocks.Add(new BlockInfo(BlockType.SelectBlock, convertedToIf));
             // A select turned into an if chain is not written itself. Its Case lines become the
             // conditions.
@@ -1848,13 +1850,12 @@ internal static class PythonConversion
         {
             data.CurrentMethod.ConvertOmittedHeader(ref line, lines, lineIndex, false, output);
             // A removed header is not written. The BlockDepth added at the start of this method is
-            // taken back.
+            // taken back at its End line, as for any method.
             if (data.CurrentMethod.RemoveHeader && !data.CurrentMethod.NeedsResultVariable)
             {
                 line = IGNORE_LINE;
                 ConversionNotes.Flush(output);
                 handled = true;
-                data.BlockDepth--;
                 return;
             }
         }
@@ -2302,7 +2303,7 @@ internal static class PythonConversion
     /// the held-back comments. Region directives can be removed completely, depending on the
     /// options.
     /// </summary>
-    private static void ConvertPreprocessorLine(ref string line, ref ConversionData data, StringBuilder output, List<string> lines, int lineIndex, Stack<ConversionData> dataStack, Stack<TypeContext> typeStack, ref bool isStatement, out bool removeLine)
+    private static void ConvertPreprocessorLine(ref string line, ref ConversionData data, StringBuilder output, List<string> lines, ref int lineIndex, Stack<ConversionData> dataStack, Stack<TypeContext> typeStack, ref bool isStatement, out bool removeLine)
     {
         removeLine = false;
         isStatement = false;
@@ -2313,7 +2314,6 @@ internal static class PythonConversion
         if (!isRegion && !TextHelper.StartsWith(trimmedLine, "#define"))
             StatementConverter.ConvertLogicalOperators(ref line);
 
-        bool closeHeader = false;
         if (data.InClassHeader || data.InStructureHeader || data.InInterfaceHeader)
         {
             // #else, #elif and #endif continue a branch that is already open, so they never close
@@ -2323,16 +2323,20 @@ internal static class PythonConversion
                 int nextIndex = LineHelper.NextNonBlankLine(lines, lineIndex, true);
                 if (nextIndex > -1 && !StringHelper.LineStartsWith(lines[nextIndex], 0, Keywords.Implements, true, false, true) && !StringHelper.LineStartsWith(lines[nextIndex], 0, Keywords.Inherits, true, false, true))
                 {
+                    // The header is closed as by any member line: its colon and, for a class, the
+                    // constructor with the field initializers, converted before this line.
+                    string noComment = "";
                     if (data.InInterfaceHeader)
-                        data.InInterfaceHeader = false;
+                        HandleInterfaceHeaderLine(line, data, output, lines, lineIndex, ref noComment, out _);
                     else
-                        closeHeader = true;
+                    {
+                        HandleClassHeaderLine(ref line, data, output, lines, ref lineIndex, "", out removeLine);
+                        if (removeLine)
+                            return;
+                    }
                 }
             }
         }
-
-        if (closeHeader)
-            CloseTypeHeader(output, data);
 
         if (data.CurrentMethod.IsConstructor && TextHelper.StartsWith(trimmedLine, "#if"))
         {
@@ -2481,6 +2485,7 @@ internal static class PythonConversion
             else
             {
                 StatementConverter.ConvertCase(ref line, data.SelectBlocks, out isCaseElse);
+                CodeBlocks.MarkBlock(lines, lineIndex, isCaseElse ? BlockKind.CaseElseBlock : BlockKind.CaseBlock);
             }
         }
         else
@@ -2993,7 +2998,8 @@ internal static class PythonConversion
                         if (data.TrackReturnPaths)
                             data.ReturnPaths.PopBranch();
                     }
-                    data.SelectBlocks.Pop();
+                    if (!data.SelectBlocks.Pop().ConvertedToIf && data.BlockDepth > 0)
+                        data.BlockDepth--;
                 }
                 return;
 

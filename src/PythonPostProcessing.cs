@@ -170,7 +170,9 @@ internal static class PythonPostProcessing
             {
                 // Inserted first, so it ends up as a blank line below the import line.
                 postProcessedCode.Insert(0, "\r\n");
-                var typeHints = "from typing import ";
+                // The hints are left unevaluated, so they may name their own class, one defined
+                // further down, or a .NET type that Python does not have.
+                var typeHints = "from __future__ import annotations\r\nfrom typing import ";
                 var imports = "";
 
                 if (typeHintFlags.AddClassVar)

@@ -140,6 +140,7 @@ internal static partial class TransFunctions
 				{
 					int firstOperandLocation = StringTools.IndexOf(expression, firstOperand, index);
 					expression = StringTools.Replace(expression, firstOperandLocation, firstOperand.Length, "(" + firstOperand + ")");
+					index += 2;
 				}
 
 				string secondOperand = OperandFinder.RightOperand(expression, index, OperatorPrecedence.MultiplicativeOrHigher);
@@ -147,10 +148,6 @@ internal static partial class TransFunctions
 				{
 					int secondOperandLocation = StringTools.IndexOfPostIndex(expression, secondOperand, index);
 					expression = StringTools.Replace(expression, secondOperandLocation, secondOperand.Length, "(" + secondOperand + ")");
-
-					// Wrapping the right operand shifts the text by two characters, so the scan
-					// position is re-found after the inserted parentheses.
-					index = expression.IndexOf('\\', secondOperandLocation + secondOperand.Length);
 				}
 
 				// A compound "a \= b" becomes "a = b TangibleIntDiv ", with the right operand
@@ -180,6 +177,7 @@ internal static partial class TransFunctions
 			{
 				int firstOperandLocation = StringTools.IndexOf(expression, firstOperand, index);
 				expression = StringTools.Replace(expression, firstOperandLocation, firstOperand.Length, "(" + firstOperand + ")");
+				index += 2;
 			}
 
 			string secondOperand = OperandFinder.RightOperand(expression, index, OperatorPrecedence.VBIntegerDivisionOrHigher);
@@ -187,10 +185,6 @@ internal static partial class TransFunctions
 			{
 				int secondOperandLocation = StringTools.IndexOfPostIndex(expression, secondOperand, index);
 				expression = StringTools.Replace(expression, secondOperandLocation, secondOperand.Length, "(" + secondOperand + ")");
-
-				// Same re-scan as for integer division: the parentheses just added move the " Mod
-				// " token, so its index is looked up again.
-				index = JavaCharIterator.IndexOfWord(expression, " Mod ", secondOperandLocation + secondOperand.Length, true);
 			}
 
 			// The whole " Mod " token, spaces included, becomes " % "; for "a + b Mod c" the

@@ -427,5 +427,8 @@ internal static class StringMethods
 
 internal static class StringUtilities
 {
+	public static int IndexOfOutsideStrings(string text, char value, int startIndex) => S.IndexOfOutsideLiterals(text, value, startIndex);
+	public static int LastIndexOfOutsideStrings(string text, char value, int startIndex) => S.LastIndexOfOutsideLiterals(text, value, startIndex);
+	public static char NextNonSpaceChar(string text, int index) => S.NextNonSpaceChar(text, index);
 	public static string ReplaceStart(string text, string find, string replacement, bool skipWhitespace, bool ignoreCase, bool wholeWord) => S.IsMatchAt(text, 0, find, skipWhitespace, ignoreCase, wholeWord) ? replacement + text.Substring(find.Length) : text;
 }

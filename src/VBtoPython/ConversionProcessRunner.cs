@@ -113,10 +113,31 @@ namespace VBtoPython
                 });
                 if (!App.CancelConversion)
                     PythonPostProcessing.PostProcessCleanUp(targetFolder);
+                if (!App.CancelConversion && Options.Dest.CopyNonCodeFiles && sourceFolder.Length > 0)
+                    CopyNonCodeFiles();
             }
             finally
             {
                 App.IsProjectConversion = false;
+            }
+        }
+
+        /// <summary>
+        /// Copies the other files under the source folder (data, resources, settings) to the same
+        /// places under the target; VB files, projects, solutions and a target folder inside the
+        /// source are left out.
+        /// </summary>
+        private void CopyNonCodeFiles()
+        {
+            string target = Path.GetFullPath(targetFolder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            foreach (string file in Directory.GetFiles(sourceFolder, "*", SearchOption.AllDirectories))
+            {
+                string extension = Path.GetExtension(file);
+                if (extension.Equals(App.FromExtension, StringComparison.OrdinalIgnoreCase) || extension.Equals(".sln", StringComparison.OrdinalIgnoreCase) || ProjectReader.IsProject(file) || Path.GetFullPath(file).StartsWith(target, StringComparison.OrdinalIgnoreCase))
+                    continue;
+                string targetPath = Path.Combine(targetFolder, RelativePath(file));
+                Directory.CreateDirectory(Path.GetDirectoryName(targetPath));
+                File.Copy(file, targetPath, true);
             }
         }
 

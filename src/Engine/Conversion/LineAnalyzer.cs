@@ -628,7 +628,7 @@ internal static class DeclarationHelper
                 lines.Insert(++insertIndex, indent + "Erase " + arrays[index].Trim());
             text = arrays[0].Trim() + " = None";
         }
-        foreach (var pair in new[] { ("&=", "+="), ("^=", "**="), ("\\=", "//=") })
+        foreach (var pair in new[] { ("&=", "+="), ("^=", "**="), ("\\=", OutputCleanup.IntegerDivision + "=") })
         {
             int position = StringHelper.IndexOf(text, pair.Item1, 0, false, false);
             if (position > 0)

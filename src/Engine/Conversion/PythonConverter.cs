@@ -311,7 +311,6 @@ internal static class PythonConverter
             state.AddGeneric |= UsesTyping(code, "Generic");
             state.AddTypeVar |= Regex.IsMatch(code, @"^\w+ = TypeVar\(", RegexOptions.Multiline);
             StringBuilder text = new StringBuilder(code);
-            PythonPostProcessing.AppendGenericTypeVars(state, text);
             PythonPostProcessing.AppendTypeHintsImports(state, text);
             code = text.ToString();
         }

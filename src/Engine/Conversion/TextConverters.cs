@@ -149,13 +149,13 @@ internal static class StringConverter
 
     /// <summary>
     /// The Python format spec for a .NET standard format such as "N2" ("," grouping and two
-    /// decimals), "F2", "D3", "X", "P1" or "E2"; a custom format is passed on unchanged.
+    /// decimals), "F2", "D3", "X", "P1" or "E2"; null for a custom format.
     /// </summary>
     internal static string PythonFormatSpec(string format)
     {
         Match match = Regex.Match(format.Trim(), @"^([NnFfDdXxPpEeCcGg])(\d*)$");
         if (!match.Success)
-            return format;
+            return null;
         string digits = match.Groups[2].Value;
         switch (char.ToUpperInvariant(match.Groups[1].Value[0]))
         {
@@ -171,7 +171,7 @@ internal static class StringConverter
             case 'P':
                 return "." + (digits.Length > 0 ? digits : "2") + "%";
             case 'E':
-                return "." + (digits.Length > 0 ? digits : "6") + match.Groups[1].Value.ToLowerInvariant();
+                return "." + (digits.Length > 0 ? digits : "6") + match.Groups[1].Value;
             default:
                 return digits.Length > 0 ? "." + digits + "g" : "";
         }
@@ -183,7 +183,7 @@ internal static class StringConverter
     private static string Spec(string alignment, string format)
     {
         string align = alignment.Length == 0 ? "" : alignment.StartsWith("-", StringComparison.Ordinal) ? "<" + alignment.Substring(1) : ">" + alignment;
-        string spec = format.Length == 0 ? "" : PythonFormatSpec(format);
+        string spec = format.Length == 0 ? "" : PythonFormatSpec(format) ?? format;
         return align.Length + spec.Length == 0 ? "" : ":" + align + spec;
     }
 
@@ -303,13 +303,19 @@ internal static class ImportMarkers
 internal static class OutputCleanup
 {
     /// <summary>
+    /// The passes write Python's "//" as this marker (TransFunctions.ConvertIntegerDivision spells
+    /// it out), since "//" is their comment marker; Finish writes "//".
+    /// </summary>
+    public const string IntegerDivision = "TangibleIntDiv";
+
+    /// <summary>
     /// Writes the names still marked with '@' (method headers and the other lines the expression
-    /// steps did not see) in their Python form, removes trailing spaces, and drops the blank lines
-    /// before the first line and after the last.
+    /// steps did not see) in their Python form, writes "//" for IntegerDivision, removes trailing
+    /// spaces, and drops the blank lines before the first line and after the last.
     /// </summary>
     public static void Finish(ref string code)
     {
-        string[] lines = code.Replace("\r\n", "\n").Split('\n');
+        string[] lines = code.Replace("\r\n", "\n").Replace(IntegerDivision, "//").Split('\n');
         for (int index = 0; index < lines.Length; index++)
         {
             string line = lines[index].TrimEnd();

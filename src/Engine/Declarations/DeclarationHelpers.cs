@@ -33,10 +33,7 @@ internal static class Functions
         if (!FindArrayBrackets(codeBlock, name, out int open, out int end))
             return;
         arrayBrackets = ExpressionHelpers.NormalizeArrayBrackets(codeBlock.Substring(open, end + 1 - open));
-        int nameStart = open;
-        while (nameStart > 0 && (Helpers.IsIdentifierChar(codeBlock[nameStart - 1]) || codeBlock[nameStart - 1] == '.'))
-            nameStart--;
-        bool isCreation = StringSearch.IsMatchEndingAt(codeBlock, nameStart - 1, "new", true, true, true);
+        bool isCreation = StringSearch.IsMatchEndingAt(codeBlock, NameStart(codeBlock, open) - 1, "new", true, true, true);
         bool hasBounds = HasBounds(arrayBrackets);
         if (!isCreation)
             arrayBrackets = RankOf(arrayBrackets);
@@ -45,24 +42,41 @@ internal static class Functions
     }
 
     /// <summary>
-    /// The bracket groups that follow an identifier before any "=", from open to end.
+    /// The bracket groups that follow an identifier before any "=", from open to end. Type
+    /// arguments "(Of ...)" are skipped whole; brackets right after them belong to an array of the
+    /// generic type ("List(Of T)()"), except after New, where they hold the constructor's arguments.
     /// </summary>
     private static bool FindArrayBrackets(string codeBlock, string name, out int open, out int end)
     {
         end = -1;
-        int limit = App.FindWordPosition(codeBlock, '=', 0);
+        int limit = App.FindWordPosition(codeBlock, '=', 0), afterTypeArguments = -1;
         if (limit == -1)
             limit = codeBlock.Length;
         int start = name.Length > 0 ? App.IndexOfWord(codeBlock, name, 0, true) : 0;
         for (open = start < 0 ? -1 : App.FindWordPosition(codeBlock, '(', start); open > -1 && open < limit; open = App.FindWordPosition(codeBlock, '(', open + 1))
         {
-            if (open > 0 && Helpers.IsIdentifierChar(codeBlock[open - 1]) && !StringSearch.IsMatchAt(codeBlock, open, "(Of", false, true, true))
+            if (StringSearch.IsMatchAt(codeBlock, open, "(Of", false, true, true))
+            {
+                int close = Helpers.findClosingParen(codeBlock, open);
+                if (close < 0)
+                    return false;
+                afterTypeArguments = StringSearch.IsMatchEndingAt(codeBlock, NameStart(codeBlock, open) - 1, "new", true, true, true) ? -1 : close + 1;
+                open = close;
+            }
+            else if (open > 0 && Helpers.IsIdentifierChar(codeBlock[open - 1]) || open == afterTypeArguments)
             {
                 end = DeclarationParser.FindArgumentListEnd(codeBlock, open);
                 return end > -1;
             }
         }
         return false;
+    }
+
+    private static int NameStart(string codeBlock, int index)
+    {
+        while (index > 0 && (Helpers.IsIdentifierChar(codeBlock[index - 1]) || codeBlock[index - 1] == '.'))
+            index--;
+        return index;
     }
 
     private static bool HasBounds(string arrayBrackets) => (ExpressionHelpers.BracketGroups(arrayBrackets).FirstOrDefault() ?? "").Trim(',', ' ').Length > 0;
@@ -556,21 +570,16 @@ internal static class ArrayCreation
     /// <summary>
     /// A new array sized by its bounds, with VB bounds as upper bounds: "[1, 2]" gives
     /// "[[d for _ in range(3)] for _ in range(2)]" and "[1][]" gives "[[] for _ in range(2)]".
-    /// Brackets without bounds give an empty list.
+    /// Brackets without bounds give an empty list. The sizes, one bracket each, go to
+    /// PythonPostProcessing.TranslateMultipleDimensionInitialisation.
     /// </summary>
     public static string CreateEmptyArray(string arrayBrackets, string defaultValue)
     {
         List<string> groups = ExpressionHelpers.BracketGroups(arrayBrackets);
         if (groups.Count == 0 || groups[0].Trim(',', ' ').Length == 0)
             return "[]";
-        string element = groups.Count > 1 ? "[]" : defaultValue;
-        string[] bounds = App.SplitToArray(groups[0], ',', false);
-        for (int i = bounds.Length - 1; i >= 0; i--)
-        {
-            string bound = bounds[i].Trim();
-            element = "[" + element + " for _ in range(" + (int.TryParse(bound, out int upper) ? (upper + 1).ToString() : bound + " + 1") + ")]";
-        }
-        return element;
+        string sizes = string.Concat(App.SplitToArray(groups[0], ',', true).Select(bound => "[" + (int.TryParse(bound, out int upper) ? (upper + 1).ToString() : bound + " + 1") + "]"));
+        return PythonPostProcessing.TranslateMultipleDimensionInitialisation(sizes, groups.Count > 1 ? "[]" : defaultValue);
     }
 }
 

@@ -200,6 +200,31 @@ internal sealed class FrameworkDelegates
     };
 
     public bool IsDelegateType(string typeName, int typeArgumentCount) => delegates.TryGetValue(typeName.Substring(typeName.LastIndexOf('.') + 1), out Func<int, bool> arity) && arity(typeArgumentCount);
+
+    /// <summary>
+    /// The arguments of typing's Callable[[parameters], result] for a framework delegate, from its
+    /// converted type arguments: "int, str" of a Func gives "[int], str"; an Action returns None.
+    /// Empty (a bare Callable) when there are none or the delegate's signature is not known.
+    /// </summary>
+    public static string CallableArguments(string typeName, string typeArguments)
+    {
+        string[] args = StringHelper.SplitOutsideBrackets(typeArguments, ',', true);
+        switch (typeArguments.Length == 0 ? "" : typeName.Substring(typeName.LastIndexOf('.') + 1))
+        {
+            case "Func":
+            case "Converter":
+                return "[" + string.Join(", ", args.Take(args.Length - 1)) + "], " + args[args.Length - 1];
+            case "Action":
+                return "[" + typeArguments + "], None";
+            case "Predicate":
+                return "[" + typeArguments + "], bool";
+            case "Comparison":
+                return "[" + typeArguments + ", " + typeArguments + "], int";
+            case "EventHandler":
+                return "[object, " + typeArguments + "], None";
+        }
+        return "";
+    }
 }
 
 /// <summary>

@@ -412,7 +412,7 @@ internal static class TypeNames
 internal sealed partial class EnumRegistry
 {
     public static TypeRegistry Instance => TypeRegistry.Enums;
-    public static bool IsEnum(string name) => CodeModel.Instance.FindType(name) is TypeSymbol type && type.IsEnum;
+    public static bool IsEnum(string name) => Instance.Contains(name);
 }
 
 internal static class ArraySuffix

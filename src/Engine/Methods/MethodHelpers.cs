@@ -176,14 +176,14 @@ internal class _g4027
     }
 }
 
-internal static class Copyright_LorriVik_g4031
+internal static partial class Copyright_LorriVik_g4031
 {
     /// <summary>
     /// The conversion state under the names the shared passes use. It is PythonConversion's
     /// ConversionData: Copyright_LorriVik_g4036 is the last line written (PreviousLine), _g4054 says
     /// whether return paths are tracked and _g4035 holds them.
     /// </summary>
-    internal sealed class _g4033
+    internal class _g4033
     {
         public readonly PythonConversion.ConversionData Data;
 

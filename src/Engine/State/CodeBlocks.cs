@@ -15,15 +15,15 @@ internal static partial class CodeBlocks
 
     /// <summary>
     /// The indentation of a line at the current block depth. A line that continues its block
-    /// (Else, ElseIf, Catch, Finally, and Case when the Select becomes an if chain) stands one
-    /// level out, where the block's header is.
+    /// (Else, ElseIf, Catch, Finally, Case) stands one level out, where the block's header is; a
+    /// match's cases stand one level in, because its Select opens two levels.
     /// </summary>
     public static string InsertSpaceIndent(string line, ConversionData data)
     {
         int depth = data.BlockDepth;
         string trimmed = line.TrimStart();
         string word = continuationWords.FirstOrDefault(w => ModelLexer.StartsWithWord(trimmed, w));
-        if (depth > 0 && word != null && (word != "Case" || !Options.Python.UseMatchStatement))
+        if (depth > 0 && word != null)
             depth--;
         return new string(' ', Options.Settings.SpaceIndent * depth);
     }
@@ -52,16 +52,13 @@ internal static partial class CodeBlocks
 
     /// <summary>
     /// With type hints on, each type parameter of the file becomes a module-level TypeVar, above
-    /// the code and below the imports, which are inserted after this.
+    /// the code and below the imports, which are inserted after this. AppendGenericTypeVars writes
+    /// them in reverse order, so they are handed over in descending order.
     /// </summary>
     public static void AddTypeVariableDeclarations(ConversionData data, StringBuilder output)
     {
-        if (!Options.Python.AddTypeHints || data.TypeParameters.Count == 0)
-            return;
-        output.Insert(0, "\r\n");
-        foreach (string name in data.TypeParameters.OrderByDescending(n => n, StringComparer.Ordinal))
-            output.Insert(0, name + " = TypeVar(\"" + name + "\")\r\n");
-        data.UsesGeneric = true;
+        data.CustomTypeVars.AddRange(data.TypeParameters.OrderByDescending(n => n, StringComparer.Ordinal));
+        PythonPostProcessing.AppendGenericTypeVars(data, output);
     }
 
     /// <summary>

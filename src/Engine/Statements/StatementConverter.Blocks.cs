@@ -176,9 +176,13 @@ static partial class TransFunctions
                 string values = text.Substring(4).Trim();
                 if (values == "Else")
                     continue;
-                foreach (string item in StringHelper.SplitOutsideBrackets(values, ',', false))
+                string[] items = StringHelper.SplitOutsideBrackets(values, ',', false);
+                foreach (string item in items)
                 {
+                    // A lone "Is = value" is the value itself (ConvertCaseStatement drops the "Is =").
                     string value = item.Trim();
+                    if (items.Length == 1 && StartsWord(value, "Is") && value.Substring(2).TrimStart().StartsWith("=", StringComparison.Ordinal))
+                        value = value.Substring(2).TrimStart().Substring(1).Trim();
                     strings |= value.StartsWith("\"", StringComparison.Ordinal);
                     patternsOnly &= !StartsWord(value, "Is") && Find(value, "To", 0, true, true) < 0 && IsMatchPattern(value);
                 }

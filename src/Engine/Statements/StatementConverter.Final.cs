@@ -89,34 +89,12 @@ static partial class TransFunctions
                 continue;
             string target = line.Substring(start, index - start);
             string format = line.Substring(open + 1, close - open - 1).Trim();
-            string pythonFormat = PythonFormat(format);
+            string pythonFormat = format.Length > 2 && format[0] == '"' && format[format.Length - 1] == '"' ? StringConverter.PythonFormatSpec(format.Substring(1, format.Length - 2)) : null;
             if (format.Length > 0 && pythonFormat == null)
                 continue;
             string replacement = format.Length == 0 ? "str(" + target + ")" : "format(" + target + ", \"" + pythonFormat + "\")";
             line = line.Substring(0, start) + replacement + line.Substring(close + 1);
             index = start + replacement.Length - 1;
-        }
-    }
-
-    /// <summary>The Python format spec for a .NET standard numeric format literal such as "N2", or null.</summary>
-    private static string PythonFormat(string format)
-    {
-        if (format.Length < 3 || format[0] != '"' || format[format.Length - 1] != '"')
-            return null;
-        string spec = format.Substring(1, format.Length - 2);
-        int digits = -1;
-        if (spec.Length == 0 || "FfNnDdXxEePpGg".IndexOf(spec[0]) < 0 || (spec.Length > 1 && !int.TryParse(spec.Substring(1), out digits)))
-            return null;
-        string precision = digits < 0 ? "" : digits.ToString();
-        switch (char.ToUpperInvariant(spec[0]))
-        {
-            case 'F': return "." + (digits < 0 ? "2" : precision) + "f";
-            case 'N': return ",." + (digits < 0 ? "2" : precision) + "f";
-            case 'D': return (digits < 0 ? "" : "0" + precision) + "d";
-            case 'X': return (digits < 0 ? "" : "0" + precision) + spec[0];
-            case 'E': return "." + (digits < 0 ? "6" : precision) + (spec[0] == 'E' ? "E" : "e");
-            case 'P': return "." + (digits < 0 ? "2" : precision) + "%";
-            default: return digits < 0 ? "g" : "." + precision + "g";
         }
     }
 

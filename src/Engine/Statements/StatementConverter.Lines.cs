@@ -384,34 +384,8 @@ static partial class TransFunctions
             line = StringHelper.GetIndentation(line) + "@staticmethod\r\n" + line;
     }
 
-    /// <summary>
-    /// Takes array brackets off a name or type: "p1() As Integer" gives "p1 As Integer" and
-    /// "[]", "Integer(,)" gives "Integer" and "[,]", "z(1)()" gives "z" and "[1][]". A generic
-    /// "(Of T)" is skipped. replacement is put where the brackets were.
-    /// </summary>
-    public static void _g3538(ref string text, out string arrayBrackets, string replacement)
-    {
-        arrayBrackets = "";
-        for (int open = text.IndexOf('('); open > -1; open = text.IndexOf('(', open + 1))
-        {
-            int close = BracketHelper.FindClosingBracket(text, open);
-            if (close < 0)
-                return;
-            if (text.Substring(open + 1).TrimStart().StartsWith("Of ", StringComparison.Ordinal))
-            {
-                open = close;
-                continue;
-            }
-            int end = open;
-            while (end < text.Length && text[end] == '(' && (close = BracketHelper.FindClosingBracket(text, end)) > -1)
-            {
-                arrayBrackets += "[" + text.Substring(end + 1, close - end - 1) + "]";
-                end = close + 1;
-            }
-            text = text.Substring(0, open) + replacement + text.Substring(end);
-            return;
-        }
-    }
+    /// <summary>Takes array brackets off a parameter or a type: "p1() As Integer" gives "p1 As Integer" and "[]".</summary>
+    public static void _g3538(ref string text, out string arrayBrackets, string name) => Functions.ExtractArrayBrackets(ref text, out arrayBrackets, name);
 
     /// <summary>
     /// A member that implements an interface member under the same name must keep that name, so

@@ -342,10 +342,7 @@ static partial class TransFunctions
     public static void ConvertArithmeticOperators(ref string line)
     {
         if (line.IndexOf('\\') > 0)
-        {
             ConvertIntegerDivision(ref line);
-            line = line.Replace("TangibleIntDiv \\", "//").Replace("TangibleIntDiv", "//");
-        }
         if (Find(line, " Mod ", 0, false, false) > -1)
             ConvertModOperator(ref line);
 
@@ -391,7 +388,7 @@ static partial class TransFunctions
             line = line.Substring(0, index) + "+=" + line.Substring(index + 2);
         index = Find(line, "\\=", 0, false, true);
         if (index > -1)
-            line = line.Substring(0, index) + "//=" + line.Substring(index + 2);
+            line = line.Substring(0, index) + OutputCleanup.IntegerDivision + "=" + line.Substring(index + 2);
     }
 
     /// <summary>

@@ -26,27 +26,8 @@ internal sealed class Session
     /// <summary>True when the converted code declares the name itself, as a local, field, property or method.</summary>
     public bool IsDeclared(string name) => CodeModel.Instance.IsLocal(name) || CodeModel.Instance.IsField(name) || CodeModel.Instance.IsProperty(name) || CodeModel.Instance.IsMethod(name);
 
-    /// <summary>The VB type of a literal, a variable or a method call, or "" when it cannot be told.</summary>
-    public string GetExpressionType(string expression)
-    {
-        string text = expression.Trim();
-        if (text.Length == 0)
-            return "";
-        if (text[0] == '"')
-            return text.EndsWith("\"c", StringComparison.Ordinal) || text.EndsWith("\"C", StringComparison.Ordinal) ? "Char" : "String";
-        if (text == "True" || text == "False" || text == "true" || text == "false")
-            return "Boolean";
-        if (Numbers.IsNumeric(text))
-            return text.IndexOf('.') > -1 ? "Double" : "Integer";
-        int open = text.IndexOf('(');
-        if (open > 0 && BracketHelper.FindClosingBracket(text, open) == text.Length - 1)
-        {
-            if (VariableTracker.Current.TryGetMethodReturnType(text, out string returnType, out string typeArguments, out string arrayBrackets))
-                return returnType;
-            text = text.Substring(0, open).Trim();
-        }
-        return GetVariableType(text);
-    }
+    /// <summary>The VB type of an expression (TypeInference.TryInferType), or "" when it cannot be told.</summary>
+    public string GetExpressionType(string expression) => TypeInference.TryInferType(expression, out string typeName, out _, out _, false, false) ? typeName : "";
 }
 
 /// <summary>Wraps an expression in a conversion call, such as str(x), with optional text around it.</summary>
