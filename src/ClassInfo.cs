@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using static Tangible.Environment;
 
-internal class ClassInfo : TypeInfoBase {
+internal partial class ClassInfo : TypeInfoBase {
 	#region Properties
 
 	public bool IsReferenced { get; private set; } = false;

@@ -325,6 +325,9 @@ static partial class HelperClassesVBToPython
         {
             asIndex = -1;
         }
+        // Under Option Infer Off a local without "As" is an Object. Its value's type still guides
+        // the conversion, as late binding calls the value's own members.
+        bool declaredObject = asIndex < 1 && !isConst && !ConversionSettings.OptionInfer;
         // "As New T(...)" is rewritten into an assignment form first. The "=" position must then
         // be found again, because the text has changed.
         if (asIndex > 0 && asIndex == App.FindWordPosition(codeBlock, " As new ", 0, false, true))
@@ -423,7 +426,7 @@ static partial class HelperClassesVBToPython
         string declaration = variableName;
         if (Options.Current.AddTypeHints)
         {
-            string typeHint = ": " + TypeHints.GetTypeHint(typeName, typeArguments, arrayBrackets, block, false);
+            string typeHint = ": " + (declaredObject ? TypeHints.GetTypeHint("Object", "", "", block, false) : TypeHints.GetTypeHint(typeName, typeArguments, arrayBrackets, block, false));
             declaration += typeHint;
         }
 

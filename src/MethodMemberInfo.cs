@@ -3,7 +3,7 @@ using System.Text;
 using System.Collections.Generic;
 using static Tangible.Environment;
 
-internal class MethodMemberInfo : MemberInfoBase
+internal partial class MethodMemberInfo : MemberInfoBase
 {
 
 	#region Properties
@@ -11,7 +11,7 @@ internal class MethodMemberInfo : MemberInfoBase
 	public DataTypeInfo ReturnType { get; private set; } = null;
 	public readonly string SourceFileName;
 
-	public MemberDeclaration Declaration { get; private set; } = null;
+	public MemberDeclaration Declaration { get; private set; } = default;
 
 	public string NewName { get; private set; } = "";
 

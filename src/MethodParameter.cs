@@ -1,4 +1,4 @@
-internal class MethodParameter : _g780
+internal partial class MethodParameter : _g780
 {
     /// <summary>
     /// The type info is built in the constructor so that TypeInfo is never null after construction.

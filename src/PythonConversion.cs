@@ -1807,13 +1807,13 @@ internal static class PythonConversion
         }
 
         bool isMainMethod = false;
-        // Main is recognised on the original line. It must be Shared and have no parameters or
-        // exactly one array parameter, shown by "()". Only then is it kept unrenamed and, if the
-        // option is on, given a call to Main.
+        // Main is recognised on the original line. It must be Shared (as a module's members are)
+        // and have no parameters or exactly one array parameter, shown by "()". Only then is it
+        // kept unrenamed and, if the option is on, given a call to Main.
         if (data.CurrentMethod.IsShared && data.CurrentMethod.Name == "Main")
         {
             string originalLine = App.ExamineLineConvert;
-            if (StringHelper.IndexOfWord(originalLine, "Shared Sub Main(", 0, true) > -1 || StringHelper.IndexOfWord(originalLine, "Shared Function Main(", 0, true) > -1)
+            if (StringHelper.IndexOfWord(originalLine, "Sub Main(", 0, true) > -1 || StringHelper.IndexOfWord(originalLine, "Function Main(", 0, true) > -1)
             {
                 int openParen = originalLine.IndexOf('(');
                 if (BracketHelper.FindClosingBracket(originalLine, openParen) > -1)

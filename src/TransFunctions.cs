@@ -467,7 +467,8 @@ static partial class TransFunctions
         }
 
         // This is captured before the "- 1" and "+ 1" trimming below changes op. A descending loop
-        // therefore always takes the GetPriorIntegral branch, even after op has become " > ".
+        // therefore always takes the first branch, even after op has become " > ", where the
+        // trimmed bound is range's end as it is.
         bool lessThanVsLessOrEqual = (op == " >= ");
 
         // When the bound ends in "- 1" on an ascending loop, or "+ 1" on a descending one, the
@@ -501,11 +502,11 @@ static partial class TransFunctions
 
 
         if (lessThanVsLessOrEqual)
-            line = indent + "for " + id + " in range(" + fromVal + ", " + Numbers.GetPriorIntegral(toVal) + ", " + stepValText + "):";
+            line = indent + "for " + id + " in range(" + fromVal + ", " + (op == " > " ? toVal : Numbers.GetPriorIntegral(toVal)) + ", " + stepValText + "):";
         else if (stepValText.Length == 0 || stepValText == "1")
-            line = indent + "for " + id + " in range(" + fromVal + ", " + Numbers.GetNextIntegral(toVal) + "):";
+            line = indent + "for " + id + " in range(" + fromVal + ", " + (op == " < " ? toVal : Numbers.GetNextIntegral(toVal)) + "):";
         else
-            line = indent + "for " + id + " in range(" + fromVal + ", " + Numbers.GetNextIntegral(toVal) + ", " + stepValText + "):";
+            line = indent + "for " + id + " in range(" + fromVal + ", " + (op == " < " ? toVal : Numbers.GetNextIntegral(toVal)) + ", " + stepValText + "):";
 
         // A loop body end of -1 means it could not be found, and in that case no indexed-variable
         // handling is added.

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-class _g4159 : _g769
+partial class _g4159 : _g769
 {
     private readonly _g3908       _valueConverter;
     private readonly bool              _hasTypeMapping;

@@ -61,7 +61,7 @@ public enum HelperClass
 
 public enum TypeKind
 {
-	ClassType, DotNetStructType, InterfaceType, Enum
+	ClassType, DotNetStructType, InterfaceType, Enum, EnumType = Enum
 }
 
 public enum CollectionKind

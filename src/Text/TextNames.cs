@@ -96,6 +96,11 @@ internal static class StringHelper
 	public static string[] SplitOutsideBrackets(string text, char separator, bool trim) => S.SplitOutside(text, separator, trim);
 	public static bool StartsWith(string text, int index, string value, bool skipWhitespace, bool ignoreCase, bool wholeWord) => S.IsMatchAt(text, index, value, skipWhitespace, ignoreCase, wholeWord);
 	public static string TrimTrailingWhitespace(string text) => text.TrimEnd();
+	public static string ReplaceAt(string text, int start, int length, string replacement) => S.ReplaceRange(text, start, length, replacement);
+	public static int IndexOfIgnoreCase(string text, string value, int startIndex) => text.IndexOf(value, startIndex, StringComparison.OrdinalIgnoreCase);
+	public static bool StartsWith(string text, string value) => S.StartsWith(text, value);
+	public static bool EndsWith(string text, string value) => S.EndsWith(text, value);
+	public static int FindTypeName(string text, string typeName, int startIndex, bool ignoreCase, bool wholeWord) => S.IndexOfOutsideLiterals(text, typeName, startIndex, ignoreCase, wholeWord);
 }
 
 internal static class Copyright_LorriVik_g846
@@ -181,7 +186,7 @@ internal static class Parser
 	public static string[] SplitAndPreserveGroupings(string text, char separator, bool trim) => S.SplitOutside(text, separator, trim);
 }
 
-internal static class _g350
+internal static partial class _g350
 {
 	public static string Copyright_LorriVik_g356(string text, int open, int close) => S.BracketContents(text, open, close);
 	public static int _g358(string text, int index) => S.MatchingBracket(text, index);

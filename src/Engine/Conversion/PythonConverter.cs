@@ -99,6 +99,7 @@ internal static class PythonConverter
     /// </summary>
     public static void Collect(string vbCode, string filePath)
     {
+        OptionStatements.Reset();
         CodeModel.Instance.Scan(vbCode);
         ResetPass();
         string code = _g3342._g3364(vbCode, out _, false, false, filePath);
@@ -139,6 +140,7 @@ internal static class PythonConverter
     private static string Convert(string vbCode, string filePath, bool snippet)
     {
         ResetPass();
+        OptionStatements.Reset();
         string code = _g3342._g3364(vbCode, out _, false, false, filePath);
         if (App.CancelConversion)
             return "";

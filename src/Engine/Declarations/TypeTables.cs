@@ -397,6 +397,15 @@ internal static class TypeChecks
 internal static class TypeNames
 {
     /// <summary>
+    /// Type arguments in angle-bracket form, array brackets square.
+    /// </summary>
+    public static void Normalize(ref string typeArguments, ref string arraySuffix)
+    {
+        typeArguments = typeArguments.Length > 0 ? TypeArguments.Format(typeArguments) : "";
+        arraySuffix = ExpressionHelpers.NormalizeArrayBrackets(arraySuffix);
+    }
+
+    /// <summary>
     /// The element type a collection's type arguments give: the last one (a dictionary's value).
     /// </summary>
     public static string ReplacedAsVarTypeOrCollection(string typeArguments)
@@ -448,7 +457,7 @@ internal sealed class GeneratedParser
     }
 }
 
-internal static class _g1049
+internal static partial class _g1049
 {
     private static readonly HashSet<string> structures = new HashSet<string> { "TimeSpan", "Guid", "Point", "PointF", "Size", "SizeF", "Rectangle", "RectangleF", "Color", "KeyValuePair" };
 

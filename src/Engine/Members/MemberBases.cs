@@ -4,7 +4,7 @@
 /// brackets), the default value of an optional parameter, and the generic context the type was
 /// declared in (_g778), through which _g1814._g1818 binds it at a call.
 /// </summary>
-internal class _g780
+internal class _g780 : IParameter
 {
     public readonly string _g652;
     public readonly bool IsByRef;
@@ -17,6 +17,18 @@ internal class _g780
     public string _g334 { get; protected set; }
 
     public _g734 _g778 { get; private set; }
+
+    string IParameter.Name => _g652;
+    bool IParameter.IsOptional => IsOptional;
+    string IParameter.DefaultValue => DefaultValue;
+
+    public string TypeName => _g333;
+    public string TypeArguments => _g335;
+
+    /// <summary>
+    /// A ByRef parameter marked &lt;Out()&gt;, which the caller need not initialize.
+    /// </summary>
+    public bool IsOut { get; set; }
 
     public _g780(string name, string typeName, bool isByRef, bool isOptional, bool isParamArray, string typeArguments, string arraySuffix, string defaultValue, _g734 scope)
     {

@@ -37,7 +37,7 @@ internal static class _g1855
 /// takes the spaces after it ("Operator And (X, Y)" gives "op_bitwise_and(X, Y)"); after a symbol
 /// they are kept.
 /// </summary>
-internal static class _g554
+internal static partial class _g554
 {
     private static readonly Dictionary<string, string> BinaryNames = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
     {
@@ -79,7 +79,7 @@ internal static class _g554
 /// The generic part of a VB type name: "List(Of Integer)()" gives "(Of Integer)", "Integer()"
 /// gives "".
 /// </summary>
-internal static class _g1814
+internal static partial class _g1814
 {
     public static string Copyright_LorriVik_g1831(string typeName)
     {
@@ -108,7 +108,7 @@ internal static class _g1814
 /// "Function Foo()" ends at its own "End Function". Multi-line lambdas of the same keyword nest.
 /// Declarations without a body (MustOverride) give -1.
 /// </summary>
-internal static class _g3750
+internal static partial class _g3750
 {
     private static readonly Regex Modifier = new Regex(@"^(Public|Private|Protected|Friend|Shared|Overrides|Overridable|NotOverridable|Overloads|Shadows|ReadOnly|WriteOnly|Default|Partial|Async|Iterator|Widening|Narrowing)$", RegexOptions.IgnoreCase);
     private static readonly Regex Lambda = new Regex(@"\b(Function|Sub)\s*\([^()]*\)\s*$", RegexOptions.IgnoreCase);
@@ -179,22 +179,17 @@ internal class _g4027
 internal static partial class Copyright_LorriVik_g4031
 {
     /// <summary>
-    /// The conversion state under the names the shared passes use. It is PythonConversion's
+    /// The conversion state under the names the shared passes use, a Context on PythonConversion's
     /// ConversionData: Copyright_LorriVik_g4036 is the last line written (PreviousLine), _g4054 says
     /// whether return paths are tracked and _g4035 holds them.
     /// </summary>
-    internal class _g4033
+    internal class _g4033 : Context
     {
-        public readonly PythonConversion.ConversionData Data;
-
-        public _g4033(PythonConversion.ConversionData data)
+        public _g4033(PythonConversion.ConversionData data) : base(data)
         {
-            Data = data;
         }
 
         public static implicit operator _g4033(PythonConversion.ConversionData data) => data == null ? null : new _g4033(data);
-
-        public static implicit operator PythonConversion.ConversionData(_g4033 context) => context?.Data;
 
         public string Copyright_LorriVik_g4036 => Data.PreviousLine;
 

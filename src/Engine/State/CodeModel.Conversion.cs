@@ -98,14 +98,7 @@ internal sealed partial class CodeModel
     /// True when the reference is what the statement assigns to: it starts the line and an
     /// assignment operator follows it.
     /// </summary>
-    private static bool IsAssignmentTarget(string line, Ref reference)
-    {
-        if (line.Substring(0, reference.QualifierStart).Trim().Length > 0)
-            return false;
-        int end = reference.Open > -1 ? reference.Close + 1 : reference.End;
-        int equals = ModelLexer.AssignmentIndex(line, out _);
-        return equals >= end && line.Substring(end, equals - end).Trim().Length == 0;
-    }
+    private static bool IsAssignmentTarget(string line, Ref reference) => AssignmentDetector.IsAssignmentTarget(line, reference.Name, reference.Start);
 
     /// <summary>
     /// Writes prefix + name + "(" + arguments + ")" over the reference and its argument list. The
@@ -149,53 +142,18 @@ internal sealed partial class CodeModel
 
     /// <summary>
     /// Puts named arguments in their positions and fills skipped optional ones with their
-    /// defaults: xx(1, b := 2) with an optional c = 0 gives "1, 2, 0", SubTwo(, b) gives "3, b".
-    /// Returns null when the arguments do not fit the parameters.
+    /// defaults (OptionalArguments): xx(1, b := 2) with an optional c = 0 gives "1, 2, 0",
+    /// SubTwo(, b) gives "3, b". Returns null when the arguments do not fit the parameters.
     /// </summary>
     private static string ConvertArguments(MemberSymbol member, string arguments)
     {
-        List<string> parts = ModelLexer.SplitTopLevel(arguments, ',').Select(p => p.Trim()).ToList();
-        if (parts.Count == 1 && parts[0].Length == 0)
-            return "";
-        bool named = parts.Any(p => NamedArgument(p, out _, out _));
-        if (!named && parts.All(p => p.Length > 0))
-            return string.Join(", ", parts);
-        List<MemberSymbol.Parameter> parameters = member.Parameters;
-        string[] result = new string[Math.Max(parameters.Count, parts.Count)];
-        int position = 0;
-        foreach (string part in parts)
-        {
-            if (NamedArgument(part, out string name, out string value))
-            {
-                int index = parameters.FindIndex(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase));
-                if (index < 0)
-                    return null;
-                result[index] = value;
-            }
-            else
-                result[position++] = part;
-        }
-        int count = named ? parameters.Count : parts.Count;
-        for (int i = 0; i < count; i++)
-        {
-            if (string.IsNullOrEmpty(result[i]))
-            {
-                if (i >= parameters.Count || !parameters[i].IsOptional)
-                    return null;
-                result[i] = parameters[i].DefaultValue;
-            }
-        }
-        return string.Join(", ", result.Take(count));
-    }
-
-    private static bool NamedArgument(string argument, out string name, out string value)
-    {
-        int i = 0;
-        name = ReadName(argument, ref i);
-        int at = ModelLexer.NextNonSpace(argument, i);
-        bool isNamed = name.Length > 0 && at > -1 && at + 1 < argument.Length && argument[at] == ':' && argument[at + 1] == '=';
-        value = isNamed ? argument.Substring(at + 2).Trim() : "";
-        return isNamed;
+        OptionalArguments.ExpandNamedArguments(ref arguments, member.Parameters.Count, member.Parameters, out _, out bool failed);
+        string[] parts = ModelLexer.SplitTopLevel(arguments, ',').Select(p => p.Trim()).ToArray();
+        if (failed || (parts.Length == 1 && parts[0].Length == 0))
+            return failed ? null : "";
+        bool filled = false;
+        OptionalArguments.FillMissing(member.Parameters, parts, ref filled, out failed);
+        return failed ? null : string.Join(", ", parts);
     }
 
     #region Types and import aliases
@@ -616,7 +574,7 @@ internal sealed partial class CodeModel
         string value = line.Substring(equals + op.Length + 1).Trim();
         if (op.Length > 0)
             value = getter + "(" + arguments + ") " + (op == "&" ? "+" : op) + " " + value;
-        line = Indentation(line) + setter + "(" + (arguments.Length > 0 ? arguments + ", " : "") + value + ")";
+        line = Indentation(line) + PropertyAccessorConverter.SetterCall(setter, arguments, value);
     }
 
     /// <summary>

@@ -59,6 +59,15 @@ internal static class OptionStatements
     public static bool CompareText { get; private set; }
 
     /// <summary>
+    /// Forgets the Option statements of the file converted before.
+    /// </summary>
+    public static void Reset()
+    {
+        CompareText = false;
+        ConversionSettings.OptionStrictStatement = ConversionSettings.OptionInferStatement = null;
+    }
+
+    /// <summary>
     /// True for an Option statement. Any other line that is not blank or a comment sets
     /// codeStarted, since Option statements must come before the code.
     /// </summary>
@@ -70,6 +79,12 @@ internal static class OptionStatements
             string[] words = trimmed.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length > 2 && words[1].Equals("Compare", StringComparison.OrdinalIgnoreCase))
                 CompareText = words[2].Equals("Text", StringComparison.OrdinalIgnoreCase);
+            // "Option Strict" and "Option Infer" without On or Off mean On.
+            bool on = words.Length < 3 || words[2].Equals("On", StringComparison.OrdinalIgnoreCase);
+            if (words.Length > 1 && words[1].Equals("Strict", StringComparison.OrdinalIgnoreCase))
+                ConversionSettings.OptionStrictStatement = on;
+            else if (words.Length > 1 && words[1].Equals("Infer", StringComparison.OrdinalIgnoreCase))
+                ConversionSettings.OptionInferStatement = on;
             return words.Length > 1;
         }
         if (trimmed.Length > 0 && trimmed[0] != '\'' && !trimmed.StartsWith("//") && !ModelLexer.StartsWithWord(trimmed, "REM"))

@@ -19,12 +19,16 @@ internal sealed class MemberSymbol : MemberSignature
 {
     public enum MemberKind { Field, Constant, Method, Property, Event, Operator, Constructor, EnumMember }
 
-    public sealed class Parameter
+    public sealed class Parameter : IParameter
     {
         public string Name = "";
         public string TypeName = "";
         public string DefaultValue = "";
         public bool IsOptional, IsByRef, IsParamArray, IsArray;
+
+        string IParameter.Name => Name;
+        bool IParameter.IsOptional => IsOptional;
+        string IParameter.DefaultValue => DefaultValue;
     }
 
     public MemberKind Kind;

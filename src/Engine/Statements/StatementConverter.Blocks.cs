@@ -108,6 +108,12 @@ static partial class TransFunctions
         string indent = StringHelper.GetIndentation(line);
 
         output.Append("\r\n" + indent + PythonConversion.PerformPythonAdjustments(loopVariable + " = " + from, true, null, false).Trim());
+        // VB reads the bound once, the while header on every pass; the option keeps it in a variable.
+        if (Options.Other.InsertForLoopEndingConditionVariable && !Numbers.IsNumeric(limit))
+        {
+            output.Append("\r\n" + indent + PythonConversion.PerformPythonAdjustments(loopVariable + "_end = " + limit, true, null, false).Trim());
+            limit = loopVariable + "_end";
+        }
         line = indent + "while " + loopVariable + (stepExpression.TrimStart().StartsWith("-", StringComparison.Ordinal) ? " >= " : " <= ") + limit + ":";
         int next = Loop.GetForStatementBodyEnd(lines, lineIndex);
         if (next > -1)

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Operands and conditionals of a value. A token is a word or a run of operator characters.
 /// </summary>
-internal static class ExpressionHelper
+internal static partial class ExpressionHelper
 {
     private const string OperatorChars = "=<>!+-*/\\^&%|~";
     private static readonly HashSet<string> Comparisons = new HashSet<string> { "==", "!=", "<>", "<", ">", "<=", ">=", "Is", "IsNot", "is" };

@@ -166,6 +166,15 @@ internal static class ConversionSettings
     /// converts with Option Strict Off, VB's default.
     /// </summary>
     public static bool OptionStrict => OptionStrictStatement ?? (!App.IsProjectConversion && Options.Other.AssumeOptionStrictOn);
+
+    public static bool? OptionInferStatement { get; set; }
+
+    /// <summary>
+    /// Whether a local declared without a type takes its initializer's type. Without a statement,
+    /// a snippet follows the "Assume Option Infer On" option and a project infers, as VB projects
+    /// are set up to.
+    /// </summary>
+    public static bool OptionInfer => OptionInferStatement ?? (App.IsProjectConversion || Options.Other.AssumeOptionInferOn);
 }
 
 internal static class BooleanConverter
