@@ -63,4 +63,26 @@ public class ConversionRuleTests
 			App.LimitedVersion = false;
 		}
 	}
+
+	[Fact]
+	public void MiscellaneousOptionsChangeTheConversion()
+	{
+		const string vb = "Sub Check(ByVal x As Integer)\r\n    Select Case x\r\n        Case 1\r\n            Go()\r\n    End Select\r\nEnd Sub\r\n";
+		try
+		{
+			Options.Dest.UseTabs = true;
+			Options.Python.IncludeTypeHints = true;
+			Options.Python.ConvertToMatchCase = true;
+			string python = Convert(vb);
+			Assert.Contains("def Check(self, x: int) -> None:", python);
+			Assert.Contains("\tmatch x:\n\t\tcase 1:\n\t\t\tGo()", python);
+		}
+		finally
+		{
+			Options.Dest.UseTabs = false;
+			Options.Python.IncludeTypeHints = false;
+			Options.Python.ConvertToMatchCase = false;
+		}
+		Assert.Contains("    if x == 1:\n        Go()", Convert(vb));
+	}
 }
