@@ -717,7 +717,8 @@ public static partial class App
 
 	public static string SourceLanguageName => SourceStr;
 	public static string TargetLanguageName => TargetStr;
-	public static string HelpFilePath => HelpPathFileName;
+	// HelpPathFileName joins with '\\'; other systems take their own separator.
+	public static string HelpFilePath => HelpPathFileName.Replace('\\', Path.DirectorySeparatorChar);
 	public static string UserProfile => UserDataFolder;
 
 	private static string userDataFolder;
