@@ -99,6 +99,7 @@ internal static class PythonConverter
     /// </summary>
     public static void Collect(string vbCode, string filePath)
     {
+        App.CurrentFileName = filePath ?? "";
         OptionStatements.Reset();
         CodeModel.Instance.Scan(vbCode);
         ResetPass();
@@ -139,6 +140,7 @@ internal static class PythonConverter
 
     private static string Convert(string vbCode, string filePath, bool snippet)
     {
+        App.CurrentFileName = filePath ?? "";
         ResetPass();
         OptionStatements.Reset();
         string code = _g3342._g3364(vbCode, out _, false, false, filePath);

@@ -419,11 +419,11 @@ internal sealed partial class CodeModel
                         string qualified = string.Join(".", new[] { root, nsPath, name }.Where(n => n.Length > 0));
                         string path = top != null ? top.PythonPath + "." + name : (nsPath.Length > 0 ? nsPath + "." + name : name);
                         int open = rest.IndexOf('(');
-                        int typeParameters = open > -1 && ModelLexer.StartsWithWord(rest.Substring(open + 1).TrimStart(), "Of") ? ModelLexer.SplitTopLevel(rest.Substring(open + 1, Math.Max(0, ModelLexer.MatchClose(rest, open) - open - 1)), ',').Count : 0;
+                        string ofList = open > -1 ? rest.Substring(open + 1, Math.Max(0, ModelLexer.MatchClose(rest, open) - open - 1)).Trim() : "";
+                        List<string> typeParameters = ModelLexer.StartsWithWord(ofList, "Of") ? ModelLexer.SplitTopLevel(ofList.Substring(2), ',').Select(p => p.Trim()).ToList() : null;
                         TypeSymbol symbol = Register(qualified, typeParameters, null, top, path);
-                        symbol.Kind = keyword == "Structure" ? TypeKind.DotNetStructType : keyword == "Interface" ? TypeKind.InterfaceType : TypeKind.ClassType;
+                        symbol.Kind = keyword == "Structure" ? TypeKind.DotNetStructType : keyword == "Interface" ? TypeKind.InterfaceType : keyword == "Enum" ? TypeKind.Enum : TypeKind.ClassType;
                         symbol.IsModule = keyword == "Module";
-                        symbol.IsEnum = keyword == "Enum";
                         symbol.IsAbstract = modifiers.Contains("MustInherit");
                         typeStack.Add(symbol);
                         break;
@@ -449,7 +449,7 @@ internal sealed partial class CodeModel
                         MemberSymbol header = new MemberSymbol();
                         ReadHeader(header, rest.Substring(i), false);
                         string qualified = string.Join(".", new[] { root, string.Join(".", namespaceStack.Where(n => n.Length > 0)), header.Name }.Where(n => n.Length > 0));
-                        DelegateSymbol symbol = Register(qualified, header.TypeParameters.Count, null, top, top != null ? top.PythonPath + "." + header.Name : header.Name, new DelegateSymbol()) as DelegateSymbol;
+                        DelegateSymbol symbol = Register(qualified, header.TypeParameters, null, top, top != null ? top.PythonPath + "." + header.Name : header.Name, new DelegateSymbol()) as DelegateSymbol;
                         if (symbol == null)
                             break;
                         symbol.IsFunction = isFunction;
@@ -472,7 +472,11 @@ internal sealed partial class CodeModel
                         List<MemberSymbol> members = ReadMembers(code, owner, inInterface);
                         foreach (MemberSymbol member in members)
                         {
-                            operatorsDeclared |= member.Kind == MK.Operator;
+                            if (member.Kind == MK.Operator)
+                            {
+                                operatorsDeclared = true;
+                                owner.AddOperator(code);
+                            }
                             // A property without Get or Set blocks is auto-implemented and becomes
                             // a plain field.
                             if (member.Kind == MK.Property && !member.IsAbstract && !NextIsAccessor(lines, index))

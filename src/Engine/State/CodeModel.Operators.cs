@@ -265,9 +265,10 @@ internal sealed partial class CodeModel
         node.Changed = node.Left.Changed || (node.Right != null && node.Right.Changed);
         string op = NormalizeOperator(node.Operator);
         int arity = node.Right == null ? 1 : 2;
+        OperatorType symbol = OperatorParser.GetOperatorType(op, arity == 1);
         foreach (TypeSymbol type in new[] { node.Left.Type, node.Right?.Type }.Where(t => t != null).Distinct())
         {
-            MemberSymbol member = FindMember(type, op, m => m.Kind == MK.Operator && m.Parameters.Count == arity);
+            MemberSymbol member = FindMember(type, op, m => m.Kind == MK.Operator && m.Parameters.Count == arity && m.Owner.FindOperator(symbol) != null);
             if (member == null)
                 continue;
             node.Call = member.Owner.PythonPath + "." + member.PythonName + "(" + Render(node.Left, expression) + (arity == 2 ? ", " + Render(node.Right, expression) : "") + ")";

@@ -65,19 +65,24 @@ internal sealed partial class CodeModel
 
     private IEnumerable<TypeSymbol> Modules => modules ?? (modules = types.Values.Where(t => t.IsModule).ToList());
 
-    public void RegisterType(string qualifiedName, int typeParameterCount, HashSet<MemberSignature> members) => Register(qualifiedName, typeParameterCount, members, null, null);
+    /// <summary>
+    /// The type parameters themselves are recorded by the BeginType that follows a header.
+    /// </summary>
+    public void RegisterType(string qualifiedName, int typeParameterCount, HashSet<MemberSignature> members) => Register(qualifiedName, null, members, null, null);
 
     /// <summary>
     /// Returns the type registered under the name, creating it when needed. A member set passed in
-    /// becomes the type's set and receives the members already known.
+    /// becomes the type's set and receives the members already known; the type parameter
+    /// declarations ("T", "U As New") are recorded once.
     /// </summary>
-    internal TypeSymbol Register(string qualifiedName, int typeParameterCount, HashSet<MemberSignature> members, TypeSymbol outer, string pythonPath, TypeSymbol created = null)
+    internal TypeSymbol Register(string qualifiedName, IEnumerable<string> typeParameters, HashSet<MemberSignature> members, TypeSymbol outer, string pythonPath, TypeSymbol created = null)
     {
         if (!types.TryGetValue(qualifiedName, out TypeSymbol symbol))
         {
             symbol = created ?? new TypeSymbol();
             symbol.FullName = qualifiedName;
             symbol.Name = qualifiedName.Substring(qualifiedName.LastIndexOf('.') + 1);
+            symbol.ContainerName = qualifiedName.Substring(0, Math.Max(0, qualifiedName.LastIndexOf('.')));
             symbol.PythonPath = symbol.Name;
             types[qualifiedName] = symbol;
             if (!typesByName.TryGetValue(symbol.Name, out List<TypeSymbol> sameName))
@@ -85,7 +90,11 @@ internal sealed partial class CodeModel
             sameName.Add(symbol);
         }
         modules = null;
-        symbol.TypeParameterCount = typeParameterCount;
+        if (symbol.TypeParameterCount == 0 && typeParameters != null)
+        {
+            foreach (string declaration in typeParameters)
+                symbol.AddTypeParameter(declaration);
+        }
         if (members != null && members != symbol.Members)
         {
             members.UnionWith(symbol.Members);
@@ -223,6 +232,8 @@ internal sealed partial class CodeModel
         {
             member.Generated = scanned;
             type.Members.Add(member);
+            if (member.Kind == MK.Operator)
+                type.AddOperator(header);
             known = member;
         }
         operatorsDeclared |= known.Kind == MK.Operator;
@@ -295,7 +306,7 @@ internal sealed partial class CodeModel
             TypeSymbol outer = TypeContext.Instance.CurrentType;
             string path = outer != null ? outer.PythonPath + "." + name : name;
             string qualified = TypeContext.Instance.NamespaceDepth == 0 ? name : TypeContext.Instance.QualifiedNamespace + "." + name;
-            symbol = Register(qualified, 0, null, outer, path, new DelegateSymbol()) as DelegateSymbol;
+            symbol = Register(qualified, null, null, outer, path, new DelegateSymbol()) as DelegateSymbol;
             if (symbol == null)
                 return null;
         }
@@ -396,10 +407,17 @@ internal sealed partial class CodeModel
         return nested;
     }
 
+    /// <summary>
+    /// The type of a member, or of an element of it when indexed, by its MemberEntry's type: an
+    /// array's element, a generic collection's last type argument, what a default property gives.
+    /// </summary>
     private TypeSymbol MemberType(MemberSymbol member, bool indexed)
     {
         bool takesArguments = member.IsCallable || (member.Kind == MK.Property && member.Parameters.Count > 0);
-        return ElementOrDefault(FindType(member.TypeName), indexed && !takesArguments, member.IsArray);
+        DataTypeInfo type = member.Entry.TypeInfo;
+        if (!indexed || takesArguments || type == null)
+            return FindType(member.TypeName);
+        return type.TryResolveElementType("", out string element, out _, out _, false) ? FindType(element) : null;
     }
 
     /// <summary>

@@ -13,9 +13,30 @@ internal class MemberSignature
     public List<string> ParameterTypes = new List<string>();
 
     public bool SameSignature(MemberSignature other) => string.Equals(Name, other.Name, StringComparison.OrdinalIgnoreCase) && ParameterTypes.SequenceEqual(other.ParameterTypes, StringComparer.OrdinalIgnoreCase);
+
+    /// <summary>
+    /// The last parameter is a ParamArray, so a call may pass more arguments than parameters.
+    /// </summary>
+    public bool HasParamArray;
+
+    /// <summary>
+    /// The type a member moved to (an extension method's class) and whether the code declares it.
+    /// </summary>
+    public string ContainingType = "";
+    public bool IsContainingTypeKnown;
+
+    public void SetContainingType(string typeName)
+    {
+        ContainingType = typeName ?? "";
+        IsContainingTypeKnown = false;
+    }
+
+    public void MarkContainingTypeKnown() => IsContainingTypeKnown = true;
+
+    public MemberSignature Copy => new MemberSignature { Name = Name, ParameterTypes = new List<string>(ParameterTypes), HasParamArray = HasParamArray, ContainingType = ContainingType, IsContainingTypeKnown = IsContainingTypeKnown };
 }
 
-internal sealed class MemberSymbol : MemberSignature
+internal sealed partial class MemberSymbol : MemberSignature
 {
     public enum MemberKind { Field, Constant, Method, Property, Event, Operator, Constructor, EnumMember }
 
@@ -96,9 +117,14 @@ internal sealed class MemberSymbol : MemberSignature
     public Parameter FindParameter(string name) => Parameters.FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase));
 }
 
-internal class TypeSymbol
+/// <summary>
+/// A declared type as the code model keeps it: a ClassInfo (name, container, kind, base types,
+/// type parameters, operators) with its members and the path Python reaches it by.
+/// </summary>
+internal class TypeSymbol : ClassInfo
 {
-    public string Name = "";
+    public TypeSymbol() : base("", "", TypeKind.ClassType, new List<string>()) {}
+
     public string FullName = "";
 
     /// <summary>
@@ -106,12 +132,10 @@ internal class TypeSymbol
     /// </summary>
     public string PythonPath = "";
 
-    public TypeKind Kind = TypeKind.ClassType;
-    public bool IsModule, IsAbstract, IsEnum;
-    public int TypeParameterCount;
+    public bool IsModule, IsAbstract;
+    public bool IsEnum => Kind == TypeKind.Enum;
     public TypeSymbol Outer;
     public HashSet<MemberSignature> Members = new HashSet<MemberSignature>();
-    public List<string> BaseTypes = new List<string>();
     public Dictionary<string, List<string>> BaseTypeArguments = new Dictionary<string, List<string>>();
 
     public IEnumerable<MemberSymbol> All => Members.OfType<MemberSymbol>();

@@ -87,7 +87,7 @@ internal sealed class TypeContext
         string qualifiedName = namespaces.Count == 0 ? name : QualifiedNamespace + "." + name;
         TypeSymbol outer = CurrentType;
         string path = outer != null ? outer.PythonPath : WrittenNamespacePath;
-        TypeSymbol symbol = CodeModel.Instance.Register(qualifiedName, typeParameterCount, members, outer, path.Length == 0 ? name : path + "." + name);
+        TypeSymbol symbol = CodeModel.Instance.Register(qualifiedName, typeParameters, members, outer, path.Length == 0 ? name : path + "." + name);
         symbol.Kind = kind;
         symbol.IsModule = isModule;
         symbol.IsAbstract = isAbstract;
