@@ -1,0 +1,47 @@
+using Xunit;
+
+public class CodeModelRuleTests
+{
+	private const string Account = "Public Class Account\r\n    Private balance As Integer\r\n    Private _name As String\r\n    Public Property Name() As String\r\n        Get\r\n            Return _name\r\n        End Get\r\n        Set(ByVal value As String)\r\n            _name = value\r\n        End Set\r\n    End Property\r\n    Private Function Helper(ByVal a As Integer, Optional ByVal b As Integer = 5, Optional ByVal c As Integer = 7) As Integer\r\n        Return a + b + c\r\n    End Function\r\n    Public Sub Run(ByVal other As Account)\r\n        Dim i As Integer = Helper(1, c:=3)\r\n        i = Helper(c:=1, a:=2)\r\n        other.Name = \"me\"\r\n        Name = other.Name\r\n        balance = i\r\n    End Sub\r\nEnd Class\r\n";
+
+	private static string Convert(string vb)
+	{
+		App.LimitedVersion = false;
+		return PythonConverter.ConvertSnippet(vb).Replace("\r\n", "\n");
+	}
+
+	[Fact]
+	public void PrivateMembersAreRenamedEverywhere()
+	{
+		string python = Convert(Account);
+		Assert.Contains("def _Helper(self, a, b = 5, c = 7):", python);
+		Assert.Contains("self._balance = i", python);
+		Assert.Contains("return self.__name", python);
+		try
+		{
+			Options.Python.PrivateUnderscores = 2;
+			Assert.Contains("i = self.__Helper(1, 5, 3)", Convert(Account));
+		}
+		finally
+		{
+			Options.Python.PrivateUnderscores = 1;
+		}
+	}
+
+	[Fact]
+	public void NamedAndOmittedArgumentsTakeTheirPlacesAndDefaults()
+	{
+		string python = Convert(Account);
+		Assert.Contains("i = self._Helper(1, 5, 3)", python);
+		Assert.Contains("i = self._Helper(2, 5, 1)", python);
+	}
+
+	[Fact]
+	public void PropertyAccessBecomesGetterAndSetterCalls()
+	{
+		string python = Convert(Account);
+		Assert.Contains("def get_name(self):", python);
+		Assert.Contains("other.set_name(\"me\")", python);
+		Assert.Contains("self.set_name(other.get_name())", python);
+	}
+}
