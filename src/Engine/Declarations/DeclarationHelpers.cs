@@ -655,8 +655,8 @@ internal sealed class ObjectInitialization
 internal static class CopyrightInfo
 {
     /// <summary>
-    /// The years of the copyright notice in the generated helper classes: the year they are
-    /// generated in.
+    /// The years of the copyright notice in the generated helper classes: from the year the
+    /// product was built to the year they are generated in.
     /// </summary>
-    public static string CopyrightYearRange(string productName) => DateTime.Now.Year.ToString();
+    public static string CopyrightYearRange(string productName) => App.BuildDate.Year < DateTime.Now.Year ? App.BuildDate.Year + "-" + DateTime.Now.Year : DateTime.Now.Year.ToString();
 }
