@@ -122,7 +122,7 @@ internal abstract class MemberInfoBase
 		IsIndexer = isIndexer;
 		NamespaceName = TypeContext.Instance.QualifiedNamespace;
 		ModuleName = ClassName;
-		MemberSymbol declaring = CodeModel.Instance.CurrentMember;
+		MemberSymbol declaring = CodeModel.Instance.FindType(ClassName)?.Named(name).FirstOrDefault(m => m.TypeParameters.Count > 0) ?? CodeModel.Instance.CurrentMember;
 		TypeParameters = declaring != null && string.Equals(declaring.Name, name, StringComparison.OrdinalIgnoreCase) && declaring.TypeParameters.Count > 0;
 		Signature = new MemberSignature { Name = name, ParameterTypes = Parameters.Select(p => p._g333 + p._g335 + p._g334).ToList(), HasParamArray = Parameters.Count > 0 && Parameters[Parameters.Count - 1]._g784 };
 	}
@@ -307,16 +307,16 @@ internal static class CallSyntax
 	}
 
 	/// <summary>
-	/// An argument list after the name is the call's own, except on a member that takes no
-	/// arguments and returns something indexable: "Items(0)" is "Items()[0]". A method named
-	/// after AddressOf is not called.
+	/// An argument list after the name is the call's own, except a non-empty one on a member that
+	/// takes no arguments and returns something indexable: "Items(0)" is "Items()[0]". A method
+	/// named after AddressOf is not called.
 	/// </summary>
 	public static void AddParentheses(ref string code, out bool added, string name, int nameIndex, bool resultIsIndexable, bool isIndexer, bool optionalOnly)
 	{
 		added = false;
 		int end = nameIndex + name.Length;
 		int next = ModelLexer.NextNonSpace(code, end);
-		if ((next > -1 && code[next] == '(' && (!resultIsIndexable || isIndexer || optionalOnly)) || Regex.IsMatch(code.Substring(0, nameIndex), @"\bAddressOf\s+([\w.]+\.)?$", RegexOptions.IgnoreCase))
+		if ((next > -1 && code[next] == '(' && (!resultIsIndexable || isIndexer || optionalOnly || ModelLexer.NextNonSpace(code, next + 1) == ModelLexer.MatchClose(code, next))) || Regex.IsMatch(code.Substring(0, nameIndex), @"\bAddressOf\s+([\w.]+\.)?$", RegexOptions.IgnoreCase))
 			return;
 		code = code.Insert(end, "()");
 		added = true;
@@ -427,20 +427,31 @@ internal static partial class HelperClassesVBToPython
 internal sealed partial class MemberSymbol
 {
 	private MemberEntry entry;
+	private MethodMemberInfo info;
 
 	public MemberEntry Entry => entry ?? (entry = CreateEntry());
+
+	/// <summary>
+	/// The member as the reference converters see a method, property or event; a property with
+	/// parameters is converted to methods.
+	/// </summary>
+	public MethodMemberInfo Info => info ?? (info = CreateInfo());
 
 	private MemberEntry CreateEntry()
 	{
 		_g385 kind = Kind == MemberKind.Property ? _g385.Properties : IsValue ? _g385.Fields : _g385.Methods;
 		TypeNameParser.ParseTypeName(TypeName + (IsArray ? "()" : ""), out string typeName, out string typeArguments, out string arraySuffix);
-		List<MethodParameter> parameters = Parameters.Select(p =>
-		{
-			TypeNameParser.ParseTypeName(p.TypeName + (p.IsArray ? "()" : ""), out string name, out string arguments, out string suffix);
-			return new MethodParameter(p.Name, p.IsByRef, p.IsOptional, name, arguments, suffix, p.DefaultValue, null, p.IsParamArray);
-		}).ToList();
 		_g162 access = Enum.TryParse(Access.Replace(" ", ""), true, out _g162 level) ? level : _g162.Public;
 		return new MemberEntry(kind, Name, typeName, IsPrivate, IsShared, Owner?.Name ?? "", 0, (Owner?.Named(Name).Count() ?? 1) > 1, IsDefault, typeArguments, arraySuffix,
-			parameters, RequiredCount, new _g734(), IsFunction || Kind == MemberKind.Property, typeName == "Nullable", false, access);
+			Parameters, RequiredCount, new _g734(), IsFunction || Kind == MemberKind.Property, typeName == "Nullable", false, access);
+	}
+
+	private MethodMemberInfo CreateInfo()
+	{
+		TypeNameParser.ParseTypeName(TypeName + (IsArray ? "()" : ""), out string typeName, out string typeArguments, out string arraySuffix);
+		bool isProperty = Kind == MemberKind.Property, inModule = Owner != null && Owner.IsModule;
+		return new MethodMemberInfo(Name, Owner?.PythonPath ?? "", "", IsFunction || isProperty ? typeName : "", typeArguments, arraySuffix, false, Kind == MemberKind.Event, isProperty, isProperty,
+			inModule, inModule && !IsPrivate, IsShared, Kind == MemberKind.Constant, inModule, isProperty && !IsWriteOnly, isProperty && !IsReadOnly, isProperty && Parameters.Count > 0, Parameters.Count, RequiredCount,
+			Parameters, IsDefault, PythonName, Rename, false, true, false);
 	}
 }

@@ -110,12 +110,14 @@ internal static partial class AssignmentParser
 }
 
 /// <summary>
-/// Word searches as the member converters call them; the flags are those of StringSearch.
+/// Word searches as the member converters call them. Their flag is matchCase, as the callers
+/// read it: "(code, name, startIndex, false, true)" finds the name "with exact case", a name
+/// matched with (false, false, false) and not with (false, true, true) has its case corrected.
 /// </summary>
 internal static class TextSearch
 {
-	public static int IndexOfWord(string text, string word, int startIndex, bool ignoreCase, bool wholeWord) => StringSearch.IndexOfOutsideLiterals(text, word, startIndex, ignoreCase, wholeWord);
-	public static bool IsWordAt(string text, int index, string word, bool skipWhitespace, bool ignoreCase, bool wholeWord) => StringSearch.IsMatchAt(text, index, word, skipWhitespace, ignoreCase, wholeWord);
+	public static int IndexOfWord(string text, string word, int startIndex, bool backward, bool matchCase) => backward ? StringSearch.LastIndexOfWord(text, word, startIndex, matchCase) : StringSearch.IndexOfWord(text, word, startIndex, matchCase);
+	public static bool IsWordAt(string text, int index, string word, bool skipWhitespace, bool matchCase, bool wholeWord) => StringSearch.IsMatchAt(text, index, word, skipWhitespace, !matchCase, wholeWord);
 	public static bool EqualsIgnoreCase(string text, string value) => StringSearch.CompareIgnoreCase(text, value);
 	public static string[] SplitTopLevel(string text, char separator, bool trim) => StringSearch.SplitOutside(text, separator, trim);
 }

@@ -135,7 +135,7 @@ internal static class Helpers
 	public static bool isInsideBrackets(string text, int index, BracketKind kind) => S.IsInside(text, index, kind);
 	public static string sGetJustParamList(string text, int open, int close) => S.BracketContents(text, open, close);
 	public static string sGetParamListAt(string text, int open) => S.BracketContents(text, open);
-	public static bool variableNameIsValid(string text) => S.IsIdentifier(text, false);
+	public static bool variableNameIsValid(string text) => S.IsIdentifier(text, true);
 }
 
 internal static class StringUtils

@@ -163,7 +163,7 @@ internal static class ExpressionConverter
 
     /// <summary>
     /// Collections made with New become Python literals or calls (List → [] or list(x), Dictionary
-    /// → {}, HashSet → set()), a type argument list "(Of T)" is dropped, and a New without an
+    /// → {}, HashSet → set()), a type argument list "(Of T)" or "<T>" is dropped, and a New without an
     /// argument list gets "()". The remaining "new " is removed by the caller.
     /// </summary>
     public static void ConvertNewExpressions(ref string line)
@@ -178,9 +178,10 @@ internal static class ExpressionConverter
                 continue;
             int end = start + type.Length;
             int open = SkipSpaces(line, end);
-            if (open < line.Length && line[open] == '(' && LineAnalyzer.StartsWithWord(line.Substring(open + 1).TrimStart(), "Of"))
+            bool angle = open == end && open < line.Length && line[open] == '<';
+            if (angle || (open < line.Length && line[open] == '(' && LineAnalyzer.StartsWithWord(line.Substring(open + 1).TrimStart(), "Of")))
             {
-                int close = BracketHelper.FindClosingBracket(line, open);
+                int close = angle ? Helpers.findClosingAngleBracket(line, open) : BracketHelper.FindClosingBracket(line, open);
                 if (close < 0)
                     continue;
                 line = line.Remove(end, close + 1 - end);

@@ -125,7 +125,9 @@ internal sealed class VariableTracker
     /// <summary>
     /// Classifies an argument passed by reference: a literal, a cast, a complex expression (an
     /// operator or a method call), or a name whose last member is a recorded property, constant
-    /// or field. Me, MyBase and For Each variables are read-only.
+    /// or field (an element "x(i)" or "x[i]" is one of its array), also when the code model has
+    /// already given it its Python name ("this._total"). Me, MyBase and For Each variables are
+    /// read-only.
     /// </summary>
     public void AnalyzeArgument(string argument, out bool isLiteral, out bool isComplexExpression, out bool isProperty, out bool isConstant, out bool isField, out bool isReadOnly, out bool isCast)
     {
@@ -135,14 +137,15 @@ internal sealed class VariableTracker
         string callee = open > 0 ? argument.Substring(0, open).Trim() : "";
         isCast = open > 0 && Helpers.findClosingParen(argument, open) == argument.Length - 1 && (callee == "CType" || callee == "DirectCast" || callee == "TryCast" || CastFunctions.TargetTypeName(callee).Length > 0);
         string name = argument;
-        if (name.EndsWith(")") && !isCast)
+        if ((name.EndsWith(")") || name.EndsWith("]")) && !isCast)
         {
             int index = Helpers.findOpeningBracket(name, name.Length - 1);
             if (index > 0)
                 name = name.Substring(0, index).TrimEnd();
         }
+        MemberSymbol member = name.IndexOf('.') > -1 ? CodeModel.Instance.FindValue(name) : null;
         name = name.Substring(name.LastIndexOf('.') + 1);
-        bool hasField = fields.TryGetValue(name, out FieldEntry field);
+        bool hasField = fields.TryGetValue(member?.Name ?? name, out FieldEntry field);
         VariableInfo variable = Find(name);
         isComplexExpression = !isLiteral && !isCast && (!Helpers.variableNameIsValid(name) || TryGetMethodReturnType(argument, out _, out _, out _) || App.SplitToArray(argument, ' ', false).Length > 1);
         isProperty = hasField && field.IsProperty;

@@ -18,12 +18,14 @@ internal class _g780 : IParameter
 
     public _g734 _g778 { get; private set; }
 
-    string IParameter.Name => _g652;
     bool IParameter.IsOptional => IsOptional;
     string IParameter.DefaultValue => DefaultValue;
 
+    public string Name => _g652;
     public string TypeName => _g333;
     public string TypeArguments => _g335;
+    public bool IsParamArray => _g784;
+    public bool IsArray => _g334.Length > 0;
 
     /// <summary>
     /// A ByRef parameter marked &lt;Out()&gt;, which the caller need not initialize.

@@ -4,8 +4,8 @@ using System.Linq;
 using System.Text.RegularExpressions;
 
 /// <summary>
-/// A parameter as named and omitted arguments need it: the code model's MemberSymbol.Parameter
-/// and the member converters' ParameterInfo (_g780) both are one.
+/// A parameter as named and omitted arguments need it: a ParameterInfo (_g780), as the code
+/// model and the member converters keep it, or an array's rank specifier.
 /// </summary>
 internal interface IParameter
 {

@@ -65,11 +65,21 @@ internal sealed partial class CodeModel
     private delegate bool RefConverter(Ref reference, ref string line, out int resume);
 
     /// <summary>
+    /// Where the calls a step has written in writtenLine begin: a later step that finds the
+    /// qualifier the step put in front of one does not take it for a qualified call and convert
+    /// it again.
+    /// </summary>
+    private readonly List<int> written = new List<int>();
+    private string writtenLine;
+
+    /// <summary>
     /// Offers each name of the line to convert. On a declaration only the initializer after '=' is
     /// looked at. When convert changes the line, the walk goes on from resume.
     /// </summary>
     private void Rewrite(ref string line, bool isDeclaration, bool skipTypeNames, RefConverter convert)
     {
+        if (line != writtenLine)
+            written.Clear();
         if (line.Length == 0 || (types.Count == 0 && !FileType.Members.Any()))
             return;
         int i = 0;
@@ -83,11 +93,20 @@ internal sealed partial class CodeModel
         while (ModelLexer.NextIdentifier(line, ref i, out int start))
         {
             Ref reference = ReadRef(line, start, i);
-            if (reference.IsNamedArgument || declarationWords.Contains(reference.PreviousWord) || (skipTypeNames && typeWords.Contains(reference.PreviousWord)))
+            if (reference.IsNamedArgument || declarationWords.Contains(reference.PreviousWord) || (skipTypeNames && typeWords.Contains(reference.PreviousWord)) || (reference.IsQualified && written.Contains(reference.QualifierStart)))
                 continue;
+            int length = line.Length;
             if (convert(reference, ref line, out int resume))
+            {
                 i = Math.Max(resume, start + 1);
+                for (int k = 0; k < written.Count; k++)
+                {
+                    if (written[k] > start)
+                        written[k] += line.Length - length;
+                }
+            }
         }
+        writtenLine = line;
     }
 
     private static string Splice(string line, int from, int to, string text) => line.Substring(0, from) + text + line.Substring(to);
@@ -101,12 +120,13 @@ internal sealed partial class CodeModel
     private static bool IsAssignmentTarget(string line, Ref reference) => AssignmentDetector.IsAssignmentTarget(line, reference.Name, reference.Start);
 
     /// <summary>
-    /// Writes prefix + name + "(" + arguments + ")" over the reference and its argument list. The
-    /// walk resumes inside the arguments, so calls nested in them are converted too.
+    /// Writes the call of the overload the arguments fit: a method's MethodMemberInfo writes it
+    /// (CallSite.ConvertReference), a property read becomes prefix + getter + "(" + arguments +
+    /// ")". The walk resumes inside the arguments, so calls nested in them are converted too.
     /// </summary>
-    private bool RewriteCall(ref string line, Ref reference, MemberSymbol member, string prefix, out int resume)
+    private bool RewriteCall(ref string line, Ref reference, MemberSymbol member, string prefix, CallSite site, out int resume)
     {
-        string arguments = "";
+        string arguments = "", typeArguments = "";
         int to = reference.End;
         if (reference.Open > -1)
         {
@@ -115,18 +135,65 @@ internal sealed partial class CodeModel
             // Type arguments, as in Create(Of T)(x), have no Python form.
             if (ModelLexer.StartsWithWord(arguments.Trim(), "Of"))
             {
+                typeArguments = TypeArguments.Format(line.Substring(reference.Open, to - reference.Open));
                 int next = ModelLexer.NextNonSpace(line, to);
                 int close = next > -1 && line[next] == '(' ? ModelLexer.MatchClose(line, next) : -1;
                 arguments = close > -1 ? line.Substring(next + 1, close - next - 1) : "";
-                to = close > -1 ? close + 1 : to;
+                line = Splice(line, reference.End, close > -1 ? next : to, "");
+                to = close > -1 ? close + 1 - (next - reference.End) : reference.End;
             }
             member = ChooseOverload(member, arguments);
-            arguments = ConvertArguments(member, arguments) ?? arguments.Trim();
         }
+        if (member.Kind == MK.Method)
+        {
+            written.Add(reference.QualifierStart);
+            return site.ConvertReference(ref line, reference, member, typeArguments, out resume);
+        }
+        if (reference.Open > -1)
+            arguments = ConvertArguments(member, arguments) ?? arguments.Trim();
         string head = prefix + (member.Kind == MK.Property ? member.GetterName : member.PythonName) + "(";
         line = Splice(line, reference.Start, to, head + arguments + ")");
+        written.Add(reference.QualifierStart);
         resume = reference.Start + head.Length;
         return true;
+    }
+
+    /// <summary>
+    /// Where a call stands in the pass, as MethodMemberInfo needs it: a ByRef argument's holder is
+    /// declared in the output before the line, and its value copied back on a line put after it
+    /// in lines.
+    /// </summary>
+    private sealed class CallSite
+    {
+        private readonly StringBuilder output;
+        private readonly List<string> lines;
+        private readonly Dictionary<string, int> counters;
+        private readonly ConversionData data;
+        public int LineIndex;
+
+        public CallSite(StringBuilder output, List<string> lines, int lineIndex, Dictionary<string, int> counters, ConversionData data)
+        {
+            this.output = output;
+            this.lines = lines;
+            LineIndex = lineIndex;
+            this.counters = counters;
+            this.data = data;
+        }
+
+        /// <summary>
+        /// Has the member's MethodMemberInfo write the call: its qualifier, Python name and
+        /// arguments. The walk resumes after the name, inside the arguments.
+        /// </summary>
+        public bool ConvertReference(ref string line, Ref reference, MemberSymbol member, string typeArguments, out int resume)
+        {
+            int qualifierStart = reference.QualifierStart, nameIndex = reference.Start, end = reference.End;
+            string qualifier = reference.Qualifier;
+            bool changed = false;
+            MethodMemberInfo info = member.Info;
+            bool converted = info.ConvertReference(ref line, ref qualifierStart, ref nameIndex, ref end, member.Name, ref qualifier, typeArguments, output, lines, ref LineIndex, counters, false, out _, ref changed, false, data);
+            resume = nameIndex + (info.NewName.Length > 0 ? info.NewName : member.Name).Length;
+            return converted;
+        }
     }
 
     private static MemberSymbol ChooseOverload(MemberSymbol member, string arguments)
@@ -348,14 +415,16 @@ internal sealed partial class CodeModel
     public void ConvertMethodCalls(ref string line, StringBuilder output, string typeName, List<string> lines, int lineIndex, ref int insertIndex, bool isDeclaration, Dictionary<string, int> localCounts, out bool handled, ref bool continuesBlock, bool isStatement, ConversionData data)
     {
         handled = false;
+        CallSite site = new CallSite(output, lines, insertIndex, localCounts, data);
         Rewrite(ref line, isDeclaration, true, (Ref reference, ref string text, out int resume) =>
         {
             resume = reference.End;
             if (reference.IsQualified || (reference.Open < 0 && IsCurrentMemberName(reference.Name)))
                 return false;
             MemberSymbol member = FindInScope(reference.Name, m => m.Kind == MK.Method);
-            return member != null && RewriteCall(ref text, reference, member, Qualifier(member), out resume);
+            return member != null && RewriteCall(ref text, reference, member, Qualifier(member), site, out resume);
         });
+        insertIndex = site.LineIndex;
     }
 
     private bool IsCurrentMemberName(string name) => CurrentMember != null && string.Equals(CurrentMember.Name, name, StringComparison.OrdinalIgnoreCase);
@@ -368,6 +437,7 @@ internal sealed partial class CodeModel
     public void ConvertPropertyCalls(ref string line, StringBuilder output, string typeName, List<string> lines, int lineIndex, ref int insertIndex, bool isDeclaration, Dictionary<string, int> localCounts, out bool handled, ref bool continuesBlock, bool isStatement, ConversionData data)
     {
         handled = false;
+        CallSite site = new CallSite(output, lines, insertIndex, localCounts, data);
         Rewrite(ref line, isDeclaration, true, (Ref reference, ref string text, out int resume) =>
         {
             resume = reference.End;
@@ -375,12 +445,13 @@ internal sealed partial class CodeModel
                 return false;
             MemberSymbol property = FindInScope(reference.Name, m => m.Kind == MK.Property);
             if (property != null)
-                return RewriteCall(ref text, reference, property, Qualifier(property), out resume);
+                return RewriteCall(ref text, reference, property, Qualifier(property), site, out resume);
             if (reference.Open < 0)
                 return false;
             MemberSymbol defaultProperty = FindType(LocalType(reference.Name))?.DefaultProperty;
             return defaultProperty != null && ReadThroughDefault(ref text, reference, defaultProperty, out resume);
         });
+        insertIndex = site.LineIndex;
     }
 
     private static bool ReadThroughDefault(ref string line, Ref reference, MemberSymbol defaultProperty, out int resume)
@@ -397,6 +468,7 @@ internal sealed partial class CodeModel
     public void ConvertStaticCalls(ref string line, StringBuilder output, string typeName, List<string> lines, ref int insertIndex, bool isDeclaration, Dictionary<string, int> localCounts, out bool handled, ref bool continuesBlock, bool isStatement, ConversionData data)
     {
         handled = false;
+        CallSite site = new CallSite(output, lines, insertIndex, localCounts, data);
         Rewrite(ref line, isDeclaration, true, (Ref reference, ref string text, out int resume) =>
         {
             resume = reference.End;
@@ -406,8 +478,9 @@ internal sealed partial class CodeModel
             if (type == null || !typeAccess || IsAssignmentTarget(text, reference))
                 return false;
             MemberSymbol member = FindMember(type, reference.Name, m => m.Kind == MK.Method || m.Kind == MK.Property);
-            return member != null && RewriteCall(ref text, reference, member, "", out resume);
+            return member != null && RewriteCall(ref text, reference, member, "", site, out resume);
         });
+        insertIndex = site.LineIndex;
     }
 
     /// <summary>
@@ -418,6 +491,7 @@ internal sealed partial class CodeModel
     public void ConvertQualifiedCalls(ref string line, StringBuilder output, string typeName, List<string> lines, ref int insertIndex, bool isDeclaration, Dictionary<string, int> localCounts, out bool handled, ref bool continuesBlock, bool isStatement, ConversionData data)
     {
         handled = false;
+        CallSite site = new CallSite(output, lines, insertIndex, localCounts, data);
         Rewrite(ref line, isDeclaration, true, (Ref reference, ref string text, out int resume) =>
         {
             resume = reference.End;
@@ -428,13 +502,14 @@ internal sealed partial class CodeModel
                 return false;
             MemberSymbol member = FindMember(type, reference.Name, m => m.Kind == MK.Method || m.Kind == MK.Property);
             if (member != null)
-                return RewriteCall(ref text, reference, member, "", out resume);
+                return RewriteCall(ref text, reference, member, "", site, out resume);
             if (reference.Open < 0)
                 return false;
             MemberSymbol field = FindMember(type, reference.Name, m => m.Kind == MK.Field && !m.IsArray);
             MemberSymbol defaultProperty = field != null ? FindType(field.TypeName)?.DefaultProperty : null;
             return defaultProperty != null && ReadThroughDefault(ref text, reference, defaultProperty, out resume);
         });
+        insertIndex = site.LineIndex;
     }
 
     #endregion

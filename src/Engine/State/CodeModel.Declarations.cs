@@ -211,7 +211,7 @@ internal sealed partial class CodeModel
                     member.Parameters.Add(ReadParameter(part));
             }
         }
-        member.ParameterTypes = member.Parameters.Select(p => BaseTypeName(p.TypeName) + (p.IsArray ? "()" : "")).ToList();
+        member.ParameterTypes = member.Parameters.Select(p => p.TypeName + (p.IsArray ? "()" : "")).ToList();
         string tail = text.Substring(Math.Min(i, text.Length));
         int implementsAt = IndexOfWord(tail, "Implements");
         if (implementsAt > -1)
@@ -284,9 +284,9 @@ internal sealed partial class CodeModel
     /// Reads "[Optional] [ByVal|ByRef] [ParamArray] name[()] [As Type] [= default]". A bare name is
     /// read as the parameter name.
     /// </summary>
-    internal static MemberSymbol.Parameter ReadParameter(string text)
+    internal static MethodParameter ReadParameter(string text)
     {
-        MemberSymbol.Parameter parameter = new MemberSymbol.Parameter();
+        bool isOptional = false, isByRef = false, isParamArray = false, isOut = false;
         int i = 0;
         while (true)
         {
@@ -294,36 +294,35 @@ internal sealed partial class CodeModel
             if (at > -1 && text[at] == '<')
             {
                 int close = text.IndexOf('>', at);
+                isOut |= IndexOfWord(text.Substring(at, (close > -1 ? close : text.Length) - at), "Out") > -1;
                 i = close > -1 ? close + 1 : text.Length;
                 continue;
             }
             int probe = i;
             string word = ReadName(text, ref probe);
             if (word.Equals("Optional", StringComparison.OrdinalIgnoreCase))
-                parameter.IsOptional = true;
+                isOptional = true;
             else if (word.Equals("ByRef", StringComparison.OrdinalIgnoreCase))
-                parameter.IsByRef = true;
+                isByRef = true;
             else if (word.Equals("ParamArray", StringComparison.OrdinalIgnoreCase))
-                parameter.IsParamArray = true;
+                isParamArray = true;
             else if (!word.Equals("ByVal", StringComparison.OrdinalIgnoreCase))
                 break;
             i = probe;
         }
-        parameter.Name = ReadName(text, ref i);
+        string name = ReadName(text, ref i);
         string rest = text.Substring(Math.Min(i, text.Length));
         string trimmed = rest.TrimStart();
-        if (trimmed.StartsWith("("))
+        bool isArray = trimmed.StartsWith("(");
+        if (isArray)
         {
-            parameter.IsArray = true;
             int close = ModelLexer.MatchClose(trimmed, 0);
             rest = close > -1 ? trimmed.Substring(close + 1) : "";
         }
-        ReadAsClause(rest, out parameter.TypeName, out bool typeIsArray);
-        parameter.IsArray |= typeIsArray;
+        ReadAsClause(rest, out string type, out bool typeIsArray);
         int equals = ModelLexer.AssignmentIndex(rest, out _);
-        if (equals > -1)
-            parameter.DefaultValue = NormalizeLiteral(rest.Substring(equals + 1));
-        return parameter;
+        TypeNameParser.ParseTypeName(type + (isArray || typeIsArray ? "()" : ""), out string typeName, out string typeArguments, out string arraySuffix);
+        return new MethodParameter(name, isByRef, isOptional, typeName, typeArguments, arraySuffix, equals > -1 ? NormalizeLiteral(rest.Substring(equals + 1)) : "", null, isParamArray) { IsOut = isOut && isByRef };
     }
 
     /// <summary>

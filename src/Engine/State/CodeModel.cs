@@ -327,9 +327,9 @@ internal sealed partial class CodeModel
     /// </summary>
     private string LocalType(string name)
     {
-        MemberSymbol.Parameter parameter = CurrentMember?.FindParameter(name);
+        MethodParameter parameter = CurrentMember?.FindParameter(name);
         if (parameter != null)
-            return parameter.TypeName;
+            return parameter.TypeName + parameter.TypeArguments;
         // Inside a type but outside its members there are no locals, and inside a function its own
         // name is the VB6 result variable.
         if (CurrentMember == null ? TypeContext.Instance.CurrentType != null : string.Equals(name, CurrentMember.Name, StringComparison.OrdinalIgnoreCase))
@@ -446,6 +446,19 @@ internal sealed partial class CodeModel
                 return i;
         }
         return -1;
+    }
+
+    /// <summary>
+    /// The field, constant or property a qualified expression names, by its VB or its Python name:
+    /// "Me.total", "this._total".
+    /// </summary>
+    internal MemberSymbol FindValue(string expression)
+    {
+        int dot = LastTopLevelDot(expression);
+        TypeSymbol type = dot < 0 ? null : Resolve(expression.Substring(0, dot), out _);
+        string name = expression.Substring(dot + 1).Trim();
+        Func<MemberSymbol, bool> isValue = m => m.IsValue || m.Kind == MK.Property;
+        return type == null ? null : FindMember(type, name, isValue) ?? type.All.FirstOrDefault(m => isValue(m) && m.PythonName == name);
     }
 
     /// <summary>

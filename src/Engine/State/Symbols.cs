@@ -40,18 +40,6 @@ internal sealed partial class MemberSymbol : MemberSignature
 {
     public enum MemberKind { Field, Constant, Method, Property, Event, Operator, Constructor, EnumMember }
 
-    public sealed class Parameter : IParameter
-    {
-        public string Name = "";
-        public string TypeName = "";
-        public string DefaultValue = "";
-        public bool IsOptional, IsByRef, IsParamArray, IsArray;
-
-        string IParameter.Name => Name;
-        bool IParameter.IsOptional => IsOptional;
-        string IParameter.DefaultValue => DefaultValue;
-    }
-
     public MemberKind Kind;
     public string Access = "";
     public bool IsShared, IsDefault, IsReadOnly, IsWriteOnly, IsAbstract, IsArray, IsFunction;
@@ -60,7 +48,7 @@ internal sealed partial class MemberSymbol : MemberSignature
     /// The first interface member named in the Implements clause, as written ("I.M").
     /// </summary>
     public string ImplementedName = "";
-    public List<Parameter> Parameters = new List<Parameter>();
+    public List<MethodParameter> Parameters = new List<MethodParameter>();
     public List<string> TypeParameters = new List<string>();
     public TypeSymbol Owner;
     public RenameKind Rename;
@@ -114,7 +102,7 @@ internal sealed partial class MemberSymbol : MemberSignature
 
     public string SetterName => IsDefault ? "set" : "" + _g1855._g1875(Name);
 
-    public Parameter FindParameter(string name) => Parameters.FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase));
+    public MethodParameter FindParameter(string name) => Parameters.FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase));
 }
 
 /// <summary>
