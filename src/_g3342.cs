@@ -133,7 +133,7 @@ internal static class _g3342
 			foreach (string strToAt in _g1983._g2009)
 			{
 				int Start3 = -1;
-				while ((Start3 = _g3054._g3108(line, "." + strToAt, Start3 + 1, false, false)) > -1)
+				while ((Start3 = _g3054._g3108(line, "." + strToAt, Start3 + 1, false, true)) > -1)
 				{
 					if (App._g64)
 						return;

@@ -17,6 +17,7 @@ public class CodeModelRuleTests
 		Assert.Contains("def _Helper(self, a, b = 5, c = 7):", python);
 		Assert.Contains("self._balance = i", python);
 		Assert.Contains("return self.__name", python);
+		Assert.Contains("        self._total = 1", Convert("Class A\r\n    Private total As Integer\r\n    Sub M()\r\n        Me.total = 1\r\n    End Sub\r\nEnd Class\r\n"));
 		try
 		{
 			Options.Python.PrivateUnderscores = 2;
