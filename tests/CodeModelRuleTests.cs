@@ -45,4 +45,13 @@ public class CodeModelRuleTests
 		Assert.Contains("other.set_name(\"me\")", python);
 		Assert.Contains("self.set_name(other.get_name())", python);
 	}
+
+	[Fact]
+	public void ByRefArgumentsGoThroughHoldersAndComeBack()
+	{
+		string python = Convert("Class P\r\n    Private Sub Swap(ByRef x As Integer, ByRef y As Integer)\r\n        Dim t As Integer = x\r\n        x = y\r\n        y = t\r\n    End Sub\r\n    Public Sub Run()\r\n        Dim i As Integer = 1\r\n        Dim j As Integer = 2\r\n        Swap(i, j)\r\n    End Sub\r\nEnd Class\r\n");
+		Assert.Contains("        t = x.arg_value\n        x.arg_value = y.arg_value", python);
+		Assert.Contains("        temp_ref_i = RefObject(i)\n        temp_ref_j = RefObject(j)\n        self._Swap(temp_ref_i, temp_ref_j)\n        j = temp_ref_j.arg_value\n        i = temp_ref_i.arg_value", python);
+		Assert.Contains("class RefObject:", python);
+	}
 }
