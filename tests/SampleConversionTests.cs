@@ -22,6 +22,7 @@ public class SampleConversionTests
 	[InlineData(Sample.OptionalParameters)]
 	[InlineData(Sample.Properties)]
 	[InlineData(Sample.Delegates)]
+	[InlineData(Sample.OperatorOverloading)]
 	[InlineData(Sample.LegacyFunctionReturnStyle)]
 	[InlineData(Sample.Arrays)]
 	[InlineData(Sample.Collections)]

@@ -155,6 +155,17 @@ internal static partial class _g2353
             }
             else if (line[i] == ' ' && i + 1 < line.Length && line[i + 1] == '(' && IsCallName(NameBefore(result.ToString())))
                 continue;
+            else if (line[i] == '=' && (i + 1 == line.Length || line[i + 1] != '>') && result[result.Length - 1] != ':')
+            {
+                // An operator ending in '=' (=, <=, >=, +=, ...) stands between spaces: "x<=(a)"
+                // gives "x <= (a)".
+                int start = result.Length;
+                while (start > indent.Length && "<>+-*/\\^&".IndexOf(result[start - 1]) > -1)
+                    start--;
+                if (start > indent.Length && result[start - 1] != ' ')
+                    result.Insert(start, ' ');
+                result.Append(i + 1 < line.Length && line[i + 1] != ' ' ? "= " : "=");
+            }
             else if (line[i] != ' ' || result[result.Length - 1] != ' ')
                 result.Append(line[i]);
         }
