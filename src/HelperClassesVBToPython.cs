@@ -377,7 +377,7 @@ static partial class HelperClassesVBToPython
                 Functions.ExtractArrayBrackets(ref codeBlock, out extractedBrackets, "");
                 // Bounds made only of brackets, commas and spaces give no sizes, so an empty-array
                 // initializer is built. Real bounds are kept as brackets for the type hint.
-                if (App.ContainsOnlyChars(extractedBrackets, "[] ,"))
+                if (!hasSeparateInitializer && App.ContainsOnlyChars(extractedBrackets, "[] ,"))
                 {
                     Functions.BuildArrayInitializer(codeBlock, typeArguments, extractedBrackets, elementType, out arrayBrackets, out initializer, out hasSeparateInitializer, out isArrayInitializer);
                 }
@@ -555,7 +555,7 @@ static partial class HelperClassesVBToPython
                 string elementType = DeclarationParser.GetArrayElementType(codeBlock);
                 string extractedBrackets;
                 Functions.ExtractArrayBrackets(ref codeBlock, out extractedBrackets, "");
-                if (App.ContainsOnlyChars(extractedBrackets, "[] ,"))
+                if (!hasSeparateInitializer && App.ContainsOnlyChars(extractedBrackets, "[] ,"))
                 {
                     Functions.BuildArrayInitializer(codeBlock, typeArguments, extractedBrackets, elementType, out arrayBrackets, out initializer, out hasSeparateInitializer, out isArrayInitializer);
                 }

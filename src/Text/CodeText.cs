@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 /// <summary>
 /// Comment markers and comment handling. The cleanup pass turns each source comment marker "'"
@@ -232,11 +233,15 @@ internal static class Operators
 	/// <summary>
 	/// True when the '=' at index compares: it is no part of another operator (nor of a lambda's
 	/// "=>"), and it is not the statement's first '=' outside brackets unless the statement starts
-	/// with a condition keyword.
+	/// with a condition keyword. A '=' written without spaces after a name is a Python keyword
+	/// argument put in by the member conversion ("print(x, end=\"\")"): the cleanup pass spaces
+	/// VB's operators.
 	/// </summary>
 	public static bool IsComparisonEquals(string line, int index, int firstEqual)
 	{
 		if (index <= 0 || index >= line.Length || "=!<>:+-*/\\^&|%".IndexOf(line[index - 1]) > -1 || "=>".IndexOf(StringSearch.CharAt(line, index + 1)) > -1)
+			return false;
+		if (char.IsLetterOrDigit(line[index - 1]) && index + 1 < line.Length && line[index + 1] != ' ' && Regex.IsMatch(line.Substring(0, index), @"[(,]\s*[A-Za-z_]\w*$"))
 			return false;
 		return index != firstEqual || ConditionKeywords.Contains(StringSearch.WordAt(line, 0, false));
 	}

@@ -90,8 +90,12 @@ internal static class StringHelper
 	public static void RemovePossibleDoubleSpaces(ref string text) => S.CollapseSpaces(ref text);
 	public static string ReplaceAll(string text, string find, string replacement, bool ignoreCase, bool wholeWord) => S.ReplaceAll(text, find, replacement, ignoreCase, wholeWord);
 	public static string ReplaceExcept(string text, string find, string replacement, bool all, bool ignoreCase, bool wholeWord) => S.ReplaceText(text, find, replacement, all, ignoreCase, wholeWord);
-	public static string ReplaceFirst(string text, string find, string replacement, bool all, bool ignoreCase, bool wholeWord) => S.ReplaceText(text, find, replacement, all, ignoreCase, wholeWord);
-	public static string ReplaceWord(string text, string find, string replacement, bool ignoreCase, bool wholeWord) => S.ReplaceAll(text, find, replacement, ignoreCase, wholeWord);
+	/// <summary>
+	/// matchCase as in IndexOfWord: the passes match VB keywords in any case ("base.New" finds "base.new")
+	/// and their own lowercase tokens exactly ("base(" is not a user's "Base(").
+	/// </summary>
+	public static string ReplaceFirst(string text, string find, string replacement, bool all, bool matchCase, bool wholeWord) => S.ReplaceText(text, find, replacement, all, !matchCase, wholeWord);
+	public static string ReplaceWord(string text, string find, string replacement, bool matchCase, bool wholeWord) => S.ReplaceAll(text, find, replacement, !matchCase, wholeWord);
 	public static IEnumerable<string> SplitLines(string text) => S.SplitLines(text);
 	public static string[] SplitOutsideBrackets(string text, char separator, bool trim) => S.SplitOutside(text, separator, trim);
 	public static bool StartsWith(string text, int index, string value, bool skipWhitespace, bool ignoreCase, bool wholeWord) => S.IsMatchAt(text, index, value, skipWhitespace, ignoreCase, wholeWord);

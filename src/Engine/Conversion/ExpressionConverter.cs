@@ -25,6 +25,12 @@ internal static class ExpressionConverter
         { "IOException", "IOError" }, { "FileNotFoundException", "FileNotFoundError" }
     };
 
+    private static readonly (string Types, string Min, string Max)[] NumericLimits =
+    {
+        ("Integer Int32 System.Int32", "-2147483648", "2147483647"), ("Long Int64 System.Int64", "-9223372036854775808", "9223372036854775807"),
+        ("Short Int16 System.Int16", "-32768", "32767"), ("Byte System.Byte", "0", "255"), ("Double System.Double", "-1.7976931348623157e+308", "1.7976931348623157e+308")
+    };
+
     private static readonly string[] MathToBuiltIn = { "Abs", "Max", "Min", "Round" };
 
     private static readonly string[] MathToModule = { "Sqrt", "Pow", "Floor", "Sin", "Cos", "Tan", "Asin", "Acos", "Atan", "Atan2", "Sinh", "Cosh", "Tanh", "Exp", "Log", "Log10" };
@@ -138,10 +144,17 @@ internal static class ExpressionConverter
 
     /// <summary>
     /// Math.Abs, Max, Min and Round are Python built-ins; the other Math functions, PI and E are
-    /// in the math module (which the main pass then imports).
+    /// in the math module (which the main pass then imports). The numeric types' MinValue and
+    /// MaxValue are their limits as literals.
     /// </summary>
     public static void ConvertMathFunctions(ref string line)
     {
+        foreach (var limit in NumericLimits)
+            foreach (string type in limit.Types.Split(' '))
+            {
+                line = ReplaceMember(line, type + ".MinValue", limit.Min);
+                line = ReplaceMember(line, type + ".MaxValue", limit.Max);
+            }
         foreach (string prefix in new[] { "System.Math.", "Math." })
         {
             foreach (string name in MathToBuiltIn)
@@ -163,8 +176,9 @@ internal static class ExpressionConverter
 
     /// <summary>
     /// Collections made with New become Python literals or calls (List → [] or list(x), Dictionary
-    /// → {}, HashSet → set()), a type argument list "(Of T)" or "<T>" is dropped, and a New without an
-    /// argument list gets "()". The remaining "new " is removed by the caller.
+    /// → {}, HashSet → set()), a type argument list "(Of T)" or "<T>" is dropped, a New without an
+    /// argument list gets "()" and a .NET exception its Python counterpart (New FormatException(m) →
+    /// ValueError(m)). The remaining "new " is removed by the caller.
     /// </summary>
     public static void ConvertNewExpressions(ref string line)
     {
@@ -202,8 +216,13 @@ internal static class ExpressionConverter
             int next = SkipSpaces(line, after);
             if (literal != null)
                 line = line.Substring(0, position) + literal + line.Substring(after);
-            else if (args == null && name != "With" && (next >= line.Length || line[next] != '{'))
-                line = line.Insert(end, "()");
+            else
+            {
+                if (args == null && name != "With" && (next >= line.Length || line[next] != '{'))
+                    line = line.Insert(end, "()");
+                if (name.EndsWith("Exception") && TypeNames.TryGetValue(name, out string error))
+                    line = line.Remove(start, end - start).Insert(start, error);
+            }
         }
     }
 
@@ -265,6 +284,12 @@ internal static class ExpressionConverter
         }
         typeList = string.Join(", ", types);
     }
+
+    /// <summary>
+    /// The .NET exception type of an except clause as its Python counterpart ("except
+    /// FormatException as ex:" → "except ValueError as ex:"); other types stay.
+    /// </summary>
+    public static void ConvertExceptType(ref string line) => line = Regex.Replace(line, @"^(\s*except\s+)(?:System\.(?:IO\.|Collections\.Generic\.)?)?(\w+Exception)\b", m => TypeNames.TryGetValue(m.Groups[2].Value, out string error) ? m.Groups[1].Value + error : m.Value);
 
     /// <summary>
     /// GetType(T) is the type T itself, and x.GetType() is type(x).
@@ -344,16 +369,25 @@ internal static class ExpressionConverter
     }
 
     /// <summary>
-    /// The type of the variable an operand names, as the variable tracker knows it; "" otherwise.
+    /// The type of the variable or field an operand names, as the declarations give it (the element
+    /// type for an array); "" otherwise.
     /// </summary>
-    internal static string VariableTypeOf(string operand)
+    internal static string VariableTypeOf(string operand) => Declared(operand).Type;
+
+    /// <summary>
+    /// A bare name is looked up as a local, parameter or field; a qualified one ("this.__items",
+    /// "Me.items", "Zoo.__animals") as the member of the type its qualifier resolves to.
+    /// </summary>
+    private static (string Type, bool IsArray) Declared(string operand)
     {
-        string name = Regex.Replace(operand.Trim(), @"^(this|self|Me)\.", "");
-        if (!Regex.IsMatch(name, @"^\w+$"))
-            return "";
-        string type = VariableTracker.Current.GetVariableType(name);
-        return type ?? "";
+        operand = operand.Trim();
+        if (Regex.IsMatch(operand, @"^\w+$"))
+            return VariableTracker.Current.FindDeclared(operand) is VariableInfo variable ? (variable.TypeName ?? "", variable.ArrayBrackets?.Length > 0) : ("", false);
+        MemberSymbol member = Regex.IsMatch(operand, @"^\w+(\.\w+)+$") ? CodeModel.Instance.FindValue(operand) : null;
+        return member != null ? (member.TypeName ?? "", member.IsArray) : ("", false);
     }
+
+    private static bool IsArray(string operand) => Declared(operand).IsArray;
 
     internal static bool IsDictionary(string operand) => VariableTypeOf(operand) is string type && type.Length > 0 && CollectionTypes.IsDictionaryType(type);
 
@@ -407,12 +441,12 @@ internal static class ExpressionConverter
     internal static bool MayBeCollection(string operand)
     {
         string type = VariableTypeOf(operand);
-        return type.Length == 0 || IsString(operand) || CollectionTypes.IsListType(type) || CollectionTypes.IsDictionaryType(type) || Regex.IsMatch(type, @"(Set|Collection|Queue|Stack|List|Array)$", RegexOptions.IgnoreCase);
+        return type.Length == 0 || IsArray(operand) || IsString(operand) || CollectionTypes.IsListType(type) || CollectionTypes.IsDictionaryType(type) || Regex.IsMatch(type, @"(Set|Collection|Queue|Stack|List|Array)$", RegexOptions.IgnoreCase);
     }
 
     private static bool IsTypeOf(string operand, string typeName) => VariableTypeOf(operand).EndsWith(typeName, StringComparison.OrdinalIgnoreCase);
 
-    private static bool IsString(string operand) => operand.StartsWith("\"", StringComparison.Ordinal) || Regex.IsMatch(VariableTypeOf(operand), "^(System\\.)?(String|str)$", RegexOptions.IgnoreCase);
+    private static bool IsString(string operand) => operand.StartsWith("\"", StringComparison.Ordinal) || !IsArray(operand) && Regex.IsMatch(VariableTypeOf(operand), "^(System\\.)?(String|str)$", RegexOptions.IgnoreCase);
 
     /// <summary>
     /// True when the statement is only the call "receiver.Member(...)".
@@ -420,15 +454,15 @@ internal static class ExpressionConverter
     private static bool IsWholeStatement(string statement, string receiver, string member) => Regex.IsMatch(statement.Trim(), "^" + Regex.Escape(receiver) + @"\." + member + @"\s*\(.*\)$");
 
     /// <summary>
-    /// "name(k)" becomes "name[k]" where name is a List or Dictionary variable (its default
-    /// member, Item).
+    /// "name(k)" becomes "name[k]" where name is a List, Dictionary or String variable or field
+    /// (its default member, Item or Chars).
     /// </summary>
     private static void ConvertCollectionIndexes(ref string line)
     {
-        foreach (Match use in Regex.Matches(line, @"(?<![\w.])(\w+)\s*\(").Cast<Match>().Reverse())
+        foreach (Match use in Regex.Matches(line, @"(?<![\w.])((?:(?:this|self|Me)\.)?\w+)\s*\(").Cast<Match>().Reverse())
         {
             string name = use.Groups[1].Value;
-            if (StringHelper.IndexOfOutsideStrings(line, name, use.Index, false, true) != use.Index || !IsDictionary(name) && !IsList(name))
+            if (StringHelper.IndexOfOutsideStrings(line, name, use.Index, false, true) != use.Index || !IsDictionary(name) && !IsList(name) && !IsString(name))
                 continue;
             int open = use.Index + use.Length - 1, close = BracketHelper.FindClosingBracket(line, open);
             if (close > open + 1)
@@ -494,9 +528,11 @@ internal static class MemberConverter
 
     /// <summary>
     /// Count and Length give len(x), and a test for no elements ("x.Count == 0") gives "not x".
-    /// Keys and Values give keys() and values(). In a class-level declaration, a value that
-    /// creates the class being declared cannot run inside the class body; the declaration keeps
-    /// None and the assignment waits for the end of the class (AddPendingClassMembers).
+    /// Keys and Values give keys() and values(), an exception's Message str(e); a loop over a
+    /// dictionary goes over items(), whose pairs give Key [0] and Value [1]. In a class-level
+    /// declaration, a value that creates the class being declared cannot run inside the class
+    /// body; the declaration keeps None and the assignment waits for the end of the class
+    /// (AddPendingClassMembers).
     /// </summary>
     public static void ConvertPropertyAccess(ref string line, bool isDeclaration)
     {
@@ -506,6 +542,12 @@ internal static class MemberConverter
         line = Regex.Replace(line, @"len\((?<x>[^()]*(\([^()]*\))?[^()]*)\)\s*==\s*0(?![\w.])", m => ExpressionConverter.Group("x", statement, m.Index, m.Index + m.Length) == "x" ? "not " + m.Groups["x"].Value : m.Value);
         ExpressionConverter.ReplaceMemberCalls(ref line, "Keys", (receiver, args) => args == null ? receiver + ".keys()" : null);
         ExpressionConverter.ReplaceMemberCalls(ref line, "Values", (receiver, args) => args == null ? receiver + ".values()" : null);
+        foreach (string member in new[] { "Key", "Value" })
+            ExpressionConverter.ReplaceMemberCalls(ref line, member, (receiver, args) => args == null && ExpressionConverter.VariableTypeOf(receiver).EndsWith("KeyValuePair") ? receiver + (member == "Key" ? "[0]" : "[1]") : null);
+        Match loop = Regex.Match(line, @"^\s*(for|For Each)\s+\w+(\s+As\s+[\w.]+)?\s+in\s+(?<d>[\w.]+):?$", RegexOptions.IgnoreCase);
+        if (loop.Success && ExpressionConverter.IsDictionary(loop.Groups["d"].Value))
+            line = line.Insert(loop.Groups["d"].Index + loop.Groups["d"].Length, ".items()");
+        ExpressionConverter.ReplaceMemberCalls(ref line, "Message", (receiver, args) => args == null && ExpressionConverter.VariableTypeOf(receiver).EndsWith("Exception") ? "str(" + receiver + ")" : null);
         string typeName = TypeContext.Instance.GetCurrentTypeName();
         if (!isDeclaration || typeName.Length == 0)
             return;

@@ -667,7 +667,7 @@ internal static class DeclarationHelper
         string keywords = string.Join(" ", match.Groups[2].Value.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries).Select(Cased));
         string rest = match.Groups[3].Value;
         StringHelper.RemovePossibleDoubleSpaces(ref rest);
-        rest = StringHelper.ReplaceWord(rest, "As", "As", true, true);
+        rest = StringHelper.ReplaceWord(rest, "As", "As", false, true);
         line = match.Groups[1].Value + keywords + " " + rest;
     }
 

@@ -131,21 +131,21 @@ internal static class StringConverter
 
     /// <summary>
     /// String.Format("text {0}", a) becomes "text {0}".format(a), with each format item's .NET
-    /// format written as a Python format spec.
+    /// format written as a Python format spec. A print with more than one positional argument
+    /// comes from Console.Write(Line)(format, args), so it prints the formatted text.
     /// </summary>
     public static void ConvertFormatStrings(ref string line)
     {
         foreach (string type in new[] { "System.String", "String", "string", "str" })
+            ExpressionConverter.ReplaceCalls(ref line, type + ".Format", args => args.Length == 0 ? null : Format(args), false, true);
+        ExpressionConverter.ReplaceCalls(ref line, "print", args =>
         {
-            ExpressionConverter.ReplaceCalls(ref line, type + ".Format", args =>
-            {
-                if (args.Length == 0)
-                    return null;
-                string format = StringSearch.IsMatchAt(args[0], 0, "\"", false, false, false) ? FormatItem.Replace(args[0], m => "{" + m.Groups[1].Value + Spec(m.Groups[3].Value, m.Groups[5].Value) + "}") : args[0];
-                return format + ".format(" + string.Join(", ", args.Skip(1)) + ")";
-            }, false, true);
-        }
+            int positional = args.TakeWhile(a => !Regex.IsMatch(a, @"^\w+\s*=(?!=)")).Count();
+            return positional < 2 ? null : "print(" + string.Join(", ", new[] { Format(args.Take(positional).ToArray()) }.Concat(args.Skip(positional))) + ")";
+        }, false, true);
     }
+
+    private static string Format(string[] args) => (StringSearch.IsMatchAt(args[0], 0, "\"", false, false, false) ? FormatItem.Replace(args[0], m => "{" + m.Groups[1].Value + Spec(m.Groups[3].Value, m.Groups[5].Value) + "}") : args[0]) + ".format(" + string.Join(", ", args.Skip(1)) + ")";
 
     /// <summary>
     /// The Python format spec for a .NET standard format such as "N2" ("," grouping and two

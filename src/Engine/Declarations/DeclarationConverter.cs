@@ -16,7 +16,12 @@ static partial class HelperClassesVBToPython
     public static void ConvertApiDeclaration(ref string line, out bool converted, out bool newerStyle) => RemoveAttributes(ref line, out converted, out newerStyle);
     public static void ConvertArrayInitializers(ref string line, StringBuilder output, PythonConversion.ConversionData data, bool isFragment) => ConvertObjectCreations(ref line, output, data, isFragment);
     public static void ConvertArrayLiterals(ref string line, bool topLevel, MethodState method) => ConvertBracesToLists(ref line, topLevel, method);
-    public static void ConvertCatch(ref string line, PythonConversion.ConversionData data) => ConvertCatchStatement(ref line, data);
+    public static void ConvertCatch(ref string line, PythonConversion.ConversionData data)
+    {
+        ConvertCatchStatement(ref line, data);
+        ExpressionConverter.ConvertExceptType(ref line);
+    }
+
     public static void ConvertClassHeaderLine(LineKind kind, ref string line, out bool isAbstractOrModule) => ConvertClassHeader(kind, ref line, out isAbstractOrModule);
     public static void ConvertCollectionInitializers(ref string line, StringBuilder precedingStatements) => ConvertTryCastExpressions(ref line, precedingStatements);
     public static void ConvertConditions(ref string line) => ConvertConditionExpression(ref line);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using ConversionData = PythonConversion.ConversionData;
 
 /// <summary>
@@ -119,6 +120,7 @@ internal static partial class CodeBlocks
     /// </summary>
     public static void ConvertConcatenationOperator(ref string line)
     {
+        List<int> joins = new List<int>(), appends = new List<int>();
         for (int i = 0; i < line.Length; i++)
         {
             char c = line[i];
@@ -128,15 +130,48 @@ internal static partial class CodeBlocks
             {
                 char next = i + 1 < line.Length ? line[i + 1] : ' ';
                 char previous = i > 0 ? line[i - 1] : ' ';
+                if (next == '=' && previous != '&')
+                    appends.Add(i + 1);
                 if (next == '&' || next == '=' || previous == '&' || ("HhOoBb".IndexOf(next) > -1 && !ModelLexer.IsPart(previous) && previous != ')' && i + 2 < line.Length && Uri.IsHexDigit(line[i + 2])) || ModelLexer.WordBefore(line, i - 1).Equals(Keywords.Operator, StringComparison.OrdinalIgnoreCase))
                 {
                     if (next == '&')
                         i++;
                     continue;
                 }
+                joins.Add(i);
                 line = line.Substring(0, i) + "+" + line.Substring(i + 1);
             }
         }
+        string text = line;
+        bool IsEdge(int at, bool after) => at < 0 || at >= text.Length || joins.Contains(at) || (after ? "),:'" : "(,=<>").IndexOf(text[at]) > -1
+            || (after ? Regex.IsMatch(text.Substring(at), @"^(Then|Else)\b", RegexOptions.IgnoreCase) : Regex.IsMatch(text.Substring(0, at + 1), @"(?<![\w.])(Return|Then|Else)$", RegexOptions.IgnoreCase));
+        var spans = new SortedSet<(int Start, int End)>();
+        foreach (int at in joins.Concat(appends))
+        {
+            Match right = Regex.Match(text.Substring(at + 1), @"^\s*((?:[A-Za-z_]\w*\.)*[A-Za-z_]\w*(?:\(\))?)\s*");
+            if (right.Success && IsEdge(at + 1 + right.Length, true))
+                spans.Add((at + 1 + right.Groups[1].Index, at + 1 + right.Groups[1].Index + right.Groups[1].Length));
+            Match left = Regex.Match(text.Substring(0, at), @"(?<![\w.)])((?:[A-Za-z_]\w*\.)*[A-Za-z_]\w*(?:\(\))?)\s*$");
+            if (joins.Contains(at) && left.Success && IsEdge(left.Index - 1 - (text.Substring(0, left.Index).Length - text.Substring(0, left.Index).TrimEnd().Length), false))
+                spans.Add((left.Index, left.Index + left.Groups[1].Length));
+        }
+        foreach (var span in spans.Reverse())
+        {
+            string operand = line.Substring(span.Start, span.End - span.Start);
+            if (IsTextOf(operand))
+                line = line.Substring(0, span.Start) + "CStr(" + operand + ")" + line.Substring(span.End);
+        }
+    }
+
+    /// <summary>
+    /// An operand of "&amp;" that VB converts to text itself: a variable, field, property or
+    /// parameterless function declared as a number, Boolean or Date.
+    /// </summary>
+    private static bool IsTextOf(string operand)
+    {
+        string name = operand.EndsWith("()") ? operand.Substring(0, operand.Length - 2) : operand;
+        BuiltInType type = TypeHelper.GetIntrinsicType(CodeModel.Instance.TypeNameOf(name));
+        return type != BuiltInType.None && type != BuiltInType.String && type != BuiltInType.Char && type != BuiltInType.Object;
     }
 
     /// <summary>

@@ -385,6 +385,8 @@ internal sealed partial class CodeModel
             {
                 if (keyword == "End" && restWord.Equals(bodyEnd, StringComparison.OrdinalIgnoreCase))
                     bodyEnd = null;
+                else if (bodyEnd == "Property" && keyword == "Field" && restWord.Equals("Set", StringComparison.OrdinalIgnoreCase) && (typeStack.Count > 0 ? typeStack[typeStack.Count - 1] : FileType).Members.LastOrDefault() is MemberSymbol property)
+                    property.SetterAccess = AccessOf(modifiers);
                 continue;
             }
             TypeSymbol top = typeStack.Count > 0 ? typeStack[typeStack.Count - 1] : null;

@@ -41,7 +41,7 @@ internal sealed partial class MemberSymbol : MemberSignature
     public enum MemberKind { Field, Constant, Method, Property, Event, Operator, Constructor, EnumMember }
 
     public MemberKind Kind;
-    public string Access = "";
+    public string Access = "", SetterAccess = "";
     public bool IsShared, IsDefault, IsReadOnly, IsWriteOnly, IsAbstract, IsArray, IsFunction;
     public string TypeName = "";
     /// <summary>
@@ -93,14 +93,19 @@ internal sealed partial class MemberSymbol : MemberSignature
         }
     }
 
-    private string PrivatePrefix => IsPrivate ? new string('_', Math.Max(0, Options.Python.PrivateUnderscores)) : "";
+    private string PrivatePrefix => Underscores(IsPrivate);
+
+    private static string Underscores(bool isPrivate) => isPrivate ? new string('_', Math.Max(0, Options.Python.PrivateUnderscores)) : "";
 
     /// <summary>
     /// A default property (VB indexer) is read with get(...) and written with set(...).
     /// </summary>
     public string GetterName => IsDefault ? "get" : _g1855._g1872(Name);
 
-    public string SetterName => IsDefault ? "set" : "" + _g1855._g1875(Name);
+    /// <summary>
+    /// A setter declared "Private Set" is a private method of its own (SetterAccess).
+    /// </summary>
+    public string SetterName => IsDefault ? "set" : Underscores(string.Equals(SetterAccess, "Private", StringComparison.OrdinalIgnoreCase)) + _g1855._g1875(Name);
 
     public MethodParameter FindParameter(string name) => Parameters.FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase));
 }
