@@ -185,10 +185,16 @@ internal class MethodState : _g3830
     /// A declared local that holds the method's result becomes its result variable, so Exit and
     /// the default return give its value.
     /// </summary>
+    /// <summary>
+    /// The local that every Return gives back becomes the method's result variable; its
+    /// declaration is finished here, as a fragment of its own, since the main pass converts the
+    /// line no further.
+    /// </summary>
     public void ConvertResultVariable(ref string line, string variableName)
     {
         if (_g2909.Length == 0 && (Copyright_LorriVik_g401 || _g2930))
             _g2909 = variableName;
+        line = StringHelper.GetIndentation(line) + PythonConversion.PerformPythonAdjustments(line.Trim()).Trim();
     }
 
     public void ConvertReturnStatement(ref string line) => Copyright_LorriVik_g3836(ref line);
