@@ -30,6 +30,13 @@ public class CodeModelRuleTests
 	}
 
 	[Fact]
+	public void FieldsAreQualifiedByWhereTheyAreDeclared()
+	{
+		string python = Convert("Module Util\r\n    Public Const Limit As Integer = 10\r\n    Public Counter As Integer\r\nEnd Module\r\nClass Box\r\n    Public Shared Count As Integer\r\n    Private name As String\r\n    Sub M(ByVal other As Box)\r\n        Count += Limit\r\n        Counter = Counter + 1\r\n        other.name = name\r\n    End Sub\r\nEnd Class\r\n");
+		Assert.Contains("        Box.Count += Util.LIMIT\n        Util.Counter = Util.Counter + 1\n        other._name = self._name", python);
+	}
+
+	[Fact]
 	public void NamedAndOmittedArgumentsTakeTheirPlacesAndDefaults()
 	{
 		string python = Convert(Account);

@@ -251,7 +251,7 @@ internal static class ReferenceMatcher
 		qualifier = "";
 		qualifierStart = nameIndex;
 		endIndex = nameIndex + name.Length;
-		if (nameIndex < 0 || !StringSearch.IsMatchAt(code, nameIndex, name, false, ignoreCase, true) || code.Substring(endIndex).TrimStart().StartsWith(":="))
+		if (nameIndex < 0 || (nameIndex > 0 && StringSearch.IsWordChar(code[nameIndex - 1])) || !StringSearch.IsMatchAt(code, nameIndex, name, false, ignoreCase, true) || code.Substring(endIndex).TrimStart().StartsWith(":="))
 			return false;
 		int dot = ModelLexer.PrevNonSpace(code, nameIndex);
 		if (dot > -1 && code[dot] == '.')
@@ -428,6 +428,7 @@ internal sealed partial class MemberSymbol
 {
 	private MemberEntry entry;
 	private MethodMemberInfo info;
+	private _g4150 field;
 
 	public MemberEntry Entry => entry ?? (entry = CreateEntry());
 
@@ -437,6 +438,11 @@ internal sealed partial class MemberSymbol
 	/// </summary>
 	public MethodMemberInfo Info => info ?? (info = CreateInfo());
 
+	/// <summary>
+	/// The member as the reference converters see a field or constant; a module's is shared.
+	/// </summary>
+	public _g4150 Field => field ?? (field = CreateField());
+
 	private MemberEntry CreateEntry()
 	{
 		_g385 kind = Kind == MemberKind.Property ? _g385.Properties : IsValue ? _g385.Fields : _g385.Methods;
@@ -444,6 +450,13 @@ internal sealed partial class MemberSymbol
 		_g162 access = Enum.TryParse(Access.Replace(" ", ""), true, out _g162 level) ? level : _g162.Public;
 		return new MemberEntry(kind, Name, typeName, IsPrivate, IsShared, Owner?.Name ?? "", 0, (Owner?.Named(Name).Count() ?? 1) > 1, IsDefault, typeArguments, arraySuffix,
 			Parameters, RequiredCount, new _g734(), IsFunction || Kind == MemberKind.Property, typeName == "Nullable", false, access);
+	}
+
+	private _g4150 CreateField()
+	{
+		TypeNameParser.ParseTypeName(TypeName + (IsArray ? "()" : ""), out string typeName, out string typeArguments, out string arraySuffix);
+		bool inModule = Owner != null && Owner.IsModule;
+		return new _g4150(Name, IsShared || inModule, Owner?.PythonPath ?? "", "", !IsPrivate, typeName, typeArguments, arraySuffix, inModule, IsReadOnly, false, Kind == MemberKind.Constant, IsPrivate, IsArray, PythonName, Rename, 0);
 	}
 
 	private MethodMemberInfo CreateInfo()

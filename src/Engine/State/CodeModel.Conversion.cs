@@ -316,9 +316,9 @@ internal sealed partial class CodeModel
     #region Members and calls
 
     /// <summary>
-    /// Fields and constants: a bare one gets its qualifier ("this.x", "Module.X") and its Python
-    /// name; a qualified one ("X.IntValue") its Python name. A field called with arguments keeps
-    /// its bare name when it holds a delegate, which ConvertEventCalls invokes.
+    /// Fields and constants reached through a qualifier ("X.IntValue") get their Python name, and
+    /// an array's index list becomes brackets; bare ones are converted with the calls
+    /// (ConvertFields).
     /// </summary>
     public void ConvertMembers(ref string line, bool isDeclaration)
     {
@@ -327,19 +327,44 @@ internal sealed partial class CodeModel
         Rewrite(ref line, isDeclaration, true, (Ref reference, ref string text, out int resume) =>
         {
             resume = reference.End;
-            MemberSymbol member;
-            if (reference.IsQualified)
-            {
-                member = FindMember(Resolve(reference.Qualifier, out _), reference.Name, m => m.IsValue);
-                if (member == null || (member.PythonName == reference.Name && !IsElementAccess(member, reference)))
-                    return false;
-                return WriteMember(ref text, reference, member, member.PythonName, out resume);
-            }
-            member = FindInScope(reference.Name, m => m.Kind == MK.Field || m.Kind == MK.Constant);
-            if (member == null || (reference.Open > -1 && !member.IsArray && FindType(member.TypeName) is DelegateSymbol))
+            MemberSymbol member = reference.IsQualified ? FindMember(Resolve(reference.Qualifier, out _), reference.Name, m => m.IsValue) : null;
+            if (member == null || (member.PythonName == reference.Name && !IsElementAccess(member, reference)))
                 return false;
-            return WriteMember(ref text, reference, member, Qualifier(member) + member.PythonName, out resume);
+            return WriteMember(ref text, reference, member, member.PythonName, out resume);
         });
+    }
+
+    /// <summary>
+    /// Each field or constant the line names bare is converted by its _g4150, which qualifies
+    /// and renames every reference to it: a class's own at class level (Copyright_LorriVik_g4156),
+    /// another module's in that module's scope (_g4157). On a declaration only the initializer
+    /// after '=' is looked at.
+    /// </summary>
+    private void ConvertFields(ref string line, bool isDeclaration, StringBuilder output, List<string> lines, ref int lineIndex, Dictionary<string, int> localCounts, bool isStatement, ConversionData data)
+    {
+        int from = 0;
+        if (isDeclaration)
+        {
+            int equals = ModelLexer.AssignmentIndex(line, out string op);
+            if (equals < 0)
+                return;
+            from = equals + op.Length + 1;
+        }
+        string code = line.Substring(from), scopeName = Current.PythonPath;
+        List<string> names = new List<string>();
+        for (int i = 0; ModelLexer.NextIdentifier(code, ref i, out int start);)
+            names.Add(code.Substring(start, i - start));
+        foreach (string name in names.Distinct())
+        {
+            MemberSymbol member = FindInScope(name, m => m.Kind == MK.Field || m.Kind == MK.Constant);
+            if (member == null || member.Owner == null)
+                continue;
+            if (member.Owner.IsModule && member.Owner != Current)
+                member.Field._g4157(ref code, member.Owner.PythonPath, scopeName, output, lines, lineIndex, ref lineIndex, isStatement, out _, localCounts, data);
+            else
+                member.Field.Copyright_LorriVik_g4156(ref code, scopeName, output, lines, lineIndex, ref lineIndex, isStatement, out _, localCounts, data);
+        }
+        line = line.Substring(0, from) + code;
     }
 
     /// <summary>
@@ -415,6 +440,7 @@ internal sealed partial class CodeModel
     public void ConvertMethodCalls(ref string line, StringBuilder output, string typeName, List<string> lines, int lineIndex, ref int insertIndex, bool isDeclaration, Dictionary<string, int> localCounts, out bool handled, ref bool continuesBlock, bool isStatement, ConversionData data)
     {
         handled = false;
+        ConvertFields(ref line, isDeclaration, output, lines, ref insertIndex, localCounts, isStatement, data);
         CallSite site = new CallSite(output, lines, insertIndex, localCounts, data);
         Rewrite(ref line, isDeclaration, true, (Ref reference, ref string text, out int resume) =>
         {

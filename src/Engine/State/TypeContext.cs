@@ -53,9 +53,10 @@ internal sealed class TypeContext
     public void SetFilePath(string path) => filePath = path ?? "";
 
     /// <summary>
-    /// The Python module name: the file name without its extension, empty for a snippet.
+    /// The Python module name: the file name without its extension; a snippet, which has no file,
+    /// goes by its outermost type.
     /// </summary>
-    public string ModuleName => filePath.Length == 0 ? "" : Path.GetFileNameWithoutExtension(filePath);
+    public string ModuleName => filePath.Length > 0 ? Path.GetFileNameWithoutExtension(filePath) : types.Count > 0 ? types[0].Symbol.Name : "";
 
     public string _g2233() => ModuleName;
 

@@ -266,45 +266,13 @@ static partial class TransFunctions
     }
 
     /// <summary>
-    /// Inside a type, MyClass means the current instance, and a field read by its bare name is read
-    /// through it: both get "this." (the type name when isShared). The first name on the line, an
-    /// assignment target, is left to the assignment conversion.
+    /// Inside a type, MyClass means the current instance: "this" (the type name when isShared).
+    /// Fields read by their bare name are qualified by their _g4150 (CodeModel.ConvertFields).
     /// </summary>
     public static void QualifyMembers(ref string line, bool isShared)
     {
         string owner = isShared ? TypeContext.Instance.GetCurrentTypeName() : "this";
         line = ReplaceWords(line, "MyClass", owner);
-        bool first = true;
-        for (int i = 0; i < line.Length; i++)
-        {
-            char c = line[i];
-            if (c == '"' || c == '\'')
-            {
-                i = LiteralEnd(line, i);
-                first = false;
-                continue;
-            }
-            if (!IsIdent(c) || char.IsDigit(c))
-            {
-                first &= c == ' ';
-                continue;
-            }
-            int start = i;
-            while (i + 1 < line.Length && IsIdent(line[i + 1]))
-                i++;
-            string name = line.Substring(start, i - start + 1);
-            int before = start - 1;
-            while (before >= 0 && line[before] == ' ')
-                before--;
-            bool qualify = !first && (before < 0 || line[before] != '.') && !line.Substring(i + 1).TrimStart().StartsWith(":=", StringComparison.Ordinal)
-                && CodeModel.Instance.IsField(name) && !CodeModel.Instance.IsLocal(name);
-            first = false;
-            if (qualify)
-            {
-                line = line.Insert(start, owner + ".");
-                i += owner.Length + 1;
-            }
-        }
     }
 
     /// <summary>Removes "Handles a.B, c.D" from a method header; the list comes back in handledEvents.</summary>
