@@ -42,6 +42,7 @@ public class CodeModelRuleTests
 		string python = Convert(Account);
 		Assert.Contains("i = self._Helper(1, 5, 3)", python);
 		Assert.Contains("i = self._Helper(2, 5, 1)", python);
+		Assert.Contains("q = P(2, 5, 1)", Convert("Class P\r\n    Sub New(ByVal a As Integer, Optional ByVal b As Integer = 5, Optional ByVal c As Integer = 7)\r\n    End Sub\r\n    Shared Sub Run()\r\n        Dim q As P = New P(c:=1, a:=2)\r\n    End Sub\r\nEnd Class\r\n"));
 	}
 
 	[Fact]

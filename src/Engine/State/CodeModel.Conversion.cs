@@ -441,6 +441,7 @@ internal sealed partial class CodeModel
     {
         handled = false;
         ConvertFields(ref line, isDeclaration, output, lines, ref insertIndex, localCounts, isStatement, data);
+        ConvertConstructions(ref line, output, lines, ref insertIndex, localCounts, data);
         CallSite site = new CallSite(output, lines, insertIndex, localCounts, data);
         Rewrite(ref line, isDeclaration, true, (Ref reference, ref string text, out int resume) =>
         {
@@ -451,6 +452,35 @@ internal sealed partial class CodeModel
             return member != null && RewriteCall(ref text, reference, member, Qualifier(member), site, out resume);
         });
         insertIndex = site.LineIndex;
+    }
+
+    /// <summary>
+    /// A variable given a new instance of a type of the code, "v = New T(1, c := 3)", has the
+    /// arguments of the constructor they fit put in order, omitted optional ones filled in and
+    /// ByRef ones held (ArrayDeclarationConverter).
+    /// </summary>
+    private void ConvertConstructions(ref string line, StringBuilder output, List<string> lines, ref int insertIndex, Dictionary<string, int> localCounts, ConversionData data)
+    {
+        int i = 0;
+        while (ModelLexer.NextIdentifier(line, ref i, out int start))
+        {
+            if (!string.Equals(ModelLexer.WordBefore(line, start), "New", StringComparison.OrdinalIgnoreCase))
+                continue;
+            while (i + 1 < line.Length && line[i] == '.' && ModelLexer.IsStart(line[i + 1]))
+                ModelLexer.NextIdentifier(line, ref i, out _);
+            string typeName = line.Substring(start, i - start);
+            int open = ExpressionParser.FindArgumentListStart(line, start, typeName, out _);
+            TypeSymbol type = FindType(typeName);
+            MemberSymbol constructor = type?.All.FirstOrDefault(m => m.Kind == MK.Constructor && !m.IsShared);
+            if (open < 0 || constructor == null)
+                continue;
+            constructor = ChooseOverload(constructor, line.Substring(open + 1, Math.Max(open, ModelLexer.MatchClose(line, open)) - open - 1));
+            int count = constructor.Parameters.Count;
+            bool hasParamArray = constructor.Parameters.Any(p => p.IsParamArray);
+            ArrayDeclarationConverter converter = new ArrayDeclarationConverter(typeName, "", "", count, false, true, false, count, hasParamArray ? count - 1 : constructor.RequiredCount, constructor.Parameters, hasParamArray, new ConversionOptions());
+            bool linesInserted = false;
+            converter.ConvertArrayDeclaration(ref line, start, "", true, output, lines, ref insertIndex, localCounts, ref linesInserted, false, true, data);
+        }
     }
 
     private bool IsCurrentMemberName(string name) => CurrentMember != null && string.Equals(CurrentMember.Name, name, StringComparison.OrdinalIgnoreCase);
