@@ -34,6 +34,7 @@ public class CodeModelRuleTests
 	{
 		string python = Convert("Module Util\r\n    Public Const Limit As Integer = 10\r\n    Public Counter As Integer\r\nEnd Module\r\nClass Box\r\n    Public Shared Count As Integer\r\n    Private name As String\r\n    Sub M(ByVal other As Box)\r\n        Count += Limit\r\n        Counter = Counter + 1\r\n        other.name = name\r\n    End Sub\r\nEnd Class\r\n");
 		Assert.Contains("        Box.Count += Util.LIMIT\n        Util.Counter = Util.Counter + 1\n        other._name = self._name", python);
+		Assert.Contains("return Outer.Inner.Depth * 2", Convert("Class Outer\r\n    Class Inner\r\n        Shared Depth As Integer = 2\r\n        Function Twice() As Integer\r\n            Return Depth * 2\r\n        End Function\r\n    End Class\r\nEnd Class\r\n"));
 	}
 
 	[Fact]

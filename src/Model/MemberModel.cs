@@ -287,7 +287,7 @@ internal static class ReferenceMatcher
 	{
 		if (type == null || depth > 16)
 			return false;
-		if (string.Equals(type.Name, className, StringComparison.OrdinalIgnoreCase) || string.Equals(type.FullName, className, StringComparison.OrdinalIgnoreCase))
+		if (string.Equals(type.Name, className, StringComparison.OrdinalIgnoreCase) || string.Equals(type.FullName, className, StringComparison.OrdinalIgnoreCase) || string.Equals(type.PythonPath, className, StringComparison.OrdinalIgnoreCase))
 			return true;
 		return type.BaseTypes.Any(b => Derives(CodeModel.Instance.FindType(b), className, depth + 1));
 	}
