@@ -441,6 +441,8 @@ internal static class ExpressionConverter
     internal static bool MayBeCollection(string operand)
     {
         string type = VariableTypeOf(operand);
+        if (type.Length == 0 && CodeModel.Instance.Resolve(operand, out _) is TypeSymbol own && !own.BaseTypes.Any(b => CollectionTypes.IsListType(b) || CollectionTypes.IsDictionaryType(b)))
+            return false;
         return type.Length == 0 || IsArray(operand) || IsString(operand) || CollectionTypes.IsListType(type) || CollectionTypes.IsDictionaryType(type) || Regex.IsMatch(type, @"(Set|Collection|Queue|Stack|List|Array)$", RegexOptions.IgnoreCase);
     }
 
@@ -454,12 +456,12 @@ internal static class ExpressionConverter
     private static bool IsWholeStatement(string statement, string receiver, string member) => Regex.IsMatch(statement.Trim(), "^" + Regex.Escape(receiver) + @"\." + member + @"\s*\(.*\)$");
 
     /// <summary>
-    /// "name(k)" becomes "name[k]" where name is a List, Dictionary or String variable or field
-    /// (its default member, Item or Chars).
+    /// "name(k)" becomes "name[k]" where name is a List, Dictionary or String variable or field,
+    /// bare or qualified (its default member, Item or Chars).
     /// </summary>
     private static void ConvertCollectionIndexes(ref string line)
     {
-        foreach (Match use in Regex.Matches(line, @"(?<![\w.])((?:(?:this|self|Me)\.)?\w+)\s*\(").Cast<Match>().Reverse())
+        foreach (Match use in Regex.Matches(line, @"(?<![\w.])((?:\w+\.)*\w+)\s*\(").Cast<Match>().Reverse())
         {
             string name = use.Groups[1].Value;
             if (StringHelper.IndexOfOutsideStrings(line, name, use.Index, false, true) != use.Index || !IsDictionary(name) && !IsList(name) && !IsString(name))

@@ -218,8 +218,11 @@ internal static class PythonConverter
     {
         PythonConversion.ConversionData data = new PythonConversion.ConversionData();
         Stack<TypeKind> kinds = new Stack<TypeKind>();
+        Stack<int> namespaceParts = new Stack<int>();
         string bodyEnd = null;
         TypeContext.Instance.Reset();
+        if (ProjectSettings.Instance.RootNamespace.Length > 0)
+            TypeContext.Instance.PushNamespace(ProjectSettings.Instance.RootNamespace);
         for (int index = 0; index < lines.Count; index++)
         {
             string line = lines[index];
@@ -242,8 +245,23 @@ internal static class PythonConverter
                 }
                 continue;
             }
+            if (Regex.IsMatch(text, @"^End\s+Namespace\b", RegexOptions.IgnoreCase))
+            {
+                for (int part = namespaceParts.Count > 0 ? namespaceParts.Pop() : 0; part > 0; part--)
+                    TypeContext.Instance.PopNamespace();
+                continue;
+            }
             string access = LineAnalyzer.GetAccessModifier(line);
             LineKind kind = LineAnalyzer.GetLineKind(line, access, lines, index, false);
+            if (kind == LineKind.NamespaceStatement)
+            {
+                // As in the main pass, "A.B" is namespace B inside A, and Global is not written.
+                string[] parts = LineAnalyzer.GetNamespaceName(line).Split('.').Where(part => part != "Global").ToArray();
+                foreach (string part in parts)
+                    TypeContext.Instance.PushNamespace(part);
+                namespaceParts.Push(parts.Length);
+                continue;
+            }
             TypeKind typeKind = kind == LineKind.StructureHeader ? TypeKind.DotNetStructType : kind == LineKind.InterfaceHeader ? TypeKind.InterfaceType : kind == LineKind.EnumHeader ? TypeKind.Enum : TypeKind.ClassType;
             if (kind == LineKind.ClassHeader || kind == LineKind.ModuleHeader || kind == LineKind.StructureHeader || kind == LineKind.InterfaceHeader || kind == LineKind.EnumHeader)
             {
