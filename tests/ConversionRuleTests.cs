@@ -13,8 +13,9 @@ public class ConversionRuleTests
 	[Fact]
 	public void OwnClassConvertsToPythonThatCompiles()
 	{
-		string python = Convert("Public Class Counter\r\n    ' counts things\r\n    Private total As Integer\r\n\r\n    Public Sub Add(ByVal n As Integer)\r\n        For i As Integer = 1 To n\r\n            total = total + i ' running sum\r\n        Next\r\n    End Sub\r\nEnd Class\r\n");
+		string python = Convert("Public Class Counter\r\n    ' counts things\r\n    Private total As Integer\r\n\r\n    Public Sub Add(ByVal n As Integer)\r\n        For i As Integer = 1 To n\r\n            total = total + i ' running sum\r\n        Next\r\n        Dim other As New Counter()\r\n        With other\r\n            If .total = 0 Then\r\n                .total = 1\r\n            End If\r\n        End With\r\n    End Sub\r\nEnd Class\r\n");
 		Assert.Contains("for i in range(1, n + 1):", python);
+		Assert.Contains("\n        if other._total == 0:\n            other._total = 1", python);
 		string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".py");
 		File.WriteAllText(file, python);
 		using (Process compile = Process.Start(new ProcessStartInfo("python3", "-m py_compile \"" + file + "\"") { UseShellExecute = false }))

@@ -17,11 +17,12 @@ internal static partial class CodeBlocks
     /// <summary>
     /// The indentation of a line at the current block depth. A line that continues its block
     /// (Else, ElseIf, Catch, Finally, Case) stands one level out, where the block's header is; a
-    /// match's cases stand one level in, because its Select opens two levels.
+    /// match's cases stand one level in, because its Select opens two levels. An open With block
+    /// is no Python block: the main pass adds the levels of its body back (WithExpressions).
     /// </summary>
     public static string InsertSpaceIndent(string line, ConversionData data)
     {
-        int depth = data.BlockDepth;
+        int depth = Math.Max(0, data.BlockDepth - data.WithExpressions.Count);
         string trimmed = line.TrimStart();
         string word = continuationWords.FirstOrDefault(w => ModelLexer.StartsWithWord(trimmed, w));
         if (depth > 0 && word != null)
