@@ -2,7 +2,7 @@ using Xunit;
 
 public class CodeModelRuleTests
 {
-	private const string Account = "Public Class Account\r\n    Private balance As Integer\r\n    Private _name As String\r\n    Public Property Name() As String\r\n        Get\r\n            Return _name\r\n        End Get\r\n        Set(ByVal value As String)\r\n            _name = value\r\n        End Set\r\n    End Property\r\n    Private Function Helper(ByVal a As Integer, Optional ByVal b As Integer = 5, Optional ByVal c As Integer = 7) As Integer\r\n        Return a + b + c\r\n    End Function\r\n    Public Sub Run(ByVal other As Account)\r\n        Dim i As Integer = Helper(1, c:=3)\r\n        i = Helper(c:=1, a:=2)\r\n        other.Name = \"me\"\r\n        Name = other.Name\r\n        balance = i\r\n    End Sub\r\nEnd Class\r\n";
+	private const string Account = "Public Class Account\r\n    Private balance As Integer\r\n    Private _name As String\r\n    Public Property Name() As String\r\n        Get\r\n            Return _name\r\n        End Get\r\n        Set(ByVal value As String)\r\n            _name = value\r\n        End Set\r\n    End Property\r\n    Private Function Helper(ByVal a As Integer, Optional ByVal b As Integer = 5, Optional ByVal c As Integer = 7) As Integer\r\n        Return a + b + c\r\n    End Function\r\n    Private partner As Account\r\n    Public Sub Run(ByVal other As Account)\r\n        partner.Name = Name\r\n        Dim i As Integer = Helper(1, c:=3)\r\n        i = Helper(c:=1, a:=2)\r\n        other.Name = \"me\"\r\n        Name = other.Name\r\n        balance = i\r\n    End Sub\r\nEnd Class\r\n";
 
 	private static string Convert(string vb)
 	{
@@ -32,8 +32,9 @@ public class CodeModelRuleTests
 	[Fact]
 	public void FieldsAreQualifiedByWhereTheyAreDeclared()
 	{
-		string python = Convert("Module Util\r\n    Public Const Limit As Integer = 10\r\n    Public Counter As Integer\r\nEnd Module\r\nClass Box\r\n    Public Shared Count As Integer\r\n    Private name As String\r\n    Sub M(ByVal other As Box)\r\n        Count += Limit\r\n        Counter = Counter + 1\r\n        other.name = name\r\n    End Sub\r\nEnd Class\r\n");
-		Assert.Contains("        Box.Count += Util.LIMIT\n        Util.Counter = Util.Counter + 1\n        other._name = self._name", python);
+		string python = Convert("Module Util\r\n    Public Const Limit As Integer = 10\r\n    Public Counter As Integer\r\nEnd Module\r\nClass Box\r\n    Public Shared Count As Integer\r\n    Private name As String\r\n    Sub M(ByVal other As Box)\r\n        Count += Limit\r\n        Counter = Counter + 1\r\n        other.name = name\r\n        Me.Count -= 1\r\n    End Sub\r\n    Function Tag(ByVal n As Integer) As String\r\n        Return Count & n\r\n    End Function\r\nEnd Class\r\n");
+		Assert.Contains("        Box.Count += Util.LIMIT\n        Util.Counter = Util.Counter + 1\n        other._name = self._name\n        Box.Count -= 1", python);
+		Assert.Contains("return str(Box.Count) + str(n)", python);
 		Assert.Contains("return Outer.Inner.Depth * 2", Convert("Class Outer\r\n    Class Inner\r\n        Shared Depth As Integer = 2\r\n        Function Twice() As Integer\r\n            Return Depth * 2\r\n        End Function\r\n    End Class\r\nEnd Class\r\n"));
 	}
 
@@ -61,6 +62,7 @@ public class CodeModelRuleTests
 		Assert.Contains("def get_name(self):", python);
 		Assert.Contains("other.set_name(\"me\")", python);
 		Assert.Contains("self.set_name(other.get_name())", python);
+		Assert.Contains("self._partner.set_name(self.get_name())", python);
 	}
 
 	[Fact]

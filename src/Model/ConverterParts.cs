@@ -229,9 +229,10 @@ internal static partial class _g2353
 	public static string Copyright_LorriVik_g2401(string typeName) => typeName.Substring(typeName.LastIndexOf('.') + 1);
 
 	/// <summary>
-	/// True when the token between start and end is wrapped in its own parentheses: "(x)".
+	/// True when the token between start and end is wrapped in its own parentheses: "(x)", not the
+	/// argument list of a call or index, "CStr(x)".
 	/// </summary>
-	public static bool _g2388(string line, int start, int end) => start > 0 && end < line.Length && line[start - 1] == '(' && line[end] == ')';
+	public static bool _g2388(string line, int start, int end) => start > 0 && end < line.Length && line[start - 1] == '(' && line[end] == ')' && (ModelLexer.PrevNonSpace(line, start - 1) is int before && (before < 0 || !ModelLexer.IsPart(line[before]) && line[before] != ')' && line[before] != ']'));
 }
 
 internal static partial class _g3750

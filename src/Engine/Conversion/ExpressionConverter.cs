@@ -633,8 +633,8 @@ internal static class SharedMemberAccess
     public static void Reset() => sharedMembers.Clear();
 
     /// <summary>
-    /// "this.X" (or "self.X") where X is a shared member of the current type becomes
-    /// "qualifier.X".
+    /// "this.X" (or "self.X") where X is a shared member of the current type, by its VB or its
+    /// Python name, becomes "qualifier.X".
     /// </summary>
     public static void Qualify(ref string line, string qualifier)
     {
@@ -647,7 +647,7 @@ internal static class SharedMemberAccess
                 if (index > 0 && (StringSearch.IsWordChar(line[index - 1]) || line[index - 1] == '.'))
                     continue;
                 Match member = Regex.Match(line.Substring(index + prefix.Length), @"^\w+");
-                if (member.Success && names.Contains(member.Value))
+                if (member.Success && (names.Contains(member.Value) || names.Contains(CodeModel.Instance.FindValue("this." + member.Value)?.Name ?? "")))
                     line = line.Substring(0, index) + qualifier + "." + line.Substring(index + prefix.Length);
             }
         }

@@ -399,7 +399,7 @@ internal sealed partial class CodeModel
             typeAccess = groups == 0;
             return FindType(expression);
         }
-        MemberSymbol found = FindMember(owner, name, null);
+        MemberSymbol found = FindMember(owner, name, null) ?? owner.All.FirstOrDefault(m => m.IsValue && m.PythonName == name);
         if (found != null)
             return MemberType(found, groups > 0);
         TypeSymbol nested = FindType(owner.PythonPath + "." + name);
