@@ -34,6 +34,13 @@ public class ConversionRuleTests
 	}
 
 	[Fact]
+	public void ConcatenatedNumbersBecomeText()
+	{
+		string python = Convert("Class K\r\n    Function Square(ByVal n As Integer) As Integer\r\n        Return n * n\r\n    End Function\r\n    Sub F(ByVal x As Integer, ByVal s As String)\r\n        Console.WriteLine(\"sq=\" & Square(x) & s & (x + 1) & s.Length)\r\n    End Sub\r\nEnd Class\r\n");
+		Assert.Contains("print(\"sq=\" + str(self.Square(x)) + s + str((x + 1)) + str(len(s)))", python);
+	}
+
+	[Fact]
 	public void CommentsBecomePythonComments()
 	{
 		string python = Convert("' a comment\r\nx = 1 ' trailing\r\nREM old style\r\n");

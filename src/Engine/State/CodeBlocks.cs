@@ -149,12 +149,13 @@ internal static partial class CodeBlocks
         var spans = new SortedSet<(int Start, int End)>();
         foreach (int at in joins.Concat(appends))
         {
-            Match right = Regex.Match(text.Substring(at + 1), @"^\s*((?:[A-Za-z_]\w*\.)*[A-Za-z_]\w*(?:\(\))?)\s*");
-            if (right.Success && IsEdge(at + 1 + right.Length, true))
-                spans.Add((at + 1 + right.Groups[1].Index, at + 1 + right.Groups[1].Index + right.Groups[1].Length));
-            Match left = Regex.Match(text.Substring(0, at), @"(?<![\w.)])((?:[A-Za-z_]\w*\.)*[A-Za-z_]\w*(?:\(\))?)\s*$");
-            if (joins.Contains(at) && left.Success && IsEdge(left.Index - 1 - (text.Substring(0, left.Index).Length - text.Substring(0, left.Index).TrimEnd().Length), false))
-                spans.Add((left.Index, left.Index + left.Groups[1].Length));
+            int start = ModelLexer.NextNonSpace(text, at + 1), end = OperandEnd(text, start);
+            if (end > start && IsEdge(Math.Max(end, ModelLexer.NextNonSpace(text, end)), true))
+                spans.Add((start, end));
+            end = ModelLexer.PrevNonSpace(text, at) + 1;
+            start = OperandStart(text, end);
+            if (joins.Contains(at) && start > -1 && start < end && IsEdge(ModelLexer.PrevNonSpace(text, start), false))
+                spans.Add((start, end));
         }
         foreach (var span in spans.Reverse())
         {
@@ -165,14 +166,54 @@ internal static partial class CodeBlocks
     }
 
     /// <summary>
-    /// An operand of "&amp;" that VB converts to text itself: a variable, field, property or
-    /// parameterless function declared as a number, Boolean or Date.
+    /// The end of the operand of "&amp;" that starts at start: a number, a group "(...)", or a
+    /// name "a.b" with its argument list; start when there is none.
+    /// </summary>
+    private static int OperandEnd(string text, int start)
+    {
+        int end = start;
+        if (start < 0 || start >= text.Length)
+            return start;
+        if (text[start] == '(')
+            return ModelLexer.MatchClose(text, start) + 1;
+        while (end < text.Length && (ModelLexer.IsPart(text[end]) || (text[end] == '.' && end + 1 < text.Length && ModelLexer.IsPart(text[end + 1]))))
+            end++;
+        int open = ModelLexer.NextNonSpace(text, end);
+        return end > start && !char.IsDigit(text[start]) && open > -1 && text[open] == '(' ? ModelLexer.MatchClose(text, open) + 1 : end;
+    }
+
+    /// <summary>
+    /// The start of the operand of "&amp;" that ends at end, as OperandEnd reads it; -1 when none.
+    /// </summary>
+    private static int OperandStart(string text, int end)
+    {
+        int start = end;
+        if (end > 0 && text[end - 1] == ')')
+            start = ModelLexer.MatchOpen(text, end - 1);
+        int name = start;
+        while (name > 0 && (ModelLexer.IsPart(text[name - 1]) || (text[name - 1] == '.' && name > 1 && ModelLexer.IsPart(text[name - 2]))))
+            name--;
+        if (start > -1 && name < start && (name == 0 || text[name - 1] != ')') && (start == end || !char.IsDigit(text[name])))
+            start = name;
+        return start;
+    }
+
+    /// <summary>
+    /// An operand of "&amp;" that VB converts to text itself: a number, a variable, field,
+    /// property or function declared as a number, Boolean or Date, the Length or Count of a
+    /// library value, or a group of such terms.
     /// </summary>
     private static bool IsTextOf(string operand)
     {
-        string name = operand.EndsWith("()") ? operand.Substring(0, operand.Length - 2) : operand;
-        BuiltInType type = TypeHelper.GetIntrinsicType(CodeModel.Instance.TypeNameOf(name));
-        return type != BuiltInType.None && type != BuiltInType.String && type != BuiltInType.Char && type != BuiltInType.Object;
+        if (operand.StartsWith("(") && operand.EndsWith(")"))
+            return Regex.Split(operand.Substring(1, operand.Length - 2), @"\s[-+*/\\^]\s|\sMod\s").All(term => IsTextOf(term.Trim()));
+        if (Regex.IsMatch(operand, @"^\d+(\.\d+)?$"))
+            return true;
+        int open = operand.IndexOf('(');
+        BuiltInType type = TypeHelper.GetIntrinsicType(CodeModel.Instance.TypeNameOf(open > 0 ? operand.Substring(0, open) : operand));
+        if (type == BuiltInType.None)
+            return Regex.IsMatch(operand, @"\.(Length|Count)$");
+        return type != BuiltInType.String && type != BuiltInType.Char && type != BuiltInType.Object;
     }
 
     /// <summary>
