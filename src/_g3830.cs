@@ -933,6 +933,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
                 {
                     string text5 = text2;
                     text5 = Copyright_LorriVik_g846._g848(text5, num2, this._g2923.Length, _g1855._g1875(targetName));
+                    text5 = text5.Insert(text5.Length - 2, ", value");
                     string text6 = "\r\n" + text5;
                     text6 = text6 + "\r\n" + text + _g3144.Copyright_LorriVik_g3156 + "self." + _g1855._g1875(this._g2923) + "(value)";
                     output.Append(text6);

@@ -63,6 +63,7 @@ public class CodeModelRuleTests
 		Assert.Contains("other.set_name(\"me\")", python);
 		Assert.Contains("self.set_name(other.get_name())", python);
 		Assert.Contains("self._partner.set_name(self.get_name())", python);
+		Assert.Contains("    def set_balance(self, value):\n        self.set_current_balance(value)", Convert("Interface IAccount\r\n    Property Balance As Decimal\r\nEnd Interface\r\nClass Acc\r\n    Implements IAccount\r\n    Property CurrentBalance As Decimal Implements IAccount.Balance\r\n        Get\r\n            Return 0\r\n        End Get\r\n        Set(ByVal value As Decimal)\r\n        End Set\r\n    End Property\r\nEnd Class\r\n"));
 	}
 
 	[Fact]
