@@ -93,7 +93,7 @@ internal sealed partial class CodeModel
         while (ModelLexer.NextIdentifier(line, ref i, out int start))
         {
             Ref reference = ReadRef(line, start, i);
-            if (reference.IsNamedArgument || declarationWords.Contains(reference.PreviousWord) || (skipTypeNames && typeWords.Contains(reference.PreviousWord)) || (reference.IsQualified && written.Contains(reference.QualifierStart)))
+            if (reference.IsNamedArgument || declarationWords.Contains(reference.PreviousWord) || (skipTypeNames && typeWords.Contains(reference.PreviousWord)) || (reference.IsQualified && written.Contains(reference.QualifierStart) && !reference.Qualifier.EndsWith(")")))
                 continue;
             int length = line.Length;
             if (convert(reference, ref line, out int resume))

@@ -335,7 +335,7 @@ internal sealed partial class CodeModel
         if (CurrentMember == null ? TypeContext.Instance.CurrentType != null : string.Equals(name, CurrentMember.Name, StringComparison.OrdinalIgnoreCase))
             return null;
         VariableInfo variable = VariableTracker.Current.Find(name);
-        return variable == null ? null : variable.TypeName ?? "";
+        return variable == null ? null : (variable.TypeName ?? "") + variable.TypeArguments;
     }
 
     #endregion
@@ -366,7 +366,7 @@ internal sealed partial class CodeModel
         if (ModelLexer.StartsWithWord(expression, "New"))
             return FindType(expression);
         int groups = 0;
-        while (expression.EndsWith(")"))
+        while (expression.EndsWith(")") || expression.EndsWith("]"))
         {
             int open = ModelLexer.MatchOpen(expression, expression.Length - 1);
             if (open < 0)
@@ -385,6 +385,12 @@ internal sealed partial class CodeModel
             if (name == "base" || name == "MyBase")
                 return FindType(Current.BaseTypes.FirstOrDefault());
             string local = LocalType(name);
+            if (local != null && groups > 0 && FindType(local) == null)
+            {
+                // An element of a library collection: "items(0)" of a List(Of Node) is a Node.
+                TypeNameParser.ParseTypeName(local, out string typeName, out string typeArguments, out string arraySuffix);
+                return new DataTypeInfo(typeName, typeArguments, arraySuffix, new _g734(), false).TryResolveElementType("", out string element, out _, out _, false) ? FindType(element) : null;
+            }
             if (local != null)
                 return ElementOrDefault(FindType(local), groups > 0, false);
             MemberSymbol member = FindInScope(name, null);
@@ -402,6 +408,10 @@ internal sealed partial class CodeModel
         MemberSymbol found = FindMember(owner, name, null) ?? owner.All.FirstOrDefault(m => m.IsValue && m.PythonName == name);
         if (found != null)
             return MemberType(found, groups > 0);
+        // A property the conversion has already made a getter call: "p.get_next_node()".
+        found = groups > 0 ? owner.All.FirstOrDefault(m => m.Kind == MK.Property && m.GetterName == name) : null;
+        if (found != null)
+            return MemberType(found, groups > 1);
         TypeSymbol nested = FindType(owner.PythonPath + "." + name);
         typeAccess = nested != null && ownerIsType;
         return nested;
