@@ -364,6 +364,10 @@ internal partial class MethodMemberInfo : MemberInfoBase
 			string arguments = Brackets.Between(code, openIndex, closeIndex);
 
 			if (arguments.Length > 0) {
+				// How many uses of the name come before this one, so that it is found again after a restart.
+				int occurrence = 0;
+				for (int at = TextSearch.IndexOfWord(code, name, 0, false, false); at > -1 && at < nameIndex; at = TextSearch.IndexOfWord(code, name, at + 1, false, false))
+					occurrence++;
 				string convertedArguments = ConvertArguments(ref code, arguments, Signature.HasParamArray, declarations, lines, ref lineIndex, tempCounters, qualifier, typeArguments, out bool failed, out bool restarted, out bool reparse,
 					ref changed, ref pass.TemporaryNames, inLoop);
 
@@ -384,9 +388,11 @@ internal partial class MethodMemberInfo : MemberInfoBase
 				}
 
 				// After a restart or reparse the earlier positions are stale, so the name and
-				// argument list are found again from the start of the code.
+				// argument list are found again from the start of the code, past its earlier uses.
 				if (restarted || reparse) {
 					nameIndex = TextSearch.IndexOfWord(code, name, 0, false, false);
+					for (; occurrence > 0 && nameIndex > -1; occurrence--)
+						nameIndex = TextSearch.IndexOfWord(code, name, nameIndex + 1, false, false);
 					if (nameIndex == -1) {
 						return false;
 					}
