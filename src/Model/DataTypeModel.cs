@@ -216,7 +216,10 @@ internal static class _g304
 	/// Array brackets with one pair per dimension, as Python nests lists: "(,)" gives "[][]".
 	/// </summary>
 	public static void _g309(ref string arraySuffix) => arraySuffix = string.Concat(ExpressionHelpers.BracketGroups(arraySuffix).Select(group => string.Concat(Enumerable.Repeat("[]", group.Count(c => c == ',') + 1))));
-	public static bool _g328(string typeName) => CollectionTypes.IsListType(typeName);
+	/// <summary>
+	/// A list, whose members are the List family's; a set (HashSet, SortedSet) has its own.
+	/// </summary>
+	public static bool _g328(string typeName) => CollectionTypes.IsListType(typeName) && LibraryMapping.FamilyOfType(typeName) != "Set";
 	public static bool _g329(string typeName) => CollectionTypes.IsDictionaryType(typeName);
 	public static void _g320(ref string line, string token, ref int tokenStart, ref int tokenEnd) => CommonMethodParameters.ConvertMemberAfter(ref line, "Text", tokenStart, ref tokenEnd);
 	public static void Copyright_LorriVik_g326(ref string line, string token, ref int tokenStart, ref int tokenEnd) => CommonMethodParameters.ConvertMemberAfter(ref line, "List", tokenStart, ref tokenEnd);

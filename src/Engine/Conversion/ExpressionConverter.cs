@@ -375,15 +375,16 @@ internal static class ExpressionConverter
     internal static string VariableTypeOf(string operand) => Declared(operand).Type;
 
     /// <summary>
-    /// A bare name is looked up as a local, parameter or field; a qualified one ("this.__items",
-    /// "Me.items", "Zoo.__animals") as the member of the type its qualifier resolves to.
+    /// A bare name is looked up as a local, parameter or field of the type; a qualified one
+    /// ("this.__items", "Me.items", "Zoo.__animals") as the member of the type its qualifier
+    /// resolves to.
     /// </summary>
     private static (string Type, bool IsArray) Declared(string operand)
     {
         operand = operand.Trim();
-        if (Regex.IsMatch(operand, @"^\w+$"))
-            return VariableTracker.Current.FindDeclared(operand) is VariableInfo variable ? (variable.TypeName ?? "", variable.ArrayBrackets?.Length > 0) : ("", false);
-        MemberSymbol member = Regex.IsMatch(operand, @"^\w+(\.\w+)+$") ? CodeModel.Instance.FindValue(operand) : null;
+        if (Regex.IsMatch(operand, @"^\w+$") && VariableTracker.Current.FindDeclared(operand) is VariableInfo variable)
+            return (variable.TypeName ?? "", variable.ArrayBrackets?.Length > 0);
+        MemberSymbol member = Regex.IsMatch(operand, @"^\w+(\.\w+)*$") ? CodeModel.Instance.FindValue(operand.IndexOf('.') < 0 ? "this." + operand : operand) : null;
         return member != null ? (member.TypeName ?? "", member.IsArray) : ("", false);
     }
 
@@ -446,7 +447,7 @@ internal static class ExpressionConverter
         return type.Length == 0 || IsArray(operand) || IsString(operand) || CollectionTypes.IsListType(type) || CollectionTypes.IsDictionaryType(type) || Regex.IsMatch(type, @"(Set|Collection|Queue|Stack|List|Array)$", RegexOptions.IgnoreCase);
     }
 
-    private static bool IsTypeOf(string operand, string typeName) => VariableTypeOf(operand).EndsWith(typeName, StringComparison.OrdinalIgnoreCase);
+    private static bool IsTypeOf(string operand, string typeName) => CodeModel.BaseTypeName(VariableTypeOf(operand)).EndsWith(typeName, StringComparison.OrdinalIgnoreCase);
 
     private static bool IsString(string operand) => operand.StartsWith("\"", StringComparison.Ordinal) || !IsArray(operand) && Regex.IsMatch(VariableTypeOf(operand), "^(System\\.)?(String|str)$", RegexOptions.IgnoreCase);
 

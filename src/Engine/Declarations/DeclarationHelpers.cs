@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 
 /// <summary>
 /// The pieces of declaration conversion: array brackets and initializers, As New, initializer
@@ -11,12 +12,14 @@ using System.Text;
 internal static class Functions
 {
     /// <summary>
-    /// "As New T(...)" becomes "= New T(...)", so the declaration gets an initializer; asIndex is
-    /// where "As" starts.
+    /// "As New T(...)" becomes "As T = New T(...)", so the declaration keeps its type and gets an
+    /// initializer; asIndex is where "As" starts.
     /// </summary>
     public static void ConvertAsNew(ref string codeBlock, int asIndex)
     {
-        codeBlock = codeBlock.Substring(0, asIndex) + "= " + codeBlock.Substring(asIndex + 2).TrimStart();
+        string created = codeBlock.Substring(asIndex + 2).TrimStart();
+        Match type = Regex.Match(created, @"^New\s+([\w.]+(?:\s*\(\s*Of\s(?:[^()]|\([^()]*\))*\))?)", RegexOptions.IgnoreCase);
+        codeBlock = codeBlock.Substring(0, asIndex) + (type.Success ? "As " + type.Groups[1].Value + " " : "") + "= " + created;
     }
 
     /// <summary>

@@ -262,7 +262,7 @@ internal static class TypeInference
         int index = 0;
         while (index < text.Length && (StringSearch.IsWordChar(text[index]) || text[index] == '.'))
             index++;
-        VariableInfo variable = index > 0 ? VariableTracker.Current.Find(text.Substring(0, index)) : null;
+        VariableInfo variable = index > 0 ? VariableTracker.Current.FindDeclared(text.Substring(0, index)) : null;
         if (variable == null)
             return false;
         typeName = variable.TypeName;

@@ -380,7 +380,7 @@ internal sealed partial class CodeModel
         string name = expression.Substring(dot + 1).Trim();
         if (dot < 0)
         {
-            if (name == "this" || name == "Me" || name == "MyClass")
+            if (name == "this" || name == "self" || name == "Me" || name == "MyClass")
                 return Current;
             if (name == "base" || name == "MyBase")
                 return FindType(Current.BaseTypes.FirstOrDefault());

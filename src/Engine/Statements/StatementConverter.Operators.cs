@@ -429,10 +429,16 @@ static partial class TransFunctions
     /// <summary>
     /// Array element access in Python form: "a(1, 2)" on a variable the registry knows as an array
     /// becomes "a[1][2]", an index written "a[1, 2]" becomes "a[1][2]", and a further "(2)" after
-    /// an index, as in jagged "a[1](2)", becomes "[2]".
+    /// an index, as in jagged "a[1](2)", or after a call, as in "s.split(\",\")(0)", becomes "[2]".
     /// </summary>
     public static void ConvertArrayAccess(ref string line)
     {
+        for (int close = line.IndexOf(")("); close > -1; close = line.IndexOf(")(", close + 1))
+        {
+            int open = ModelLexer.MatchOpen(line, close), next = BracketHelper.FindClosingBracket(line, close + 1);
+            if (open > 0 && IsIdent(line[open - 1]) && next > close + 2 && line.Substring(close + 2, next - close - 2).Trim().Length > 0 && Find(line, ")(", close, false, false) == close)
+                line = line.Substring(0, close + 1) + "[" + line.Substring(close + 2, next - close - 2) + "]" + line.Substring(next + 1);
+        }
         for (int i = 0; i < line.Length; i++)
         {
             char c = line[i];
