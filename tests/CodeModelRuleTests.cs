@@ -54,6 +54,14 @@ public class CodeModelRuleTests
 	}
 
 	[Fact]
+	public void MethodsPassedAsValuesAreBoundAndCalledThroughTheirFields()
+	{
+		string python = Convert("Class Worker\r\n    Private log As Action(Of String)\r\n    Sub New()\r\n        log = AddressOf Write\r\n    End Sub\r\n    Private Sub Write(ByVal s As String)\r\n    End Sub\r\n    Sub Go(ByVal apply As Action(Of Action(Of String)))\r\n        log(\"start\")\r\n        apply(AddressOf Write)\r\n    End Sub\r\nEnd Class\r\n");
+		Assert.Contains("        self._log = self._Write", python);
+		Assert.Contains("        self._log(\"start\")\n        apply(self._Write)", python);
+	}
+
+	[Fact]
 	public void NamedAndOmittedArgumentsTakeTheirPlacesAndDefaults()
 	{
 		string python = Convert(Account);

@@ -230,14 +230,16 @@ internal static class ReferenceMatcher
 	}
 
 	/// <summary>
-	/// A field followed by an argument list is indexed, which only an indexable type allows.
+	/// A field followed by an argument list is indexed, which only an indexable type allows, or
+	/// called, when it holds a framework delegate (Action, Func...), which Python calls as it is.
 	/// </summary>
 	public static bool IsFieldReference(string code, string name, int nameIndex, Scope scope, bool isShared, string className, string classTypeParameters, string namespaceName, out string qualifier, string scopeName, out int qualifierStart, out int endIndex, bool isStatement, CodeOrigin origin, bool isIndexable)
 	{
 		if (!IsReference(code, name, nameIndex, scope, isShared, className, scopeName, true, out qualifier, out qualifierStart, out endIndex))
 			return false;
 		int open = ModelLexer.NextNonSpace(code, endIndex);
-		return open < 0 || code[open] != '(' || isIndexable;
+		return open < 0 || code[open] != '(' || isIndexable
+			|| CodeModel.Instance.FindType(className)?.Named(name).FirstOrDefault(m => m.IsValue) is MemberSymbol field && Regex.IsMatch(CodeModel.BaseTypeName(field.TypeName), @"^(System\.)?(Action|Func|Predicate|Comparison|Converter|EventHandler)$");
 	}
 
 	public static bool _g2032(string code, string name, int nameIndex, Scope scope, bool isShared, string className, string classTypeParameters, string namespaceName, out string qualifier, out string typeArguments, string scopeName, out int qualifierStart, out int endIndex, MemberSignature signature, bool isDelegate, bool ignoreCase, CodeOrigin origin, List<ParameterInfo> parameters, bool isGeneric, bool isExtension)

@@ -31,7 +31,7 @@ internal sealed partial class CodeModel
     private static readonly HashSet<string> declarationWords = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
     {
         "Class", "Structure", "Module", "Interface", "Enum", "Namespace", "Sub", "Function", "Property", "Event", "Operator", "Delegate",
-        "Declare", "Dim", "Const", "Static", "Each", "Catch", "Imports", "Inherits", "Implements", "GoTo", "Handles", "AddressOf", "RaiseEvent"
+        "Declare", "Dim", "Const", "Static", "Each", "Catch", "Imports", "Inherits", "Implements", "GoTo", "Handles", "RaiseEvent"
     };
 
     /// <summary>
@@ -449,9 +449,28 @@ internal sealed partial class CodeModel
             if (reference.IsQualified || (reference.Open < 0 && IsCurrentMemberName(reference.Name)))
                 return false;
             MemberSymbol member = FindInScope(reference.Name, m => m.Kind == MK.Method);
+            if (member != null && (string.Equals(reference.PreviousWord, "AddressOf", StringComparison.OrdinalIgnoreCase) || (reference.Open < 0 && member.RequiredCount > 0)))
+                return WriteMethodReference(ref text, reference, member, out resume);
             return member != null && RewriteCall(ref text, reference, member, Qualifier(member), site, out resume);
         });
         insertIndex = site.LineIndex;
+    }
+
+    /// <summary>
+    /// "AddressOf m" passed or assigned as a value (or m where an argument list it needs is
+    /// missing, once AddressOf has gone) is the method itself, "this._m" (bound to the instance) or
+    /// "Owner.m"; inside "New D(AddressOf m)" it is left to the delegate creation.
+    /// </summary>
+    private bool WriteMethodReference(ref string text, Ref reference, MemberSymbol member, out int resume)
+    {
+        int from = string.Equals(reference.PreviousWord, "AddressOf", StringComparison.OrdinalIgnoreCase) ? text.LastIndexOf("AddressOf", reference.Start, StringComparison.OrdinalIgnoreCase) : reference.Start;
+        resume = reference.End;
+        if (System.Text.RegularExpressions.Regex.IsMatch(text.Substring(0, from), @"\bNew\s+[\w.]+\s*\(\s*$", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+            return false;
+        string method = Qualifier(member) + member.PythonName;
+        text = Splice(text, from, reference.End, method);
+        resume = from + method.Length;
+        return true;
     }
 
     /// <summary>
