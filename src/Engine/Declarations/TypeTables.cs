@@ -217,7 +217,7 @@ internal static class TypeInference
                     return true;
                 }
             }
-            else if (TryInferVariable(text, out typeName, out typeArguments, out arrayBrackets))
+            else if (TryInferVariable(text, out typeName, out typeArguments, out arrayBrackets) || CodeModel.Instance.TryGetCallType(text, out typeName, out typeArguments))
                 return true;
         }
         typeName = unknownAsObject ? "Object" : "";

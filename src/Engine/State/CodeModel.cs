@@ -462,13 +462,35 @@ internal sealed partial class CodeModel
     /// The field, constant or property a qualified expression names, by its VB or its Python name:
     /// "Me.total", "this._total".
     /// </summary>
-    internal MemberSymbol FindValue(string expression)
+    internal MemberSymbol FindValue(string expression) => FindMember(expression, m => m.IsValue || m.Kind == MK.Property, true);
+
+    /// <summary>
+    /// The declared type of what a call of a method or property of the code gives:
+    /// "Account.Open()" gives Account. None for an array, which the caller writes otherwise.
+    /// </summary>
+    internal bool TryGetCallType(string expression, out string typeName, out string typeArguments)
+    {
+        typeName = typeArguments = "";
+        int open = expression.IndexOf('(');
+        MemberSymbol member = open > 0 && expression.EndsWith(")") && ModelLexer.MatchClose(expression, open) == expression.Length - 1 ? FindMember(expression.Substring(0, open).Trim(), m => m.IsCallable || m.Kind == MK.Property, false) : null;
+        if (member == null || member.IsArray || member.TypeName.Length == 0)
+            return false;
+        TypeNameParser.ParseTypeName(member.TypeName, out typeName, out typeArguments, out _);
+        return true;
+    }
+
+    /// <summary>
+    /// The member a qualified expression names ("Me.total"), or, with byPythonName false, a bare
+    /// one in scope; with byPythonName its Python name is matched too ("this._total").
+    /// </summary>
+    private MemberSymbol FindMember(string expression, Func<MemberSymbol, bool> filter, bool byPythonName)
     {
         int dot = LastTopLevelDot(expression);
-        TypeSymbol type = dot < 0 ? null : Resolve(expression.Substring(0, dot), out _);
         string name = expression.Substring(dot + 1).Trim();
-        Func<MemberSymbol, bool> isValue = m => m.IsValue || m.Kind == MK.Property;
-        return type == null ? null : FindMember(type, name, isValue) ?? type.All.FirstOrDefault(m => isValue(m) && m.PythonName == name);
+        if (dot < 0)
+            return byPythonName ? null : FindInScope(name, filter);
+        TypeSymbol type = Resolve(expression.Substring(0, dot), out _);
+        return type == null ? null : FindMember(type, name, filter) ?? (byPythonName ? type.All.FirstOrDefault(m => filter(m) && m.PythonName == name) : null);
     }
 
     /// <summary>
