@@ -214,6 +214,36 @@ public class CommonMethodParameters
 	}
 
 	/// <summary>
+	/// A shared member of a value type that gives its result through its last argument, as
+	/// "Integer.TryParse(s, n)" does: the argument goes in a holder that is copied back after the
+	/// call, as the TryParse helper class reads it.
+	/// </summary>
+	internal sealed class OutArgumentMember : KnownMethod
+	{
+		public OutArgumentMember(string name) : base(name, name, false) {}
+
+		public override bool ConvertMethodCall(ref string line, StringBuilder output, List<string> lines, ref int lineIndex, bool isStatement, string indentation, Dictionary<string, int> counters, string methodName, int methodNameStart, ref bool modified, bool option, LineConverter.State state)
+		{
+			string type = HasName(methodName) ? Qualifier(line, methodNameStart, out _) : null;
+			ArgumentList(line, methodNameStart + methodName.Length, out int open, out int close);
+			if (type == null || open < 0 || TypeInference.GetBasicType(type.Substring(type.LastIndexOf('.') + 1)) == BuiltInType.None)
+				return false;
+			List<string> arguments = ModelLexer.SplitTopLevel(line.Substring(open + 1, close - open - 1), ',');
+			string result = arguments[arguments.Count - 1].Trim(), holder = result;
+			if (arguments.Count < 2 || result.StartsWith(HelperClassesVBToPython.TempRefPrefix))
+				return false;
+			bool changed = false, appended = false, inserted = false;
+			HelperClassesVBToPython.ConvertByRefArgument(ref holder, result, type, ref line, output, lines, ref lineIndex, counters, ref changed, ref appended, ref inserted, ref state.TemporaryNames, ExpressionParser.GetStatementContext(line, false));
+			arguments[arguments.Count - 1] = " " + holder;
+			line = line.Substring(0, open + 1) + string.Join(",", arguments) + line.Substring(close);
+			modified |= holder != result;
+			return holder != result;
+		}
+
+		public override bool MatchesMethodCall(string line, int endIndexExclusive, ref string methodCalled, ref string methodCalledExtended, ref string methodCalledExtended2, string identifier) => false;
+	}
+
+	/// <summary>
 	/// A member of a library family (List, Dictionary, Set, Text) used on a variable of such a
 	/// type. NewName " in " makes a membership test ("(x in items)"), "[]" an item assignment
 	/// ("d[k] = v"), "len" the length with its truth tests; anything else is the Python method.
@@ -362,7 +392,8 @@ public class CommonMethodParameters
 		public static readonly KnownMethod[] All =
 		{
 			new SharedMember("Console.WriteLine", "print"), new SharedMember("Console.Write", "print", false, "end=\"\""), new SharedMember("Console.ReadLine", "input"),
-			new SharedMember("String.Empty", "\"\"", true), new SharedMember("Environment.NewLine", "\"\\n\"", true), new SharedMember("String.Join", "str.join")
+			new SharedMember("String.Empty", "\"\"", true), new SharedMember("Environment.NewLine", "\"\\n\"", true), new SharedMember("String.Join", "str.join"),
+			new OutArgumentMember("TryParse")
 		};
 	}
 
