@@ -67,6 +67,7 @@ public class CodeModelRuleTests
 		string python = Convert(Account);
 		Assert.Contains("i = self._Helper(1, 5, 3)", python);
 		Assert.Contains("i = self._Helper(2, 5, 1)", python);
+		Assert.Contains("def Pay(rate = 0.5, sep = \",\"):", Convert("Module M\r\n    Sub Pay(Optional rate As Decimal = 0.5D, Optional sep As Char = \",\"c)\r\n    End Sub\r\nEnd Module\r\n"));
 		Assert.Contains("q = P(2, 5, 1)", Convert("Class P\r\n    Sub New(ByVal a As Integer, Optional ByVal b As Integer = 5, Optional ByVal c As Integer = 7)\r\n    End Sub\r\n    Shared Sub Run()\r\n        Dim q As P = New P(c:=1, a:=2)\r\n    End Sub\r\nEnd Class\r\n"));
 	}
 
@@ -91,6 +92,8 @@ public class CodeModelRuleTests
 		Assert.Contains("        temp_ref_i = RefObject(i)\n        temp_ref_j = RefObject(j)\n        self._Swap(temp_ref_i, temp_ref_j)\n        j = temp_ref_j.arg_value\n        i = temp_ref_i.arg_value", python);
 		Assert.Contains("class RefObject:", python);
 		Assert.Contains("temp_ref_x = RefObject(x)\n        TryParseHelper.try_parse_float(\"2.5\", temp_ref_x)\n        x = temp_ref_x.arg_value", Convert("Module M\r\n    Sub Main()\r\n        Dim x As Double\r\n        Double.TryParse(\"2.5\", x)\r\n    End Sub\r\nEnd Module\r\n"));
-		Assert.Contains("total = M.Grow(temp_ref_a) + M.Grow(temp_ref_b)", Convert("Module M\r\n    Function Grow(ByRef x As Integer) As Integer\r\n        Return x\r\n    End Function\r\n    Sub Main()\r\n        Dim a As Integer = 1, b As Integer = 1\r\n        Dim total As Integer = Grow(a) + Grow(b)\r\n    End Sub\r\nEnd Module\r\n"));
+		python = Convert("Module M\r\n    Function Grow(ByRef x As Integer) As Integer\r\n        Return x\r\n    End Function\r\n    Sub Main()\r\n        Dim a As Integer = 1, b As Integer = 1\r\n        Dim total As Integer = Grow(a) + Grow(b)\r\n        Dim c() As Integer = {1}\r\n        Grow(c(0))\r\n    End Sub\r\nEnd Module\r\n");
+		Assert.Contains("total = M.Grow(temp_ref_a) + M.Grow(temp_ref_b)", python);
+		Assert.Contains("temp_ref_Object = RefObject(c[0])\n        M.Grow(temp_ref_Object)\n        c[0] = temp_ref_Object.arg_value", python);
 	}
 }

@@ -41,6 +41,13 @@ public class ConversionRuleTests
 	}
 
 	[Fact]
+	public void UpperBoundIsGroupedBesideTighterOperators()
+	{
+		string python = Convert("Dim a() As Integer = {1, 2}\r\nFor i As Integer = 0 To UBound(a)\r\n    Console.WriteLine(2 * UBound(a) + a(i))\r\nNext\r\n");
+		Assert.Contains("for i in range(0, len(a)):\n    print(2 * (len(a) - 1) + a[i])", python);
+	}
+
+	[Fact]
 	public void CommentsBecomePythonComments()
 	{
 		string python = Convert("' a comment\r\nx = 1 ' trailing\r\nREM old style\r\n");

@@ -150,7 +150,8 @@ internal sealed class VariableTracker
         isComplexExpression = !isLiteral && !isCast && (!Helpers.variableNameIsValid(name) || TryGetMethodReturnType(argument, out _, out _, out _) || App.SplitToArray(argument, ' ', false).Length > 1);
         isProperty = hasField && field.IsProperty;
         isConstant = hasField && field.IsConstant || variable != null && variable.IsConstant;
-        isField = hasField && !field.IsProperty && !field.IsConstant && variable == null;
+        // An element of a local array is stored back, as a field is.
+        isField = hasField && !field.IsProperty && !field.IsConstant && variable == null || variable != null && !isCast && name != argument && !isComplexExpression;
         isReadOnly = argument == "this" || argument == "base" || argument == "Me" || argument == "MyBase" || variable != null && variable.IsLoopVariable;
     }
 }

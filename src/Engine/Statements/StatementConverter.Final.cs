@@ -41,7 +41,12 @@ static partial class TransFunctions
                     if (after.TrimStart().StartsWith("+ 1", StringComparison.Ordinal) && (after.TrimStart().Length == 3 || !char.IsDigit(after.TrimStart()[3])))
                         end += after.Length - after.TrimStart().Length + 3;
                     else
-                        replacement += " - 1";
+                    {
+                        // Next to an operator that binds tighter than "-" the difference is grouped.
+                        string before = line.Substring(0, index).TrimEnd(), rest = after.TrimStart();
+                        bool grouped = (before.Length > 0 && "*/\\^-%".IndexOf(before[before.Length - 1]) > -1) || (rest.Length > 0 && "*/\\^%".IndexOf(rest[0]) > -1) || StartsWord(rest, "Mod");
+                        replacement = grouped ? "(" + replacement + " - 1)" : replacement + " - 1";
+                    }
                 }
                 line = line.Substring(0, index) + replacement + line.Substring(end);
             }

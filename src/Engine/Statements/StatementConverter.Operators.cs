@@ -428,7 +428,7 @@ static partial class TransFunctions
 
     /// <summary>
     /// Array element access in Python form: "a(1, 2)" on a variable the registry knows as an array
-    /// becomes "a[1][2]", an index written "a[1, 2]" becomes "a[1][2]", and a further "(2)" after
+    /// (also "a.arg_value", a ByRef array parameter's value) becomes "a[1][2]", an index written "a[1, 2]" becomes "a[1][2]", and a further "(2)" after
     /// an index, as in jagged "a[1](2)", or after a call, as in "s.split(\",\")(0)", becomes "[2]".
     /// </summary>
     public static void ConvertArrayAccess(ref string line)
@@ -447,7 +447,7 @@ static partial class TransFunctions
             if (c == '"' || c == '\'' || !(char.IsLetter(c) || c == '_') || (i > 0 && (IsIdent(line[i - 1]) || line[i - 1] == '.')))
                 continue;
             int end = i;
-            while (end < line.Length && IsIdent(line[end]))
+            while (end < line.Length && (IsIdent(line[end]) || (line[end] == '.' && end + 1 < line.Length && IsIdent(line[end + 1]))))
                 end++;
             int close = end < line.Length && line[end] == '(' ? BracketHelper.FindClosingBracket(line, end) : -1;
             if (close > end && Session.Variables.IsArray(line.Substring(i, end - i)))
