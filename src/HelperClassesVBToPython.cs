@@ -1358,6 +1358,7 @@ static partial class HelperClassesVBToPython
                         // and is kept.
                         if (typeParenOpen > -1 && !App.ContainsOnlyChars(codeBlock.Substring(typeParenOpen, 1 + typeEnd - typeParenOpen), "() ,"))
                         {
+                            typeText = typeText.Substring(0, typeText.Length - (1 + typeEnd - typeParenOpen)).TrimEnd();
                             Functions.RemoveAnyFollowingTypeArgumentsInParentheses(ref codeBlock, typeParenOpen);
                         }
                     }

@@ -48,6 +48,13 @@ public class ConversionRuleTests
 	}
 
 	[Fact]
+	public void TypeTestsNamePythonTypes()
+	{
+		string python = Convert("Dim o As Object = 1\r\nIf TypeOf o Is String OrElse TypeOf o Is List(Of Integer) Then\r\n    o = TryCast(o, String)\r\nEnd If\r\n");
+		Assert.Contains("if isinstance(o, str) or isinstance(o, list):\n    o = o if isinstance(o, str) else None", python);
+	}
+
+	[Fact]
 	public void CommentsBecomePythonComments()
 	{
 		string python = Convert("' a comment\r\nx = 1 ' trailing\r\nREM old style\r\n");

@@ -292,7 +292,8 @@ internal static class ExpressionConverter
     public static void ConvertExceptType(ref string line) => line = Regex.Replace(line, @"^(\s*except\s+)(?:System\.(?:IO\.|Collections\.Generic\.)?)?(\w+Exception)\b", m => TypeNames.TryGetValue(m.Groups[2].Value, out string error) ? m.Groups[1].Value + error : m.Value);
 
     /// <summary>
-    /// GetType(T) is the type T itself, and x.GetType() is type(x).
+    /// GetType(T) is the type T itself, x.GetType() is type(x), and the type an isinstance test
+    /// names takes its Python name.
     /// </summary>
     public static void ConvertTypeOf(ref string line)
     {
@@ -305,6 +306,17 @@ internal static class ExpressionConverter
             return type;
         });
         ReplaceMemberCalls(ref line, "GetType", (receiver, args) => args?.Length == 0 ? "type(" + receiver + ")" : null);
+        // "TypeOf x Is String" became "isinstance(x, String)"; the type takes its Python name.
+        for (int index = line.LastIndexOf("isinstance("); index > -1; index = index > 0 ? line.LastIndexOf("isinstance(", index - 1) : -1)
+        {
+            int open = index + "isinstance".Length, close = BracketHelper.FindClosingBracket(line, open);
+            string[] args = close > open ? Arguments(line.Substring(open + 1, close - open - 1)) : new string[0];
+            if (args.Length != 2)
+                continue;
+            string type = args[1];
+            ConvertTypeNames(ref type);
+            line = line.Substring(0, open + 1) + args[0] + ", " + type + line.Substring(close);
+        }
     }
 
     /// <summary>
