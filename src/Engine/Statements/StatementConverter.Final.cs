@@ -103,7 +103,10 @@ static partial class TransFunctions
         }
     }
 
-    /// <summary>IsNothing(x) and IsDBNull(x) become "x is None"; String.IsNullOrEmpty(x) becomes "not x".</summary>
+    /// <summary>
+    /// IsNothing(x) and IsDBNull(x) become "x is None"; String.IsNullOrEmpty(x) becomes "not x",
+    /// grouped inside a larger expression.
+    /// </summary>
     public static void ConvertNullChecks(ref string line)
     {
         foreach (string function in new[] { "IsNothing(", "IsDBNull(", "System.String.IsNullOrEmpty(", "String.IsNullOrEmpty(", "string.IsNullOrEmpty(" })
@@ -116,7 +119,7 @@ static partial class TransFunctions
                 if (close < 0 || (index > 0 && line[index - 1] == '.'))
                     continue;
                 string argument = line.Substring(open + 1, close - open - 1).Trim();
-                string replacement = function.EndsWith("IsNullOrEmpty(", StringComparison.Ordinal) ? "not " + argument : argument + " is None";
+                string replacement = ExpressionConverter.Group(function.EndsWith("IsNullOrEmpty(", StringComparison.Ordinal) ? "not " + argument : argument + " is None", line, index, close + 1);
                 line = line.Substring(0, index) + replacement + line.Substring(close + 1);
             }
         }
