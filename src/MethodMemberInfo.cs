@@ -615,7 +615,8 @@ internal partial class MethodMemberInfo : MemberInfoBase
 						elementType.CoerceExpression(ref arguments[i], typeArguments, true, false);
 					}
 
-					result += arguments[i];
+					// The def takes the param array as "*name", so an array passed for it is spread.
+					result += (isArrayArgument ? "*" : "") + arguments[i];
 
 					continue;
 				}
