@@ -954,6 +954,8 @@ internal static class PythonConversion
             if (StringHelper.LineStartsWith(trimmedLine, 0, Keywords.LoopUntil, false, false, true))
             {
                 data.VariableScopes.Pop();
+                // The condition is named by the depth its Do had, before this loop's entry goes.
+                int depth = data.DoLoopConditions.Count;
                 if (data.DoLoopConditions.Count > 0)
                     data.DoLoopConditions.Pop();
                 if (data.BlockDepth > 0)
@@ -974,8 +976,8 @@ internal static class PythonConversion
                     return LineOutcome.Finish;
                 }
 
-                if (data.DoLoopConditions.Count > 1)
-                    line = StringHelper.GetIndentation(line) + "loop_condition" + data.DoLoopConditions.Count + " = not(" + condition + ")";
+                if (depth > 1)
+                    line = StringHelper.GetIndentation(line) + "loop_condition" + depth + " = not(" + condition + ")";
                 else
                     line = StringHelper.GetIndentation(line) + "loop_condition = not(" + condition + ")";
 
@@ -986,6 +988,8 @@ internal static class PythonConversion
             if (StringHelper.LineStartsWith(trimmedLine, 0, Keywords.LoopWhile, false, false, true))
             {
                 data.VariableScopes.Pop();
+                // The condition is named by the depth its Do had, before this loop's entry goes.
+                int depth = data.DoLoopConditions.Count;
                 if (data.DoLoopConditions.Count > 0)
                     data.DoLoopConditions.Pop();
                 if (data.BlockDepth > 0)
@@ -1004,8 +1008,8 @@ internal static class PythonConversion
                     return LineOutcome.Finish;
                 }
 
-                if (data.DoLoopConditions.Count > 1)
-                    line = StringHelper.GetIndentation(line) + "loop_condition" + data.DoLoopConditions.Count + " = " + condition;
+                if (depth > 1)
+                    line = StringHelper.GetIndentation(line) + "loop_condition" + depth + " = " + condition;
                 else
                     line = StringHelper.GetIndentation(line) + "loop_condition = " + condition;
 

@@ -55,6 +55,13 @@ public class ConversionRuleTests
 	}
 
 	[Fact]
+	public void NestedPostTestLoopsKeepTheirOwnConditions()
+	{
+		string python = Convert("Dim r As Integer = 0\r\nDo\r\n    Dim c As Integer = 0\r\n    Do\r\n        c += 1\r\n    Loop While c < 3\r\n    r += 1\r\nLoop Until r >= 2\r\n");
+		Assert.Contains("    while loop_condition2:\n        c += 1\n        loop_condition2 = c < 3\n    r += 1\n    loop_condition = not(r >= 2)", python);
+	}
+
+	[Fact]
 	public void CommentsBecomePythonComments()
 	{
 		string python = Convert("' a comment\r\nx = 1 ' trailing\r\nREM old style\r\n");
