@@ -1615,6 +1615,8 @@ internal static class PythonConversion
         StatementConverter.ConvertIncrementOperators(ref line);
         StatementConverter.ConvertTernaryExpressions(ref line);
         ConversionFunctions.Convert(ref line);
+        // Literals the main pass did not reach (it takes lines with a '0') lose their type suffix.
+        StatementConverter.ConvertNumericLiterals(ref line);
         CodeBlocks.ConvertBooleanOperators(ref line);
         LineHelper.ConvertCasts(ref line);
 

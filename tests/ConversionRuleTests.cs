@@ -62,6 +62,12 @@ public class ConversionRuleTests
 	}
 
 	[Fact]
+	public void LiteralTypeSuffixesAreDropped()
+	{
+		Assert.Contains("price = 19.99\nn = 5\nz = 0.5", Convert("Dim price As Decimal = 19.99D\r\nDim n As Long = 5L\r\nDim z As Single = 0.5F\r\n"));
+	}
+
+	[Fact]
 	public void CommentsBecomePythonComments()
 	{
 		string python = Convert("' a comment\r\nx = 1 ' trailing\r\nREM old style\r\n");
