@@ -68,6 +68,12 @@ public class ConversionRuleTests
 	}
 
 	[Fact]
+	public void AndIsBitwiseBetweenIntegersAndLogicalBetweenTests()
+	{
+		Assert.Contains("if (flags & 4) != 0 and a > 0:", Convert("Dim flags As Integer = 1\r\nDim a As Integer = 1\r\nIf (flags And 4) <> 0 And a > 0 Then\r\n    a = 2\r\nEnd If\r\n"));
+	}
+
+	[Fact]
 	public void CommentsBecomePythonComments()
 	{
 		string python = Convert("' a comment\r\nx = 1 ' trailing\r\nREM old style\r\n");

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 
 /// <summary>
@@ -311,7 +312,8 @@ static partial class TransFunctions
     /// <summary>
     /// VB logical and bitwise operators to their C-like forms: AndAlso and OrElse give &amp;&amp; and ||,
     /// Not gives !, Xor gives ^. And and Or are logical when the line compares or tests something
-    /// (a condition header or a line with a comparison), and bitwise otherwise.
+    /// (a condition header or a line with a comparison), unless an operand is an integer, and
+    /// bitwise otherwise.
     /// </summary>
     public static void ConvertLogicalOperators(ref string line)
     {
@@ -322,8 +324,14 @@ static partial class TransFunctions
 
         line = ReplaceWords(line, "AndAlso", "&&");
         line = ReplaceWords(line, "OrElse", "||");
-        line = ReplaceWords(line, "And", logical ? "&&" : "&");
-        line = ReplaceWords(line, "Or", logical ? "||" : "|");
+        foreach (string op in new[] { "And", "Or" })
+        {
+            for (int at = Find(line, op, 0, true, false); at > -1; at = Find(line, op, at + 1, true, false))
+            {
+                bool bitwise = !logical || IsIntegerOperand(StringSearch.ExpressionBefore(line, at, OperatorLevel.RelationalOrHigher)) || IsIntegerOperand(StringSearch.ExpressionAfter(line, at, OperatorLevel.RelationalOrHigher));
+                line = line.Substring(0, at) + (op == "And" ? (bitwise ? "&" : "&&") : (bitwise ? "|" : "||")) + line.Substring(at + op.Length);
+            }
+        }
         line = ReplaceWords(line, "Xor", "^");
         int index = -1;
         while ((index = Find(line, "Not", index + 1, true, false)) > -1)
@@ -333,6 +341,19 @@ static partial class TransFunctions
                 next++;
             line = line.Substring(0, index) + "!" + line.Substring(next);
         }
+    }
+
+    /// <summary>
+    /// An operand that makes And and Or bitwise in a test: an integer literal, or a name declared
+    /// as an integer or an enum ("(flags And 4) <> 0", "p And Perm.Write").
+    /// </summary>
+    private static bool IsIntegerOperand(string operand)
+    {
+        operand = operand.Trim().Trim('(', ')').Trim();
+        if (operand.Length > 0 && operand.All(char.IsDigit))
+            return true;
+        string type = operand.Length > 0 && operand.All(c => IsIdent(c) || c == '.') ? CodeModel.Instance.TypeNameOf(operand) : "";
+        return TypeHelper.IsIntegralType(TypeHelper.GetIntrinsicType(type)) || EnumRegistry.IsEnum(type);
     }
 
     /// <summary>
