@@ -38,6 +38,8 @@ public class ConversionRuleTests
 	{
 		string python = Convert("Class K\r\n    Function Square(ByVal n As Integer) As Integer\r\n        Return n * n\r\n    End Function\r\n    Sub F(ByVal x As Integer, ByVal s As String)\r\n        Console.WriteLine(\"sq=\" & Square(x) & s & (x + 1) & s.Length)\r\n    End Sub\r\nEnd Class\r\n");
 		Assert.Contains("print(\"sq=\" + str(self.Square(x)) + s + str((x + 1)) + str(len(s)))", python);
+		python = Convert("Dim i As Integer = 2\r\nDim lst As New List(Of Integer)\r\nConsole.WriteLine(\"Item \" & i + 1 & \" \" & Len(\"ab\") & lst(0))\r\n");
+		Assert.Contains("print(\"Item \" + str(i + 1) + \" \" + str(len(\"ab\")) + str(lst[0]))", python);
 	}
 
 	[Fact]

@@ -143,18 +143,16 @@ internal static partial class CodeBlocks
                 line = line.Substring(0, i) + "+" + line.Substring(i + 1);
             }
         }
-        string text = line;
-        bool IsEdge(int at, bool after) => at < 0 || at >= text.Length || joins.Contains(at) || (after ? "),:'" : "(,=<>").IndexOf(text[at]) > -1
-            || (after ? Regex.IsMatch(text.Substring(at), @"^(Then|Else)\b", RegexOptions.IgnoreCase) : Regex.IsMatch(text.Substring(0, at + 1), @"(?<![\w.])(Return|Then|Else)$", RegexOptions.IgnoreCase));
         var spans = new SortedSet<(int Start, int End)>();
         foreach (int at in joins.Concat(appends))
         {
-            int start = ModelLexer.NextNonSpace(text, at + 1), end = OperandEnd(text, start);
-            if (end > start && IsEdge(Math.Max(end, ModelLexer.NextNonSpace(text, end)), true))
-                spans.Add((start, end));
-            end = ModelLexer.PrevNonSpace(text, at) + 1;
-            start = OperandStart(text, end);
-            if (joins.Contains(at) && start > -1 && start < end && IsEdge(ModelLexer.PrevNonSpace(text, start), false))
+            int end = OperandEdge(line, at + 1, 1, joins), start = ModelLexer.NextNonSpace(line, at + 1);
+            if (start > -1 && start < end)
+                spans.Add((start, ModelLexer.PrevNonSpace(line, end) + 1));
+            start = OperandEdge(line, at - 1, -1, joins) + 1;
+            end = ModelLexer.PrevNonSpace(line, at) + 1;
+            start = ModelLexer.NextNonSpace(line, start);
+            if (joins.Contains(at) && start > -1 && start < end)
                 spans.Add((start, end));
         }
         foreach (var span in spans.Reverse())
@@ -165,55 +163,92 @@ internal static partial class CodeBlocks
         }
     }
 
+    private static readonly Regex OperandBoundary = new Regex(@"^(Then|Else|ElseIf|If|And|Or|AndAlso|OrElse|Xor|Not|Is|IsNot|Like|To|Step|Return|While|Until)\b", RegexOptions.IgnoreCase);
+
     /// <summary>
-    /// The end of the operand of "&amp;" that starts at start: a number, a group "(...)", or a
-    /// name "a.b" with its argument list; start when there is none.
+    /// The edge of the operand of "&amp;" that starts at from, going forward (step 1) or back
+    /// (step -1): the first index outside it. The operand ends at another "&amp;" or at what binds
+    /// less tightly than "&amp;" outside brackets: a comparison, a separator, the bracket that
+    /// encloses it, And/Or, Then, Return and the like.
     /// </summary>
-    private static int OperandEnd(string text, int start)
+    private static int OperandEdge(string text, int from, int step, List<int> joins)
     {
-        int end = start;
-        if (start < 0 || start >= text.Length)
-            return start;
-        if (text[start] == '(')
-            return ModelLexer.MatchClose(text, start) + 1;
-        while (end < text.Length && (ModelLexer.IsPart(text[end]) || (text[end] == '.' && end + 1 < text.Length && ModelLexer.IsPart(text[end + 1]))))
-            end++;
-        int open = ModelLexer.NextNonSpace(text, end);
-        return end > start && !char.IsDigit(text[start]) && open > -1 && text[open] == '(' ? ModelLexer.MatchClose(text, open) + 1 : end;
+        int depth = 0, i = from;
+        for (; i >= 0 && i < text.Length; i += step)
+        {
+            char c = text[i];
+            if (c == '"')
+            {
+                if (step > 0)
+                    i = ModelLexer.SkipLiteral(text, i) - 1;
+                else
+                    while (--i >= 0 && text[i] != '"') { }
+                continue;
+            }
+            if ((step > 0 ? "([{" : ")]}").IndexOf(c) > -1)
+                depth++;
+            else if ((step > 0 ? ")]}" : "([{").IndexOf(c) > -1)
+            {
+                if (depth-- == 0)
+                    return i;
+            }
+            else if (depth == 0 && (joins.Contains(i) || ",:=<>'".IndexOf(c) > -1))
+                return i;
+            else if (depth == 0 && ModelLexer.IsStart(c) && (i == 0 || !ModelLexer.IsPart(text[i - 1])) && OperandBoundary.Match(text.Substring(i)) is Match word && word.Success)
+                return step > 0 ? i : i + word.Length - 1;
+        }
+        return i;
     }
 
     /// <summary>
-    /// The start of the operand of "&amp;" that ends at end, as OperandEnd reads it; -1 when none.
-    /// </summary>
-    private static int OperandStart(string text, int end)
-    {
-        int start = end;
-        if (end > 0 && text[end - 1] == ')')
-            start = ModelLexer.MatchOpen(text, end - 1);
-        int name = start;
-        while (name > 0 && (ModelLexer.IsPart(text[name - 1]) || (text[name - 1] == '.' && name > 1 && ModelLexer.IsPart(text[name - 2]))))
-            name--;
-        if (start > -1 && name < start && (name == 0 || text[name - 1] != ')') && (start == end || !char.IsDigit(text[name])))
-            start = name;
-        return start;
-    }
-
-    /// <summary>
-    /// An operand of "&amp;" that VB converts to text itself: a number, a variable, field,
-    /// property or function declared as a number, Boolean or Date, the Length or Count of a
-    /// library value, or a group of such terms.
+    /// An operand of "&amp;" that VB converts to text itself: a number or Boolean, a variable,
+    /// field, property, function or collection element declared as a number, Boolean or Date, a
+    /// numeric VB function (Len, InStr, CInt, Math...), the Length or Count of a library value, or
+    /// a group or sum of such terms.
     /// </summary>
     private static bool IsTextOf(string operand)
     {
-        if (operand.StartsWith("(") && operand.EndsWith(")"))
-            return Regex.Split(operand.Substring(1, operand.Length - 2), @"\s[-+*/\\^]\s|\sMod\s").All(term => IsTextOf(term.Trim()));
-        if (Regex.IsMatch(operand, @"^\d+(\.\d+)?$"))
+        operand = operand.Trim();
+        List<string> terms = ArithmeticTerms(operand);
+        if (terms.Count > 1)
+            return terms.All(IsTextOf);
+        if (operand.StartsWith("(") && ModelLexer.MatchClose(operand, 0) == operand.Length - 1)
+            return IsTextOf(operand.Substring(1, operand.Length - 2));
+        if (Regex.IsMatch(operand, @"^(\d+(\.\d+)?|True|False|(Len|InStr|InStrRev|Asc|AscW|CInt|CLng|CShort|CByte|CDbl|CSng|CDec|CBool|UBound|LBound|Fix|Int|Math\.\w+)\s*\(.*)$", RegexOptions.IgnoreCase))
             return true;
         int open = operand.IndexOf('(');
-        BuiltInType type = TypeHelper.GetIntrinsicType(CodeModel.Instance.TypeNameOf(open > 0 ? operand.Substring(0, open) : operand));
+        string typeName = CodeModel.Instance.TypeNameOf(open > 0 ? operand.Substring(0, open) : operand);
+        Match element = open > 0 ? Regex.Match(typeName, @"(?:\(Of\s|<)(?:[^,()<>]+,)*\s*([^,()<>]+)[)>]$") : Match.Empty;
+        BuiltInType type = TypeHelper.GetIntrinsicType(element.Success ? element.Groups[1].Value.Trim() : typeName);
         if (type == BuiltInType.None)
             return Regex.IsMatch(operand, @"\.(Length|Count)$");
         return type != BuiltInType.String && type != BuiltInType.Char && type != BuiltInType.Object;
+    }
+
+    /// <summary>
+    /// The terms of a sum or product outside brackets and literals: "i + 1" gives "i" and "1".
+    /// </summary>
+    private static List<string> ArithmeticTerms(string operand)
+    {
+        List<string> terms = new List<string>();
+        int depth = 0, from = 0;
+        for (int i = 0; i < operand.Length; i++)
+        {
+            char c = operand[i];
+            if (c == '"')
+                i = ModelLexer.SkipLiteral(operand, i) - 1;
+            else if ("([{".IndexOf(c) > -1)
+                depth++;
+            else if (")]}".IndexOf(c) > -1)
+                depth--;
+            else if (depth == 0 && i > 0 && operand[i - 1] == ' ' && ("+-*/\\^".IndexOf(c) > -1 || (c == 'M' && Regex.IsMatch(operand.Substring(i), @"^Mod\s"))))
+            {
+                terms.Add(operand.Substring(from, i - from).Trim());
+                from = i + (c == 'M' ? 3 : 1);
+            }
+        }
+        terms.Add(operand.Substring(from).Trim());
+        return terms;
     }
 
     /// <summary>
