@@ -122,7 +122,7 @@ internal class EnumConverter
     }
 }
 
-internal static class HelperCodeRegistry
+internal static partial class HelperCodeRegistry
 {
     private class HelperEntry
     {
@@ -283,6 +283,9 @@ internal static class HelperCodeRegistry
         string className = _g4099._g3862._g2242;
         if(className.Length > 0)
             className += ".";
+        // In a folder or project, main() stands in a file of its own and imports what it calls.
+        if(!App._g4 && className.Length > 0)
+            mainFunctionText += "from " + moduleName + " import " + className.Substring(0, className.IndexOf('.')) + "\r\n\r\n";
 
         mainFunctionText += "def main():";
         if(mainParameterCount == 0)

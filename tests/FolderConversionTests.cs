@@ -52,6 +52,17 @@ public class FolderConversionTests
 	}
 
 	[Fact]
+	public void FilesImportTheHelpersAndMainTheirModule()
+	{
+		string from = NewFolder(), to = NewFolder();
+		File.WriteAllText(Path.Combine(from, "Start.vb"), "Module Start\r\n    Sub Bump(ByRef n As Integer)\r\n        n += 1\r\n    End Sub\r\n    Sub Main()\r\n        Dim n As Integer = 1\r\n        Bump(n)\r\n    End Sub\r\nEnd Module\r\n");
+		ConvertOnConsole(from, to);
+		Assert.StartsWith("from helper_ref_object import RefObject", File.ReadAllText(Path.Combine(to, "Start.py")));
+		Assert.StartsWith("from Start import Start", File.ReadAllText(Path.Combine(to, "helper_start_main.py")));
+		Assert.Contains("class RefObject:", File.ReadAllText(Path.Combine(to, "helper_ref_object.py")));
+	}
+
+	[Fact]
 	public void ProjectFileConvertsTheFilesItLists()
 	{
 		string from = WriteSources(NewFolder()), to = NewFolder();

@@ -185,6 +185,8 @@ internal static class PythonConverter
         HelperClassesVBToPython.ConvertSingleQuotedMultilineStrings(ref code);
         if (snippet)
             HelperCodeRegistry.AppendHelpers(ref code);
+        else
+            HelperCodeRegistry.AddHelperImports(ref code);
         PostProcess(ref code, state, filePath.Length > 0 ? Options.Settings.HeaderComment : "");
         return Layout(code);
     }

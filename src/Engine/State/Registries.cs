@@ -125,6 +125,21 @@ internal static class HelperClassRequests
     public static void Add(HelperClass helper) => HelperClasses.Require(helper);
 }
 
+internal static partial class HelperCodeRegistry
+{
+    /// <summary>
+    /// A file of a folder or project imports the helper classes it uses from the helper files
+    /// written beside it (WriteHelperFiles): "from helper_ref_object import RefObject".
+    /// </summary>
+    internal static void AddHelperImports(ref string code)
+    {
+        string imports = string.Concat(entries.Where(entry => entry.Key != _g3989.MainFunction && entry.Value.IsUsed)
+            .Select(entry => "from " + System.IO.Path.GetFileNameWithoutExtension(entry.Value.FileName) + " import " + System.Text.RegularExpressions.Regex.Match(entry.Value.Text, @"\bclass (\w+)\s*[:(]").Groups[1].Value + "\r\n"));
+        if (imports.Length > 0)
+            code = imports + "\r\n" + code;
+    }
+}
+
 /// <summary>
 /// A helper class name added to a snippet's output, known to the code model as a type.
 /// </summary>
