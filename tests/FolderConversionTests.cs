@@ -55,9 +55,10 @@ public class FolderConversionTests
 	public void FilesImportTheHelpersAndMainTheirModule()
 	{
 		string from = NewFolder(), to = NewFolder();
-		File.WriteAllText(Path.Combine(from, "Start.vb"), "Module Start\r\n    Sub Bump(ByRef n As Integer)\r\n        n += 1\r\n    End Sub\r\n    Sub Main()\r\n        Dim n As Integer = 1\r\n        Bump(n)\r\n    End Sub\r\nEnd Module\r\n");
+		WriteSources(from);
+		File.WriteAllText(Path.Combine(from, "Start.vb"), "Module Start\r\n    Sub Bump(ByRef n As Integer)\r\n        n += 1\r\n    End Sub\r\n    Sub Main()\r\n        Dim n As Integer = 1\r\n        Bump(n)\r\n        Dim c As New Counter()\r\n    End Sub\r\nEnd Module\r\n");
 		ConvertOnConsole(from, to);
-		Assert.StartsWith("from helper_ref_object import RefObject", File.ReadAllText(Path.Combine(to, "Start.py")));
+		Assert.StartsWith("from Counter import Counter\r\nfrom helper_ref_object import RefObject\r\n\r\nclass Start:", File.ReadAllText(Path.Combine(to, "Start.py")));
 		Assert.StartsWith("from Start import Start", File.ReadAllText(Path.Combine(to, "helper_start_main.py")));
 		Assert.Contains("class RefObject:", File.ReadAllText(Path.Combine(to, "helper_ref_object.py")));
 	}

@@ -186,7 +186,10 @@ internal static class PythonConverter
         if (snippet)
             HelperCodeRegistry.AppendHelpers(ref code);
         else
+        {
             HelperCodeRegistry.AddHelperImports(ref code);
+            CodeModel.Instance.AddTypeImports(ref code, filePath);
+        }
         PostProcess(ref code, state, filePath.Length > 0 ? Options.Settings.HeaderComment : "");
         return Layout(code);
     }

@@ -423,6 +423,8 @@ internal sealed partial class CodeModel
                         string ofList = open > -1 ? rest.Substring(open + 1, Math.Max(0, ModelLexer.MatchClose(rest, open) - open - 1)).Trim() : "";
                         List<string> typeParameters = ModelLexer.StartsWithWord(ofList, "Of") ? ModelLexer.SplitTopLevel(ofList.Substring(2), ',').Select(p => p.Trim()).ToList() : null;
                         TypeSymbol symbol = Register(qualified, typeParameters, null, top, path);
+                        if (top == null && symbol.SourceFile.Length == 0)
+                            symbol.SourceFile = App.CurrentFileName;
                         symbol.Kind = keyword == "Structure" ? TypeKind.DotNetStructType : keyword == "Interface" ? TypeKind.InterfaceType : keyword == "Enum" ? TypeKind.Enum : TypeKind.ClassType;
                         symbol.IsModule = keyword == "Module";
                         symbol.IsAbstract = modifiers.Contains("MustInherit");

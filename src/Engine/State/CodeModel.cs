@@ -462,6 +462,28 @@ internal sealed partial class CodeModel
     /// The field, constant or property a qualified expression names, by its VB or its Python name:
     /// "Me.total", "this._total".
     /// </summary>
+    /// <summary>
+    /// A file of a folder or project imports the outermost classes that the other files declare
+    /// and it names: "from Zoo import Zoo", "from Sub.Shapes import Shape" for a file under Sub.
+    /// </summary>
+    internal void AddTypeImports(ref string code, string filePath)
+    {
+        List<TypeSymbol> declared = types.Values.Where(t => t.SourceFile.Length > 0).ToList();
+        if (declared.Count == 0 || filePath.Length == 0)
+            return;
+        string root = VBtoPython.ConversionProcessRunner.CommonFolder(declared.Select(t => t.SourceFile).Append(filePath).Distinct().ToList());
+        HashSet<string> own = new HashSet<string>(declared.Where(t => t.SourceFile == filePath).Select(t => t.PythonPath.Split('.')[0]));
+        string text = code, imports = "";
+        foreach (var use in declared.Where(t => t.SourceFile != filePath).Select(t => (Name: t.PythonPath.Split('.')[0], t.SourceFile)).Distinct())
+        {
+            string module = System.IO.Path.ChangeExtension(use.SourceFile.Substring(Math.Min(use.SourceFile.Length, root.Length)).TrimStart(System.IO.Path.DirectorySeparatorChar), null).Replace(System.IO.Path.DirectorySeparatorChar, '.');
+            if (!own.Contains(use.Name) && System.Text.RegularExpressions.Regex.IsMatch(text, @"(?<![\w.""])" + use.Name + @"\b"))
+                imports += "from " + module + " import " + use.Name + "\r\n";
+        }
+        if (imports.Length > 0)
+            code = imports + (code.StartsWith("from ", StringComparison.Ordinal) ? "" : "\r\n") + code;
+    }
+
     internal MemberSymbol FindValue(string expression) => FindMember(expression, m => m.IsValue || m.Kind == MK.Property, true);
 
     /// <summary>

@@ -121,6 +121,11 @@ internal class TypeSymbol : ClassInfo
     public string FullName = "";
 
     /// <summary>
+    /// The file of a folder or project that declares the type at its top level; "" otherwise.
+    /// </summary>
+    public string SourceFile = "";
+
+    /// <summary>
     /// How Python reaches the type: namespace classes and enclosing types, then the name.
     /// </summary>
     public string PythonPath = "";
