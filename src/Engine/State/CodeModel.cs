@@ -474,7 +474,10 @@ internal sealed partial class CodeModel
         string root = VBtoPython.ConversionProcessRunner.CommonFolder(declared.Select(t => t.SourceFile).Append(filePath).Distinct().ToList());
         HashSet<string> own = new HashSet<string>(declared.Where(t => t.SourceFile == filePath).Select(t => t.PythonPath.Split('.')[0]));
         string text = code, imports = "";
-        foreach (var use in declared.Where(t => t.SourceFile != filePath).Select(t => (Name: t.PythonPath.Split('.')[0], t.SourceFile)).Distinct())
+        // A name that several files declare (a namespace written as a class in each), and a file
+        // whose name has a '.' (not importable by name), give no import.
+        foreach (var use in declared.Select(t => (Name: t.PythonPath.Split('.')[0], t.SourceFile)).Distinct().GroupBy(t => t.Name).Where(g => g.Count() == 1).Select(g => g.First())
+            .Where(t => t.SourceFile != filePath && System.IO.Path.GetFileNameWithoutExtension(t.SourceFile).IndexOf('.') < 0))
         {
             string module = System.IO.Path.ChangeExtension(use.SourceFile.Substring(Math.Min(use.SourceFile.Length, root.Length)).TrimStart(System.IO.Path.DirectorySeparatorChar), null).Replace(System.IO.Path.DirectorySeparatorChar, '.');
             if (!own.Contains(use.Name) && System.Text.RegularExpressions.Regex.IsMatch(text, @"(?<![\w.""])" + use.Name + @"\b"))
