@@ -119,6 +119,7 @@ namespace VBtoPython
             finally
             {
                 App.IsProjectConversion = false;
+                ProjectSettings.Instance.RootNamespace = "";
             }
         }
 
@@ -151,6 +152,7 @@ namespace VBtoPython
             for (int index = 0; index < files.Count && !App.CancelConversion; index++)
             {
                 FileStarted?.Invoke(RelativePath(files[index]));
+                ProjectSettings.Instance.RootNamespace = ProjectReader.Instance.RootNamespaces.TryGetValue(files[index], out string root) ? root : "";
                 action(files[index]);
                 FileCountChanged?.Invoke(index + 1);
             }

@@ -18,6 +18,12 @@ namespace VBtoPython
 
         public static readonly ProjectReader Instance = new ProjectReader();
 
+        /// <summary>
+        /// The root namespace of the project each source file read belongs to (its
+        /// &lt;RootNamespace&gt;), which ProjectSettings gives the file's conversion.
+        /// </summary>
+        public readonly Dictionary<string, string> RootNamespaces = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
         private ProjectReader()
         {
         }
@@ -72,6 +78,9 @@ namespace VBtoPython
                     files.Add(Path.GetFullPath(Path.Combine(folder, LocalPath(item.Attribute("Include").Value))));
                 files.RemoveAll(file => !File.Exists(file) || !file.EndsWith(App.FromExtension, StringComparison.OrdinalIgnoreCase));
             }
+            string root = project.Descendants().FirstOrDefault(element => element.Name.LocalName == "RootNamespace")?.Value.Trim() ?? "";
+            foreach (string file in files)
+                RootNamespaces[file] = root;
             return files;
         }
 
