@@ -67,10 +67,12 @@ public class FolderConversionTests
 	public void ProjectFileConvertsTheFilesItLists()
 	{
 		string from = WriteSources(NewFolder()), to = NewFolder();
-		File.WriteAllText(Path.Combine(from, "App.vbproj"), "<Project ToolsVersion=\"15.0\"><ItemGroup><Compile Include=\"Counter.vb\" /></ItemGroup></Project>");
+		File.WriteAllText(Path.Combine(from, "Alias.vb"), "Imports C = Acme.Counter\r\nModule Alias\r\nEnd Module\r\n");
+		File.WriteAllText(Path.Combine(from, "App.vbproj"), "<Project ToolsVersion=\"15.0\"><PropertyGroup><RootNamespace>Acme</RootNamespace></PropertyGroup><ItemGroup><Compile Include=\"Counter.vb\" /><Compile Include=\"Alias.vb\" /></ItemGroup></Project>");
 		ConvertOnConsole(Path.Combine(from, "App.vbproj"), to);
 		Assert.True(File.Exists(Path.Combine(to, "Counter.py")));
 		Assert.False(File.Exists(Path.Combine(to, "Sub", "Greeter.py")));
+		Assert.DoesNotContain("could not confirm", File.ReadAllText(Path.Combine(to, "Alias.py")));
 	}
 
 	[Fact]
