@@ -62,6 +62,14 @@ public class CodeModelRuleTests
 	}
 
 	[Fact]
+	public void NestedClassesOfOneNameKeepTheirOwnFields()
+	{
+		string python = Convert("Class A\r\n    Class Node\r\n        Public V As Integer\r\n    End Class\r\nEnd Class\r\nClass B\r\n    Class Node\r\n        Public K As String = \"r\"\r\n    End Class\r\nEnd Class\r\n");
+		Assert.Contains("            self.V = 0\n\nclass B:", python);
+		Assert.EndsWith("            self.K = \"r\"", python.TrimEnd());
+	}
+
+	[Fact]
 	public void NamedAndOmittedArgumentsTakeTheirPlacesAndDefaults()
 	{
 		string python = Convert(Account);

@@ -121,7 +121,11 @@ internal sealed class TypeContext
 
     public string GetCurrentTypeName() => Top?.Symbol.Name ?? "";
 
-    public string ClassName => GetCurrentTypeName();
+    /// <summary>
+    /// The class whose instance fields are collected (InstanceFields): its Python path, so that
+    /// nested classes of the same name keep their own fields.
+    /// </summary>
+    public string ClassName => MemberQualifier;
 
     /// <summary>
     /// The Python path of the current type, for example "Outer.Inner", which is how its shared
