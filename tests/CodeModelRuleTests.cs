@@ -70,6 +70,14 @@ public class CodeModelRuleTests
 	}
 
 	[Fact]
+	public void MethodsNamedLikeBuiltInFunctionsAreCalledAsTheirOwn()
+	{
+		string python = Convert("Class P\r\n    Sub Print(ByVal s As String)\r\n        Console.WriteLine(s)\r\n    End Sub\r\n    Function Left(ByVal s As String) As Integer\r\n        Return Len(s)\r\n    End Function\r\n    Sub Go()\r\n        Dim t As Integer = Left(\"abc\")\r\n    End Sub\r\nEnd Class\r\n");
+		Assert.Contains("    def Print(self, s):\n        print(s)\n    def Left(self, s):\n        return len(s)", python);
+		Assert.Contains("t = self.Left(\"abc\")", python);
+	}
+
+	[Fact]
 	public void NamedAndOmittedArgumentsTakeTheirPlacesAndDefaults()
 	{
 		string python = Convert(Account);

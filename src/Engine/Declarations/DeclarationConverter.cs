@@ -84,7 +84,9 @@ static partial class HelperClassesVBToPython
                     int paren = index + function.Length;
                     while (paren < line.Length && line[paren] == ' ')
                         paren++;
-                    if (index > callStart && paren < line.Length && line[paren] == '(' && (index == 0 || !StringSearch.IsWordChar(line[index - 1]) && App.GetLastNonSpaceChar(line, index - 1) != '.'))
+                    // A def of that name, or a method of the code that has it, is not the function.
+                    if (index > callStart && paren < line.Length && line[paren] == '(' && (index == 0 || !StringSearch.IsWordChar(line[index - 1]) && App.GetLastNonSpaceChar(line, index - 1) != '.')
+                        && ModelLexer.WordBefore(line, index) != "def" && !CodeModel.Instance.IsMethod(function))
                     {
                         callStart = index;
                         openParen = paren;

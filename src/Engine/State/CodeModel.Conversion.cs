@@ -449,7 +449,11 @@ internal sealed partial class CodeModel
             if (reference.IsQualified || (reference.Open < 0 && IsCurrentMemberName(reference.Name)))
                 return false;
             MemberSymbol member = FindInScope(reference.Name, m => m.Kind == MK.Method);
-            if (member != null && (string.Equals(reference.PreviousWord, "AddressOf", StringComparison.OrdinalIgnoreCase) || (reference.Open < 0 && member.RequiredCount > 0)))
+            // A Python built-in the conversion wrote ("print" for Console.WriteLine) is not the
+            // method of the code that differs from it in case only.
+            if (member != null && reference.Name != member.Name && PythonBuiltIns.Contains(reference.Name))
+                return false;
+            if (member != null && (string.Equals(reference.PreviousWord, "AddressOf", StringComparison.OrdinalIgnoreCase) || (reference.Open < 0 && member.RequiredCount > 0 && ModelLexer.NextNonSpace(text, reference.End) is int next && (next < 0 || ",)".IndexOf(text[next]) > -1))))
                 return WriteMethodReference(ref text, reference, member, out resume);
             return member != null && RewriteCall(ref text, reference, member, Qualifier(member), site, out resume);
         });
@@ -501,6 +505,8 @@ internal sealed partial class CodeModel
             converter.ConvertArrayDeclaration(ref line, start, "", true, output, lines, ref insertIndex, localCounts, ref linesInserted, false, true, data);
         }
     }
+
+    private static readonly HashSet<string> PythonBuiltIns = new HashSet<string> { "print", "input", "len", "str", "int", "float", "bool", "chr", "ord", "abs", "max", "min", "round", "range", "sum", "list", "dict", "set", "type", "isinstance", "format", "sorted", "reversed", "raise" };
 
     private bool IsCurrentMemberName(string name) => CurrentMember != null && string.Equals(CurrentMember.Name, name, StringComparison.OrdinalIgnoreCase);
 

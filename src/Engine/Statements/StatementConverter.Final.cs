@@ -26,7 +26,8 @@ static partial class TransFunctions
             {
                 int open = index + BuiltInNames[k].Length;
                 int close = BracketHelper.FindClosingBracket(line, open);
-                if (close < 0 || (index > 0 && line[index - 1] == '.'))
+                // A method of the code with the function's name (or its def) is called instead, as in VB.
+                if (close < 0 || (index > 0 && line[index - 1] == '.') || ModelLexer.WordBefore(line, index) == "def" || CodeModel.Instance.IsMethod(BuiltInNames[k]))
                     continue;
                 string argument = line.Substring(open + 1, close - open - 1).Trim();
                 string replacement = BuiltInPython[k] + "(" + argument + ")";
