@@ -72,7 +72,8 @@ public class ConversionRuleTests
 	[Fact]
 	public void AndIsBitwiseBetweenIntegersAndLogicalBetweenTests()
 	{
-		Assert.Contains("if (flags & 4) != 0 and a > 0:", Convert("Dim flags As Integer = 1\r\nDim a As Integer = 1\r\nIf (flags And 4) <> 0 And a > 0 Then\r\n    a = 2\r\nEnd If\r\n"));
+		string python = Convert("Dim flags As Integer = 1\r\nDim a As Integer = 1\r\nIf (flags And 4) <> 0 And a > 0 Then\r\n    a = flags And Not 4\r\nEnd If\r\n");
+		Assert.Contains("if (flags & 4) != 0 and a > 0:\n    a = flags & ~4", python);
 	}
 
 	[Fact]

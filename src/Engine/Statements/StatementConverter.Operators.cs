@@ -311,7 +311,7 @@ static partial class TransFunctions
 
     /// <summary>
     /// VB logical and bitwise operators to their C-like forms: AndAlso and OrElse give &amp;&amp; and ||,
-    /// Not gives !, Xor gives ^. And and Or are logical when the line compares or tests something
+    /// Not gives ! (~ on an integer), Xor gives ^. And and Or are logical when the line compares or tests something
     /// (a condition header or a line with a comparison), unless an operand is an integer, and
     /// bitwise otherwise.
     /// </summary>
@@ -339,7 +339,8 @@ static partial class TransFunctions
             int next = index + 3;
             while (next < line.Length && line[next] == ' ')
                 next++;
-            line = line.Substring(0, index) + "!" + line.Substring(next);
+            // Not of an integer is its complement.
+            line = line.Substring(0, index) + (IsIntegerOperand(StringSearch.ExpressionAfter(line, index, OperatorLevel.UnaryOps)) ? "~" : "!") + line.Substring(next);
         }
     }
 
