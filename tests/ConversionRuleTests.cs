@@ -77,6 +77,14 @@ public class ConversionRuleTests
 	}
 
 	[Fact]
+	public void CharTestsAreMethodsOfTheCharacterWithTheirNote()
+	{
+		string python = Convert("Dim c As Char = \"a\"c\r\nIf Char.IsLetter(c) Then Console.WriteLine(Char.ToUpper(c))\r\n");
+		Assert.Contains("#VB TO PYTHON CONVERTER WARNING: .NET 'isLetter' is not identical to Python 'isalpha'", python);
+		Assert.Contains("if c.isalpha():\n    print(c.upper())", python);
+	}
+
+	[Fact]
 	public void CommentsBecomePythonComments()
 	{
 		string python = Convert("' a comment\r\nx = 1 ' trailing\r\nREM old style\r\n");

@@ -244,12 +244,34 @@ internal static class ExpressionConverter
         ReplaceMemberCalls(ref line, "Next", (receiver, args) => args != null && IsTypeOf(receiver, "Random") ? receiver + ".randrange(" + (args.Length == 0 ? "2147483647" : string.Join(", ", args)) + ")" : null);
     }
 
+    private static readonly Dictionary<string, string> CharMethods = new Dictionary<string, string>
+    {
+        { "IsLetter", "isalpha" }, { "IsLetterOrDigit", "isalnum" }, { "IsDigit", "isdigit" }, { "IsUpper", "isupper" }, { "IsLower", "islower" },
+        { "IsWhiteSpace", "isspace" }, { "ToUpper", "upper" }, { "ToLower", "lower" }
+    };
+
     /// <summary>
     /// String members: ToUpper gives upper, Trim strip, IndexOf find, Substring a slice, String.Join
     /// a join and String.IsNullOrWhiteSpace a not test (IsNullOrEmpty is StatementConverter's).
+    /// Char's shared tests are methods of the character: Char.IsDigit(c) gives c.isdigit(), and
+    /// IsLetter and IsLetterOrDigit, which Python's isalpha and isalnum do not match on every
+    /// character, leave their note.
     /// </summary>
     public static void ConvertStringMethods(ref string line)
     {
+        foreach (var method in CharMethods)
+        {
+            ReplaceCalls(ref line, "Char." + method.Key, args =>
+            {
+                if (args.Length != 1)
+                    return null;
+                if (method.Key == "IsLetter")
+                    ConversionNotes.Add(NoteType.DotNetIsLetterVsPythonIsAlpha);
+                else if (method.Key == "IsLetterOrDigit")
+                    ConversionNotes.Add(NoteType.DotNetIsLetterOrDigitVsPythonIsAlnum);
+                return ExpressionHelpers.Operand(args[0]) + "." + method.Value + "()";
+            }, false, true);
+        }
         foreach (var method in StringMethods)
             ReplaceMemberCalls(ref line, method.Key, (receiver, args) => args == null ? null : receiver + "." + method.Value + "(" + string.Join(", ", args) + ")");
         ReplaceMemberCalls(ref line, "IndexOf", (receiver, args) => args != null && !IsList(receiver) ? receiver + ".find(" + string.Join(", ", args) + ")" : null);
