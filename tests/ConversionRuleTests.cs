@@ -85,6 +85,13 @@ public class ConversionRuleTests
 	}
 
 	[Fact]
+	public void CustomFormatsAreLeftWithTheirNote()
+	{
+		string python = Convert("Dim p As Double = 3.5\r\nConsole.WriteLine(p.ToString(\"F2\"))\r\nConsole.WriteLine(p.ToString(\"0.00\"))\r\n");
+		Assert.Contains("print(format(p, \".2f\"))\n#VB TO PYTHON CONVERTER TASK: The '...' format specifier is not converted to Python:\nprint(p.ToString(\"0.00\"))", python);
+	}
+
+	[Fact]
 	public void CommentsBecomePythonComments()
 	{
 		string python = Convert("' a comment\r\nx = 1 ' trailing\r\nREM old style\r\n");

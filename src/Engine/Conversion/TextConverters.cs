@@ -184,6 +184,9 @@ internal static class StringConverter
     {
         string align = alignment.Length == 0 ? "" : alignment.StartsWith("-", StringComparison.Ordinal) ? "<" + alignment.Substring(1) : ">" + alignment;
         string spec = format.Length == 0 ? "" : PythonFormatSpec(format) ?? format;
+        // A custom format ("0.00", "#,##0") is left as it is, with a note.
+        if (format.Length > 0 && PythonFormatSpec(format) == null)
+            ConversionNotes.Add(NoteType.FormatSpecifierIsNotConverted);
         return align.Length + spec.Length == 0 ? "" : ":" + align + spec;
     }
 

@@ -81,7 +81,7 @@ static partial class TransFunctions
 
     /// <summary>
     /// x.ToString() becomes str(x); x.ToString("F2") and the other standard numeric formats become
-    /// format(x, ".2f"). Custom format strings are left as they are.
+    /// format(x, ".2f"). Custom format strings are left as they are, with a note.
     /// </summary>
     public static void ConvertStringFormatting(ref string line)
     {
@@ -97,7 +97,10 @@ static partial class TransFunctions
             string format = line.Substring(open + 1, close - open - 1).Trim();
             string pythonFormat = format.Length > 2 && format[0] == '"' && format[format.Length - 1] == '"' ? StringConverter.PythonFormatSpec(format.Substring(1, format.Length - 2)) : null;
             if (format.Length > 0 && pythonFormat == null)
+            {
+                ConversionNotes.Add(NoteType.FormatSpecifierIsNotConverted);
                 continue;
+            }
             string replacement = format.Length == 0 ? "str(" + target + ")" : "format(" + target + ", \"" + pythonFormat + "\")";
             line = line.Substring(0, start) + replacement + line.Substring(close + 1);
             index = start + replacement.Length - 1;
