@@ -92,6 +92,14 @@ public class ConversionRuleTests
 	}
 
 	[Fact]
+	public void AttributesGoWithTheirNote()
+	{
+		string python = Convert("<Serializable()> Public Class A\r\n    <Obsolete(\"x\")> Public Sub M()\r\n    End Sub\r\nEnd Class\r\n");
+		Assert.Contains("#VB TO PYTHON CONVERTER TASK: VB attributes do not have Python equivalents:\n#ORIGINAL LINE: <Serializable()> Public Class A\nclass A:", python);
+		Assert.Contains("    def M(self):", python);
+	}
+
+	[Fact]
 	public void CommentsBecomePythonComments()
 	{
 		string python = Convert("' a comment\r\nx = 1 ' trailing\r\nREM old style\r\n");

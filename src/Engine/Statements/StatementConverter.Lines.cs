@@ -14,12 +14,18 @@ static partial class TransFunctions
     private static readonly string[] ContinuationEnds = { " _", ",", "(", "{", "&", "+", "-", "*", "/", "=", " AndAlso", " OrElse", " And", " Or" };
 
     /// <summary>
-    /// Early rewrites every code line needs: the If operator becomes IIf, so only the If statement
-    /// starts with If, VB's "&amp;" concatenation becomes "+" (later steps write "&amp;" for And),
-    /// and Me and MyBase become this and base.
+    /// Early rewrites every code line needs: a leading attribute goes (with its note), the If
+    /// operator becomes IIf, so only the If statement starts with If, VB's "&amp;" concatenation
+    /// becomes "+" (later steps write "&amp;" for And), and Me and MyBase become this and base.
     /// </summary>
     public static void PrepareLine(ref string line)
     {
+        if (_g3638._g3649(line))
+        {
+            int open = line.IndexOf('<');
+            line = line.Substring(0, open) + line.Substring(_g350._g379(line, open) + 1).TrimStart();
+            ConversionNotes.Add(NoteType.NoEquivalentToAttributes);
+        }
         ConvertIfOperator(ref line);
         CodeBlocks.ConvertConcatenationOperator(ref line);
         ConvertSingleLineLambdas(ref line);
