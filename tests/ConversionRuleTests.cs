@@ -92,9 +92,10 @@ public class ConversionRuleTests
 	}
 
 	[Fact]
-	public void AttributesGoWithTheirNote()
+	public void AttributesAndLowerBoundsLeaveTheirNote()
 	{
-		string python = Convert("<Serializable()> Public Class A\r\n    <Obsolete(\"x\")> Public Sub M()\r\n    End Sub\r\nEnd Class\r\n");
+		string python = Convert("<Serializable()> Public Class A\r\n    <Obsolete(\"x\")> Public Sub M()\r\n        Dim a() As Integer = {1}\r\n        Console.WriteLine(a.GetLowerBound(0))\r\n    End Sub\r\nEnd Class\r\n");
+		Assert.Contains("#VB TO PYTHON CONVERTER TASK: There is no equivalent to 'GetLowerBound' in Python:", python);
 		Assert.Contains("#VB TO PYTHON CONVERTER TASK: VB attributes do not have Python equivalents:\n#ORIGINAL LINE: <Serializable()> Public Class A\nclass A:", python);
 		Assert.Contains("    def M(self):", python);
 	}

@@ -259,6 +259,9 @@ internal static class ExpressionConverter
     /// </summary>
     public static void ConvertStringMethods(ref string line)
     {
+        // An array's GetLowerBound has no Python counterpart.
+        if (StringHelper.IndexOfOutsideStrings(line, ".GetLowerBound(", 0, false, false) > -1)
+            ConversionNotes.Add(NoteType.NoEquivalentToGetLowerBound);
         foreach (var method in CharMethods)
         {
             ReplaceCalls(ref line, "Char." + method.Key, args =>
