@@ -325,6 +325,11 @@ internal sealed partial class CodeModel
     /// The declared type of a parameter of the current member or of a tracked local, "" when it has
     /// none, or null when the name is neither.
     /// </summary>
+    /// <summary>
+    /// A local or parameter declared as an array, whose element an index gives.
+    /// </summary>
+    private bool IsLocalArray(string name) => CurrentMember?.FindParameter(name) is MethodParameter parameter ? parameter.IsArray : (VariableTracker.Current.Find(name)?.ArrayBrackets ?? "").Length > 0;
+
     private string LocalType(string name)
     {
         MethodParameter parameter = CurrentMember?.FindParameter(name);
@@ -392,7 +397,7 @@ internal sealed partial class CodeModel
                 return new DataTypeInfo(typeName, typeArguments, arraySuffix, new _g734(), false).TryResolveElementType("", out string element, out _, out _, false) ? FindType(element) : null;
             }
             if (local != null)
-                return ElementOrDefault(FindType(local), groups > 0, false);
+                return ElementOrDefault(FindType(local), groups > 0, IsLocalArray(name));
             MemberSymbol member = FindInScope(name, null);
             if (member != null)
                 return MemberType(member, groups > 0);
