@@ -85,6 +85,7 @@ public class CodeModelRuleTests
 		Assert.Contains("i = self._Helper(2, 5, 1)", python);
 		python = Convert("Module M\r\n    Sub Pay(Optional rate As Decimal = 0.5D, Optional sep As Char = \",\"c)\r\n    End Sub\r\n    Function Sum(ParamArray v() As Integer) As Integer\r\n        Return 0\r\n    End Function\r\n    Sub Main()\r\n        Dim a() As Integer = {1, 2}\r\n        Console.WriteLine(Sum(a) + Sum(1, 2))\r\n    End Sub\r\nEnd Module\r\n");
 		Assert.Contains("def Pay(rate = 0.5, sep = \",\"):", python);
+		Assert.Contains("def Run(m = Mode.SLOW):", Convert("Enum Mode\r\n    Slow\r\nEnd Enum\r\nModule M\r\n    Sub Run(Optional ByVal m As Mode = Mode.Slow)\r\n    End Sub\r\nEnd Module\r\n"));
 		Assert.Contains("print(M.Sum(*a) + M.Sum(1, 2))", python);
 		Assert.Contains("q = P(2, 5, 1)", Convert("Class P\r\n    Sub New(ByVal a As Integer, Optional ByVal b As Integer = 5, Optional ByVal c As Integer = 7)\r\n    End Sub\r\n    Shared Sub Run()\r\n        Dim q As P = New P(c:=1, a:=2)\r\n    End Sub\r\nEnd Class\r\n"));
 	}

@@ -11,12 +11,14 @@ internal partial class InitializerValueConverter
     public bool _g3924(ref string value, string bracketContainer, bool hoistingCheckSameRank, bool compareOrToDefaultInitializer) => TryConvert(ref value, bracketContainer, hoistingCheckSameRank, compareOrToDefaultInitializer);
 
     /// <summary>
-    /// The value converted to the type, in its Python form: VB's literal suffixes go ("0.5D",
+    /// The value converted to the type, in its Python form: members reached through their type
+    /// take their Python names ("Mode.Slow" gives "Mode.SLOW"), VB's literal suffixes go ("0.5D",
     /// "\",\"c").
     /// </summary>
     public bool NewSettingVBToPython(ref string value, string bracketContainer, bool hoistingCheckSameRank, bool compareOrToDefaultInitializer)
     {
         bool converted = TryConvert(ref value, bracketContainer, hoistingCheckSameRank, compareOrToDefaultInitializer);
+        CodeModel.Instance.ConvertMembers(ref value, false);
         StatementConverter.ConvertNumericLiterals(ref value);
         CodeBlocks.ConvertCharacterLiterals(ref value);
         return converted;
