@@ -101,6 +101,9 @@ public class CodeModelRuleTests
 		python = Convert("Class Node\r\n    Property Value As Integer\r\n        Get\r\n            Return 0\r\n        End Get\r\n        Set(ByVal x As Integer)\r\n        End Set\r\n    End Property\r\n    Function Self() As Node\r\n        Return Me\r\n    End Function\r\n    ReadOnly Property NextNode As Node\r\n        Get\r\n            Return Me\r\n        End Get\r\n    End Property\r\n    Sub Run(ByVal p As Node)\r\n        Dim lst As New List(Of Node)\r\n        Dim a As Integer = p.Self().Value + lst(0).Value\r\n        p.NextNode.Value = a\r\n        Dim b = p.Self()\r\n        b.Value = a\r\n        Dim all(1) As Node\r\n        all(0).Value = a\r\n    End Sub\r\nEnd Class\r\n");
 		Assert.Contains("all[0].set_value(a)", python);
 		Assert.Contains("a = p.Self().get_value() + lst[0].get_value()\n        p.get_next_node().set_value(a)\n        b = p.Self()\n        b.set_value(a)", python);
+		python = Convert("Interface INamed\r\n    Property Name As String\r\n    ReadOnly Property Code As Integer\r\nEnd Interface\r\nClass P\r\n    Implements INamed\r\n    Public Property Name As String Implements INamed.Name\r\n    Public ReadOnly Property Code As Integer Implements INamed.Code\r\n    Sub New(ByVal c As Integer)\r\n        Code = c\r\n    End Sub\r\nEnd Class\r\n");
+		Assert.Contains("    def get_name(self):\n        return self.__Name", python);
+		Assert.Contains("        self.__Name = None\n        self.__Code = 0\n\n        self.__Code = c", python);
 		Assert.Contains("    def set_balance(self, value):\n        self.set_current_balance(value)", Convert("Interface IAccount\r\n    Property Balance As Decimal\r\nEnd Interface\r\nClass Acc\r\n    Implements IAccount\r\n    Property CurrentBalance As Decimal Implements IAccount.Balance\r\n        Get\r\n            Return 0\r\n        End Get\r\n        Set(ByVal value As Decimal)\r\n        End Set\r\n    End Property\r\nEnd Class\r\n"));
 	}
 

@@ -288,7 +288,17 @@ internal static class PythonConverter
     /// </summary>
     private static void RecordField(string line, string access, LineKind kind, bool inStructure, PythonConversion.ConversionData data)
     {
-        if (kind == LineKind.AutomaticProperty)
+        if (kind == LineKind.AutomaticProperty && StringHelper.IndexOfWord(line, Keywords.Implements, 0, true) > -1)
+        {
+            // One that implements an interface member stays a property over its backing field,
+            // which is the field recorded (ConvertAutomaticProperty's first line).
+            List<string> expanded = new List<string> { line };
+            int at = 0;
+            StatementConverter.ConvertAutomaticProperty(line, expanded, ref at);
+            line = expanded[1];
+            access = "Private";
+        }
+        else if (kind == LineKind.AutomaticProperty)
             StatementConverter.ConvertAutoPropertyToField(ref line, ref kind);
         if (access.Length == 0)
             StatementConverter.AddDefaultAccessModifier(ref line, ref access);

@@ -728,6 +728,13 @@ internal sealed partial class CodeModel
             getter = variable + "." + defaultProperty.GetterName;
         }
         string value = line.Substring(equals + op.Length + 1).Trim();
+        // A ReadOnly auto-property, set in its class's constructor, is set through its backing field.
+        MemberSymbol backing = property != null && property.IsReadOnly ? property.Owner?.Named("_" + property.Name).FirstOrDefault(m => m.Kind == MK.Field) : null;
+        if (backing != null)
+        {
+            line = Indentation(line) + prefix + backing.PythonName + " " + (op == "&" ? "+" : op) + "= " + value;
+            return;
+        }
         if (op.Length > 0)
             value = getter + "(" + arguments + ") " + (op == "&" ? "+" : op) + " " + value;
         line = Indentation(line) + PropertyAccessorConverter.SetterCall(setter, arguments, value);

@@ -481,13 +481,19 @@ internal sealed partial class CodeModel
                                 owner.AddOperator(code);
                             }
                             // A property without Get or Set blocks is auto-implemented and becomes
-                            // a plain field.
+                            // a plain field; one that implements an interface member stays a
+                            // property over its backing field "_Name" (ConvertAutomaticProperty).
                             if (member.Kind == MK.Property && !member.IsAbstract && !NextIsAccessor(lines, index))
-                                member.Kind = MK.Field;
+                            {
+                                if (member.ImplementedName.Length > 0)
+                                    owner.Members.Add(new MemberSymbol { Kind = MK.Field, Name = "_" + member.Name, Access = "Private", TypeName = member.TypeName, IsShared = member.IsShared, IsArray = member.IsArray, Owner = owner });
+                                else
+                                    member.Kind = MK.Field;
+                            }
                             owner.Members.Add(member);
                         }
                         bool hasBody = members.Count == 1 && !members[0].IsAbstract && keyword != "Declare" && keyword != "Field"
-                            && (keyword != "Event" || modifiers.Contains("Custom")) && (keyword != "Property" || members[0].Kind == MK.Property);
+                            && (keyword != "Event" || modifiers.Contains("Custom")) && (keyword != "Property" || (members[0].Kind == MK.Property && NextIsAccessor(lines, index)));
                         if (hasBody)
                             bodyEnd = keyword;
                         break;
