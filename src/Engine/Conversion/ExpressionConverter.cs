@@ -422,7 +422,8 @@ internal static class ExpressionConverter
         if (Regex.IsMatch(operand, @"^\w+$") && VariableTracker.Current.FindDeclared(operand) is VariableInfo variable)
             return (variable.TypeName ?? "", variable.ArrayBrackets?.Length > 0);
         MemberSymbol member = Regex.IsMatch(operand, @"^\w+(\.\w+)*$") ? CodeModel.Instance.FindValue(operand.IndexOf('.') < 0 ? "this." + operand : operand) : null;
-        return member != null ? (member.TypeName ?? "", member.IsArray) : ("", false);
+        // A property with parameters is read through its getter call, not as a value.
+        return member != null && !(member.Kind == MemberSymbol.MemberKind.Property && member.Parameters.Count > 0) ? (member.TypeName ?? "", member.IsArray) : ("", false);
     }
 
     private static bool IsArray(string operand) => Declared(operand).IsArray;
