@@ -54,6 +54,7 @@ public class ConversionRuleTests
 	{
 		string python = Convert("Dim o As Object = 1\r\nIf TypeOf o Is String OrElse TypeOf o Is List(Of Integer) Then\r\n    o = TryCast(o, String)\r\nEnd If\r\n");
 		Assert.Contains("if isinstance(o, str) or isinstance(o, list):\n    o = o if isinstance(o, str) else None", python);
+		Assert.Contains("print(type(o).__name__)", Convert("Dim o As Object = 1\r\nConsole.WriteLine(o.GetType().Name)\r\n"));
 	}
 
 	[Fact]

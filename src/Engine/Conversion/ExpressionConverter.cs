@@ -317,8 +317,8 @@ internal static class ExpressionConverter
     public static void ConvertExceptType(ref string line) => line = Regex.Replace(line, @"^(\s*except\s+)(?:System\.(?:IO\.|Collections\.Generic\.)?)?(\w+Exception)\b", m => TypeNames.TryGetValue(m.Groups[2].Value, out string error) ? m.Groups[1].Value + error : m.Value);
 
     /// <summary>
-    /// GetType(T) is the type T itself, x.GetType() is type(x), and the type an isinstance test
-    /// names takes its Python name.
+    /// GetType(T) is the type T itself, x.GetType() is type(x) (its Name is __name__), and the type
+    /// an isinstance test names takes its Python name.
     /// </summary>
     public static void ConvertTypeOf(ref string line)
     {
@@ -331,6 +331,7 @@ internal static class ExpressionConverter
             return type;
         });
         ReplaceMemberCalls(ref line, "GetType", (receiver, args) => args?.Length == 0 ? "type(" + receiver + ")" : null);
+        line = Regex.Replace(line, @"(?<![\w.])(type\([^()]*\))\.Name\b", "$1.__name__");
         // "TypeOf x Is String" became "isinstance(x, String)"; the type takes its Python name.
         for (int index = line.LastIndexOf("isinstance("); index > -1; index = index > 0 ? line.LastIndexOf("isinstance(", index - 1) : -1)
         {
