@@ -71,6 +71,15 @@ internal sealed partial class CodeModel
             int equals = ModelLexer.AssignmentIndex(line, out string op);
             if (equals > -1)
                 start = equals + op.Length + 1;
+            // A compound assignment with an overloaded operator is written out: "c += a" is
+            // "c = T.op_add(c, a)".
+            string target = equals > 0 ? line.Substring(0, equals).Trim() : "";
+            string compound = op.Length > 0 && target.Length > 0 ? ConvertExpression(target + " " + op + " " + ExpressionHelpers.Operand(line.Substring(start).Trim()), out _) : null;
+            if (compound != null)
+            {
+                line = Indentation(line) + target + " = " + compound;
+                return;
+            }
         }
         string region = line.Substring(start);
         string tail = "";
