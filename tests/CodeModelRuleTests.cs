@@ -78,10 +78,11 @@ public class CodeModelRuleTests
 	}
 
 	[Fact]
-	public void CompoundAssignmentUsesTheOverloadedOperator()
+	public void OverloadedOperatorsAreStaticMethodsCalledForTheirUses()
 	{
 		string python = Convert("Class V\r\n    Public Shared Operator +(ByVal a As V, ByVal b As V) As V\r\n        Return a\r\n    End Operator\r\n    Sub Run(ByVal a As V, ByVal n As Integer)\r\n        Dim c As New V()\r\n        c += a\r\n        n += 2\r\n    End Sub\r\nEnd Class\r\n");
 		Assert.Contains("        c = V.op_add(c, a)\n        n += 2", python);
+		Assert.Contains("    def op_explicit(v):", Convert("Class V\r\n    Public Shared Narrowing Operator CType(ByVal v As V) As Integer\r\n        Return 1\r\n    End Operator\r\nEnd Class\r\n"));
 	}
 
 	[Fact]

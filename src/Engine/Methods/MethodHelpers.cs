@@ -35,7 +35,7 @@ internal static class _g1855
 /// Operator declarations become static methods with fixed names, for example "Operator +(X, Y)"
 /// gives "op_add(X, Y)" and "Operator -(X)" gives "op_unary_negation(X)". A keyword operator
 /// takes the spaces after it ("Operator And (X, Y)" gives "op_bitwise_and(X, Y)"); after a symbol
-/// they are kept.
+/// they are kept. "Narrowing Operator CType(X)" gives "op_explicit(X)".
 /// </summary>
 internal static partial class _g554
 {
@@ -53,7 +53,7 @@ internal static partial class _g554
         { "+", "op_unary_plus" }, { "-", "op_unary_negation" }, { "Not", "op_logical_not" }, { "CType", "op_explicit" }
     };
 
-    private static readonly Regex OperatorToken = new Regex(@"\b" + Regex.Escape(_g3180._g3272) + @"\s*(?:(<=|>=|<>|!=|<<|>>|==|[-+*/%&=<>])|\b(Mod|And|Or|Xor|Not|CType)\s*)(?=\s*\()", RegexOptions.IgnoreCase);
+    private static readonly Regex OperatorToken = new Regex(@"(?:\bNarrowing\s+)?\b" + Regex.Escape(_g3180._g3272) + @"\s*(?:(<=|>=|<>|!=|<<|>>|==|[-+*/%&=<>])|\b(Mod|And|Or|Xor|Not|CType)\s*)(?=\s*\()", RegexOptions.IgnoreCase);
 
     public static void _g555(ref string line)
     {
