@@ -40,6 +40,8 @@ public class ConversionRuleTests
 		Assert.Contains("print(\"sq=\" + str(self.Square(x)) + s + str((x + 1)) + str(len(s)))", python);
 		python = Convert("Dim i As Integer = 2\r\nDim lst As New List(Of Integer)\r\nConsole.WriteLine(\"Item \" & i + 1 & \" \" & Len(\"ab\") & lst(0))\r\n");
 		Assert.Contains("print(\"Item \" + str(i + 1) + \" \" + str(len(\"ab\")) + str(lst[0]))", python);
+		python = Convert("Dim s As String = \"abc\"\r\nConsole.WriteLine(\"Has: \" & s.StartsWith(\"a\") & (s = \"abc\") & s)\r\n");
+		Assert.Contains("print(\"Has: \" + str(s.startswith(\"a\")) + str((s == \"abc\")) + s)", python);
 	}
 
 	[Fact]

@@ -201,10 +201,11 @@ internal static partial class CodeBlocks
     }
 
     /// <summary>
-    /// An operand of "&amp;" that VB converts to text itself: a number or Boolean, a variable,
-    /// field, property, function or collection element declared as a number, Boolean or Date, a
-    /// numeric VB function (Len, InStr, CInt, Math...), the Length or Count of a library value, or
-    /// a group or sum of such terms.
+    /// An operand of "&amp;" that VB converts to text itself: a number or Boolean, a comparison, a
+    /// variable, field, property, function or collection element declared as a number, Boolean or
+    /// Date, a numeric VB function (Len, InStr, CInt, Math...), a library member that gives a
+    /// number or Boolean (Length, Count, Contains, IndexOf, Char.IsDigit...), or a group or sum of
+    /// such terms.
     /// </summary>
     private static bool IsTextOf(string operand)
     {
@@ -214,14 +215,15 @@ internal static partial class CodeBlocks
             return terms.All(IsTextOf);
         if (operand.StartsWith("(") && ModelLexer.MatchClose(operand, 0) == operand.Length - 1)
             return IsTextOf(operand.Substring(1, operand.Length - 2));
-        if (Regex.IsMatch(operand, @"^(\d+(\.\d+)?|True|False|(Len|InStr|InStrRev|Asc|AscW|CInt|CLng|CShort|CByte|CDbl|CSng|CDec|CBool|UBound|LBound|Fix|Int|Math\.\w+)\s*\(.*)$", RegexOptions.IgnoreCase))
+        if (Regex.IsMatch(operand, @"^(\d+(\.\d+)?|True|False|(Len|InStr|InStrRev|Asc|AscW|CInt|CLng|CShort|CByte|CDbl|CSng|CDec|CBool|UBound|LBound|Fix|Int|Math\.\w+|(System\.)?(Char|String)\.Is\w+)\s*\(.*)$", RegexOptions.IgnoreCase) || Regex.IsMatch(operand, @"^[^""]*\s(=|<>|<|>|<=|>=)\s"))
             return true;
-        int open = operand.IndexOf('(');
+        // The last argument list is the call's or the index's: "Square(i)", "lst(0)", "items(0).Twice()".
+        int open = operand.EndsWith(")") ? ModelLexer.MatchOpen(operand, operand.Length - 1) : -1;
         string typeName = CodeModel.Instance.TypeNameOf(open > 0 ? operand.Substring(0, open) : operand);
         Match element = open > 0 ? Regex.Match(typeName, @"(?:\(Of\s|<)(?:[^,()<>]+,)*\s*([^,()<>]+)[)>]$") : Match.Empty;
         BuiltInType type = TypeHelper.GetIntrinsicType(element.Success ? element.Groups[1].Value.Trim() : typeName);
         if (type == BuiltInType.None)
-            return Regex.IsMatch(operand, @"\.(Length|Count)$");
+            return Regex.IsMatch(operand, @"\.(Length|Count)$|\.(Contains|ContainsKey|ContainsValue|StartsWith|EndsWith|IndexOf|LastIndexOf|Equals|CompareTo|Count)\s*\(.*\)$");
         return type != BuiltInType.String && type != BuiltInType.Char && type != BuiltInType.Object;
     }
 
