@@ -253,15 +253,17 @@ internal sealed partial class CodeModel
         if (equals > -1)
             type = type.Substring(0, equals);
         type = type.Trim();
-        if (ModelLexer.StartsWithWord(type, "New"))
+        // After New, a last argument list is the constructor's: "New List(Of T)()" is a list.
+        bool created = ModelLexer.StartsWithWord(type, "New");
+        if (created)
             type = type.Substring(3).Trim();
         if (type.EndsWith(")"))
         {
             int open = ModelLexer.MatchOpen(type, type.Length - 1);
             string inner = open > -1 ? type.Substring(open + 1, type.Length - open - 2).Trim() : "";
-            if (open > 0 && !ModelLexer.StartsWithWord(inner, "Of") && inner.Replace(",", "").Trim().Length == 0)
+            if (open > 0 && !ModelLexer.StartsWithWord(inner, "Of") && (created || inner.Replace(",", "").Trim().Length == 0))
             {
-                isArray = true;
+                isArray = !created;
                 type = type.Substring(0, open).TrimEnd();
             }
         }
