@@ -44,6 +44,7 @@ public class CodeModelRuleTests
 		string python = Convert("Namespace Shop\r\n    Module Store\r\n        Public Items As New List(Of String)\r\n        Sub Add(ByVal item As String)\r\n            Items.Add(item)\r\n        End Sub\r\n    End Module\r\n    Class Outer\r\n        Class Inner\r\n            Public Shared Depth As Integer\r\n        End Class\r\n        Sub Run()\r\n            Store.Add(Store.Items(0))\r\n            Inner.Depth = 1\r\n        End Sub\r\n    End Class\r\nEnd Namespace\r\n");
 		Assert.Contains("            Shop.Store.Items.append(item)", python);
 		Assert.Contains("            Shop.Store.Add(Shop.Store.Items[0])\n            Shop.Outer.Inner.Depth = 1", python);
+		Assert.Contains("bag.Add(\"a\")", Convert("Class TodoList\r\n    Sub Add(ByVal s As String)\r\n    End Sub\r\nEnd Class\r\nModule M\r\n    Sub Main()\r\n        Dim bag As New TodoList()\r\n        bag.Add(\"a\")\r\n    End Sub\r\nEnd Module\r\n"));
 	}
 
 	[Fact]

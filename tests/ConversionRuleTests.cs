@@ -42,6 +42,7 @@ public class ConversionRuleTests
 		Assert.Contains("print(\"Item \" + str(i + 1) + \" \" + str(len(\"ab\")) + str(lst[0]))", python);
 		python = Convert("Dim s As String = \"abc\"\r\nConsole.WriteLine(\"Has: \" & s.StartsWith(\"a\") & (s = \"abc\") & s)\r\n");
 		Assert.Contains("print(\"Has: \" + str(s.startswith(\"a\")) + str((s == \"abc\")) + s)", python);
+		Assert.Contains("print(str(int(\"5\")) + str(2 ** 2))", Convert("Console.WriteLine(Integer.Parse(\"5\") & 2 ^ 2)\r\n"));
 	}
 
 	[Fact]

@@ -481,7 +481,8 @@ internal static class ExpressionConverter
     internal static bool MayBeCollection(string operand)
     {
         string type = VariableTypeOf(operand);
-        if (type.Length == 0 && CodeModel.Instance.Resolve(operand, out _) is TypeSymbol own && !own.BaseTypes.Any(b => CollectionTypes.IsListType(b) || CollectionTypes.IsDictionaryType(b)))
+        // A type of the code ("TodoList") has its own members, unless it derives from a collection.
+        if ((type.Length == 0 ? CodeModel.Instance.Resolve(operand, out _) : CodeModel.Instance.FindType(type)) is TypeSymbol own && !own.BaseTypes.Any(b => CollectionTypes.IsListType(b) || CollectionTypes.IsDictionaryType(b)))
             return false;
         return type.Length == 0 || IsArray(operand) || IsString(operand) || CollectionTypes.IsListType(type) || CollectionTypes.IsDictionaryType(type) || Regex.IsMatch(type, @"(Set|Collection|Queue|Stack|List|Array)$", RegexOptions.IgnoreCase);
     }

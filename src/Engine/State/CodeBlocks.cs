@@ -215,7 +215,7 @@ internal static partial class CodeBlocks
             return terms.All(IsTextOf);
         if (operand.StartsWith("(") && ModelLexer.MatchClose(operand, 0) == operand.Length - 1)
             return IsTextOf(operand.Substring(1, operand.Length - 2));
-        if (Regex.IsMatch(operand, @"^(\d+(\.\d+)?|True|False|(Len|InStr|InStrRev|Asc|AscW|CInt|CLng|CShort|CByte|CDbl|CSng|CDec|CBool|UBound|LBound|Fix|Int|Math\.\w+|(System\.)?(Char|String)\.Is\w+)\s*\(.*)$", RegexOptions.IgnoreCase) || Regex.IsMatch(operand, @"^[^""]*\s(=|<>|<|>|<=|>=)\s"))
+        if (Regex.IsMatch(operand, @"^(\d+(\.\d+)?|True|False|(Len|InStr|InStrRev|Asc|AscW|CInt|CLng|CShort|CByte|CDbl|CSng|CDec|CBool|UBound|LBound|Fix|Int|Math\.\w+|(System\.)?(Char|String)\.Is\w+|(Integer|Int32|Long|Int64|Short|Double|Single|Decimal|Boolean)\.Parse)\s*\(.*)$", RegexOptions.IgnoreCase) || Regex.IsMatch(operand, @"^[^""]*\s(=|<>|<|>|<=|>=)\s"))
             return true;
         // The last argument list is the call's or the index's: "Square(i)", "lst(0)", "items(0).Twice()".
         int open = operand.EndsWith(")") ? ModelLexer.MatchOpen(operand, operand.Length - 1) : -1;
@@ -246,7 +246,8 @@ internal static partial class CodeBlocks
             else if (depth == 0 && i > 0 && operand[i - 1] == ' ' && ("+-*/\\^".IndexOf(c) > -1 || (c == 'M' && Regex.IsMatch(operand.Substring(i), @"^Mod\s"))))
             {
                 terms.Add(operand.Substring(from, i - from).Trim());
-                from = i + (c == 'M' ? 3 : 1);
+                from = i + (c == 'M' ? 3 : c == '*' && i + 1 < operand.Length && operand[i + 1] == '*' ? 2 : 1);
+                i = from - 1;
             }
         }
         terms.Add(operand.Substring(from).Trim());
