@@ -105,6 +105,13 @@ public class ConversionRuleTests
 	}
 
 	[Fact]
+	public void DatesUseTheDatetimeModule()
+	{
+		string python = Convert("Dim d As DateTime\r\nDim e As DateTime = d.AddDays(1)\r\nConsole.WriteLine(e.Month & \"/\" & e.Day)\r\n");
+		Assert.Contains("d = datetime.datetime.min\ne = (d + datetime.timedelta(days=1))\nprint(str(e.month) + \"/\" + str(e.day))", python);
+	}
+
+	[Fact]
 	public void CommentsBecomePythonComments()
 	{
 		string python = Convert("' a comment\r\nx = 1 ' trailing\r\nREM old style\r\n");

@@ -120,8 +120,9 @@ internal static class ExpressionConverter
     }
 
     /// <summary>
-    /// DateTime.Now, Today and UtcNow, DateTime(...), MinValue and MaxValue, and TimeSpan.FromX in
-    /// the datetime module.
+    /// DateTime.Now, Today and UtcNow, DateTime(...) (with no arguments the default date, min),
+    /// MinValue and MaxValue, TimeSpan.FromX, and a date's parts (Year...) and additions (AddDays...)
+    /// in the datetime module.
     /// </summary>
     public static void ConvertDateTime(ref string line)
     {
@@ -137,9 +138,15 @@ internal static class ExpressionConverter
         line = ReplaceMember(line, "Now", module + "datetime.now()");
         line = ReplaceMember(line, "Today", module + "date.today()");
         foreach (string type in new[] { "System.DateTime", "DateTime" })
-            ReplaceCalls(ref line, type, args => args.Length >= 3 ? module + "datetime(" + string.Join(", ", args) + ")" : null);
+            ReplaceCalls(ref line, type, args => args.Length >= 3 ? module + "datetime(" + string.Join(", ", args) + ")" : args.Length == 0 ? module + "datetime.min" : null);
         foreach (var span in TimeSpans)
             ReplaceCalls(ref line, "TimeSpan." + span.Key, args => args.Length == 1 ? module + "timedelta(" + span.Value + "=" + args[0] + ")" : null);
+        // A date's parts and additions: d.Year is d.year, d.AddDays(n) is d + timedelta(days=n).
+        bool IsDate(string receiver) => receiver.Contains("datetime.") || Regex.IsMatch(VariableTypeOf(receiver), @"^(System\.)?(Date|DateTime)$");
+        foreach (string part in new[] { "Year", "Month", "Day", "Hour", "Minute", "Second" })
+            ReplaceMemberCalls(ref line, part, (receiver, args) => args == null && IsDate(receiver) ? receiver + "." + part.ToLowerInvariant() : null);
+        foreach (var span in TimeSpans)
+            ReplaceMemberCalls(ref line, "Add" + span.Key.Substring(4), (receiver, args) => args?.Length == 1 && IsDate(receiver) ? "(" + receiver + " + " + module + "timedelta(" + span.Value + "=" + args[0] + "))" : null);
     }
 
     /// <summary>

@@ -204,8 +204,8 @@ internal static partial class CodeBlocks
     /// An operand of "&amp;" that VB converts to text itself: a number or Boolean, a comparison, a
     /// variable, field, property, function or collection element declared as a number, Boolean or
     /// Date, a numeric VB function (Len, InStr, CInt, Math...), a library member that gives a
-    /// number or Boolean (Length, Count, Contains, IndexOf, Char.IsDigit...), or a group or sum of
-    /// such terms.
+    /// number or Boolean (Length, Count, a date's Year..., Contains, IndexOf, Char.IsDigit...), or a
+    /// group or sum of such terms.
     /// </summary>
     private static bool IsTextOf(string operand)
     {
@@ -223,7 +223,7 @@ internal static partial class CodeBlocks
         Match element = open > 0 ? Regex.Match(typeName, @"(?:\(Of\s|<)(?:[^,()<>]+,)*\s*([^,()<>]+)[)>]$") : Match.Empty;
         BuiltInType type = TypeHelper.GetIntrinsicType(element.Success ? element.Groups[1].Value.Trim() : typeName);
         if (type == BuiltInType.None)
-            return Regex.IsMatch(operand, @"\.(Length|Count)$|\.(Contains|ContainsKey|ContainsValue|StartsWith|EndsWith|IndexOf|LastIndexOf|Equals|CompareTo|Count)\s*\(.*\)$");
+            return Regex.IsMatch(operand, @"\.(Length|Count|Year|Month|Day|Hour|Minute|Second)$|\.(Contains|ContainsKey|ContainsValue|StartsWith|EndsWith|IndexOf|LastIndexOf|Equals|CompareTo|Count)\s*\(.*\)$");
         return type != BuiltInType.String && type != BuiltInType.Char && type != BuiltInType.Object;
     }
 
