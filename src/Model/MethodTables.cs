@@ -285,7 +285,13 @@ public class CommonMethodParameters
 				methodNameStart = start;
 			}
 			else
+			{
+				// A comparison given to Sort is Python's key: "items.Sort(AddressOf Cmp)" is
+				// "items.sort(key=functools.cmp_to_key(Cmp))".
+				if (Name == "Sort" && arguments.Length > 0 && !arguments.StartsWith("key=", StringComparison.Ordinal))
+					arguments = "key=" + ImportMarkers.Require("functools") + "cmp_to_key(" + arguments + ")";
 				line = line.Substring(0, methodNameStart) + NewName + "(" + arguments + ")" + line.Substring(end);
+			}
 			return true;
 		}
 
