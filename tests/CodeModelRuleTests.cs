@@ -52,7 +52,9 @@ public class CodeModelRuleTests
 	{
 		string python = Convert("Class Inv\r\n    Private tags As New HashSet(Of String)\r\n    Private items As New Dictionary(Of String, Integer)\r\n    Sub Run(ByVal line As String)\r\n        tags.Add(line.Split(\"=\"c)(0))\r\n        For Each kv In items\r\n            Console.WriteLine(kv.Key)\r\n        Next\r\n    End Sub\r\nEnd Class\r\n");
 		Assert.Contains("        self._tags.add(line.split(\"=\")[0])\n        for kv in self._items.items():\n            print(kv[0])", python);
-		Assert.Contains("nums.sort(key=functools.cmp_to_key(lambda x, y : x - y))", Convert("Dim nums As New List(Of Integer)\r\nnums.Sort(Function(x, y) x - y)\r\n"));
+		python = Convert("Dim nums As New List(Of Integer)\r\nnums.Sort(Function(x, y) x - y)\r\nDim words() As String = {\"a\"}\r\nConsole.WriteLine(String.Join(\",\", nums) + String.Join(\",\", words))\r\n");
+		Assert.Contains("nums.sort(key=functools.cmp_to_key(lambda x, y : x - y))", python);
+		Assert.Contains("print(\",\".join(map(str, nums)) + \",\".join(words))", python);
 	}
 
 	[Fact]

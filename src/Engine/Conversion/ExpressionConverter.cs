@@ -296,7 +296,7 @@ internal static class ExpressionConverter
         foreach (string type in new[] { "System.String", "String", "string", "str" })
         {
             ReplaceCalls(ref line, type + ".IsNullOrWhiteSpace", args => args.Length == 1 ? "not (" + args[0] + " and " + args[0] + ".strip())" : null, true);
-            ReplaceCalls(ref line, type + ".Join", args => args.Length == 2 ? args[0] + ".join(" + args[1] + ")" : null);
+            ReplaceCalls(ref line, type + ".Join", args => args.Length == 2 ? args[0] + ".join(" + (HoldsNonText(args[1]) ? "map(str, " + args[1] + ")" : args[1]) + ")" : null);
             ReplaceCalls(ref line, type + ".Concat", args => args.Length > 0 ? string.Join(" + ", args) : null, true);
             line = ReplaceMember(line, type + ".Empty", "\"\"");
         }
@@ -485,6 +485,18 @@ internal static class ExpressionConverter
     /// <summary>
     /// A collection or a string, or an operand whose type is not known.
     /// </summary>
+    /// <summary>
+    /// An array or collection whose elements are declared as numbers, Booleans or dates, which
+    /// String.Join writes as text.
+    /// </summary>
+    private static bool HoldsNonText(string operand)
+    {
+        string type = CodeModel.Instance.TypeNameOf(operand.Trim());
+        string element = IsArray(operand) ? type : Regex.Match(type, @"(?:\(Of\s|<)(?:[^,()<>]+,)*\s*([^,()<>]+)[)>]$").Groups[1].Value.Trim();
+        BuiltInType builtIn = TypeHelper.GetIntrinsicType(element);
+        return builtIn != BuiltInType.None && builtIn != BuiltInType.String && builtIn != BuiltInType.Char && builtIn != BuiltInType.Object;
+    }
+
     internal static bool MayBeCollection(string operand)
     {
         string type = VariableTypeOf(operand);
