@@ -284,7 +284,10 @@ internal static class ExpressionConverter
         }
         foreach (var method in StringMethods)
             ReplaceMemberCalls(ref line, method.Key, (receiver, args) => args == null ? null : receiver + "." + method.Value + "(" + string.Join(", ", args) + ")");
-        ReplaceMemberCalls(ref line, "IndexOf", (receiver, args) => args != null && !IsList(receiver) ? receiver + ".find(" + string.Join(", ", args) + ")" : null);
+        // Array's shared members work on their first argument: Array.IndexOf(a, x) is a.index(x).
+        foreach (var member in new[] { ("IndexOf", "index"), ("Sort", "sort"), ("Reverse", "reverse") })
+            ReplaceCalls(ref line, "Array." + member.Item1, args => args.Length >= 1 ? ExpressionHelpers.Operand(args[0]) + "." + member.Item2 + "(" + string.Join(", ", args.Skip(1)) + ")" : null, false, true);
+        ReplaceMemberCalls(ref line, "IndexOf", (receiver, args) => args != null && !IsList(receiver) ? receiver + (IsArray(receiver) ? ".index(" : ".find(") + string.Join(", ", args) + ")" : null);
         ReplaceMemberCalls(ref line, "Substring", (receiver, args) =>
         {
             if (args == null || args.Length == 0 || args.Length > 2)
