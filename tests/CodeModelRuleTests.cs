@@ -129,7 +129,9 @@ public class CodeModelRuleTests
 		Assert.Contains("        t = x.arg_value\n        x.arg_value = y.arg_value", python);
 		Assert.Contains("        temp_ref_i = RefObject(i)\n        temp_ref_j = RefObject(j)\n        self._Swap(temp_ref_i, temp_ref_j)\n        j = temp_ref_j.arg_value\n        i = temp_ref_i.arg_value", python);
 		Assert.Contains("class RefObject:", python);
-		Assert.Contains("temp_ref_x = RefObject(x)\n        TryParseHelper.try_parse_float(\"2.5\", temp_ref_x)\n        x = temp_ref_x.arg_value", Convert("Module M\r\n    Sub Main()\r\n        Dim x As Double\r\n        Double.TryParse(\"2.5\", x)\r\n    End Sub\r\nEnd Module\r\n"));
+		python = Convert("Module M\r\n    Sub Main()\r\n        Dim x As Double\r\n        Double.TryParse(\"2.5\", x)\r\n        If Not Double.TryParse(\"z\", x) Then\r\n            x = 1\r\n        Else\r\n            x += 1\r\n        End If\r\n    End Sub\r\nEnd Module\r\n");
+		Assert.Contains("temp_ref_x = RefObject(x)\n        TryParseHelper.try_parse_float(\"2.5\", temp_ref_x)\n        x = temp_ref_x.arg_value", python);
+		Assert.Contains("            x = 1\n        else:\n            x = temp_ref_x2.arg_value\n            x += 1", python);
 		python = Convert("Module M\r\n    Function Grow(ByRef x As Integer) As Integer\r\n        Return x\r\n    End Function\r\n    Sub Main()\r\n        Dim a As Integer = 1, b As Integer = 1\r\n        Dim total As Integer = Grow(a) + Grow(b)\r\n        Dim c() As Integer = {1}\r\n        Grow(c(0))\r\n    End Sub\r\nEnd Module\r\n");
 		Assert.Contains("total = M.Grow(temp_ref_a) + M.Grow(temp_ref_b)", python);
 		Assert.Contains("temp_ref_Object = RefObject(c[0])\n        M.Grow(temp_ref_Object)\n        c[0] = temp_ref_Object.arg_value", python);
