@@ -274,22 +274,35 @@ internal static class ExpressionHelpers
     /// <summary>
     /// Puts a generated statement on the line after the current one, where it is converted in its
     /// turn. After a block header (a condition) it goes one indentation deeper, into the block;
-    /// after an If's condition it also opens the If's Else and ElseIf branches.
+    /// after an If's condition it also opens the If's Else and ElseIf branches (an Else is added
+    /// for it when the If has none).
     /// </summary>
     public static void InsertStatementAfter(ref string currentLine, StatementContext context, List<string> bodyLines, int lineIndex, string statement, ref bool lineAppended, bool keepIndentation)
     {
         string indentation = context != null && context.Indentation.Length > 0 ? context.Indentation : App.GetLeadingWhitespace(currentLine);
         if (context != null && context.IsCondition && Regex.IsMatch(currentLine, @"^\s*if\b"))
         {
+            bool hasElse = false;
             for (int k = lineIndex + 1, depth = 0; k < bodyLines.Count; k++)
             {
                 string text = bodyLines[k].Trim();
                 if (Regex.IsMatch(text, @"^If\b.*\bThen$", RegexOptions.IgnoreCase))
                     depth++;
                 else if (Regex.IsMatch(text, @"^End\s+If\b", RegexOptions.IgnoreCase) && depth-- == 0)
+                {
+                    // Without an Else, one is added for the statement, so it runs on every path.
+                    if (!hasElse)
+                    {
+                        bodyLines.Insert(k, App.GetLeadingWhitespace(bodyLines[k]) + CodeGenerator.Indent + statement.TrimStart());
+                        bodyLines.Insert(k, App.GetLeadingWhitespace(bodyLines[k + 1]) + Keywords.Else);
+                    }
                     break;
+                }
                 else if (depth == 0 && Regex.IsMatch(text, @"^(Else|ElseIf\b.*\bThen)$", RegexOptions.IgnoreCase))
+                {
+                    hasElse |= text.Equals(Keywords.Else, StringComparison.OrdinalIgnoreCase);
                     bodyLines.Insert(++k, App.GetLeadingWhitespace(bodyLines[k - 1]) + CodeGenerator.Indent + statement.TrimStart());
+                }
             }
         }
         if (context != null && context.IsCondition && !keepIndentation)
