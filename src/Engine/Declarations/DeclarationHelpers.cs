@@ -275,7 +275,7 @@ internal static class ExpressionHelpers
     /// Puts a generated statement on the line after the current one, where it is converted in its
     /// turn. After a block header (a condition) it goes one indentation deeper, into the block;
     /// after an If's condition it also opens the If's Else and ElseIf branches (an Else is added
-    /// for it when the If has none).
+    /// for it when the If has none), and after a loop's condition it also follows the loop.
     /// </summary>
     public static void InsertStatementAfter(ref string currentLine, StatementContext context, List<string> bodyLines, int lineIndex, string statement, ref bool lineAppended, bool keepIndentation)
     {
@@ -307,6 +307,21 @@ internal static class ExpressionHelpers
         }
         if (context != null && context.IsCondition && !keepIndentation)
             indentation += CodeGenerator.Indent;
+        // After a loop's condition it also follows the loop, for the last test's value.
+        if (context != null && context.IsCondition && Regex.IsMatch(currentLine, @"^\s*while\b"))
+        {
+            for (int k = lineIndex + 1, depth = 0; k < bodyLines.Count; k++)
+            {
+                string text = bodyLines[k].Trim();
+                if (Regex.IsMatch(text, @"^(While|Do)\b", RegexOptions.IgnoreCase))
+                    depth++;
+                else if (Regex.IsMatch(text, @"^(End\s+While|Loop)\b", RegexOptions.IgnoreCase) && depth-- == 0)
+                {
+                    bodyLines.Insert(k + 1, App.GetLeadingWhitespace(bodyLines[k]) + statement.TrimStart());
+                    break;
+                }
+            }
+        }
         bodyLines.Insert(lineIndex + 1, indentation + statement.TrimStart());
         lineAppended = true;
     }
