@@ -112,6 +112,13 @@ public class ConversionRuleTests
 	}
 
 	[Fact]
+	public void StringBuilderIsAListOfItsParts()
+	{
+		string python = Convert("Dim sb As New StringBuilder()\r\nsb.Append(1)\r\nsb.AppendLine(\"!\")\r\nConsole.WriteLine(sb.ToString())\r\n");
+		Assert.Contains("sb = []\nsb.append(str(1))\nsb.append(\"!\" + \"\\n\")\nprint(\"\".join(sb))", python);
+	}
+
+	[Fact]
 	public void CommentsBecomePythonComments()
 	{
 		string python = Convert("' a comment\r\nx = 1 ' trailing\r\nREM old style\r\n");

@@ -251,6 +251,21 @@ internal static class ExpressionConverter
         ReplaceMemberCalls(ref line, "Next", (receiver, args) => args != null && IsTypeOf(receiver, "Random") ? receiver + ".randrange(" + (args.Length == 0 ? "2147483647" : string.Join(", ", args)) + ")" : null);
     }
 
+    /// <summary>
+    /// A StringBuilder is a list of the parts appended to it: Append(x) is append(str(x)),
+    /// AppendLine(x) appends x and a line break, ToString() joins the parts, Length is the length of
+    /// that text and Clear() clears the list.
+    /// </summary>
+    private static void ConvertStringBuilderMembers(ref string line)
+    {
+        string Text(string value) => value.StartsWith("\"", StringComparison.Ordinal) ? value : "str(" + value + ")";
+        ReplaceMemberCalls(ref line, "AppendLine", (receiver, args) => IsTypeOf(receiver, "StringBuilder") && args != null && args.Length <= 1 ? receiver + ".append(" + (args.Length == 0 ? "" : Text(args[0]) + " + ") + "\"\\n\")" : null);
+        ReplaceMemberCalls(ref line, "Append", (receiver, args) => IsTypeOf(receiver, "StringBuilder") && args?.Length == 1 ? receiver + ".append(" + Text(args[0]) + ")" : null);
+        ReplaceMemberCalls(ref line, "ToString", (receiver, args) => IsTypeOf(receiver, "StringBuilder") && args?.Length == 0 ? "\"\".join(" + receiver + ")" : null);
+        ReplaceMemberCalls(ref line, "Length", (receiver, args) => IsTypeOf(receiver, "StringBuilder") && args == null ? "len(\"\".join(" + receiver + "))" : null);
+        ReplaceMemberCalls(ref line, "Clear", (receiver, args) => IsTypeOf(receiver, "StringBuilder") && args?.Length == 0 ? receiver + ".clear()" : null);
+    }
+
     private static readonly Dictionary<string, string> CharMethods = new Dictionary<string, string>
     {
         { "IsLetter", "isalpha" }, { "IsLetterOrDigit", "isalnum" }, { "IsDigit", "isdigit" }, { "IsUpper", "isupper" }, { "IsLower", "islower" },
@@ -266,6 +281,7 @@ internal static class ExpressionConverter
     /// </summary>
     public static void ConvertStringMethods(ref string line)
     {
+        ConvertStringBuilderMembers(ref line);
         // An array's GetLowerBound has no Python counterpart.
         if (StringHelper.IndexOfOutsideStrings(line, ".GetLowerBound(", 0, false, false) > -1)
             ConversionNotes.Add(NoteType.NoEquivalentToGetLowerBound);
@@ -551,6 +567,9 @@ internal static class ExpressionConverter
     /// </summary>
     private static string CollectionLiteral(string name, string[] args)
     {
+        // A StringBuilder is the list of its parts (ConvertStringBuilderMembers).
+        if (name == "StringBuilder")
+            return args == null || args.Length == 0 || Numbers.IsNumeric(args[0]) ? "[]" : "[" + args[0] + "]";
         string python;
         if (!TypeNames.TryGetValue(name, out python) || !(python == "list" || python == "dict" || python == "set") && !name.Equals("Stack", StringComparison.OrdinalIgnoreCase) && !name.Equals("Collection", StringComparison.Ordinal))
             return null;
