@@ -85,6 +85,9 @@ internal static class ExpressionConverter
                 return IsWholeStatement(statement, receiver, "Add") ? receiver + "[" + args[0] + "] = " + args[1] : receiver + ".update({" + args[0] + ": " + args[1] + "})";
             return args.Length == 1 ? receiver + (IsTypeOf(receiver, "HashSet") ? ".add(" : ".append(") + args[0] + ")" : null;
         });
+        // A Queue takes from its front, a Stack from its end.
+        ReplaceMemberCalls(ref line, "Dequeue", (receiver, args) => args?.Length == 0 && MayBeCollection(receiver) ? receiver + ".pop(0)" : null);
+        ReplaceMemberCalls(ref line, "Peek", (receiver, args) => args?.Length == 0 && MayBeCollection(receiver) ? receiver + (IsTypeOf(receiver, "Stack") ? "[-1]" : "[0]") : null);
         // TryGetValue(k, v) tests the key and, when it is there, sets v to its value.
         ReplaceMemberCalls(ref line, "TryGetValue", (receiver, args) => args?.Length == 2 && IsDictionary(receiver) && Regex.IsMatch(args[1], @"^\w+$") ? "(" + args[0] + " in " + receiver + " and ((" + args[1] + " := " + receiver + "[" + args[0] + "]) or True))" : null);
         ReplaceMemberCalls(ref line, "Insert", (receiver, args) => args?.Length == 2 && MayBeCollection(receiver) && !IsString(receiver) ? receiver + ".insert(" + args[0] + ", " + args[1] + ")" : null);

@@ -219,7 +219,9 @@ internal static partial class CodeBlocks
             return true;
         // The last argument list is the call's or the index's: "Square(i)", "lst(0)", "items(0).Twice()".
         int open = operand.EndsWith(")") ? ModelLexer.MatchOpen(operand, operand.Length - 1) : -1;
-        string typeName = CodeModel.Instance.TypeNameOf(open > 0 ? operand.Substring(0, open) : operand);
+        // A collection's element taken by a member: "st.Peek()", "q.Dequeue()".
+        Match taken = Regex.Match(operand, @"^([\w.]+)\.(Peek|Pop|Dequeue|First|Last|ElementAt)\s*\(");
+        string typeName = CodeModel.Instance.TypeNameOf(taken.Success ? taken.Groups[1].Value : open > 0 ? operand.Substring(0, open) : operand);
         Match element = open > 0 ? Regex.Match(typeName, @"(?:\(Of\s|<)(?:[^,()<>]+,)*\s*([^,()<>]+)[)>]$") : Match.Empty;
         BuiltInType type = TypeHelper.GetIntrinsicType(element.Success ? element.Groups[1].Value.Trim() : typeName);
         if (type == BuiltInType.None)
