@@ -85,6 +85,17 @@ internal static class ExpressionConverter
                 return IsWholeStatement(statement, receiver, "Add") ? receiver + "[" + args[0] + "] = " + args[1] : receiver + ".update({" + args[0] + ": " + args[1] + "})";
             return args.Length == 1 ? receiver + (IsTypeOf(receiver, "HashSet") ? ".add(" : ".append(") + args[0] + ")" : null;
         });
+        // The members that take a test: Find gives the first element it accepts (or None), FindAll
+        // all of them, FindIndex the first one's index (or -1), Exists and TrueForAll any and all,
+        // ForEach runs the action on each element.
+        var tests = new (string Member, Func<string, string, string> Build)[]
+        {
+            ("FindAll", (r, f) => "list(filter(" + f + ", " + r + "))"), ("FindIndex", (r, f) => "next((i for i, x in enumerate(" + r + ") if (" + f + ")(x)), -1)"),
+            ("Find", (r, f) => "next(filter(" + f + ", " + r + "), None)"), ("Exists", (r, f) => "any(map(" + f + ", " + r + "))"),
+            ("TrueForAll", (r, f) => "all(map(" + f + ", " + r + "))"), ("ForEach", (r, f) => "list(map(" + f + ", " + r + "))")
+        };
+        foreach (var test in tests)
+            ReplaceMemberCalls(ref line, test.Member, (receiver, args) => args?.Length == 1 && IsList(receiver) ? test.Build(receiver, args[0]) : null);
         // A Queue takes from its front, a Stack from its end.
         ReplaceMemberCalls(ref line, "Dequeue", (receiver, args) => args?.Length == 0 && MayBeCollection(receiver) ? receiver + ".pop(0)" : null);
         ReplaceMemberCalls(ref line, "Peek", (receiver, args) => args?.Length == 0 && MayBeCollection(receiver) ? receiver + (IsTypeOf(receiver, "Stack") ? "[-1]" : "[0]") : null);
