@@ -119,6 +119,13 @@ public class ConversionRuleTests
 	}
 
 	[Fact]
+	public void SplitAtSeveralSeparatorsIsARegularExpressionSplit()
+	{
+		string python = Convert("Dim s As String = \"a,b;;c\"\r\nDim p() As String = s.Split(New Char() {\",\"c, \";\"c}, StringSplitOptions.RemoveEmptyEntries)\r\nDim q() As String = s.Split(\",\"c)\r\n");
+		Assert.Contains("p = [part for part in re.split(\",|;\", s) if part]\nq = s.split(\",\")", python);
+	}
+
+	[Fact]
 	public void CommentsBecomePythonComments()
 	{
 		string python = Convert("' a comment\r\nx = 1 ' trailing\r\nREM old style\r\n");

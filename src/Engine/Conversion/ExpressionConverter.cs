@@ -314,6 +314,17 @@ internal static class ExpressionConverter
                 return ExpressionHelpers.Operand(args[0]) + "." + method.Value + "()";
             }, false, true);
         }
+        // Split at several separators, or dropping empty parts, is a regular-expression split.
+        ReplaceMemberCalls(ref line, "Split", (receiver, args) =>
+        {
+            string text = args == null ? "" : string.Join(",", args);
+            List<string> separators = Regex.Matches(text, @"""([^""]*)""c?").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
+            bool dropEmpty = text.Contains("RemoveEmptyEntries");
+            if (separators.Count == 0 || (separators.Count == 1 && !dropEmpty))
+                return null;
+            string split = ImportMarkers.Require("re") + "split(\"" + string.Join("|", separators.Select(Regex.Escape)).Replace("\\", "\\\\") + "\", " + receiver + ")";
+            return dropEmpty ? "[part for part in " + split + " if part]" : split;
+        });
         foreach (var method in StringMethods)
             ReplaceMemberCalls(ref line, method.Key, (receiver, args) => args == null ? null : receiver + "." + method.Value + "(" + string.Join(", ", args) + ")");
         // Array's shared members work on their first argument: Array.IndexOf(a, x) is a.index(x).
