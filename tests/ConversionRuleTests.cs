@@ -43,6 +43,7 @@ public class ConversionRuleTests
 		python = Convert("Dim s As String = \"abc\"\r\nConsole.WriteLine(\"Has: \" & s.StartsWith(\"a\") & (s = \"abc\") & s)\r\n");
 		Assert.Contains("print(\"Has: \" + str(s.startswith(\"a\")) + str((s == \"abc\")) + s)", python);
 		Assert.Contains("print(str(int(\"5\")) + str(2 ** 2))", Convert("Console.WriteLine(Integer.Parse(\"5\") & 2 ^ 2)\r\n"));
+		Assert.Contains("print(str(((s > \"a\") - (s < \"a\"))))", Convert("Dim s As String = \"b\"\r\nConsole.WriteLine(\"\" & String.Compare(s, \"a\"))\r\n").Replace("\"\" + ", ""));
 	}
 
 	[Fact]

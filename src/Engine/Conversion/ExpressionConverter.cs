@@ -314,6 +314,11 @@ internal static class ExpressionConverter
                 return ExpressionHelpers.Operand(args[0]) + "." + method.Value + "()";
             }, false, true);
         }
+        // A comparison's sign: String.Compare(a, b) and a.CompareTo(b) are (a > b) - (a < b).
+        string Sign(string a, string b) => "((" + a + " > " + b + ") - (" + a + " < " + b + "))";
+        foreach (string type in new[] { "System.String", "String" })
+            ReplaceCalls(ref line, type + ".Compare", args => args.Length == 2 ? Sign(args[0], args[1]) : null, false, true);
+        ReplaceMemberCalls(ref line, "CompareTo", (receiver, args) => args?.Length == 1 && CodeModel.Instance.Resolve(receiver, out _) == null ? Sign(receiver, args[0]) : null);
         // Split at several separators, or dropping empty parts, is a regular-expression split.
         ReplaceMemberCalls(ref line, "Split", (receiver, args) =>
         {

@@ -215,7 +215,7 @@ internal static partial class CodeBlocks
             return terms.All(IsTextOf);
         if (operand.StartsWith("(") && ModelLexer.MatchClose(operand, 0) == operand.Length - 1)
             return IsTextOf(operand.Substring(1, operand.Length - 2));
-        if (Regex.IsMatch(operand, @"^(\d+(\.\d+)?|True|False|(Len|InStr|InStrRev|Asc|AscW|CInt|CLng|CShort|CByte|CDbl|CSng|CDec|CBool|UBound|LBound|Fix|Int|Math\.\w+|(System\.)?(Char|String)\.Is\w+|(Integer|Int32|Long|Int64|Short|Double|Single|Decimal|Boolean)\.Parse)\s*\(.*)$", RegexOptions.IgnoreCase) || Regex.IsMatch(operand, @"^[^""]*\s(=|<>|<|>|<=|>=)\s"))
+        if (Regex.IsMatch(operand, @"^(\d+(\.\d+)?|True|False|(Len|InStr|InStrRev|Asc|AscW|CInt|CLng|CShort|CByte|CDbl|CSng|CDec|CBool|UBound|LBound|Fix|Int|Math\.\w+|(System\.)?(Char|String)\.Is\w+|(System\.)?String\.Compare|(Integer|Int32|Long|Int64|Short|Double|Single|Decimal|Boolean)\.Parse)\s*\(.*)$", RegexOptions.IgnoreCase) || Regex.IsMatch(operand, @"^[^""]*\s(=|<>|<|>|<=|>=)\s"))
             return true;
         // The last argument list is the call's or the index's: "Square(i)", "lst(0)", "items(0).Twice()".
         int open = operand.EndsWith(")") ? ModelLexer.MatchOpen(operand, operand.Length - 1) : -1;
