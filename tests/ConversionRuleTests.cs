@@ -122,8 +122,8 @@ public class ConversionRuleTests
 	[Fact]
 	public void SplitAtSeveralSeparatorsIsARegularExpressionSplit()
 	{
-		string python = Convert("Dim s As String = \"a,b;;c\"\r\nDim p() As String = s.Split(New Char() {\",\"c, \";\"c}, StringSplitOptions.RemoveEmptyEntries)\r\nDim q() As String = s.Split(\",\"c)\r\n");
-		Assert.Contains("p = [part for part in re.split(\",|;\", s) if part]\nq = s.split(\",\")", python);
+		string python = Convert("Dim s As String = \"a,b;;c\"\r\nDim p() As String = s.Split(New Char() {\",\"c, \";\"c}, StringSplitOptions.RemoveEmptyEntries)\r\nDim q() As String = s.Split(\",\"c)\r\nDim r() As String = s.Split(New String() {\", \"}, StringSplitOptions.None)\r\n");
+		Assert.Contains("p = [part for part in re.split(\",|;\", s) if part]\nq = s.split(\",\")\nr = s.split(\", \")", python);
 	}
 
 	[Fact]

@@ -325,8 +325,11 @@ internal static class ExpressionConverter
             string text = args == null ? "" : string.Join(",", args);
             List<string> separators = Regex.Matches(text, @"""([^""]*)""c?").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
             bool dropEmpty = text.Contains("RemoveEmptyEntries");
-            if (separators.Count == 0 || (separators.Count == 1 && !dropEmpty))
+            bool listed = args != null && args.Length > 0 && Regex.IsMatch(args[0].Trim(), @"^(\[|\{|New\s)", RegexOptions.IgnoreCase);
+            if (separators.Count == 0 || (separators.Count == 1 && !text.Contains("StringSplitOptions") && !listed))
                 return null;
+            if (separators.Count == 1 && !dropEmpty)
+                return receiver + ".split(\"" + separators[0] + "\")";
             string split = ImportMarkers.Require("re") + "split(\"" + string.Join("|", separators.Select(Regex.Escape)).Replace("\\", "\\\\") + "\", " + receiver + ")";
             return dropEmpty ? "[part for part in " + split + " if part]" : split;
         });
