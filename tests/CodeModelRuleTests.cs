@@ -56,7 +56,7 @@ public class CodeModelRuleTests
 		Assert.Contains("nums.sort(key=functools.cmp_to_key(lambda x, y : x - y))", python);
 		Assert.Contains("print(\",\".join(map(str, nums)) + \",\".join(words))", python);
 		Assert.Contains("if (\"a\" in d and ((v := d[\"a\"]) or True)):", Convert("Dim d As New Dictionary(Of String, Integer)\r\nDim v As Integer\r\nIf d.TryGetValue(\"a\", v) Then\r\n    Console.WriteLine(v)\r\nEnd If\r\n"));
-		Assert.Contains("big = next(filter(lambda x : x > 3, nums), None)\nfound = any(map(lambda x : x == 5, nums))", Convert("Dim nums As New List(Of Integer)\r\nDim big As Integer = nums.Find(Function(x) x > 3)\r\nDim found As Boolean = nums.Exists(Function(x) x = 5)\r\n"));
+		Assert.Contains("big = next(filter(lambda x : x > 3, nums), None)\nfound = any(map(lambda x : x == 5, nums))\ndel nums[1:3]", Convert("Dim nums As New List(Of Integer)\r\nDim big As Integer = nums.Find(Function(x) x > 3)\r\nDim found As Boolean = nums.Exists(Function(x) x = 5)\r\nnums.RemoveRange(1, 2)\r\n"));
 		Assert.Contains("print(q[0] + q.pop(0) + str(st[-1]) + str(st.pop()))", Convert("Dim q As New Queue(Of String)\r\nDim st As New Stack(Of Integer)\r\nConsole.WriteLine(q.Peek() & q.Dequeue() & st.Peek() & st.Pop())\r\n"));
 		Assert.Contains("a.sort()\nprint(a.index(3))", Convert("Dim a() As Integer = {5, 3}\r\nArray.Sort(a)\r\nConsole.WriteLine(Array.IndexOf(a, 3))\r\n"));
 	}

@@ -96,6 +96,8 @@ internal static class ExpressionConverter
         };
         foreach (var test in tests)
             ReplaceMemberCalls(ref line, test.Member, (receiver, args) => args?.Length == 1 && IsList(receiver) ? test.Build(receiver, args[0]) : null);
+        // RemoveRange(i, n), a statement, deletes the slice.
+        ReplaceMemberCalls(ref line, "RemoveRange", (receiver, args) => args?.Length == 2 && IsList(receiver) && IsWholeStatement(statement, receiver, "RemoveRange") ? "del " + receiver + "[" + args[0] + ":" + Sum(args[0], args[1]) + "]" : null);
         // A Queue takes from its front, a Stack from its end.
         ReplaceMemberCalls(ref line, "Dequeue", (receiver, args) => args?.Length == 0 && MayBeCollection(receiver) ? receiver + ".pop(0)" : null);
         ReplaceMemberCalls(ref line, "Peek", (receiver, args) => args?.Length == 0 && MayBeCollection(receiver) ? receiver + (IsTypeOf(receiver, "Stack") ? "[-1]" : "[0]") : null);
