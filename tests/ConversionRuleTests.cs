@@ -94,6 +94,7 @@ public class ConversionRuleTests
 	{
 		string python = Convert("Dim p As Double = 3.5\r\nConsole.WriteLine(p.ToString(\"F2\"))\r\nConsole.WriteLine(p.ToString(\"0.00\"))\r\n");
 		Assert.Contains("print(format(p, \".2f\"))\n#VB TO PYTHON CONVERTER TASK: The '...' format specifier is not converted to Python:\nprint(p.ToString(\"0.00\"))", python);
+		Assert.Contains("print(format(1234.5, \",.1f\"))", Convert("Console.WriteLine(FormatNumber(1234.5, 1))\r\n"));
 	}
 
 	[Fact]

@@ -625,7 +625,7 @@ internal static class ExpressionConverter
 
 /// <summary>
 /// VB's conversion functions without a Python built-in of the same kind: Val and Str, Hex and
-/// Oct, and Int (floor).
+/// Oct, Int (floor) and FormatNumber.
 /// </summary>
 internal static class ConversionFunctions
 {
@@ -636,6 +636,8 @@ internal static class ConversionFunctions
         ExpressionConverter.ReplaceCalls(ref line, "Hex", args => args.Length == 1 ? "format(" + args[0] + ", \"X\")" : null, false, true);
         ExpressionConverter.ReplaceCalls(ref line, "Oct", args => args.Length == 1 ? "format(" + args[0] + ", \"o\")" : null, false, true);
         ExpressionConverter.ReplaceCalls(ref line, "Int", args => args.Length == 1 ? ImportMarkers.Require("math") + "floor(" + args[0] + ")" : null, false, true);
+        // FormatNumber(x[, digits]) groups thousands and rounds to the digits (2 by default).
+        ExpressionConverter.ReplaceCalls(ref line, "FormatNumber", args => args.Length == 1 || args.Length == 2 && Regex.IsMatch(args[1], @"^\d+$") ? "format(" + args[0] + ", \",." + (args.Length == 2 ? args[1] : "2") + "f\")" : null, false, true);
     }
 }
 
