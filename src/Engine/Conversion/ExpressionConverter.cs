@@ -548,9 +548,7 @@ internal static class ExpressionConverter
     private static bool HoldsNonText(string operand)
     {
         string type = CodeModel.Instance.TypeNameOf(operand.Trim());
-        string element = IsArray(operand) ? type : Regex.Match(type, @"(?:\(Of\s|<)(?:[^,()<>]+,)*\s*([^,()<>]+)[)>]$").Groups[1].Value.Trim();
-        BuiltInType builtIn = TypeHelper.GetIntrinsicType(element);
-        return builtIn != BuiltInType.None && builtIn != BuiltInType.String && builtIn != BuiltInType.Char && builtIn != BuiltInType.Object;
+        return CodeBlocks.IsNonTextType(TypeHelper.GetIntrinsicType(IsArray(operand) ? type : CodeBlocks.ElementTypeName(type)));
     }
 
     internal static bool MayBeCollection(string operand)

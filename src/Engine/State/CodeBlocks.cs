@@ -222,12 +222,23 @@ internal static partial class CodeBlocks
         // A collection's element taken by a member: "st.Peek()", "q.Dequeue()".
         Match taken = Regex.Match(operand, @"^([\w.]+)\.(Peek|Pop|Dequeue|First|Last|ElementAt)\s*\(");
         string typeName = CodeModel.Instance.TypeNameOf(taken.Success ? taken.Groups[1].Value : open > 0 ? operand.Substring(0, open) : operand);
-        Match element = open > 0 ? Regex.Match(typeName, @"(?:\(Of\s|<)(?:[^,()<>]+,)*\s*([^,()<>]+)[)>]$") : Match.Empty;
-        BuiltInType type = TypeHelper.GetIntrinsicType(element.Success ? element.Groups[1].Value.Trim() : typeName);
+        string element = open > 0 ? ElementTypeName(typeName) : "";
+        BuiltInType type = TypeHelper.GetIntrinsicType(element.Length > 0 ? element : typeName);
         if (type == BuiltInType.None)
             return Regex.IsMatch(operand, @"\.(Length|Count|Year|Month|Day|Hour|Minute|Second)$|\.(Contains|ContainsKey|ContainsValue|StartsWith|EndsWith|IndexOf|LastIndexOf|Equals|CompareTo|Count)\s*\(.*\)$");
-        return type != BuiltInType.String && type != BuiltInType.Char && type != BuiltInType.Object;
+        return IsNonTextType(type);
     }
+
+    /// <summary>
+    /// What the elements of a generic collection type are, its last type argument: "List(Of
+    /// Integer)" gives "Integer"; "" for another type.
+    /// </summary>
+    internal static string ElementTypeName(string typeName) => Regex.Match(typeName, @"(?:\(Of\s|<)(?:[^,()<>]+,)*\s*([^,()<>]+)[)>]$").Groups[1].Value.Trim();
+
+    /// <summary>
+    /// A number, Boolean or Date type, which VB writes as text itself where text is wanted.
+    /// </summary>
+    internal static bool IsNonTextType(BuiltInType type) => type != BuiltInType.None && type != BuiltInType.String && type != BuiltInType.Char && type != BuiltInType.Object;
 
     /// <summary>
     /// The terms of a sum or product outside brackets and literals: "i + 1" gives "i" and "1".

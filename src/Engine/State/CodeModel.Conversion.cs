@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using MK = MemberSymbol.MemberKind;
 using ConversionData = PythonConversion.ConversionData;
 
@@ -469,7 +470,7 @@ internal sealed partial class CodeModel
     {
         int from = string.Equals(reference.PreviousWord, "AddressOf", StringComparison.OrdinalIgnoreCase) ? text.LastIndexOf("AddressOf", reference.Start, StringComparison.OrdinalIgnoreCase) : reference.Start;
         resume = reference.End;
-        if (System.Text.RegularExpressions.Regex.IsMatch(text.Substring(0, from), @"\bNew\s+[\w.]+\s*\(\s*$", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+        if (Regex.IsMatch(text.Substring(0, from), @"\bNew\s+[\w.]+\s*\(\s*$", RegexOptions.IgnoreCase))
             return false;
         string method = Qualifier(member) + member.PythonName;
         text = Splice(text, from, reference.End, method);

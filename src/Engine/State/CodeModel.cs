@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using MK = MemberSymbol.MemberKind;
 
 /// <summary>
@@ -482,10 +484,10 @@ internal sealed partial class CodeModel
         // A name that several files declare (a namespace written as a class in each), and a file
         // whose name has a '.' (not importable by name), give no import.
         foreach (var use in declared.Select(t => (Name: t.PythonPath.Split('.')[0], t.SourceFile)).Distinct().GroupBy(t => t.Name).Where(g => g.Count() == 1).Select(g => g.First())
-            .Where(t => t.SourceFile != filePath && System.IO.Path.GetFileNameWithoutExtension(t.SourceFile).IndexOf('.') < 0))
+            .Where(t => t.SourceFile != filePath && Path.GetFileNameWithoutExtension(t.SourceFile).IndexOf('.') < 0))
         {
-            string module = System.IO.Path.ChangeExtension(use.SourceFile.Substring(Math.Min(use.SourceFile.Length, root.Length)).TrimStart(System.IO.Path.DirectorySeparatorChar), null).Replace(System.IO.Path.DirectorySeparatorChar, '.');
-            if (!own.Contains(use.Name) && System.Text.RegularExpressions.Regex.IsMatch(text, @"(?<![\w.""])" + use.Name + @"\b"))
+            string module = Path.ChangeExtension(use.SourceFile.Substring(Math.Min(use.SourceFile.Length, root.Length)).TrimStart(Path.DirectorySeparatorChar), null).Replace(Path.DirectorySeparatorChar, '.');
+            if (!own.Contains(use.Name) && Regex.IsMatch(text, @"(?<![\w.""])" + use.Name + @"\b"))
                 imports += "from " + module + " import " + use.Name + "\r\n";
         }
         if (imports.Length > 0)

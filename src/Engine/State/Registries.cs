@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 /// <summary>
 /// The code model under its obfuscated spelling.
@@ -134,7 +136,7 @@ internal static partial class HelperCodeRegistry
     internal static void AddHelperImports(ref string code)
     {
         string imports = string.Concat(entries.Where(entry => entry.Key != _g3989.MainFunction && entry.Value.IsUsed)
-            .Select(entry => "from " + System.IO.Path.GetFileNameWithoutExtension(entry.Value.FileName) + " import " + System.Text.RegularExpressions.Regex.Match(entry.Value.Text, @"\bclass (\w+)\s*[:(]").Groups[1].Value + "\r\n"));
+            .Select(entry => "from " + Path.GetFileNameWithoutExtension(entry.Value.FileName) + " import " + Regex.Match(entry.Value.Text, @"\bclass (\w+)\s*[:(]").Groups[1].Value + "\r\n"));
         if (imports.Length > 0)
             code = imports + "\r\n" + code;
     }
