@@ -128,6 +128,17 @@ public class ConversionRuleTests
 	}
 
 	[Fact]
+	public void ImportedRuntimeTypesReachTheirHelperClass()
+	{
+		string python = Convert("Imports Microsoft.VisualBasic.ControlChars\r\nModule Text\r\n    Sub Main()\r\n        Console.WriteLine(\"a\" & Tab & \"b\")\r\n    End Sub\r\nEnd Module\r\n");
+		Assert.Contains("print(\"a\" + ControlChars.Tab + \"b\")", python);
+		Assert.Contains("class ControlChars:\n    CrLf = \"\\r\\n\"", python);
+		python = Convert("Imports Microsoft.VisualBasic.FileIO.FileSystem\r\nModule Files\r\n    Sub Main()\r\n        WriteAllText \"n.txt\", \"hi\", False\r\n        Console.WriteLine(\"has \" & FileExists(\"n.txt\"))\r\n    End Sub\r\nEnd Module\r\n");
+		Assert.Contains("FileSystem.WriteAllText(\"n.txt\", \"hi\", False)\n        print(\"has \" + str(FileSystem.FileExists(\"n.txt\")))", python);
+		Assert.Contains("class FileSystem:", python);
+	}
+
+	[Fact]
 	public void CommentsBecomePythonComments()
 	{
 		string python = Convert("' a comment\r\nx = 1 ' trailing\r\nREM old style\r\n");

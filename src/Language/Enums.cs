@@ -56,7 +56,7 @@ public enum StatementType
 /// </summary>
 public enum HelperClass
 {
-	RefObject, TryParseHelper, DisposableInterface, MainFunction
+	RefObject, TryParseHelper, DisposableInterface, ControlChars, FileIOFileSystem, MainFunction
 }
 
 public enum TypeKind

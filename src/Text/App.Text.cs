@@ -3,7 +3,7 @@ public static partial class App
 	public static string ReplaceWholeWord(string text, string find, string replacement, bool ignoreCase, bool wholeWord) => StringSearch.ReplaceAll(text, find, replacement, ignoreCase, wholeWord);
 	public static string ReplaceOutsideStrings(string text, string find, string replacement, bool all, bool ignoreCase, bool wholeWord) => StringSearch.ReplaceText(text, find, replacement, all, ignoreCase, wholeWord);
 	public static int FindWordPosition(string text, char value, int startIndex) => StringSearch.IndexOfOutsideLiterals(text, value, startIndex);
-	public static int FindWordPosition(string text, string value, int startIndex, bool ignoreCase, bool wholeWord) => StringSearch.IndexOfOutsideLiterals(text, value, startIndex, ignoreCase, wholeWord);
+	public static int FindWordPosition(string text, string value, int startIndex, bool wholeWord, bool matchCase) => StringSearch.IndexOfOutsideLiterals(text, value, startIndex, !matchCase, wholeWord);
 	public static int IndexOfWord(string text, string word, int startIndex, bool matchCase) => StringSearch.IndexOfWord(text, word, startIndex, matchCase);
 	public static int FindKeyword(string text, string word, int startIndex, bool matchCase) => StringSearch.LastIndexOfWord(text, word, startIndex, matchCase);
 	public static bool ContainsWholeWord(string text, int endIndex, string value, bool skipWhitespace, bool ignoreCase, bool wholeWord) => StringSearch.IsMatchEndingAt(text, endIndex, value, skipWhitespace, ignoreCase, wholeWord);

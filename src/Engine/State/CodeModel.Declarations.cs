@@ -362,6 +362,20 @@ internal sealed partial class CodeModel
 
     #endregion
 
+    /// <summary>
+    /// Records a helper class as a module with the members its VB declarations give, once.
+    /// </summary>
+    internal void RegisterModule(string name, IEnumerable<string> declarations)
+    {
+        TypeSymbol module = Register(name, null, null, null, name);
+        module.IsModule = true;
+        if (!module.All.Any())
+        {
+            foreach (MemberSymbol member in declarations.SelectMany(declaration => ReadMembers(declaration, module, false)))
+                module.Members.Add(member);
+        }
+    }
+
     #region Scan
 
     /// <summary>

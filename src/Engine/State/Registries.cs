@@ -157,7 +157,7 @@ internal static class _g284
 /// <summary>
 /// Python stand-ins for Microsoft.VisualBasic's ControlChars and FileIO.FileSystem, and the
 /// replacement of control-character constants by Python string literals. The helper texts are
-/// registered under the HelperClass entries named ControlChars and FileIOFileSystem.
+/// registered under the HelperClass entries ControlChars and FileIOFileSystem.
 /// </summary>
 internal static class CreateHelperClasses
 {
@@ -184,14 +184,31 @@ internal static class CreateHelperClasses
         + "    @staticmethod\r\n    def MoveFile(source, destination):\r\n        shutil.move(source, destination)\r\n\r\n"
         + "    @staticmethod\r\n    def GetFiles(directory):\r\n        return [os.path.join(directory, name) for name in os.listdir(directory) if os.path.isfile(os.path.join(directory, name))]";
 
-    public static void PyCreateControlCharsClass() => Require("ControlChars");
-
-    public static void PyCreateFileIOFileSystemClass() => Require("FileIOFileSystem");
-
-    private static void Require(string entryName)
+    /// <summary>
+    /// The members of FileSystemClassText as VB declares them, so that the code model knows their
+    /// parameters and types.
+    /// </summary>
+    private static readonly string[] fileSystemMembers =
     {
-        if (Enum.TryParse(entryName, out HelperClass entry))
-            HelperCodeRegistry.MarkUsed(entry);
+        "Function ReadAllText(file As String) As String", "Sub WriteAllText(file As String, text As String, append As Boolean)",
+        "Function FileExists(file As String) As Boolean", "Function DirectoryExists(directory As String) As Boolean",
+        "Sub CreateDirectory(directory As String)", "Sub DeleteFile(file As String)", "Sub DeleteDirectory(directory As String)",
+        "Sub CopyFile(source As String, destination As String, Optional overwrite As Boolean = False)",
+        "Sub MoveFile(source As String, destination As String)", "Function GetFiles(directory As String) As List(Of String)"
+    };
+
+    public static void PyCreateControlCharsClass() => Require(HelperClass.ControlChars, "ControlChars", controlChars.Select(c => "Public " + c[0] + " As String"));
+
+    public static void PyCreateFileIOFileSystemClass() => Require(HelperClass.FileIOFileSystem, "FileSystem", fileSystemMembers);
+
+    /// <summary>
+    /// Adds the helper class, and makes it known to the code model as a module: the members the
+    /// imported type gives by their bare names are then reached through the class.
+    /// </summary>
+    private static void Require(HelperClass entry, string className, IEnumerable<string> members)
+    {
+        HelperCodeRegistry.MarkUsed(entry);
+        CodeModel.Instance.RegisterModule(className, members);
     }
 
     /// <summary>
