@@ -175,8 +175,8 @@ internal static partial class HelperCodeRegistry
         entries.Add(_g3989.RefObject, new HelperEntry(HelperClassesVBToPython.RefObjectClassName, "helper_ref_object" + App._g99, HelperClassesVBToPython.RefObjectText));
         entries.Add(_g3989.TryParseHelper, new HelperEntry(HelperClassesVBToPython.TryParseHelperClassName, "helper_try_parse" + App._g99, HelperClassesVBToPython.TryParseHelperText));
         entries.Add(_g3989.DisposableInterface, new HelperEntry(HelperClassesVBToPython.DisposableInterfaceClassName, "helper_disposable" + App._g99, HelperClassesVBToPython.DisposableInterfaceClassText));
-        entries.Add(_g3989.ControlChars, new HelperEntry("ControlChars", "helper_control_chars" + App._g99, CreateHelperClasses.ControlCharsClassText));
-        entries.Add(_g3989.FileIOFileSystem, new HelperEntry("FileSystem", "helper_file_system" + App._g99, CreateHelperClasses.FileSystemClassText));
+        entries.Add(_g3989.ControlChars, new HelperEntry(CreateHelperClasses.ControlCharsClassName, "helper_control_chars" + App._g99, CreateHelperClasses.ControlCharsClassText));
+        entries.Add(_g3989.FileIOFileSystem, new HelperEntry(CreateHelperClasses.FileSystemClassName, "helper_file_system" + App._g99, CreateHelperClasses.FileSystemClassText));
         // The MainFunction entry has no text or file name of its own. AddMainFunction supplies
         // both, and its text comes from mainFunctionText instead.
         entries.Add(_g3989.MainFunction, new HelperEntry("", "", ""));

@@ -170,9 +170,11 @@ internal static class CreateHelperClasses
 
     private static readonly string[][] constants = controlChars.Select(c => new[] { "vb" + c[0], c[1] }).Concat(new[] { new[] { "vbNullString", "\"\"" } }).ToArray();
 
-    public static string ControlCharsClassText => "class ControlChars:" + string.Concat(controlChars.Select(c => "\r\n    " + c[0] + " = " + c[1]));
+    public const string ControlCharsClassName = "ControlChars", FileSystemClassName = "FileSystem";
 
-    public const string FileSystemClassText = "import os\r\nimport shutil\r\n\r\nclass FileSystem:\r\n"
+    public static string ControlCharsClassText => "class " + ControlCharsClassName + ":" + string.Concat(controlChars.Select(c => "\r\n    " + c[0] + " = " + c[1]));
+
+    public const string FileSystemClassText = "import os\r\nimport shutil\r\n\r\nclass " + FileSystemClassName + ":\r\n"
         + "    @staticmethod\r\n    def ReadAllText(file):\r\n        with open(file) as f:\r\n            return f.read()\r\n\r\n"
         + "    @staticmethod\r\n    def WriteAllText(file, text, append):\r\n        with open(file, \"a\" if append else \"w\") as f:\r\n            f.write(text)\r\n\r\n"
         + "    @staticmethod\r\n    def FileExists(file):\r\n        return os.path.isfile(file)\r\n\r\n"
@@ -197,9 +199,9 @@ internal static class CreateHelperClasses
         "Sub MoveFile(source As String, destination As String)", "Function GetFiles(directory As String) As List(Of String)"
     };
 
-    public static void PyCreateControlCharsClass() => Require(HelperClass.ControlChars, "ControlChars", controlChars.Select(c => "Public " + c[0] + " As String"));
+    public static void PyCreateControlCharsClass() => Require(HelperClass.ControlChars, ControlCharsClassName, controlChars.Select(c => "Public " + c[0] + " As String"));
 
-    public static void PyCreateFileIOFileSystemClass() => Require(HelperClass.FileIOFileSystem, "FileSystem", fileSystemMembers);
+    public static void PyCreateFileIOFileSystemClass() => Require(HelperClass.FileIOFileSystem, FileSystemClassName, fileSystemMembers);
 
     /// <summary>
     /// Adds the helper class, and makes it known to the code model as a module: the members the
