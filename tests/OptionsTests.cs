@@ -84,4 +84,22 @@ public class OptionsTests : System.IDisposable
 		}
 		Assert.True(Options.Python.AddTypeHints);
 	}
+
+	[Fact]
+	public void AssumedAssembliesOkSavesTheSnippetList()
+	{
+		var assemblies = new System.Collections.Generic.List<string>(DorbevoOptions.NetFrameworkSnippetAssemblies);
+		Program.MainForm = new frmMain();
+		using (var dialog = new VBConversions.CodeConversion.Python.frmAssumedAssemblies())
+		{
+			dialog.Show();
+			((ListView)dialog.Controls.Find("lsvSnippetAndFolderAssemblies", true)[0]).Items.Add("System.Xml.Linq");
+			((Button)dialog.Controls.Find("cmdOK", true)[0]).PerformClick();
+		}
+		Program.MainForm.Dispose();
+		Program.MainForm = null;
+		string saved = File.ReadAllText(Path.Combine(App.UserDataFolder, App.ProductName + DorbevoOptions.OptionsFileExtension));
+		DorbevoOptions.SetDotNetSnippetAssemblies(assemblies);
+		Assert.Contains("<assembly_name>System.Xml.Linq</assembly_name>", saved);
+	}
 }

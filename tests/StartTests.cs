@@ -17,3 +17,24 @@ public class StartTests
 		}
 	}
 }
+
+namespace System.Runtime.CompilerServices
+{
+	internal sealed class ModuleInitializerAttribute : Attribute { }
+}
+
+internal static class TestRun
+{
+	/// <summary>
+	/// The run's HOME is a folder of its own (.runsettings), where Mono keeps the options file, its
+	/// backups and the registry values; it is emptied first, so each run starts from the default
+	/// options and the user's settings are left as they were.
+	/// </summary>
+	[System.Runtime.CompilerServices.ModuleInitializer]
+	internal static void StartFromTheDefaults()
+	{
+		string home = "/tmp/VBToPythonConverter.Tests";
+		if (System.IO.Directory.Exists(home))
+			System.IO.Directory.Delete(home, true);
+	}
+}
