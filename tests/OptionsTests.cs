@@ -88,9 +88,9 @@ public class OptionsTests : System.IDisposable
 	[Fact]
 	public void AssumedAssembliesOkSavesTheSnippetList()
 	{
-		var assemblies = new System.Collections.Generic.List<string>(DorbevoOptions.NetFrameworkSnippetAssemblies);
+		System.Collections.Generic.List<string> assemblies = new System.Collections.Generic.List<string>(DorbevoOptions.NetFrameworkSnippetAssemblies);
 		Program.MainForm = new frmMain();
-		using (var dialog = new VBConversions.CodeConversion.Python.frmAssumedAssemblies())
+		using (VBConversions.CodeConversion.Python.frmAssumedAssemblies dialog = new VBConversions.CodeConversion.Python.frmAssumedAssemblies())
 		{
 			dialog.Show();
 			((ListView)dialog.Controls.Find("lsvSnippetAndFolderAssemblies", true)[0]).Items.Add("System.Xml.Linq");
