@@ -529,6 +529,8 @@ internal static class PythonConversion
 
         if (isStatementOrField)
         {
+            CreateHelperClasses.ReplaceControlChars(ref line, false, "ControlChars");
+            CreateHelperClasses.ReplaceConstants(ref line, false, "Constants");
             StatementConverter.ConvertStringLiterals(ref line);
             CodeBlocks.ConvertOperators(ref line);
         }

@@ -128,6 +128,13 @@ public class ConversionRuleTests
 	}
 
 	[Fact]
+	public void ControlCharacterConstantsInStatementsBecomeLiterals()
+	{
+		string python = Convert("Sub Show(ByVal s As String)\r\n    Console.Write(\"vbTab \" & s & vbCrLf & ControlChars.Quote & Constants.vbTab, \"x\")\r\n    Show(vbNullString)\r\nEnd Sub\r\n");
+		Assert.Contains("print(\"vbTab \" + s + \"\\r\\n\" + '\"' + \"\\t\", \"x\", end=\"\")\n    self.Show(\"\")", python);
+	}
+
+	[Fact]
 	public void ImportedRuntimeTypesReachTheirHelperClass()
 	{
 		string python = Convert("Imports Microsoft.VisualBasic.ControlChars\r\nModule Text\r\n    Sub Main()\r\n        Console.WriteLine(\"a\" & Tab & \"b\")\r\n    End Sub\r\nEnd Module\r\n");

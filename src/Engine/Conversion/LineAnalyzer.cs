@@ -465,7 +465,7 @@ internal static class LineHelper
     }
 
     /// <summary>
-    /// Unclosed round, square and curly brackets outside literals.
+    /// Unclosed round, square and curly brackets outside double- and single-quoted literals.
     /// </summary>
     private static int OpenBrackets(string line)
     {
@@ -473,7 +473,7 @@ internal static class LineHelper
         for (int index = 0; index < line.Length; index++)
         {
             char c = line[index];
-            if (c == '"')
+            if (c == '"' || c == '\'')
                 index = LiteralEnd(line, index) is int end && end > index ? end : line.Length;
             else if (c == '(' || c == '[' || c == '{')
                 depth++;
@@ -516,8 +516,9 @@ internal static class LineHelper
     }
 
     /// <summary>
-    /// The quote that closes the literal opened at open, where a backslash escapes the next
-    /// character, as in Python (a VB doubled quote closes and reopens); -1 when it is not closed.
+    /// The quote of the opening kind that closes the literal opened at open, where a backslash
+    /// escapes the next character, as in Python (a VB doubled quote closes and reopens); -1 when it
+    /// is not closed.
     /// </summary>
     internal static int LiteralEnd(string text, int open)
     {
@@ -525,7 +526,7 @@ internal static class LineHelper
         {
             if (text[index] == '\\')
                 index++;
-            else if (text[index] == '"')
+            else if (text[index] == text[open])
                 return index;
         }
         return -1;

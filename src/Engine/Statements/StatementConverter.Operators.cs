@@ -538,7 +538,7 @@ static partial class TransFunctions
     /// <summary>
     /// VB doubles a quote inside a string literal; Python escapes it: """a"" b" becomes "\"a\" b".
     /// Backslashes were doubled by the cleanup pass. Already escaped quotes are left alone, so the
-    /// step can run twice.
+    /// step can run twice. A single-quoted Python literal, such as ControlChars.Quote's '"', is kept.
     /// </summary>
     public static void ConvertStringLiterals(ref string line)
     {
@@ -547,6 +547,13 @@ static partial class TransFunctions
         StringBuilder result = new StringBuilder(line.Length + 8);
         for (int i = 0; i < line.Length; i++)
         {
+            if (line[i] == '\'')
+            {
+                int end = ModelLexer.SkipLiteral(line, i);
+                result.Append(line, i, end - i);
+                i = end - 1;
+                continue;
+            }
             result.Append(line[i]);
             if (line[i] != '"')
                 continue;
