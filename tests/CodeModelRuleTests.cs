@@ -48,6 +48,14 @@ public class CodeModelRuleTests
 	}
 
 	[Fact]
+	public void DictionaryPairsTakeTheirTypeArguments()
+	{
+		string python = Convert("Class Item\r\n    Public Size As Integer\r\nEnd Class\r\nModule M\r\n    Sub Main()\r\n        Dim counts As New Dictionary(Of String, Integer)\r\n        For Each kv In counts\r\n            Console.WriteLine(kv.Key & \"=\" & kv.Value)\r\n        Next\r\n        Dim items As New Dictionary(Of Integer, Item)\r\n        For Each pair As KeyValuePair(Of Integer, Item) In items\r\n            Console.WriteLine(pair.Key & \":\" & pair.Value.Size)\r\n        Next\r\n    End Sub\r\nEnd Module\r\n");
+		Assert.Contains("print(kv[0] + \"=\" + str(kv[1]))", python);
+		Assert.Contains("print(str(pair[0]) + \":\" + str(pair[1].Size))", python);
+	}
+
+	[Fact]
 	public void CollectionFieldsUseTheirTypesMembers()
 	{
 		string python = Convert("Class Inv\r\n    Private tags As New HashSet(Of String)\r\n    Private items As New Dictionary(Of String, Integer)\r\n    Sub Run(ByVal line As String)\r\n        tags.Add(line.Split(\"=\"c)(0))\r\n        For Each kv In items\r\n            Console.WriteLine(kv.Key)\r\n        Next\r\n    End Sub\r\nEnd Class\r\n");

@@ -409,8 +409,9 @@ internal sealed partial class CodeModel
         TypeSymbol owner = Resolve(expression.Substring(0, dot), out bool ownerIsType);
         if (owner == null)
         {
-            typeAccess = groups == 0;
-            return FindType(expression);
+            string pairMember = groups == 0 ? PairMemberType(expression.Substring(0, dot), name) : null;
+            typeAccess = groups == 0 && pairMember == null;
+            return FindType(pairMember ?? expression);
         }
         MemberSymbol found = FindMember(owner, name, null) ?? owner.All.FirstOrDefault(m => m.IsValue && m.PythonName == name);
         if (found != null)
@@ -540,7 +541,22 @@ internal sealed partial class CodeModel
                 return local;
             return FindInScope(name, null)?.TypeName ?? "";
         }
-        return FindMember(Resolve(expression.Substring(0, dot), out _), name, null)?.TypeName ?? "";
+        return PairMemberType(expression.Substring(0, dot), name) ?? FindMember(Resolve(expression.Substring(0, dot), out _), name, null)?.TypeName ?? "";
+    }
+
+    /// <summary>
+    /// The type a KeyValuePair's Key or Value has: the first or the second of the pair's type
+    /// arguments, "KeyValuePair(Of String, Integer)" giving String and Integer; null for another
+    /// member or type.
+    /// </summary>
+    private string PairMemberType(string owner, string name)
+    {
+        bool key = name.Equals("Key", StringComparison.OrdinalIgnoreCase);
+        if (!key && !name.Equals("Value", StringComparison.OrdinalIgnoreCase))
+            return null;
+        TypeNameParser.ParseTypeName(TypeNameOf(owner), out string typeName, out string typeArguments, out string arraySuffix);
+        List<string> arguments = TypeArgumentParser.SplitTypeArguments(typeArguments);
+        return typeName.EndsWith("KeyValuePair") && arraySuffix.Length == 0 && arguments.Count == 2 ? arguments[key ? 0 : 1] : null;
     }
 
     #endregion
