@@ -135,6 +135,13 @@ public class ConversionRuleTests
 	}
 
 	[Fact]
+	public void QuoteCharacterLiteralsLoseTheirSuffix()
+	{
+		string python = Convert("Sub Show(ByVal s As String)\r\n    Dim q As Char = \"\"\"\"c\r\n    Console.WriteLine(s.Trim(\"\"\"\"c) & \"say \"\"c\"\" now\")\r\nEnd Sub\r\n");
+		Assert.Contains("q = \"\\\"\"\n    print(s.strip(\"\\\"\") + \"say \\\"c\\\" now\")", python);
+	}
+
+	[Fact]
 	public void ImportedRuntimeTypesReachTheirHelperClass()
 	{
 		string python = Convert("Imports Microsoft.VisualBasic.ControlChars\r\nModule Text\r\n    Sub Main()\r\n        Console.WriteLine(\"a\" & Tab & \"b\")\r\n    End Sub\r\nEnd Module\r\n");

@@ -13,14 +13,15 @@ internal static class ModelLexer
 
     /// <summary>
     /// Returns the index just past the literal that starts at i. A doubled quote (VB) and a
-    /// backslash escape (text already converted) both stay inside the literal.
+    /// backslash escape (a single-quoted literal, or any literal while the passes run on text
+    /// whose backslashes are doubled) both stay inside the literal.
     /// </summary>
     public static int SkipLiteral(string s, int i)
     {
         char quote = s[i];
         for (i++; i < s.Length; i++)
         {
-            if (s[i] == '\\' && quote == '\'')
+            if (s[i] == '\\' && (quote == '\'' || StringSearch.BackslashEscapes))
                 i++;
             else if (s[i] == quote)
             {
