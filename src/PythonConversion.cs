@@ -357,6 +357,7 @@ internal static class PythonConversion
         // The inline comment is removed before the line is converted, so later steps never change
         // its text. FinishLine adds it back.
         CommentHelper.ExtractInlineComment(ref line, out state.InlineComment);
+        StringConverter.ConvertInterpolatedStrings(ref line);
         CodeModel.Instance.ConvertTypes(ref line, data.InsideMethod);
         LibraryMapping.Instance.ConvertTypes(ref line, data.InsideMethod);
         StatementConverter.PrepareLine(ref line);
@@ -1215,7 +1216,6 @@ internal static class PythonConversion
 
         if (isStatementOrField)
         {
-            StringConverter.ConvertInterpolatedStrings(ref line, lineKind, state.IsDeclaration);
             MemberConverter.ConvertPropertyAccess(ref line, false);
             if (line.IndexOf('.') > -1)
                 DeclarationConverter.ConvertQualifiedNames(ref line);
@@ -1579,7 +1579,7 @@ internal static class PythonConversion
         if (logProgress)
             ProgressLog.LogElapsed(filePath, Environment.TickCount - startTickCount, "FP");
 
-        string result = convertedCode.ToString();
+        string result = StringConverter.CloseHoles(convertedCode.ToString());
         OutputCleanup.Finish(ref result);
 
         if (filePath.Length > 0 && Options.Settings.HeaderComment.Length > 0)

@@ -142,6 +142,13 @@ public class ConversionRuleTests
 	}
 
 	[Fact]
+	public void InterpolatedHolesConvertAsCode()
+	{
+		string python = Convert("Class K\r\n    Private _n As Integer = 5\r\n    Public Property Name As String = \"ann\"\r\n    Function Show(ByVal x As Double) As String\r\n        Return $\"{Name.ToUpper()} {_n & \"!\"} [{x,6:F1}] {{n}}\"\r\n    End Function\r\nEnd Class\r\n");
+		Assert.Contains("return f\"{self.Name.upper()} {str(self.__n) + '!'} [{x:>6.1f}] {{n}}\"", python);
+	}
+
+	[Fact]
 	public void ImportedRuntimeTypesReachTheirHelperClass()
 	{
 		string python = Convert("Imports Microsoft.VisualBasic.ControlChars\r\nModule Text\r\n    Sub Main()\r\n        Console.WriteLine(\"a\" & Tab & \"b\")\r\n    End Sub\r\nEnd Module\r\n");

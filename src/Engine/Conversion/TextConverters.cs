@@ -93,10 +93,12 @@ internal static class StringConverter
 
     /// <summary>
     /// $"..." becomes an f-string. In each hole an alignment ",n" and a .NET format become a
-    /// Python format spec, and quotes inside the hole become single quotes, which an f-string
-    /// needs. The kind of line makes no difference.
+    /// Python format spec. Each hole's expression, with the backslashes that the cleanup pass
+    /// doubled inside the literal single again, is left outside the literal in brackets between
+    /// the hole markers, so the line's steps convert it as code; CloseHoles puts it back once the
+    /// final pass is done.
     /// </summary>
-    public static void ConvertInterpolatedStrings(ref string line, LineKind lineKind, bool isDeclaration)
+    public static void ConvertInterpolatedStrings(ref string line)
     {
         for (int start = -1; (start = StringHelper.IndexOfOutsideStrings(line, "$\"", start + 1, false, false)) > -1;)
         {
@@ -190,12 +192,19 @@ internal static class StringConverter
         return align.Length + spec.Length == 0 ? "" : ":" + align + spec;
     }
 
+    private const char OpenHole = '\u0002', ClosedHole = '\u0003';
+
     private static string ConvertHole(string hole)
     {
         Match parts = Regex.Match(hole, @"^(?<expr>.*?)(,\s*(?<align>-?\d+))?(:(?<format>[^:""]*))?$", RegexOptions.Singleline);
-        string expression = parts.Groups["expr"].Value.Trim().Replace('"', '\'');
-        return "{" + expression + Spec(parts.Groups["align"].Value, parts.Groups["format"].Value) + "}";
+        return "{\"" + OpenHole + "(" + parts.Groups["expr"].Value.Trim().Replace("\\\\", "\\") + ")" + ClosedHole + "\"" + Spec(parts.Groups["align"].Value, parts.Groups["format"].Value) + "}";
     }
+
+    /// <summary>
+    /// Puts each converted hole expression back inside its f-string, with its quotes made single
+    /// quotes, which an f-string needs.
+    /// </summary>
+    public static string CloseHoles(string code) => code.IndexOf(OpenHole) < 0 ? code : Regex.Replace(code, "\"" + OpenHole + "\\((.*?)\\)" + ClosedHole + "\"", m => m.Groups[1].Value.Replace('"', '\''));
 
     /// <summary>
     /// The '}' that closes the hole opened at open; literals and brackets inside it are passed
