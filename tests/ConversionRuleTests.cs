@@ -121,6 +121,13 @@ public class ConversionRuleTests
 	}
 
 	[Fact]
+	public void ChainedAppendsExtendTheBuilderInOrder()
+	{
+		string python = Convert("Dim n As Integer = 7\r\nDim sb As New StringBuilder()\r\nsb.AppendLine(\"a\").Append(n).AppendLine()\r\n");
+		Assert.Contains("sb.extend([\"a\" + \"\\n\", str(n), \"\\n\"])", python);
+	}
+
+	[Fact]
 	public void SplitAtSeveralSeparatorsIsARegularExpressionSplit()
 	{
 		string python = Convert("Dim s As String = \"a,b;;c\"\r\nDim p() As String = s.Split(New Char() {\",\"c, \";\"c}, StringSplitOptions.RemoveEmptyEntries)\r\nDim q() As String = s.Split(\",\"c)\r\nDim r() As String = s.Split(New String() {\", \"}, StringSplitOptions.None)\r\n");

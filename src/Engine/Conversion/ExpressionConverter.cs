@@ -272,16 +272,48 @@ internal static class ExpressionConverter
     /// <summary>
     /// A StringBuilder is a list of the parts appended to it: Append(x) is append(str(x)),
     /// AppendLine(x) appends x and a line break, ToString() joins the parts, Length is the length of
-    /// that text and Clear() clears the list.
+    /// that text and Clear() clears the list. A statement that chains Appends, sb.Append(a).Append(b),
+    /// extends the list by their parts in order, since Python's append returns None.
     /// </summary>
     private static void ConvertStringBuilderMembers(ref string line)
     {
-        string Text(string value) => value.StartsWith("\"", StringComparison.Ordinal) ? value : "str(" + value + ")";
-        ReplaceMemberCalls(ref line, "AppendLine", (receiver, args) => IsTypeOf(receiver, "StringBuilder") && args != null && args.Length <= 1 ? receiver + ".append(" + (args.Length == 0 ? "" : Text(args[0]) + " + ") + "\"\\n\")" : null);
-        ReplaceMemberCalls(ref line, "Append", (receiver, args) => IsTypeOf(receiver, "StringBuilder") && args?.Length == 1 ? receiver + ".append(" + Text(args[0]) + ")" : null);
+        if (AppendedParts(line.Trim(), out string builder) is List<string> parts && parts.Count > 1)
+            line = StringHelper.GetIndentation(line) + builder + ".extend([" + string.Join(", ", parts) + "])";
+        ReplaceMemberCalls(ref line, "AppendLine", (receiver, args) => IsTypeOf(receiver, "StringBuilder") && AppendedPart("AppendLine", args) is string part ? receiver + ".append(" + part + ")" : null);
+        ReplaceMemberCalls(ref line, "Append", (receiver, args) => IsTypeOf(receiver, "StringBuilder") && AppendedPart("Append", args) is string part ? receiver + ".append(" + part + ")" : null);
         ReplaceMemberCalls(ref line, "ToString", (receiver, args) => IsTypeOf(receiver, "StringBuilder") && args?.Length == 0 ? "\"\".join(" + receiver + ")" : null);
         ReplaceMemberCalls(ref line, "Length", (receiver, args) => IsTypeOf(receiver, "StringBuilder") && args == null ? "len(\"\".join(" + receiver + "))" : null);
         ReplaceMemberCalls(ref line, "Clear", (receiver, args) => IsTypeOf(receiver, "StringBuilder") && args?.Length == 0 ? receiver + ".clear()" : null);
+    }
+
+    /// <summary>
+    /// What Append(x) adds, str(x), and what AppendLine(x) adds, x and a line break; null for
+    /// arguments that they do not take.
+    /// </summary>
+    private static string AppendedPart(string member, string[] args)
+    {
+        string Text(string value) => value.StartsWith("\"", StringComparison.Ordinal) ? value : "str(" + value + ")";
+        if (member == "Append")
+            return args?.Length == 1 ? Text(args[0]) : null;
+        return args != null && args.Length <= 1 ? (args.Length == 0 ? "" : Text(args[0]) + " + ") + "\"\\n\"" : null;
+    }
+
+    /// <summary>
+    /// The parts that a chain of Append and AppendLine calls on a StringBuilder adds, in order,
+    /// with the StringBuilder; null for another expression.
+    /// </summary>
+    private static List<string> AppendedParts(string chain, out string builder)
+    {
+        builder = chain;
+        if (IsTypeOf(chain, "StringBuilder"))
+            return new List<string>();
+        Match call = Regex.Match(chain, @"^(.+)\.(Append|AppendLine)\s*\((.*)\)$", RegexOptions.Singleline);
+        if (!call.Success || ModelLexer.MatchOpen(chain, chain.Length - 1) != call.Groups[3].Index - 1)
+            return null;
+        List<string> parts = AppendedParts(call.Groups[1].Value, out builder);
+        string part = AppendedPart(call.Groups[2].Value, Arguments(call.Groups[3].Value));
+        parts?.Add(part);
+        return part == null ? null : parts;
     }
 
     private static readonly Dictionary<string, string> CharMethods = new Dictionary<string, string>
