@@ -47,6 +47,13 @@ public class ConversionRuleTests
 	}
 
 	[Fact]
+	public void ConvertCallsAndIsComparisonsJoinedWithTextAreMadeText()
+	{
+		string python = Convert("Dim s As String = \"42\"\r\nDim o As Object = s\r\nConsole.WriteLine(\"n=\" & Convert.ToInt32(s) & Convert.ToDouble(s) & Convert.ToString(1) & (o Is s) & (o IsNot Nothing))\r\n");
+		Assert.Contains("print(\"n=\" + str(int(s)) + str(float(s)) + str(1) + str((o == s)) + str((o is not None)))", python);
+	}
+
+	[Fact]
 	public void UpperBoundIsGroupedBesideTighterOperators()
 	{
 		string python = Convert("Dim a() As Integer = {1, 2}\r\nFor i As Integer = 0 To UBound(a)\r\n    Console.WriteLine(2 * UBound(a) + a(i))\r\nNext\r\n");

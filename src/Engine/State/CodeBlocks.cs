@@ -203,9 +203,9 @@ internal static partial class CodeBlocks
     /// <summary>
     /// An operand of "&amp;" that VB converts to text itself: a number or Boolean, a comparison, a
     /// variable, field, property, function or collection element declared as a number, Boolean or
-    /// Date, a numeric VB function (Len, InStr, CInt, Math...), a library member that gives a
-    /// number or Boolean (Length, Count, a date's Year..., Contains, IndexOf, Char.IsDigit...), or a
-    /// group or sum of such terms.
+    /// Date, a numeric VB function (Len, InStr, CInt, Math...) or Convert.To... call, an Is or
+    /// IsNot comparison, a library member that gives a number or Boolean (Length, Count, a date's
+    /// Year..., Contains, IndexOf, Char.IsDigit...), or a group or sum of such terms.
     /// </summary>
     private static bool IsTextOf(string operand)
     {
@@ -215,8 +215,12 @@ internal static partial class CodeBlocks
             return terms.All(IsTextOf);
         if (operand.StartsWith("(") && ModelLexer.MatchClose(operand, 0) == operand.Length - 1)
             return IsTextOf(operand.Substring(1, operand.Length - 2));
-        if (Regex.IsMatch(operand, @"^(\d+(\.\d+)?|True|False|(Len|InStr|InStrRev|Asc|AscW|CInt|CLng|CShort|CByte|CDbl|CSng|CDec|CBool|UBound|LBound|Fix|Int|Math\.\w+|(System\.)?(Char|String)\.Is\w+|(System\.)?String\.Compare|(Integer|Int32|Long|Int64|Short|Double|Single|Decimal|Boolean)\.Parse)\s*\(.*)$", RegexOptions.IgnoreCase) || Regex.IsMatch(operand, @"^[^""]*\s(=|<>|<|>|<=|>=)\s"))
+        if (Regex.IsMatch(operand, @"^(\d+(\.\d+)?|True|False|(Len|InStr|InStrRev|Asc|AscW|CInt|CLng|CShort|CByte|CDbl|CSng|CDec|CBool|UBound|LBound|Fix|Int|Math\.\w+|(System\.)?(Char|String)\.Is\w+|(System\.)?String\.Compare|(Integer|Int32|Long|Int64|Short|Double|Single|Decimal|Boolean)\.Parse)\s*\(.*)$", RegexOptions.IgnoreCase) || Regex.IsMatch(operand, @"^[^""]*\s(=|<>|<|>|<=|>=|Is|IsNot)\s", RegexOptions.IgnoreCase))
             return true;
+        // A Convert.To... call gives the type its name gives: Convert.ToInt32(s) an Int32.
+        Match convert = Regex.Match(operand, @"^(System\.)?Convert\.To(\w+)\s*\(", RegexOptions.IgnoreCase);
+        if (convert.Success && ModelLexer.MatchClose(operand, convert.Length - 1) == operand.Length - 1)
+            return IsNonTextType(TypeHelper.GetIntrinsicType(convert.Groups[2].Value));
         // The last argument list is the call's or the index's: "Square(i)", "lst(0)", "items(0).Twice()".
         int open = operand.EndsWith(")") ? ModelLexer.MatchOpen(operand, operand.Length - 1) : -1;
         // A collection's element taken by a member: "st.Peek()", "q.Dequeue()".
