@@ -1892,6 +1892,10 @@ internal static class PythonConversion
             if (TypeContext.Instance.NamespaceDepth > 0 && indent.Length > CodeGenerator.Indent.Length)
                 indent = indent.Substring(CodeGenerator.Indent.Length);
 
+            // VB runs the base class's parameterless constructor first where the body calls no
+            // other constructor.
+            TypeSymbol currentType = CodeModel.Instance.CurrentType;
+            bool callsBase = currentType?.BaseTypes.Count > 0 && CodeModel.Instance.FindType(currentType.BaseTypes[0])?.Kind == TypeKind.ClassType && !LineAnalyzer.IsConstructorCall(lines[LineHelper.NextCodeLine(lines, lineIndex + 1)]);
             if (ClassInitializers.HasFieldInitializers)
             {
                 TypeSymbol typeSymbol = CodeModel.Instance.CurrentType;
@@ -1909,6 +1913,8 @@ internal static class PythonConversion
                     }
                 }
             }
+            if (callsBase)
+                lines.Insert(lineIndex + 1, indent + "base()");
         }
 
         if (!data.CurrentMethod.IsFunction && !data.CurrentMethod.IsProperty && !data.CurrentMethod.IsOperator)

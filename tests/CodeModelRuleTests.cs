@@ -30,6 +30,16 @@ public class CodeModelRuleTests
 	}
 
 	[Fact]
+	public void DerivedConstructorsRunTheBaseConstructorFirst()
+	{
+		string python = Convert("Class Base\r\n    Protected items As New List(Of String)\r\nEnd Class\r\nClass Tagged\r\n    Inherits Base\r\n    Private tag As String\r\n    Sub New(ByVal t As String)\r\n        tag = t\r\n    End Sub\r\nEnd Class\r\nClass Counted\r\n    Inherits Base\r\n    Private extra As Integer = 5\r\nEnd Class\r\nClass Named\r\n    Inherits Base\r\n    Sub New()\r\n        MyBase.New()\r\n    End Sub\r\nEnd Class\r\n");
+		Assert.Contains("class Tagged(Base):\n    def __init__(self, t):\n        super().__init__()\n", python);
+		Assert.Contains("class Counted(Base):\n\n    def __init__(self):\n        super().__init__()\n", python);
+		Assert.Single(System.Text.RegularExpressions.Regex.Matches(python.Substring(python.IndexOf("class Named")), "super"));
+		Assert.Contains("class Base:\n\n    def __init__(self):\n        #", python);
+	}
+
+	[Fact]
 	public void FieldsAreQualifiedByWhereTheyAreDeclared()
 	{
 		string python = Convert("Module Util\r\n    Public Const Limit As Integer = 10\r\n    Public Counter As Integer\r\nEnd Module\r\nClass Box\r\n    Public Shared Count As Integer\r\n    Private name As String\r\n    Sub M(ByVal other As Box)\r\n        Count += Limit\r\n        Counter = Counter + 1\r\n        other.name = name\r\n        Me.Count -= 1\r\n    End Sub\r\n    Function Tag(ByVal n As Integer) As String\r\n        Return Count & n\r\n    End Function\r\nEnd Class\r\n");
