@@ -144,6 +144,14 @@ public class CodeModelRuleTests
 	}
 
 	[Fact]
+	public void LambdaParametersHaveTheirDeclaredOrElementType()
+	{
+		string python = Convert("Class Item\r\n    ReadOnly Property Price As Integer\r\n        Get\r\n            Return 1\r\n        End Get\r\n    End Property\r\nEnd Class\r\nModule M\r\n    Sub Main()\r\n        Dim items As New List(Of Item)\r\n        Dim big As Item = items.Find(Function(i) i.Price > 3)\r\n        items.Sort(Function(a As Item, b As Item) a.Price - b.Price)\r\n    End Sub\r\nEnd Module\r\n");
+		Assert.Contains("lambda i : i.get_price() > 3", python);
+		Assert.Contains("lambda a, b : a.get_price() - b.get_price()", python);
+	}
+
+	[Fact]
 	public void ByRefArgumentsGoThroughHoldersAndComeBack()
 	{
 		string python = Convert("Class P\r\n    Private Sub Swap(ByRef x As Integer, ByRef y As Integer)\r\n        Dim t As Integer = x\r\n        x = y\r\n        y = t\r\n    End Sub\r\n    Public Sub Run()\r\n        Dim i As Integer = 1\r\n        Dim j As Integer = 2\r\n        Swap(i, j)\r\n    End Sub\r\nEnd Class\r\n");

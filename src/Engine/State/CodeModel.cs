@@ -332,8 +332,16 @@ internal sealed partial class CodeModel
     /// </summary>
     private bool IsLocalArray(string name) => CurrentMember?.FindParameter(name) is MethodParameter parameter ? parameter.IsArray : (VariableTracker.Current.Find(name)?.ArrayBrackets ?? "").Length > 0;
 
+    /// <summary>
+    /// The types of the current line's lambda parameters, which TransFunctions.PrepareLine records
+    /// and ScopeTracker.ResetLine forgets.
+    /// </summary>
+    internal readonly Dictionary<string, string> LambdaParameterTypes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
     private string LocalType(string name)
     {
+        if (LambdaParameterTypes.TryGetValue(name, out string lambdaType))
+            return lambdaType;
         MethodParameter parameter = CurrentMember?.FindParameter(name);
         if (parameter != null)
             return parameter.TypeName + parameter.TypeArguments;

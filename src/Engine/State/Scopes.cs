@@ -156,7 +156,11 @@ internal static class ScopeTracker
 
     public static void StoreResolved(string expression, TypeSymbol type, bool typeAccess) => resolved[expression] = (type, typeAccess);
 
-    public static void ResetLine() => resolved.Clear();
+    public static void ResetLine()
+    {
+        resolved.Clear();
+        CodeModel.Instance.LambdaParameterTypes.Clear();
+    }
 
     public static void ResetMethod() => resolved.Clear();
 

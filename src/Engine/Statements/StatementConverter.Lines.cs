@@ -49,8 +49,9 @@ static partial class TransFunctions
     /// <summary>
     /// A single-line lambda, "Function(x) x * 2" or "Sub(s) Show(s)", takes the arrow form
     /// "(x) => x * 2" that the final pass makes a Python lambda; parameters keep only their names.
-    /// A lambda header with nothing after its parameter list (or only an As clause) opens a
-    /// multi-line lambda and is left alone.
+    /// Their types, an As clause's or else the element type of the List(Of T) whose method takes
+    /// the lambda, are the code model's until the next line. A lambda header with nothing after its
+    /// parameter list (or only an As clause) opens a multi-line lambda and is left alone.
     /// </summary>
     private static void ConvertSingleLineLambdas(ref string line)
     {
@@ -65,8 +66,16 @@ static partial class TransFunctions
                 string body = close < 0 ? "" : line.Substring(close + 1).Trim();
                 if (body.Length == 0 || StartsWord(body, "As") || (index > 0 && line[index - 1] == '.'))
                     continue;
-                IEnumerable<string> names = StringHelper.SplitOutsideBrackets(line.Substring(open + 1, close - open - 1), ',', true).Where(p => p.Length > 0)
-                    .Select(p => System.Text.RegularExpressions.Regex.Match(p, @"^(?:(?:ByVal|ByRef|ParamArray)\s+)*\[?(\w+)").Groups[1].Value);
+                string owner = System.Text.RegularExpressions.Regex.Match(line.Substring(0, index), @"([\w.]+)\.\w+\s*\(\s*$").Groups[1].Value, ownerType = owner.Length == 0 ? "" : CodeModel.Instance.TypeNameOf(owner);
+                string element = System.Text.RegularExpressions.Regex.IsMatch(CodeModel.BaseTypeName(ownerType), @"(^|\.)List$") ? CodeBlocks.ElementTypeName(ownerType) : "";
+                List<string> names = new List<string>();
+                foreach (string parameter in StringHelper.SplitOutsideBrackets(line.Substring(open + 1, close - open - 1), ',', true).Where(p => p.Length > 0))
+                {
+                    System.Text.RegularExpressions.Match declared = System.Text.RegularExpressions.Regex.Match(parameter, @"^(?:(?:ByVal|ByRef|ParamArray)\s+)*\[?(\w+)\]?(?:\s+As\s+(.+))?");
+                    names.Add(declared.Groups[1].Value);
+                    if (declared.Groups[2].Success || element.Length > 0)
+                        CodeModel.Instance.LambdaParameterTypes[declared.Groups[1].Value] = declared.Groups[2].Success ? declared.Groups[2].Value.Trim() : element;
+                }
                 line = line.Substring(0, index) + "(" + string.Join(", ", names) + ") =>" + line.Substring(close + 1);
             }
         }
