@@ -152,6 +152,13 @@ public class CodeModelRuleTests
 	}
 
 	[Fact]
+	public void OwnToStringIsCalledAsItsMethod()
+	{
+		string python = Convert("Class Pt\r\n    Public X As Integer\r\n    Public Overrides Function ToString() As String\r\n        Return \"Pt\"\r\n    End Function\r\n    Sub Show(ByVal p As Pt)\r\n        Console.WriteLine(p.ToString() & ToString() & X.ToString())\r\n    End Sub\r\nEnd Class\r\n");
+		Assert.Contains("print(p.ToString() + self.ToString() + str(self.X))", python);
+	}
+
+	[Fact]
 	public void ByRefArgumentsGoThroughHoldersAndComeBack()
 	{
 		string python = Convert("Class P\r\n    Private Sub Swap(ByRef x As Integer, ByRef y As Integer)\r\n        Dim t As Integer = x\r\n        x = y\r\n        y = t\r\n    End Sub\r\n    Public Sub Run()\r\n        Dim i As Integer = 1\r\n        Dim j As Integer = 2\r\n        Swap(i, j)\r\n    End Sub\r\nEnd Class\r\n");

@@ -148,7 +148,17 @@ internal sealed partial class CodeModel
         if (member.Kind == MK.Method)
         {
             written.Add(reference.QualifierStart);
-            return site.ConvertReference(ref line, reference, member, typeArguments, out resume);
+            bool converted = site.ConvertReference(ref line, reference, member, typeArguments, out resume);
+            // The code's own ToString stays a call of it: the final pass writes x.ToString() as
+            // str(x), and the flag it takes off when it is done keeps this call from that.
+            int name = resume - member.Name.Length;
+            if (member.Name == "ToString" && name > 0 && string.CompareOrdinal(line, name, member.Name, 0, member.Name.Length) == 0)
+            {
+                line = line.Insert(name, "TangibleTempFlag_");
+                resume += "TangibleTempFlag_".Length;
+                return true;
+            }
+            return converted;
         }
         if (reference.Open > -1)
             arguments = ConvertArguments(member, arguments) ?? arguments.Trim();
