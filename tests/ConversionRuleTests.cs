@@ -156,6 +156,13 @@ public class ConversionRuleTests
 	}
 
 	[Fact]
+	public void DefaultsWithDoubledQuotesAreEscaped()
+	{
+		string python = Convert("Sub Show(Optional ByVal t As String = \"say \"\"hi\"\"\", Optional ByVal q As Char = \"\"\"\"c)\r\nEnd Sub\r\n");
+		Assert.Contains("def Show(self, t = \"say \\\"hi\\\"\", q = \"\\\"\"):", python);
+	}
+
+	[Fact]
 	public void InterpolatedHolesConvertAsCode()
 	{
 		string python = Convert("Class K\r\n    Private _n As Integer = 5\r\n    Public Property Name As String = \"ann\"\r\n    Function Show(ByVal x As Double) As String\r\n        Return $\"{Name.ToUpper()} {_n & \"!\"} [{x,6:F1}] {{n}}\"\r\n    End Function\r\nEnd Class\r\n");
