@@ -684,6 +684,9 @@ internal partial class InitializerValueConverter : VariableTypeDescriptor {
         if (pEndIndex < s.Length) {
             pNextWord = ExpressionHelper.GetNextWord(s, pEndIndex, out pEqSanitized);
             if (pNextWord.Length > 0) {
+                // What "+" (VB's "&") joins to a Char is text, not a value given to the Char.
+                if (_isChar && pNextWord == "+")
+                    return;
                 int firstNonWhiteSpaceCharIndAfterNextWord = TextHelper.IndexOfFrom(s, pNextWord, pEndIndex) + pNextWord.Length;
 
                 string pRight =

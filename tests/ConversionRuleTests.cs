@@ -47,6 +47,13 @@ public class ConversionRuleTests
 	}
 
 	[Fact]
+	public void NumbersJoinedToACharFieldStayWhole()
+	{
+		string python = Convert("Module P\r\n    Private sep As Char = \"-\"c\r\n    Sub Main()\r\n        Console.WriteLine(sep & 12)\r\n        sep = \"xy\"\r\n    End Sub\r\nEnd Module\r\n");
+		Assert.Contains("print(P._sep + str(12))\n        P._sep = \"xy\"[0]", python);
+	}
+
+	[Fact]
 	public void ConvertCallsAndIsComparisonsJoinedWithTextAreMadeText()
 	{
 		string python = Convert("Dim s As String = \"42\"\r\nDim o As Object = s\r\nConsole.WriteLine(\"n=\" & Convert.ToInt32(s) & Convert.ToDouble(s) & Convert.ToString(1) & (o Is s) & (o IsNot Nothing))\r\n");
