@@ -125,6 +125,13 @@ public class CodeModelRuleTests
 	}
 
 	[Fact]
+	public void ConstructionsWithNoArgumentsLeaveOutOptionalParameters()
+	{
+		string python = Convert("Class P\r\n    Sub New(Optional ByVal a As Integer = 5, ByVal ParamArray b() As Integer)\r\n    End Sub\r\n    Shared Sub Run()\r\n        Dim q As New P()\r\n        Dim r As P = New P\r\n    End Sub\r\nEnd Class\r\n");
+		Assert.Contains("q = P()\n        r = P()", python);
+	}
+
+	[Fact]
 	public void PropertyAccessBecomesGetterAndSetterCalls()
 	{
 		string python = Convert(Account);

@@ -56,11 +56,13 @@ internal static partial class OptionalArguments
 
     /// <summary>
     /// Fills the empty arguments with their optional parameters' defaults; failed when one is not
-    /// optional.
+    /// optional. A null list is a call with no arguments, which has none missing.
     /// </summary>
     public static void FillMissing(IReadOnlyList<IParameter> parameters, string[] arguments, ref bool filled, out bool failed)
     {
         failed = false;
+        if (arguments == null)
+            return;
         for (int i = 0; i < arguments.Length; i++)
         {
             if (arguments[i].Trim().Length > 0)
