@@ -66,6 +66,13 @@ public class CodeModelRuleTests
 	}
 
 	[Fact]
+	public void MembersOfATypeParameterTakeTheVariablesTypeArgument()
+	{
+		string python = Convert("Class Pair(Of TKey, TValue)\r\n    Public First As TKey\r\n    Public Function Second() As TValue\r\n        Return Nothing\r\n    End Function\r\nEnd Class\r\nModule M\r\n    Sub Main()\r\n        Dim q As New Pair(Of Integer, String)\r\n        Console.WriteLine(q.First & \" \" & q.Second())\r\n    End Sub\r\nEnd Module\r\n");
+		Assert.Contains("print(str(q.First) + \" \" + q.Second())", python);
+	}
+
+	[Fact]
 	public void CollectionFieldsUseTheirTypesMembers()
 	{
 		string python = Convert("Class Inv\r\n    Private tags As New HashSet(Of String)\r\n    Private items As New Dictionary(Of String, Integer)\r\n    Sub Run(ByVal line As String)\r\n        tags.Add(line.Split(\"=\"c)(0))\r\n        For Each kv In items\r\n            Console.WriteLine(kv.Key)\r\n        Next\r\n    End Sub\r\nEnd Class\r\n");

@@ -95,7 +95,10 @@ internal sealed partial class CodeModel
         if (symbol.TypeParameterCount == 0 && typeParameters != null)
         {
             foreach (string declaration in typeParameters)
+            {
                 symbol.AddTypeParameter(declaration);
+                symbol.TypeParameterNames.Add(BaseTypeName(declaration));
+            }
         }
         if (members != null && members != symbol.Members)
         {
@@ -549,7 +552,25 @@ internal sealed partial class CodeModel
                 return local;
             return FindInScope(name, null)?.TypeName ?? "";
         }
-        return PairMemberType(expression.Substring(0, dot), name) ?? FindMember(Resolve(expression.Substring(0, dot), out _), name, null)?.TypeName ?? "";
+        string owner = expression.Substring(0, dot);
+        TypeSymbol type = Resolve(owner, out _);
+        string memberType = FindMember(type, name, null)?.TypeName;
+        return PairMemberType(owner, name) ?? TypeArgumentOf(type, owner, memberType) ?? memberType ?? "";
+    }
+
+    /// <summary>
+    /// The type a member declared as its class's type parameter has through the owner's declared
+    /// type: T of "Box(Of T)" is Integer for an owner declared as "Box(Of Integer)"; null for
+    /// another member type or an owner without type arguments.
+    /// </summary>
+    private string TypeArgumentOf(TypeSymbol type, string owner, string memberType)
+    {
+        int index = type == null || memberType == null ? -1 : type.TypeParameterNames.FindIndex(p => p.Equals(memberType, StringComparison.OrdinalIgnoreCase));
+        if (index < 0)
+            return null;
+        TypeNameParser.ParseTypeName(TypeNameOf(owner), out _, out string typeArguments, out string arraySuffix);
+        List<string> arguments = TypeArgumentParser.SplitTypeArguments(typeArguments);
+        return arraySuffix.Length == 0 && index < arguments.Count ? arguments[index] : null;
     }
 
     /// <summary>

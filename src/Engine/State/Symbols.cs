@@ -134,6 +134,7 @@ internal class TypeSymbol : ClassInfo
     public bool IsEnum => Kind == TypeKind.Enum;
     public TypeSymbol Outer;
     public HashSet<MemberSignature> Members = new HashSet<MemberSignature>();
+    public List<string> TypeParameterNames = new List<string>();
     public Dictionary<string, List<string>> BaseTypeArguments = new Dictionary<string, List<string>>();
 
     public IEnumerable<MemberSymbol> All => Members.OfType<MemberSymbol>();
