@@ -76,6 +76,14 @@ public class ConversionRuleTests
 	}
 
 	[Fact]
+	public void CaseValuesThatAreComparisonsAreComparedWhole()
+	{
+		string python = Convert("Sub Check(ByVal n As Integer)\r\n    Select Case True\r\n        Case n = 0, n <> 1\r\n            Go()\r\n        Case 5\r\n            Go()\r\n    End Select\r\nEnd Sub\r\n");
+		Assert.Contains("if (True == (n == 0)) or (True == (n != 1)):", python);
+		Assert.Contains("elif True == 5:", python);
+	}
+
+	[Fact]
 	public void NestedPostTestLoopsKeepTheirOwnConditions()
 	{
 		string python = Convert("Dim r As Integer = 0\r\nDo\r\n    Dim c As Integer = 0\r\n    Do\r\n        c += 1\r\n    Loop While c < 3\r\n    r += 1\r\nLoop Until r >= 2\r\n");

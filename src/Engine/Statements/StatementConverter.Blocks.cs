@@ -251,13 +251,16 @@ static partial class TransFunctions
             else if (to > 0)
                 single = test + " >= " + Fold(value.Substring(0, to).Trim(), isStringComparison) + " and " + test + " <= " + Fold(value.Substring(to + 2).Trim(), isStringComparison);
             else
-                single = test + " == " + Fold(value, isStringComparison);
+                single = test + " == " + Fold(IsComparison(value) ? "(" + value + ")" : value, isStringComparison);
             condition += (condition.Length > 0 ? " or " : "") + (parts.Length > 1 ? "(" + single + ")" : single);
         }
         line = indent + (isFirstCase ? "if " : "elif ") + condition + ":";
     }
 
     private static string Fold(string value, bool fold) => fold ? CaseFold(value) : value;
+
+    /// <summary>A Case value that is itself a comparison ("n = 0", "a <> b") is compared as a whole.</summary>
+    private static bool IsComparison(string value) => Find(value, "=", 0, false, true) > -1 || Find(value, "<", 0, false, true) > -1 || Find(value, ">", 0, false, true) > -1;
 
     public static void ConvertCase(ref string line, Stack<SelectBlockInfo> selectBlocks, out bool isCaseElse) => ConvertCaseStatement(ref line, selectBlocks, out isCaseElse);
 
