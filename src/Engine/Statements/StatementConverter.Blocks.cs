@@ -259,7 +259,7 @@ static partial class TransFunctions
 
     private static string Fold(string value, bool fold) => fold ? CaseFold(value) : value;
 
-    /// <summary>A Case value that is itself a comparison ("n = 0", "a <> b") is compared as a whole.</summary>
+    /// <summary>A Case value that is itself a comparison ("n = 0", "a &lt;&gt; b") is compared as a whole.</summary>
     private static bool IsComparison(string value) => Find(value, "=", 0, false, true) > -1 || Find(value, "<", 0, false, true) > -1 || Find(value, ">", 0, false, true) > -1;
 
     public static void ConvertCase(ref string line, Stack<SelectBlockInfo> selectBlocks, out bool isCaseElse) => ConvertCaseStatement(ref line, selectBlocks, out isCaseElse);
