@@ -115,7 +115,7 @@ internal static partial class HelperClassesVBToPython
                 "    @staticmethod" + "\r" +
                 "    def try_parse_bool(s, result):" + "\r" +
                 "        try:" + "\r" +
-                "            result." + RefArgValueFieldName + " = bool(s)" + "\r" +
+                "            result." + RefArgValueFieldName + " = {\"true\": True, \"false\": False}[s.strip().lower()]" + "\r" +
                 "            return True" + "\r" +
                 "        except:" + "\r" +
                 "            return False";

@@ -1464,6 +1464,10 @@ static partial class HelperClassesVBToPython
 
         int catchIndex = App.IndexOfWord(codeBlock, Keywords.Catch, 0, true);
         int whenIndex = App.FindWordPosition(codeBlock, " When ", 0, false, true);
+        // The except clause has no filter, so the When filter is cut before the name and type are
+        // read.
+        if (whenIndex > 0)
+            codeBlock = codeBlock.Substring(0, whenIndex).TrimEnd();
         string exceptionName = "";
         string exceptionType = "";
         string typeArguments = "";
@@ -1513,11 +1517,9 @@ static partial class HelperClassesVBToPython
             TypeReferences.Add(exceptionType);
         }
 
-        // The When filter position was found before the line was replaced. It is cut only when an
-        // exception name exists, and a warning is raised, since the except clause has no filter.
+        // A cut When filter raises a warning when an exception name exists.
         if (whenIndex > 0 && exceptionName.Length > 0)
         {
-            codeBlock = codeBlock.Substring(0, whenIndex).TrimEnd();
             CommentWarnings.Warning(WarningMessages.CatchFilter);
         }
     }
@@ -1974,36 +1976,36 @@ static partial class HelperClassesVBToPython
     public static void ConvertTryParseCalls(ref string codeBlock)
     {
         string helperPrefix = TryParseHelperClassName + ".";
-        codeBlock = App.ReplaceWholeWord(codeBlock, "Boolean.TryParse", helperPrefix + "try_parse_bool", true, true);
-        // The qualified forms are listed after the short forms, but whole-word matching means the
-        // short form can already have replaced the tail of a qualified name.
+        // Each qualified form is replaced before its short form, which would otherwise replace its
+        // tail and leave "System." before the helper.
         codeBlock = App.ReplaceWholeWord(codeBlock, "System.Boolean.TryParse", helperPrefix + "try_parse_bool", true, true);
-        codeBlock = App.ReplaceWholeWord(codeBlock, "Single.TryParse", helperPrefix + "try_parse_float", true, true);
+        codeBlock = App.ReplaceWholeWord(codeBlock, "Boolean.TryParse", helperPrefix + "try_parse_bool", true, true);
         codeBlock = App.ReplaceWholeWord(codeBlock, "System.Single.TryParse", helperPrefix + "try_parse_float", true, true);
-        codeBlock = App.ReplaceWholeWord(codeBlock, "Double.TryParse", helperPrefix + "try_parse_float", true, true);
+        codeBlock = App.ReplaceWholeWord(codeBlock, "Single.TryParse", helperPrefix + "try_parse_float", true, true);
         codeBlock = App.ReplaceWholeWord(codeBlock, "System.Double.TryParse", helperPrefix + "try_parse_float", true, true);
+        codeBlock = App.ReplaceWholeWord(codeBlock, "Double.TryParse", helperPrefix + "try_parse_float", true, true);
         codeBlock = App.ReplaceWholeWord(codeBlock, "Integer.TryParse", helperPrefix + "try_parse_int", true, true);
-        codeBlock = App.ReplaceWholeWord(codeBlock, "Int32.TryParse", helperPrefix + "try_parse_int", true, true);
         codeBlock = App.ReplaceWholeWord(codeBlock, "System.Int32.TryParse", helperPrefix + "try_parse_int", true, true);
+        codeBlock = App.ReplaceWholeWord(codeBlock, "Int32.TryParse", helperPrefix + "try_parse_int", true, true);
         codeBlock = App.ReplaceWholeWord(codeBlock, "UInteger.TryParse", helperPrefix + "try_parse_int", true, true);
-        codeBlock = App.ReplaceWholeWord(codeBlock, "UInt32.TryParse", helperPrefix + "try_parse_int", true, true);
         codeBlock = App.ReplaceWholeWord(codeBlock, "System.UInt32.TryParse", helperPrefix + "try_parse_int", true, true);
-        codeBlock = App.ReplaceWholeWord(codeBlock, "Byte.TryParse", helperPrefix + "try_parse_int", true, true);
+        codeBlock = App.ReplaceWholeWord(codeBlock, "UInt32.TryParse", helperPrefix + "try_parse_int", true, true);
         codeBlock = App.ReplaceWholeWord(codeBlock, "System.Byte.TryParse", helperPrefix + "try_parse_int", true, true);
-        codeBlock = App.ReplaceWholeWord(codeBlock, "SByte.TryParse", helperPrefix + "try_parse_int", true, true);
+        codeBlock = App.ReplaceWholeWord(codeBlock, "Byte.TryParse", helperPrefix + "try_parse_int", true, true);
         codeBlock = App.ReplaceWholeWord(codeBlock, "System.SByte.TryParse", helperPrefix + "try_parse_int", true, true);
+        codeBlock = App.ReplaceWholeWord(codeBlock, "SByte.TryParse", helperPrefix + "try_parse_int", true, true);
         codeBlock = App.ReplaceWholeWord(codeBlock, "Short.TryParse", helperPrefix + "try_parse_int", true, true);
-        codeBlock = App.ReplaceWholeWord(codeBlock, "Int16.TryParse", helperPrefix + "try_parse_int", true, true);
         codeBlock = App.ReplaceWholeWord(codeBlock, "System.Int16.TryParse", helperPrefix + "try_parse_int", true, true);
+        codeBlock = App.ReplaceWholeWord(codeBlock, "Int16.TryParse", helperPrefix + "try_parse_int", true, true);
         codeBlock = App.ReplaceWholeWord(codeBlock, "UShort.TryParse", helperPrefix + "try_parse_int", true, true);
-        codeBlock = App.ReplaceWholeWord(codeBlock, "UInt16.TryParse", helperPrefix + "try_parse_int", true, true);
         codeBlock = App.ReplaceWholeWord(codeBlock, "System.UInt16.TryParse", helperPrefix + "try_parse_int", true, true);
+        codeBlock = App.ReplaceWholeWord(codeBlock, "UInt16.TryParse", helperPrefix + "try_parse_int", true, true);
         codeBlock = App.ReplaceWholeWord(codeBlock, "Long.TryParse", helperPrefix + "try_parse_int", true, true);
-        codeBlock = App.ReplaceWholeWord(codeBlock, "Int64.TryParse", helperPrefix + "try_parse_int", true, true);
         codeBlock = App.ReplaceWholeWord(codeBlock, "System.Int64.TryParse", helperPrefix + "try_parse_int", true, true);
+        codeBlock = App.ReplaceWholeWord(codeBlock, "Int64.TryParse", helperPrefix + "try_parse_int", true, true);
         codeBlock = App.ReplaceWholeWord(codeBlock, "ULong.TryParse", helperPrefix + "try_parse_int", true, true);
-        codeBlock = App.ReplaceWholeWord(codeBlock, "UInt64.TryParse", helperPrefix + "try_parse_int", true, true);
         codeBlock = App.ReplaceWholeWord(codeBlock, "System.UInt64.TryParse", helperPrefix + "try_parse_int", true, true);
+        codeBlock = App.ReplaceWholeWord(codeBlock, "UInt64.TryParse", helperPrefix + "try_parse_int", true, true);
 
         if (StringUtils.IndexOf(codeBlock, TryParseHelperClassName) > -1)
         {

@@ -710,9 +710,9 @@ internal partial class MethodMemberInfo : MemberInfoBase
 
 			for (int i = 0; i < oldNames.Count; i++) {
 
-				// This assumes ReturnType is set. A renamed return type gets an empty signature
-				// and the flag false.
-				if (ReturnType.TypeName == oldNames[i]) {
+				// A member with no return type has nothing to rename. A renamed return type gets an
+				// empty signature and the flag false.
+				if (ReturnType?.TypeName == oldNames[i]) {
 
 					ExpressionParser.SplitTypeName(newNames[i], out string typeName, out string typeArguments, out string arraySuffix);
 

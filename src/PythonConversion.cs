@@ -972,9 +972,10 @@ internal static class PythonConversion
 
                 condition = LineHelper.SimplifyCondition(condition);
                 // Until false never ends the loop, and loop_condition stays True, so no assignment
-                // is needed and the line is dropped.
+                // is needed and the line is dropped; the loop's block still closes.
                 if (condition == "false")
                 {
+                    data.OpenBlocks.RemoveAt(data.OpenBlocks.Count - 1);
                     line = IGNORE_LINE;
                     return LineOutcome.Finish;
                 }
@@ -1004,9 +1005,10 @@ internal static class PythonConversion
 
                 condition = LineHelper.SimplifyCondition(condition);
                 // While true never ends the loop, and loop_condition stays True, so the line is
-                // dropped.
+                // dropped; the loop's block still closes.
                 if (condition == "true")
                 {
+                    data.OpenBlocks.RemoveAt(data.OpenBlocks.Count - 1);
                     line = IGNORE_LINE;
                     return LineOutcome.Finish;
                 }

@@ -920,7 +920,7 @@ internal static class PythonPostProcessing
                 code = code.Remove(closingIndex, 1);
                 code = code.Remove(index, 1);
 
-                if (code[index - 1] != ' ')
+                if (index > 0 && code[index - 1] != ' ')
                 {
                     code = code.Insert(index, " ");
                 }

@@ -447,8 +447,8 @@ public static class Samples
   {
     // Both constructs are expected to be left unconverted, each with a converter note and an
     // "#ORIGINAL LINE:" comment. Notes start at column 0 even inside the indented block. The
-    // filtered Catch keeps only its exception type.
-    return "def _aa(self):" + "\r" + "    try:" + "\r" + "        #..." + "\r" + "#VB TO PYTHON CONVERTER TASK: 'Exit Try' statements have no equivalent in Python:" + "\r" + "#ORIGINAL LINE: Exit Try" + "\r" + "        Exit Try" + "\r" + "    except someexception as ex1:" + "\r" + "        #..." + "\r" + "        pass" + "\r" + "#VB TO PYTHON CONVERTER TASK: Catch filters are not available in Python:" + "\r" + "#ORIGINAL LINE: Catch ex2 As Exception When TypeOf ex2 Is FooException OrElse TypeOf ex2 Is BarException" + "\r" + "    except Exception as ex" + "\r" + "        #..." + "\r" + "        pass" + "\r" + "    finally:" + "\r" + "        #..." + "\r" + "        pass";
+    // filtered Catch keeps its exception type and name, without the filter.
+    return "def _aa(self):" + "\r" + "    try:" + "\r" + "        #..." + "\r" + "#VB TO PYTHON CONVERTER TASK: 'Exit Try' statements have no equivalent in Python:" + "\r" + "#ORIGINAL LINE: Exit Try" + "\r" + "        Exit Try" + "\r" + "    except someexception as ex1:" + "\r" + "        #..." + "\r" + "        pass" + "\r" + "#VB TO PYTHON CONVERTER TASK: Catch filters are not available in Python:" + "\r" + "#ORIGINAL LINE: Catch ex2 As Exception When TypeOf ex2 Is FooException OrElse TypeOf ex2 Is BarException" + "\r" + "    except Exception as ex2:" + "\r" + "        #..." + "\r" + "        pass" + "\r" + "    finally:" + "\r" + "        #..." + "\r" + "        pass";
   }
 
   private static string LegacyFunctionReturnStyleSource()

@@ -150,10 +150,10 @@ internal static partial class TransFunctions
 					expression = StringTools.Replace(expression, secondOperandLocation, secondOperand.Length, "(" + secondOperand + ")");
 				}
 
-				// A compound "a \= b" becomes "a = b TangibleIntDiv ", with the right operand
+				// A compound "a \= b" becomes "a = a TangibleIntDiv b", with the left operand
 				// copied ahead of the marker so the assignment keeps its meaning.
 				if (JavaCharIterator.CharAt(expression, index + 1) == '=')
-					expression = StringTools.Replace(expression, index, "\\=".Length, " = " + secondOperand + " TangibleIntDiv ");
+					expression = StringTools.Replace(expression, index, "\\=".Length, " = " + firstOperand + " TangibleIntDiv ");
 				else
 					expression = StringTools.Replace(expression, index, 1, " TangibleIntDiv ");
 

@@ -226,12 +226,12 @@ internal static class TypeDefaults
                         if(App._g64)
                             return false;
                         bool closed = false;
-                        if(isFunctionLambda && _g3054._g3085(current, 0, _g3180._g3209, false, false, true))
+                        if(_g3054._g3085(current, 0, _g3180._g3209, false, false, true))
                         {
                             indentation--;
                             closed = true;
                         }
-                        else if(isSubLambda && _g3054._g3085(current, 0, _g3180._g3220, false, false, true))
+                        else if(_g3054._g3085(current, 0, _g3180._g3220, false, false, true))
                         {
                             indentation--;
                             closed = true;

@@ -1562,13 +1562,13 @@ internal static class _g3342
 			}
 		}
 
-		// The source ended in the middle of a continuation, so the pending text is written with
-		// the last line added.
+		// The source ended in the middle of a continuation, so the pending text, which already
+		// holds the last line, is written.
 		if (InLineJoin)
 		{
 			// catch ending join
 			_g2045.Copyright_LorriVik_g2061(result);
-			result.Append("\r\n" + State + Log.Trim());
+			result.Append("\r\n" + State.TrimEnd());
 		}
 
 		// For example, 100 lines with 10 blank and 5 comment lines give 85.
@@ -2277,6 +2277,8 @@ internal static class _g3342
 							// index for the opening parenthesis stays valid.
 							line = line.Insert(Start - 1, ")");
 							line = line.Insert(beginInvalidArgs, "(");
+							// Start follows the two inserted parentheses so it still points at the '&'.
+							Start += 2;
 						}
 					}
 
@@ -3282,6 +3284,8 @@ internal static class _g3342
 						lines.Insert(++index, spaces + _g3144.Copyright_LorriVik_g3156 + methodCallPart);
 						lines.Insert(++index, spaces + "End If");
 						wasSplit = true;
+						// The rest of the chain is in the inserted call line, converted there.
+						return;
 					}
 					else if (methodCallPart.IndexOf('?') > -1)
 					{

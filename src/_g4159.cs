@@ -928,7 +928,7 @@ partial class _g4159 : _g769
         var vmAssignmentCharacter = line.IndexOf('=', tokenEnd);
 
         // A second '=' marks a comparison rather than an assignment.
-        if (line[1 + vmAssignmentCharacter] == '=')
+        if (StringHelper.CharAt(line, 1 + vmAssignmentCharacter) == '=')
         {
           return false;
         }

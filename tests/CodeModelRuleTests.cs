@@ -179,9 +179,10 @@ public class CodeModelRuleTests
 		Assert.Contains("        t = x.arg_value\n        x.arg_value = y.arg_value", python);
 		Assert.Contains("        temp_ref_i = RefObject(i)\n        temp_ref_j = RefObject(j)\n        self._Swap(temp_ref_i, temp_ref_j)\n        j = temp_ref_j.arg_value\n        i = temp_ref_i.arg_value", python);
 		Assert.Contains("class RefObject:", python);
-		python = Convert("Module M\r\n    Sub Main()\r\n        Dim x As Double\r\n        Double.TryParse(\"2.5\", x)\r\n        If Not Double.TryParse(\"z\", x) Then\r\n            x = 1\r\n        Else\r\n            x += 1\r\n        End If\r\n    End Sub\r\nEnd Module\r\n");
+		python = Convert("Module M\r\n    Sub Main()\r\n        Dim x As Double\r\n        System.Double.TryParse(\"2.5\", x)\r\n        If Not Double.TryParse(\"z\", x) Then\r\n            x = 1\r\n        Else\r\n            x += 1\r\n        End If\r\n    End Sub\r\nEnd Module\r\n");
 		Assert.Contains("temp_ref_x = RefObject(x)\n        TryParseHelper.try_parse_float(\"2.5\", temp_ref_x)\n        x = temp_ref_x.arg_value", python);
 		Assert.Contains("            x = 1\n        else:\n            x = temp_ref_x2.arg_value\n            x += 1", python);
+		Assert.Contains("def try_parse_bool(s, result):\n        try:\n            result.arg_value = {\"true\": True, \"false\": False}[s.strip().lower()]", python);
 		python = Convert("Module M\r\n    Function Half(ByRef h As Integer) As Boolean\r\n        Return True\r\n    End Function\r\n    Sub Main()\r\n        Dim h As Integer\r\n        If Half(h) Then\r\n            Console.WriteLine(h)\r\n        End If\r\n        While Half(h)\r\n            Exit While\r\n        End While\r\n    End Sub\r\nEnd Module\r\n");
 		Assert.Contains("        if M.Half(temp_ref_h):\n            h = temp_ref_h.arg_value\n            print(h)\n        else:\n            h = temp_ref_h.arg_value", python);
 		Assert.Contains("            break\n        h = temp_ref_h2.arg_value", python);

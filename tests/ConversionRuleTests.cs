@@ -88,6 +88,19 @@ public class ConversionRuleTests
 	{
 		string python = Convert("Dim r As Integer = 0\r\nDo\r\n    Dim c As Integer = 0\r\n    Do\r\n        c += 1\r\n    Loop While c < 3\r\n    r += 1\r\nLoop Until r >= 2\r\n");
 		Assert.Contains("    while loop_condition2:\n        c += 1\n        loop_condition2 = c < 3\n    r += 1\n    loop_condition = not(r >= 2)", python);
+		Assert.Contains("        break\n    if x == 2:\n        break", Convert("For x As Integer = 1 To 3\r\n    Do\r\n        Exit Do\r\n    Loop While True\r\n    If x = 2 Then Exit For\r\nNext\r\n"));
+	}
+
+	[Fact]
+	public void MultiLineLambdasAreCommentedOutThroughTheirOwnEnd()
+	{
+		Assert.Contains("#    End Sub\n#    return 1\n#End Function\nGo()", Convert("Dim f As Func(Of Integer) = Function()\r\n    Dim a As Action = Sub()\r\n        Go()\r\n    End Sub\r\n    Return 1\r\nEnd Function\r\nGo()\r\n"));
+	}
+
+	[Fact]
+	public void NullConditionalCallsRunOnlyPastNothing()
+	{
+		Assert.EndsWith("if e is not None:\n    if e.NextNode is not None:\n        e.NextNode.Show()", Convert("Dim e As Node = Nothing\r\ne?.NextNode?.Show()\r\n").TrimEnd());
 	}
 
 	[Fact]
