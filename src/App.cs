@@ -117,10 +117,9 @@ public static partial class App
 		}
 	}
 	/// <summary>
-	/// The help path follows the process working directory, not the executable's folder, so it
-	/// changes if the current directory changes.
+	/// The help pages lie in the executable's folder, wherever the program was started from.
 	/// </summary>
-	private static string baseDir => Environment.CurrentDirectory;
+	private static string baseDir => AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\', '/');
 
 	public static string HelpPathFileName
 	{

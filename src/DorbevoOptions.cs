@@ -611,8 +611,9 @@ public static class DorbevoOptions
 
     public static Color GetColorForItem(SnippetColorItem item)
     {
+        // A colour with no name is stored by Color.Name as its ARGB value in hex.
         if (_instance.SnippetColorCodings.ContainsKey(item))
-            return Color.FromName(_instance.SnippetColorCodings[item]);
+            return int.TryParse(_instance.SnippetColorCodings[item], System.Globalization.NumberStyles.HexNumber, null, out int argb) ? Color.FromArgb(argb) : Color.FromName(_instance.SnippetColorCodings[item]);
 
         return GetDefaultColorForItem(item);
     }

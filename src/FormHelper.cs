@@ -738,11 +738,11 @@ internal static class FormHelper
 
 			int quotePos;
 			quotePos = -1;
-			while ((quotePos = code.IndexOf('"', quotePos + 1)) > 0)
+			while ((quotePos = code.IndexOf('"', quotePos + 1)) > -1)
 			{
 				// In languages other than VB, a quote right after '\'' or '\\' is not treated as
 				// the start of a string.
-				if (language == CodeLanguage.VBCode || (code[quotePos - 1] != '\'' && code[quotePos - 1] != '\\'))
+				if (language == CodeLanguage.VBCode || quotePos == 0 || (code[quotePos - 1] != '\'' && code[quotePos - 1] != '\\'))
 				{
 					box.Select(quotePos, 1);
 					// Quotes that already carry the comment colour are skipped. The comment pass
@@ -831,6 +831,9 @@ internal static class FormHelper
 							while (true)
 							{
 								searchPos = code.IndexOf('"', searchPos + 1);
+								// No closing quote is left: the string is not coloured.
+								if (searchPos == -1)
+									break;
 								if (rawString)
 								{
 									if (StringSearch.IsMatchAt(code, searchPos, rawDelimiter, false, false, true))

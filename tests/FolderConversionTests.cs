@@ -76,6 +76,25 @@ public class FolderConversionTests
 	}
 
 	[Fact]
+	public void ConversionFailuresInTheWindowReachTheCaller()
+	{
+		string from = WriteSources(NewFolder()), to = NewFolder();
+		Directory.CreateDirectory(Path.Combine(to, "Counter.py"));
+		using (frmMain form = new frmMain())
+		{
+			Program.MainForm = form;
+			try
+			{
+				Assert.ThrowsAny<Exception>(() => CommandLineInterface.RunConversion(new ConversionProcessRunner(new List<string> { Path.Combine(from, "Counter.vb") }, from, to)));
+			}
+			finally
+			{
+				Program.MainForm = null;
+			}
+		}
+	}
+
+	[Fact]
 	public void ConversionMessagesOfTheOutputAreListed()
 	{
 		string from = WriteSources(NewFolder()), to = NewFolder();

@@ -25,6 +25,7 @@ public class OptionsTests : System.IDisposable
 		Options.Region.RegionHandling = RegionHandlingOption.RemoveRegion;
 		Options.Instance.FrameworkForProject = TargetFramework.DotNetCore;
 		DorbevoOptions.SetDotNetSnippetAssemblies(new System.Collections.Generic.List<string> { "System", "System.Xml" });
+		DorbevoOptions.SetColorForItem(SnippetColorItem.StringLiteralItems, System.Drawing.Color.FromArgb(255, 18, 52, 86));
 		DorbevoOptions.Export(file);
 
 		Options.Dest.NumberOfSpaces = 2;
@@ -37,6 +38,7 @@ public class OptionsTests : System.IDisposable
 		Assert.Equal(RegionHandlingOption.RemoveRegion, Options.Region.RegionHandling);
 		Assert.Equal(TargetFramework.DotNetCore, Options.Instance.FrameworkForProject);
 		Assert.Equal(new[] { "System", "System.Xml" }, DorbevoOptions.NetFrameworkSnippetAssemblies);
+		Assert.Equal(System.Drawing.Color.FromArgb(255, 18, 52, 86).ToArgb(), DorbevoOptions.GetColorForItem(SnippetColorItem.StringLiteralItems).ToArgb());
 		File.Delete(file);
 	}
 

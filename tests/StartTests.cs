@@ -15,6 +15,16 @@ public class StartTests
 			Assert.Equal(source.Replace("\r\n", "\n").Replace('\r', '\n'), form.SourceBox.Text.Replace("\r\n", "\n").Replace('\r', '\n'));
 			Assert.Contains("Enums", form.Text);
 		}
+		string folder = System.Environment.CurrentDirectory;
+		System.Environment.CurrentDirectory = System.IO.Path.GetTempPath();
+		try
+		{
+			Assert.True(System.IO.File.Exists(App.HelpFilePath));
+		}
+		finally
+		{
+			System.Environment.CurrentDirectory = folder;
+		}
 	}
 }
 

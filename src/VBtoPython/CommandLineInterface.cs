@@ -20,6 +20,10 @@ namespace VBtoPython
         private static readonly BackgroundWorker backgroundWorker;
         private static IConversionProcessRunner conversionProcess;
         /// <summary>
+        /// What the process threw on the worker, thrown again by RunConversion as on the console.
+        /// </summary>
+        private static Exception conversionError;
+        /// <summary>
         /// Handlers are wired once here; RunConversion only swaps the process the worker runs.
         /// </summary>
         static CommandLineInterface()
@@ -37,7 +41,15 @@ namespace VBtoPython
         /// </summary>
         private static void BackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            conversionProcess.Run();
+            conversionError = null;
+            try
+            {
+                conversionProcess.Run();
+            }
+            catch (Exception ex)
+            {
+                conversionError = ex;
+            }
         }
 
         /// <summary>
@@ -109,6 +121,8 @@ namespace VBtoPython
                         Application.DoEvents();
                         Thread.Sleep(1);
                     }
+                    if (conversionError != null)
+                        System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(conversionError).Throw();
                 }
             }
             finally
