@@ -48,21 +48,21 @@ internal class EnumConverter
     {
         lastValue = "-1";
         if(leadingText.Length > 0)
-            _g3933._g3957(ref line);
+            HelperClassesVBToPython.RemoveAccessModifiers(ref line);
         // The Shadows modifier has no Python equivalent, so a warning is raised and the keyword is
         // removed before the header is rebuilt.
-        if(_g3054._g3109(line, _g3180._g3293, 0, true) > -1)
+        if(StringSearch.IndexOfWord(line, _g3180._g3293, 0, true) > -1)
         {
-            _g2045._g2068(_g422.NoEquivalentToShadows);
-            line = _g3054._g3103(line, _g3180._g3293 + " ", "", false, true);
+            ConversionNotes.Add(_g422.NoEquivalentToShadows);
+            line = StringSearch.ReplaceAll(line, _g3180._g3293 + " ", "", false, true);
         }
         // Without an explicit underlying type, the enum is treated as Int. That choice decides how
         // ConvertMember's _g3442._g3492 call handles member values.
-        int pos = _g3054._g3109(line, _g3180._g3185, 0, true);
+        int pos = StringSearch.IndexOfWord(line, _g3180._g3185, 0, true);
         if(pos > -1)
         {
             underlyingTypeName = line.Substring(pos + _g3180._g3185.Length).Trim();
-            underlyingType = _g2636._g2706(underlyingTypeName);
+            underlyingType = Copyright_LorriVik_g2636.Copyright_LorriVik_g2706(underlyingTypeName);
         }
         else
         {
@@ -71,22 +71,22 @@ internal class EnumConverter
         }
         // The header is rebuilt as a Python class deriving from Enum. Any "As type" clause is
         // dropped from the output line but kept in underlyingTypeName.
-        line = _g3054._g3077(line) + "class " + _g3638._g3708(line) + "(Enum):";
+        line = StringSearch.LeadingWhitespace(line) + "class " + _g3638._g3708(line) + "(Enum):";
     }
 
     public void ConvertMember(ref string line, List<string> lines, int lineIndex)
     {
-        _g3442._g3492(ref line, lines, lineIndex, underlyingType);
+        TransFunctions.ProcessEnumMember(ref line, lines, lineIndex, underlyingType);
         // A member with a trailing comma is followed by more members on later lines, so only that
         // case scans ahead.
-        bool endsWithoutComma = !_g846._g851(line, ',');
+        bool endsWithoutComma = !StringSearch.EndsWith(line, ',');
         bool isFlags = false;
         // If any later member before the block end has an explicit "=", the enum counts as flags.
         // Unvalued members then get "= 0" instead of an auto-incremented value.
         if(!endsWithoutComma)
             for(int i = lineIndex + 1; i < lines.Count; i++)
             {
-                if(_g3054._g3085(lines[i], 0, _g3180._g3207, true, false, true))
+                if(StringSearch.IsMatchAt(lines[i], 0, _g3180._g3207, true, false, true))
                     break;
                 if(lines[i].IndexOf('=') > -1)
                 {
@@ -95,10 +95,10 @@ internal class EnumConverter
                 }
             }
         
-        if(Options._g1966._g1980)
+        if(Options.Python.EnumItemsAllCaps)
         {
-            string memberName = _g1842._g1851(line, 0);
-            line = _g3054._g3103(line, memberName, memberName.ToUpper(), false, true);
+            string memberName = _g1842.Copyright_LorriVik_g1851(line, 0);
+            line = StringSearch.ReplaceAll(line, memberName, memberName.ToUpper(), false, true);
         }
         // Trailing commas and spaces are stripped so that an appended " = n" sits directly after
         // the member name or value.
@@ -115,7 +115,7 @@ internal class EnumConverter
         }
         else if(lastValue.Length > 0)
         {
-            string nextValue = _g2128._g2167(lastValue);
+            string nextValue = Numbers.GetNextIntegral(lastValue);
             line += " = " + nextValue;
             lastValue = nextValue;
         }
@@ -172,11 +172,11 @@ internal static partial class HelperCodeRegistry
     private static void Initialize()
     {
         entries.Clear();
-        entries.Add(_g3989.RefObject, new HelperEntry(HelperClassesVBToPython.RefObjectClassName, "helper_ref_object" + App._g99, HelperClassesVBToPython.RefObjectText));
-        entries.Add(_g3989.TryParseHelper, new HelperEntry(HelperClassesVBToPython.TryParseHelperClassName, "helper_try_parse" + App._g99, HelperClassesVBToPython.TryParseHelperText));
-        entries.Add(_g3989.DisposableInterface, new HelperEntry(HelperClassesVBToPython.DisposableInterfaceClassName, "helper_disposable" + App._g99, HelperClassesVBToPython.DisposableInterfaceClassText));
-        entries.Add(_g3989.ControlChars, new HelperEntry(CreateHelperClasses.ControlCharsClassName, "helper_control_chars" + App._g99, CreateHelperClasses.ControlCharsClassText));
-        entries.Add(_g3989.FileIOFileSystem, new HelperEntry(CreateHelperClasses.FileSystemClassName, "helper_file_system" + App._g99, CreateHelperClasses.FileSystemClassText));
+        entries.Add(_g3989.RefObject, new HelperEntry(HelperClassesVBToPython.RefObjectClassName, "helper_ref_object" + App.TargetFileExt, HelperClassesVBToPython.RefObjectText));
+        entries.Add(_g3989.TryParseHelper, new HelperEntry(HelperClassesVBToPython.TryParseHelperClassName, "helper_try_parse" + App.TargetFileExt, HelperClassesVBToPython.TryParseHelperText));
+        entries.Add(_g3989.DisposableInterface, new HelperEntry(HelperClassesVBToPython.DisposableInterfaceClassName, "helper_disposable" + App.TargetFileExt, HelperClassesVBToPython.DisposableInterfaceClassText));
+        entries.Add(_g3989.ControlChars, new HelperEntry(CreateHelperClasses.ControlCharsClassName, "helper_control_chars" + App.TargetFileExt, CreateHelperClasses.ControlCharsClassText));
+        entries.Add(_g3989.FileIOFileSystem, new HelperEntry(CreateHelperClasses.FileSystemClassName, "helper_file_system" + App.TargetFileExt, CreateHelperClasses.FileSystemClassText));
         // The MainFunction entry has no text or file name of its own. AddMainFunction supplies
         // both, and its text comes from mainFunctionText instead.
         entries.Add(_g3989.MainFunction, new HelperEntry("", "", ""));
@@ -234,9 +234,9 @@ internal static partial class HelperCodeRegistry
     {
         // Only one kind of trailing separator is trimmed, so no doubled separator appears when the
         // file name is joined on.
-        if(_g846._g851(folder, '\\'))
+        if(StringSearch.EndsWith(folder, '\\'))
             folder = folder.TrimEnd(new char[] {'\\'});
-        else if(_g846._g851(folder, '/'))
+        else if(StringSearch.EndsWith(folder, '/'))
             folder = folder.TrimEnd(new char[] {'/'});
 
         foreach(_g3989 key in entries.Keys)
@@ -252,7 +252,7 @@ internal static partial class HelperCodeRegistry
                     contents = entries[key].Text + "\r\n";
                 if(Options.Dest.UseSlashNLineEndings)
                     contents = contents.Replace("\r\n", "\n");
-                _g1077._g1089(path, contents, new System.Text.UTF8Encoding(_g1077._g1085));
+                Dorbevo_VB_Converter_To_Cs.Classes.FileHelper.WriteAllText(path, contents, new System.Text.UTF8Encoding(_g1077._g1085));
             }
         }
     }
@@ -274,15 +274,15 @@ internal static partial class HelperCodeRegistry
     public static void AddMainFunction(int mainParameterCount)
     {
         mainFunctionText = "";
-        moduleName = _g4099._g3862._g2233();
+        moduleName = TypeContext.Instance._g2233();
         // An empty module name is replaced by "snippet" only when App._g4 is set. Otherwise the
         // file name becomes "helper__main" plus the extension.
         if(App._g4 && moduleName.Length == 0)
             moduleName = "snippet";
         MarkUsed(_g3989.MainFunction);
-        SetFileName(_g3989.MainFunction, "helper_" + moduleName.ToLower() + "_main" + App._g99);
+        SetFileName(_g3989.MainFunction, "helper_" + moduleName.ToLower() + "_main" + App.TargetFileExt);
 
-        string className = _g4099._g3862._g2242;
+        string className = TypeContext.Instance._g2242;
         if(className.Length > 0)
             className += ".";
         // In a folder or project, main() stands in a file of its own and imports what it calls.
@@ -291,12 +291,12 @@ internal static partial class HelperCodeRegistry
 
         mainFunctionText += "def main():";
         if(mainParameterCount == 0)
-            mainFunctionText += "\r\n" + _g3144._g3156 + className + "Main()";
+            mainFunctionText += "\r\n" + StringSearch.IndentUnit + className + "Main()";
         else
-            mainFunctionText += "\r\n" + _g3144._g3156 + className + "Main([])";
+            mainFunctionText += "\r\n" + StringSearch.IndentUnit + className + "Main([])";
         mainFunctionText += "\r\n";
         mainFunctionText += "\r\nif __name__ == \"__main__\":";
-        mainFunctionText += "\r\n" + _g3144._g3156 + "main()";
+        mainFunctionText += "\r\n" + StringSearch.IndentUnit + "main()";
         if(!App._g4)
             mainFunctionText += "\r\n";
     }

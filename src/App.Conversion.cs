@@ -10,7 +10,6 @@ public static partial class App
 	/// Set to stop the conversion that runs; every pass checks it and gives up.
 	/// </summary>
 	public static bool CancelConversion { get; set; }
-	public static bool _g64 => CancelConversion;
 	public static bool Cancelled => CancelConversion;
 	public static bool IsConvertProcessCancelled => CancelConversion;
 	public static bool cancellationRequested => CancelConversion;
@@ -61,7 +60,6 @@ public static partial class App
 	public static bool IsJavaToVB => JavaToVBVersion;
 
 	public static string ToExtension => TargetFileExt;
-	public static string _g99 => TargetFileExt;
 	public static string FromExtension => SourceFileExt;
 
 	public static bool IsFreeEdition => LimitedVersion;

@@ -76,12 +76,10 @@ public static class Options
 
 	public static class _g1966
 	{
-		public static bool _g1980 => Python.EnumItemsAllCaps;
 	}
 
 	public static class Copyright_LorriVik_g1966
 	{
-		public static bool _g1972 => Python.IncludeTypeHints;
 	}
 
 	public static class Instance

@@ -43,7 +43,7 @@ internal static class TypeDefaults
     {
         if(!skipIntrinsic)
         {
-            _g386 type = _g2636._g2706(typeName);
+            _g386 type = Copyright_LorriVik_g2636.Copyright_LorriVik_g2706(typeName);
             if(type != _g386.None)
                 return DefaultValue(type);
         }
@@ -54,7 +54,7 @@ internal static class TypeDefaults
             return "None";
         if(_g1049._g144(typeName))
             return "new " + typeName + "()";
-        if(_g1049._g139(typeName))
+        if(EnumRegistry.IsEnum(typeName))
             return "0";
         return "None";
     }
@@ -66,16 +66,16 @@ internal static class TypeDefaults
         parameterText = parameterText.Trim();
         // A parameter counts as a tuple when it contains "(" and the keyword held in _g3180._g3185
         // is followed by " (". Attribute and array-suffix extraction are skipped for tuples.
-        var isTuple = parameterText.IndexOf('(') > -1 && _g3054._g3108(parameterText, _g3180._g3185 + " (", 0, false, true) > -1;
+        var isTuple = parameterText.IndexOf('(') > -1 && StringSearch.IndexOfOutsideLiterals(parameterText, _g3180._g3185 + " (", 0, false, true) > -1;
         if(isTuple)
-            _g2045._g2068(_g422.TupleVariable);
+            ConversionNotes.Add(_g422.TupleVariable);
         if(!isTuple)
-            _g3933._g3967(ref parameterText, out attributes, true, -1, -1);
+            HelperClassesVBToPython.ExtractTypeArguments(ref parameterText, out attributes, true, -1, -1);
 
-        if(_g3054._g3109(parameterText, _g3180._g3273 + " ", 0, true) > -1)
+        if(StringSearch.IndexOfWord(parameterText, _g3180._g3273 + " ", 0, true) > -1)
         {
             isOptional = true;
-            parameterText = _g3054._g3102(parameterText, _g3180._g3273 + " ", "", false, false, true);
+            parameterText = StringSearch.ReplaceText(parameterText, _g3180._g3273 + " ", "", false, false, true);
             // The default value after "=" is discarded, so only the name and type remain to be
             // split. An "=" at position 0 is left in place.
             int equalsPos = parameterText.IndexOf('=');
@@ -85,23 +85,23 @@ internal static class TypeDefaults
         else 
             isOptional = false;
 
-        if(_g3054._g3109(parameterText, _g3180._g3279, 0, true) > -1)
+        if(StringSearch.IndexOfWord(parameterText, _g3180._g3279, 0, true) > -1)
         {
             isParamArray = true;
-            parameterText = _g3054._g3102(parameterText, _g3180._g3279 + " ", "", false, false, true);
+            parameterText = StringSearch.ReplaceText(parameterText, _g3180._g3279 + " ", "", false, false, true);
         }
         else
             isParamArray = false;
 
         // If the text has neither passing keyword, _g3180._g3187 is prefixed. After that, arr[0]
         // is always a passing keyword and arr[1] is the name.
-        if(!_g3054._g3085(parameterText, 0, _g3180._g3186, false, false, true) && !_g3054._g3085(parameterText, 0, _g3180._g3187, false, false, true))
+        if(!StringSearch.IsMatchAt(parameterText, 0, _g3180._g3186, false, false, true) && !StringSearch.IsMatchAt(parameterText, 0, _g3180._g3187, false, false, true))
             parameterText = _g3180._g3187 + " " + parameterText;
 
         if(!isTuple)
-            _g3442._g3538(ref parameterText, out arraySuffix, "");
+            Functions.ExtractArrayBrackets(ref parameterText, out arraySuffix, "");
         
-        string[] arr = _g3054._g3105(parameterText, ' ', false);
+        string[] arr = StringSearch.SplitOutside(parameterText, ' ', false);
         if(arr[0].Trim() == _g3180._g3186)
             passing = "ref";
         else
@@ -128,7 +128,7 @@ internal static class TypeDefaults
         // lines leave endIndex at -1.
         if(EndsWithLambdaHeader(line, out isFunctionLambda, out isSubLambda))
         {
-            if(_g3054._g3085(line, 0, _g3180._g3247, true, false, true) || _g3054._g3085(line, 0, _g3180._g3205, true, false, true))
+            if(StringSearch.IsMatchAt(line, 0, _g3180._g3247, true, false, true) || StringSearch.IsMatchAt(line, 0, _g3180._g3205, true, false, true))
             {
                 int indentation = 1;
                 for(int i = lineIndex + 1; i < lines.Count; i++)
@@ -137,16 +137,16 @@ internal static class TypeDefaults
                     // Blank lines, lines starting with _g292._g294 (matched at the start of the
                     // trimmed line), lines starting with "#" and "ignore" placeholder lines are
                     // not counted.
-                    if(current.Length > 0 && !_g3054._g3085(current, 0, _g292._g294, false, true, true) && current.TrimStart()[0] != '#' && current != "ignore")
+                    if(current.Length > 0 && !StringSearch.IsMatchAt(current, 0, _g292._g294, false, true, true) && current.TrimStart()[0] != '#' && current != "ignore")
                     {
                         string comment;
                         _g292._g299(ref current, out comment);
                         // If App._g64 is set after the comment split, the search stops with false.
-                        if(App._g64)
+                        if(App.CancelConversion)
                             return false;
-                        if(_g3054._g3085(current, 0, _g3180._g3247, false, false, true))
+                        if(StringSearch.IsMatchAt(current, 0, _g3180._g3247, false, false, true))
                             indentation++;
-                        else if(_g3054._g3085(current, 0, _g3180._g3212, false, false, true))
+                        else if(StringSearch.IsMatchAt(current, 0, _g3180._g3212, false, false, true))
                         {
                             indentation--;
                             // A depth counter starting at 1 lets nested blocks of the same kind
@@ -161,21 +161,21 @@ internal static class TypeDefaults
                     }
                 }
             }
-            else if(_g3054._g3085(line, 0, _g3180._g3306, true, false, true))
+            else if(StringSearch.IsMatchAt(line, 0, _g3180._g3306, true, false, true))
             {
                 int indentation = 1;
             	for(int i = lineIndex + 1; i < lines.Count; i++)
             	{
                     string current = lines[i].Trim();
-                    if(current.Length > 0 && !_g3054._g3085(current, 0, _g292._g294, false, true, true) && current.TrimStart()[0] != '#' && current != "ignore")
+                    if(current.Length > 0 && !StringSearch.IsMatchAt(current, 0, _g292._g294, false, true, true) && current.TrimStart()[0] != '#' && current != "ignore")
                     {
                         string comment;
                         _g292._g299(ref current, out comment);
-                        if(App._g64)
+                        if(App.CancelConversion)
                             return false;
-                        if(_g3054._g3085(current, 0, _g3180._g3306, false, false, true))
+                        if(StringSearch.IsMatchAt(current, 0, _g3180._g3306, false, false, true))
                             indentation++;
-                        else if(_g3054._g3085(current, 0, _g3180._g3225, false, false, true))
+                        else if(StringSearch.IsMatchAt(current, 0, _g3180._g3225, false, false, true))
                         {
                             indentation--;
                             if(indentation == 0)
@@ -187,21 +187,21 @@ internal static class TypeDefaults
                     }
                 }
             }
-            else if(_g3054._g3085(line, 0, _g3180._g3203, true, false, true) || _g3054._g3085(line, 0, _g3180._g3202, true, false, true))
+            else if(StringSearch.IsMatchAt(line, 0, _g3180._g3203, true, false, true) || StringSearch.IsMatchAt(line, 0, _g3180._g3202, true, false, true))
             {
                 int indentation = 1;
                 for(int i = lineIndex + 1; i < lines.Count; i++)
                 {
                     string current = lines[i].Trim();
-                    if(current.Length > 0 && !_g3054._g3085(current, 0, _g292._g294, false, true, true) && current.TrimStart()[0] != '#' && current != "ignore")
+                    if(current.Length > 0 && !StringSearch.IsMatchAt(current, 0, _g292._g294, false, true, true) && current.TrimStart()[0] != '#' && current != "ignore")
                     {
                         string comment;
                         _g292._g299(ref current, out comment);
-                        if(App._g64)
+                        if(App.CancelConversion)
                             return false;
-                        if(_g3054._g3085(current, 0, _g3180._g3201, false, false, true))
+                        if(StringSearch.IsMatchAt(current, 0, _g3180._g3201, false, false, true))
                             indentation++;
-                        else if(_g3054._g3085(current, 0, _g3180._g3256, false, false, true))
+                        else if(StringSearch.IsMatchAt(current, 0, _g3180._g3256, false, false, true))
                         {
                             indentation--;
                             if(indentation == 0)
@@ -219,19 +219,19 @@ internal static class TypeDefaults
                 for(int i = lineIndex + 1; i < lines.Count; i++)
                 {
                     string current = lines[i].Trim();
-                    if(current.Length > 0 && !_g3054._g3085(current, 0, _g292._g294, false, true, true) && current.TrimStart()[0] != '#' && current != "ignore")
+                    if(current.Length > 0 && !StringSearch.IsMatchAt(current, 0, _g292._g294, false, true, true) && current.TrimStart()[0] != '#' && current != "ignore")
                     {
                         string comment;
                         _g292._g299(ref current, out comment);
-                        if(App._g64)
+                        if(App.CancelConversion)
                             return false;
                         bool closed = false;
-                        if(_g3054._g3085(current, 0, _g3180._g3209, false, false, true))
+                        if(StringSearch.IsMatchAt(current, 0, _g3180._g3209, false, false, true))
                         {
                             indentation--;
                             closed = true;
                         }
-                        else if(_g3054._g3085(current, 0, _g3180._g3220, false, false, true))
+                        else if(StringSearch.IsMatchAt(current, 0, _g3180._g3220, false, false, true))
                         {
                             indentation--;
                             closed = true;
@@ -258,18 +258,18 @@ internal static class TypeDefaults
     {
         isFunction = false;
         isSub = false;
-        if(_g846._g851(line, ')'))
+        if(StringSearch.EndsWith(line, ')'))
         {
             // pos is the opening parenthesis that matches the final ")". Without a text before it
             // (pos 0 or not found), the line is not a header.
-            int pos = _g350._g363(line, line.Length - 1);
+            int pos = StringSearch.MatchingBracket(line, line.Length - 1);
             if(pos > 0)
             {
                 string header = line.Substring(0, pos).TrimEnd();
                 // A header followed by its matching End keyword is a one-line lambda, not an open
                 // block.
-                isFunction = _g3054._g3086(header, -1, _g3180._g3244, false, false, true) && !_g3054._g3086(header, -1, _g3180._g3209, false, false, true);
-                isSub = !isFunction && _g3054._g3086(header, -1, _g3180._g3298, false, false, true) && !_g3054._g3086(header, -1, _g3180._g3220, false, false, true);
+                isFunction = StringSearch.IsMatchEndingAt(header, -1, _g3180._g3244, false, false, true) && !StringSearch.IsMatchEndingAt(header, -1, _g3180._g3209, false, false, true);
+                isSub = !isFunction && StringSearch.IsMatchEndingAt(header, -1, _g3180._g3298, false, false, true) && !StringSearch.IsMatchEndingAt(header, -1, _g3180._g3220, false, false, true);
                 if(isFunction || isSub)
                     return true;
             }

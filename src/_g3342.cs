@@ -67,11 +67,11 @@ internal static class _g3342
 	private static void EscapeKeywords(ref string line)
 	{
 		int Start = -1;
-		while ((Start = _g3054._g3108(line, '[', Start + 1)) > -1)
+		while ((Start = StringSearch.IndexOfOutsideLiterals(line, '[', Start + 1)) > -1)
 		{
-			if (App._g64)
+			if (App.CancelConversion)
 				return;
-			int End = _g350._g358(line, Start);
+			int End = StringSearch.MatchingBracket(line, Start);
 
 			if (End > -1)
 			{
@@ -83,15 +83,15 @@ internal static class _g3342
 					{
 						// String may be part of As Delegate or As Enum
 						string before = line.Substring(0, Start).TrimEnd();
-						if (_g3054.Copyright_LorriVik_g3086(before, -1, "As", false, false, true) || 
-						    _g3054.Copyright_LorriVik_g3086(before, -1, "Is", false, false, true) || 
-						    _g3054.Copyright_LorriVik_g3086(before, -1, "New", false, false, true) || 
-						    _g3054.Copyright_LorriVik_g3086(before, -1, "Of", false, false, true))
+						if (StringSearch.IsMatchEndingAt(before, -1, "As", false, false, true) || 
+						    StringSearch.IsMatchEndingAt(before, -1, "Is", false, false, true) || 
+						    StringSearch.IsMatchEndingAt(before, -1, "New", false, false, true) || 
+						    StringSearch.IsMatchEndingAt(before, -1, "Of", false, false, true))
 						{
 							if (newText == _g3180._g3199)
-								line = Copyright_LorriVik_g846._g848(line, Start, End + 1 - Start, "System.Delegate");
+								line = StringSearch.ReplaceRange(line, Start, End + 1 - Start, "System.Delegate");
 							else if (newText == _g3180._g3227)
-								line = Copyright_LorriVik_g846._g848(line, Start, End + 1 - Start, "System.Enum");
+								line = StringSearch.ReplaceRange(line, Start, End + 1 - Start, "System.Enum");
 							// The replacement has no brackets, so the search carries on from Start
 							// + 1 and does not find this spot again.
 							continue;
@@ -109,8 +109,8 @@ internal static class _g3342
 						// ("Name.") is not escaped. This also applies when it follows As or New.
 						if (!Copyright_LorriVik_g2636._g2703(newText) && newText != _g3180._g3227 ||
 						    (End - 1 >= line.Length || line[End - 1] != '.' || !char.IsUpper(newText[0])) &&
-						    !_g3054.Copyright_LorriVik_g3086(line, Start - 1, " As ", false, false, false) &&
-						    !_g3054.Copyright_LorriVik_g3086(line, Start - 1, " New ", false, false, false))
+						    !StringSearch.IsMatchEndingAt(line, Start - 1, " As ", false, false, false) &&
+						    !StringSearch.IsMatchEndingAt(line, Start - 1, " New ", false, false, false))
 							line = line.Substring(0, Start) + "@" + line.Substring(Start).TrimStart();
 					}
 				}
@@ -120,7 +120,7 @@ internal static class _g3342
 		foreach (string strToAt in EscapedNames)
 		{
 			int Start2 = -1;
-			while ((Start2 = _g3054._g3108(line, strToAt, Start2 + 1, false, true)) > -1)
+			while ((Start2 = StringSearch.IndexOfOutsideLiterals(line, strToAt, Start2 + 1, false, true)) > -1)
 			{
 				line = line.Insert(Start2, "@");
 				// Moves past the inserted '@' so the same name is not escaped twice.
@@ -133,22 +133,22 @@ internal static class _g3342
 			foreach (string strToAt in _g1983._g2009)
 			{
 				int Start3 = -1;
-				while ((Start3 = _g3054._g3108(line, "." + strToAt, Start3 + 1, false, true)) > -1)
+				while ((Start3 = StringSearch.IndexOfOutsideLiterals(line, "." + strToAt, Start3 + 1, false, true)) > -1)
 				{
-					if (App._g64)
+					if (App.CancelConversion)
 						return;
 					// ".GetType" is a method call in both languages and is never escaped.
 					if (strToAt == "gettype")
 						continue;
 					string before = line.Substring(0, Start3);
-					if (_g3054.Copyright_LorriVik_g3086(before, -1, "System", false, false, false) || _g3054.Copyright_LorriVik_g3086(before, -1, "System.Reflection", false, false, false))
+					if (StringSearch.IsMatchEndingAt(before, -1, "System", false, false, false) || StringSearch.IsMatchEndingAt(before, -1, "System.Reflection", false, false, false))
 						continue;
 					// Me.New, MyBase.New and MyClass.New are constructor calls, not a member named
 					// new.
-					if (strToAt == "new" && (_g3054.Copyright_LorriVik_g3086(before, -1, "Me", false, false, false) || _g3054.Copyright_LorriVik_g3086(before, -1, "MyBase", false, false, false) || _g3054.Copyright_LorriVik_g3086(before, -1, "MyClass", false, false, false)))
+					if (strToAt == "new" && (StringSearch.IsMatchEndingAt(before, -1, "Me", false, false, false) || StringSearch.IsMatchEndingAt(before, -1, "MyBase", false, false, false) || StringSearch.IsMatchEndingAt(before, -1, "MyClass", false, false, false)))
 						continue;
 					string keyword = line.Substring(Start3 + 1, strToAt.Length);
-					line = Copyright_LorriVik_g846._g848(line, Start3 + 1, strToAt.Length, "@" + keyword);
+					line = StringSearch.ReplaceRange(line, Start3 + 1, strToAt.Length, "@" + keyword);
 					// Moves past the inserted '@' so the search continues after it.
 					Start3++;
 				}
@@ -162,14 +162,14 @@ internal static class _g3342
 	/// </summary>
 	private static bool IsRemComment(string line)
 	{
-		if (_g3054._g3085(line, 0, "REM", true, false, false))
+		if (StringSearch.IsMatchAt(line, 0, "REM", true, false, false))
 		{
 			string rest = line.Trim();
 			if (rest.Length == 3)
 				return true;
 			if (char.IsWhiteSpace(rest[3]))
 				return true;
-			if (_g1842._g1845(rest[3]) || char.IsDigit(rest[3]) || rest[3] == '_')
+			if (char.IsLetter(rest[3]) || char.IsDigit(rest[3]) || rest[3] == '_')
 				return false;
 			else
 				return true;
@@ -190,13 +190,13 @@ internal static class _g3342
 	{
 		newLine = "";
 		if (line.IndexOf('=') > -1)
-			if (_g3054._g3109(line, "=from", 0, false) > -1 ||
-			    _g3054._g3109(line, "=aggregate", 0, false) > -1)
+			if (StringSearch.IndexOfWord(line, "=from", 0, false) > -1 ||
+			    StringSearch.IndexOfWord(line, "=aggregate", 0, false) > -1)
 				// Don't convert
 				return;
 			else if
-				(_g3054._g3109(line, "= from", 0, false) > -1 ||
-				 _g3054._g3109(line, "= aggregate", 0, false) > -1)
+				(StringSearch.IndexOfWord(line, "= from", 0, false) > -1 ||
+				 StringSearch.IndexOfWord(line, "= aggregate", 0, false) > -1)
 				// Don't convert
 				return;
 
@@ -206,7 +206,7 @@ internal static class _g3342
 		{
 			string type = "";
 			string seek = keyword;
-			int keyLoc = _g3054._g3108(line, seek, 0, false, true);
+			int keyLoc = StringSearch.IndexOfOutsideLiterals(line, seek, 0, false, true);
 			bool search = true;
 			// Walks past modifier keywords after the declaring keyword to find where the variable
 			// list starts. type becomes the whole prefix, for example "Private Shared".
@@ -222,16 +222,16 @@ internal static class _g3342
 				}
 				else if (seek == _g3180._g3293 || seek == _g3180.Copyright_LorriVik_g3286 || seek == _g3180._g3192 || seek == _g3180._g3294 || seek == _g3180._g3308)
 				{
-					keyLoc = _g3054._g3108(line, seek, startIndex, false, true);
+					keyLoc = StringSearch.IndexOfOutsideLiterals(line, seek, startIndex, false, true);
 				}
 				else
 				{
-					keyLoc = _g3054._g3108(line, seek, startIndex, false, true);
+					keyLoc = StringSearch.IndexOfOutsideLiterals(line, seek, startIndex, false, true);
 					type = line.Substring(0, keyLoc).Trim();
 					search = false;
 				}
 
-				if (App._g64)
+				if (App.CancelConversion)
 					return;
 			} while (search);
 
@@ -240,16 +240,16 @@ internal static class _g3342
 			line = line.Substring(0, Index).TrimEnd(' ');
 			// For example "Dim a, b As Integer" gives "Dim a As Integer" and newLine "Dim b As
 			// Integer", since VB gives a the type of b.
-			if (_g3054._g3108(line, " " + _g3180._g3185 + " ", 0, false, true) == -1)
+			if (StringSearch.IndexOfOutsideLiterals(line, " " + _g3180._g3185 + " ", 0, false, true) == -1)
 			{
-				int typeIndex = _g3054._g3108(initialization, " " + _g3180._g3185 + " ", 0, false, true);
+				int typeIndex = StringSearch.IndexOfOutsideLiterals(initialization, " " + _g3180._g3185 + " ", 0, false, true);
 				if (typeIndex > -1)
 				{
-					string nextSection = _g3054._g3105(initialization.Substring(typeIndex), ',', false)[0];
+					string nextSection = StringSearch.SplitOutside(initialization.Substring(typeIndex), ',', false)[0];
 					line = line + nextSection;
 				}
 			}
-			newLine = _g3054._g3080 + type + " " + initialization;
+			newLine = StringSearch.CurrentIndentation + type + " " + initialization;
 		}
 	}
 
@@ -264,26 +264,26 @@ internal static class _g3342
 			return;
 		if (Copyright_LorriVik_g846._g857(line, _g3180._g3287) > -1)
 		{
-			if (_g3054._g3085(line, 0, _g3180._g3288, true, false, true))
+			if (StringSearch.IsMatchAt(line, 0, _g3180._g3288, true, false, true))
 			{
 				int Index = FindDeclarationSplitComma(line);
 				if (Index > 0)
 				{
 					string initialization = line.Substring(Index + 1).Trim();
 					line = line.Substring(0, Index).TrimEnd(' ');
-					string indent = _g3054._g3080;
+					string indent = StringSearch.CurrentIndentation;
 					index++;
 					lines.Insert(index, indent + _g3180._g3288 + " " + initialization);
 				}
 			}
-			else if (_g3054._g3085(line, 0, _g3180._g3287, true, false, true))
+			else if (StringSearch.IsMatchAt(line, 0, _g3180._g3287, true, false, true))
 			{
 				int Index = FindDeclarationSplitComma(line);
 				if (Index > 0)
 				{
 					string initialization = line.Substring(Index + 1).Trim();
 					line = line.Substring(0, Index).TrimEnd(' ');
-					string indent = _g3054._g3080;
+					string indent = StringSearch.CurrentIndentation;
 					index++;
 					lines.Insert(index, indent + _g3180._g3287 + " " + initialization);
 				}
@@ -300,7 +300,7 @@ internal static class _g3342
 		int Start = 0;
 		while ((Start = line.IndexOf(',', Start + 1)) > 0)
 		{
-			if (!_g350._g369(line, Start, _g348.Round) && !_g350._g369(line, Start, _g348.Curly) && !_g3054._g3115(line, Start))
+			if (!StringSearch.IsInside(line, Start, _g348.Round) && !StringSearch.IsInside(line, Start, _g348.Curly) && !StringSearch.IsInsideLiteral(line, Start))
 				return Start;
 		}
 		return -1;
@@ -316,18 +316,18 @@ internal static class _g3342
 
 		_g2542._g3049(ref source);
 
-		var Lines = new System.Collections.Generic.List<string>(_g3054.Copyright_LorriVik_g3081(source));
+		var Lines = new System.Collections.Generic.List<string>(StringSearch.SplitLines(source));
 		if (App.Copyright_LorriVik_g21)
 		{
 			int Start = -1;
 			// This loop only returns on cancel or breaks. Its result is not used further here.
 			while ((Start = Copyright_LorriVik_g846._g857(source, _g3180._g3249 + " System.Collections", Start + 1)) > -1)
 			{
-				if (App._g64)
+				if (App.CancelConversion)
 					return "";
 
 				int end = Start + (_g3180._g3249 + " System.Collections").Length;
-				if (end < source.Length && _g3054._g3124(source, end) != '.')
+				if (end < source.Length && StringSearch.NextNonSpaceChar(source, end) != '.')
 					break;
 			}
 		}
@@ -343,17 +343,17 @@ internal static class _g3342
 		bool isQueryContinuation = false;
 		bool isAttributeContinuation = false;
 
-		bool timingEnabled = _g1022._g1038;
+		bool timingEnabled = ProgressLog.Enabled;
 		string Log = "";
 		int i = -1;
 		// The loop uses an explicit index because Lines grows while it runs. Inserted lines are
 		// visited, and lines marked "ignore" are skipped.
 		while (i < Lines.Count - 1)
 		{
-			if (App._g64)
+			if (App.CancelConversion)
 				return "";
 
-			_g2045._g2060();
+			ConversionNotes.Reset();
 
 			string strLine = "";
 			try
@@ -383,7 +383,7 @@ internal static class _g3342
 
 
 				if (timingEnabled)
-					_g1022._g1040(Log, "CleanupPass", fileName, false);
+					ProgressLog.LogLine(Log, "CleanupPass", fileName, false);
 
 				bool lineDone = false;
 				bool wasJoined = false;
@@ -393,21 +393,21 @@ internal static class _g3342
 				{
 					// Xml namespace imports have no equivalent in the target, so the line is
 					// commented out with a warning.
-					if (_g3054._g3085(Log, 0, _g3180._g3249 + " <", true, true, true) || _g3054._g3085(Log, 0, _g3180._g3249 + "<", true, true, true))
+					if (StringSearch.IsMatchAt(Log, 0, _g3180._g3249 + " <", true, true, true) || StringSearch.IsMatchAt(Log, 0, _g3180._g3249 + "<", true, true, true))
 					{
-						_g2045._g2068(_g422.TargetLanguageDoesNotAllowImportingXMLNamespaces);
-						Log = _g292.Copyright_LorriVik_g301(Log);
+						ConversionNotes.Add(_g422.TargetLanguageDoesNotAllowImportingXMLNamespaces);
+						Log = CommentHelper.CommentOut(Log);
 						lineDone = true;
 					}
-					else if (_g3054._g3085(Log, 0, _g3180._g3249 + " ", true, false, false) && Log.IndexOf(',') > -1)
+					else if (StringSearch.IsMatchAt(Log, 0, _g3180._g3249 + " ", true, false, false) && Log.IndexOf(',') > -1)
 					{
-						int keyLoc = _g3054._g3108(Log, _g3180._g3249 + " ", 0, false, false);
+						int keyLoc = StringSearch.IndexOfOutsideLiterals(Log, _g3180._g3249 + " ", 0, false, false);
 						// An import that lists several namespaces becomes one import per
 						// namespace. The original line is dropped with continue.
-						string[] namespaces = _g3054._g3105(Log.Substring(keyLoc + (_g3180._g3249 + " ").Length).Trim(), ',', false);
+						string[] namespaces = StringSearch.SplitOutside(Log.Substring(keyLoc + (_g3180._g3249 + " ").Length).Trim(), ',', false);
 						if (namespaces.Length > 1)
 						{
-							string indent = _g3054._g3077(Log);
+							string indent = StringSearch.LeadingWhitespace(Log);
 
 							for (int j2 = 0; j2 < namespaces.Length; j2++)
 							{
@@ -426,19 +426,19 @@ internal static class _g3342
 					wasJoined = true;
 
 					// Replace indent with new indent.
-					_g3054.Copyright_LorriVik_g3111(ref Log);
+					StringSearch.CollapseSpaces(ref Log);
 
 					// replace tabs with the new indent
-					Log = _g3054._g3102(Log, "\t", _g3144.Copyright_LorriVik_g3156, true, false, true);
+					Log = StringSearch.ReplaceText(Log, "\t", StringSearch.IndentUnit, true, false, true);
 
 					// No space is put after a '.' or '(' at the end of the earlier part, since
 					// "a." + "b" must become "a.b".
-					if (_g3054.Copyright_LorriVik_g3086(State, -1, '.', true) || _g3054.Copyright_LorriVik_g3086(State, -1, '(', true))
+					if (StringSearch.IsMatchEndingAt(State, -1, '.', true) || StringSearch.IsMatchEndingAt(State, -1, '(', true))
 						// don't add a space after a line ending in a period or an open parenthesis
 						Log = State.TrimEnd() + Log.Trim();
 					else if
-						(_g3054._g3085(Log, 0, '.', true) &&
-						!_g3054.Copyright_LorriVik_g3086(State, -1, ',', true) && !_g3054.Copyright_LorriVik_g3086(State, -1, '{', true))
+						(StringSearch.IsMatchAt(Log, 0, '.', true) &&
+						!StringSearch.IsMatchEndingAt(State, -1, ',', true) && !StringSearch.IsMatchEndingAt(State, -1, '{', true))
 					{
 						// A keyword before a leading '.' keeps the space, so it is not glued onto
 						// the member. Otherwise the parts are joined with no space.
@@ -461,27 +461,27 @@ internal static class _g3342
 				{
 					// Tabs in a comment line are only replaced in the indent, so tabs inside the
 					// comment text stay.
-					if (_g3054._g3085(Log, 0, _g292._g293, true, true, true))
+					if (StringSearch.IsMatchAt(Log, 0, _g292._g293, true, true, true))
 					{
 						if (Copyright_LorriVik_g846._g857(Log, "\t") > -1)
 						{
 							int indent = Log.Length - Log.TrimStart().Length;
-							Log = Log.Substring(0, indent).Replace("\t", _g3144.Copyright_LorriVik_g3156) + Log.Substring(indent);
+							Log = Log.Substring(0, indent).Replace("\t", StringSearch.IndentUnit) + Log.Substring(indent);
 						}
 					}
 					else
-						Log = _g3054._g3102(Log, "\t", _g3144.Copyright_LorriVik_g3156, true, false, true);
+						Log = StringSearch.ReplaceText(Log, "\t", StringSearch.IndentUnit, true, false, true);
 				}
 
 				// if line is a comment, ok change comment symbol
-				if (!lineDone && !wasJoined && _g3054._g3085(Log, 0, _g292._g293, true, true, true))
+				if (!lineDone && !wasJoined && StringSearch.IsMatchAt(Log, 0, _g292._g293, true, true, true))
 				{
 					// "'''" is a documentation comment and "''''" is not. Both change the marker,
 					// but only the plain comment path removes empty content.
-					if (_g3054._g3085(Log, 0, "'''", true, true, true) && !_g3054._g3085(Log, 0, "''''", true, true, true))
+					if (StringSearch.IsMatchAt(Log, 0, "'''", true, true, true) && !StringSearch.IsMatchAt(Log, 0, "''''", true, true, true))
 					{
 						ConvertedCommentCount++;
-						Log = _g3054._g3102(Log, _g292._g293, _g292._g295, false, false, true);
+						Log = StringSearch.ReplaceText(Log, _g292._g293, _g292._g295, false, false, true);
 					}
 					else
 					{
@@ -490,7 +490,7 @@ internal static class _g3342
 						if (Log.Trim().Length == 0)
 							continue;
 						ConvertedCommentCount++;
-						Log = _g3054._g3102(Log, _g292._g293, _g292._g295, false, false, true);
+						Log = StringSearch.ReplaceText(Log, _g292._g293, _g292._g295, false, false, true);
 					}
 					lineDone = true;
 				}
@@ -498,10 +498,10 @@ internal static class _g3342
 				if (!lineDone && !wasJoined && IsRemComment(Log))
 				{
 					// change rem into a comment by getting rid of rem and adding the comment symbol
-					int remLoc = _g3054._g3109(Log, "rem", 0, false);
+					int remLoc = StringSearch.IndexOfWord(Log, "rem", 0, false);
 					if (remLoc > -1)
 					{
-						Log = Copyright_LorriVik_g846._g848(Log, remLoc, 3, _g292._g295);
+						Log = StringSearch.ReplaceRange(Log, remLoc, 3, _g292._g295);
 						// The REM keyword is replaced by the comment marker, and one following
 						// space is removed. The marker is assumed to carry its own spacing.
 						if (remLoc + _g292._g295.Length < Log.Length && char.IsWhiteSpace(Log[remLoc + _g292._g295.Length]))
@@ -518,7 +518,7 @@ internal static class _g3342
 				if (!lineDone)
 				{
 					if (!wasJoined)
-						_g3054.Copyright_LorriVik_g3111(ref Log);
+						StringSearch.CollapseSpaces(ref Log);
 
 					if (Log.Length > 0)
 					{
@@ -535,7 +535,7 @@ internal static class _g3342
 						// For a line with an interpolated string, the trailing comment is split
 						// off only after the multiline join. Quotes in holes could otherwise be
 						// taken for its start.
-						bool hasInterpolatedString = _g3054._g3108(Log, "$\"", 0, false, true) > -1;
+						bool hasInterpolatedString = StringSearch.IndexOfOutsideLiterals(Log, "$\"", 0, false, true) > -1;
 
 						if (!hasInterpolatedString)
 							_g292._g299(ref Log, out strLine);
@@ -544,7 +544,7 @@ internal static class _g3342
 
 						if (notClosed)
 						{
-							_g2045._g2068(_g422.StringLiteralCloseNotFound);
+							ConversionNotes.Add(_g422.StringLiteralCloseNotFound);
 							// Remove the tags because they are no longer needed.
 							Log = Log.Replace(
 								Copyright_LorriVik_g3346, "").Replace(
@@ -567,15 +567,15 @@ internal static class _g3342
 				{
 					// An underscore before a following comment is removed, because joining would
 					// swallow the comment.
-					if (_g3054.Copyright_LorriVik_g3086(Log, -1, '_', true))
+					if (StringSearch.IsMatchEndingAt(Log, -1, '_', true))
 					{
 						// line continuation
 						if (Log.Trim() == "_")
 							Log = "";
-						else if (_g3054.Copyright_LorriVik_g3086(Log, Log.Length - 1, " _", true, true, true))
+						else if (StringSearch.IsMatchEndingAt(Log, Log.Length - 1, " _", true, true, true))
 						{
 							// if the next line is a comment the continuation character is dropped
-							if (i + 1 < Lines.Count && (_g3054._g3085(Lines[i + 1], 0, _g292._g293, true, true, true) || IsRemComment(Lines[i + 1])))
+							if (i + 1 < Lines.Count && (StringSearch.IsMatchAt(Lines[i + 1], 0, _g292._g293, true, true, true) || IsRemComment(Lines[i + 1])))
 								Log = Log.TrimEnd(' ', '_');
 							else
 							{
@@ -588,12 +588,12 @@ internal static class _g3342
 							}
 						}
 					}
-					else if (!_g3054._g3085(Log, 0, '<', true))
+					else if (!StringSearch.IsMatchAt(Log, 0, '<', true))
 					{
-						int xmllit = _g3054._g3108(Log, '<', 0);
+						int xmllit = StringSearch.IndexOfOutsideLiterals(Log, '<', 0);
 						if (xmllit > 0)
 						{
-							if (_g3054._g3085(Log, xmllit, "<![CDATA[", true, true, true))
+							if (StringSearch.IsMatchAt(Log, xmllit, "<![CDATA[", true, true, true))
 							{
 								// Index of the last '[' of "<![CDATA[", so the content starts at
 								// xmllitQEnd + 1.
@@ -608,7 +608,7 @@ internal static class _g3342
 										// the section from "<" to ">".
 										int closeEnd = closeLoc + 2;
 										string cdata = '"' + Log.Substring(xmllitQEnd + 1, closeLoc - xmllitQEnd - 1) + '"';
-										Log = Copyright_LorriVik_g846._g848(Log, xmllit, closeEnd - xmllit + 1, "new System.Xml.XmlDocument().CreateCDataSection(" + cdata + ")");
+										Log = StringSearch.ReplaceRange(Log, xmllit, closeEnd - xmllit + 1, "new System.Xml.XmlDocument().CreateCDataSection(" + cdata + ")");
 									}
 								}
 								else
@@ -640,16 +640,16 @@ internal static class _g3342
 							}
 							else
 							{
-								char previous = _g3054.Copyright_LorriVik_g3126(Log, xmllit - 1);
+								char previous = StringSearch.PreviousNonSpaceChar(Log, xmllit - 1);
 
-								bool isBlock = _g350._g369(Log, xmllit, _g348.Round);
+								bool isBlock = StringSearch.IsInside(Log, xmllit, _g348.Round);
 								// '<' is only taken as the start of an xml literal inside
 								// parentheses when it follows '(' or ',' on a line that is not a
 								// declaration. In a declaration a '<' after a comma is likely an
 								// attribute or a generic.
-								bool isParen = previous != '=' && isBlock && (previous == '(' || previous == ',') && (_g3054._g3109(Log, "function", 0, false) == -1 && _g3054._g3109(Log, "sub", 0, false) == -1 && _g3054._g3109(Log, "property", 0, false) == -1 && _g3054._g3109(Log, "operator", 0, false) == -1 && _g3054._g3109(Log, "delegate", 0, false) == -1) && _g3054._g3109(Log, "event", 0, false) == -1;
+								bool isParen = previous != '=' && isBlock && (previous == '(' || previous == ',') && (StringSearch.IndexOfWord(Log, "function", 0, false) == -1 && StringSearch.IndexOfWord(Log, "sub", 0, false) == -1 && StringSearch.IndexOfWord(Log, "property", 0, false) == -1 && StringSearch.IndexOfWord(Log, "operator", 0, false) == -1 && StringSearch.IndexOfWord(Log, "delegate", 0, false) == -1) && StringSearch.IndexOfWord(Log, "event", 0, false) == -1;
 
-								if (previous == '=' || isParen || _g3054.Copyright_LorriVik_g3086(Log, xmllit - 1, "select", true, false, false) || _g3054.Copyright_LorriVik_g3086(Log, xmllit - 1, "return", true, false, false))
+								if (previous == '=' || isParen || StringSearch.IsMatchEndingAt(Log, xmllit - 1, "select", true, false, false) || StringSearch.IsMatchEndingAt(Log, xmllit - 1, "return", true, false, false))
 								{
 									// it is xml literal
 									XmlLiteralState _state = XmlLiteralState.NoState;
@@ -678,7 +678,7 @@ internal static class _g3342
 												// A trailing underscore is an explicit continuation.
 												// It is dropped because the lines are joined here
 												// anyway.
-												bool endsWithUnderscore = _g3054.Copyright_LorriVik_g3086(Log, -1, '_', true);
+												bool endsWithUnderscore = StringSearch.IsMatchEndingAt(Log, -1, '_', true);
 												if (endsWithUnderscore)
 													Log = Log.TrimEnd('_', ' ');
 
@@ -686,7 +686,7 @@ internal static class _g3342
 												// A following line that does not start a new tag is
 												// joined with a space, so the words on both sides
 												// stay apart.
-												if (!_g3054._g3085(Lines[ctr], 0, '<', true))
+												if (!StringSearch.IsMatchAt(Lines[ctr], 0, '<', true))
 												{
 													// attach next line to Log with a space
 													Log += " ";
@@ -698,7 +698,7 @@ internal static class _g3342
 												bool isOperator;
 												if (endsWithUnderscore)
 													isOperator = false;
-												else if (Copyright_LorriVik_g846.Copyright_LorriVik_g851(Log, '>'))
+												else if (StringSearch.EndsWith(Log, '>'))
 													isOperator = false;
 												else
 													isOperator = IsImplicitLineContinuation(Log, Lines, ctr, ref queryContinuation, ref attributeContinuation);
@@ -721,7 +721,7 @@ internal static class _g3342
 												// yet. This keeps the original position for the
 												// first element.
 												if (xmllit == -1 || xmlModifyIndex > 0)
-													xmllit = _g3054._g3108(Log, '<', xmlModifyIndex);
+													xmllit = StringSearch.IndexOfOutsideLiterals(Log, '<', xmlModifyIndex);
 											}
 
 											if (_state == XmlLiteralState.NoState)
@@ -733,7 +733,7 @@ internal static class _g3342
 													if (Log[xmllit + 1] == '?')
 														// we have xml info
 														_state = XmlLiteralState.VersionState;
-													else if (_g3054._g3085(Log, xmllit + 1, "!--", true, true, true))
+													else if (StringSearch.IsMatchAt(Log, xmllit + 1, "!--", true, true, true))
 														// xml comment
 														_state = XmlLiteralState.CommentState;
 													else
@@ -747,7 +747,7 @@ internal static class _g3342
 												if (_state == XmlLiteralState.HierarchyState)
 												{
 													// exceptions for embedded code
-													if (_g3054._g3085(Log, xmllit, "<<%=", true, true, true) || _g3054._g3085(Log, xmllit, "<<%:", true, true, true))
+													if (StringSearch.IsMatchAt(Log, xmllit, "<<%=", true, true, true) || StringSearch.IsMatchAt(Log, xmllit, "<<%:", true, true, true))
 														markculprit = true;
 													else
 													{
@@ -756,7 +756,7 @@ internal static class _g3342
 														// that its end index can be checked for a
 														// self-closing "/>".
 														int rootElementEndingIndex = Copyright_LorriVik_g846._g857(Log, rootElement, xmllit + 1) + rootElement.Length;
-														if (_g3054._g3085(Log, rootElementEndingIndex, "/>", true, true, true))
+														if (StringSearch.IsMatchAt(Log, rootElementEndingIndex, "/>", true, true, true))
 															done = true;
 													}
 												}
@@ -771,7 +771,7 @@ internal static class _g3342
 												else
 													xmllitTag = "-->";
 
-												int tagEndingIndex = _g3054._g3108(Log, xmllitTag, xmllit, false, true);
+												int tagEndingIndex = StringSearch.IndexOfOutsideLiterals(Log, xmllitTag, xmllit, false, true);
 												if (tagEndingIndex > -1)
 												{
 													xmlModifyIndex = tagEndingIndex;
@@ -781,8 +781,8 @@ internal static class _g3342
 													// ends it.
 													if (tagEndingIndex + xmllitTag.Length < Log.Length)
 													{
-														if (_g3054._g3124(Log, tagEndingIndex + xmllitTag.Length) == '<')
-															xmllit = _g3054._g3108(Log, '<', tagEndingIndex);
+														if (StringSearch.NextNonSpaceChar(Log, tagEndingIndex + xmllitTag.Length) == '<')
+															xmllit = StringSearch.IndexOfOutsideLiterals(Log, '<', tagEndingIndex);
 														else
 															done = true;
 													}
@@ -795,7 +795,7 @@ internal static class _g3342
 														// starts with '<'.
 														if (nextLineIndex > -1)
 														{
-															if (!_g3054._g3085(Lines[nextLineIndex], 0, '<', true))
+															if (!StringSearch.IsMatchAt(Lines[nextLineIndex], 0, '<', true))
 																done = true;
 														}
 														else
@@ -809,34 +809,34 @@ internal static class _g3342
 											{
 												if (markculprit)
 												{
-													if (Copyright_LorriVik_g846._g854(Log, "/>"))
+													if (StringSearch.EndsWith(Log, "/>"))
 													{
 														// if the xml literal is part of an expression, then
 														// it doesn't finish on this line.
 														int nextLineIndex = _g2353._g2405(Lines, ctr + 1);
 														// When the next line does not start with '<', the
 														// self-closing tag ends the expression.
-														if (nextLineIndex <= -1 || !_g3054._g3085(Lines[nextLineIndex], 0, '<', true))
+														if (nextLineIndex <= -1 || !StringSearch.IsMatchAt(Lines[nextLineIndex], 0, '<', true))
 															done = true;
 													}
 												}
 												else
 												{
 													// a hierarchy finishes on the closing tag of its root element
-													int rootElementClosingCount = _g3054.Copyright_LorriVik_g3121(Log, "</" + rootElement + ">");
+													int rootElementClosingCount = StringSearch.Count(Log, "</" + rootElement + ">");
 													int rootElementMismatchOpeningCount = 0;
 													if (rootElementClosingCount > 0)
 													{
-														rootElementMismatchOpeningCount = _g3054.Copyright_LorriVik_g3121(Log, "<" + rootElement + ">");
-														rootElementMismatchOpeningCount -= _g3054.Copyright_LorriVik_g3121(Log, ".<" + rootElement + ">");
+														rootElementMismatchOpeningCount = StringSearch.Count(Log, "<" + rootElement + ">");
+														rootElementMismatchOpeningCount -= StringSearch.Count(Log, ".<" + rootElement + ">");
 													}
-													int rootElementOpeningCount = _g3054.Copyright_LorriVik_g3121(Log, "<" + rootElement + " ");
-													rootElementOpeningCount -= _g3054.Copyright_LorriVik_g3121(Log, ".<" + rootElement + " ");
+													int rootElementOpeningCount = StringSearch.Count(Log, "<" + rootElement + " ");
+													rootElementOpeningCount -= StringSearch.Count(Log, ".<" + rootElement + " ");
 
-													int endTag = _g3054._g3108(Log, "/>", xmllit + 1, false, true);
+													int endTag = StringSearch.IndexOfOutsideLiterals(Log, "/>", xmllit + 1, false, true);
 													// A single root with attributes that closes itself,
 													// where the "/>" matches the root's own '<'.
-													if (rootElementOpeningCount == 1 && rootElementClosingCount == 0 && endTag > -1 && xmllit == _g350._g363(Log, endTag + 1))
+													if (rootElementOpeningCount == 1 && rootElementClosingCount == 0 && endTag > -1 && xmllit == StringSearch.MatchingBracket(Log, endTag + 1))
 														done = true;
 													// first element is open bracket and next element is closing root
 													else if (rootElementOpeningCount == 1 && rootElementClosingCount == 1 && rootElementMismatchOpeningCount == 0)
@@ -859,7 +859,7 @@ internal static class _g3342
 										_g3378(ref Log);
 									}
 
-									_g2045._g2068(_g422.NoEquivalentToXMLLiterals);
+									ConversionNotes.Add(_g422.NoEquivalentToXMLLiterals);
 									// The target has no xml literals, so the whole joined literal
 									// is emitted as a comment after the warning.
 									Log = "//" + Log;
@@ -911,7 +911,7 @@ internal static class _g3342
 						continue;
 
 					FixKeywordCasing(ref Log);
-					_g3144.Copyright_LorriVik_g3171(ref Log);
+					StringSearch.NormalizeIndentation(ref Log);
 
 					if (forDocumentation && _g2353._g2433(ref Log))
 						lineDone = true;
@@ -921,7 +921,7 @@ internal static class _g3342
 				{
 					// Attribute targets are written as "Assembly:" so the colon split below can
 					// exclude them.
-					Log = _g3054._g3103(Log, "Assembly :", "Assembly:", false, false);
+					Log = StringSearch.ReplaceAll(Log, "Assembly :", "Assembly:", false, false);
 
 					if (Log.IndexOf('=') > -1)
 					{
@@ -930,38 +930,38 @@ internal static class _g3342
 						// is put back after each replacement.
 						if (Copyright_LorriVik_g846._g857(Log, "True") > -1)
 						{
-							Log = _g3054._g3102(Log, "=True", " = True", true, true, true);
-							Log = _g3054._g3102(Log, ": = True", ":=True", true, true, true);
-							Log = _g3054._g3102(Log, "  = True", " = True", true, true, true);
-							Log = _g3054._g3102(Log, " =True", " = True", true, true, true);
+							Log = StringSearch.ReplaceText(Log, "=True", " = True", true, true, true);
+							Log = StringSearch.ReplaceText(Log, ": = True", ":=True", true, true, true);
+							Log = StringSearch.ReplaceText(Log, "  = True", " = True", true, true, true);
+							Log = StringSearch.ReplaceText(Log, " =True", " = True", true, true, true);
 						}
 						if (Copyright_LorriVik_g846._g857(Log, "False") > -1)
 						{
-							Log = _g3054._g3102(Log, "=False", " = False", true, true, true);
-							Log = _g3054._g3102(Log, ": = False", ":=False", true, true, true);
-							Log = _g3054._g3102(Log, "  = False", " = False", true, true, true);
-							Log = _g3054._g3102(Log, " =False", " = False", true, true, true);
+							Log = StringSearch.ReplaceText(Log, "=False", " = False", true, true, true);
+							Log = StringSearch.ReplaceText(Log, ": = False", ":=False", true, true, true);
+							Log = StringSearch.ReplaceText(Log, "  = False", " = False", true, true, true);
+							Log = StringSearch.ReplaceText(Log, " =False", " = False", true, true, true);
 						}
 						if (Copyright_LorriVik_g846._g857(Log, "Nothing") > -1)
 						{
-							Log = _g3054._g3102(Log, "=Nothing", " = Nothing", true, true, true);
-							Log = _g3054._g3102(Log, ": = Nothing", ":=Nothing", true, true, true);
-							Log = _g3054._g3102(Log, "  = Nothing", " = Nothing", true, true, true);
-							Log = _g3054._g3102(Log, " =Nothing", " = Nothing", true, true, true);
+							Log = StringSearch.ReplaceText(Log, "=Nothing", " = Nothing", true, true, true);
+							Log = StringSearch.ReplaceText(Log, ": = Nothing", ":=Nothing", true, true, true);
+							Log = StringSearch.ReplaceText(Log, "  = Nothing", " = Nothing", true, true, true);
+							Log = StringSearch.ReplaceText(Log, " =Nothing", " = Nothing", true, true, true);
 						}
 						if (Log.IndexOf('0') > -1)
 						{
-							if (Copyright_LorriVik_g846.Copyright_LorriVik_g856(Log, "Count") > -1)
+							if (StringSearch.IndexOfIgnoreCase(Log, "Count") > -1)
 							{
-								Log = _g3054._g3102(Log, "Count=0", "Count = 0", true, true, false);
-								Log = _g3054._g3102(Log, "Count =0", "Count = 0", true, true, false);
-								Log = _g3054._g3102(Log, "Count= 0", "Count = 0", true, true, false);
+								Log = StringSearch.ReplaceText(Log, "Count=0", "Count = 0", true, true, false);
+								Log = StringSearch.ReplaceText(Log, "Count =0", "Count = 0", true, true, false);
+								Log = StringSearch.ReplaceText(Log, "Count= 0", "Count = 0", true, true, false);
 							}
-							if (Copyright_LorriVik_g846.Copyright_LorriVik_g856(Log, "Length") > -1)
+							if (StringSearch.IndexOfIgnoreCase(Log, "Length") > -1)
 							{
-								Log = _g3054._g3102(Log, "Length=0", "Length = 0", true, true, false);
-								Log = _g3054._g3102(Log, "Length =0", "Length = 0", true, true, false);
-								Log = _g3054._g3102(Log, "Length= 0", "Length = 0", true, true, false);
+								Log = StringSearch.ReplaceText(Log, "Length=0", "Length = 0", true, true, false);
+								Log = StringSearch.ReplaceText(Log, "Length =0", "Length = 0", true, true, false);
+								Log = StringSearch.ReplaceText(Log, "Length= 0", "Length = 0", true, true, false);
 							}
 						}
 					}
@@ -971,41 +971,41 @@ internal static class _g3342
 					{
 						if (Copyright_LorriVik_g846._g857(Log, "True") > -1)
 						{
-							Log = _g3054._g3102(Log, "<>True", " <> True", true, true, true);
-							Log = _g3054._g3102(Log, "  <> True", " <> True", true, true, true);
-							Log = _g3054._g3102(Log, " <>True", " <> True", true, true, true);
+							Log = StringSearch.ReplaceText(Log, "<>True", " <> True", true, true, true);
+							Log = StringSearch.ReplaceText(Log, "  <> True", " <> True", true, true, true);
+							Log = StringSearch.ReplaceText(Log, " <>True", " <> True", true, true, true);
 						}
 						if (Copyright_LorriVik_g846._g857(Log, "False") > -1)
 						{
-							Log = _g3054._g3102(Log, "<>False", " <> False", true, true, true);
-							Log = _g3054._g3102(Log, "  <> False", " <> False", true, true, true);
-							Log = _g3054._g3102(Log, " <>False", " <> False", true, true, true);
+							Log = StringSearch.ReplaceText(Log, "<>False", " <> False", true, true, true);
+							Log = StringSearch.ReplaceText(Log, "  <> False", " <> False", true, true, true);
+							Log = StringSearch.ReplaceText(Log, " <>False", " <> False", true, true, true);
 						}
 						if (Copyright_LorriVik_g846._g857(Log, "Nothing") > -1)
 						{
-							Log = _g3054._g3102(Log, "<>Nothing", " <> Nothing", true, true, true);
-							Log = _g3054._g3102(Log, "  <> Nothing", " <> Nothing", true, true, true);
-							Log = _g3054._g3102(Log, " <>Nothing", " <> Nothing", true, true, true);
+							Log = StringSearch.ReplaceText(Log, "<>Nothing", " <> Nothing", true, true, true);
+							Log = StringSearch.ReplaceText(Log, "  <> Nothing", " <> Nothing", true, true, true);
+							Log = StringSearch.ReplaceText(Log, " <>Nothing", " <> Nothing", true, true, true);
 						}
 						if (Log.IndexOf('0') > -1)
 						{
-							if (Copyright_LorriVik_g846.Copyright_LorriVik_g856(Log, "Count") > -1)
+							if (StringSearch.IndexOfIgnoreCase(Log, "Count") > -1)
 							{
-								Log = _g3054._g3102(Log, "Count<>0", "Count <> 0", true, true, false);
-								Log = _g3054._g3102(Log, "Count <>0", "Count <> 0", true, true, false);
-								Log = _g3054._g3102(Log, "Count<> 0", "Count <> 0", true, true, false);
-								Log = _g3054._g3102(Log, "Count>0", "Count > 0", true, true, false);
-								Log = _g3054._g3102(Log, "Count >0", "Count > 0", true, true, false);
-								Log = _g3054._g3102(Log, "Count> 0", "Count > 0", true, true, false);
+								Log = StringSearch.ReplaceText(Log, "Count<>0", "Count <> 0", true, true, false);
+								Log = StringSearch.ReplaceText(Log, "Count <>0", "Count <> 0", true, true, false);
+								Log = StringSearch.ReplaceText(Log, "Count<> 0", "Count <> 0", true, true, false);
+								Log = StringSearch.ReplaceText(Log, "Count>0", "Count > 0", true, true, false);
+								Log = StringSearch.ReplaceText(Log, "Count >0", "Count > 0", true, true, false);
+								Log = StringSearch.ReplaceText(Log, "Count> 0", "Count > 0", true, true, false);
 							}
-							if (Copyright_LorriVik_g846.Copyright_LorriVik_g856(Log, "Length") > -1)
+							if (StringSearch.IndexOfIgnoreCase(Log, "Length") > -1)
 							{
-								Log = _g3054._g3102(Log, "Length<>0", "Length <> 0", true, true, false);
-								Log = _g3054._g3102(Log, "Length <>0", "Length <> 0", true, true, false);
-								Log = _g3054._g3102(Log, "Length<> 0", "Length <> 0", true, true, false);
-								Log = _g3054._g3102(Log, "Length>0", "Length > 0", true, true, false);
-								Log = _g3054._g3102(Log, "Length >0", "Length > 0", true, true, false);
-								Log = _g3054._g3102(Log, "Length> 0", "Length > 0", true, true, false);
+								Log = StringSearch.ReplaceText(Log, "Length<>0", "Length <> 0", true, true, false);
+								Log = StringSearch.ReplaceText(Log, "Length <>0", "Length <> 0", true, true, false);
+								Log = StringSearch.ReplaceText(Log, "Length<> 0", "Length <> 0", true, true, false);
+								Log = StringSearch.ReplaceText(Log, "Length>0", "Length > 0", true, true, false);
+								Log = StringSearch.ReplaceText(Log, "Length >0", "Length > 0", true, true, false);
+								Log = StringSearch.ReplaceText(Log, "Length> 0", "Length > 0", true, true, false);
 							}
 						}
 					}
@@ -1015,22 +1015,22 @@ internal static class _g3342
 					// Remove Dim when it accompanies another modifier
 					if (Copyright_LorriVik_g846._g857(Log, _g3180._g3200) > -1)
 					{
-						Log = _g3054._g3103(Log, _g3180.Copyright_LorriVik_g3281 + " " + _g3180._g3200, _g3180.Copyright_LorriVik_g3281, false, true);
-						Log = _g3054._g3103(Log, _g3180._g3200 + " " + _g3180.Copyright_LorriVik_g3281, _g3180.Copyright_LorriVik_g3281, false, true);
-						Log = _g3054._g3103(Log, _g3180._g3284 + " " + _g3180._g3200, _g3180._g3284, false, true);
-						Log = _g3054._g3103(Log, _g3180._g3200 + " " + _g3180._g3284, _g3180._g3284, false, true);
-						Log = _g3054._g3103(Log, _g3180._g3243 + " " + _g3180._g3200, _g3180._g3243, false, true);
-						Log = _g3054._g3103(Log, _g3180._g3200 + " " + _g3180._g3243, _g3180._g3243, false, true);
-						Log = _g3054._g3103(Log, _g3180._g3283 + " " + _g3180._g3200, _g3180._g3283, false, true);
-						Log = _g3054._g3103(Log, _g3180._g3200 + " " + _g3180._g3283, _g3180._g3283, false, true);
-						Log = _g3054._g3103(Log, _g3180._g3294 + " " + _g3180._g3200, _g3180._g3294, false, true);
-						Log = _g3054._g3103(Log, _g3180._g3200 + " " + _g3180._g3294, _g3180._g3294, false, true);
-						Log = _g3054._g3103(Log, _g3180._g3308 + " " + _g3180._g3200, _g3180._g3308, false, true);
-						Log = _g3054._g3103(Log, _g3180._g3200 + " " + _g3180._g3308, _g3180._g3308, false, true);
-						Log = _g3054._g3103(Log, _g3180.Copyright_LorriVik_g3286 + " " + _g3180._g3200, _g3180.Copyright_LorriVik_g3286, false, true);
-						Log = _g3054._g3103(Log, _g3180._g3200 + " " + _g3180.Copyright_LorriVik_g3286, _g3180.Copyright_LorriVik_g3286, false, true);
-						Log = _g3054._g3103(Log, _g3180._g3293 + " " + _g3180._g3200, _g3180._g3293, false, true);
-						Log = _g3054._g3103(Log, _g3180._g3200 + " " + _g3180._g3293, _g3180._g3293, false, true);
+						Log = StringSearch.ReplaceAll(Log, _g3180.Copyright_LorriVik_g3281 + " " + _g3180._g3200, _g3180.Copyright_LorriVik_g3281, false, true);
+						Log = StringSearch.ReplaceAll(Log, _g3180._g3200 + " " + _g3180.Copyright_LorriVik_g3281, _g3180.Copyright_LorriVik_g3281, false, true);
+						Log = StringSearch.ReplaceAll(Log, _g3180._g3284 + " " + _g3180._g3200, _g3180._g3284, false, true);
+						Log = StringSearch.ReplaceAll(Log, _g3180._g3200 + " " + _g3180._g3284, _g3180._g3284, false, true);
+						Log = StringSearch.ReplaceAll(Log, _g3180._g3243 + " " + _g3180._g3200, _g3180._g3243, false, true);
+						Log = StringSearch.ReplaceAll(Log, _g3180._g3200 + " " + _g3180._g3243, _g3180._g3243, false, true);
+						Log = StringSearch.ReplaceAll(Log, _g3180._g3283 + " " + _g3180._g3200, _g3180._g3283, false, true);
+						Log = StringSearch.ReplaceAll(Log, _g3180._g3200 + " " + _g3180._g3283, _g3180._g3283, false, true);
+						Log = StringSearch.ReplaceAll(Log, _g3180._g3294 + " " + _g3180._g3200, _g3180._g3294, false, true);
+						Log = StringSearch.ReplaceAll(Log, _g3180._g3200 + " " + _g3180._g3294, _g3180._g3294, false, true);
+						Log = StringSearch.ReplaceAll(Log, _g3180._g3308 + " " + _g3180._g3200, _g3180._g3308, false, true);
+						Log = StringSearch.ReplaceAll(Log, _g3180._g3200 + " " + _g3180._g3308, _g3180._g3308, false, true);
+						Log = StringSearch.ReplaceAll(Log, _g3180.Copyright_LorriVik_g3286 + " " + _g3180._g3200, _g3180.Copyright_LorriVik_g3286, false, true);
+						Log = StringSearch.ReplaceAll(Log, _g3180._g3200 + " " + _g3180.Copyright_LorriVik_g3286, _g3180.Copyright_LorriVik_g3286, false, true);
+						Log = StringSearch.ReplaceAll(Log, _g3180._g3293 + " " + _g3180._g3200, _g3180._g3293, false, true);
+						Log = StringSearch.ReplaceAll(Log, _g3180._g3200 + " " + _g3180._g3293, _g3180._g3293, false, true);
 					}
 
 					// Track whether we are inside an enum block
@@ -1038,7 +1038,7 @@ internal static class _g3342
 					{
 						// An Enum declaration is only tracked when it has no modifiers, or the
 						// access and shadowing modifiers listed here.
-						int index = _g3054._g3109(Log, _g3180._g3227, 0, true);
+						int index = StringSearch.IndexOfWord(Log, _g3180._g3227, 0, true);
 						string beginning = Log.Substring(0, index).Trim();
 
 						if (beginning.Length == 0 || beginning == _g3180._g3284 || beginning == _g3180.Copyright_LorriVik_g3281 || beginning == _g3180._g3243 || beginning == _g3180._g3283 || beginning == _g3180.Copyright_LorriVik_g3281 + " " + _g3180._g3283 || beginning == _g3180._g3283 + " " + _g3180._g3243)
@@ -1050,24 +1050,24 @@ internal static class _g3342
 					}
 
 					if (Log.IndexOf('(') > -1)
-						Log = _g3054._g3102(Log, "( Of", "(Of", true, false, true);
+						Log = StringSearch.ReplaceText(Log, "( Of", "(Of", true, false, true);
 
 					// preprocessor directives
-					if (_g3054._g3085(Log, 0, '#', true))
+					if (StringSearch.IsMatchAt(Log, 0, '#', true))
 					{
-						_g3933._g3947(ref Log);
+						HelperClassesVBToPython.PreProcessPreprocessorDirectives(ref Log);
 						if (Log.Length == 0)
 							continue;
-						if (_g3054._g3085(Log, 0, _g292._g295, true, true, true) || (App._g9 || App.Copyright_LorriVik_g21) && (_g3054._g3085(Log, 0, "#pragma warning", true, true, true) || _g3054._g3085(Log, 0, "#pragma warning", true, true, true)))
+						if (StringSearch.IsMatchAt(Log, 0, _g292._g295, true, true, true) || (App._g9 || App.Copyright_LorriVik_g21) && (StringSearch.IsMatchAt(Log, 0, "#pragma warning", true, true, true) || StringSearch.IsMatchAt(Log, 0, "#pragma warning", true, true, true)))
 							lineDone = true;
 						else if (App._g9)
 						{
-							if (_g3054._g3085(Log, 0, "#region", true, true, true) || _g3054._g3085(Log, 0, "#endregion", true, true, true))
+							if (StringSearch.IsMatchAt(Log, 0, "#region", true, true, true) || StringSearch.IsMatchAt(Log, 0, "#endregion", true, true, true))
 								lineDone = true;
 						}
 						else if (App.Copyright_LorriVik_g21)
 						{
-							if (_g3054._g3085(Log, 0, "#pragma region", true, true, true) || _g3054._g3085(Log, 0, "#pragma endregion", true, true, true))
+							if (StringSearch.IsMatchAt(Log, 0, "#pragma region", true, true, true) || StringSearch.IsMatchAt(Log, 0, "#pragma endregion", true, true, true))
 								lineDone = true;
 						}
 					}
@@ -1079,10 +1079,10 @@ internal static class _g3342
 						SplitSingleLineIf(ref Log, ref insertIndex, Lines);
 
 					// statements separated by a colon are moved to their own line
-					int colonIndex = _g3054._g3108(Log, ':', 0);
+					int colonIndex = StringSearch.IndexOfOutsideLiterals(Log, ':', 0);
 					// A colon inside an angle bracket or an xml literal is not a statement
 					// separator.
-					if (colonIndex > 0 && !isXmlLiteral && !_g350._g369(Log, colonIndex, _g348.Angle))
+					if (colonIndex > 0 && !isXmlLiteral && !StringSearch.IsInside(Log, colonIndex, _g348.Angle))
 					{
 						// A trailing colon on a label is kept, but on an ordinary statement it is
 						// dropped.
@@ -1090,30 +1090,30 @@ internal static class _g3342
 						{
 							string strToCheck = Log.Substring(0, colonIndex).Trim();
 
-							if ((!_g1842._g1847(strToCheck) || _g1983.Copyright_LorriVik_g2001(strToCheck)) && !_g2128._g2132(strToCheck))
+							if ((!_g1842._g1847(strToCheck) || _g1983.Copyright_LorriVik_g2001(strToCheck)) && !Numbers.IsNumeric(strToCheck))
 							    Log = Log.TrimEnd(':').TrimEnd();
 						}
-						else if (_g3054._g3108(Log, "Assembly:", 0, false, false) == -1 && _g3054._g3124(Log, colonIndex + 1) != '=' && !_g3638.Copyright_LorriVik_g3696(Log, colonIndex))
+						else if (StringSearch.IndexOfOutsideLiterals(Log, "Assembly:", 0, false, false) == -1 && StringSearch.NextNonSpaceChar(Log, colonIndex + 1) != '=' && !_g3638.Copyright_LorriVik_g3696(Log, colonIndex))
 						{
 							bool skipColonHandling = false;
 							string nextStatement = Log.Substring(colonIndex + 1).Trim();
 							string before = Log.Substring(0, colonIndex).TrimEnd();
 							// Handles "Dim x: x = 5". The second statement is folded into the
 							// declaration, then any further colon is handled as usual.
-							if (_g3054._g3085(Log, 0, _g3180._g3200, true, false, true) && before.IndexOf('=') == -1)
+							if (StringSearch.IsMatchAt(Log, 0, _g3180._g3200, true, false, true) && before.IndexOf('=') == -1)
 							{
-								int declarationIndex = _g3054._g3109(Log, _g3180._g3200, 0, true);
+								int declarationIndex = StringSearch.IndexOfWord(Log, _g3180._g3200, 0, true);
 								string varName = _g1842.Copyright_LorriVik_g1851(Log, declarationIndex + _g3180._g3200.Length);
-								if (Copyright_LorriVik_g846._g852(Copyright_LorriVik_g846._g847(nextStatement), varName + "="))
+								if (StringSearch.StartsWith(StringSearch.RemoveWhitespace(nextStatement), varName + "="))
 								{
 									// rewrite 'Dim x: x = 5' as 'Dim x = 5'
 									int varNameIndex = Copyright_LorriVik_g846._g857(Log, varName, colonIndex);
 									Log = Log.Remove(varNameIndex, varName.Length);
 									Log = Log.Remove(colonIndex, 1);
-									_g3054.Copyright_LorriVik_g3111(ref Log);
+									StringSearch.CollapseSpaces(ref Log);
 
-									colonIndex = _g3054._g3108(Log, ':', 0);
-									if (colonIndex > -1 && _g3054._g3124(Log, colonIndex + 1) != '=' && !_g3638.Copyright_LorriVik_g3696(Log, colonIndex))
+									colonIndex = StringSearch.IndexOfOutsideLiterals(Log, ':', 0);
+									if (colonIndex > -1 && StringSearch.NextNonSpaceChar(Log, colonIndex + 1) != '=' && !_g3638.Copyright_LorriVik_g3696(Log, colonIndex))
 										nextStatement = Log.Substring(colonIndex + 1).Trim();
 									else
 										skipColonHandling = true;
@@ -1129,11 +1129,11 @@ internal static class _g3342
 								else
 									Log = Log.Substring(0, colonIndex).TrimEnd(' ');
 
-								string newLog = _g3054._g3077(Log) + nextStatement;
+								string newLog = StringSearch.LeadingWhitespace(Log) + nextStatement;
 								// An End If split off from a single-line form loses one indent
 								// level, to line up with its If.
-								if (nextStatement == _g3180._g3212 && Copyright_LorriVik_g846._g852(newLog, _g3144.Copyright_LorriVik_g3156))
-									newLog = newLog.Substring(_g3144.Copyright_LorriVik_g3156.Length);
+								if (nextStatement == _g3180._g3212 && StringSearch.StartsWith(newLog, StringSearch.IndentUnit))
+									newLog = newLog.Substring(StringSearch.IndentUnit.Length);
 								insertIndex++;
 								Lines.Insert(insertIndex, newLog);
 							}
@@ -1146,15 +1146,15 @@ internal static class _g3342
 					// hexadecimal and binary literals
 					if (Log.IndexOf('&') > -1)
 					{
-						if (Copyright_LorriVik_g846.Copyright_LorriVik_g856(Log, "&H") > -1)
+						if (StringSearch.IndexOfIgnoreCase(Log, "&H") > -1)
 						{
-							Log = _g3054._g3102(Log, "&H", "0x", true, true, false);
+							Log = StringSearch.ReplaceText(Log, "&H", "0x", true, true, false);
 							int hexStart = -1;
-							while ((hexStart = _g3054._g3108(Log, "0x", hexStart + 1, true, true)) > -1)
+							while ((hexStart = StringSearch.IndexOfOutsideLiterals(Log, "0x", hexStart + 1, true, true)) > -1)
 							{
-								if (App._g64)
+								if (App.CancelConversion)
 									return "";
-								int hexLength = _g2128._g2190(Log.Substring(hexStart));
+								int hexLength = Numbers.HexLiteralLength(Log.Substring(hexStart));
 								if (Log.Length > hexStart + hexLength)
 								{
 									int suffixIndex = hexStart + hexLength;
@@ -1165,22 +1165,22 @@ internal static class _g3342
 							}
 						}
 
-						_g2128.Copyright_LorriVik_g2181(ref Log);
+						Numbers.ConvertOctalLiterals(ref Log);
 
-						if (Copyright_LorriVik_g846.Copyright_LorriVik_g856(Log, "&B") > -1)
+						if (StringSearch.IndexOfIgnoreCase(Log, "&B") > -1)
 						{
-							Log = _g3054._g3102(Log, "&B0", "0b0", true, true, false);
-							Log = _g3054._g3102(Log, "&B1", "0b1", true, true, false);
+							Log = StringSearch.ReplaceText(Log, "&B0", "0b0", true, true, false);
+							Log = StringSearch.ReplaceText(Log, "&B1", "0b1", true, true, false);
 						}
 
 						int ampIndex = -1;
-						while ((ampIndex = _g3054._g3108(Log, '&', ampIndex + 1)) > -1)
+						while ((ampIndex = StringSearch.IndexOfOutsideLiterals(Log, '&', ampIndex + 1)) > -1)
 						{
-							if (App._g64)
+							if (App.CancelConversion)
 								return "";
 							// A '&' glued to a name or digit is spaced out as an operator. In one
 							// target "&O" stays together as an octal prefix.
-							if (ampIndex < Log.Length - 1 && (_g1842._g1843(Log[ampIndex + 1]) || char.IsDigit(Log[ampIndex + 1])))
+							if (ampIndex < Log.Length - 1 && (StringSearch.IsIdentifierStartChar(Log[ampIndex + 1]) || char.IsDigit(Log[ampIndex + 1])))
 							{
 								if (App._g9)
 								{
@@ -1193,32 +1193,32 @@ internal static class _g3342
 						}
 					}
 
-					if (Log.IndexOf('.') > -1 && Copyright_LorriVik_g846.Copyright_LorriVik_g856(Log, "Global") > -1)
+					if (Log.IndexOf('.') > -1 && StringSearch.IndexOfIgnoreCase(Log, "Global") > -1)
 					{
 						// "Global." becomes a temporary scope name, except before System or
 						// Microsoft where it is just removed. "Namespace Global." is shielded by
 						// renaming it first and putting it back last.
-						Log = _g3054._g3103(Log, "Global .", "Global.", true, false);
-						Log = _g3054._g3103(Log, "Namespace Global.", "Namespace xGlobal.", false, false);
-						Log = _g3054._g3103(Log, "Global.", "QuorvexGlobalScope.", true, true);
-						Log = _g3054._g3103(Log, "QuorvexGlobalScope.System", "System", true, true);
-						Log = _g3054._g3103(Log, "QuorvexGlobalScope.Microsoft", "Microsoft", true, true);
-						Log = _g3054._g3103(Log, "Namespace xGlobal.", "Namespace Global.", false, false);
+						Log = StringSearch.ReplaceAll(Log, "Global .", "Global.", true, false);
+						Log = StringSearch.ReplaceAll(Log, "Namespace Global.", "Namespace xGlobal.", false, false);
+						Log = StringSearch.ReplaceAll(Log, "Global.", "QuorvexGlobalScope.", true, true);
+						Log = StringSearch.ReplaceAll(Log, "QuorvexGlobalScope.System", "System", true, true);
+						Log = StringSearch.ReplaceAll(Log, "QuorvexGlobalScope.Microsoft", "Microsoft", true, true);
+						Log = StringSearch.ReplaceAll(Log, "Namespace xGlobal.", "Namespace Global.", false, false);
 					}
 
 					ConvertDateLiteralsAndTypeSuffixes(ref Log);
 
 					if (Log.IndexOf('^') > -1)
 					{
-						if (_g3054._g3108(Log, "Operator ^", 0, false, true) == -1 && _g3054._g3108(Log, "Operator^", 0, false, true) == -1)
+						if (StringSearch.IndexOfOutsideLiterals(Log, "Operator ^", 0, false, true) == -1 && StringSearch.IndexOfOutsideLiterals(Log, "Operator^", 0, false, true) == -1)
 						{
 							// "x ^= y" becomes "x = x ^ y" before the '^' is converted.
-							int Index = _g3054._g3108(Log, "^=", 0, false, true);
+							int Index = StringSearch.IndexOfOutsideLiterals(Log, "^=", 0, false, true);
 							if (Index > -1)
 							{
-								string ending = _g2353._g2417(Log, Index, Copyright_LorriVik_g2351.None).Trim();
-								Log = Copyright_LorriVik_g846._g848(Log, Index, 2, " = " + ending + " ^ ");
-								_g3054.Copyright_LorriVik_g3111(ref Log);
+								string ending = StringSearch.ExpressionBefore(Log, Index, Copyright_LorriVik_g2351.None).Trim();
+								Log = StringSearch.ReplaceRange(Log, Index, 2, " = " + ending + " ^ ");
+								StringSearch.CollapseSpaces(ref Log);
 							}
 							ConvertExponentiation(ref Log);
 						}
@@ -1241,9 +1241,9 @@ internal static class _g3342
 							_g2104._g2125(ref Log, "CULng", "ulong", true);
 						}
 
-						if (_g3054._g3085(Log, 0, '<', true))
+						if (StringSearch.IsMatchAt(Log, 0, '<', true))
 						{
-							_g3933._g3942(ref Log);
+							HelperClassesVBToPython.ReplaceKeywords(ref Log);
 							_g544._g552(ref Log);
 						}
 						lineDone = true;
@@ -1256,59 +1256,59 @@ internal static class _g3342
 					// unsigned ones, and False converts to 0.
 					if (Log.IndexOf('(') > -1 && Copyright_LorriVik_g846._g857(Log, "True") > -1)
 					{
-						Log = _g3054._g3103(Log, "CShort(True)", "-1", true, true);
-						Log = _g3054._g3103(Log, "CInt(True)", "-1", true, true);
-						Log = _g3054._g3103(Log, "CLng(True)", "-1", true, true);
-						Log = _g3054._g3103(Log, "CSByte(True)", "-1", true, true);
-						Log = _g3054._g3103(Log, "CDec(True)", "-1", true, true);
-						Log = _g3054._g3103(Log, "CDbl(True)", "-1", true, true);
-						Log = _g3054._g3103(Log, "CSng(True)", "-1", true, true);
+						Log = StringSearch.ReplaceAll(Log, "CShort(True)", "-1", true, true);
+						Log = StringSearch.ReplaceAll(Log, "CInt(True)", "-1", true, true);
+						Log = StringSearch.ReplaceAll(Log, "CLng(True)", "-1", true, true);
+						Log = StringSearch.ReplaceAll(Log, "CSByte(True)", "-1", true, true);
+						Log = StringSearch.ReplaceAll(Log, "CDec(True)", "-1", true, true);
+						Log = StringSearch.ReplaceAll(Log, "CDbl(True)", "-1", true, true);
+						Log = StringSearch.ReplaceAll(Log, "CSng(True)", "-1", true, true);
 
-						Log = _g3054._g3103(Log, "CUShort(True)", "UShort.MaxValue", true, true);
-						Log = _g3054._g3103(Log, "CUInt(True)", "UInteger.MaxValue", true, true);
-						Log = _g3054._g3103(Log, "CULng(True)", "ULong.MaxValue", true, true);
-						Log = _g3054._g3103(Log, "CByte(True)", "Byte.MaxValue", true, true);
+						Log = StringSearch.ReplaceAll(Log, "CUShort(True)", "UShort.MaxValue", true, true);
+						Log = StringSearch.ReplaceAll(Log, "CUInt(True)", "UInteger.MaxValue", true, true);
+						Log = StringSearch.ReplaceAll(Log, "CULng(True)", "ULong.MaxValue", true, true);
+						Log = StringSearch.ReplaceAll(Log, "CByte(True)", "Byte.MaxValue", true, true);
 					}
 					if (Log.IndexOf('(') > -1 && Copyright_LorriVik_g846._g857(Log, "False") > -1)
 					{
-						Log = _g3054._g3103(Log, "CShort(False)", "0", true, true);
-						Log = _g3054._g3103(Log, "CUShort(False)", "0", true, true);
-						Log = _g3054._g3103(Log, "CInt(False)", "0", true, true);
-						Log = _g3054._g3103(Log, "CUInt(False)", "0", true, true);
-						Log = _g3054._g3103(Log, "CLng(False)", "0", true, true);
-						Log = _g3054._g3103(Log, "CULng(False)", "0", true, true);
-						Log = _g3054._g3103(Log, "CSByte(False)", "0", true, true);
-						Log = _g3054._g3103(Log, "CByte(False)", "0", true, true);
-						Log = _g3054._g3103(Log, "CDec(False)", "0", true, true);
-						Log = _g3054._g3103(Log, "CDbl(False)", "0", true, true);
-						Log = _g3054._g3103(Log, "CSng(False)", "0", true, true);
+						Log = StringSearch.ReplaceAll(Log, "CShort(False)", "0", true, true);
+						Log = StringSearch.ReplaceAll(Log, "CUShort(False)", "0", true, true);
+						Log = StringSearch.ReplaceAll(Log, "CInt(False)", "0", true, true);
+						Log = StringSearch.ReplaceAll(Log, "CUInt(False)", "0", true, true);
+						Log = StringSearch.ReplaceAll(Log, "CLng(False)", "0", true, true);
+						Log = StringSearch.ReplaceAll(Log, "CULng(False)", "0", true, true);
+						Log = StringSearch.ReplaceAll(Log, "CSByte(False)", "0", true, true);
+						Log = StringSearch.ReplaceAll(Log, "CByte(False)", "0", true, true);
+						Log = StringSearch.ReplaceAll(Log, "CDec(False)", "0", true, true);
+						Log = StringSearch.ReplaceAll(Log, "CDbl(False)", "0", true, true);
+						Log = StringSearch.ReplaceAll(Log, "CSng(False)", "0", true, true);
 					}
 
 					// Same rule for CType(True|False, T) with a numeric target type.
 					if (Copyright_LorriVik_g846._g857(Log, _g3180.Copyright_LorriVik_g3196) > -1)
 					{
 						int castIndex = -1;
-						while ((castIndex = _g3054._g3109(Log, _g3180.Copyright_LorriVik_g3196 + "(", castIndex + 1, true)) > -1)
+						while ((castIndex = StringSearch.IndexOfWord(Log, _g3180.Copyright_LorriVik_g3196 + "(", castIndex + 1, true)) > -1)
 						{
 							int openPar = Log.IndexOf('(', castIndex);
-							int closePar = _g350._g358(Log, openPar);
+							int closePar = StringSearch.MatchingBracket(Log, openPar);
 							if (closePar > -1)
 							{
-								string[] args = _g3054._g3105(_g350.Copyright_LorriVik_g356(Log, openPar, closePar), ',', false);
+								string[] args = StringSearch.SplitOutside(StringSearch.BracketContents(Log, openPar, closePar), ',', false);
 								if (args.Length == 2)
 								{
 									string booleanValue = args[0].Trim();
 									string targetType = args[1].Trim();
-									if (_g3054._g3084(booleanValue, "True"))
+									if (StringSearch.CompareIgnoreCase(booleanValue, "True"))
 									{
 										Copyright_LorriVik_g386 numericType = Copyright_LorriVik_g2636.Copyright_LorriVik_g2706(targetType);
 										if (Copyright_LorriVik_g2636.Copyright_LorriVik_g2701(numericType))
-											Log = Copyright_LorriVik_g846._g848(Log, castIndex, closePar + 1 - castIndex, targetType + ".MaxValue");
+											Log = StringSearch.ReplaceRange(Log, castIndex, closePar + 1 - castIndex, targetType + ".MaxValue");
 										else if (Copyright_LorriVik_g2636._g2692(numericType))
-											Log = Copyright_LorriVik_g846._g848(Log, castIndex, closePar + 1 - castIndex, "-1");
+											Log = StringSearch.ReplaceRange(Log, castIndex, closePar + 1 - castIndex, "-1");
 									}
-									else if (_g3054._g3084(booleanValue, "False") && Copyright_LorriVik_g2636._g2692(targetType))
-										Log = Copyright_LorriVik_g846._g848(Log, castIndex, closePar + 1 - castIndex, "0");
+									else if (StringSearch.CompareIgnoreCase(booleanValue, "False") && Copyright_LorriVik_g2636._g2692(targetType))
+										Log = StringSearch.ReplaceRange(Log, castIndex, closePar + 1 - castIndex, "0");
 								}
 							}
 						}
@@ -1317,14 +1317,14 @@ internal static class _g3342
 					if (IsVb6Statement(Log))
 					{
 						// don't allow statements which are incompatible with VB.NET
-						_g2045._g2068(_g422.AppConvertsFromVBDotNetNotVB6);
+						ConversionNotes.Add(_g422.AppConvertsFromVBDotNetNotVB6);
 					}
 
 					_g3442._g1949(ref Log);
 
 					if (Log.IndexOf('(') > -1)
 					{
-						if (Copyright_LorriVik_g846._g857(Log, "System.Drawing.Font(") > -1 || _g3054._g3108(Log, "new Font(", 0, false, false) > -1)
+						if (Copyright_LorriVik_g846._g857(Log, "System.Drawing.Font(") > -1 || StringSearch.IndexOfOutsideLiterals(Log, "new Font(", 0, false, false) > -1)
 						{
 							// "12!" inside a Font call is a Single literal, so the type character
 							// becomes the F suffix.
@@ -1332,24 +1332,24 @@ internal static class _g3342
 							Log = Log.Replace("!)", "F)");
 						}
 
-						Log = _g3054._g3103(Log, "Nullable(Of ", "System.Nullable(Of ", true, false);
+						Log = StringSearch.ReplaceAll(Log, "Nullable(Of ", "System.Nullable(Of ", true, false);
 					}
 
-					if (Log.IndexOf('.') > -1 && _g3054._g3109(Log, "MyClass.", 0, true) > -1)
-						_g2045._g2068(_g422.MyClassKeyword);
+					if (Log.IndexOf('.') > -1 && StringSearch.IndexOfWord(Log, "MyClass.", 0, true) > -1)
+						ConversionNotes.Add(_g422.MyClassKeyword);
 
 					_g3442._g3479(ref Log);
 
-					Log = _g3054._g3103(Log, _g3180.Copyright_LorriVik_g3276 + " ", "", false, true);
-					_g3933._g3942(ref Log);
+					Log = StringSearch.ReplaceAll(Log, _g3180.Copyright_LorriVik_g3276 + " ", "", false, true);
+					HelperClassesVBToPython.ReplaceKeywords(ref Log);
 					_g544._g552(ref Log);
 
 					_g2104._g2124(ref Log, "CObj", 1, true);
 
 					if (Log.IndexOf('=') > -1)
 					{
-						Log = _g3054._g3102(Log, " =new ", " = new ", true, false, true);
-						Log = _g3054._g3102(Log, "=new ", " = new ", true, false, true);
+						Log = StringSearch.ReplaceText(Log, " =new ", " = new ", true, false, true);
+						Log = StringSearch.ReplaceText(Log, "=new ", " = new ", true, false, true);
 					}
 
 					ConvertDictionaryAccess(ref Log);
@@ -1363,12 +1363,12 @@ internal static class _g3342
 
 					_g3369(ref Log);
 
-					if (_g3054.Copyright_LorriVik_g3086(Log, Log.Length - 1, "Class MyApplication", true, true, true))
+					if (StringSearch.IsMatchEndingAt(Log, Log.Length - 1, "Class MyApplication", true, true, true))
 					{
 						int j = _g2353._g2405(Lines, i + 1);
 						if (j > -1 && Lines[j].Trim() == _g3180.Copyright_LorriVik_g3206)
 						{
-							Log = _g292.Copyright_LorriVik_g301(Log);
+							Log = CommentHelper.CommentOut(Log);
 							Lines[j] = _g292._g293 + _g3054._g3135(Lines[j].TrimEnd('\r'));
 							lineDone = true;
 						}
@@ -1377,127 +1377,127 @@ internal static class _g3342
 
 				if (!lineDone)
 				{
-					Log = _g3054._g3102(Log, "{ }", "{}", true, false, true);
-					Log = _g3054._g3102(Log, "< >", "<>", true, false, true);
+					Log = StringSearch.ReplaceText(Log, "{ }", "{}", true, false, true);
+					Log = StringSearch.ReplaceText(Log, "< >", "<>", true, false, true);
 
 					if (Log.IndexOf('=') > -1)
 					{
 						// "=<" and "=>" become "<=" and ">=". "<=%" is put back to "=<%" so that
 						// embedded xml expressions stay intact.
-						Log = _g3054._g3102(Log, "=<", "<=", true, false, true);
-						Log = _g3054._g3102(Log, "<=%", "=<%", true, false, true);
-						Log = _g3054._g3102(Log, "=>", ">=", true, false, true);
-						Log = _g3054._g3102(Log, "< =", "<=", true, false, true);
-						Log = _g3054._g3102(Log, "> =", ">=", true, false, true);
-						Log = _g3054._g3102(Log, ": =", ":=", true, false, true);
+						Log = StringSearch.ReplaceText(Log, "=<", "<=", true, false, true);
+						Log = StringSearch.ReplaceText(Log, "<=%", "=<%", true, false, true);
+						Log = StringSearch.ReplaceText(Log, "=>", ">=", true, false, true);
+						Log = StringSearch.ReplaceText(Log, "< =", "<=", true, false, true);
+						Log = StringSearch.ReplaceText(Log, "> =", ">=", true, false, true);
+						Log = StringSearch.ReplaceText(Log, ": =", ":=", true, false, true);
 					}
 
-					Log = _g3054._g3102(Log, ") (", ")(", true, false, true);
-					Log = _g3054._g3102(Log, "( ", "(", true, false, true);
-					Log = _g3054._g3102(Log, " )", ")", true, false, true);
-					Log = _g3054._g3102(Log, " ,", ",", true, false, true);
-					Log = _g3054._g3102(Log, ")As", ") As", true, false, true);
+					Log = StringSearch.ReplaceText(Log, ") (", ")(", true, false, true);
+					Log = StringSearch.ReplaceText(Log, "( ", "(", true, false, true);
+					Log = StringSearch.ReplaceText(Log, " )", ")", true, false, true);
+					Log = StringSearch.ReplaceText(Log, " ,", ",", true, false, true);
+					Log = StringSearch.ReplaceText(Log, ")As", ") As", true, false, true);
 
 					if (Log.IndexOf('.') > -1)
 					{
-						Log = _g3054._g3103(Log, "System.EventArgs", "System.EventArgs", false, false);
+						Log = StringSearch.ReplaceAll(Log, "System.EventArgs", "System.EventArgs", false, false);
 
-						Log = _g3054._g3103(Log, "String.Empty", "String.Empty", true, false);
-						Log = _g3054._g3103(Log, "Boolean.FalseString", "Boolean.FalseString", true, false);
-						Log = _g3054._g3103(Log, "Boolean.TrueString", "Boolean.TrueString", true, false);
+						Log = StringSearch.ReplaceAll(Log, "String.Empty", "String.Empty", true, false);
+						Log = StringSearch.ReplaceAll(Log, "Boolean.FalseString", "Boolean.FalseString", true, false);
+						Log = StringSearch.ReplaceAll(Log, "Boolean.TrueString", "Boolean.TrueString", true, false);
 
 
-						if (Copyright_LorriVik_g846.Copyright_LorriVik_g856(Log, "Convert") > -1)
+						if (StringSearch.IndexOfIgnoreCase(Log, "Convert") > -1)
 						{
-							Log = _g3054._g3102(Log, "Convert.ToInt16", "Convert.ToInt16", true, false, false);
-							Log = _g3054._g3102(Log, "Convert.ToInt32", "Convert.ToInt32", true, false, false);
-							Log = _g3054._g3102(Log, "Convert.ToInt64", "Convert.ToInt64", true, false, false);
-							Log = _g3054._g3102(Log, "Convert.ToUInt16", "Convert.ToUInt16", true, false, false);
-							Log = _g3054._g3102(Log, "Convert.ToUInt32", "Convert.ToUInt32", true, false, false);
-							Log = _g3054._g3102(Log, "Convert.ToUInt64", "Convert.ToUInt64", true, false, false);
-							Log = _g3054._g3102(Log, "Convert.ToString", "Convert.ToString", true, false, false);
-							Log = _g3054._g3102(Log, "Convert.ToDecimal", "Convert.ToDecimal", true, false, false);
-							Log = _g3054._g3102(Log, "Convert.ToBoolean", "Convert.ToBoolean", true, false, false);
-							Log = _g3054._g3102(Log, "Convert.ToDouble", "Convert.ToDouble", true, false, false);
-							Log = _g3054._g3102(Log, "Convert.ToSingle", "Convert.ToSingle", true, false, false);
-							Log = _g3054._g3102(Log, "Convert.ToByte", "Convert.ToByte", true, false, false);
-							Log = _g3054._g3102(Log, "Convert.ToSByte", "Convert.ToSByte", true, false, false);
-							Log = _g3054._g3102(Log, "Convert.ToChar", "Convert.ToChar", true, false, false);
-							Log = _g3054._g3102(Log, "Convert.ToDateTime", "Convert.ToDateTime", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "Convert.ToInt16", "Convert.ToInt16", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "Convert.ToInt32", "Convert.ToInt32", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "Convert.ToInt64", "Convert.ToInt64", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "Convert.ToUInt16", "Convert.ToUInt16", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "Convert.ToUInt32", "Convert.ToUInt32", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "Convert.ToUInt64", "Convert.ToUInt64", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "Convert.ToString", "Convert.ToString", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "Convert.ToDecimal", "Convert.ToDecimal", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "Convert.ToBoolean", "Convert.ToBoolean", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "Convert.ToDouble", "Convert.ToDouble", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "Convert.ToSingle", "Convert.ToSingle", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "Convert.ToByte", "Convert.ToByte", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "Convert.ToSByte", "Convert.ToSByte", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "Convert.ToChar", "Convert.ToChar", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "Convert.ToDateTime", "Convert.ToDateTime", true, false, false);
 						}
 
-						Log = _g3054._g3102(Log, "console.", "Console.", true, false, false);
-						Log = _g3054._g3102(Log, ".writeline(", ".WriteLine(", true, false, false);
-						Log = _g3054._g3102(Log, ".readline()", ".ReadLine()", true, false, false);
+						Log = StringSearch.ReplaceText(Log, "console.", "Console.", true, false, false);
+						Log = StringSearch.ReplaceText(Log, ".writeline(", ".WriteLine(", true, false, false);
+						Log = StringSearch.ReplaceText(Log, ".readline()", ".ReadLine()", true, false, false);
 
-						if (Copyright_LorriVik_g846.Copyright_LorriVik_g856(Log, "System") > -1)
+						if (StringSearch.IndexOfIgnoreCase(Log, "System") > -1)
 						{
-							Log = _g3054._g3102(Log, "System.", "System.", true, false, false);
-							Log = _g3054._g3102(Log, "System.CodeDom", "System.CodeDom", true, false, false);
-							Log = _g3054._g3102(Log, "System.Collections", "System.Collections", true, false, false);
-							Log = _g3054._g3102(Log, "System.Collections.Generic", "System.Collections.Generic", true, false, false);
-							Log = _g3054._g3102(Log, "System.ComponentModel", "System.ComponentModel", true, false, false);
-							Log = _g3054._g3102(Log, "System.Configuration", "System.Configuration", true, false, false);
-							Log = _g3054._g3102(Log, "System.Data", "System.Data", true, false, false);
-							Log = _g3054._g3102(Log, "System.Design", "System.Design", true, false, false);
-							Log = _g3054._g3102(Log, "System.Diagnostics", "System.Diagnostics", true, false, false);
-							Log = _g3054._g3102(Log, "System.DirectoryServices", "System.DirectoryServices", true, false, false);
-							Log = _g3054._g3102(Log, "System.Drawing", "System.Drawing", true, false, false);
-							Log = _g3054._g3102(Log, "System.EnterpriseServices", "System.EnterpriseServices", true, false, false);
-							Log = _g3054._g3102(Log, "System.Globalization", "System.Globalization", true, false, false);
-							Log = _g3054._g3102(Log, "System.IO", "System.IO", true, false, false);
-							Log = _g3054._g3102(Log, "System.Linq", "System.Linq", true, false, false);
-							Log = _g3054._g3102(Log, "System.Management", "System.Management", true, false, false);
-							Log = _g3054._g3102(Log, "System.Messaging", "System.Messaging", true, false, false);
-							Log = _g3054._g3102(Log, "System.Net", "System.Net", true, false, false);
-							Log = _g3054._g3102(Log, "System.Reflection", "System.Reflection", true, false, false);
-							Log = _g3054._g3102(Log, "System.Resources", "System.Resources", true, false, false);
-							Log = _g3054._g3102(Log, "System.Runtime", "System.Runtime", true, false, false);
-							Log = _g3054._g3102(Log, "System.Runtime.InteropServices", "System.Runtime.InteropServices", true, false, false);
-							Log = _g3054._g3102(Log, "System.Runtime.Remoting", "System.Runtime.Remoting", true, false, false);
-							Log = _g3054._g3102(Log, "System.Runtime.Serialization", "System.Runtime.Serialization", true, false, false);
-							Log = _g3054._g3102(Log, "System.Security", "System.Security", true, false, false);
-							Log = _g3054._g3102(Log, "System.ServiceProcess", "System.ServiceProcess", true, false, false);
-							Log = _g3054._g3102(Log, "System.Text", "System.Text", true, false, false);
-							Log = _g3054._g3102(Log, "System.Threading", "System.Threading", true, false, false);
-							Log = _g3054._g3102(Log, "System.Threading.Tasks", "System.Threading.Tasks", true, false, false);
-							Log = _g3054._g3102(Log, "System.Timers", "System.Timers", true, false, false);
-							Log = _g3054._g3102(Log, "System.Web", "System.Web", true, false, false);
-							Log = _g3054._g3102(Log, "System.Web.Services", "System.Web.Services", true, false, false);
-							Log = _g3054._g3102(Log, "System.Web.UI", "System.Web.UI", true, false, false);
-							Log = _g3054._g3102(Log, "System.Windows", "System.Windows", true, false, false);
-							Log = _g3054._g3102(Log, "System.Windows.Forms", "System.Windows.Forms", true, false, false);
-							Log = _g3054._g3102(Log, "System.Xml", "System.Xml", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.", "System.", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.CodeDom", "System.CodeDom", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.Collections", "System.Collections", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.Collections.Generic", "System.Collections.Generic", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.ComponentModel", "System.ComponentModel", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.Configuration", "System.Configuration", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.Data", "System.Data", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.Design", "System.Design", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.Diagnostics", "System.Diagnostics", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.DirectoryServices", "System.DirectoryServices", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.Drawing", "System.Drawing", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.EnterpriseServices", "System.EnterpriseServices", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.Globalization", "System.Globalization", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.IO", "System.IO", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.Linq", "System.Linq", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.Management", "System.Management", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.Messaging", "System.Messaging", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.Net", "System.Net", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.Reflection", "System.Reflection", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.Resources", "System.Resources", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.Runtime", "System.Runtime", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.Runtime.InteropServices", "System.Runtime.InteropServices", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.Runtime.Remoting", "System.Runtime.Remoting", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.Runtime.Serialization", "System.Runtime.Serialization", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.Security", "System.Security", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.ServiceProcess", "System.ServiceProcess", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.Text", "System.Text", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.Threading", "System.Threading", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.Threading.Tasks", "System.Threading.Tasks", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.Timers", "System.Timers", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.Web", "System.Web", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.Web.Services", "System.Web.Services", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.Web.UI", "System.Web.UI", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.Windows", "System.Windows", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.Windows.Forms", "System.Windows.Forms", true, false, false);
+							Log = StringSearch.ReplaceText(Log, "System.Xml", "System.Xml", true, false, false);
 						}
 					}
 
 					if (Copyright_LorriVik_g846._g857(Log, _g3180._g3272) > -1)
 					{
-						Log = _g3054._g3103(Log, "Operator&", "Operator & ", false, true);
-						Log = _g3054._g3103(Log, "Operator^", "Operator ^", false, true);
-						Log = _g3054._g3103(Log, "Operator+", "Operator +", false, true);
-						Log = _g3054._g3103(Log, "Operator-", "Operator -", false, true);
-						Log = _g3054._g3103(Log, "Operator*", "Operator *", false, true);
-						Log = _g3054._g3103(Log, "Operator/", "Operator /", false, true);
-						Log = _g3054._g3103(Log, "Operator\\", "Operator \\", false, true);
-						Log = _g3054._g3103(Log, "Operator=", "Operator =", false, true);
-						Log = _g3054._g3103(Log, "Operator<", "Operator <", false, true);
-						Log = _g3054._g3103(Log, "Operator>", "Operator >", false, true);
+						Log = StringSearch.ReplaceAll(Log, "Operator&", "Operator & ", false, true);
+						Log = StringSearch.ReplaceAll(Log, "Operator^", "Operator ^", false, true);
+						Log = StringSearch.ReplaceAll(Log, "Operator+", "Operator +", false, true);
+						Log = StringSearch.ReplaceAll(Log, "Operator-", "Operator -", false, true);
+						Log = StringSearch.ReplaceAll(Log, "Operator*", "Operator *", false, true);
+						Log = StringSearch.ReplaceAll(Log, "Operator/", "Operator /", false, true);
+						Log = StringSearch.ReplaceAll(Log, "Operator\\", "Operator \\", false, true);
+						Log = StringSearch.ReplaceAll(Log, "Operator=", "Operator =", false, true);
+						Log = StringSearch.ReplaceAll(Log, "Operator<", "Operator <", false, true);
+						Log = StringSearch.ReplaceAll(Log, "Operator>", "Operator >", false, true);
 					}
 
 					if (Log.IndexOf('(') > -1)
 					{
 						if (Log.IndexOf('\"') > -1)
 						{
-							Log = _g3054._g3103(Log, "CChar(\"\")", "vbNullChar", true, false);
-							Log = _g3054._g3103(Log, "System.Convert.ToChar(\"\")", "vbNullChar", true, false);
-							Log = _g3054._g3103(Log, "Convert.ToChar(\"\")", "vbNullChar", true, false);
+							Log = StringSearch.ReplaceAll(Log, "CChar(\"\")", "vbNullChar", true, false);
+							Log = StringSearch.ReplaceAll(Log, "System.Convert.ToChar(\"\")", "vbNullChar", true, false);
+							Log = StringSearch.ReplaceAll(Log, "Convert.ToChar(\"\")", "vbNullChar", true, false);
 							if (Copyright_LorriVik_g846._g857(Log, _g3180.Copyright_LorriVik_g3196) > -1)
 							{
-								Log = _g3054._g3103(Log, "CType(\"\", Char)", "vbNullChar", true, false);
-								Log = _g3054._g3103(Log, "CType(\"\",Char)", "vbNullChar", true, false);
-								Log = _g3054._g3103(Log, "CType(\"\", System.Char)", "vbNullChar", true, false);
-								Log = _g3054._g3103(Log, "CType(\"\",System.Char)", "vbNullChar", true, false);
+								Log = StringSearch.ReplaceAll(Log, "CType(\"\", Char)", "vbNullChar", true, false);
+								Log = StringSearch.ReplaceAll(Log, "CType(\"\",Char)", "vbNullChar", true, false);
+								Log = StringSearch.ReplaceAll(Log, "CType(\"\", System.Char)", "vbNullChar", true, false);
+								Log = StringSearch.ReplaceAll(Log, "CType(\"\",System.Char)", "vbNullChar", true, false);
 							}
 						}
 						ConvertCTypeCalls(ref Log);
@@ -1505,37 +1505,37 @@ internal static class _g3342
 
 					// A statement that lists several targets after the keyword in _g3267 gets one
 					// extra copy of the keyword line for each comma.
-					if (_g3054._g3085(Log, 0, _g3180._g3267, true, false, true) && Log.Trim() != _g3180._g3267)
+					if (StringSearch.IsMatchAt(Log, 0, _g3180._g3267, true, false, true) && Log.Trim() != _g3180._g3267)
 					{
-						int startA = _g3054._g3109(Log, _g3180._g3267, 0, true) + _g3180._g3267.Length;
-						int commaCount = _g3054._g3122(Log.Substring(startA).Trim(), ',');
+						int startA = StringSearch.IndexOfWord(Log, _g3180._g3267, 0, true) + _g3180._g3267.Length;
+						int commaCount = StringSearch.CountChar(Log.Substring(startA).Trim(), ',');
 
 						if (commaCount > 0)
 						{
 							for (int x = 1; x <= commaCount; x++)
 							{
 								insertIndex++;
-								Lines.Insert(insertIndex, _g3054._g3077(Log) + _g3180._g3267);
+								Lines.Insert(insertIndex, StringSearch.LeadingWhitespace(Log) + _g3180._g3267);
 							}
 						}
 					}
 
-					Log = _g3054._g3102(Log, "From {}", "", true, false, true);
-					Log = _g3054._g3102(Log, "From{}", "", true, false, true);
+					Log = StringSearch.ReplaceText(Log, "From {}", "", true, false, true);
+					Log = StringSearch.ReplaceText(Log, "From{}", "", true, false, true);
 
 					if (App._g22 || App.Copyright_LorriVik_g21)
 					{
 						ConvertNullableConstructors(ref Log);
 					}
 
-					Log = _g3054._g3102(Log, _g3180._g3295 + " " + _g3180._g3200, _g3180._g3295, false, false, true);
-					Log = _g3054._g3102(Log, _g3180._g3200 + " " + _g3180._g3295, _g3180._g3295, false, false, true);
+					Log = StringSearch.ReplaceText(Log, _g3180._g3295 + " " + _g3180._g3200, _g3180._g3295, false, false, true);
+					Log = StringSearch.ReplaceText(Log, _g3180._g3200 + " " + _g3180._g3295, _g3180._g3295, false, false, true);
 
 					ConvertTypeCharacters(ref Log);
 				}
 
 				// Output lines are joined with CRLF, and no separator goes before the first one.
-				_g2045.Copyright_LorriVik_g2061(result);
+				ConversionNotes.Flush(result);
 				if (result.Length == 0)
 					result.Append(Log);
 				else
@@ -1557,7 +1557,7 @@ internal static class _g3342
 			{
 				// One failing line does not stop the pass. The last raw line stored in App is
 				// written instead.
-				_g2045._g2069(result, _g2044.Task, "The following line could not be converted:");
+				ConversionNotes.Add(result, _g2044.Task, "The following line could not be converted:");
 				result.Append("\r\n" + App.Copyright_LorriVik_g1);
 			}
 		}
@@ -1567,7 +1567,7 @@ internal static class _g3342
 		if (InLineJoin)
 		{
 			// catch ending join
-			_g2045.Copyright_LorriVik_g2061(result);
+			ConversionNotes.Flush(result);
 			result.Append("\r\n" + State.TrimEnd());
 		}
 
@@ -1575,7 +1575,7 @@ internal static class _g3342
 		lineCount = Lines.Count - (BlankLineCount + ConvertedCommentCount);
 
 		if (timingEnabled)
-			_g1022._g1039(fileName, System.Environment.TickCount - Time, "CP");
+			ProgressLog.LogElapsed(fileName, System.Environment.TickCount - Time, "CP");
 
 		return result.ToString();
 	}
@@ -1591,12 +1591,12 @@ internal static class _g3342
 		// replace #.../.../...# with a convertible form
 
 		int Start = -1;
-		while ((Start = _g3054._g3108(line, "#", Start + 1, true, true)) > -1)
+		while ((Start = StringSearch.IndexOfOutsideLiterals(line, "#", Start + 1, true, true)) > -1)
 		{
-			if (App._g64)
+			if (App.CancelConversion)
 				return;
 			// The next '#' closes the literal. A lone '#' gives end -1 and is left as it is.
-			int end = _g3054._g3108(line, "#", Start + 1, true, true);
+			int end = StringSearch.IndexOfOutsideLiterals(line, "#", Start + 1, true, true);
 			if (end > Start)
 			{
 				string datePart = line.Substring(Start + 1, end - Start - 1);
@@ -1621,7 +1621,7 @@ internal static class _g3342
 							string Year = parts[0].Trim();
 							string Month = parts[1].Trim();
 							string Day = parts[2].Trim();
-							line = Copyright_LorriVik_g846._g848(line, Start, end - Start + 1, "new System.DateTime(" + Year + ", " + Month + ", " + Day + ")");
+							line = StringSearch.ReplaceRange(line, Start, end - Start + 1, "new System.DateTime(" + Year + ", " + Month + ", " + Day + ")");
 						}
 						else
 						{
@@ -1638,19 +1638,19 @@ internal static class _g3342
 							{
 								string Year = Rest.Substring(0, 4);
 								string Time = Rest.Substring(5).Trim();
-								bool AM = Copyright_LorriVik_g846._g855(Time, "am");
+								bool AM = StringSearch.EndsWithIgnoreCase(Time, "am");
 								// AM and PM are tested on the end of the time, and only one can be
 								// true.
-								bool PM = !AM && Copyright_LorriVik_g846._g855(Time, "pm");
+								bool PM = !AM && StringSearch.EndsWithIgnoreCase(Time, "pm");
 								if (AM)
 									Time = Time.Substring(0, Time.Length - "am".Length);
 								else if (PM)
 									Time = Time.Substring(0, Time.Length - "pm".Length);
-								string[] TimeParts = _g3054._g3105(Time, ':', false);
+								string[] TimeParts = StringSearch.SplitOutside(Time, ':', false);
 								if (TimeParts.Length == 2 || TimeParts.Length == 3)
 								{
 									string Hour = TimeParts[0].Trim();
-									int numHour = _g2128._g2155(Hour);
+									int numHour = Numbers.ToInt(Hour);
 									if (AM)
 									{
 										// 12 AM is hour 0.
@@ -1689,18 +1689,18 @@ internal static class _g3342
 									else
 										seconds = "0";
 
-									line = Copyright_LorriVik_g846._g848(line, Start, end - Start + 1, "new System.DateTime(" + Year + ", " + Month + ", " + Day + ", " + Hour + ", " + minute + ", " + seconds + ")");
+									line = StringSearch.ReplaceRange(line, Start, end - Start + 1, "new System.DateTime(" + Year + ", " + Month + ", " + Day + ", " + Hour + ", " + minute + ", " + seconds + ")");
 								}
 							}
 							else
 							{
 								string Year = Rest;
-								line = Copyright_LorriVik_g846._g848(line, Start, end - Start + 1, "new System.DateTime(" + Year + ", " + Month + ", " + Day + ")");
+								line = StringSearch.ReplaceRange(line, Start, end - Start + 1, "new System.DateTime(" + Year + ", " + Month + ", " + Day + ")");
 							}
 						}
 					}
 					else
-						line = Copyright_LorriVik_g846._g848(line, Start, end - Start + 1, "System.Convert.ToDateTime(\"" + datePart + "\")");
+						line = StringSearch.ReplaceRange(line, Start, end - Start + 1, "System.Convert.ToDateTime(\"" + datePart + "\")");
 				}
 			}
 
@@ -1716,26 +1716,26 @@ internal static class _g3342
 				if (TypeCharacters[j] != '$')
 				{
 					Start = -1;
-					while ((Start = _g3054._g3108(line, TypeCharacters[j], Start + 1)) > 0)
+					while ((Start = StringSearch.IndexOfOutsideLiterals(line, TypeCharacters[j], Start + 1)) > 0)
 					{
-						if (App._g64)
+						if (App.CancelConversion)
 							return;
 						// Only a character glued to a numeric literal is a suffix. For example
 						// "10&" becomes "10L", and "1.5#" becomes "1.5R". After a space, '&' is
 						// concatenation.
-						if (line[Start - 1] != ' ' && _g2128._g2129(_g3054._g3130(line.Substring(0, Start))))
+						if (line[Start - 1] != ' ' && Numbers.IsNumeric(_g3054._g3130(line.Substring(0, Start))))
 						{
 							// numeric literal type suffixes
 							if (TypeCharacters[j] == '&')
-								line = Copyright_LorriVik_g846._g849(line, Start, 'L');
+								line = StringSearch.ReplaceCharAt(line, Start, 'L');
 							else if (TypeCharacters[j] == '#')
-								line = Copyright_LorriVik_g846._g849(line, Start, 'R');
+								line = StringSearch.ReplaceCharAt(line, Start, 'R');
 							else if (TypeCharacters[j] == '!')
-								line = Copyright_LorriVik_g846._g849(line, Start, 'F');
+								line = StringSearch.ReplaceCharAt(line, Start, 'F');
 							else if (TypeCharacters[j] == '@')
-								line = Copyright_LorriVik_g846._g849(line, Start, 'D');
+								line = StringSearch.ReplaceCharAt(line, Start, 'D');
 							else if (TypeCharacters[j] == '%')
-								line = Copyright_LorriVik_g846._g849(line, Start, 'I');
+								line = StringSearch.ReplaceCharAt(line, Start, 'I');
 							else
 								line = line.Remove(Start, 1);
 						}
@@ -1757,30 +1757,30 @@ internal static class _g3342
 			for (int i = 0; i < TypeCharacters.Length; i++)
 			{
 				int index = -1;
-				while ((index = _g3054._g3108(line, TypeCharacters[i], index + 1)) > 0)
+				while ((index = StringSearch.IndexOfOutsideLiterals(line, TypeCharacters[i], index + 1)) > 0)
 				{
-					if (App._g64)
+					if (App.CancelConversion)
 						return;
 					// Only a type character right after an identifier character is handled, so '&'
 					// after a space, quote or digit is left alone.
-					if (_g1842._g1844(line[index - 1]))
+					if (StringSearch.IsIdentifierStartChar(line[index - 1]))
 					{
 						string identifier = _g1842._g1848(line, index - 1);
 						if (identifier.Length > 0)
 						{
-							int identifierIndex = Copyright_LorriVik_g846._g859(line, identifier, index);
+							int identifierIndex = StringSearch.LastIndexOf(line, identifier, index);
 							if (identifierIndex > 0)
 							{
 								string typeBefore = line.Substring(0, identifierIndex).Trim();
 								// The identifier is a procedure name. A type character on a
 								// function adds the return type after its parameter list; without
 								// parentheses it goes right after the name.
-								if (_g3054.Copyright_LorriVik_g3086(typeBefore, -1, _g3180._g3298, false, false, true) || _g3054.Copyright_LorriVik_g3086(typeBefore, -1, _g3180._g3244, false, false, true) || _g3054.Copyright_LorriVik_g3086(typeBefore, -1, _g3180._g3282, false, false, true) || _g3054.Copyright_LorriVik_g3086(typeBefore, -1, _g3180._g3272, false, false, true))
+								if (StringSearch.IsMatchEndingAt(typeBefore, -1, _g3180._g3298, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, _g3180._g3244, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, _g3180._g3282, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, _g3180._g3272, false, false, true))
 								{
-									if (_g3054._g3124(line, index + 1) == '(')
+									if (StringSearch.NextNonSpaceChar(line, index + 1) == '(')
 									{
 										int startPar = line.IndexOf('(', index + 1);
-										int endPar = _g350._g358(line, startPar);
+										int endPar = StringSearch.MatchingBracket(line, startPar);
 										if (endPar > -1)
 										{
 											string paramType = GetTypeCharacterType(TypeCharacters[i]);
@@ -1799,21 +1799,21 @@ internal static class _g3342
 										}
 									}
 								}
-								else if (_g3054.Copyright_LorriVik_g3086(typeBefore, -1, _g3180._g3200, false, false, true) || _g3054.Copyright_LorriVik_g3086(typeBefore, -1, _g3180._g3192, false, false, true) || _g3054.Copyright_LorriVik_g3086(typeBefore, -1, _g3180._g3295, false, false, true) || _g3054.Copyright_LorriVik_g3086(typeBefore, -1, _g3180._g3294, false, false, true) || _g3054.Copyright_LorriVik_g3086(typeBefore, -1, _g3180.Copyright_LorriVik_g3286, false, false, true) || _g3054.Copyright_LorriVik_g3086(typeBefore, -1, _g3180.Copyright_LorriVik_g3281, false, false, true) || _g3054.Copyright_LorriVik_g3086(typeBefore, -1, _g3180._g3284, false, false, true) || _g3054.Copyright_LorriVik_g3086(typeBefore, -1, _g3180._g3283, false, false, true) || _g3054.Copyright_LorriVik_g3086(typeBefore, -1, _g3180._g3243, false, false, true) || _g3054.Copyright_LorriVik_g3086(typeBefore, -1, _g3180._g3187, false, false, true) || _g3054.Copyright_LorriVik_g3086(typeBefore, -1, _g3180.Copyright_LorriVik_g3186, false, false, true))
+								else if (StringSearch.IsMatchEndingAt(typeBefore, -1, _g3180._g3200, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, _g3180._g3192, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, _g3180._g3295, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, _g3180._g3294, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, _g3180.Copyright_LorriVik_g3286, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, _g3180.Copyright_LorriVik_g3281, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, _g3180._g3284, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, _g3180._g3283, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, _g3180._g3243, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, _g3180._g3187, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, _g3180.Copyright_LorriVik_g3186, false, false, true))
 								{
 									string paramType = GetTypeCharacterType(TypeCharacters[i]);
 									if (paramType.Length > 0)
 										line = line.Insert(index + 1, " " + _g3180._g3185 + " " + paramType);
 								}
-								else if (Copyright_LorriVik_g846.Copyright_LorriVik_g851(typeBefore, '(') || Copyright_LorriVik_g846.Copyright_LorriVik_g851(typeBefore, ','))
+								else if (StringSearch.EndsWith(typeBefore, '(') || StringSearch.EndsWith(typeBefore, ','))
 								{
-									if (_g3054._g3109(line, _g3180._g3298, 0, true) > -1 || _g3054._g3109(line, _g3180._g3244, 0, true) > -1 || _g3054._g3109(line, _g3180._g3282, 0, true) > -1 || _g3054._g3109(line, _g3180._g3272, 0, true) > -1)
+									if (StringSearch.IndexOfWord(line, _g3180._g3298, 0, true) > -1 || StringSearch.IndexOfWord(line, _g3180._g3244, 0, true) > -1 || StringSearch.IndexOfWord(line, _g3180._g3282, 0, true) > -1 || StringSearch.IndexOfWord(line, _g3180._g3272, 0, true) > -1)
 									{
 										string type = GetTypeCharacterType(TypeCharacters[i]);
 										if (type.Length > 0)
 											line = line.Insert(index + 1, " " + _g3180._g3185 + " " + type);
 									}
-									else if (Copyright_LorriVik_g846.Copyright_LorriVik_g851(typeBefore, ',') && !_g350._g369(line, index, _g348.Round) && (_g3054._g3085(typeBefore, 0, _g3180._g3200, false, false, true) || _g3054._g3085(typeBefore, 0, _g3180._g3192, false, false, true) || _g3054._g3085(typeBefore, 0, _g3180._g3295, false, false, true) || _g3054._g3085(typeBefore, 0, _g3180._g3294, false, false, true) || _g3054._g3085(typeBefore, 0, _g3180.Copyright_LorriVik_g3286, false, false, true) || _g3054._g3085(typeBefore, 0, _g3180.Copyright_LorriVik_g3281, false, false, true) || _g3054._g3085(typeBefore, 0, _g3180._g3284, false, false, true) || _g3054._g3085(typeBefore, 0, _g3180._g3283, false, false, true) || _g3054._g3085(typeBefore, 0, _g3180._g3243, false, false, true)))
+									else if (StringSearch.EndsWith(typeBefore, ',') && !StringSearch.IsInside(line, index, _g348.Round) && (StringSearch.IsMatchAt(typeBefore, 0, _g3180._g3200, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180._g3192, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180._g3295, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180._g3294, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180.Copyright_LorriVik_g3286, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180.Copyright_LorriVik_g3281, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180._g3284, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180._g3283, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180._g3243, false, false, true)))
 									{
 										string type = GetTypeCharacterType(TypeCharacters[i]);
 										if (type.Length > 0)
@@ -1822,14 +1822,14 @@ internal static class _g3342
 								}
 								else if (TypeCharacters[i] == '&')
 								{
-									char next = _g3054._g3124(line, index + 1);
-									if (_g1842._g1843(next) || char.IsDigit(next))
+									char next = StringSearch.NextNonSpaceChar(line, index + 1);
+									if (StringSearch.IsIdentifierStartChar(next) || char.IsDigit(next))
 										// it's an operator
 										continue;
 									else if (next == '(')
 									{
 										int openPar = line.IndexOf('(', index + 1);
-										if (_g3054._g3124(line, openPar + 1) != ')')
+										if (StringSearch.NextNonSpaceChar(line, openPar + 1) != ')')
 											// it's an operator
 											continue;
 									}
@@ -1879,24 +1879,24 @@ internal static class _g3342
 	private static void ConvertNullableConstructors(ref string line)
 	{
 		int Start = -1;
-		while ((Start = _g3054._g3109(line, "new System.Nullable", Start + 1, true)) > 0)
+		while ((Start = StringSearch.IndexOfWord(line, "new System.Nullable", Start + 1, true)) > 0)
 		{
-			if (_g3054._g3124(line, Start + "new System.Nullable".Length) == '(')
+			if (StringSearch.NextNonSpaceChar(line, Start + "new System.Nullable".Length) == '(')
 			{
 				int firstPar = line.IndexOf('(', Start);
-				if (_g3054._g3085(line, firstPar, "(Of ", false, false, true))
+				if (StringSearch.IsMatchAt(line, firstPar, "(Of ", false, false, true))
 				{
-					int secondParEnd = _g350._g358(line, firstPar);
-					if (secondParEnd > -1 && secondParEnd + 1 < line.Length && _g3054._g3124(line, secondParEnd + 1) == '(')
+					int secondParEnd = StringSearch.MatchingBracket(line, firstPar);
+					if (secondParEnd > -1 && secondParEnd + 1 < line.Length && StringSearch.NextNonSpaceChar(line, secondParEnd + 1) == '(')
 					{
 						int firstValPar = line.IndexOf('(', secondParEnd + 1);
-						int firstValParEnd = _g350._g358(line, firstValPar);
+						int firstValParEnd = StringSearch.MatchingBracket(line, firstValPar);
 						if (firstValParEnd > -1)
 						{
-							if (firstValParEnd + 1 >= line.Length || _g3054._g3124(line, firstValParEnd + 1) != '{')
+							if (firstValParEnd + 1 >= line.Length || StringSearch.NextNonSpaceChar(line, firstValParEnd + 1) != '{')
 							{
 								string typeStr = line.Substring(firstPar, secondParEnd + 1 - firstPar);
-								string firstValue = _g350.Copyright_LorriVik_g356(line, firstValPar, firstValParEnd);
+								string firstValue = StringSearch.BracketContents(line, firstValPar, firstValParEnd);
 								bool hasFirstValue = firstValue.Length > 0;
 
 								if (!hasFirstValue)
@@ -1904,7 +1904,7 @@ internal static class _g3342
 									// In an "As New ..." clause, the initial value is moved into
 									// an " = value" assignment. The arguments are removed first,
 									// then the "new " keyword, so the earlier indexes stay valid.
-									if (_g3054.Copyright_LorriVik_g3086(line, Start - 1, _g3180._g3185, true, false, true))
+									if (StringSearch.IsMatchEndingAt(line, Start - 1, _g3180._g3185, true, false, true))
 									{
 										line = line.Insert(firstValParEnd + 1, " = null");
 										// remove the arguments
@@ -1914,11 +1914,11 @@ internal static class _g3342
 
 									}
 									else
-										line = Copyright_LorriVik_g846._g848(line, Start, firstValParEnd + 1 - Start, "null");
+										line = StringSearch.ReplaceRange(line, Start, firstValParEnd + 1 - Start, "null");
 								}
 								else
 								{
-									if (_g3054.Copyright_LorriVik_g3086(line, Start - 1, _g3180._g3185, true, false, true))
+									if (StringSearch.IsMatchEndingAt(line, Start - 1, _g3180._g3185, true, false, true))
 									{
 										line = line.Insert(firstValParEnd + 1, " = " + firstValue);
 										// remove the arguments
@@ -1928,25 +1928,25 @@ internal static class _g3342
 
 									}
 									else
-										line = Copyright_LorriVik_g846._g848(line, Start, firstValParEnd + 1 - Start, firstValue);
+										line = StringSearch.ReplaceRange(line, Start, firstValParEnd + 1 - Start, firstValue);
 								}
 								// "Dim x = New System.Nullable(Of T)(v)" has been reduced to "Dim
 								// x = v". The nullable type is kept by inserting an As clause
 								// before the '=', and only outside any bracket.
-								if (_g3054._g3085(line, 0, _g3180._g3200 + " ", true, false, true) && _g3054.Copyright_LorriVik_g3126(line, Start - 1) == '=' && _g350._g373(line, line.LastIndexOf('=', Start - 1)) == _g348.None)
+								if (StringSearch.IsMatchAt(line, 0, _g3180._g3200 + " ", true, false, true) && StringSearch.PreviousNonSpaceChar(line, Start - 1) == '=' && StringSearch.EnclosingKind(line, line.LastIndexOf('=', Start - 1)) == _g348.None)
 								{
 									int equalIndex = line.LastIndexOf('=', Start);
 									string prevWord1 = _g1842._g1849(line, equalIndex - 1);
 									if (prevWord1.Length > 0)
 									{
-										int prevWord1Loc = Copyright_LorriVik_g846._g859(line, prevWord1, equalIndex);
+										int prevWord1Loc = StringSearch.LastIndexOf(line, prevWord1, equalIndex);
 
 										string prevWord2 = _g1842._g1849(line, prevWord1Loc - 1);
-										if (_g3054._g3084(prevWord2, _g3180._g3200))
+										if (StringSearch.CompareIgnoreCase(prevWord2, _g3180._g3200))
 										{
 											// declare the variable with the nullable type
 											line = line.Insert(equalIndex, " As System.Nullable" + typeStr + " ");
-											_g3054.Copyright_LorriVik_g3111(ref line);
+											StringSearch.CollapseSpaces(ref line);
 										}
 									}
 								}
@@ -1969,15 +1969,15 @@ internal static class _g3342
 		int Start = -2;
 		while ((Start = line.IndexOf('\\', Start + 2)) > 0)
 		{
-			if (App._g64)
+			if (App.CancelConversion)
 				return;
 
-			if (_g3054._g3115(line, Start))
+			if (StringSearch.IsInsideLiteral(line, Start))
 			{
-				int end = _g3054.Copyright_LorriVik_g3101(line, Start);
+				int end = StringSearch.LiteralEnd(line, Start);
 
 				if (!_g3370(line, end))
-					line = Copyright_LorriVik_g846._g849(line, Start, "\\\\");
+					line = StringSearch.ReplaceCharAt(line, Start, "\\\\");
 			}
 		}
 	}
@@ -1988,7 +1988,7 @@ internal static class _g3342
 	/// </summary>
 	public static bool _g3370(string line, int index)
 	{
-		return index > -1 && _g3054._g3085(line, index + 1, Copyright_LorriVik_g3346, false, true, true);
+		return index > -1 && StringSearch.IsMatchAt(line, index + 1, Copyright_LorriVik_g3346, false, true, true);
 	}
 
 	/// <summary>
@@ -2002,20 +2002,20 @@ internal static class _g3342
 		if (line.IndexOf('(') > -1)
 		{
 			int Start = -1;
-			while ((Start = _g3054._g3109(line, _g3180.Copyright_LorriVik_g3196, Start + 1, true)) > -1)
+			while ((Start = StringSearch.IndexOfWord(line, _g3180.Copyright_LorriVik_g3196, Start + 1, true)) > -1)
 			{
-				if (App._g64)
+				if (App.CancelConversion)
 					return;
-				if (_g3054._g3124(line, Start + _g3180.Copyright_LorriVik_g3196.Length) == '(')
+				if (StringSearch.NextNonSpaceChar(line, Start + _g3180.Copyright_LorriVik_g3196.Length) == '(')
 				{
 					int firstPar = line.IndexOf('(', Start);
-					int secondPar = _g350._g358(line, firstPar);
+					int secondPar = StringSearch.MatchingBracket(line, firstPar);
 					if (secondPar > -1)
 					{
-						string validFunctionCall = _g350.Copyright_LorriVik_g356(line, firstPar, secondPar);
+						string validFunctionCall = StringSearch.BracketContents(line, firstPar, secondPar);
 						if (validFunctionCall.Length > 0)
 						{
-							string[] arguments = _g3054._g3105(validFunctionCall, ',', false);
+							string[] arguments = StringSearch.SplitOutside(validFunctionCall, ',', false);
 							if (arguments.Length == 2)
 							{
 								switch (arguments[1].Trim().ToLower())
@@ -2023,69 +2023,69 @@ internal static class _g3342
 									case "integer":
 									case "int32":
 									case "system.int32":
-										line = Copyright_LorriVik_g846._g848(line, Start, secondPar + 1 - Start, "CInt(" + arguments[0].Trim() + ")");
+										line = StringSearch.ReplaceRange(line, Start, secondPar + 1 - Start, "CInt(" + arguments[0].Trim() + ")");
 										break;
 									case "long":
 									case "int64":
 									case "system.int64":
-										line = Copyright_LorriVik_g846._g848(line, Start, secondPar + 1 - Start, "CLng(" + arguments[0].Trim() + ")");
+										line = StringSearch.ReplaceRange(line, Start, secondPar + 1 - Start, "CLng(" + arguments[0].Trim() + ")");
 										break;
 									case "short":
 									case "int16":
 									case "system.int16":
-										line = Copyright_LorriVik_g846._g848(line, Start, secondPar + 1 - Start, "CShort(" + arguments[0].Trim() + ")");
+										line = StringSearch.ReplaceRange(line, Start, secondPar + 1 - Start, "CShort(" + arguments[0].Trim() + ")");
 										break;
 									case "uinteger":
 									case "uint32":
 									case "system.uint32":
-										line = Copyright_LorriVik_g846._g848(line, Start, secondPar + 1 - Start, "CUInt(" + arguments[0].Trim() + ")");
+										line = StringSearch.ReplaceRange(line, Start, secondPar + 1 - Start, "CUInt(" + arguments[0].Trim() + ")");
 										break;
 									case "ulong":
 									case "uint64":
 									case "system.uint64":
-										line = Copyright_LorriVik_g846._g848(line, Start, secondPar + 1 - Start, "CULng(" + arguments[0].Trim() + ")");
+										line = StringSearch.ReplaceRange(line, Start, secondPar + 1 - Start, "CULng(" + arguments[0].Trim() + ")");
 										break;
 									case "ushort":
 									case "uint16":
 									case "system.uint16":
-										line = Copyright_LorriVik_g846._g848(line, Start, secondPar + 1 - Start, "CUShort(" + arguments[0].Trim() + ")");
+										line = StringSearch.ReplaceRange(line, Start, secondPar + 1 - Start, "CUShort(" + arguments[0].Trim() + ")");
 										break;
 									case "double":
 									case "system.double":
-										line = Copyright_LorriVik_g846._g848(line, Start, secondPar + 1 - Start, "CDbl(" + arguments[0].Trim() + ")");
+										line = StringSearch.ReplaceRange(line, Start, secondPar + 1 - Start, "CDbl(" + arguments[0].Trim() + ")");
 										break;
 									case "single":
 									case "system.single":
-										line = Copyright_LorriVik_g846._g848(line, Start, secondPar + 1 - Start, "CSng(" + arguments[0].Trim() + ")");
+										line = StringSearch.ReplaceRange(line, Start, secondPar + 1 - Start, "CSng(" + arguments[0].Trim() + ")");
 										break;
 									case "byte":
 									case "system.byte":
-										line = Copyright_LorriVik_g846._g848(line, Start, secondPar + 1 - Start, "CByte(" + arguments[0].Trim() + ")");
+										line = StringSearch.ReplaceRange(line, Start, secondPar + 1 - Start, "CByte(" + arguments[0].Trim() + ")");
 										break;
 									case "sbyte":
 									case "system.sbyte":
-										line = Copyright_LorriVik_g846._g848(line, Start, secondPar + 1 - Start, "CSByte(" + arguments[0].Trim() + ")");
+										line = StringSearch.ReplaceRange(line, Start, secondPar + 1 - Start, "CSByte(" + arguments[0].Trim() + ")");
 										break;
 									case "string":
 									case "system.string":
-										line = Copyright_LorriVik_g846._g848(line, Start, secondPar + 1 - Start, "CStr(" + arguments[0].Trim() + ")");
+										line = StringSearch.ReplaceRange(line, Start, secondPar + 1 - Start, "CStr(" + arguments[0].Trim() + ")");
 										break;
 									case "boolean":
 									case "system.boolean":
-										line = Copyright_LorriVik_g846._g848(line, Start, secondPar + 1 - Start, "CBool(" + arguments[0].Trim() + ")");
+										line = StringSearch.ReplaceRange(line, Start, secondPar + 1 - Start, "CBool(" + arguments[0].Trim() + ")");
 										break;
 									case "char":
 									case "system.char":
-										line = Copyright_LorriVik_g846._g848(line, Start, secondPar + 1 - Start, "CChar(" + arguments[0].Trim() + ")");
+										line = StringSearch.ReplaceRange(line, Start, secondPar + 1 - Start, "CChar(" + arguments[0].Trim() + ")");
 										break;
 									case "date":
 									case "datetime":
 									case "system.datetime":
-										line = Copyright_LorriVik_g846._g848(line, Start, secondPar + 1 - Start, "CDate(" + arguments[0].Trim() + ")");
+										line = StringSearch.ReplaceRange(line, Start, secondPar + 1 - Start, "CDate(" + arguments[0].Trim() + ")");
 										break;
 									case "decimal":
 									case "system.decimal":
-										line = Copyright_LorriVik_g846._g848(line, Start, secondPar + 1 - Start, "CDec(" + arguments[0].Trim() + ")");
+										line = StringSearch.ReplaceRange(line, Start, secondPar + 1 - Start, "CDec(" + arguments[0].Trim() + ")");
 										break;
 								}
 							}
@@ -2105,10 +2105,10 @@ internal static class _g3342
 	{
 		foreach (string element in Vb6Statements)
 		{
-			if (_g3054._g3085(line, 0, element + " ", true, true, true))
+			if (StringSearch.IsMatchAt(line, 0, element + " ", true, true, true))
 			{
 				int letLoc = Copyright_LorriVik_g846._g857(line, element);
-				if (_g1842._g1843(_g3054._g3124(line, letLoc + element.Length)))
+				if (StringSearch.IsIdentifierStartChar(StringSearch.NextNonSpaceChar(line, letLoc + element.Length)))
 					// VB6 feature missing in VB.NET
 					return true;
 			}
@@ -2120,10 +2120,10 @@ internal static class _g3342
 		if (line.Trim() == "Unload Me")
 			return true;
 
-		if (Copyright_LorriVik_g846._g852(line, "VERSION "))
+		if (StringSearch.StartsWith(line, "VERSION "))
 		{
 			int versionLoc = Copyright_LorriVik_g846._g857(line, "VERSION ");
-			if (char.IsDigit(_g3054._g3124(line, versionLoc + "VERSION ".Length)))
+			if (char.IsDigit(StringSearch.NextNonSpaceChar(line, versionLoc + "VERSION ".Length)))
 				return true;
 		}
 		return false;
@@ -2137,25 +2137,25 @@ internal static class _g3342
 		int Start = -1;
 		while ((Start = line.IndexOfAny(ConcatenationOperators, Start + 1)) > -1)
 		{
-			if (App._g64)
+			if (App.CancelConversion)
 				return;
-			if (!_g3054.Copyright_LorriVik_g3116(line, Start) && Start > 0 && Start < line.Length - 1)
+			if (!StringSearch.IsWithinLiteralOrComment(line, Start) && Start > 0 && Start < line.Length - 1)
 			{
-				string rightOperand = _g2353._g2418(line, Start + 1, Copyright_LorriVik_g2351.None).Trim();
+				string rightOperand = StringSearch.ExpressionAfter(line, Start + 1, Copyright_LorriVik_g2351.None).Trim();
 				int rightOperandIndex = Copyright_LorriVik_g846._g857(line, rightOperand, Start + 1);
 				bool rightOperandIsLiteral = rightOperand.Length > 0 && Copyright_LorriVik_g2636._g2678(rightOperand);
 				// Handles a compound "&=" or "+=" with a literal on the right. The literal becomes
 				// a string: a char literal loses its c suffix, anything else gets .ToString(). The
 				// operator becomes '&'.
-				if (rightOperandIsLiteral && _g3054._g3124(line, Start + 1) == '=')
+				if (rightOperandIsLiteral && StringSearch.NextNonSpaceChar(line, Start + 1) == '=')
 				{
-					if (_g3054._g3088(rightOperand))
-						line = Copyright_LorriVik_g846._g848(line, rightOperandIndex, rightOperand.Length, rightOperand.TrimEnd('c', 'C'));
+					if (StringSearch.IsCharLiteral(rightOperand))
+						line = StringSearch.ReplaceRange(line, rightOperandIndex, rightOperand.Length, rightOperand.TrimEnd('c', 'C'));
 					else
-						line = Copyright_LorriVik_g846._g848(line, rightOperandIndex, rightOperand.Length, rightOperand + ".ToString()");
+						line = StringSearch.ReplaceRange(line, rightOperandIndex, rightOperand.Length, rightOperand + ".ToString()");
 
 					if (line[Start] == '+')
-						line = Copyright_LorriVik_g846._g849(line, Start, '&');
+						line = StringSearch.ReplaceCharAt(line, Start, '&');
 				}
 				else
 				{
@@ -2164,15 +2164,15 @@ internal static class _g3342
 					bool leftOperandIsLiteral = false;
 					if (rightOperandIsLiteral)
 					{
-						leftOperand = _g2353._g2417(line, Start, Copyright_LorriVik_g2351.None).Trim();
-						leftOperandIndex = Copyright_LorriVik_g846._g859(line, leftOperand, Start - 1);
+						leftOperand = StringSearch.ExpressionBefore(line, Start, Copyright_LorriVik_g2351.None).Trim();
+						leftOperandIndex = StringSearch.LastIndexOf(line, leftOperand, Start - 1);
 
 						// The left operand is itself preceded by '&', so this is part of a chain
 						// already seen as a concatenation. Only the operator is changed.
-						if (leftOperandIndex > 0 && _g3054.Copyright_LorriVik_g3126(line, leftOperandIndex - 1) == '&')
+						if (leftOperandIndex > 0 && StringSearch.PreviousNonSpaceChar(line, leftOperandIndex - 1) == '&')
 						{
 							if (line[Start] == '+')
-								line = Copyright_LorriVik_g846._g849(line, Start, '&');
+								line = StringSearch.ReplaceCharAt(line, Start, '&');
 							continue;
 						}
 
@@ -2180,25 +2180,25 @@ internal static class _g3342
 					}
 
 					if ((leftOperandIsLiteral || rightOperandIsLiteral) && line[Start] == '+')
-						line = Copyright_LorriVik_g846._g849(line, Start, '&');
+						line = StringSearch.ReplaceCharAt(line, Start, '&');
 
 					if (leftOperandIsLiteral && rightOperandIsLiteral)
 					{
-						if (_g3054._g3088(rightOperand))
-							line = Copyright_LorriVik_g846._g848(line, rightOperandIndex, rightOperand.Length, rightOperand.TrimEnd('c', 'C'));
+						if (StringSearch.IsCharLiteral(rightOperand))
+							line = StringSearch.ReplaceRange(line, rightOperandIndex, rightOperand.Length, rightOperand.TrimEnd('c', 'C'));
 						else
 						{
-							line = Copyright_LorriVik_g846._g848(line, rightOperandIndex, rightOperand.Length, rightOperand + ".ToString()");
+							line = StringSearch.ReplaceRange(line, rightOperandIndex, rightOperand.Length, rightOperand + ".ToString()");
 							// Start is moved by the inserted text so that the search resumes after
 							// this operator, not on it again.
 							Start += ".ToString()".Length;
 						}
 
-						if (_g3054._g3088(leftOperand))
-							line = Copyright_LorriVik_g846._g848(line, leftOperandIndex, leftOperand.Length, leftOperand.TrimEnd('c', 'C'));
+						if (StringSearch.IsCharLiteral(leftOperand))
+							line = StringSearch.ReplaceRange(line, leftOperandIndex, leftOperand.Length, leftOperand.TrimEnd('c', 'C'));
 						else
 						{
-							line = Copyright_LorriVik_g846._g848(line, leftOperandIndex, leftOperand.Length, leftOperand + ".ToString()");
+							line = StringSearch.ReplaceRange(line, leftOperandIndex, leftOperand.Length, leftOperand + ".ToString()");
 							Start += ".ToString()".Length;
 						}
 					}
@@ -2206,18 +2206,18 @@ internal static class _g3342
 			}
 		}
 
-		if (_g3054._g3108(line, '&', 0) == -1)
+		if (StringSearch.IndexOfOutsideLiterals(line, '&', 0) == -1)
 			// don't bother fixing because no concatenation operator
 			return;
 
 		// Surround arithmetic expressions next to a concatenation operator with parentheses so that
 		// the arithmetic is evaluated before the concatenation.
-		if (_g3054._g3108(line, '+', 0) > -1)
+		if (StringSearch.IndexOfOutsideLiterals(line, '+', 0) > -1)
 		{
 			Start = -1;
-			while ((Start = _g3054._g3108(line, '&', Start + 1)) > -1)
+			while ((Start = StringSearch.IndexOfOutsideLiterals(line, '&', Start + 1)) > -1)
 			{
-				if (App._g64)
+				if (App.CancelConversion)
 					return;
 				if (Start == line.Length - 1)
 					break;
@@ -2225,7 +2225,7 @@ internal static class _g3342
 				{
 					// There is a '+' to the left of this '&'. The left side is walked back through
 					// arithmetic operators to find the start of the expression to wrap.
-					if (_g3054._g3112(line, '+', Start) > -1)
+					if (StringSearch.LastIndexOfOutsideLiterals(line, '+', Start) > -1)
 					{
 						// arithmetic to the left
 						if (line[Start - 1] != ' ')
@@ -2241,17 +2241,17 @@ internal static class _g3342
 						int findAmp = Start;
 						while (true)
 						{
-							string leftOperand = _g2353._g2417(line, findAmp - 1, Copyright_LorriVik_g2351.None).Trim();
+							string leftOperand = StringSearch.ExpressionBefore(line, findAmp - 1, Copyright_LorriVik_g2351.None).Trim();
 							if (leftOperand.Length == 0)
 								break;
-							if (Copyright_LorriVik_g846._g850(leftOperand, '"') || Copyright_LorriVik_g846.Copyright_LorriVik_g851(leftOperand, '"'))
+							if (StringSearch.StartsWith(leftOperand, '"') || StringSearch.EndsWith(leftOperand, '"'))
 							{
 								// string operands are left as they are
 								wrapLeft = false;
 								break;
 							}
-							int leftOperandIndex = Copyright_LorriVik_g846._g859(line, leftOperand, findAmp);
-							char previous = _g3054.Copyright_LorriVik_g3126(line, leftOperandIndex - 1);
+							int leftOperandIndex = StringSearch.LastIndexOf(line, leftOperand, findAmp);
+							char previous = StringSearch.PreviousNonSpaceChar(line, leftOperandIndex - 1);
 
 							if (leftOperandIndex - 1 > 0 && (previous == '+' || previous == '-' || previous == '*' || previous == '/'))
 							{
@@ -2260,8 +2260,8 @@ internal static class _g3342
 								// Steps left to the previous arithmetic operator and takes the
 								// operand before it. This repeats until an operand is not preceded
 								// by an operator.
-								findAmp = _g3054._g3112(line, previous, leftOperandIndex);
-								if (App._g64)
+								findAmp = StringSearch.LastIndexOfOutsideLiterals(line, previous, leftOperandIndex);
+								if (App.CancelConversion)
 									return;
 								continue;
 							}
@@ -2282,7 +2282,7 @@ internal static class _g3342
 						}
 					}
 
-					if (_g3054._g3108(line, '+', Start) > -1)
+					if (StringSearch.IndexOfOutsideLiterals(line, '+', Start) > -1)
 					{
 						// arithmetic to the right
 						if (line[Start + 1] != ' ')
@@ -2296,24 +2296,24 @@ internal static class _g3342
 						int findOperator = Start;
 						while (true)
 						{
-							string rightOperand = _g2353._g2418(line.Substring(findOperator + 1), -1, Copyright_LorriVik_g2351.None).Trim();
+							string rightOperand = StringSearch.ExpressionAfter(line.Substring(findOperator + 1), -1, Copyright_LorriVik_g2351.None).Trim();
 							if (rightOperand.Length == 0)
 								break;
-							if (Copyright_LorriVik_g846._g850(rightOperand, '"') || Copyright_LorriVik_g846.Copyright_LorriVik_g851(rightOperand, '"'))
+							if (StringSearch.StartsWith(rightOperand, '"') || StringSearch.EndsWith(rightOperand, '"'))
 							{
 								// string operands are left as they are
 								wrapRight = false;
 								break;
 							}
 
-							int rightOperandIndex = _g3054._g3108(line, rightOperand, findOperator, false, false);
-							char next = _g3054._g3124(line, rightOperandIndex + rightOperand.Length);
+							int rightOperandIndex = StringSearch.IndexOfOutsideLiterals(line, rightOperand, findOperator, false, false);
+							char next = StringSearch.NextNonSpaceChar(line, rightOperandIndex + rightOperand.Length);
 							if (rightOperandIndex - 1 > 0 && (next == '+' || next == '-' || next == '*' || next == '/'))
 							{
 								// Check the next operand
 								wrapRight = true;
-								findOperator = _g3054._g3108(line, next, rightOperandIndex + rightOperand.Length);
-								if (App._g64)
+								findOperator = StringSearch.IndexOfOutsideLiterals(line, next, rightOperandIndex + rightOperand.Length);
+								if (App.CancelConversion)
 									return;
 								continue;
 							}
@@ -2337,19 +2337,19 @@ internal static class _g3342
 
 		// integer literals concatenated with & are converted to strings
 		int converted = -1;
-		while ((converted = _g3054._g3108(line, '&', converted + 1)) > -1)
+		while ((converted = StringSearch.IndexOfOutsideLiterals(line, '&', converted + 1)) > -1)
 		{
-			if (App._g64)
+			if (App.CancelConversion)
 				return;
 			if (converted == line.Length - 1)
 				break;
 
-			if (converted < line.Length - 1 && char.IsDigit(_g3054._g3124(line, converted + 1)))
+			if (converted < line.Length - 1 && char.IsDigit(StringSearch.NextNonSpaceChar(line, converted + 1)))
 			{
 				// get the integer
-				string intlit = _g2353._g2418(line, converted, Copyright_LorriVik_g2351.None).Trim();
+				string intlit = StringSearch.ExpressionAfter(line, converted, Copyright_LorriVik_g2351.None).Trim();
 
-				if (intlit.Length > 0 && _g2128._g2130(intlit))
+				if (intlit.Length > 0 && Numbers.IsNumeric(intlit))
 				{
 					int intLitIndex = Copyright_LorriVik_g846._g857(line, intlit, converted + 1);
 
@@ -2360,7 +2360,7 @@ internal static class _g3342
 						int totalAdded = intLitIndex + intlit.Length;
 						if (totalAdded < line.Length)
 						{
-							char c = _g3054._g3124(line, totalAdded);
+							char c = StringSearch.NextNonSpaceChar(line, totalAdded);
 							// An integer followed by arithmetic is part of a larger expression,
 							// already wrapped above, so it is left as it is.
 							switch (c)
@@ -2380,7 +2380,7 @@ internal static class _g3342
 			if (converted > 0)
 			{
 				// this part processes forms like 3 & x
-				char digit = _g3054.Copyright_LorriVik_g3126(line, converted - 1);
+				char digit = StringSearch.PreviousNonSpaceChar(line, converted - 1);
 				if (char.IsDigit(digit))
 				{
 					int oldIndex = line.LastIndexOf(digit, converted - 1);
@@ -2389,15 +2389,15 @@ internal static class _g3342
 					// space between.
 					if (oldIndex == converted - 2)
 					{
-						string intlit = _g2353._g2417(line, converted, Copyright_LorriVik_g2351.None).Trim();
+						string intlit = StringSearch.ExpressionBefore(line, converted, Copyright_LorriVik_g2351.None).Trim();
 
-						if (intlit.Length > 0 && _g2128._g2130(intlit))
+						if (intlit.Length > 0 && Numbers.IsNumeric(intlit))
 						{
-							int intLitIndex = Copyright_LorriVik_g846._g859(line, intlit, converted);
+							int intLitIndex = StringSearch.LastIndexOf(line, intlit, converted);
 
 							if (intLitIndex > 0)
 							{
-								char previous = _g3054.Copyright_LorriVik_g3126(line, intLitIndex - 1);
+								char previous = StringSearch.PreviousNonSpaceChar(line, intLitIndex - 1);
 								switch (previous)
 								{
 									case '*':
@@ -2421,7 +2421,7 @@ internal static class _g3342
 		}
 
 		// now fix case where both operands are non-expressions
-		line = _g3054._g3102(line, "&", "+", true, false, true);
+		line = StringSearch.ReplaceText(line, "&", "+", true, false, true);
 	}
 
 	/// <summary>
@@ -2431,8 +2431,8 @@ internal static class _g3342
 	/// </summary>
 	private static void MoveModifiersToFront(ref string line)
 	{
-		line = _g3054._g3102(line, _g3180._g3243 + " " + _g3180._g3283, _g3180._g3283 + " " + _g3180._g3243, false, false, true);
-		line = _g3054._g3102(line, _g3180._g3283 + " " + _g3180.Copyright_LorriVik_g3281, _g3180.Copyright_LorriVik_g3281 + " " + _g3180._g3283, false, false, true);
+		line = StringSearch.ReplaceText(line, _g3180._g3243 + " " + _g3180._g3283, _g3180._g3283 + " " + _g3180._g3243, false, false, true);
+		line = StringSearch.ReplaceText(line, _g3180._g3283 + " " + _g3180.Copyright_LorriVik_g3281, _g3180.Copyright_LorriVik_g3281 + " " + _g3180._g3283, false, false, true);
 
 		string Tempvar = line.Trim();
 
@@ -2441,7 +2441,7 @@ internal static class _g3342
 		if (hasAttribute)
 		{
 			int ind = line.IndexOf('<');
-			int ind2 = _g350._g379(line, ind);
+			int ind2 = StringSearch.MatchingBracket(line, ind);
 			attrPrefix = line.Substring(ind, 1 + ind2 - ind);
 			Tempvar = line.Substring(ind2 + 1).Trim();
 			// The line is only an attribute, so there is nothing to reorder.
@@ -2452,24 +2452,24 @@ internal static class _g3342
 			attrPrefix = "";
 
 		string keyWord;
-		if (_g3054._g3108(Tempvar, " " + _g3180._g3284 + " ", 0, false, true) > -1)
+		if (StringSearch.IndexOfOutsideLiterals(Tempvar, " " + _g3180._g3284 + " ", 0, false, true) > -1)
 			keyWord = _g3180._g3284 + " ";
-		else if (_g3054._g3108(Tempvar, " " + _g3180.Copyright_LorriVik_g3281 + " ", 0, false, true) > -1)
+		else if (StringSearch.IndexOfOutsideLiterals(Tempvar, " " + _g3180.Copyright_LorriVik_g3281 + " ", 0, false, true) > -1)
 			keyWord = _g3180.Copyright_LorriVik_g3281 + " ";
-		else if (_g3054._g3108(Tempvar, " " + _g3180._g3283 + " " + _g3180._g3243 + " ", 0, false, true) > -1)
+		else if (StringSearch.IndexOfOutsideLiterals(Tempvar, " " + _g3180._g3283 + " " + _g3180._g3243 + " ", 0, false, true) > -1)
 			keyWord = _g3180._g3283 + " " + _g3180._g3243 + " ";
-		else if (_g3054._g3108(Tempvar, " " + _g3180.Copyright_LorriVik_g3281 + " " + _g3180._g3283 + " ", 0, false, true) > -1)
+		else if (StringSearch.IndexOfOutsideLiterals(Tempvar, " " + _g3180.Copyright_LorriVik_g3281 + " " + _g3180._g3283 + " ", 0, false, true) > -1)
 			keyWord = _g3180.Copyright_LorriVik_g3281 + " " + _g3180._g3283 + " ";
-		else if (_g3054._g3108(Tempvar, " " + _g3180._g3243 + " ", 0, false, true) > -1)
+		else if (StringSearch.IndexOfOutsideLiterals(Tempvar, " " + _g3180._g3243 + " ", 0, false, true) > -1)
 		{
-			if (_g3054._g3108(Tempvar, _g3180._g3283 + " " + _g3180._g3243, 0, false, true) == -1)
+			if (StringSearch.IndexOfOutsideLiterals(Tempvar, _g3180._g3283 + " " + _g3180._g3243, 0, false, true) == -1)
 				keyWord = _g3180._g3243 + " ";
 			else
 				keyWord = "";
 		}
-		else if (_g3054._g3108(Tempvar, " " + _g3180._g3283 + " ", 0, false, true) > -1)
+		else if (StringSearch.IndexOfOutsideLiterals(Tempvar, " " + _g3180._g3283 + " ", 0, false, true) > -1)
 		{
-			if (_g3054._g3108(Tempvar, _g3180._g3283 + " " + _g3180._g3243, 0, false, true) == -1 && _g3054._g3108(Tempvar, _g3180.Copyright_LorriVik_g3281 + " " + _g3180._g3283, 0, false, true) == -1)
+			if (StringSearch.IndexOfOutsideLiterals(Tempvar, _g3180._g3283 + " " + _g3180._g3243, 0, false, true) == -1 && StringSearch.IndexOfOutsideLiterals(Tempvar, _g3180.Copyright_LorriVik_g3281 + " " + _g3180._g3283, 0, false, true) == -1)
 				keyWord = _g3180._g3283 + " ";
 			else
 				keyWord = "";
@@ -2482,13 +2482,13 @@ internal static class _g3342
 		{
 			if (hasAttribute)
 			{
-				Tempvar = _g3054._g3102(Tempvar, keyWord, "", false, false, true);
-				line = _g3054._g3077(line) + attrPrefix + " " + keyWord + Tempvar;
+				Tempvar = StringSearch.ReplaceText(Tempvar, keyWord, "", false, false, true);
+				line = StringSearch.LeadingWhitespace(line) + attrPrefix + " " + keyWord + Tempvar;
 			}
 			else
 			{
-				line = _g3054._g3102(line, keyWord, "", false, false, true);
-				line = _g3054._g3077(line) + keyWord + line.Trim();
+				line = StringSearch.ReplaceText(line, keyWord, "", false, false, true);
+				line = StringSearch.LeadingWhitespace(line) + keyWord + line.Trim();
 			}
 		}
 	}
@@ -2502,20 +2502,20 @@ internal static class _g3342
 	/// </summary>
 	private static void SplitSingleLineIf(ref string line, ref int index, System.Collections.Generic.List<string> lines)
 	{
-		line = _g3054._g3103(line, "ElseIf", "Else If", true, true);
+		line = StringSearch.ReplaceAll(line, "ElseIf", "Else If", true, true);
 
-		int thenIndex = _g3054._g3109(line, _g3180._g3300, 0, true);
+		int thenIndex = StringSearch.IndexOfWord(line, _g3180._g3300, 0, true);
 
 		string objectName = "";
 		int choicePos = -1;
 		if (line.IndexOf('(') > -1)
 		{
-			choicePos = _g3054._g3109(line, _g3180._g3244 + "(", 0, true);
+			choicePos = StringSearch.IndexOfWord(line, _g3180._g3244 + "(", 0, true);
 			if (choicePos > -1)
 				objectName = _g3180._g3244;
 			else
 			{
-				choicePos = _g3054._g3109(line, _g3180._g3298 + "(", 0, true);
+				choicePos = StringSearch.IndexOfWord(line, _g3180._g3298 + "(", 0, true);
 				if (choicePos > -1)
 					objectName = _g3180._g3298;
 			}
@@ -2527,35 +2527,35 @@ internal static class _g3342
 			{
 				// A lambda header without Then is left alone. ElseIf is put back before the early
 				// return.
-				line = _g3054._g3103(line, "Else If", "ElseIf", true, true);
+				line = StringSearch.ReplaceAll(line, "Else If", "ElseIf", true, true);
 				return;
 			}
 			int openParen = line.IndexOf('(', choicePos);
-			int closeParen = _g350._g358(line, openParen);
+			int closeParen = StringSearch.MatchingBracket(line, openParen);
 			if (closeParen > -1 && closeParen + 1 < line.Length)
 			{
 				string restOfStrLit = line.Substring(closeParen + 1).TrimStart();
-				if (_g3054._g3085(restOfStrLit, 0, _g3180._g3247, false, false, true))
+				if (StringSearch.IsMatchAt(restOfStrLit, 0, _g3180._g3247, false, false, true))
 				{
 					line = line.Substring(0, closeParen + 1);
 					int thirdParenCount = 0;
 					// Closing parentheses at the end of the single-line body belong to the
 					// enclosing expression, not to the body. They are counted, removed, and put
 					// back on a separate line after the End line.
-					while (Copyright_LorriVik_g846.Copyright_LorriVik_g851(restOfStrLit, ')'))
+					while (StringSearch.EndsWith(restOfStrLit, ')'))
 					{
-						if (App._g64)
+						if (App.CancelConversion)
 							return;
-						if (_g350._g363(restOfStrLit, restOfStrLit.Length - 1) != -1)
+						if (StringSearch.MatchingBracket(restOfStrLit, restOfStrLit.Length - 1) != -1)
 							break;
 						restOfStrLit = restOfStrLit.Substring(0, restOfStrLit.Length - 1).TrimEnd();
 						thirdParenCount++;
 					}
 
 					// move the single line statement to its own block
-					string spaces = _g3054._g3077(line);
+					string spaces = StringSearch.LeadingWhitespace(line);
 					index++;
-					lines.Insert(index, spaces + _g3144.Copyright_LorriVik_g3156 + restOfStrLit);
+					lines.Insert(index, spaces + StringSearch.IndentUnit + restOfStrLit);
 
 					index++;
 					lines.Insert(index, spaces + "End " + objectName);
@@ -2563,17 +2563,17 @@ internal static class _g3342
 					if (thirdParenCount > 0)
 					{
 						index++;
-						lines.Insert(index, spaces + _g3054._g3132(thirdParenCount, ")"));
+						lines.Insert(index, spaces + StringSearch.Repeat(thirdParenCount, ")"));
 					}
 				}
 			}
 		}
 
-		if (_g3054._g3085(line, 0, _g3180._g3247, true, false, true) || _g3054._g3085(line, 0, "Else If", true, false, true))
+		if (StringSearch.IsMatchAt(line, 0, _g3180._g3247, true, false, true) || StringSearch.IsMatchAt(line, 0, "Else If", true, false, true))
 		{
 			if (thenIndex == -1)
 				line = line + " " + _g3180._g3300;
-			else if (!_g3054.Copyright_LorriVik_g3086(line, line.Length - 1, _g3180._g3300, true, false, true))
+			else if (!StringSearch.IsMatchEndingAt(line, line.Length - 1, _g3180._g3300, true, false, true))
 			{
 				string restOfStrLit = line.Substring(thenIndex + _g3180._g3300.Length).Trim();
 
@@ -2581,7 +2581,7 @@ internal static class _g3342
 
 				bool needsEndIf;
 				// "Then: stmt" means the If was already written as a block, so no End If is added.
-				if (Copyright_LorriVik_g846._g850(restOfStrLit, ':'))
+				if (StringSearch.StartsWith(restOfStrLit, ':'))
 				{
 					restOfStrLit = restOfStrLit.Substring(1).TrimStart();
 					needsEndIf = false;
@@ -2589,18 +2589,18 @@ internal static class _g3342
 				else
 					needsEndIf = true;
 
-				string firstLine = _g3054._g3077(line) + _g3144.Copyright_LorriVik_g3156 + restOfStrLit;
+				string firstLine = StringSearch.LeadingWhitespace(line) + StringSearch.IndentUnit + restOfStrLit;
 				string secondLine = "";
 				if (needsEndIf)
 				{
 					// an Else part goes onto its own line
-					int thenCount = _g3054.Copyright_LorriVik_g3121(firstLine, _g3180._g3300);
+					int thenCount = StringSearch.Count(firstLine, _g3180._g3300);
 					// More Else than Then in the body means an Else belongs to this If. It is
 					// moved to its own line.
-					if (_g3054.Copyright_LorriVik_g3121(firstLine, _g3180._g3204) > thenCount)
+					if (StringSearch.Count(firstLine, _g3180._g3204) > thenCount)
 					{
-						int elseLoc = _g3054._g3113(firstLine, _g3180._g3204, -1, true);
-						secondLine = _g3054._g3077(line) + firstLine.Substring(elseLoc);
+						int elseLoc = StringSearch.LastIndexOfWord(firstLine, _g3180._g3204, -1, true);
+						secondLine = StringSearch.LeadingWhitespace(line) + firstLine.Substring(elseLoc);
 						firstLine = firstLine.Substring(0, elseLoc).TrimEnd();
 					}
 				}
@@ -2616,30 +2616,30 @@ internal static class _g3342
 
 				// End If is only added for a plain If, not an ElseIf, and not when the body
 				// already ends with End If.
-				if (needsEndIf && _g3054._g3085(line, 0, _g3180._g3247, true, false, true) && !_g3054.Copyright_LorriVik_g3086(firstLine, firstLine.Length - 1, _g3180._g3212, true, false, true))
+				if (needsEndIf && StringSearch.IsMatchAt(line, 0, _g3180._g3247, true, false, true) && !StringSearch.IsMatchEndingAt(firstLine, firstLine.Length - 1, _g3180._g3212, true, false, true))
 				{
 					index++;
-					lines.Insert(index, _g3054._g3077(line) + _g3180._g3212);
+					lines.Insert(index, StringSearch.LeadingWhitespace(line) + _g3180._g3212);
 				}
 			}
 		}
 
-		int elseIndex = _g3054._g3109(line, _g3180._g3204, 0, true);
+		int elseIndex = StringSearch.IndexOfWord(line, _g3180._g3204, 0, true);
 		// The Else check skips lines that start with the keyword kept in _g3189, and an Else that
 		// sits inside square brackets (an escaped name).
-		if (elseIndex > -1 && !_g3054._g3085(line, 0, _g3180._g3189, true, false, true) && !_g350._g369(line, elseIndex, _g348.Square))
+		if (elseIndex > -1 && !StringSearch.IsMatchAt(line, 0, _g3180._g3189, true, false, true) && !StringSearch.IsInside(line, elseIndex, _g348.Square))
 		{
-			if (_g3054._g3085(line, 0, _g3180._g3204, true, false, true) && line.Trim() != _g3180._g3204 && !_g3054._g3085(line, 0, "Else If", true, false, true))
+			if (StringSearch.IsMatchAt(line, 0, _g3180._g3204, true, false, true) && line.Trim() != _g3180._g3204 && !StringSearch.IsMatchAt(line, 0, "Else If", true, false, true))
 			{
 				string restOfStrLit = line.Substring(elseIndex + _g3180._g3204.Length).Trim();
 				line = line.Substring(0, elseIndex + _g3180._g3204.Length).TrimEnd();
 
-				if (Copyright_LorriVik_g846._g850(restOfStrLit, ':'))
+				if (StringSearch.StartsWith(restOfStrLit, ':'))
 				{
 					restOfStrLit = restOfStrLit.Substring(1);
 				}
 
-				string newline = _g3054._g3077(line) + _g3144.Copyright_LorriVik_g3156 + restOfStrLit;
+				string newline = StringSearch.LeadingWhitespace(line) + StringSearch.IndentUnit + restOfStrLit;
 				index++;
 				lines.Insert(index, newline);
 			}
@@ -2648,9 +2648,9 @@ internal static class _g3342
 				// Searches for Else past the indent and at least one character in. A line starting
 				// with Else was handled above.
 				int indentLength = line.Length - line.TrimStart().Length;
-				elseIndex = _g3054._g3109(line, _g3180._g3204, indentLength + 1, true);
+				elseIndex = StringSearch.IndexOfWord(line, _g3180._g3204, indentLength + 1, true);
 
-				int colonIndex = _g3054._g3108(line, ':', 0);
+				int colonIndex = StringSearch.IndexOfOutsideLiterals(line, ':', 0);
 				if (elseIndex > -1)
 				{
 					// Else after a colon statement separator is left for the colon splitting in
@@ -2659,11 +2659,11 @@ internal static class _g3342
 					{
 						string restOfStrLit = line.Substring(elseIndex).Trim();
 						line = line.Substring(0, elseIndex).TrimEnd();
-						string newline = _g3054._g3077(line) + restOfStrLit;
+						string newline = StringSearch.LeadingWhitespace(line) + restOfStrLit;
 
-						if (Copyright_LorriVik_g846._g852(newline, _g3144.Copyright_LorriVik_g3156))
+						if (StringSearch.StartsWith(newline, StringSearch.IndentUnit))
 						{
-							newline = newline.Substring(_g3144.Copyright_LorriVik_g3156.Length);
+							newline = newline.Substring(StringSearch.IndentUnit.Length);
 						}
 
 						index++;
@@ -2672,7 +2672,7 @@ internal static class _g3342
 				}
 			}
 		}
-		line = _g3054._g3103(line, "Else If", "ElseIf", true, true);
+		line = StringSearch.ReplaceAll(line, "Else If", "ElseIf", true, true);
 	}
 
 	/// <summary>
@@ -2687,28 +2687,28 @@ internal static class _g3342
 		if (line.IndexOf('.') > -1)
 		{
 			int Start = -1;
-			while ((Start = _g3054._g3108(line, ".@", Start + 1, true, true)) > -1)
+			while ((Start = StringSearch.IndexOfOutsideLiterals(line, ".@", Start + 1, true, true)) > -1)
 			{
-				if (App._g64)
+				if (App.CancelConversion)
 					return;
 
 				string varAttr;
-				if (_g3054._g3124(line, Start + ".@".Length) == '<')
+				if (StringSearch.NextNonSpaceChar(line, Start + ".@".Length) == '<')
 				{
 					int varAttrStart = line.IndexOf('<', Start);
-					int varAttrEnd = _g350._g358(line, varAttrStart);
-					varAttr = _g350.Copyright_LorriVik_g356(line, varAttrStart, varAttrEnd);
+					int varAttrEnd = StringSearch.MatchingBracket(line, varAttrStart);
+					varAttr = StringSearch.BracketContents(line, varAttrStart, varAttrEnd);
 					// Only a well-formed ".@<name>" is converted; anything else is left unchanged.
-					if (varAttr.Length == 0 || !_g3054._g3085(line, Start, ".@<" + varAttr + ">", true, true, true))
+					if (varAttr.Length == 0 || !StringSearch.IsMatchAt(line, Start, ".@<" + varAttr + ">", true, true, true))
 						continue;
-					line = Copyright_LorriVik_g846._g848(line, Start + 1, varAttrEnd - Start, "Foo");
+					line = StringSearch.ReplaceRange(line, Start + 1, varAttrEnd - Start, "Foo");
 				}
 				else
 				{
 					varAttr = _g1842.Copyright_LorriVik_g1851(line, Start + 2);
-					if (varAttr.Length == 0 || !_g3054._g3085(line, Start, ".@" + varAttr, true, true, true))
+					if (varAttr.Length == 0 || !StringSearch.IsMatchAt(line, Start, ".@" + varAttr, true, true, true))
 						continue;
-					line = Copyright_LorriVik_g846._g848(line, Start + 1, 1 + varAttr.Length, "Foo");
+					line = StringSearch.ReplaceRange(line, Start + 1, 1 + varAttr.Length, "Foo");
 				}
 
 				string assignment;
@@ -2721,11 +2721,11 @@ internal static class _g3342
 				}
 				else
 				{
-					string validWordBefore = _g2353._g2417(line, Start, Copyright_LorriVik_g2351.None);
+					string validWordBefore = StringSearch.ExpressionBefore(line, Start, Copyright_LorriVik_g2351.None);
 
 					if (validWordBefore.Length > 0)
 					{
-						int validWordBeforeIndex = Copyright_LorriVik_g846._g859(line, validWordBefore, Start);
+						int validWordBeforeIndex = StringSearch.LastIndexOf(line, validWordBefore, Start);
 						line = line.Insert(Start + 1 + "Foo".Length, ", String)");
 						line = line.Insert(validWordBeforeIndex, "DirectCast(");
 						// Start is moved by the inserted "DirectCast(" so it still points at the
@@ -2733,7 +2733,7 @@ internal static class _g3342
 						Start += "DirectCast(".Length;
 					}
 
-					line = Copyright_LorriVik_g846._g848(line, Start + 1, "Foo".Length, "Attribute(\"" + varAttr + "\")");
+					line = StringSearch.ReplaceRange(line, Start + 1, "Foo".Length, "Attribute(\"" + varAttr + "\")");
 				}
 			}
 		}
@@ -2741,20 +2741,20 @@ internal static class _g3342
 		if (line.IndexOf('.') > -1)
 		{
 			int Start = -1;
-			while ((Start = _g3054._g3108(line, "...<", Start + 1, true, true)) > -1)
+			while ((Start = StringSearch.IndexOfOutsideLiterals(line, "...<", Start + 1, true, true)) > -1)
 			{
-				if (App._g64)
+				if (App.CancelConversion)
 					return;
 				// "...<" starts with the three dots, so the '<' is at Start + 3.
 				int openAngle = Start + 3;
-				int closeAngle = _g350._g358(line, openAngle);
+				int closeAngle = StringSearch.MatchingBracket(line, openAngle);
 
 				if (closeAngle > -1)
 				{
-					string elementName = _g350.Copyright_LorriVik_g356(line, openAngle, closeAngle);
+					string elementName = StringSearch.BracketContents(line, openAngle, closeAngle);
 					if (elementName.Length > 0)
 					{
-						line = Copyright_LorriVik_g846._g848(line, Start + 1, closeAngle - Start, "Descendants(\"" + elementName + "\")");
+						line = StringSearch.ReplaceRange(line, Start + 1, closeAngle - Start, "Descendants(\"" + elementName + "\")");
 					}
 				}
 			}
@@ -2763,14 +2763,14 @@ internal static class _g3342
 		if (line.IndexOf('(') > -1)
 		{
 			int Start = -1;
-			while ((Start = _g3054._g3108(line, "Descendants(", Start + 1, false, true)) > -1)
+			while ((Start = StringSearch.IndexOfOutsideLiterals(line, "Descendants(", Start + 1, false, true)) > -1)
 			{
-				if (App._g64)
+				if (App.CancelConversion)
 					return;
 				int openPar = line.IndexOf('(', Start);
-				int closePar = _g350._g358(line, openPar);
+				int closePar = StringSearch.MatchingBracket(line, openPar);
 
-				if (closePar > -1 && closePar + 1 < line.Length && _g3054._g3124(line, closePar + 1) == '(')
+				if (closePar > -1 && closePar + 1 < line.Length && StringSearch.NextNonSpaceChar(line, closePar + 1) == '(')
 				{
 					line = line.Insert(closePar + 1, ".ElementAtOrDefault");
 				}
@@ -2780,18 +2780,18 @@ internal static class _g3342
 		if (line.IndexOf('.') > -1)
 		{
 			int Start = -1;
-			while ((Start = _g3054._g3108(line, ".<", Start + 1, true, true)) > -1)
+			while ((Start = StringSearch.IndexOfOutsideLiterals(line, ".<", Start + 1, true, true)) > -1)
 			{
-				if (App._g64)
+				if (App.CancelConversion)
 					return;
 				int openAngle = Start + 1;
-				int closeAngle = _g350._g358(line, openAngle);
+				int closeAngle = StringSearch.MatchingBracket(line, openAngle);
 				if (closeAngle > -1)
 				{
-					string elementName = _g350.Copyright_LorriVik_g356(line, openAngle, closeAngle);
+					string elementName = StringSearch.BracketContents(line, openAngle, closeAngle);
 					if (elementName.Length > 0)
 					{
-						line = Copyright_LorriVik_g846._g848(line, Start + 1, closeAngle - Start, "Elements(\"" + elementName + "\")");
+						line = StringSearch.ReplaceRange(line, Start + 1, closeAngle - Start, "Elements(\"" + elementName + "\")");
 					}
 				}
 			}
@@ -2800,14 +2800,14 @@ internal static class _g3342
 		if (line.IndexOf('(') > -1)
 		{
 			int Start = -1;
-			while ((Start = _g3054._g3108(line, "Elements(", Start + 1, false, true)) > -1)
+			while ((Start = StringSearch.IndexOfOutsideLiterals(line, "Elements(", Start + 1, false, true)) > -1)
 			{
-				if (App._g64)
+				if (App.CancelConversion)
 					return;
 				int openPar = line.IndexOf('(', Start);
-				int closePar = _g350._g358(line, openPar);
+				int closePar = StringSearch.MatchingBracket(line, openPar);
 
-				if (closePar > -1 && closePar + 1 < line.Length && _g3054._g3124(line, closePar + 1) == '(')
+				if (closePar > -1 && closePar + 1 < line.Length && StringSearch.NextNonSpaceChar(line, closePar + 1) == '(')
 				{
 					line = line.Insert(closePar + 1, ".ElementAtOrDefault");
 				}
@@ -2820,16 +2820,16 @@ internal static class _g3342
 	/// </summary>
 	public static void _g3377(ref string line)
 	{
-		line = _g3054._g3102(line, ":", ColonMarker, true, true, true);
-		line = _g3054._g3102(line, "-", DashMarker, true, true, true);
+		line = StringSearch.ReplaceText(line, ":", ColonMarker, true, true, true);
+		line = StringSearch.ReplaceText(line, "-", DashMarker, true, true, true);
 
 		// Embedded expressions written as "<%:" must keep their colon, so that marker is undone
 		// right away.
-		line = _g3054._g3102(line, "%" + ColonMarker, "%:", true, true, true);
+		line = StringSearch.ReplaceText(line, "%" + ColonMarker, "%:", true, true, true);
 
 		// keep xml comment delimiters intact
-		line = _g3054._g3102(line, "!" + DashMarker + DashMarker, "!--", true, true, true);
-		line = _g3054._g3102(line, DashMarker + DashMarker + ">", "-->", true, true, true);
+		line = StringSearch.ReplaceText(line, "!" + DashMarker + DashMarker, "!--", true, true, true);
+		line = StringSearch.ReplaceText(line, DashMarker + DashMarker + ">", "-->", true, true, true);
 	}
 
 	/// <summary>
@@ -2849,22 +2849,22 @@ internal static class _g3342
 	/// </summary>
 	private static void ConvertDictionaryAccess(ref string line)
 	{
-		if (_g3054._g3085(line, 0, '#', true))
+		if (StringSearch.IsMatchAt(line, 0, '#', true))
 			// Preprocessed directives are not examined.
 			return;
 
 		int Start = -1;
-		while ((Start = _g3054._g3108(line, '!', Start + 1)) > -1)
+		while ((Start = StringSearch.IndexOfOutsideLiterals(line, '!', Start + 1)) > -1)
 		{
-			if (App._g64)
+			if (App.CancelConversion)
 				return;
 
 			if (Start + 1 == line.Length)
 				break;
-			if (Start <= 0 || _g3054.Copyright_LorriVik_g3126(line, Start - 1) != '?')
+			if (Start <= 0 || StringSearch.PreviousNonSpaceChar(line, Start - 1) != '?')
 			{
-				string idBefore = _g2353._g2417(line, Start, Copyright_LorriVik_g2351.None).Trim();
-				if (idBefore.Length > 0 && _g2128._g2130(idBefore) || idBefore.Length == 0)
+				string idBefore = StringSearch.ExpressionBefore(line, Start, Copyright_LorriVik_g2351.None).Trim();
+				if (idBefore.Length > 0 && Numbers.IsNumeric(idBefore) || idBefore.Length == 0)
 					continue;
 			}
 
@@ -2875,7 +2875,7 @@ internal static class _g3342
 				// covers the name.
 				if (line[Start + 1] == ' ')
 					line = line.Remove(Start + 1, 1);
-				line = Copyright_LorriVik_g846._g848(line, Start, 1 + idAfter.Length, "[\"" + idAfter + "\"]");
+				line = StringSearch.ReplaceRange(line, Start, 1 + idAfter.Length, "[\"" + idAfter + "\"]");
 			}
 		}
 	}
@@ -2889,13 +2889,13 @@ internal static class _g3342
 	private static void ConvertNullableTypes(ref string line)
 	{
 		int Start = -1;
-		while ((Start = _g3054._g3108(line, '?', Start + 1)) > -1)
+		while ((Start = StringSearch.IndexOfOutsideLiterals(line, '?', Start + 1)) > -1)
 		{
-			if (App._g64)
+			if (App.CancelConversion)
 				return;
 			if (Start + 1 < line.Length)
 			{
-				char next = _g3054._g3124(line, Start + 1);
+				char next = StringSearch.NextNonSpaceChar(line, Start + 1);
 				if (next == '.' || next == '[')
 					// null-conditional member access
 					continue;
@@ -2903,21 +2903,21 @@ internal static class _g3342
 				{
 					bool isNullableType = false;
 					int openParentheses = line.IndexOf('(', Start + 1);
-					int endParentheses = _g350._g378(line, openParentheses);
+					int endParentheses = StringSearch.MatchingBracket(line, openParentheses);
 					if (endParentheses > -1)
 					{
-						if (endParentheses + 1 < line.Length && _g3054._g3085(line, endParentheses + 1, _g3180._g3185, true, false, true))
+						if (endParentheses + 1 < line.Length && StringSearch.IsMatchAt(line, endParentheses + 1, _g3180._g3185, true, false, true))
 							isNullableType = true;
 						else
 						{
 							string idBeforeParentheses = _g1842._g1849(line, Start - 1);
 							if (idBeforeParentheses.Length > 0)
 							{
-								int idIndex = Copyright_LorriVik_g846._g859(line, idBeforeParentheses, Start);
+								int idIndex = StringSearch.LastIndexOf(line, idBeforeParentheses, Start);
 								string nextToLast = _g1842._g1849(line, idIndex - 1);
 								if (nextToLast.Length > 0)
 								{
-									if (_g3054._g3084(nextToLast, "new") || nextToLast == _g3180._g3185)
+									if (StringSearch.CompareIgnoreCase(nextToLast, "new") || nextToLast == _g3180._g3185)
 										isNullableType = true;
 									else if (nextToLast == _g3180._g3200 || nextToLast == _g3180._g3295 || nextToLast == _g3180._g3284 || nextToLast == _g3180.Copyright_LorriVik_g3281 || nextToLast == _g3180._g3283 || nextToLast == _g3180._g3243 || nextToLast == _g3180._g3294 || nextToLast == _g3180.Copyright_LorriVik_g3286)
 									{
@@ -2936,16 +2936,16 @@ internal static class _g3342
 				}
 			}
 
-			if (!_g350._g369(line, Start, _g348.Angle))
+			if (!StringSearch.IsInside(line, Start, _g348.Angle))
 			{
 				if (Start + 1 < line.Length)
 				{
 					int possibleOpenBlockIndex = Start + 1;
-					char possibleOpenBlock = _g3054._g3124(line, Start + 1);
+					char possibleOpenBlock = StringSearch.NextNonSpaceChar(line, Start + 1);
 					if (possibleOpenBlock == '(')
 					{
 						int openParenthesis = line.IndexOf('(', Start);
-						int endParentheses = _g350._g358(line, openParenthesis);
+						int endParentheses = StringSearch.MatchingBracket(line, openParenthesis);
 						if (endParentheses > -1 && endParentheses + 1 < line.Length)
 							possibleOpenBlockIndex = endParentheses + 1;
 					}
@@ -2954,7 +2954,7 @@ internal static class _g3342
 						string token = _g1842._g1849(line, Start - 1);
 						if (token.Length > 0)
 						{
-							int tokenStart = Copyright_LorriVik_g846._g859(line, token, Start);
+							int tokenStart = StringSearch.LastIndexOf(line, token, Start);
 
 							string leftToken = line.Substring(0, tokenStart).Trim();
 							if (leftToken == _g3180._g3200 || leftToken == _g3180._g3295)
@@ -2965,7 +2965,7 @@ internal static class _g3342
 								string newConvert;
 								// When the initializer is not a numeric literal the type cannot be
 								// worked out, so this '?' is left unchanged.
-								if (!Copyright_LorriVik_g2636._g153(line.Substring(equalLoc + 1).Trim(), out numType, out newNum, out newConvert, false, false))
+								if (!LiteralConverter.TypeAndAffixes(line.Substring(equalLoc + 1).Trim(), out numType, out newNum, out newConvert, false, false))
 									continue;
 
 								// declare the nullable type from the initializer
@@ -2975,31 +2975,31 @@ internal static class _g3342
 							}
 						}
 					}
-					if (_g3054._g3085(line, possibleOpenBlockIndex, _g3180._g3185, true, false, true))
+					if (StringSearch.IsMatchAt(line, possibleOpenBlockIndex, _g3180._g3185, true, false, true))
 					{
-						int seenAs = _g3054._g3108(line, _g3180._g3185, possibleOpenBlockIndex, false, true);
-						string rest = _g2353._g2418(line, seenAs + _g3180._g3185.Length, Copyright_LorriVik_g2351.None);
+						int seenAs = StringSearch.IndexOfOutsideLiterals(line, _g3180._g3185, possibleOpenBlockIndex, false, true);
+						string rest = StringSearch.ExpressionAfter(line, seenAs + _g3180._g3185.Length, Copyright_LorriVik_g2351.None);
 
 						int restOffset = Copyright_LorriVik_g846._g857(line, rest, seenAs + _g3180._g3185.Length);
 
 						// "x? As T" becomes "x As System.Nullable(Of T)". The type is replaced
 						// before the '?' is removed, because the removal moves the later indexes.
-						line = Copyright_LorriVik_g846._g848(line, restOffset, rest.Length, "System.Nullable(Of " + rest + ")");
+						line = StringSearch.ReplaceRange(line, restOffset, rest.Length, "System.Nullable(Of " + rest + ")");
 						line = line.Remove(Start, 1);
 						continue;
 					}
 				}
 
-				if (_g3054.Copyright_LorriVik_g3126(line, Start - 1) == ')')
+				if (StringSearch.PreviousNonSpaceChar(line, Start - 1) == ')')
 				{
 					int prevClosePar = line.LastIndexOf(')', Start - 1);
-					int prevOpenPar = _g350._g363(line, prevClosePar);
+					int prevOpenPar = StringSearch.MatchingBracket(line, prevClosePar);
 					if (prevOpenPar > -1)
 					{
 						string expr = _g1842._g1849(line, prevOpenPar - 1);
 						if (expr.Length > 0)
 						{
-							int exprStart = Copyright_LorriVik_g846._g859(line, expr, prevOpenPar);
+							int exprStart = StringSearch.LastIndexOf(line, expr, prevOpenPar);
 							// In each wrapping, the '?' is swapped for ')' first and
 							// "System.Nullable(Of " goes in last, at the earlier index, so Start
 							// stays valid.
@@ -3015,7 +3015,7 @@ internal static class _g3342
 					string expr = _g1842._g1849(line, Start - 1);
 					if (expr.Length > 0)
 					{
-						int exprStart = Copyright_LorriVik_g846._g859(line, expr, Start);
+						int exprStart = StringSearch.LastIndexOf(line, expr, Start);
 						line = line.Remove(Start, 1);
 						line = line.Insert(Start, ")");
 						line = line.Insert(exprStart, "System.Nullable(Of ");
@@ -3056,9 +3056,9 @@ internal static class _g3342
 			int searchIndex = index + 1;
 			int end = -1;
 			int start;
-			while ((start = _g3054._g3108(line, "\"", end + 1, false, true)) > -1)
+			while ((start = StringSearch.IndexOfOutsideLiterals(line, "\"", end + 1, false, true)) > -1)
 			{
-				if (App._g64)
+				if (App.CancelConversion)
 					return;
 				bool isInterpolation = start > 0 && line[start - 1] == '$';
 				if (isInterpolation)
@@ -3067,7 +3067,7 @@ internal static class _g3342
 				}
 				else
 				{
-					end = _g3054._g3120(line, start);
+					end = StringSearch.LiteralEnd(line, start);
 				}
 				// end <= start means no closing quote was found after this opening quote.
 				if (end <= start)
@@ -3095,7 +3095,7 @@ internal static class _g3342
 							}
 							else
 							{
-								end = _g3054._g3120(line, start);
+								end = StringSearch.LiteralEnd(line, start);
 							}
 							if (end > -1)
 							{
@@ -3119,11 +3119,11 @@ internal static class _g3342
 
 					// remove concatenations with empty strings
 					int findAddBlankStringLiteral = -1;
-					while ((findAddBlankStringLiteral = _g3054._g3108(line, "+ \"\" +", findAddBlankStringLiteral + 1, false, true)) > -1)
+					while ((findAddBlankStringLiteral = StringSearch.IndexOfOutsideLiterals(line, "+ \"\" +", findAddBlankStringLiteral + 1, false, true)) > -1)
 					{
-						if (App._g64)
+						if (App.CancelConversion)
 							return;
-						line = Copyright_LorriVik_g846._g848(line, findAddBlankStringLiteral, "+ \"\" +".Length, "+");
+						line = StringSearch.ReplaceRange(line, findAddBlankStringLiteral, "+ \"\" +".Length, "+");
 						// Each replacement shortens the line by 4 characters ("+ \"\" +" is 6, "+"
 						// is 1... minus), and end is moved back by the same amount to keep
 						// pointing at the closing quote.
@@ -3131,11 +3131,11 @@ internal static class _g3342
 					}
 
 					findAddBlankStringLiteral = -1;
-					while ((findAddBlankStringLiteral = _g3054._g3108(line, "& \"\" &", findAddBlankStringLiteral + 1, false, true)) > -1)
+					while ((findAddBlankStringLiteral = StringSearch.IndexOfOutsideLiterals(line, "& \"\" &", findAddBlankStringLiteral + 1, false, true)) > -1)
 					{
-						if (App._g64)
+						if (App.CancelConversion)
 							return;
-						line = Copyright_LorriVik_g846._g848(line, findAddBlankStringLiteral, "& \"\" &".Length, "&");
+						line = StringSearch.ReplaceRange(line, findAddBlankStringLiteral, "& \"\" &".Length, "&");
 						end -= ("& \"\" &".Length - "&".Length);
 					}
 
@@ -3146,11 +3146,11 @@ internal static class _g3342
 					// at end, so quotes after the literal are left alone.
 					while (findBlankStrLiteral + 2 < line.Length && (findBlankStrLiteral = Copyright_LorriVik_g846._g857(line, "\"\"", findBlankStrLiteral + 2)) > -1)
 					{
-						if (App._g64)
+						if (App.CancelConversion)
 							return;
 						if (findBlankStrLiteral + 1 >= end)
 							break;
-						line = Copyright_LorriVik_g846._g848(line, findBlankStrLiteral, 2, _g3349);
+						line = StringSearch.ReplaceRange(line, findBlankStrLiteral, 2, _g3349);
 						// The marker is longer than the two quotes it replaces, so end moves
 						// forward by the difference.
 						end += (_g3349.Length - 2);
@@ -3202,7 +3202,7 @@ internal static class _g3342
 						return index;
 					}
 					
-					int insideBracketEndIndex = _g350._g358(line, insideBracketIndex);
+					int insideBracketEndIndex = StringSearch.MatchingBracket(line, insideBracketIndex);
 					// The hole's closing brace lies after this quote, so the quote belongs to an
 					// expression inside the hole and is not the end of the string.
 					if (insideBracketEndIndex > -1 && insideBracketEndIndex > index)
@@ -3221,7 +3221,7 @@ internal static class _g3342
 						// the finally block in JoinMultilineStringLiterals resets it together with
 						// the dictionary, so keys do not repeat within one call.
 						placeholders.Add(replaceTxt, line.Substring(insideBracketIndex, length));
-						line = Copyright_LorriVik_g846._g848(line, insideBracketIndex, length, replaceTxt);
+						line = StringSearch.ReplaceRange(line, insideBracketIndex, length, replaceTxt);
 						// The search resumes at the last character of the placeholder, so the next
 						// IndexOf starts right after it.
 						index = insideBracketIndex + replaceTxt.Length - 1;
@@ -3253,9 +3253,9 @@ internal static class _g3342
 	{
 		wasSplit = false;
 		int Start = -1;
-		while ((Start = _g3054._g3108(line, '?', Start + 1)) > -1)
+		while ((Start = StringSearch.IndexOfOutsideLiterals(line, '?', Start + 1)) > -1)
 		{
-			if (App._g64)
+			if (App.CancelConversion)
 				return;
 			if (Start + 1 > line.Length - 1)
 				break;
@@ -3264,11 +3264,11 @@ internal static class _g3342
 				int closeParen = FindNullConditionalEnd(line, Start);
 				if (closeParen > -1)
 				{
-					string argument = _g2353._g2417(line, Start, Copyright_LorriVik_g2351.None);
+					string argument = StringSearch.ExpressionBefore(line, Start, Copyright_LorriVik_g2351.None);
 
 					if (argument.Length == 0)
 						break;
-					int argumentIndex = Copyright_LorriVik_g846._g859(line, argument, Start);
+					int argumentIndex = StringSearch.LastIndexOf(line, argument, Start);
 					line = line.Remove(Start, 1);
 					// The '?' was removed, so the end index moves back by one.
 					closeParen -= 1;
@@ -3278,10 +3278,10 @@ internal static class _g3342
 					// convert variable?.method() into a check against Nothing
 					if (line.Substring(0, argumentIndex).Trim().Length == 0)
 					{
-						string spaces = _g3054._g3077(line);
+						string spaces = StringSearch.LeadingWhitespace(line);
 
 						lines.Insert(++index, spaces + "If " + argument + " <> Nothing Then");
-						lines.Insert(++index, spaces + _g3144.Copyright_LorriVik_g3156 + methodCallPart);
+						lines.Insert(++index, spaces + StringSearch.IndentUnit + methodCallPart);
 						lines.Insert(++index, spaces + "End If");
 						wasSplit = true;
 						// The rest of the chain is in the inserted call line, converted there.
@@ -3289,10 +3289,10 @@ internal static class _g3342
 					}
 					else if (methodCallPart.IndexOf('?') > -1)
 					{
-						line = Copyright_LorriVik_g846._g848(line, argumentIndex, length, "(" + argument + " = " + _g1983._g2025 + " ? " + _g1983._g2025 + " : (" + methodCallPart + "))");
+						line = StringSearch.ReplaceRange(line, argumentIndex, length, "(" + argument + " = " + _g1983._g2025 + " ? " + _g1983._g2025 + " : (" + methodCallPart + "))");
 					}
 					else
-						line = Copyright_LorriVik_g846._g848(line, argumentIndex, length, "(" + argument + " = " + _g1983._g2025 + " ? " + _g1983._g2025 + " : " + methodCallPart + ")");
+						line = StringSearch.ReplaceRange(line, argumentIndex, length, "(" + argument + " = " + _g1983._g2025 + " ? " + _g1983._g2025 + " : " + methodCallPart + ")");
 				}
 			}
 		}
@@ -3307,10 +3307,10 @@ internal static class _g3342
 	private static int FindNullConditionalEnd(string line, int start)
 	{
 		int lastIndexEnd = start, resultEnd = start;
-		char openBlock = _g3054._g3124(line, start + 1);
+		char openBlock = StringSearch.NextNonSpaceChar(line, start + 1);
 		while (true)
 		{
-			if (App._g64)
+			if (App.CancelConversion)
 				return lastIndexEnd;
 
 			if (openBlock == '.')
@@ -3325,46 +3325,46 @@ internal static class _g3342
 					return lastIndexEnd;
 
 				resultEnd = lastIndexEnd;
-				openBlock = _g3054._g3124(line, lastIndexEnd + 1);
-				if (openBlock == '(' && _g3054._g3085(line, lastIndexEnd + 1, "(Of ", true, true, true))
+				openBlock = StringSearch.NextNonSpaceChar(line, lastIndexEnd + 1);
+				if (openBlock == '(' && StringSearch.IsMatchAt(line, lastIndexEnd + 1, "(Of ", true, true, true))
 				{
 					// generics part
 					int methodOf = line.IndexOf(openBlock, lastIndexEnd + 1);
-					int methodOfEnd = _g350._g358(line, methodOf);
+					int methodOfEnd = StringSearch.MatchingBracket(line, methodOf);
 					if (methodOfEnd == -1)
 						return lastIndexEnd;
 					lastIndexEnd = methodOfEnd;
 					if (lastIndexEnd == line.Length - 1)
 						return lastIndexEnd;
 					resultEnd = methodOfEnd;
-					openBlock = _g3054._g3124(line, methodOfEnd + 1);
+					openBlock = StringSearch.NextNonSpaceChar(line, methodOfEnd + 1);
 				}
 				if (openBlock == '(')
 				{
 					// arguments part
 					int methodMarker = line.IndexOf(openBlock, lastIndexEnd + 1);
-					int methodEnd = _g350._g358(line, methodMarker);
+					int methodEnd = StringSearch.MatchingBracket(line, methodMarker);
 					if (methodEnd == -1)
 						return lastIndexEnd;
 					lastIndexEnd = methodEnd;
 					if (lastIndexEnd == line.Length - 1)
 						return lastIndexEnd;
 					resultEnd = methodEnd;
-					openBlock = _g3054._g3124(line, methodEnd + 1);
+					openBlock = StringSearch.NextNonSpaceChar(line, methodEnd + 1);
 				}
 			}
 			else if (openBlock == '(')
 			{
 				// method call
 				int methodMarker = line.IndexOf(openBlock, lastIndexEnd + 1);
-				int methodEnd = _g350._g358(line, methodMarker);
+				int methodEnd = StringSearch.MatchingBracket(line, methodMarker);
 				if (methodEnd == -1)
 					return lastIndexEnd;
 				lastIndexEnd = methodEnd;
 				if (lastIndexEnd == line.Length - 1)
 					return lastIndexEnd;
 				resultEnd = methodEnd;
-				openBlock = _g3054._g3124(line, methodEnd + 1);
+				openBlock = StringSearch.NextNonSpaceChar(line, methodEnd + 1);
 			}
 			else if (openBlock == '?')
 			{
@@ -3374,7 +3374,7 @@ internal static class _g3342
 					return lastIndexEnd;
 
 				resultEnd = lastIndexEnd;
-				openBlock = _g3054._g3124(line, lastIndexEnd + 1);
+				openBlock = StringSearch.NextNonSpaceChar(line, lastIndexEnd + 1);
 			}
 			else
 				break;
@@ -3443,9 +3443,9 @@ internal static class _g3342
 				// A line that starts with '<' and ends with '>' is an attribute on its own line,
 				// which applies to the next line. Assembly and Module attributes stand alone, so
 				// they are not joined.
-				if (_g3054._g3085(line, 0, '<', true))
+				if (StringSearch.IsMatchAt(line, 0, '<', true))
 				{
-					if (_g3054._g3108(line, "Assembly:", 0, false, false) == -1 && _g3054._g3108(line, "Module:", 0, false, false) == -1)
+					if (StringSearch.IndexOfOutsideLiterals(line, "Assembly:", 0, false, false) == -1 && StringSearch.IndexOfOutsideLiterals(line, "Module:", 0, false, false) == -1)
 					{
 						isAttributeContinuation = true;
 						return true;
@@ -3453,12 +3453,12 @@ internal static class _g3342
 				}
 				else if (line.Length - 2 > -1)
 				{
-					char beforeLast = _g3054.Copyright_LorriVik_g3126(line, line.Length - 2);
+					char beforeLast = StringSearch.PreviousNonSpaceChar(line, line.Length - 2);
 					// Lines ending in "/>", "-->" or "%>" end a tag or embedded expression, not a
 					// comparison.
 					if (beforeLast != '/' && beforeLast != '%') // avoid -->  and %>
 					{
-						int opBeforeIndex = _g350._g363(line, line.Length - 1);
+						int opBeforeIndex = StringSearch.MatchingBracket(line, line.Length - 1);
 						// With no matching '<' before it, the '>' is a comparison operator waiting
 						// for its right operand.
 						if (opBeforeIndex == -1)
@@ -3467,12 +3467,12 @@ internal static class _g3342
 							// empty angle brackets
 							return true;
 
-						char opAfter = _g3054._g3124(line, opBeforeIndex + 1);
+						char opAfter = StringSearch.NextNonSpaceChar(line, opBeforeIndex + 1);
 
 						if (opAfter == '%' || opAfter == '/')
 							break;
 
-						char opBefore = _g3054.Copyright_LorriVik_g3126(line, opBeforeIndex - 1);
+						char opBefore = StringSearch.PreviousNonSpaceChar(line, opBeforeIndex - 1);
 
 
 						// ".<name>" is an axis property and "=<...>" is an xml value, so the line
@@ -3487,17 +3487,17 @@ internal static class _g3342
 		}
 		// Each keyword operator at the end of the line continues it, unless it follows '.' and is
 		// therefore a member name, such as "obj.Is".
-		if (_g3054.Copyright_LorriVik_g3086(line, -1, _g3180._g3274, false, false, true) && !_g3054.Copyright_LorriVik_g3086(line, -1, ".or", false, false, false) ||
-		    _g3054.Copyright_LorriVik_g3086(line, -1, _g3180._g3275, false, false, true) && !_g3054.Copyright_LorriVik_g3086(line, -1, ".orelse", false, false, false) ||
-		    _g3054.Copyright_LorriVik_g3086(line, -1, _g3180._g3183, false, false, true) && !_g3054.Copyright_LorriVik_g3086(line, -1, ".and", false, false, false) ||
-		    _g3054.Copyright_LorriVik_g3086(line, -1, _g3180._g3184, false, false, true) && !_g3054.Copyright_LorriVik_g3086(line, -1, ".andalso", false, false, false) ||
-		    _g3054.Copyright_LorriVik_g3086(line, -1, _g3180.Copyright_LorriVik_g3311, false, false, true) && !_g3054.Copyright_LorriVik_g3086(line, -1, ".xor", false, false, false) ||
-		    _g3054.Copyright_LorriVik_g3086(line, -1, _g3180._g3253, false, false, true) && !_g3054.Copyright_LorriVik_g3086(line, -1, ".is", false, false, false) ||
-		    _g3054.Copyright_LorriVik_g3086(line, -1, _g3180._g3254, false, false, true) && !_g3054.Copyright_LorriVik_g3086(line, -1, ".isnot", false, false, false) ||
-		    _g3054.Copyright_LorriVik_g3086(line, -1, _g3180._g3250, false, false, true) && !_g3054.Copyright_LorriVik_g3086(line, -1, ".in", false, false, false) ||
-		    _g3054.Copyright_LorriVik_g3086(line, -1, "Of", false, false, true) && !_g3054.Copyright_LorriVik_g3086(line, -1, ".of", false, false, false) ||
-		    _g3054.Copyright_LorriVik_g3086(line, -1, "Mod", false, false, true) && !_g3054.Copyright_LorriVik_g3086(line, -1, ".mod", false, false, false) ||
-		    _g3054.Copyright_LorriVik_g3086(line, -1, "Like", false, false, true) && !_g3054.Copyright_LorriVik_g3086(line, -1, ".like", false, false, false))
+		if (StringSearch.IsMatchEndingAt(line, -1, _g3180._g3274, false, false, true) && !StringSearch.IsMatchEndingAt(line, -1, ".or", false, false, false) ||
+		    StringSearch.IsMatchEndingAt(line, -1, _g3180._g3275, false, false, true) && !StringSearch.IsMatchEndingAt(line, -1, ".orelse", false, false, false) ||
+		    StringSearch.IsMatchEndingAt(line, -1, _g3180._g3183, false, false, true) && !StringSearch.IsMatchEndingAt(line, -1, ".and", false, false, false) ||
+		    StringSearch.IsMatchEndingAt(line, -1, _g3180._g3184, false, false, true) && !StringSearch.IsMatchEndingAt(line, -1, ".andalso", false, false, false) ||
+		    StringSearch.IsMatchEndingAt(line, -1, _g3180.Copyright_LorriVik_g3311, false, false, true) && !StringSearch.IsMatchEndingAt(line, -1, ".xor", false, false, false) ||
+		    StringSearch.IsMatchEndingAt(line, -1, _g3180._g3253, false, false, true) && !StringSearch.IsMatchEndingAt(line, -1, ".is", false, false, false) ||
+		    StringSearch.IsMatchEndingAt(line, -1, _g3180._g3254, false, false, true) && !StringSearch.IsMatchEndingAt(line, -1, ".isnot", false, false, false) ||
+		    StringSearch.IsMatchEndingAt(line, -1, _g3180._g3250, false, false, true) && !StringSearch.IsMatchEndingAt(line, -1, ".in", false, false, false) ||
+		    StringSearch.IsMatchEndingAt(line, -1, "Of", false, false, true) && !StringSearch.IsMatchEndingAt(line, -1, ".of", false, false, false) ||
+		    StringSearch.IsMatchEndingAt(line, -1, "Mod", false, false, true) && !StringSearch.IsMatchEndingAt(line, -1, ".mod", false, false, false) ||
+		    StringSearch.IsMatchEndingAt(line, -1, "Like", false, false, true) && !StringSearch.IsMatchEndingAt(line, -1, ".like", false, false, false))
 			return true;
 
 		if (index + 1 < lines.Count)
@@ -3507,8 +3507,8 @@ internal static class _g3342
 			{
 				bool skipNextLine = false;
 				// A For Each header whose In keyword is on the next line.
-				if (_g3054._g3085(line, 0, _g3180._g3242, true, false, true) &&
-				    (lines[nextLine].Trim() == _g3180._g3250 || _g3054._g3085(lines[nextLine], 0, _g3180._g3250 + " ", true, false, false)))
+				if (StringSearch.IsMatchAt(line, 0, _g3180._g3242, true, false, true) &&
+				    (lines[nextLine].Trim() == _g3180._g3250 || StringSearch.IsMatchAt(lines[nextLine], 0, _g3180._g3250 + " ", true, false, false)))
 				{
 					// In keyword on the next line
 					skipNextLine = true;
@@ -3523,9 +3523,9 @@ internal static class _g3342
 					{
 						skipNextLine = true;
 					}
-					else if (_g3054._g3109(line, "from", 0, false) > -1 && !_g3054._g3085(line, 0, "from", true, false, false) || _g3054._g3109(line, "aggregate", 0, false) > -1 && !_g3054._g3085(line, 0, "aggregate", true, false, false))
+					else if (StringSearch.IndexOfWord(line, "from", 0, false) > -1 && !StringSearch.IsMatchAt(line, 0, "from", true, false, false) || StringSearch.IndexOfWord(line, "aggregate", 0, false) > -1 && !StringSearch.IsMatchAt(line, 0, "aggregate", true, false, false))
 					{
-						if (_g3054.Copyright_LorriVik_g3086(line, -1, _g3180._g3300, false, false, true))
+						if (StringSearch.IsMatchEndingAt(line, -1, _g3180._g3300, false, false, true))
 							return false;
 
 						string previousWord = _g1842._g1849(line, -1);
@@ -3545,7 +3545,7 @@ internal static class _g3342
 						{
 							// "Select Case" on the next line starts a new statement, not a query
 							// Select.
-							if (nextWord != "Select" || !_g3054._g3085(lines[nextLine], 0, "Select Case", true, false, false))
+							if (nextWord != "Select" || !StringSearch.IsMatchAt(lines[nextLine], 0, "Select Case", true, false, false))
 							{
 								// The keyword checked here on the next line is only joined after
 								// Take or Skip.
@@ -3582,12 +3582,12 @@ internal static class _g3342
 	/// </summary>
 	private static void FixKeywordCasing(ref string line)
 	{
-		line = _g3054._g3103(line, "redim preserve", "ReDim Preserve", true, false);
-		line = _g3054._g3103(line, "custom event", "Custom Event", true, false);
-		line = _g3054._g3103(line, "do until", "Do Until", true, false);
-		line = _g3054._g3103(line, "loop until", "Loop Until", true, false);
-		line = _g3054._g3103(line, "iterator function", "Iterator Function", true, false);
-		line = _g3054._g3103(line, "iterator property", "Iterator Property", true, false);
+		line = StringSearch.ReplaceAll(line, "redim preserve", "ReDim Preserve", true, false);
+		line = StringSearch.ReplaceAll(line, "custom event", "Custom Event", true, false);
+		line = StringSearch.ReplaceAll(line, "do until", "Do Until", true, false);
+		line = StringSearch.ReplaceAll(line, "loop until", "Loop Until", true, false);
+		line = StringSearch.ReplaceAll(line, "iterator function", "Iterator Function", true, false);
+		line = StringSearch.ReplaceAll(line, "iterator property", "Iterator Property", true, false);
 
 		bool hasOpenSquareBrace = line.IndexOf('[') > -1;
 		bool hasBang = line.IndexOf('!') > -1;
@@ -3595,7 +3595,7 @@ internal static class _g3342
 		foreach (string functionName in _g1983._g2014)
 		{
 			int Start = -1;
-			while ((Start = _g3054._g3109(line, functionName, Start + 1, false)) > -1)
+			while ((Start = StringSearch.IndexOfWord(line, functionName, Start + 1, false)) > -1)
 			{
 				if (hasOpenSquareBrace && ((Start > 0 && line[Start - 1] == '[') || (Start + functionName.Length < line.Length && line[Start + functionName.Length] == ']')))
 					// escaped name
@@ -3604,7 +3604,7 @@ internal static class _g3342
 				if (hasBang && Start > 0 && line[Start - 1] == '!')
 					continue;
 
-				line = Copyright_LorriVik_g846._g848(line, Start, functionName.Length, functionName);
+				line = StringSearch.ReplaceRange(line, Start, functionName.Length, functionName);
 			}
 		}
 	}
@@ -3617,16 +3617,16 @@ internal static class _g3342
 	private static void ConvertExponentiation(ref string line)
 	{
 		int Start = -1;
-		while (line.Length > Start + 1 && (Start = _g3054._g3108(line, "^", Start + 1, true, true)) > -1)
+		while (line.Length > Start + 1 && (Start = StringSearch.IndexOfOutsideLiterals(line, "^", Start + 1, true, true)) > -1)
 		{
-			if (App._g64)
+			if (App.CancelConversion)
 				return;
 			// "Operator ^" declares the operator and is not an expression.
-			if (_g3054._g3084(_g1842._g1848(line, Start - 1), _g3180._g3272))
+			if (StringSearch.CompareIgnoreCase(_g1842._g1848(line, Start - 1), _g3180._g3272))
 				continue;
 
 			// Gets the base.
-			string firstValue = _g2353._g2417(line, Start, Copyright_LorriVik_g2351.UnaryOps);
+			string firstValue = StringSearch.ExpressionBefore(line, Start, Copyright_LorriVik_g2351.UnaryOps);
 			if (firstValue.Trim().Length != 0)
 			{
 				if (Start + 1 < line.Length && line[Start + 1] == '=')
@@ -3636,32 +3636,32 @@ internal static class _g3342
 				}
 				// This target has its own power operator, so only the symbol changes.
 				if (App._g23)
-					line = Copyright_LorriVik_g846._g849(line, Start, "**");
+					line = StringSearch.ReplaceCharAt(line, Start, "**");
 				else
 				{
 					// Gets the exponent.
-					string lastValue = _g2353._g2418(line, Start + "^".Length - 1, Copyright_LorriVik_g2351.UnaryOps);
+					string lastValue = StringSearch.ExpressionAfter(line, Start + "^".Length - 1, Copyright_LorriVik_g2351.UnaryOps);
 					if (lastValue.Trim().Length != 0)
 					{
 						// The span from the base start to the exponent end is found before the
 						// operands are reworked, so the replacement covers the original text.
-						int firstStart = Copyright_LorriVik_g846._g859(line, firstValue, Start);
+						int firstStart = StringSearch.LastIndexOf(line, firstValue, Start);
 						int lastEnd = Copyright_LorriVik_g846._g857(line, lastValue, Start) + lastValue.Length;
 
-						firstValue = _g2353._g2428(firstValue.Trim());
-						lastValue = _g2353._g2428(lastValue.Trim());
+						firstValue = StringSearch.StripOuterParentheses(firstValue.Trim());
+						lastValue = StringSearch.StripOuterParentheses(lastValue.Trim());
 
 						if (App._g9)
 						{
-							line = Copyright_LorriVik_g846._g848(line, firstStart, lastEnd - firstStart, "System.Math.Pow(" + firstValue + ", " + lastValue + ")");
+							line = StringSearch.ReplaceRange(line, firstStart, lastEnd - firstStart, "System.Math.Pow(" + firstValue + ", " + lastValue + ")");
 						}
 						else if (App.Copyright_LorriVik_g21)
 						{
-							line = Copyright_LorriVik_g846._g848(line, firstStart, lastEnd - firstStart, "Math.Pow(" + firstValue + ", " + lastValue + ")");
+							line = StringSearch.ReplaceRange(line, firstStart, lastEnd - firstStart, "Math.Pow(" + firstValue + ", " + lastValue + ")");
 						}
 						else if (App._g22)
 						{
-							line = Copyright_LorriVik_g846._g848(line, firstStart, lastEnd - firstStart, "Math.pow(" + firstValue + ", " + lastValue + ")");
+							line = StringSearch.ReplaceRange(line, firstStart, lastEnd - firstStart, "Math.pow(" + firstValue + ", " + lastValue + ")");
 						}
 					}
 				}

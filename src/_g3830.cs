@@ -28,9 +28,9 @@ internal class _g3830 : Copyright_LorriVik_g2906
     {
         // A return that names the method itself (the VB way of returning its own result) is
         // rewritten to return the value held in _g2952.
-        if ((this.Copyright_LorriVik_g401 || this._g2930) && _g3054._g3084(line.Trim(), "return " + this._g2923))
+        if ((this.Copyright_LorriVik_g401 || this._g2930) && StringSearch.CompareIgnoreCase(line.Trim(), "return " + this._g2923))
         {
-            line = _g3054._g3077(line) + "return " + this._g2952 + ";";
+            line = StringSearch.LeadingWhitespace(line) + "return " + this._g2952 + ";";
         }
         else
         {
@@ -42,9 +42,9 @@ internal class _g3830 : Copyright_LorriVik_g2906
                 if (num > -1)
                 {
                     string text = line.Substring(num + "return".Length).Trim();
-                    if (this.returnConverter != null && this.returnConverter._g3924(ref text, "", false, false))
+                    if (this.returnConverter != null && this.returnConverter.TryConvert(ref text, "", false, false))
                     {
-                        line = _g3054._g3077(line) + "return " + text;
+                        line = StringSearch.LeadingWhitespace(line) + "return " + text;
                     }
                 }
             }
@@ -67,7 +67,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
         {
             for (int i = 0; i < this.staticLocalNames.Count; i++)
             {
-                line = _g3054._g3103(line, this.staticLocalNames[i], this._g2923 + "_" + this.staticLocalNames[i], true, true);
+                line = StringSearch.ReplaceAll(line, this.staticLocalNames[i], this._g2923 + "_" + this.staticLocalNames[i], true, true);
             }
         }
     }
@@ -76,7 +76,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
     {
         captured = false;
         string text = line.TrimStart(new char[0]);
-        if (!_g3054._g3085(text, 0, _g292._g295, true, true, true))
+        if (!StringSearch.IsMatchAt(text, 0, _g292._g295, true, true, true))
         {
             _g292._g299(ref text, out string _);
         }
@@ -98,18 +98,18 @@ internal class _g3830 : Copyright_LorriVik_g2906
             if (this._g2909.Length > 0)
             {
                 // If the next statement already starts with return, a bare return is enough here.
-                if (_g3054._g3085(context.Copyright_LorriVik_g4036, 0, "return", true, false, true))
+                if (StringSearch.IsMatchAt(context.Copyright_LorriVik_g4036, 0, "return", true, false, true))
                 {
-                    line = _g3054._g3077(line) + "return";
+                    line = StringSearch.LeadingWhitespace(line) + "return";
                 }
                 else
                 {
-                    line = _g3054._g3077(line) + "return " + this._g2909;
+                    line = StringSearch.LeadingWhitespace(line) + "return " + this._g2909;
                 }
             }
             else
             {
-                line = _g3054._g3077(line) + "return " + this._g2952;
+                line = StringSearch.LeadingWhitespace(line) + "return " + this._g2952;
                 // The fallback return value is used on this path, so the context flag _g3397 is
                 // cleared.
                 if (context._g4054)
@@ -120,7 +120,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
         }
         else
         {
-            line = _g3054._g3077(line) + "return";
+            line = StringSearch.LeadingWhitespace(line) + "return";
         }
     }
 
@@ -215,7 +215,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
         }
         // Only the getter side is renamed, and only when the property name does not already start
         // with "get", which avoids renaming it twice.
-        if (!this._g2938 || _g3054._g3085(this._g2923, 0, "get", false, false, true))
+        if (!this._g2938 || StringSearch.IsMatchAt(this._g2923, 0, "get", false, false, true))
         {
             return;
         }
@@ -244,7 +244,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
             {
                 text4 = _g1855._g1872(this._g2923);
             }
-            line = Copyright_LorriVik_g846._g848(line, num4, this._g2923.Length, text4);
+            line = StringSearch.ReplaceRange(line, num4, this._g2923.Length, text4);
         }
         string text5 = "";
         // Looks ahead for a modifier line before the end of the property; only the listed exact
@@ -252,7 +252,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
         for (int j = lineIndex + 1; j < lines.Count; j++)
         {
             string text6 = lines[j].Trim();
-            if (_g3054._g3085(text6, 0, _g3180._g3217, false, false, true) || text6 == _g3180._g3245)
+            if (StringSearch.IsMatchAt(text6, 0, _g3180._g3217, false, false, true) || text6 == _g3180._g3245)
             {
                 break;
             }
@@ -264,7 +264,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
         }
         if (text5.Length > 0)
         {
-            _g3933._g3957(ref line);
+            HelperClassesVBToPython.RemoveAccessModifiers(ref line);
         }
     }
 
@@ -441,12 +441,12 @@ internal class _g3830 : Copyright_LorriVik_g2906
         // those parameters. For example "a As Integer = 1, b" becomes "a As Integer, b".
         if (this._g2940)
         {
-            text4 = _g3054._g3103(text4, _g3180._g3273 + " ", "", true, true);
+            text4 = StringSearch.ReplaceAll(text4, _g3180._g3273 + " ", "", true, true);
             int num;
             while ((num = text4.IndexOf('=')) > -1)
             {
                 // App._g64 being set stops the setter generation at this point.
-                if (App._g64)
+                if (App.CancelConversion)
                 {
                     return;
                 }
@@ -516,13 +516,13 @@ internal class _g3830 : Copyright_LorriVik_g2906
     private void ConvertOperatorDeclaration(ref string line)
     {
         string text = _g3638.Copyright_LorriVik_g3681(line);
-        if ((_g3054._g3084(text, "CType") && _g3054._g3109(line, "Widening Operator", 0, true) > -1) || _g3054._g3084(text, "Like") || _g3054._g3084(text, "IsTrue") || _g3054._g3084(text, "IsFalse") || _g3054._g3109(line, _g3180._g3272 + " \\", 0, true) > -1 || _g3054._g3109(line, _g3180._g3272 + " ^", 0, true) > -1)
+        if ((StringSearch.CompareIgnoreCase(text, "CType") && StringSearch.IndexOfWord(line, "Widening Operator", 0, true) > -1) || StringSearch.CompareIgnoreCase(text, "Like") || StringSearch.CompareIgnoreCase(text, "IsTrue") || StringSearch.CompareIgnoreCase(text, "IsFalse") || StringSearch.IndexOfWord(line, _g3180._g3272 + " \\", 0, true) > -1 || StringSearch.IndexOfWord(line, _g3180._g3272 + " ^", 0, true) > -1)
         {
-            _g2045._g2068(_g422.OperatorOverloadNotConverted);
+            ConversionNotes.Add(_g422.OperatorOverloadNotConverted);
             return;
         }
         _g554._g555(ref line);
-        line = _g3054._g3077(line) + "def " + line.TrimStart(new char[0]);
+        line = StringSearch.LeadingWhitespace(line) + "def " + line.TrimStart(new char[0]);
     }
 
     /// <summary>
@@ -535,34 +535,34 @@ internal class _g3830 : Copyright_LorriVik_g2906
         parameterComments.Clear();
         this.Copyright_LorriVik_g2941(line, attributeText, inInterface, suppressShared, inModule);
         _g3442._g3539(ref line);
-        line = _g3054._g3103(line, "Async", "async", false, true);
-        _g3933._g3948(ref line, out var _);
+        line = StringSearch.ReplaceAll(line, "Async", "async", false, true);
+        HelperClassesVBToPython.SetObjectReferenceCreation(ref line, out var _);
         // Modifier keywords are removed here, but their flags are kept so the setter header can
         // restore them later.
         if (this._g2915)
         {
-            line = _g3054._g3103(line, _g3180._g3262 + " ", "", false, true);
+            line = StringSearch.ReplaceAll(line, _g3180._g3262 + " ", "", false, true);
         }
         if (this._g2912)
         {
-            line = _g3054._g3103(line, _g3180._g3278 + " ", "", false, true);
+            line = StringSearch.ReplaceAll(line, _g3180._g3278 + " ", "", false, true);
         }
         if (this.Copyright_LorriVik_g2911)
         {
-            line = _g3054._g3103(line, _g3180.Copyright_LorriVik_g3271 + " ", "", false, true);
+            line = StringSearch.ReplaceAll(line, _g3180.Copyright_LorriVik_g3271 + " ", "", false, true);
         }
         if (this.Copyright_LorriVik_g2916)
         {
-            line = _g3054._g3103(line, _g3180._g3277 + " ", "", false, true);
+            line = StringSearch.ReplaceAll(line, _g3180._g3277 + " ", "", false, true);
         }
-        line = _g3054._g3103(line, _g3180._g3199 + " ", "delegate ", false, true);
+        line = StringSearch.ReplaceAll(line, _g3180._g3199 + " ", "delegate ", false, true);
         bool markStatic = false;
         // A shared or module Main keeps its attributes but is never marked static.
-        if ((this._g167 || inModule) && !inInterface && (_g3054._g3109(line, "Sub Main", 0, false) > -1 || (_g3054._g3109(line, "Function Main", 0, false) > -1 && _g3054._g3109(line, "As Integer", 0, true) > -1)))
+        if ((this._g167 || inModule) && !inInterface && (StringSearch.IndexOfWord(line, "Sub Main", 0, false) > -1 || (StringSearch.IndexOfWord(line, "Function Main", 0, false) > -1 && StringSearch.IndexOfWord(line, "As Integer", 0, true) > -1)))
         {
             if (attributeText.Length > 0)
             {
-                _g3933._g3957(ref line);
+                HelperClassesVBToPython.RemoveAccessModifiers(ref line);
             }
         }
         else
@@ -570,14 +570,14 @@ internal class _g3830 : Copyright_LorriVik_g2906
             if (attributeText.Length > 0)
             {
                 markStatic = false;
-                _g3933._g3957(ref line);
+                HelperClassesVBToPython.RemoveAccessModifiers(ref line);
             }
             else
             {
                 markStatic = (this._g2924 && (inModule || this._g167));
             }
         }
-        if (inModule && !inInterface && !suppressShared && _g3054._g3109(line, _g3180._g3294 + " ", 0, true) == -1)
+        if (inModule && !inInterface && !suppressShared && StringSearch.IndexOfWord(line, _g3180._g3294 + " ", 0, true) == -1)
         {
             _g3442._g3497(ref line, markStatic);
         }
@@ -585,14 +585,14 @@ internal class _g3830 : Copyright_LorriVik_g2906
         {
             if (this._g167)
             {
-                line = _g3054._g3103(line, _g3180._g3294 + " ", "", false, true);
+                line = StringSearch.ReplaceAll(line, _g3180._g3294 + " ", "", false, true);
             }
         }
         _g3442._g3520(ref line);
         // num is the index just after '('; num2 is the last index inside the matching ')'. If the
         // parentheses are empty, num2 < num.
         int num = line.IndexOf('(') + 1;
-        int num2 = _g350._g358(line, num - 1) - 1;
+        int num2 = StringSearch.MatchingBracket(line, num - 1) - 1;
         string text = line.Substring(num2 + 2);
         // Generic text after the closing parenthesis (for example an "As List(Of T)" part) is
         // converted before the parameters are processed.
@@ -613,10 +613,10 @@ internal class _g3830 : Copyright_LorriVik_g2906
             {
                 convertedParameters = "self, " + convertedParameters;
             }
-            line = Copyright_LorriVik_g846._g848(line, num, this.Copyright_LorriVik_g2921.Length, convertedParameters);
+            line = StringSearch.ReplaceRange(line, num, this.Copyright_LorriVik_g2921.Length, convertedParameters);
             // The parameter count is the number of comma-separated entries, split by a helper that
             // is given the separator and false, and 0 when there are no parameters.
-            this._g2937 = ((this.Copyright_LorriVik_g2921.Length != 0) ? _g3054._g3105(this.Copyright_LorriVik_g2921, ',', false).Length : 0);
+            this._g2937 = ((this.Copyright_LorriVik_g2921.Length != 0) ? StringSearch.SplitOutside(this.Copyright_LorriVik_g2921, ',', false).Length : 0);
         }
         else
         {
@@ -629,23 +629,23 @@ internal class _g3830 : Copyright_LorriVik_g2906
         }
         if (this._g403)
         {
-            int num4 = _g3054._g3109(line, _g3180.Copyright_LorriVik_g3286 + " ", 0, true);
+            int num4 = StringSearch.IndexOfWord(line, _g3180.Copyright_LorriVik_g3286 + " ", 0, true);
             // A modifier found inside round brackets does not count. With neither modifier, the
             // property has both a getter and a setter.
-            if (num4 > -1 && !_g350._g369(line, num4, _g348.Round))
+            if (num4 > -1 && !StringSearch.IsInside(line, num4, _g348.Round))
             {
                 this._g2938 = true;
                 this._g2939 = false;
-                line = _g3054._g3103(line, _g3180.Copyright_LorriVik_g3286 + " ", "", false, true);
+                line = StringSearch.ReplaceAll(line, _g3180.Copyright_LorriVik_g3286 + " ", "", false, true);
             }
             else
             {
-                int num5 = _g3054._g3109(line, _g3180._g3310 + " ", 0, true);
-                if (num5 > -1 && !_g350._g369(line, num5, _g348.Round))
+                int num5 = StringSearch.IndexOfWord(line, _g3180._g3310 + " ", 0, true);
+                if (num5 > -1 && !StringSearch.IsInside(line, num5, _g348.Round))
                 {
                     this._g2939 = true;
                     this._g2938 = false;
-                    line = _g3054._g3103(line, _g3180._g3310 + " ", "", false, true);
+                    line = StringSearch.ReplaceAll(line, _g3180._g3310 + " ", "", false, true);
                 }
                 else
                 {
@@ -659,14 +659,14 @@ internal class _g3830 : Copyright_LorriVik_g2906
             if (this._g2925)
             {
                 // VB operator tokens are mapped to Python ones: Mod becomes % and = becomes ==.
-                line = _g3054._g3103(line, _g3180._g3272 + " Mod", _g3180._g3272 + " %", false, true);
-                line = _g3054._g3103(line, _g3180._g3272 + " =", _g3180._g3272 + " ==", false, true);
+                line = StringSearch.ReplaceAll(line, _g3180._g3272 + " Mod", _g3180._g3272 + " %", false, true);
+                line = StringSearch.ReplaceAll(line, _g3180._g3272 + " =", _g3180._g3272 + " ==", false, true);
             }
             else
             {
                 if (!this.Copyright_LorriVik_g401)
                 {
-                    line = _g3054._g3103(line, _g3180._g3298 + " ", "def ", false, true);
+                    line = StringSearch.ReplaceAll(line, _g3180._g3298 + " ", "def ", false, true);
                 }
             }
         }
@@ -674,13 +674,13 @@ internal class _g3830 : Copyright_LorriVik_g2906
         {
             // In interfaces and abstract members, the name may be changed by the overload registry
             // before the line is emitted.
-            if (this._g2923.Length > 0 && !this._g2924 && !this._g2925 && !this._g403 && !isDelegate && Copyright_LorriVik_g4201._g3862._g2312(out string newName, out _g4200 renameKind))
+            if (this._g2923.Length > 0 && !this._g2924 && !this._g2925 && !this._g403 && !isDelegate && CodeModel.Instance.TryGetRenamedMethod(out string newName, out _g4200 renameKind))
             {
                 if (renameKind != 0)
                 {
-                    Copyright_LorriVik_g4201._g3862._g4218(this._g2923, renameKind);
+                    CodeModel.Instance.RegisterRename(this._g2923, renameKind);
                 }
-                line = _g3054._g3103(line, this._g2923, newName, false, true);
+                line = StringSearch.ReplaceAll(line, this._g2923, newName, false, true);
             }
         }
         if (this.Copyright_LorriVik_g401 || this._g403 || this._g2925)
@@ -690,7 +690,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
             // commented out with the _g295 prefix, and the method returns early.
             if (returnsTuple)
             {
-                _g2045._g2068(_g422.TupleReturningMethod);
+                ConversionNotes.Add(_g422.TupleReturningMethod);
                 line = _g292._g295 + App.Copyright_LorriVik_g1;
                 if (lines != null)
                 {
@@ -724,10 +724,10 @@ internal class _g3830 : Copyright_LorriVik_g2906
                     this.ConvertOperatorDeclaration(ref line);
                 } else if (this.Copyright_LorriVik_g401)
                 {
-                    line = _g3054._g3102(line, _g3180._g3244, "def", false, false, true);
+                    line = StringSearch.ReplaceText(line, _g3180._g3244, "def", false, false, true);
                 } else
                 {
-                    line = _g3054._g3102(line, _g3180._g3282, "def", false, false, true);
+                    line = StringSearch.ReplaceText(line, _g3180._g3282, "def", false, false, true);
                 }
             }
             else
@@ -736,7 +736,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
                 this._g2920 = _g1814.Copyright_LorriVik_g1831(text2);
                 if (this._g2920.Length > 0)
                 {
-                    _g3933._g3967(ref text2, out string genericPart, true, -1, -1);
+                    HelperClassesVBToPython.ExtractTypeArguments(ref text2, out string genericPart, true, -1, -1);
                     this._g2935 = genericPart;
                 }
                 else
@@ -749,7 +749,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
                     int num7 = text2.IndexOf('(');
                     if (num7 > -1)
                     {
-                        int num8 = _g350._g378(text2, num7);
+                        int num8 = StringSearch.MatchingBracket(text2, num7);
                         if (num8 > -1)
                         {
                             this._g2919 = text2.Substring(num7, 1 + num8 - num7);
@@ -759,7 +759,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
                 string arrayPart = "";
                 if (!returnsTuple)
                 {
-                    _g3442._g3538(ref text2, out arrayPart, "");
+                    Functions.ExtractArrayBrackets(ref text2, out arrayPart, "");
                     if (arrayPart.Length > 0)
                     {
                         this._g2254 = true;
@@ -772,12 +772,12 @@ internal class _g3830 : Copyright_LorriVik_g2906
                     this.ConvertOperatorDeclaration(ref line);
                 } else if (this.Copyright_LorriVik_g401)
                 {
-                    line = _g3054._g3102(line, _g3180._g3244, "def", false, false, true);
+                    line = StringSearch.ReplaceText(line, _g3180._g3244, "def", false, false, true);
                 } else if (this._g403)
                 {
-                    line = _g3054._g3102(line, _g3180._g3282, "def", false, false, true);
+                    line = StringSearch.ReplaceText(line, _g3180._g3282, "def", false, false, true);
                 }
-                line = _g3054._g3102(line, _g3180._g3185 + " " + text3, "", false, false, true).TrimEnd(' ');
+                line = StringSearch.ReplaceText(line, _g3180._g3185 + " " + text3, "", false, false, true).TrimEnd(' ');
             }
             this._g2918 = text2;
             this.returnConverter = new _g3908(this._g2933, this._g2935, this.Copyright_LorriVik_g2936);
@@ -790,7 +790,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
                     if (_g3638._g3673(line))
                     {
                         this._g2917 = true;
-                        line = _g3054._g3103(line, _g3180._g3198 + " ", "", false, true);
+                        line = StringSearch.ReplaceAll(line, _g3180._g3198 + " ", "", false, true);
                     }
                     else
                     {
@@ -799,26 +799,26 @@ internal class _g3830 : Copyright_LorriVik_g2906
                 }
                 // Properties always end up with a call-style header, so "()" is added when there
                 // is no closing parenthesis.
-                if (!Copyright_LorriVik_g846.Copyright_LorriVik_g851(line, ')'))
+                if (!StringSearch.EndsWith(line, ')'))
                 {
                     line = line + "()";
                 }
             }
-            if (Options.Copyright_LorriVik_g1966._g1972)
+            if (Options.Python.IncludeTypeHints)
             {
                 line = line + " -> " + Copyright_LorriVik_g4226._g4227(this._g2918, this._g2920, this._g2919, context, false);
             }
         }
-        else if (Options.Copyright_LorriVik_g1966._g1972 && !this._g2924)
+        else if (Options.Python.IncludeTypeHints && !this._g2924)
         {
             line = line + " -> None";
         }
         line = line + ":";
         // Names declared more than once are reported as overloads. Shared methods, properties and
         // operators are skipped.
-        if (!this._g2924 && !this._g403 && !this._g2925 && this._g2923.Length > 0 && Copyright_LorriVik_g4201._g3862._g2315(this._g2923) > 1)
+        if (!this._g2924 && !this._g403 && !this._g2925 && this._g2923.Length > 0 && CodeModel.Instance.OverloadCount(this._g2923) > 1)
         {
-            _g2045._g2068(_g422.MethodOverloads);
+            ConversionNotes.Add(_g422.MethodOverloads);
         }
         // An abstract or interface method gets a body of "pass" followed by its end line.
         // Inserting both at lineIndex+1 in reverse order puts "pass" first.
@@ -878,7 +878,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
                 continue;
             }
             seenNames.Add(baseName);
-            string text = _g3054._g3077(line);
+            string text = StringSearch.LeadingWhitespace(line);
             string text2 = line;
             if (!this._g2917)
             {
@@ -886,8 +886,8 @@ internal class _g3830 : Copyright_LorriVik_g2906
             }
             if (this._g2915)
             {
-                text2 = _g3054._g3103(text2, "abstract ", "", false, true);
-                if (_g3054.Copyright_LorriVik_g3086(text2, -1, '}', true))
+                text2 = StringSearch.ReplaceAll(text2, "abstract ", "", false, true);
+                if (StringSearch.IsMatchEndingAt(text2, -1, '}', true))
                 {
                     int num = text2.LastIndexOf('{');
                     if (num > -1)
@@ -905,12 +905,12 @@ internal class _g3830 : Copyright_LorriVik_g2906
             int num2 = -1;
             // The name is renamed only when it directly precedes the parameter list of a header
             // ending in "):". Otherwise the entry is skipped.
-            if (Copyright_LorriVik_g846._g854(text2, "):"))
+            if (StringSearch.EndsWith(text2, "):"))
             {
-                int num3 = _g350._g363(text2, text2.Length - 2);
-                if (num3 > -1 && _g3054.Copyright_LorriVik_g3086(text2, num3 - 1, this._g2923, true, false, true))
+                int num3 = StringSearch.MatchingBracket(text2, text2.Length - 2);
+                if (num3 > -1 && StringSearch.IsMatchEndingAt(text2, num3 - 1, this._g2923, true, false, true))
                 {
-                    num2 = _g3054._g3113(text2, this._g2923, num3, true);
+                    num2 = StringSearch.LastIndexOfWord(text2, this._g2923, num3, true);
                 }
             }
             if (num2 <= -1)
@@ -924,32 +924,32 @@ internal class _g3830 : Copyright_LorriVik_g2906
                 if (this._g2938)
                 {
                     string text3 = text2;
-                    text3 = Copyright_LorriVik_g846._g848(text3, num2, this._g2923.Length, _g1855._g1872(targetName));
+                    text3 = StringSearch.ReplaceRange(text3, num2, this._g2923.Length, _g1855._g1872(targetName));
                     string text4 = "\r\n" + text3;
-                    text4 = text4 + "\r\n" + text + _g3144.Copyright_LorriVik_g3156 + "return self." + _g1855._g1872(this._g2923) + "()";
+                    text4 = text4 + "\r\n" + text + StringSearch.IndentUnit + "return self." + _g1855._g1872(this._g2923) + "()";
                     output.Append(text4);
                 }
                 if (this._g2939)
                 {
                     string text5 = text2;
-                    text5 = Copyright_LorriVik_g846._g848(text5, num2, this._g2923.Length, _g1855._g1875(targetName));
+                    text5 = StringSearch.ReplaceRange(text5, num2, this._g2923.Length, _g1855._g1875(targetName));
                     text5 = text5.Insert(text5.Length - 2, ", value");
                     string text6 = "\r\n" + text5;
-                    text6 = text6 + "\r\n" + text + _g3144.Copyright_LorriVik_g3156 + "self." + _g1855._g1875(this._g2923) + "(value)";
+                    text6 = text6 + "\r\n" + text + StringSearch.IndentUnit + "self." + _g1855._g1875(this._g2923) + "(value)";
                     output.Append(text6);
                 }
             }
             else
             {
-                text2 = Copyright_LorriVik_g846._g848(text2, num2, this._g2923.Length, targetName);
+                text2 = StringSearch.ReplaceRange(text2, num2, this._g2923.Length, targetName);
                 string text7 = "\r\n" + text2;
                 if (this.Copyright_LorriVik_g401)
                 {
-                    text7 = text7 + "\r\n" + text + _g3144.Copyright_LorriVik_g3156 + "return self." + this._g2923 + "(";
+                    text7 = text7 + "\r\n" + text + StringSearch.IndentUnit + "return self." + this._g2923 + "(";
                 }
                 else
                 {
-                    text7 = text7 + "\r\n" + text + _g3144.Copyright_LorriVik_g3156 + "self." + this._g2923 + "(";
+                    text7 = text7 + "\r\n" + text + StringSearch.IndentUnit + "self." + this._g2923 + "(";
                 }
                 // Arguments come from the caller's parameter list; parameterCount must not exceed
                 // parameters.Count.

@@ -64,7 +64,7 @@ internal class _g4150 : _g842
 			string locationName;
 			int startIndex, length;
 
-			if (Copyright_LorriVik_g2026._g2034(line, _g652, position, Scope.Global, _g167, Copyright_LorriVik_g821, _g822, _g820, out locationName, scopeName, out startIndex, out length, isStatement, _g384.UserCode, _g4124._g4182))
+			if (ReferenceMatcher.IsFieldReference(line, _g652, position, Scope.Global, _g167, Copyright_LorriVik_g821, _g822, _g820, out locationName, scopeName, out startIndex, out length, isStatement, _g384.UserCode, _g4124._g4182))
 			{
 				// A direct match wins, so the delegate forms are only tried when the member itself
 				// is not found at position.
@@ -95,21 +95,21 @@ internal class _g4150 : _g842
 			string expression, variableName;
 
 			// Invoke method.
-			if (Copyright_LorriVik_g2026._g2032(line, _g652 + ".Invoke", position, scope, _g167, Copyright_LorriVik_g821, _g822, _g820, out expression, out variableName, scopeName, out lineStart, out lineEnd, delegateTarget._g829, false, isStatement, _g384.UserCode, null, false, false))
+			if (ReferenceMatcher.IsMemberReference(line, _g652 + ".Invoke", position, scope, _g167, Copyright_LorriVik_g821, _g822, _g820, out expression, out variableName, scopeName, out lineStart, out lineEnd, delegateTarget._g829, false, isStatement, _g384.UserCode, null, false, false))
 			{
 				bool objectChanged = false;
 
-				if (delegateTarget.Copyright_LorriVik_g4136(ref line, ref lineStart, ref position, ref lineEnd, _g652 + ".Invoke", ref expression, variableName, builder, lines, ref lineIndex, lookup, true, out bool styleConverted, ref objectChanged, true, state))
+				if (delegateTarget.ConvertReference(ref line, ref lineStart, ref position, ref lineEnd, _g652 + ".Invoke", ref expression, variableName, builder, lines, ref lineIndex, lookup, true, out bool styleConverted, ref objectChanged, true, state))
 				{
 					return true;
 				}
 			}
 			// Invoke method (no parentheses).
-			else if (Copyright_LorriVik_g2026._g2032(line, _g652, position, scope, _g167, Copyright_LorriVik_g821, _g822, _g820, out expression, out variableName, scopeName, out lineStart, out lineEnd, delegateTarget._g829, false, isStatement, _g384.UserCode, null, false, false))
+			else if (ReferenceMatcher.IsMemberReference(line, _g652, position, scope, _g167, Copyright_LorriVik_g821, _g822, _g820, out expression, out variableName, scopeName, out lineStart, out lineEnd, delegateTarget._g829, false, isStatement, _g384.UserCode, null, false, false))
 			{
 				bool objectChanged = false;
 
-				if (delegateTarget.Copyright_LorriVik_g4136(ref line, ref lineStart, ref position, ref lineEnd, _g652, ref expression, variableName, builder, lines, ref lineIndex, lookup, true, out bool styleConverted, ref objectChanged, true, state))
+				if (delegateTarget.ConvertReference(ref line, ref lineStart, ref position, ref lineEnd, _g652, ref expression, variableName, builder, lines, ref lineIndex, lookup, true, out bool styleConverted, ref objectChanged, true, state))
 				{
 					return true;
 				}
@@ -156,17 +156,17 @@ internal class _g4150 : _g842
 		int pos = -1;
 		bool ignoreCase = _g3342._g3358(_g652);
 
-		while ((pos = _g3054._g3108(line, _g652, pos + 1, false, ignoreCase)) > -1)
+		while ((pos = StringSearch.IndexOfOutsideLiterals(line, _g652, pos + 1, false, ignoreCase)) > -1)
 		{
 			// The loop stops early once App._g64 is set, leaving line with only the edits made so
 			// far.
-			if (App._g64)
+			if (App.CancelConversion)
 				return;
 
 			string locationName;
 			int startIndex, length;
 
-			if (Copyright_LorriVik_g2026._g2034(line, _g652, pos, scope, _g167, Copyright_LorriVik_g821, _g822, _g820, out locationName, scopeName, out startIndex, out length, isStatement, _g384.UserCode, _g4124._g4182))
+			if (ReferenceMatcher.IsFieldReference(line, _g652, pos, scope, _g167, Copyright_LorriVik_g821, _g822, _g820, out locationName, scopeName, out startIndex, out length, isStatement, _g384.UserCode, _g4124._g4182))
 			{
 				// ApplyReference moves pos past any text it inserts. Without this, the next search
 				// would find the same name again and insert a second prefix.
@@ -177,9 +177,9 @@ internal class _g4150 : _g842
 				// This is only done for unqualified class-level hits that still read as the
 				// original name. "this" and "base" are excluded because they are already object
 				// references.
-				if (locationName.Length == 0 && scope == Scope.ClassLevel && _g652 != "this" && _g652 != "base" && pos < line.Length && _g3054._g3085(line, pos, _g652, false, false, false))
+				if (locationName.Length == 0 && scope == Scope.ClassLevel && _g652 != "this" && _g652 != "base" && pos < line.Length && StringSearch.IsMatchAt(line, pos, _g652, false, false, false))
 				{
-					Copyright_LorriVik_g4201._g3862._g4210(ref line, pos, scopeName, builder, lines, firstLine, ref lineIndex, isStatement, lookup, state);
+					CodeModel.Instance._g4210(ref line, pos, scopeName, builder, lines, firstLine, ref lineIndex, isStatement, lookup, state);
 				}
 			}
 		}
@@ -226,14 +226,14 @@ internal class _g4150 : _g842
 		position += startIndex - oldStartIndex;
 
 		// Correct the upper/lower case of the first letter if more appropriate
-		if (position < line.Length && !_g3054._g3085(line, position, _g652, false, true, true) && _g3054._g3085(line, position, _g652, false, false, false))
+		if (position < line.Length && !StringSearch.IsMatchAt(line, position, _g652, false, true, true) && StringSearch.IsMatchAt(line, position, _g652, false, false, false))
 		{
-			line = Copyright_LorriVik_g846._g848(line, position, _g652.Length, _g652);
+			line = StringSearch.ReplaceRange(line, position, _g652.Length, _g652);
 		}
 
 		// The check is repeated because the steps above may have moved position, and the name must
 		// still be at that spot before it is replaced or prefixed.
-		if (_g652 != "this" && _g652 != "base" && position < line.Length && _g3054._g3085(line, position, _g652, false, false, false))
+		if (_g652 != "this" && _g652 != "base" && position < line.Length && StringSearch.IsMatchAt(line, position, _g652, false, false, false))
 		{
 			// Remove original object reference. (If not replacing with another object reference.)
 			string primaryObjectReferenceToInsert = "";
@@ -246,7 +246,7 @@ internal class _g4150 : _g842
                 // The replacement name takes the place of exactly _g652.Length characters at
                 // position. position then still points at the start of the new name, so "this."
                 // goes in front of it.
-                line = Copyright_LorriVik_g846._g848(line, position, _g652.Length, Copyright_LorriVik_g4126);
+                line = StringSearch.ReplaceRange(line, position, _g652.Length, Copyright_LorriVik_g4126);
 			}
 			// Insert main object reference.
 			else if (_g845 && qualifier.Length == 0 && !_g167 && !_g843)
@@ -273,8 +273,8 @@ internal class _g4150 : _g842
 				if (_g4124._g333 == names[i])
 				{
 					string list, typeName, variableName;
-					_g2353._g2393(declarations[i], out list, out typeName, out variableName);
-					_g3750._g3757(ref typeName, ref variableName);
+					TypeNameParser.ParseTypeName(declarations[i], out list, out typeName, out variableName);
+					TypeNames.Normalize(ref typeName, ref variableName);
 
 					// Only the first matching name is used. The rebuilt _g4159 is always non-array
 					// and gets a default _g734.

@@ -64,7 +64,7 @@ partial class _g4159 : _g769
       if (typeArguments.Length > 0)
       {
         _g672 = typeArguments;
-        _g267 = _g1814._g1823(_g672);
+        _g267 = TypeArgumentParser.CountTypeArguments(_g672);
       }
 
       if (arraySuffix.Length > 0)
@@ -73,7 +73,7 @@ partial class _g4159 : _g769
         string xml = arraySuffix;
         _g304._g309(ref xml);
         _g334 = xml;
-        _g2628 = _g3054._g3122(_g334, '[');
+        _g2628 = StringSearch.CountChar(_g334, '[');
       }
 
       _g333 = typeName;
@@ -228,7 +228,7 @@ partial class _g4159 : _g769
             _g4183 = false;
           }
         }
-        else if (Copyright_LorriVik_g4201._g3862._g144(_g333))
+        else if (_g1049._g144(_g333))
         {
           _g4183 = true;
         }
@@ -244,17 +244,17 @@ partial class _g4159 : _g769
         {
           if (voGenericTypeName.Length > 0)
           {
-            _genericTypeMapping = Copyright_LorriVik_g3861._g3862._g3867(voGenericTypeName, _g267);
+            _genericTypeMapping = LibraryMapping.Instance._g3867(voGenericTypeName, _g267);
             _hasTypeMapping = (_genericTypeMapping != null);
           }
           else if (voStructTypeName.Length > 0)
           {
-            _genericTypeMapping = Copyright_LorriVik_g3861._g3862._g3868(voStructTypeName, _g267);
+            _genericTypeMapping = LibraryMapping.Instance._g3868(voStructTypeName, _g267);
             _hasTypeMapping = (_genericTypeMapping != null);
           }
           else
           {
-            _customTypeMapping = Copyright_LorriVik_g4201._g3862._g4224(typeName, _g267);
+            _customTypeMapping = CodeModel.Instance._g4224(typeName, _g267);
             _hasTypeMapping = (_customTypeMapping != null);
           }
         }
@@ -272,15 +272,15 @@ partial class _g4159 : _g769
           {
             if (voGenericTypeName.Length > 0)
             {
-              _g685 = Copyright_LorriVik_g3861._g3862._g137(voGenericTypeName, _g267);
+              _g685 = LibraryMapping.Instance._g137(voGenericTypeName, _g267);
             }
             else if (voStructTypeName.Length > 0)
             {
-              _g685 = Copyright_LorriVik_g3861._g3862._g138(voStructTypeName, _g267);
+              _g685 = LibraryMapping.Instance._g138(voStructTypeName, _g267);
             }
             else if (voBaseType != null)
             {
-              _g685 = Copyright_LorriVik_g4201._g3862._g204(voBaseType._g268, _g267);
+              _g685 = CodeModel.Instance._g204(voBaseType._g268, _g267);
             }
             else
             {
@@ -359,12 +359,12 @@ partial class _g4159 : _g769
       {
         AddTypeFlags(interfaceType._g417, interfaceType._g267);
 
-        if (Copyright_LorriVik_g846._g852(interfaceType._g417, "System.") == false)
+        if (StringSearch.StartsWith(interfaceType._g417, "System.") == false)
         {
-          if (Copyright_LorriVik_g4201._g3862._g2282(interfaceType._g417, interfaceType._g267, out var voParentBaseType))
+          if (CodeModel.Instance._g2282(interfaceType._g417, interfaceType._g267, out var voParentBaseType))
           {
             var vrInterfaceNamespaces = new HashSet<_g414>();
-            Copyright_LorriVik_g4201._g3862._g2287(voParentBaseType._g268, voParentBaseType._g267, vrInterfaceNamespaces);
+            CodeModel.Instance._g2287(voParentBaseType._g268, voParentBaseType._g267, vrInterfaceNamespaces);
             foreach (var voInterfaceNamespace in vrInterfaceNamespaces)
             {
               AddTypeFlags(voInterfaceNamespace._g417, voInterfaceNamespace._g267);
@@ -372,7 +372,7 @@ partial class _g4159 : _g769
 
             // When this application flag is set, recursion into the parent interface chain stops
             // after the first level.
-            if (App._g64)
+            if (App.CancelConversion)
             {
               return;
             }
@@ -381,7 +381,7 @@ partial class _g4159 : _g769
           }
           else
           {
-            var vrNamespaces = Copyright_LorriVik_g3861._g3862._g147(interfaceType._g417, interfaceType._g267);
+            var vrNamespaces = LibraryMapping.Instance._g147(interfaceType._g417, interfaceType._g267);
             if (vrNamespaces != null)
             {
               foreach (_g687 voNamespace in vrNamespaces)
@@ -396,14 +396,14 @@ partial class _g4159 : _g769
       if (hasBaseType)
       {
         var vrInterfaceNamespaces = new HashSet<_g414>();
-        Copyright_LorriVik_g4201._g3862.Copyright_LorriVik_g2286(typeName, typeArgumentCount, vrInterfaceNamespaces);
+        CodeModel.Instance._g2287(typeName, typeArgumentCount, vrInterfaceNamespaces);
         foreach (var voInterfaceNamespace in vrInterfaceNamespaces)
         {
           AddTypeFlags(voInterfaceNamespace._g417, voInterfaceNamespace._g267);
 
-          if (Copyright_LorriVik_g846._g852(voInterfaceNamespace._g417, "System.") == false)
+          if (StringSearch.StartsWith(voInterfaceNamespace._g417, "System.") == false)
           {
-            var vrNamespaces = Copyright_LorriVik_g3861._g3862._g147(voInterfaceNamespace._g417, voInterfaceNamespace._g267);
+            var vrNamespaces = LibraryMapping.Instance._g147(voInterfaceNamespace._g417, voInterfaceNamespace._g267);
             if (vrNamespaces != null)
             {
               foreach (_g687 voNamespace in vrNamespaces)
@@ -414,9 +414,9 @@ partial class _g4159 : _g769
           }
         }
       }
-      else if (Copyright_LorriVik_g846._g852(typeName, "System.") == false)
+      else if (StringSearch.StartsWith(typeName, "System.") == false)
       {
-        var vrNamespaces = Copyright_LorriVik_g3861._g3862._g147(typeName, typeArgumentCount);
+        var vrNamespaces = LibraryMapping.Instance._g147(typeName, typeArgumentCount);
         if (vrNamespaces != null)
         {
           foreach (_g687 voNamespace in vrNamespaces)
@@ -440,7 +440,7 @@ partial class _g4159 : _g769
         _isList = true;
         _g4184 = true;
       }
-      else if (_g304._g329(typeName))
+      else if (CollectionTypes.IsDictionaryType(typeName))
       {
         _isDictionary  = true;
         _g4184 = true;
@@ -470,7 +470,7 @@ partial class _g4159 : _g769
             break;
 
           default:
-            var vrVBSimpleImports = Copyright_LorriVik_g4201._g3862._g4219(typeName, typeArgumentCount, out _);
+            var vrVBSimpleImports = CodeModel.Instance._g4219(typeName, typeArgumentCount, out _);
             if (vrVBSimpleImports != null)
             {
               _simpleImports.AddRange(vrVBSimpleImports);
@@ -488,7 +488,7 @@ partial class _g4159 : _g769
       get {
         if (_arrayMembersCache == null)
         {
-          Copyright_LorriVik_g3861._g3862._g133("System.Array", 0, out _arrayMembersCache);
+          LibraryMapping.Instance._g133("System.Array", 0, out _arrayMembersCache);
         }
         return _arrayMembersCache;
       }
@@ -537,14 +537,14 @@ partial class _g4159 : _g769
           {
             _g2627 = false;
           }
-          else if (Copyright_LorriVik_g846._g850(vmRank, '('))
+          else if (StringSearch.StartsWith(vmRank, '('))
           {
             _g2627 = false;
           }
           else
           {
             Copyright_LorriVik_g2631 = true;
-            _g2353._g2393(vmRank, out var voChars, out var voCapitalChars, out var voUnderscoreChars);
+            TypeNameParser.ParseTypeName(vmRank, out var voChars, out var voCapitalChars, out var voUnderscoreChars);
             _elementType = new _g4159(voChars, voCapitalChars, voUnderscoreChars, new _g734(), isDeclaration);
           }
         }
@@ -557,11 +557,11 @@ partial class _g4159 : _g769
         // Set before the nested construction and read by ResolveElementTypes, so a type whose
         // indexer type resolves back to its own source file does not recurse again. It is static,
         // so it covers only one resolution chain at a time.
-        _isResolvingIndexerType = _g333 == vmSnakeCaseFileName || Copyright_LorriVik_g846._g854(_g333, "." + vmSnakeCaseFileName); // if called recursively break cycle
+        _isResolvingIndexerType = _g333 == vmSnakeCaseFileName || StringSearch.EndsWith(_g333, "." + vmSnakeCaseFileName); // if called recursively break cycle
 
         try
         {
-          _g3750._g3757(ref voNamespace, ref voParentClass);
+          TypeNames.Normalize(ref voNamespace, ref voParentClass);
           _indexerType = new _g4159(voFileName, voNamespace, voParentClass, new _g734(), isDeclaration);
         }
         finally
@@ -582,11 +582,11 @@ partial class _g4159 : _g769
 
       if (_g2629)
       {
-        if (position < line.Length && _g3054._g3124(line, position) == '[')
+        if (position < line.Length && StringSearch.NextNonSpaceChar(line, position) == '[')
         {
           var vmStartBracket = line.IndexOf('[', position);
 
-          var vmNextChar = _g3054._g3124(line, vmStartBracket + 1);
+          var vmNextChar = StringSearch.NextNonSpaceChar(line, vmStartBracket + 1);
           // Empty brackets, a bare comma or a nested '[' do not count as an index. For example,
           // a[] or a[,] is a declaration shape, not an element access.
           if (vmNextChar != ']' && vmNextChar != ',' && vmNextChar != '[')
@@ -624,11 +624,11 @@ partial class _g4159 : _g769
 
         if (position < line.Length)
         {
-          if (_g3054._g3124(line, position) == '[')
+          if (StringSearch.NextNonSpaceChar(line, position) == '[')
           {
             var vmStartBracket = line.IndexOf('[', position);
 
-            var vmEndBracket = _g350._g358(line, vmStartBracket);
+            var vmEndBracket = StringSearch.MatchingBracket(line, vmStartBracket);
             if (vmEndBracket > -1)
             {
               token += line.Substring(position, 1 + vmEndBracket - position);
@@ -639,11 +639,11 @@ partial class _g4159 : _g769
               return _elementType;
             }
           }
-          else if (_g3054._g3085(line, position, ".get(", false, true, true))
+          else if (StringSearch.IsMatchAt(line, position, ".get(", false, true, true))
           {
             var vmArgumentStartBracket = line.IndexOf('(', position);
 
-            var vmArgumentEndBracket = _g350._g358(line, vmArgumentStartBracket);
+            var vmArgumentEndBracket = StringSearch.MatchingBracket(line, vmArgumentStartBracket);
             if (vmArgumentEndBracket > -1)
             {
               token += line.Substring(position, 1 + vmArgumentEndBracket - position);
@@ -658,15 +658,15 @@ partial class _g4159 : _g769
       }
       else if (_indexerType != null)
       {
-        if (position < line.Length && (_g3054._g3085(line, position, ".get(", false, true, true)))
+        if (position < line.Length && (StringSearch.IsMatchAt(line, position, ".get(", false, true, true)))
         {
           var vmStartBracket = line.IndexOf('(', position);
 
-          var vmNextChar = _g3054._g3124(line, vmStartBracket + 1);
+          var vmNextChar = StringSearch.NextNonSpaceChar(line, vmStartBracket + 1);
           // An empty .get() has no key, so it is not an indexer access.
           if (vmNextChar != ')')
           {
-            var vmEndBracket = _g350._g358(line, vmStartBracket);
+            var vmEndBracket = StringSearch.MatchingBracket(line, vmStartBracket);
             if (vmEndBracket > -1)
             {
               token += line.Substring(position, 1 + vmEndBracket - position);
@@ -745,13 +745,13 @@ partial class _g4159 : _g769
 
           // The value conversion for the current type runs before any array or collection rewrite,
           // so it sees the token in its current shape.
-          voObjectType._valueConverter._g3932(ref line, context, ref tokenStart, ref tokenEnd);
+          voObjectType._valueConverter.ConvertAdjacentExpression(ref line, context, ref tokenStart, ref tokenEnd);
 
           if (voObjectType._g2629)
           {
             ConvertArrayAccess(ref line, vmToken, voObjectType._g333, voObjectType._g672 ,voObjectType._g334, voObjectType._g2628, skipDeclarationCheck, ref tokenStart, ref tokenEnd);
 
-            if (tokenEnd < line.Length && _g3054._g3124(line, tokenEnd) == '.')
+            if (tokenEnd < line.Length && StringSearch.NextNonSpaceChar(line, tokenEnd) == '.')
             {
               if (_g3442.Copyright_LorriVik_g2261(ref line, vmToken, "System.Array",ArrayMembers, tokenStart, tokenEnd))
               {
@@ -839,44 +839,44 @@ partial class _g4159 : _g769
             {
               _g304.Copyright_LorriVik_g326(ref line, vmToken, ref tokenStart, ref tokenEnd);
 
-              if (tokenEnd < line.Length && _g3054._g3085(line, tokenEnd, ".append(", false, true, true))
+              if (tokenEnd < line.Length && StringSearch.IsMatchAt(line, tokenEnd, ".append(", false, true, true))
               {
                 var vmStartBracket = line.IndexOf('(', tokenEnd);
-                var vmEndBracket = _g350._g358(line, vmStartBracket);
+                var vmEndBracket = StringSearch.MatchingBracket(line, vmStartBracket);
                 if (vmEndBracket > -1)
                 {
-                  var vmString = _g350.Copyright_LorriVik_g356(line, vmStartBracket, vmEndBracket);
+                  var vmString = StringSearch.BracketContents(line, vmStartBracket, vmEndBracket);
                   // An append is converted only when it has exactly one top-level argument and an
                   // element type is known. Multi-argument or empty calls are left untouched.
-                  if (vmString.Length > 0 && _g3054._g3105(vmString, ',', false).Length == 1 && voObjectType._elementType != null)
+                  if (vmString.Length > 0 && StringSearch.SplitOutside(vmString, ',', false).Length == 1 && voObjectType._elementType != null)
                   {
                     var vmReplacementValue = vmString;
-                    if (vmReplacementValue.Length > 0 && voObjectType._elementType._valueConverter._g3924(ref vmReplacementValue, context, skipDeclarationCheck, false))
+                    if (vmReplacementValue.Length > 0 && voObjectType._elementType._valueConverter.TryConvert(ref vmReplacementValue, context, skipDeclarationCheck, false))
                     {
-                      line = Copyright_LorriVik_g846._g848(line, vmStartBracket + 1, vmEndBracket - vmStartBracket - 1, vmReplacementValue);
+                      line = StringSearch.ReplaceRange(line, vmStartBracket + 1, vmEndBracket - vmStartBracket - 1, vmReplacementValue);
                     }
                   }
                 }
               }
-              else if (tokenEnd < line.Length && _g3054._g3085(line, tokenEnd, ".insert(", false, true, true))
+              else if (tokenEnd < line.Length && StringSearch.IsMatchAt(line, tokenEnd, ".insert(", false, true, true))
               {
                 var vmStartBracket = line.IndexOf('(', tokenEnd);
-                var vmEndBracket = _g350._g358(line, vmStartBracket);
+                var vmEndBracket = StringSearch.MatchingBracket(line, vmStartBracket);
                 if (vmEndBracket > -1)
                 {
-                  var vmString = _g350.Copyright_LorriVik_g356(line, vmStartBracket, vmEndBracket);
+                  var vmString = StringSearch.BracketContents(line, vmStartBracket, vmEndBracket);
                   if (vmString.Length > 0)
                   {
-                    var voParameters = _g3054._g3105(vmString, ',', false);
+                    var voParameters = StringSearch.SplitOutside(vmString, ',', false);
                     if (voParameters.Length == 2 && voObjectType._elementType != null)
                     {
                       // VB Insert(index, item) and Python insert(index, item) share the same
                       // order. Only the item, the second argument, goes through the element
                       // converter, and the index is kept as is.
                       var vmReplacementValue = voParameters[1].Trim(); // in Python this is the second argument
-                      if (vmReplacementValue.Length > 0 && voObjectType._elementType._valueConverter._g3924(ref vmReplacementValue, context, skipDeclarationCheck, false))
+                      if (vmReplacementValue.Length > 0 && voObjectType._elementType._valueConverter.TryConvert(ref vmReplacementValue, context, skipDeclarationCheck, false))
                       {
-                        line = Copyright_LorriVik_g846._g848(line, vmStartBracket + 1, vmEndBracket - vmStartBracket - 1, voParameters[0].Trim() + ", " + vmReplacementValue); // in Python this is the first argument
+                        line = StringSearch.ReplaceRange(line, vmStartBracket + 1, vmEndBracket - vmStartBracket - 1, voParameters[0].Trim() + ", " + vmReplacementValue); // in Python this is the first argument
                       }
                     }
                   }
@@ -923,7 +923,7 @@ partial class _g4159 : _g769
         return false;
       }
 
-      if (_g3054._g3124(line, tokenEnd) == '=')
+      if (StringSearch.NextNonSpaceChar(line, tokenEnd) == '=')
       {
         var vmAssignmentCharacter = line.IndexOf('=', tokenEnd);
 
@@ -937,10 +937,10 @@ partial class _g4159 : _g769
           return false;
         }
 
-        if (_g3054._g3124(line, vmAssignmentCharacter + 1) == '(')
+        if (StringSearch.NextNonSpaceChar(line, vmAssignmentCharacter + 1) == '(')
         {
           var vmOpenBracket = line.IndexOf('(', vmAssignmentCharacter + 1);
-          var vmCloseBracket = _g350._g358(line, vmOpenBracket);
+          var vmCloseBracket = StringSearch.MatchingBracket(line, vmOpenBracket);
           // Outer parentheses are dropped only when they close exactly at the end of the line. The
           // closing one is removed first, so the opening index stays valid.
           if (vmCloseBracket > 0 && vmCloseBracket + 1 == line.Length)
@@ -981,7 +981,7 @@ partial class _g4159 : _g769
         {
           if (vmLeftOverNextToken == _g3180._g3182)
           {
-            var vmNextNonWhiteSpaceCharacter = _g3054._g3109(line, _g3180._g3182, vmAssignmentCharacter + 1, true) + _g3180._g3182.Length;
+            var vmNextNonWhiteSpaceCharacter = StringSearch.IndexOfWord(line, _g3180._g3182, vmAssignmentCharacter + 1, true) + _g3180._g3182.Length;
             vmNewValue = _g1842._g1852(line, vmNextNonWhiteSpaceCharacter);
             voReplacedParametersString = true;
             vmIsAddressOf = true;
@@ -990,13 +990,13 @@ partial class _g4159 : _g769
           {
             if (vmLeftOverNextToken.Length == 0)
             {
-              if (_g3054._g3124(line, vmAssignmentCharacter + 1) == '(')
+              if (StringSearch.NextNonSpaceChar(line, vmAssignmentCharacter + 1) == '(')
               {
                 var vmOpenBracket = line.IndexOf('(', vmAssignmentCharacter + 1);
-                var vmCloseBracket = _g350._g358(line, vmOpenBracket);
+                var vmCloseBracket = StringSearch.MatchingBracket(line, vmOpenBracket);
                 if (vmCloseBracket > -1 && vmCloseBracket < line.Length - 1)
                 {
-                  if (_g3054._g3085(line, vmCloseBracket + 1, "=>", true, true, true))
+                  if (StringSearch.IsMatchAt(line, vmCloseBracket + 1, "=>", true, true, true))
                   {
                     vmLambdaCharacter            = Copyright_LorriVik_g846._g857(line, "=>", vmCloseBracket + 1);
                     // The lambda counts as having a body only if at least one character follows
@@ -1005,7 +1005,7 @@ partial class _g4159 : _g769
                     var vmArguments = line.Substring(vmOpenBracket + 1, vmCloseBracket - vmOpenBracket - 1);
                     if (vmArguments.Length > 0)
                     {
-                      var voArguments = _g3054._g3105(vmArguments, ',', false);
+                      var voArguments = StringSearch.SplitOutside(vmArguments, ',', false);
                       vmParametersString = "";
                       for (var viIndex = 0; viIndex < voArguments.Length; viIndex++)
                       {
@@ -1026,7 +1026,7 @@ partial class _g4159 : _g769
             else
             {
               var vmConstructCharacter = Copyright_LorriVik_g846._g857(line, vmLeftOverNextToken, vmAssignmentCharacter + 1) + vmLeftOverNextToken.Length;
-              if (_g3054._g3085(line, vmConstructCharacter, "=>", true, true, true))
+              if (StringSearch.IsMatchAt(line, vmConstructCharacter, "=>", true, true, true))
               {
                 vmLambdaCharacter            = Copyright_LorriVik_g846._g857(line, "=>", vmConstructCharacter);
                 vmLambdaExpressionContainsKeyword = (vmLambdaCharacter + 2 < line.Length - 1);
@@ -1034,7 +1034,7 @@ partial class _g4159 : _g769
               }
             }
 
-            if (vmLambdaCharacter == -1 && Copyright_LorriVik_g846._g854(line.Substring(vmAssignmentCharacter + 1).TrimEnd(';', ' '), vmLeftOverNextToken))
+            if (vmLambdaCharacter == -1 && StringSearch.EndsWith(line.Substring(vmAssignmentCharacter + 1).TrimEnd(';', ' '), vmLeftOverNextToken))
             {
               vmNewValue          = vmLeftOverNextToken;
               voReplacedParametersString = true;
@@ -1066,7 +1066,7 @@ partial class _g4159 : _g769
 
           if (vmNewValue.Length > 0)
           {
-            var vmLeftOverCurrentModuleName = _g4099._g3862._g2233();
+            var vmLeftOverCurrentModuleName = TypeContext.Instance._g2233();
             // Unqualified names that pass the check are prefixed with the current module name. A
             // "this." prefix is replaced by the module name, or simply dropped when there is none.
             if (vmNewValue.IndexOf('.') == -1)
@@ -1076,7 +1076,7 @@ partial class _g4159 : _g769
                 vmNewValue = vmLeftOverCurrentModuleName + "." + vmNewValue;
               }
             }
-            else if (Copyright_LorriVik_g846._g852(vmNewValue, "this."))
+            else if (StringSearch.StartsWith(vmNewValue, "this."))
             {
               if (vmLeftOverCurrentModuleName.Length > 0)
               {
@@ -1090,7 +1090,7 @@ partial class _g4159 : _g769
 
             // AddressOf targets that pass this lookup get None as the bound object. All other
             // function values bind to self.
-            if (vmIsAddressOf && Copyright_LorriVik_g4201._g3862._g2340(vmNewValue))
+            if (vmIsAddressOf && CodeModel.Instance._g2340(vmNewValue))
             {
               line = line.Substring(0, vmAssignmentCharacter + 1) + " " + vmFunctionToCall + "(" + vmNewValue + ", None)";
             }
@@ -1124,14 +1124,14 @@ partial class _g4159 : _g769
 		private static void GetLambdaBody(string line, int lambdaIndex, out string lambdaBody)
     {
       var vmRightOfLambda = lambdaIndex + 2;
-      if (_g350._g369(line, lambdaIndex, _g348.Round))
+      if (StringSearch.IsInside(line, lambdaIndex, _g348.Round))
       {
-        var vmStartBracket = _g350._g357(line, lambdaIndex, _g348.Round);
-        var vmEndBracket = _g350._g358(line, vmStartBracket);
+        var vmStartBracket = StringSearch.EnclosingBracket(line, lambdaIndex, _g348.Round);
+        var vmEndBracket = StringSearch.MatchingBracket(line, vmStartBracket);
         if (vmEndBracket > -1)
         {
           var voString = line.Substring(vmRightOfLambda, vmEndBracket - vmRightOfLambda).Trim();
-          var voParameters = _g3054._g3105(voString, ',', false);
+          var voParameters = StringSearch.SplitOutside(voString, ',', false);
           lambdaBody = voParameters[0];
         }
         else
@@ -1151,17 +1151,17 @@ partial class _g4159 : _g769
       // the line, because its offsets may have moved.
       if (!skipDeclarationCheck && _g3442.Copyright_LorriVik_g3451(ref line, token, tokenStart, typeName, typeArguments))
       {
-        tokenStart = _g3054._g3109(line, token, 0, true);
+        tokenStart = StringSearch.IndexOfWord(line, token, 0, true);
         tokenEnd = tokenStart + token.Length;
       }
 
-      if (tokenEnd < line.Length && _g3054._g3124(line, tokenEnd) == '(')
+      if (tokenEnd < line.Length && StringSearch.NextNonSpaceChar(line, tokenEnd) == '(')
       {
         var vmStartBracket = line.IndexOf('(', tokenEnd);
 
         // An empty "()" after an array is left as is. Only indexed calls are converted to bracket
         // form with the array rank.
-        if (_g3054._g3124(line, vmStartBracket + 1) == ')')
+        if (StringSearch.NextNonSpaceChar(line, vmStartBracket + 1) == ')')
         {
           return; // do nothing, as there are no indices
         }
@@ -1176,18 +1176,18 @@ partial class _g4159 : _g769
 
 		private static void ConvertKnownCollectionAccess(ref string line, string token, ref int tokenStart, ref int tokenEnd)
     {
-      _g3442._g3488(ref line, token, ref tokenStart, ref tokenEnd, 1, 1, "Item", false, false, true, false, false);
+      TransFunctions.ProcessLimitedFunction(ref line, token, ref tokenStart, ref tokenEnd, 1, 1, "Item", false, false, true, false, false);
 
-      if (tokenEnd < line.Length && _g3054._g3085(line, tokenEnd, ".Add", false, false, false))
+      if (tokenEnd < line.Length && StringSearch.IsMatchAt(line, tokenEnd, ".Add", false, false, false))
       {
         var vmStartBracket = line.IndexOf('(', tokenEnd);
 
         if (vmStartBracket > -1)
         {
-          var voParameters = _g350._g355(line, vmStartBracket);
+          var voParameters = StringSearch.BracketContents(line, vmStartBracket);
           var vmParameters = voParameters;
 
-          var voArguments = _g3054._g3105(voParameters, ',', false);
+          var voArguments = StringSearch.SplitOutside(voParameters, ',', false);
           // Pads Add calls that have fewer than four arguments with trailing null arguments, so
           // the call always carries four. For example, Add(k) becomes Add(k, null, null, null).
           if (voArguments.Length < 4)
@@ -1197,7 +1197,7 @@ partial class _g4159 : _g769
               vmParameters += ", null";
             }
 
-            line = Copyright_LorriVik_g846._g848(line, 1 + vmStartBracket, voParameters.Length, vmParameters);
+            line = StringSearch.ReplaceRange(line, 1 + vmStartBracket, voParameters.Length, vmParameters);
           }
         }
       }

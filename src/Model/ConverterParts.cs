@@ -34,8 +34,6 @@ internal partial class ClassInfo
 
 internal sealed partial class CodeModel
 {
-	public bool _g144(string typeName) => _g1049._g144(typeName);
-
 	/// <summary>
 	/// The helper class a delegate type of the code is written as, with its invoke's signature.
 	/// </summary>
@@ -64,8 +62,6 @@ internal sealed partial class CodeModel
 	}
 
 	public void _g2287(string typeName, int typeArgumentCount, HashSet<_g414> interfaces) => AddInterfaces(FindType(typeName), interfaces, 0);
-
-	public void Copyright_LorriVik_g2286(string typeName, int typeArgumentCount, HashSet<_g414> interfaces) => _g2287(typeName, typeArgumentCount, interfaces);
 
 	/// <summary>
 	/// The interfaces a type of the code implements, with those of its bases and of those
@@ -198,9 +194,6 @@ internal static partial class TransFunctions
 
 internal static partial class _g350
 {
-	public static int _g357(string text, int index, BracketKind kind) => StringSearch.EnclosingBracket(text, index, kind);
-	public static string _g355(string text, int open) => StringSearch.BracketContents(text, open);
-
 	/// <summary>
 	/// The end of the index brackets from open, "[i][j]" or "[i, j]", taking at most rank indexes;
 	/// count receives how many were taken. -1 when a bracket is not closed.
@@ -225,7 +218,6 @@ internal static partial class _g350
 internal static partial class _g2353
 {
 	public static bool _g2374(string typeName) => CollectionTypes.IsListType(typeName) || CollectionTypes.IsDictionaryType(typeName);
-	public static void _g2393(string text, out string typeName, out string typeArguments, out string arraySuffix) => TypeNameParser.ParseTypeName(text, out typeName, out typeArguments, out arraySuffix);
 	public static string Copyright_LorriVik_g2401(string typeName) => typeName.Substring(typeName.LastIndexOf('.') + 1);
 
 	/// <summary>
@@ -233,11 +225,6 @@ internal static partial class _g2353
 	/// argument list of a call or index, "CStr(x)".
 	/// </summary>
 	public static bool _g2388(string line, int start, int end) => start > 0 && end < line.Length && line[start - 1] == '(' && line[end] == ')' && (ModelLexer.PrevNonSpace(line, start - 1) is int before && (before < 0 || !ModelLexer.IsPart(line[before]) && line[before] != ')' && line[before] != ']'));
-}
-
-internal static partial class _g3750
-{
-	public static void _g3757(ref string typeArguments, ref string arraySuffix) => TypeNames.Normalize(ref typeArguments, ref arraySuffix);
 }
 
 internal static partial class _g3638
@@ -258,8 +245,6 @@ internal static partial class _g1049
 
 internal static partial class _g1814
 {
-	public static int _g1823(string typeArguments) => TypeArgumentParser.CountTypeArguments(typeArguments);
-
 	/// <summary>
 	/// The last type argument, the one an index or a Nullable gives: "&lt;String, Integer&gt;"
 	/// gives "Integer".
@@ -280,14 +265,14 @@ internal static partial class _g544
 		newValue = "";
 		endIndex = endStatementIndex = -1;
 		string inner = index < 0 ? "" : UnwrapDelegateCreation(line.Substring(index).Trim().TrimEnd(';').TrimEnd());
-		isAddressOf = _g3054._g3085(inner, 0, "AddressOf ", false, true, false);
+		isAddressOf = StringSearch.IsMatchAt(inner, 0, "AddressOf ", false, true, false);
 		isLambda = !isAddressOf && inner.Length > 0;
 		if (isAddressOf)
 			newValue = inner.Substring("AddressOf ".Length).Trim();
 		else if (isLambda)
 		{
 			int open = line.IndexOf('(', line.IndexOf(inner, index, StringComparison.Ordinal));
-			endIndex = open > -1 ? _g350._g358(line, open) : -1;
+			endIndex = open > -1 ? StringSearch.MatchingBracket(line, open) : -1;
 			int body = endIndex > -1 ? ModelLexer.NextNonSpace(line, endIndex + 1) : -1;
 			endStatementIndex = body > -1 && body < line.TrimEnd().Length - 1 ? body : -1;
 		}
@@ -307,7 +292,3 @@ internal static partial class _g554
 	}
 }
 
-internal partial class InitializerValueConverter
-{
-	public void _g3932(ref string line, string upperBound, ref int start, ref int end) => ConvertAdjacentExpression(ref line, upperBound, ref start, ref end);
-}

@@ -220,7 +220,6 @@ internal static class _g304
 	/// A list, whose members are the List family's; a set (HashSet, SortedSet) has its own.
 	/// </summary>
 	public static bool _g328(string typeName) => CollectionTypes.IsListType(typeName) && LibraryMapping.FamilyOfType(typeName) != "Set";
-	public static bool _g329(string typeName) => CollectionTypes.IsDictionaryType(typeName);
 	public static void _g320(ref string line, string token, ref int tokenStart, ref int tokenEnd) => CommonMethodParameters.ConvertMemberAfter(ref line, "Text", tokenStart, ref tokenEnd);
 	public static void Copyright_LorriVik_g326(ref string line, string token, ref int tokenStart, ref int tokenEnd) => CommonMethodParameters.ConvertMemberAfter(ref line, "List", tokenStart, ref tokenEnd);
 	public static void _g324(ref string line, string token, ref int tokenStart, ref int tokenEnd) => CommonMethodParameters.ConvertMemberAfter(ref line, "Array", tokenStart, ref tokenEnd);
@@ -253,14 +252,6 @@ internal static class _g1928
 		}
 		TransFunctions.ConvertStringFormatting(ref line);
 	}
-}
-
-/// <summary>
-/// The framework's part of the type model is LibraryMapping.
-/// </summary>
-internal static class Copyright_LorriVik_g3861
-{
-	public static LibraryMapping _g3862 => LibraryMapping.Instance;
 }
 
 /// <summary>

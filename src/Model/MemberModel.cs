@@ -178,9 +178,6 @@ internal partial class MethodMemberInfo
 
 	public override bool _g823(string name, out string typeName, out string typeArguments, out string arraySuffix) => TryResolveElementType(name, out typeName, out typeArguments, out arraySuffix);
 
-	public bool Copyright_LorriVik_g4136(ref string code, ref int qualifierStart, ref int nameIndex, ref int endIndex, string name, ref string qualifier, string typeArguments, StringBuilder declarations, List<string> lines, ref int lineIndex, Dictionary<string, int> tempCounters, bool invokeDelegate, out bool abort, ref bool changed, bool inLoop, ConversionPass.Context pass)
-		=> ConvertReference(ref code, ref qualifierStart, ref nameIndex, ref endIndex, name, ref qualifier, typeArguments, declarations, lines, ref lineIndex, tempCounters, invokeDelegate, out abort, ref changed, inLoop, pass);
-
 	public void _g4135(ref string code, string name, Scope scope, string scopeName, bool ignoreCase, StringBuilder declarations, List<string> lines, int startLine, ref int lineIndex, Dictionary<string, int> tempCounters, out bool abort, ref bool changed, bool inLoop, ConversionPass.Context pass, bool invokeDelegate = false)
 		=> ConvertAllReferences(ref code, name, scope, scopeName, ignoreCase, declarations, lines, startLine, ref lineIndex, tempCounters, out abort, ref changed, inLoop, pass, invokeDelegate);
 }
@@ -241,12 +238,6 @@ internal static class ReferenceMatcher
 		return open < 0 || code[open] != '(' || isIndexable
 			|| CodeModel.Instance.FindType(className)?.Named(name).FirstOrDefault(m => m.IsValue) is MemberSymbol field && Regex.IsMatch(CodeModel.BaseTypeName(field.TypeName), @"^(System\.)?(Action|Func|Predicate|Comparison|Converter|EventHandler)$");
 	}
-
-	public static bool _g2032(string code, string name, int nameIndex, Scope scope, bool isShared, string className, string classTypeParameters, string namespaceName, out string qualifier, out string typeArguments, string scopeName, out int qualifierStart, out int endIndex, MemberSignature signature, bool isDelegate, bool ignoreCase, CodeOrigin origin, List<ParameterInfo> parameters, bool isGeneric, bool isExtension)
-		=> IsMemberReference(code, name, nameIndex, scope, isShared, className, classTypeParameters, namespaceName, out qualifier, out typeArguments, scopeName, out qualifierStart, out endIndex, signature, isDelegate, ignoreCase, origin, parameters, isGeneric, isExtension);
-
-	public static bool _g2034(string code, string name, int nameIndex, Scope scope, bool isShared, string className, string classTypeParameters, string namespaceName, out string qualifier, string scopeName, out int qualifierStart, out int endIndex, bool isStatement, CodeOrigin origin, bool isIndexable)
-		=> IsFieldReference(code, name, nameIndex, scope, isShared, className, classTypeParameters, namespaceName, out qualifier, scopeName, out qualifierStart, out endIndex, isStatement, origin, isIndexable);
 
 	private static bool IsReference(string code, string name, int nameIndex, Scope scope, bool isShared, string className, string scopeName, bool ignoreCase, out string qualifier, out int qualifierStart, out int endIndex)
 	{

@@ -94,18 +94,6 @@ internal static class ConversionNotes
     private static void AppendLine(StringBuilder output, string line) => output.Append(output.Length == 0 ? line : "\r\n" + line);
 }
 
-/// <summary>
-/// The note store under the names of the shared passes: _g2060 = Reset, Copyright_LorriVik_g2061 =
-/// Flush, _g2068 = Add, _g2069 = a note with its own text.
-/// </summary>
-internal static class _g2045
-{
-    public static void _g2060() => ConversionNotes.Reset();
-    public static void Copyright_LorriVik_g2061(StringBuilder output) => ConversionNotes.Flush(output);
-    public static void _g2068(ConversionMessageType type) => ConversionNotes.Add(type);
-    public static void _g2069(StringBuilder output, MessageSeverity severity, string text) => ConversionNotes.Add(output, severity, text);
-}
-
 internal static class CommentWarnings
 {
     public static void Warning(ConversionMessageType type) => ConversionNotes.Add(type);

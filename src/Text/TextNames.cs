@@ -17,42 +17,13 @@ using S = StringSearch;
 
 internal static class _g3054
 {
-	public static IEnumerable<string> Copyright_LorriVik_g3081(string text) => S.SplitLines(text);
-	public static bool Copyright_LorriVik_g3086(string text, int endIndex, string value, bool skipWhitespace, bool ignoreCase, bool wholeWord) => S.IsMatchEndingAt(text, endIndex, value, skipWhitespace, ignoreCase, wholeWord);
-	public static bool Copyright_LorriVik_g3086(string text, int endIndex, char value, bool skipWhitespace) => S.IsMatchEndingAt(text, endIndex, value, skipWhitespace);
-	public static bool _g3086(string text, int endIndex, string value, bool skipWhitespace, bool ignoreCase, bool wholeWord) => Copyright_LorriVik_g3086(text, endIndex, value, skipWhitespace, ignoreCase, wholeWord);
-	public static int Copyright_LorriVik_g3101(string text, int index) => S.LiteralEnd(text, index);
-	public static void Copyright_LorriVik_g3111(ref string text) => S.CollapseSpaces(ref text);
-	public static bool Copyright_LorriVik_g3116(string text, int index) => S.IsWithinLiteralOrComment(text, index);
-	public static int Copyright_LorriVik_g3121(string text, string value) => S.Count(text, value);
-	public static char Copyright_LorriVik_g3126(string text, int index) => S.PreviousNonSpaceChar(text, index);
-	public static string _g3077(string text) => S.LeadingWhitespace(text);
-	public static string _g3080 => S.CurrentIndentation;
-	public static bool _g3084(string text, string value) => S.CompareIgnoreCase(text, value);
-	public static bool _g3085(string text, int index, string value, bool skipWhitespace, bool ignoreCase, bool wholeWord) => S.IsMatchAt(text, index, value, skipWhitespace, ignoreCase, wholeWord);
-	public static bool _g3085(string text, int index, char value, bool skipWhitespace) => S.IsMatchAt(text, index, value, skipWhitespace);
-	public static bool _g3088(string text) => S.IsCharLiteral(text);
 	/// <summary>
 	/// True when the text holds a character that is not in chars.
 	/// </summary>
 	public static bool _g3095(string text, string chars) => !S.ContainsOnlyChars(text, chars);
-	public static string _g3102(string text, string find, string replacement, bool all, bool ignoreCase, bool wholeWord) => S.ReplaceText(text, find, replacement, all, ignoreCase, wholeWord);
-	public static string _g3103(string text, string find, string replacement, bool ignoreCase, bool wholeWord) => S.ReplaceAll(text, find, replacement, ignoreCase, wholeWord);
-	public static string[] _g3105(string text, char separator, bool trim) => S.SplitOutside(text, separator, trim);
-	public static int _g3108(string text, string value, int startIndex) => S.IndexOfOutsideLiterals(text, value, startIndex);
-	public static int _g3108(string text, char value, int startIndex) => S.IndexOfOutsideLiterals(text, value, startIndex);
-	public static int _g3108(string text, string value, int startIndex, bool ignoreCase, bool wholeWord) => S.IndexOfOutsideLiterals(text, value, startIndex, ignoreCase, wholeWord);
-	public static int _g3109(string text, string word, int startIndex, bool matchCase) => S.IndexOfWord(text, word, startIndex, matchCase);
-	public static int _g3112(string text, char value, int startIndex) => S.LastIndexOfOutsideLiterals(text, value, startIndex);
 	public static int _g3112(string text, char value, int startIndex, bool wholeWord) => S.LastIndexOfOutsideLiterals(text, value.ToString(), startIndex, false, wholeWord);
 	public static int _g3112(string text, string value, int startIndex, bool wholeWord) => S.LastIndexOfOutsideLiterals(text, value, startIndex, false, wholeWord);
-	public static int _g3113(string text, string word, int startIndex, bool matchCase) => S.LastIndexOfWord(text, word, startIndex, matchCase);
-	public static bool _g3115(string text, int index) => S.IsInsideLiteral(text, index);
-	public static int _g3120(string text, int index) => S.LiteralEnd(text, index);
-	public static int _g3122(string text, char value) => S.CountChar(text, value);
-	public static char _g3124(string text, int index) => S.NextNonSpaceChar(text, index);
 	public static string _g3130(string text) => S.WordBefore(text, -1, true);
-	public static string _g3132(int count, string text) => S.Repeat(count, text);
 	public static string _g3135(string text) => text.Trim();
 }
 
@@ -109,19 +80,7 @@ internal static class StringHelper
 
 internal static class Copyright_LorriVik_g846
 {
-	public static bool Copyright_LorriVik_g851(string text, char value) => S.EndsWith(text, value);
-	public static bool _g851(string text, char value) => Copyright_LorriVik_g851(text, value);
-	public static int Copyright_LorriVik_g856(string text, string value) => S.IndexOfIgnoreCase(text, value);
-	public static string _g847(string text) => S.RemoveWhitespace(text);
-	public static string _g848(string text, int start, int length, string replacement) => S.ReplaceRange(text, start, length, replacement);
-	public static string _g849(string text, int index, char replacement) => S.ReplaceCharAt(text, index, replacement);
-	public static string _g849(string text, int index, string replacement) => S.ReplaceCharAt(text, index, replacement);
-	public static bool _g850(string text, char value) => S.StartsWith(text, value);
-	public static bool _g852(string text, string value) => S.StartsWith(text, value);
-	public static bool _g854(string text, string value) => S.EndsWith(text, value);
-	public static bool _g855(string text, string value) => S.EndsWithIgnoreCase(text, value);
 	public static int _g857(string text, string value, int startIndex = 0) => TextUtil.IndexOfOrdinal(text, value, startIndex);
-	public static int _g859(string text, string value, int startIndex) => S.LastIndexOf(text, value, startIndex);
 }
 
 internal static class Helpers
@@ -190,17 +149,6 @@ internal static class Parser
 	public static string[] SplitAndPreserveGroupings(string text, char separator, bool trim) => S.SplitOutside(text, separator, trim);
 }
 
-internal static partial class _g350
-{
-	public static string Copyright_LorriVik_g356(string text, int open, int close) => S.BracketContents(text, open, close);
-	public static int _g358(string text, int index) => S.MatchingBracket(text, index);
-	public static int _g363(string text, int index) => S.MatchingBracket(text, index);
-	public static bool _g369(string text, int index, BracketKind kind) => S.IsInside(text, index, kind);
-	public static BracketKind _g373(string text, int index) => S.EnclosingKind(text, index);
-	public static int _g378(string text, int index) => S.MatchingBracket(text, index);
-	public static int _g379(string text, int index) => S.MatchingBracket(text, index);
-}
-
 internal static class Strings
 {
 	public static int IndexOf(string text, string value, int startIndex = 0) => TextUtil.IndexOfOrdinal(text, value, startIndex);
@@ -242,10 +190,6 @@ internal static class Parentheses
 internal static class _g1842
 {
 	public static string Copyright_LorriVik_g1851(string text, int index) => S.WordAt(text, index, false);
-	public static string _g1851(string text, int index) => Copyright_LorriVik_g1851(text, index);
-	public static bool _g1843(char c) => S.IsIdentifierStartChar(c);
-	public static bool _g1844(char c) => S.IsIdentifierStartChar(c);
-	public static bool _g1845(char c) => char.IsLetter(c);
 	public static bool _g1847(string text) => S.IsIdentifier(text, false);
 	public static string _g1848(string text, int index) => S.WordBefore(text, index, false);
 	public static string _g1849(string text, int index) => S.WordBefore(text, index, true);
@@ -254,7 +198,6 @@ internal static class _g1842
 
 internal static class _g292
 {
-	public static string Copyright_LorriVik_g301(string line) => CommentHelper.CommentOut(line);
 	public static string _g293 => CommentHelper.SourceMarker;
 	public static string _g294 => CommentHelper.CommentMarker;
 	public static string _g295 => CommentHelper.CommentMarker;
@@ -289,9 +232,6 @@ internal static class StringHelper_Object
 internal static partial class _g2353
 {
 	public static int _g2405(List<string> lines, int start) => S.NextLineIndex(lines, start, false);
-	public static string _g2417(string text, int index, OperatorLevel level) => S.ExpressionBefore(text, index, level);
-	public static string _g2418(string text, int index, OperatorLevel level) => S.ExpressionAfter(text, index, level);
-	public static string _g2428(string text) => S.StripOuterParentheses(text);
 }
 
 internal static class TextHelper
@@ -306,13 +246,6 @@ internal static class TextHelper
 	public static int LastIndexOfWord(string text, string word, int startIndex) => S.LastIndexOfWord(text, word, startIndex, true);
 	public static string ReplaceAt(string text, int start, int length, string replacement) => S.ReplaceRange(text, start, length, replacement);
 	public static bool StartsWith(string text, string value) => S.StartsWith(text, value);
-}
-
-internal static class _g3144
-{
-	public static string Copyright_LorriVik_g3156 => S.IndentUnit;
-	public static string _g3156 => Copyright_LorriVik_g3156;
-	public static void Copyright_LorriVik_g3171(ref string line) => S.NormalizeIndentation(ref line);
 }
 
 internal static class Replace
@@ -334,17 +267,6 @@ internal static class OperandFinder
 	/// True when the operand is more than one term.
 	/// </summary>
 	public static bool NeedsParentheses(string operand) => S.TermEnd(operand.Trim(), 0) < operand.Trim().Length;
-}
-
-internal static class _g2128
-{
-	public static void Copyright_LorriVik_g2181(ref string line) => Numbers.ConvertOctalLiterals(ref line);
-	public static bool _g2129(string text) => Numbers.IsNumeric(text);
-	public static bool _g2130(string text) => Numbers.IsNumeric(text);
-	public static bool _g2132(string text) => Numbers.IsNumeric(text);
-	public static int _g2155(string text) => Numbers.ToInt(text);
-	public static string _g2167(string text) => Numbers.GetNextIntegral(text);
-	public static int _g2190(string text) => Numbers.HexLiteralLength(text);
 }
 
 internal static class NumberLiteral
@@ -426,7 +348,6 @@ internal static class _g1077
 	/// Whether written files start with a UTF-8 byte order mark.
 	/// </summary>
 	public static bool _g1085;
-	public static void _g1089(string path, string text, System.Text.Encoding encoding) => Dorbevo_VB_Converter_To_Cs.Classes.FileHelper.WriteAllText(path, text, encoding);
 }
 
 internal static class StringMethods

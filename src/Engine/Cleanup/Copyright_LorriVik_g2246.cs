@@ -19,7 +19,7 @@ internal static class Copyright_LorriVik_g2246
 		string statement = code.TrimStart();
 		// The split only knows the keywords in their usual casing.
 		foreach (string keyword in new[] {_g3180._g3288, _g3180._g3287})
-			if (_g3054._g3085(statement, 0, keyword, false, true, true))
+			if (StringSearch.IsMatchAt(statement, 0, keyword, false, true, true))
 			{
 				statement = keyword + statement.Substring(keyword.Length);
 				break;
@@ -28,7 +28,7 @@ internal static class Copyright_LorriVik_g2246
 		_g3342._g3362(ref statement, lines, ref last);
 		if (last == index)
 			return;
-		string indent = _g3054._g3077(line);
+		string indent = StringSearch.LeadingWhitespace(line);
 		lines[last] = indent + lines[last].TrimStart() + comment;
 		lines.Insert(index + 1, indent + statement.Trim());
 		handled = true;
@@ -43,10 +43,10 @@ internal static class Copyright_LorriVik_g2246
 		if (line.IndexOf("Erase", System.StringComparison.OrdinalIgnoreCase) == -1 || !SplitStatement(line, out string code, out string comment))
 			return;
 		string statement = code.Trim();
-		if (!_g3054._g3085(statement, 0, "Erase ", false, true, false))
+		if (!StringSearch.IsMatchAt(statement, 0, "Erase ", false, true, false))
 			return;
-		string[] arrays = _g3054._g3105(statement.Substring("Erase ".Length).Trim(), ',', false);
-		string indent = _g3054._g3077(line);
+		string[] arrays = StringSearch.SplitOutside(statement.Substring("Erase ".Length).Trim(), ',', false);
+		string indent = StringSearch.LeadingWhitespace(line);
 		for (int i = 0; i < arrays.Length; i++)
 			lines.Insert(index + 1 + i, indent + arrays[i].Trim() + " = Nothing" + (i == arrays.Length - 1 ? comment : ""));
 		handled = arrays.Length > 0;

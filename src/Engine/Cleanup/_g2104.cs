@@ -13,7 +13,7 @@ internal static class _g2104
 	{
 		value = "";
 		target = "";
-		if (index < 0 || !_g3054._g3085(line, index, name, false, false, true))
+		if (index < 0 || !StringSearch.IsMatchAt(line, index, name, false, false, true))
 			return false;
 		int equals = index + name.Length;
 		while (equals < line.Length && line[equals] == ' ')
@@ -24,7 +24,7 @@ internal static class _g2104
 		// The target is a single member chain: no space outside brackets and literals.
 		int offset = line.Length - line.TrimStart().Length;
 		for (int i = 0; i < assigned.Length; i++)
-			if (char.IsWhiteSpace(assigned[i]) && !_g350._g369(line, offset + i, _g348.Round) && !_g350._g369(line, offset + i, _g348.Square) && !_g3054._g3115(line, offset + i))
+			if (char.IsWhiteSpace(assigned[i]) && !StringSearch.IsInside(line, offset + i, _g348.Round) && !StringSearch.IsInside(line, offset + i, _g348.Square) && !StringSearch.IsInsideLiteral(line, offset + i))
 				return false;
 		value = line.Substring(equals + 1).Trim();
 		if (value.Length == 0)
@@ -44,9 +44,9 @@ internal static class _g2104
 		int start = -1;
 		while ((start = FindCall(line, function, start + 1, out int open, out int close)) > -1)
 		{
-			if (App._g64)
+			if (App.CancelConversion)
 				return;
-			string[] arguments = _g3054._g3105(line.Substring(open + 1, close - open - 1), ',', false);
+			string[] arguments = StringSearch.SplitOutside(line.Substring(open + 1, close - open - 1), ',', false);
 			if (arguments.Length != argumentCount)
 				continue;
 			string argument = Operand(arguments[0].Trim(), parenthesize);
@@ -66,9 +66,9 @@ internal static class _g2104
 		int start = -1;
 		while ((start = FindCall(line, function, start + 1, out int open, out int close)) > -1)
 		{
-			if (App._g64)
+			if (App.CancelConversion)
 				return;
-			string[] arguments = _g3054._g3105(line.Substring(open + 1, close - open - 1), ',', false);
+			string[] arguments = StringSearch.SplitOutside(line.Substring(open + 1, close - open - 1), ',', false);
 			if (arguments.Length != 1)
 				continue;
 			line = line.Substring(0, start) + "(" + typeName + ")" + Operand(arguments[0].Trim(), parenthesize) + line.Substring(close + 1);
@@ -82,12 +82,12 @@ internal static class _g2104
 	private static int FindCall(string line, string function, int start, out int open, out int close)
 	{
 		open = close = -1;
-		while ((start = _g3054._g3109(line, function, start, false)) > -1)
+		while ((start = StringSearch.IndexOfWord(line, function, start, false)) > -1)
 		{
-			if (_g3054.Copyright_LorriVik_g3126(line, start - 1) != '.' && _g3054._g3124(line, start + function.Length) == '(')
+			if (StringSearch.PreviousNonSpaceChar(line, start - 1) != '.' && StringSearch.NextNonSpaceChar(line, start + function.Length) == '(')
 			{
 				open = line.IndexOf('(', start + function.Length);
-				close = _g350._g358(line, open);
+				close = StringSearch.MatchingBracket(line, open);
 				if (close > -1)
 					return start;
 			}
@@ -106,7 +106,7 @@ internal static class _g2104
 			return argument;
 		bool single = argument[0] != '-' && argument[0] != '+';
 		for (int i = 0; single && i < argument.Length; i++)
-			single = !char.IsWhiteSpace(argument[i]) || _g350._g369(argument, i, _g348.Round) || _g350._g369(argument, i, _g348.Square) || _g3054._g3115(argument, i);
+			single = !char.IsWhiteSpace(argument[i]) || StringSearch.IsInside(argument, i, _g348.Round) || StringSearch.IsInside(argument, i, _g348.Square) || StringSearch.IsInsideLiteral(argument, i);
 		return single ? argument : "(" + argument + ")";
 	}
 }

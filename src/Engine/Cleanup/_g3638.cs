@@ -39,7 +39,7 @@ internal static partial class _g3638
 		if (text.Length < 2 || text[0] != '<' || text[1] == '=' || text[1] == '>')
 			return false;
 		int open = line.IndexOf('<');
-		return _g350._g379(line, open) > open;
+		return StringSearch.MatchingBracket(line, open) > open;
 	}
 
 	/// <summary>
@@ -67,8 +67,8 @@ internal static partial class _g3638
 	/// </summary>
 	public static bool _g3673(string line)
 	{
-		int index = _g3054._g3109(line, "Default", 0, false);
-		return index > -1 && !_g350._g369(line, index, _g348.Round);
+		int index = StringSearch.IndexOfWord(line, "Default", 0, false);
+		return index > -1 && !StringSearch.IsInside(line, index, _g348.Round);
 	}
 
 	/// <summary>
@@ -77,7 +77,7 @@ internal static partial class _g3638
 	/// </summary>
 	public static string Copyright_LorriVik_g3681(string line)
 	{
-		int keyword = _g3054._g3109(line, _g3180._g3272, 0, false);
+		int keyword = StringSearch.IndexOfWord(line, _g3180._g3272, 0, false);
 		if (keyword == -1)
 			return "";
 		int start = keyword + _g3180._g3272.Length;
@@ -95,20 +95,20 @@ internal static partial class _g3638
 	{
 		returnsTuple = false;
 		int asIndex = -1;
-		for (int found = -1; (found = _g3054._g3109(line, _g3180._g3185, found + 1, false)) > -1;)
-			if (!_g350._g369(line, found, _g348.Round) && !_g3054._g3115(line, found))
+		for (int found = -1; (found = StringSearch.IndexOfWord(line, _g3180._g3185, found + 1, false)) > -1;)
+			if (!StringSearch.IsInside(line, found, _g348.Round) && !StringSearch.IsInsideLiteral(line, found))
 				asIndex = found;
 		if (asIndex == -1)
 			return "";
 		string type = line.Substring(asIndex + _g3180._g3185.Length);
 		foreach (string clause in new[] {" Implements ", " Handles ", "="})
 		{
-			int end = _g3054._g3108(type, clause, 0, false, false);
-			if (end > -1 && !_g350._g369(type, end, _g348.Round))
+			int end = StringSearch.IndexOfOutsideLiterals(type, clause, 0, false, false);
+			if (end > -1 && !StringSearch.IsInside(type, end, _g348.Round))
 				type = type.Substring(0, end);
 		}
 		type = type.Trim();
-		if (_g3054._g3085(type, 0, "New ", false, false, true))
+		if (StringSearch.IsMatchAt(type, 0, "New ", false, false, true))
 			type = type.Substring("New ".Length).Trim();
 		returnsTuple = type.StartsWith("(");
 		return type;

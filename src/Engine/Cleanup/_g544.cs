@@ -15,22 +15,22 @@ internal static partial class _g544
 		if (line.IndexOf("AddressOf", System.StringComparison.OrdinalIgnoreCase) == -1 && line.IndexOf("Handler", System.StringComparison.OrdinalIgnoreCase) == -1)
 			return;
 		string statement = line.TrimStart();
-		if (_g3054._g3085(statement, 0, "AddHandler", false, true, true) || _g3054._g3085(statement, 0, "RemoveHandler", false, true, true))
+		if (StringSearch.IsMatchAt(statement, 0, "AddHandler", false, true, true) || StringSearch.IsMatchAt(statement, 0, "RemoveHandler", false, true, true))
 		{
-			string[] parts = _g3054._g3105(statement.Substring(statement.IndexOf(' ') + 1), ',', false);
+			string[] parts = StringSearch.SplitOutside(statement.Substring(statement.IndexOf(' ') + 1), ',', false);
 			if (parts.Length == 2)
 			{
 				string handler = UnwrapDelegateCreation(parts[1].Trim());
 				if (handler.Length > 0)
-					line = _g3054._g3077(line) + statement.Substring(0, statement.IndexOf(' ') + 1) + parts[0].Trim() + ", " + handler;
+					line = StringSearch.LeadingWhitespace(line) + statement.Substring(0, statement.IndexOf(' ') + 1) + parts[0].Trim() + ", " + handler;
 			}
 			return;
 		}
 
 		int start = -1;
-		while ((start = _g3054._g3109(line, "AddressOf", start + 1, false)) > -1)
+		while ((start = StringSearch.IndexOfWord(line, "AddressOf", start + 1, false)) > -1)
 		{
-			if (App._g64)
+			if (App.CancelConversion)
 				return;
 			int open = EnclosingCall(line, start);
 			if (open > -1 && !IsNewCall(line, open))
@@ -49,15 +49,15 @@ internal static partial class _g544
 	/// </summary>
 	private static string UnwrapDelegateCreation(string expression)
 	{
-		if (!_g3054._g3085(expression, 0, "New ", false, true, false))
+		if (!StringSearch.IsMatchAt(expression, 0, "New ", false, true, false))
 			return "";
 		int open = expression.IndexOf('(');
-		if (open > -1 && _g3054._g3085(expression, open, "(Of ", false, true, false))
-			open = expression.IndexOf('(', _g350._g358(expression, open) + 1);
-		if (open == -1 || _g350._g358(expression, open) != expression.Length - 1)
+		if (open > -1 && StringSearch.IsMatchAt(expression, open, "(Of ", false, true, false))
+			open = expression.IndexOf('(', StringSearch.MatchingBracket(expression, open) + 1);
+		if (open == -1 || StringSearch.MatchingBracket(expression, open) != expression.Length - 1)
 			return "";
 		string inner = expression.Substring(open + 1, expression.Length - open - 2).Trim();
-		bool isDelegateValue = _g3054._g3085(inner, 0, "AddressOf ", false, true, false) || _g3054._g3085(inner, 0, "Function", false, true, true) || _g3054._g3085(inner, 0, "Sub", false, true, true);
+		bool isDelegateValue = StringSearch.IsMatchAt(inner, 0, "AddressOf ", false, true, false) || StringSearch.IsMatchAt(inner, 0, "Function", false, true, true) || StringSearch.IsMatchAt(inner, 0, "Sub", false, true, true);
 		return isDelegateValue ? inner : "";
 	}
 
@@ -74,7 +74,7 @@ internal static partial class _g544
 		for (int i = before.Length - 1; i >= 0; i--)
 		{
 			char c = before[i];
-			if (c != '(' && c != ')' || _g3054._g3115(line, i))
+			if (c != '(' && c != ')' || StringSearch.IsInsideLiteral(line, i))
 				continue;
 			if (c == ')')
 				depth++;
@@ -98,14 +98,14 @@ internal static partial class _g544
 		string callee = line.Substring(0, open).TrimEnd();
 		if (callee.EndsWith(")"))
 		{
-			int typeArgumentsOpen = _g350._g363(callee, callee.Length - 1);
-			if (typeArgumentsOpen == -1 || !_g3054._g3085(callee, typeArgumentsOpen, "(Of ", false, true, false))
+			int typeArgumentsOpen = StringSearch.MatchingBracket(callee, callee.Length - 1);
+			if (typeArgumentsOpen == -1 || !StringSearch.IsMatchAt(callee, typeArgumentsOpen, "(Of ", false, true, false))
 				return false;
 			callee = callee.Substring(0, typeArgumentsOpen).TrimEnd();
 		}
 		int nameStart = callee.Length;
 		while (nameStart > 0 && (StringSearch.IsWordChar(callee[nameStart - 1]) || callee[nameStart - 1] == '.'))
 			nameStart--;
-		return nameStart < callee.Length && _g3054.Copyright_LorriVik_g3086(callee.Substring(0, nameStart), -1, "New", true, true, true);
+		return nameStart < callee.Length && StringSearch.IsMatchEndingAt(callee.Substring(0, nameStart), -1, "New", true, true, true);
 	}
 }

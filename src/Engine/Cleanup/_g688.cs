@@ -23,7 +23,7 @@ internal static class _g688
 		int pos = 0;
 		while (pos < line.Length)
 		{
-			if (App._g64)
+			if (App.CancelConversion)
 				return;
 			char c = line[pos];
 			if (c == '$' && pos + 1 < line.Length && line[pos + 1] == '"')

@@ -41,13 +41,7 @@ static partial class HelperClassesVBToPython
     /// modifiers stay for the callers that read them afterwards (ReadOnly, Shared, Shadows).
     /// </summary>
     public static void RemoveAccessModifiers(ref string line) => line = System.Text.RegularExpressions.Regex.Replace(line, @"^(\s*)(?:(?:Public|Private|Friend|Protected)\s+)+", "$1", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-
-    public static void _g3942(ref string line) => ReplaceKeywords(ref line);
-    public static void _g3947(ref string line) => PreProcessPreprocessorDirectives(ref line);
-    public static void _g3948(ref string line, out string typeParameters) => SetObjectReferenceCreation(ref line, out typeParameters);
-    public static void _g3957(ref string line) => RemoveAccessModifiers(ref line);
     public static string _g3963(string parameters, out bool hasOptional, bool recordParameters, List<string> refParameters, PythonConversion.ConversionData data) => ConvertParameterList(parameters, out hasOptional, recordParameters, refParameters, data);
-    public static bool _g3967(ref string text, out string typeArguments, bool removeOnly, int start, int limit) => ExtractTypeArguments(ref text, out typeArguments, removeOnly, start, limit);
 
     /// <summary>
     /// Puts angle-bracket type arguments back in VB form, "List&lt;T&gt;" as "List(Of T)", so the

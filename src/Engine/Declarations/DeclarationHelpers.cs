@@ -212,9 +212,9 @@ internal static class Functions
 
 internal static class ExpressionHelpers
 {
-    public static string GetExpressionBefore(string text, int index, ChangeToType level) => _g2353._g2417(text, index, level);
+    public static string GetExpressionBefore(string text, int index, ChangeToType level) => StringSearch.ExpressionBefore(text, index, level);
 
-    public static string GetExpressionAfter(string text, int index, ChangeToType level) => _g2353._g2418(text, index, level);
+    public static string GetExpressionAfter(string text, int index, ChangeToType level) => StringSearch.ExpressionAfter(text, index, level);
 
     /// <summary>
     /// The value inside a cast: CType(x, T), DirectCast(x, T), TryCast(x, T) or CInt(x) give x.

@@ -68,8 +68,6 @@ internal static partial class Copyright_LorriVik_g2636
     /// </summary>
     public static BuiltInType Copyright_LorriVik_g2706(string typeName) => _g2645.TryGetValue(typeName.Trim().TrimEnd('?'), out BuiltInType type) ? type : BuiltInType.None;
 
-    public static BuiltInType _g2706(string typeName) => Copyright_LorriVik_g2706(typeName);
-
     /// <summary>
     /// The integral types: each of them defaults to 0, and True converts to -1 in them.
     /// </summary>
@@ -91,8 +89,6 @@ internal static partial class Copyright_LorriVik_g2636
     /// True for a numeric or character literal.
     /// </summary>
     public static bool _g2678(string text) => LiteralConverter.TokenIsNumeric(text) || LiteralConverter.TypeAndAffixes(text, out string typeName, out _, out _, true, false) && typeName == "Char";
-
-    public static bool _g153(string text, out string typeName, out string arraySuffix, out string literalSuffix, bool literalsOnly, bool unknownAsObject) => LiteralConverter.TypeAndAffixes(text, out typeName, out arraySuffix, out literalSuffix, literalsOnly, unknownAsObject);
 
     /// <summary>
     /// The type of a literal and the type character or suffix it carries: "5L" gives Long and "L",
@@ -465,9 +461,4 @@ internal static partial class _g1049
     /// A structure, of the framework or of the converted code, whose default is a new instance.
     /// </summary>
     public static bool _g144(string typeName) => structures.Contains(typeName.Substring(typeName.LastIndexOf('.') + 1)) || CodeModel.Instance.FindType(typeName) is TypeSymbol type && type.Kind == TypeKind.DotNetStructType;
-
-    /// <summary>
-    /// A type whose default is 0: an enum.
-    /// </summary>
-    public static bool _g139(string typeName) => EnumRegistry.IsEnum(typeName);
 }

@@ -240,7 +240,7 @@ internal class MethodState : _g3830
         var parameters = new List<_g4027>();
         if (Copyright_LorriVik_g2921.Trim().Length > 0)
         {
-            foreach (string parameter in _g3054._g3105(Copyright_LorriVik_g2921, ',', false))
+            foreach (string parameter in StringSearch.SplitOutside(Copyright_LorriVik_g2921, ',', false))
             {
                 TypeDefaults.ParseParameter(parameter, out _, out string parameterName, out _, out _, out _, out _, out _);
                 parameters.Add(new _g4027(parameterName));

@@ -265,12 +265,6 @@ internal sealed partial class CodeModel
 
     public int OverloadCount(string name) => Current.Named(name).Count(m => m.Kind == MK.Method);
 
-    public bool _g2312(out string newName, out RenameKind renameKind) => TryGetRenamedMethod(out newName, out renameKind);
-
-    public int _g2315(string name) => OverloadCount(name);
-
-    public void _g4218(string name, RenameKind renameKind) => RegisterRename(name, renameKind);
-
     public bool IsLocal(string name) => IsLocalName(name);
 
     public bool IsField(string name) => FindInScope(name, m => m.IsValue) != null;

@@ -5,14 +5,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 
 /// <summary>
-/// The code model under its obfuscated spelling.
-/// </summary>
-internal static class Copyright_LorriVik_g4201
-{
-    public static CodeModel _g3862 => CodeModel.Instance;
-}
-
-/// <summary>
 /// Settings of the project being converted; empty for a snippet or a folder of files.
 /// </summary>
 internal sealed class ProjectSettings

@@ -171,14 +171,6 @@ internal sealed class TypeContext
 }
 
 /// <summary>
-/// The type and file names under their obfuscated spellings (module name, current class path).
-/// </summary>
-internal static class _g4099
-{
-    public static TypeContext _g3862 => TypeContext.Instance;
-}
-
-/// <summary>
 /// The class whose instance fields are being collected or written: the current type.
 /// </summary>
 internal static class CurrentClass

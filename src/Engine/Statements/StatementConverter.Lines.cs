@@ -23,7 +23,7 @@ static partial class TransFunctions
         if (_g3638._g3649(line))
         {
             int open = line.IndexOf('<');
-            line = line.Substring(0, open) + line.Substring(_g350._g379(line, open) + 1).TrimStart();
+            line = line.Substring(0, open) + line.Substring(StringSearch.MatchingBracket(line, open) + 1).TrimStart();
             ConversionNotes.Add(NoteType.NoEquivalentToAttributes);
         }
         ConvertIfOperator(ref line);
@@ -315,11 +315,6 @@ static partial class TransFunctions
             line = StringHelper.GetIndentation(line) + "End While";
     }
 
-    public static void _g3492(ref string line, List<string> lines, int lineIndex, VariableType memberType) => ProcessEnumMember(ref line, lines, lineIndex, memberType);
-
-    public static void _g3488(ref string line, string whichFunc, ref int index, ref int charAt, int maxArgs, int minArgs, string funcPlus, bool moveToBeforeArgs, bool noSpaceBeforeParentheses, bool removeExtraClosings, bool methodIfArgCountNotMet, bool leaveExisting)
-        => ProcessLimitedFunction(ref line, whichFunc, ref index, ref charAt, maxArgs, minArgs, funcPlus, moveToBeforeArgs, noSpaceBeforeParentheses, removeExtraClosings, methodIfArgCountNotMet, leaveExisting);
-
     /// <summary>Index just past the member name after Sub/Function/Property/Operator/Event, or -1.</summary>
     private static int MemberNameEnd(string line)
     {
@@ -366,9 +361,6 @@ static partial class TransFunctions
         if (markStatic)
             line = StringHelper.GetIndentation(line) + "@staticmethod\r\n" + line;
     }
-
-    /// <summary>Takes array brackets off a parameter or a type: "p1() As Integer" gives "p1 As Integer" and "[]".</summary>
-    public static void _g3538(ref string text, out string arrayBrackets, string name) => Functions.ExtractArrayBrackets(ref text, out arrayBrackets, name);
 
     /// <summary>
     /// A member that implements an interface member under the same name must keep that name, so

@@ -8,8 +8,6 @@ global using ExpressionBoundary = OperatorLevel;
 // The other names of the value converter reach TryConvert through these forwards.
 internal partial class InitializerValueConverter
 {
-    public bool _g3924(ref string value, string bracketContainer, bool hoistingCheckSameRank, bool compareOrToDefaultInitializer) => TryConvert(ref value, bracketContainer, hoistingCheckSameRank, compareOrToDefaultInitializer);
-
     /// <summary>
     /// The value converted to the type, in its Python form: members reached through their type
     /// take their Python names ("Mode.Slow" gives "Mode.SLOW"), VB's literal suffixes go ("0.5D",
