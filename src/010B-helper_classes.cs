@@ -29,7 +29,7 @@ internal class MethodDetails : _g3143
 
 internal class EnumConverter
 {
-    private _g386 underlyingType;
+    private BuiltInType underlyingType;
     private string underlyingTypeName = "";
     private string lastValue = "";
 
@@ -53,7 +53,7 @@ internal class EnumConverter
         // removed before the header is rebuilt.
         if(StringSearch.IndexOfWord(line, _g3180._g3293, 0, true) > -1)
         {
-            ConversionNotes.Add(_g422.NoEquivalentToShadows);
+            ConversionNotes.Add(ConversionMessageType.NoEquivalentToShadows);
             line = StringSearch.ReplaceAll(line, _g3180._g3293 + " ", "", false, true);
         }
         // Without an explicit underlying type, the enum is treated as Int. That choice decides how
@@ -67,7 +67,7 @@ internal class EnumConverter
         else
         {
             underlyingTypeName = "";
-            underlyingType = _g386.Int;
+            underlyingType = BuiltInType.Int;
         }
         // The header is rebuilt as a Python class deriving from Enum. Any "As type" clause is
         // dropped from the output line but kept in underlyingTypeName.
@@ -159,47 +159,47 @@ internal static partial class HelperCodeRegistry
         }
     }
 
-    private static readonly Dictionary<_g3989, HelperEntry> entries;
+    private static readonly Dictionary<HelperClass, HelperEntry> entries;
     private static string moduleName;
     private static string mainFunctionText;
 
     static HelperCodeRegistry()
     {
-        entries = new Dictionary<_g3989, HelperEntry>();
+        entries = new Dictionary<HelperClass, HelperEntry>();
         Initialize();
     }
 
     private static void Initialize()
     {
         entries.Clear();
-        entries.Add(_g3989.RefObject, new HelperEntry(HelperClassesVBToPython.RefObjectClassName, "helper_ref_object" + App.TargetFileExt, HelperClassesVBToPython.RefObjectText));
-        entries.Add(_g3989.TryParseHelper, new HelperEntry(HelperClassesVBToPython.TryParseHelperClassName, "helper_try_parse" + App.TargetFileExt, HelperClassesVBToPython.TryParseHelperText));
-        entries.Add(_g3989.DisposableInterface, new HelperEntry(HelperClassesVBToPython.DisposableInterfaceClassName, "helper_disposable" + App.TargetFileExt, HelperClassesVBToPython.DisposableInterfaceClassText));
-        entries.Add(_g3989.ControlChars, new HelperEntry(CreateHelperClasses.ControlCharsClassName, "helper_control_chars" + App.TargetFileExt, CreateHelperClasses.ControlCharsClassText));
-        entries.Add(_g3989.FileIOFileSystem, new HelperEntry(CreateHelperClasses.FileSystemClassName, "helper_file_system" + App.TargetFileExt, CreateHelperClasses.FileSystemClassText));
+        entries.Add(HelperClass.RefObject, new HelperEntry(HelperClassesVBToPython.RefObjectClassName, "helper_ref_object" + App.TargetFileExt, HelperClassesVBToPython.RefObjectText));
+        entries.Add(HelperClass.TryParseHelper, new HelperEntry(HelperClassesVBToPython.TryParseHelperClassName, "helper_try_parse" + App.TargetFileExt, HelperClassesVBToPython.TryParseHelperText));
+        entries.Add(HelperClass.DisposableInterface, new HelperEntry(HelperClassesVBToPython.DisposableInterfaceClassName, "helper_disposable" + App.TargetFileExt, HelperClassesVBToPython.DisposableInterfaceClassText));
+        entries.Add(HelperClass.ControlChars, new HelperEntry(CreateHelperClasses.ControlCharsClassName, "helper_control_chars" + App.TargetFileExt, CreateHelperClasses.ControlCharsClassText));
+        entries.Add(HelperClass.FileIOFileSystem, new HelperEntry(CreateHelperClasses.FileSystemClassName, "helper_file_system" + App.TargetFileExt, CreateHelperClasses.FileSystemClassText));
         // The MainFunction entry has no text or file name of its own. AddMainFunction supplies
         // both, and its text comes from mainFunctionText instead.
-        entries.Add(_g3989.MainFunction, new HelperEntry("", "", ""));
+        entries.Add(HelperClass.MainFunction, new HelperEntry("", "", ""));
     }
 
-    internal static void MarkUsed(_g3989 helper)
+    internal static void MarkUsed(HelperClass helper)
     {
         if(entries.ContainsKey(helper))
             entries[helper].MarkUsed();
     }
 
-    internal static bool IsUsed(_g3989 helper)
+    internal static bool IsUsed(HelperClass helper)
     {
         return entries.ContainsKey(helper) && entries[helper].IsUsed;
     }
 
     public static void ResetAll()
     {
-        foreach(_g3989 key in entries.Keys)
+        foreach(HelperClass key in entries.Keys)
             entries[key].Reset();
     }
 
-    public static void SetFileName(_g3989 helper, string fileName)
+    public static void SetFileName(HelperClass helper, string fileName)
     {
         if(entries.ContainsKey(helper))
             entries[helper].SetFileName(fileName);
@@ -211,16 +211,16 @@ internal static partial class HelperCodeRegistry
     /// </summary>
     internal static void AppendHelpers(ref string code)
     {
-        foreach(_g3989 key in entries.Keys)
+        foreach(HelperClass key in entries.Keys)
         {
             if(entries[key].IsUsed)
             {
                 string text;
-                if(key == _g3989.MainFunction)
+                if(key == HelperClass.MainFunction)
                     text = "\r\n\r\n# Main function added by " + App.ProductName + ":";
                 else
                     text = "\r\n\r\n# Helper class added by " + App.ProductName + ":";
-                if(key == _g3989.MainFunction)
+                if(key == HelperClass.MainFunction)
                     text += "\r\n\r\n" + mainFunctionText;
                 else
                     text += "\r\n\r\n" + entries[key].Text;
@@ -239,14 +239,14 @@ internal static partial class HelperCodeRegistry
         else if(StringSearch.EndsWith(folder, '/'))
             folder = folder.TrimEnd(new char[] {'/'});
 
-        foreach(_g3989 key in entries.Keys)
+        foreach(HelperClass key in entries.Keys)
         {
             // Unlike AppendHelpers, writing files does not reset the used flags.
             if(entries[key].IsUsed)
             {
                 string path = folder + System.IO.Path.DirectorySeparatorChar + entries[key].FileName;
                 string contents;
-                if(key == _g3989.MainFunction)
+                if(key == HelperClass.MainFunction)
                     contents = mainFunctionText + "\r\n";
                 else
                     contents = entries[key].Text + "\r\n";
@@ -261,7 +261,7 @@ internal static partial class HelperCodeRegistry
     {
         get
         {
-            foreach(_g3989 key in entries.Keys)
+            foreach(HelperClass key in entries.Keys)
                 if(entries[key].IsUsed)
                     return true;
             return false;
@@ -279,8 +279,8 @@ internal static partial class HelperCodeRegistry
         // file name becomes "helper__main" plus the extension.
         if(App._g4 && moduleName.Length == 0)
             moduleName = "snippet";
-        MarkUsed(_g3989.MainFunction);
-        SetFileName(_g3989.MainFunction, "helper_" + moduleName.ToLower() + "_main" + App.TargetFileExt);
+        MarkUsed(HelperClass.MainFunction);
+        SetFileName(HelperClass.MainFunction, "helper_" + moduleName.ToLower() + "_main" + App.TargetFileExt);
 
         string className = TypeContext.Instance._g2242;
         if(className.Length > 0)

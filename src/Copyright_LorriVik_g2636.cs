@@ -6,29 +6,29 @@ internal static partial class Copyright_LorriVik_g2636
 	/// KeyNotFoundException, while TryGetValue returns false. A null key throws
 	/// ArgumentNullException.
 	/// </summary>
-	private static readonly System.Collections.Generic.Dictionary<string, Copyright_LorriVik_g386> _g2645 = new System.Collections.Generic.Dictionary<string, Copyright_LorriVik_g386>()
+	private static readonly System.Collections.Generic.Dictionary<string, BuiltInType> _g2645 = new System.Collections.Generic.Dictionary<string, BuiltInType>()
 	{
 	};
-	private static readonly System.Collections.Generic.Dictionary<string, Copyright_LorriVik_g386> Copyright_LorriVik_g2646 = new System.Collections.Generic.Dictionary<string, Copyright_LorriVik_g386>()
+	private static readonly System.Collections.Generic.Dictionary<string, BuiltInType> Copyright_LorriVik_g2646 = new System.Collections.Generic.Dictionary<string, BuiltInType>()
 	{
 	};
-	private static readonly System.Collections.Generic.Dictionary<string, Copyright_LorriVik_g386> _g2647 = new System.Collections.Generic.Dictionary<string, Copyright_LorriVik_g386>()
+	private static readonly System.Collections.Generic.Dictionary<string, BuiltInType> _g2647 = new System.Collections.Generic.Dictionary<string, BuiltInType>()
 	{
 	};
-	private static readonly System.Collections.Generic.Dictionary<string, Copyright_LorriVik_g386> _g2648 = new System.Collections.Generic.Dictionary<string, Copyright_LorriVik_g386>()
+	private static readonly System.Collections.Generic.Dictionary<string, BuiltInType> _g2648 = new System.Collections.Generic.Dictionary<string, BuiltInType>()
 	{
 	};
-	private static readonly System.Collections.Generic.Dictionary<string, Copyright_LorriVik_g386> _g2649 = new System.Collections.Generic.Dictionary<string, Copyright_LorriVik_g386>()
+	private static readonly System.Collections.Generic.Dictionary<string, BuiltInType> _g2649 = new System.Collections.Generic.Dictionary<string, BuiltInType>()
 	{
 	};
-	private static readonly System.Collections.Generic.Dictionary<string, Copyright_LorriVik_g386> _g2650 = new System.Collections.Generic.Dictionary<string, Copyright_LorriVik_g386>()
+	private static readonly System.Collections.Generic.Dictionary<string, BuiltInType> _g2650 = new System.Collections.Generic.Dictionary<string, BuiltInType>()
 	{
 	};
-	private static readonly System.Collections.Generic.Dictionary<string, Copyright_LorriVik_g386> Copyright_LorriVik_g2651 = new System.Collections.Generic.Dictionary<string, Copyright_LorriVik_g386>()
+	private static readonly System.Collections.Generic.Dictionary<string, BuiltInType> Copyright_LorriVik_g2651 = new System.Collections.Generic.Dictionary<string, BuiltInType>()
 	{
 	};
 
-	private static readonly System.Collections.Generic.Dictionary<string, Copyright_LorriVik_g386> _g2652 = new System.Collections.Generic.Dictionary<string, Copyright_LorriVik_g386>()
+	private static readonly System.Collections.Generic.Dictionary<string, BuiltInType> _g2652 = new System.Collections.Generic.Dictionary<string, BuiltInType>()
 	{
 	};
 
@@ -73,7 +73,7 @@ internal static partial class Copyright_LorriVik_g2636
 	{
 	};
 
-	private static readonly System.Collections.Generic.Dictionary<string, Copyright_LorriVik_g386> _g2662 = new System.Collections.Generic.Dictionary<string, Copyright_LorriVik_g386>()
+	private static readonly System.Collections.Generic.Dictionary<string, BuiltInType> _g2662 = new System.Collections.Generic.Dictionary<string, BuiltInType>()
 	{
 	};
 
@@ -97,7 +97,7 @@ internal static partial class Copyright_LorriVik_g2636
 	{
 	};
 
-	private static readonly System.Collections.Generic.Dictionary<string, Copyright_LorriVik_g386> _g2707 = new System.Collections.Generic.Dictionary<string, Copyright_LorriVik_g386>()
+	private static readonly System.Collections.Generic.Dictionary<string, BuiltInType> _g2707 = new System.Collections.Generic.Dictionary<string, BuiltInType>()
 	{
 	};
 

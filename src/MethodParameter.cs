@@ -9,7 +9,7 @@ internal partial class MethodParameter : _g780
         UpdateTypeInfo();
     }
 
-    public _g3908 TypeInfo {get; private set;}
+    public InitializerValueConverter TypeInfo {get; private set;}
 
     public MethodParameter ParentParameter
     {
@@ -21,7 +21,7 @@ internal partial class MethodParameter : _g780
 
     private void UpdateTypeInfo()
     {
-        TypeInfo = new _g3908(_g333, _g335, _g334);
+        TypeInfo = new InitializerValueConverter(_g333, _g335, _g334);
     }
 
     public void SetTypeNames(string locationClassName, string derivationClassName, string interfaceClassName)
@@ -36,7 +36,7 @@ internal partial class MethodParameter : _g780
         UpdateTypeInfo();
     }
 
-    public _g3908 ResolveTypeInfo(string memberName, string qualifier, out bool resolved)
+    public InitializerValueConverter ResolveTypeInfo(string memberName, string qualifier, out bool resolved)
     {
         string locationClassName = _g333;
         string derivationClassName = _g335;
@@ -47,7 +47,7 @@ internal partial class MethodParameter : _g780
         if(_g1814._g1818(qualifier, _g778, memberName, ref locationClassName, ref derivationClassName, ref interfaceClassName, false))
         {
             resolved = true;
-            return new _g3908(locationClassName, derivationClassName, interfaceClassName);
+            return new InitializerValueConverter(locationClassName, derivationClassName, interfaceClassName);
         }
         resolved = false;
         return TypeInfo;

@@ -2,33 +2,33 @@ using System.Collections.Generic;
 
 internal static class TypeDefaults
 {
-    public static string DefaultValue(_g386 type)
+    public static string DefaultValue(BuiltInType type)
     {
         // Every type matched by _g2636._g2692 defaults to "0" before the switch is reached.
-        if(_g2636._g2692(type))
+        if(Copyright_LorriVik_g2636._g2692(type))
             return "0";
         switch(type)
         {
-            case _g386.String:
+            case BuiltInType.String:
                 return "None";
-            case _g386.Double:
+            case BuiltInType.Double:
                 return "0";
-            case _g386.Float:
+            case BuiltInType.Float:
                 return "0";
-            case _g386.Boolean:
+            case BuiltInType.Boolean:
                 return "False";
-            case _g386.Object:
+            case BuiltInType.Object:
                 return "None";
-            case _g386.Char:
+            case BuiltInType.Char:
                 return "'\\0'";
-            case _g386.Decimal:
+            case BuiltInType.Decimal:
                 return "0";
-            case _g386.IntPtr:
+            case BuiltInType.IntPtr:
                 return "0";
-            case _g386.UIntPtr:
+            case BuiltInType.UIntPtr:
                 return "0";
             // Date yields C#-style "new" syntax rather than a Python expression.
-            case _g386.Date:
+            case BuiltInType.Date:
                 return "new System.DateTime()";
             default:
                 return "None";
@@ -43,8 +43,8 @@ internal static class TypeDefaults
     {
         if(!skipIntrinsic)
         {
-            _g386 type = Copyright_LorriVik_g2636.Copyright_LorriVik_g2706(typeName);
-            if(type != _g386.None)
+            BuiltInType type = Copyright_LorriVik_g2636.Copyright_LorriVik_g2706(typeName);
+            if(type != BuiltInType.None)
                 return DefaultValue(type);
         }
         if(typeName == "System.Numerics.BigInteger" || typeName == "BigInteger")
@@ -68,7 +68,7 @@ internal static class TypeDefaults
         // is followed by " (". Attribute and array-suffix extraction are skipped for tuples.
         var isTuple = parameterText.IndexOf('(') > -1 && StringSearch.IndexOfOutsideLiterals(parameterText, _g3180._g3185 + " (", 0, false, true) > -1;
         if(isTuple)
-            ConversionNotes.Add(_g422.TupleVariable);
+            ConversionNotes.Add(ConversionMessageType.TupleVariable);
         if(!isTuple)
             HelperClassesVBToPython.ExtractTypeArguments(ref parameterText, out attributes, true, -1, -1);
 

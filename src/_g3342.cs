@@ -300,7 +300,7 @@ internal static class _g3342
 		int Start = 0;
 		while ((Start = line.IndexOf(',', Start + 1)) > 0)
 		{
-			if (!StringSearch.IsInside(line, Start, _g348.Round) && !StringSearch.IsInside(line, Start, _g348.Curly) && !StringSearch.IsInsideLiteral(line, Start))
+			if (!StringSearch.IsInside(line, Start, BracketKind.Round) && !StringSearch.IsInside(line, Start, BracketKind.Curly) && !StringSearch.IsInsideLiteral(line, Start))
 				return Start;
 		}
 		return -1;
@@ -395,7 +395,7 @@ internal static class _g3342
 					// commented out with a warning.
 					if (StringSearch.IsMatchAt(Log, 0, _g3180._g3249 + " <", true, true, true) || StringSearch.IsMatchAt(Log, 0, _g3180._g3249 + "<", true, true, true))
 					{
-						ConversionNotes.Add(_g422.TargetLanguageDoesNotAllowImportingXMLNamespaces);
+						ConversionNotes.Add(ConversionMessageType.TargetLanguageDoesNotAllowImportingXMLNamespaces);
 						Log = CommentHelper.CommentOut(Log);
 						lineDone = true;
 					}
@@ -544,7 +544,7 @@ internal static class _g3342
 
 						if (notClosed)
 						{
-							ConversionNotes.Add(_g422.StringLiteralCloseNotFound);
+							ConversionNotes.Add(ConversionMessageType.StringLiteralCloseNotFound);
 							// Remove the tags because they are no longer needed.
 							Log = Log.Replace(
 								Copyright_LorriVik_g3346, "").Replace(
@@ -642,7 +642,7 @@ internal static class _g3342
 							{
 								char previous = StringSearch.PreviousNonSpaceChar(Log, xmllit - 1);
 
-								bool isBlock = StringSearch.IsInside(Log, xmllit, _g348.Round);
+								bool isBlock = StringSearch.IsInside(Log, xmllit, BracketKind.Round);
 								// '<' is only taken as the start of an xml literal inside
 								// parentheses when it follows '(' or ',' on a line that is not a
 								// declaration. In a declaration a '<' after a comma is likely an
@@ -859,7 +859,7 @@ internal static class _g3342
 										_g3378(ref Log);
 									}
 
-									ConversionNotes.Add(_g422.NoEquivalentToXMLLiterals);
+									ConversionNotes.Add(ConversionMessageType.NoEquivalentToXMLLiterals);
 									// The target has no xml literals, so the whole joined literal
 									// is emitted as a comment after the warning.
 									Log = "//" + Log;
@@ -1082,7 +1082,7 @@ internal static class _g3342
 					int colonIndex = StringSearch.IndexOfOutsideLiterals(Log, ':', 0);
 					// A colon inside an angle bracket or an xml literal is not a statement
 					// separator.
-					if (colonIndex > 0 && !isXmlLiteral && !StringSearch.IsInside(Log, colonIndex, _g348.Angle))
+					if (colonIndex > 0 && !isXmlLiteral && !StringSearch.IsInside(Log, colonIndex, BracketKind.Angle))
 					{
 						// A trailing colon on a label is kept, but on an ordinary statement it is
 						// dropped.
@@ -1216,7 +1216,7 @@ internal static class _g3342
 							int Index = StringSearch.IndexOfOutsideLiterals(Log, "^=", 0, false, true);
 							if (Index > -1)
 							{
-								string ending = StringSearch.ExpressionBefore(Log, Index, Copyright_LorriVik_g2351.None).Trim();
+								string ending = StringSearch.ExpressionBefore(Log, Index, OperatorLevel.None).Trim();
 								Log = StringSearch.ReplaceRange(Log, Index, 2, " = " + ending + " ^ ");
 								StringSearch.CollapseSpaces(ref Log);
 							}
@@ -1301,7 +1301,7 @@ internal static class _g3342
 									string targetType = args[1].Trim();
 									if (StringSearch.CompareIgnoreCase(booleanValue, "True"))
 									{
-										Copyright_LorriVik_g386 numericType = Copyright_LorriVik_g2636.Copyright_LorriVik_g2706(targetType);
+										BuiltInType numericType = Copyright_LorriVik_g2636.Copyright_LorriVik_g2706(targetType);
 										if (Copyright_LorriVik_g2636.Copyright_LorriVik_g2701(numericType))
 											Log = StringSearch.ReplaceRange(Log, castIndex, closePar + 1 - castIndex, targetType + ".MaxValue");
 										else if (Copyright_LorriVik_g2636._g2692(numericType))
@@ -1317,10 +1317,10 @@ internal static class _g3342
 					if (IsVb6Statement(Log))
 					{
 						// don't allow statements which are incompatible with VB.NET
-						ConversionNotes.Add(_g422.AppConvertsFromVBDotNetNotVB6);
+						ConversionNotes.Add(ConversionMessageType.AppConvertsFromVBDotNetNotVB6);
 					}
 
-					_g3442._g1949(ref Log);
+					TransFunctions._g1949(ref Log);
 
 					if (Log.IndexOf('(') > -1)
 					{
@@ -1336,9 +1336,9 @@ internal static class _g3342
 					}
 
 					if (Log.IndexOf('.') > -1 && StringSearch.IndexOfWord(Log, "MyClass.", 0, true) > -1)
-						ConversionNotes.Add(_g422.MyClassKeyword);
+						ConversionNotes.Add(ConversionMessageType.MyClassKeyword);
 
-					_g3442._g3479(ref Log);
+					TransFunctions._g3479(ref Log);
 
 					Log = StringSearch.ReplaceAll(Log, _g3180.Copyright_LorriVik_g3276 + " ", "", false, true);
 					HelperClassesVBToPython.ReplaceKeywords(ref Log);
@@ -1557,7 +1557,7 @@ internal static class _g3342
 			{
 				// One failing line does not stop the pass. The last raw line stored in App is
 				// written instead.
-				ConversionNotes.Add(result, _g2044.Task, "The following line could not be converted:");
+				ConversionNotes.Add(result, MessageSeverity.Task, "The following line could not be converted:");
 				result.Append("\r\n" + App.Copyright_LorriVik_g1);
 			}
 		}
@@ -1813,7 +1813,7 @@ internal static class _g3342
 										if (type.Length > 0)
 											line = line.Insert(index + 1, " " + _g3180._g3185 + " " + type);
 									}
-									else if (StringSearch.EndsWith(typeBefore, ',') && !StringSearch.IsInside(line, index, _g348.Round) && (StringSearch.IsMatchAt(typeBefore, 0, _g3180._g3200, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180._g3192, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180._g3295, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180._g3294, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180.Copyright_LorriVik_g3286, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180.Copyright_LorriVik_g3281, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180._g3284, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180._g3283, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180._g3243, false, false, true)))
+									else if (StringSearch.EndsWith(typeBefore, ',') && !StringSearch.IsInside(line, index, BracketKind.Round) && (StringSearch.IsMatchAt(typeBefore, 0, _g3180._g3200, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180._g3192, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180._g3295, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180._g3294, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180.Copyright_LorriVik_g3286, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180.Copyright_LorriVik_g3281, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180._g3284, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180._g3283, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180._g3243, false, false, true)))
 									{
 										string type = GetTypeCharacterType(TypeCharacters[i]);
 										if (type.Length > 0)
@@ -1933,7 +1933,7 @@ internal static class _g3342
 								// "Dim x = New System.Nullable(Of T)(v)" has been reduced to "Dim
 								// x = v". The nullable type is kept by inserting an As clause
 								// before the '=', and only outside any bracket.
-								if (StringSearch.IsMatchAt(line, 0, _g3180._g3200 + " ", true, false, true) && StringSearch.PreviousNonSpaceChar(line, Start - 1) == '=' && StringSearch.EnclosingKind(line, line.LastIndexOf('=', Start - 1)) == _g348.None)
+								if (StringSearch.IsMatchAt(line, 0, _g3180._g3200 + " ", true, false, true) && StringSearch.PreviousNonSpaceChar(line, Start - 1) == '=' && StringSearch.EnclosingKind(line, line.LastIndexOf('=', Start - 1)) == BracketKind.None)
 								{
 									int equalIndex = line.LastIndexOf('=', Start);
 									string prevWord1 = _g1842._g1849(line, equalIndex - 1);
@@ -2141,7 +2141,7 @@ internal static class _g3342
 				return;
 			if (!StringSearch.IsWithinLiteralOrComment(line, Start) && Start > 0 && Start < line.Length - 1)
 			{
-				string rightOperand = StringSearch.ExpressionAfter(line, Start + 1, Copyright_LorriVik_g2351.None).Trim();
+				string rightOperand = StringSearch.ExpressionAfter(line, Start + 1, OperatorLevel.None).Trim();
 				int rightOperandIndex = Copyright_LorriVik_g846._g857(line, rightOperand, Start + 1);
 				bool rightOperandIsLiteral = rightOperand.Length > 0 && Copyright_LorriVik_g2636._g2678(rightOperand);
 				// Handles a compound "&=" or "+=" with a literal on the right. The literal becomes
@@ -2164,7 +2164,7 @@ internal static class _g3342
 					bool leftOperandIsLiteral = false;
 					if (rightOperandIsLiteral)
 					{
-						leftOperand = StringSearch.ExpressionBefore(line, Start, Copyright_LorriVik_g2351.None).Trim();
+						leftOperand = StringSearch.ExpressionBefore(line, Start, OperatorLevel.None).Trim();
 						leftOperandIndex = StringSearch.LastIndexOf(line, leftOperand, Start - 1);
 
 						// The left operand is itself preceded by '&', so this is part of a chain
@@ -2241,7 +2241,7 @@ internal static class _g3342
 						int findAmp = Start;
 						while (true)
 						{
-							string leftOperand = StringSearch.ExpressionBefore(line, findAmp - 1, Copyright_LorriVik_g2351.None).Trim();
+							string leftOperand = StringSearch.ExpressionBefore(line, findAmp - 1, OperatorLevel.None).Trim();
 							if (leftOperand.Length == 0)
 								break;
 							if (StringSearch.StartsWith(leftOperand, '"') || StringSearch.EndsWith(leftOperand, '"'))
@@ -2296,7 +2296,7 @@ internal static class _g3342
 						int findOperator = Start;
 						while (true)
 						{
-							string rightOperand = StringSearch.ExpressionAfter(line.Substring(findOperator + 1), -1, Copyright_LorriVik_g2351.None).Trim();
+							string rightOperand = StringSearch.ExpressionAfter(line.Substring(findOperator + 1), -1, OperatorLevel.None).Trim();
 							if (rightOperand.Length == 0)
 								break;
 							if (StringSearch.StartsWith(rightOperand, '"') || StringSearch.EndsWith(rightOperand, '"'))
@@ -2347,7 +2347,7 @@ internal static class _g3342
 			if (converted < line.Length - 1 && char.IsDigit(StringSearch.NextNonSpaceChar(line, converted + 1)))
 			{
 				// get the integer
-				string intlit = StringSearch.ExpressionAfter(line, converted, Copyright_LorriVik_g2351.None).Trim();
+				string intlit = StringSearch.ExpressionAfter(line, converted, OperatorLevel.None).Trim();
 
 				if (intlit.Length > 0 && Numbers.IsNumeric(intlit))
 				{
@@ -2389,7 +2389,7 @@ internal static class _g3342
 					// space between.
 					if (oldIndex == converted - 2)
 					{
-						string intlit = StringSearch.ExpressionBefore(line, converted, Copyright_LorriVik_g2351.None).Trim();
+						string intlit = StringSearch.ExpressionBefore(line, converted, OperatorLevel.None).Trim();
 
 						if (intlit.Length > 0 && Numbers.IsNumeric(intlit))
 						{
@@ -2627,7 +2627,7 @@ internal static class _g3342
 		int elseIndex = StringSearch.IndexOfWord(line, _g3180._g3204, 0, true);
 		// The Else check skips lines that start with the keyword kept in _g3189, and an Else that
 		// sits inside square brackets (an escaped name).
-		if (elseIndex > -1 && !StringSearch.IsMatchAt(line, 0, _g3180._g3189, true, false, true) && !StringSearch.IsInside(line, elseIndex, _g348.Square))
+		if (elseIndex > -1 && !StringSearch.IsMatchAt(line, 0, _g3180._g3189, true, false, true) && !StringSearch.IsInside(line, elseIndex, BracketKind.Square))
 		{
 			if (StringSearch.IsMatchAt(line, 0, _g3180._g3204, true, false, true) && line.Trim() != _g3180._g3204 && !StringSearch.IsMatchAt(line, 0, "Else If", true, false, true))
 			{
@@ -2721,7 +2721,7 @@ internal static class _g3342
 				}
 				else
 				{
-					string validWordBefore = StringSearch.ExpressionBefore(line, Start, Copyright_LorriVik_g2351.None);
+					string validWordBefore = StringSearch.ExpressionBefore(line, Start, OperatorLevel.None);
 
 					if (validWordBefore.Length > 0)
 					{
@@ -2863,7 +2863,7 @@ internal static class _g3342
 				break;
 			if (Start <= 0 || StringSearch.PreviousNonSpaceChar(line, Start - 1) != '?')
 			{
-				string idBefore = StringSearch.ExpressionBefore(line, Start, Copyright_LorriVik_g2351.None).Trim();
+				string idBefore = StringSearch.ExpressionBefore(line, Start, OperatorLevel.None).Trim();
 				if (idBefore.Length > 0 && Numbers.IsNumeric(idBefore) || idBefore.Length == 0)
 					continue;
 			}
@@ -2936,7 +2936,7 @@ internal static class _g3342
 				}
 			}
 
-			if (!StringSearch.IsInside(line, Start, _g348.Angle))
+			if (!StringSearch.IsInside(line, Start, BracketKind.Angle))
 			{
 				if (Start + 1 < line.Length)
 				{
@@ -2978,7 +2978,7 @@ internal static class _g3342
 					if (StringSearch.IsMatchAt(line, possibleOpenBlockIndex, _g3180._g3185, true, false, true))
 					{
 						int seenAs = StringSearch.IndexOfOutsideLiterals(line, _g3180._g3185, possibleOpenBlockIndex, false, true);
-						string rest = StringSearch.ExpressionAfter(line, seenAs + _g3180._g3185.Length, Copyright_LorriVik_g2351.None);
+						string rest = StringSearch.ExpressionAfter(line, seenAs + _g3180._g3185.Length, OperatorLevel.None);
 
 						int restOffset = Copyright_LorriVik_g846._g857(line, rest, seenAs + _g3180._g3185.Length);
 
@@ -3264,7 +3264,7 @@ internal static class _g3342
 				int closeParen = FindNullConditionalEnd(line, Start);
 				if (closeParen > -1)
 				{
-					string argument = StringSearch.ExpressionBefore(line, Start, Copyright_LorriVik_g2351.None);
+					string argument = StringSearch.ExpressionBefore(line, Start, OperatorLevel.None);
 
 					if (argument.Length == 0)
 						break;
@@ -3626,7 +3626,7 @@ internal static class _g3342
 				continue;
 
 			// Gets the base.
-			string firstValue = StringSearch.ExpressionBefore(line, Start, Copyright_LorriVik_g2351.UnaryOps);
+			string firstValue = StringSearch.ExpressionBefore(line, Start, OperatorLevel.UnaryOps);
 			if (firstValue.Trim().Length != 0)
 			{
 				if (Start + 1 < line.Length && line[Start + 1] == '=')
@@ -3640,7 +3640,7 @@ internal static class _g3342
 				else
 				{
 					// Gets the exponent.
-					string lastValue = StringSearch.ExpressionAfter(line, Start + "^".Length - 1, Copyright_LorriVik_g2351.UnaryOps);
+					string lastValue = StringSearch.ExpressionAfter(line, Start + "^".Length - 1, OperatorLevel.UnaryOps);
 					if (lastValue.Trim().Length != 0)
 					{
 						// The span from the base start to the exponent end is found before the

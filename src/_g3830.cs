@@ -5,7 +5,7 @@ using System.Linq;
 
 internal class _g3830 : Copyright_LorriVik_g2906
 {
-    private _g3908 returnConverter;
+    private InitializerValueConverter returnConverter;
     private List<string> staticLocalNames = new List<string>();
     private List<string> setterLines = new List<string>();
     private List<string> preSetterLines = new List<string>();
@@ -518,7 +518,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
         string text = _g3638.Copyright_LorriVik_g3681(line);
         if ((StringSearch.CompareIgnoreCase(text, "CType") && StringSearch.IndexOfWord(line, "Widening Operator", 0, true) > -1) || StringSearch.CompareIgnoreCase(text, "Like") || StringSearch.CompareIgnoreCase(text, "IsTrue") || StringSearch.CompareIgnoreCase(text, "IsFalse") || StringSearch.IndexOfWord(line, _g3180._g3272 + " \\", 0, true) > -1 || StringSearch.IndexOfWord(line, _g3180._g3272 + " ^", 0, true) > -1)
         {
-            ConversionNotes.Add(_g422.OperatorOverloadNotConverted);
+            ConversionNotes.Add(ConversionMessageType.OperatorOverloadNotConverted);
             return;
         }
         _g554._g555(ref line);
@@ -534,7 +534,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
         returnsTuple = false;
         parameterComments.Clear();
         this.Copyright_LorriVik_g2941(line, attributeText, inInterface, suppressShared, inModule);
-        _g3442._g3539(ref line);
+        TransFunctions._g3539(ref line);
         line = StringSearch.ReplaceAll(line, "Async", "async", false, true);
         HelperClassesVBToPython.SetObjectReferenceCreation(ref line, out var _);
         // Modifier keywords are removed here, but their flags are kept so the setter header can
@@ -579,7 +579,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
         }
         if (inModule && !inInterface && !suppressShared && StringSearch.IndexOfWord(line, _g3180._g3294 + " ", 0, true) == -1)
         {
-            _g3442._g3497(ref line, markStatic);
+            TransFunctions._g3497(ref line, markStatic);
         }
         else
         {
@@ -588,7 +588,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
                 line = StringSearch.ReplaceAll(line, _g3180._g3294 + " ", "", false, true);
             }
         }
-        _g3442._g3520(ref line);
+        TransFunctions._g3520(ref line);
         // num is the index just after '('; num2 is the last index inside the matching ')'. If the
         // parentheses are empty, num2 < num.
         int num = line.IndexOf('(') + 1;
@@ -598,14 +598,14 @@ internal class _g3830 : Copyright_LorriVik_g2906
         // converted before the parameters are processed.
         if (text.Trim().IndexOf('<') > -1)
         {
-            _g3933._g3543(ref text);
+            HelperClassesVBToPython._g3543(ref text);
             line = line.Substring(0, num2 + 2) + text;
         }
         if (num2 >= num)
         {
             int num3 = 1 + num2 - num;
             this.Copyright_LorriVik_g2921 = line.Substring(num, num3);
-            string convertedParameters = _g3933._g3963(this.Copyright_LorriVik_g2921, out var hasOptional, convertDefaults, parameterComments, context);
+            string convertedParameters = HelperClassesVBToPython._g3963(this.Copyright_LorriVik_g2921, out var hasOptional, convertDefaults, parameterComments, context);
             this._g3835 = hasOptional;
             // Instance members and non-delegates get "self" as their first parameter, both when
             // the parameter list is empty and when it is not.
@@ -632,7 +632,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
             int num4 = StringSearch.IndexOfWord(line, _g3180.Copyright_LorriVik_g3286 + " ", 0, true);
             // A modifier found inside round brackets does not count. With neither modifier, the
             // property has both a getter and a setter.
-            if (num4 > -1 && !StringSearch.IsInside(line, num4, _g348.Round))
+            if (num4 > -1 && !StringSearch.IsInside(line, num4, BracketKind.Round))
             {
                 this._g2938 = true;
                 this._g2939 = false;
@@ -641,7 +641,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
             else
             {
                 int num5 = StringSearch.IndexOfWord(line, _g3180._g3310 + " ", 0, true);
-                if (num5 > -1 && !StringSearch.IsInside(line, num5, _g348.Round))
+                if (num5 > -1 && !StringSearch.IsInside(line, num5, BracketKind.Round))
                 {
                     this._g2939 = true;
                     this._g2938 = false;
@@ -674,7 +674,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
         {
             // In interfaces and abstract members, the name may be changed by the overload registry
             // before the line is emitted.
-            if (this._g2923.Length > 0 && !this._g2924 && !this._g2925 && !this._g403 && !isDelegate && CodeModel.Instance.TryGetRenamedMethod(out string newName, out _g4200 renameKind))
+            if (this._g2923.Length > 0 && !this._g2924 && !this._g2925 && !this._g403 && !isDelegate && CodeModel.Instance.TryGetRenamedMethod(out string newName, out RenameKind renameKind))
             {
                 if (renameKind != 0)
                 {
@@ -690,7 +690,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
             // commented out with the _g295 prefix, and the method returns early.
             if (returnsTuple)
             {
-                ConversionNotes.Add(_g422.TupleReturningMethod);
+                ConversionNotes.Add(ConversionMessageType.TupleReturningMethod);
                 line = _g292._g295 + App.Copyright_LorriVik_g1;
                 if (lines != null)
                 {
@@ -780,7 +780,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
                 line = StringSearch.ReplaceText(line, _g3180._g3185 + " " + text3, "", false, false, true).TrimEnd(' ');
             }
             this._g2918 = text2;
-            this.returnConverter = new _g3908(this._g2933, this._g2935, this.Copyright_LorriVik_g2936);
+            this.returnConverter = new InitializerValueConverter(this._g2933, this._g2935, this.Copyright_LorriVik_g2936);
             if (this._g403)
             {
                 if (this.Copyright_LorriVik_g2921.Length > 0)
@@ -818,7 +818,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
         // operators are skipped.
         if (!this._g2924 && !this._g403 && !this._g2925 && this._g2923.Length > 0 && CodeModel.Instance.OverloadCount(this._g2923) > 1)
         {
-            ConversionNotes.Add(_g422.MethodOverloads);
+            ConversionNotes.Add(ConversionMessageType.MethodOverloads);
         }
         // An abstract or interface method gets a body of "pass" followed by its end line.
         // Inserting both at lineIndex+1 in reverse order puts "pass" first.
@@ -868,7 +868,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
             {
                 if (!flag)
                 {
-                    _g3442.Copyright_LorriVik_g3496(ref line);
+                    TransFunctions.Copyright_LorriVik_g3496(ref line);
                     flag = true;
                 }
                 continue;
@@ -882,7 +882,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
             string text2 = line;
             if (!this._g2917)
             {
-                _g3442.Copyright_LorriVik_g3496(ref text2);
+                TransFunctions.Copyright_LorriVik_g3496(ref text2);
             }
             if (this._g2915)
             {

@@ -6,17 +6,17 @@ using System.Text;
 /// Represents one declared member and converts references to it in source lines, including the
 /// owning-object prefix, letter case, replacement name and calls made through a delegate.
 /// </summary>
-internal class _g4150 : _g842
+internal class _g4150 : MemberInfoBase
 {
-	private readonly Copyright_LorriVik_g4121 delegateTarget;
+	private readonly MethodMemberInfo delegateTarget;
 	public readonly bool _g4152;
 	public readonly bool _g4153;
 
 	public _g4159 _g4124 { get; private set; }
-	public _g4200 _g4125 { get; private set; }
+	public RenameKind _g4125 { get; private set; }
 	public string Copyright_LorriVik_g4126 { get; private set; }
 
-	public _g4150(string name, bool isShared, string containerName, string containerNamespace, bool isPublic, string listText, string typeName, string variableName, bool isModuleLevel, bool isReadOnly, bool isWithEvents, bool isConstant, bool isPrivate, bool isArray, string replacementName, _g4200 kind, int lineIndex)
+	public _g4150(string name, bool isShared, string containerName, string containerNamespace, bool isPublic, string listText, string typeName, string variableName, bool isModuleLevel, bool isReadOnly, bool isWithEvents, bool isConstant, bool isPrivate, bool isArray, string replacementName, RenameKind kind, int lineIndex)
 		: base(name, isShared, isPrivate, isModuleLevel, isPublic, isConstant, containerName, containerNamespace, lineIndex)
 	{
 		_g4152 = isReadOnly;
@@ -31,7 +31,7 @@ internal class _g4150 : _g842
 		_g3978 componentInfo;
 		if (_g4124.Copyright_LorriVik_g4186(out componentInfo))
 		{
-			delegateTarget = new Copyright_LorriVik_g4121(_g652, containerName, containerNamespace, listText, typeName, variableName, false, isPublic, isConstant, false, componentInfo.Copyright_LorriVik_g401, false, false, false, false, false, false, false, componentInfo._g164, componentInfo._g165, componentInfo.Copyright_LorriVik_g166, false, replacementName, _g4200.None, false, false, isArray);
+			delegateTarget = new MethodMemberInfo(_g652, containerName, containerNamespace, listText, typeName, variableName, false, isPublic, isConstant, false, componentInfo.Copyright_LorriVik_g401, false, false, false, false, false, false, false, componentInfo._g164, componentInfo._g165, componentInfo.Copyright_LorriVik_g166, false, replacementName, RenameKind.None, false, false, isArray);
 		}
 	}
 
@@ -64,7 +64,7 @@ internal class _g4150 : _g842
 			string locationName;
 			int startIndex, length;
 
-			if (ReferenceMatcher.IsFieldReference(line, _g652, position, Scope.Global, _g167, Copyright_LorriVik_g821, _g822, _g820, out locationName, scopeName, out startIndex, out length, isStatement, _g384.UserCode, _g4124._g4182))
+			if (ReferenceMatcher.IsFieldReference(line, _g652, position, Scope.Global, _g167, Copyright_LorriVik_g821, _g822, _g820, out locationName, scopeName, out startIndex, out length, isStatement, CodeOrigin.UserCode, _g4124._g4182))
 			{
 				// A direct match wins, so the delegate forms are only tried when the member itself
 				// is not found at position.
@@ -95,7 +95,7 @@ internal class _g4150 : _g842
 			string expression, variableName;
 
 			// Invoke method.
-			if (ReferenceMatcher.IsMemberReference(line, _g652 + ".Invoke", position, scope, _g167, Copyright_LorriVik_g821, _g822, _g820, out expression, out variableName, scopeName, out lineStart, out lineEnd, delegateTarget._g829, false, isStatement, _g384.UserCode, null, false, false))
+			if (ReferenceMatcher.IsMemberReference(line, _g652 + ".Invoke", position, scope, _g167, Copyright_LorriVik_g821, _g822, _g820, out expression, out variableName, scopeName, out lineStart, out lineEnd, delegateTarget._g829, false, isStatement, CodeOrigin.UserCode, null, false, false))
 			{
 				bool objectChanged = false;
 
@@ -105,7 +105,7 @@ internal class _g4150 : _g842
 				}
 			}
 			// Invoke method (no parentheses).
-			else if (ReferenceMatcher.IsMemberReference(line, _g652, position, scope, _g167, Copyright_LorriVik_g821, _g822, _g820, out expression, out variableName, scopeName, out lineStart, out lineEnd, delegateTarget._g829, false, isStatement, _g384.UserCode, null, false, false))
+			else if (ReferenceMatcher.IsMemberReference(line, _g652, position, scope, _g167, Copyright_LorriVik_g821, _g822, _g820, out expression, out variableName, scopeName, out lineStart, out lineEnd, delegateTarget._g829, false, isStatement, CodeOrigin.UserCode, null, false, false))
 			{
 				bool objectChanged = false;
 
@@ -166,7 +166,7 @@ internal class _g4150 : _g842
 			string locationName;
 			int startIndex, length;
 
-			if (ReferenceMatcher.IsFieldReference(line, _g652, pos, scope, _g167, Copyright_LorriVik_g821, _g822, _g820, out locationName, scopeName, out startIndex, out length, isStatement, _g384.UserCode, _g4124._g4182))
+			if (ReferenceMatcher.IsFieldReference(line, _g652, pos, scope, _g167, Copyright_LorriVik_g821, _g822, _g820, out locationName, scopeName, out startIndex, out length, isStatement, CodeOrigin.UserCode, _g4124._g4182))
 			{
 				// ApplyReference moves pos past any text it inserts. Without this, the next search
 				// would find the same name again and insert a second prefix.

@@ -3,13 +3,13 @@ using System.Collections.Generic;
 
 partial class _g4159 : _g769
 {
-    private readonly _g3908       _valueConverter;
+    private readonly InitializerValueConverter       _valueConverter;
     private readonly bool              _hasTypeMapping;
     private readonly _g3978             _customTypeMapping;
     private readonly _g3978             _genericTypeMapping;
     private readonly bool              _isSimpleValueType;
     private readonly bool              _isInterface;
-    private readonly List<_g2252>      _baseMembers;
+    private readonly List<CommonMethodParameters.KnownMethod>      _baseMembers;
     private readonly bool              _isNullable;
     private readonly bool              _isString;
     private readonly bool              _isComplexType;
@@ -24,7 +24,7 @@ partial class _g4159 : _g769
 
     private readonly bool _hasUnitType;
 
-    private readonly List<Copyright_LorriVik_g561> _simpleImports = new List<Copyright_LorriVik_g561>();
+    private readonly List<CommonMethodParameters.KnownMethod> _simpleImports = new List<CommonMethodParameters.KnownMethod>();
 
     private bool _isList;
     private bool _isCollection;
@@ -48,7 +48,7 @@ partial class _g4159 : _g769
 
     public readonly bool _g3010;
 
-    private static List<_g2252> _arrayMembersCache;
+    private static List<CommonMethodParameters.KnownMethod> _arrayMembersCache;
 
     private static bool _isResolvingIndexerType;
 
@@ -83,7 +83,7 @@ partial class _g4159 : _g769
       // strings when not found.
       _g773(isDeclaration, out var voBaseType, out var voUnitType, out var voGenericTypeName, out var voStructTypeName);
 
-      _g414 voInterfaceType = null;
+      TypeReference voInterfaceType = null;
       if (voBaseType != null)
       {
         voInterfaceType = voBaseType.Copyright_LorriVik_g266;
@@ -103,7 +103,7 @@ partial class _g4159 : _g769
 
       _hasUnitType = voUnitType != null;
 
-      Copyright_LorriVik_g386 vmPredefinedType = Copyright_LorriVik_g2636.Copyright_LorriVik_g2706(_g333);
+      BuiltInType vmPredefinedType = Copyright_LorriVik_g2636.Copyright_LorriVik_g2706(_g333);
 
       var voConvertToFloat   = false;
       var voConvertToDouble  = false;
@@ -116,46 +116,46 @@ partial class _g4159 : _g769
       {
         voIsPrimitiveType = true;
       }
-      else if (vmPredefinedType != Copyright_LorriVik_g386.NotApplicable)
+      else if (vmPredefinedType != BuiltInType.NotApplicable)
       {
-        if (vmPredefinedType == Copyright_LorriVik_g386.Char)
+        if (vmPredefinedType == BuiltInType.Char)
         {
           _isChar = true;
         }
-        else if (vmPredefinedType == Copyright_LorriVik_g386.Float)
+        else if (vmPredefinedType == BuiltInType.Float)
         {
           voConvertToFloat = true;
         }
-        else if (vmPredefinedType == Copyright_LorriVik_g386.Double)
+        else if (vmPredefinedType == BuiltInType.Double)
         {
           voConvertToDouble = true;
         }
-        else if (vmPredefinedType == Copyright_LorriVik_g386.Boolean)
+        else if (vmPredefinedType == BuiltInType.Boolean)
         {
           _isBoolean = true;
         }
-        else if (vmPredefinedType == Copyright_LorriVik_g386.Decimal)
+        else if (vmPredefinedType == BuiltInType.Decimal)
         {
           voConvertToDecimal = true;
         }
-        else if (vmPredefinedType == Copyright_LorriVik_g386.Object)
+        else if (vmPredefinedType == BuiltInType.Object)
         {
           _isObject = true;
         }
-        else if (vmPredefinedType == Copyright_LorriVik_g386.String)
+        else if (vmPredefinedType == BuiltInType.String)
         {
           _isString = true;
         }
       }
-      else if (voUnitType != null && voUnitType._g265 == _g387.EnumType)
+      else if (voUnitType != null && voUnitType._g265 == TypeKind.EnumType)
       {
         _g2630 = true;
       }
-      else if (voBaseType != null && voBaseType._g265 == _g387.EnumType)
+      else if (voBaseType != null && voBaseType._g265 == TypeKind.EnumType)
       {
         _g2630 = true;
       }
-      else if (voBaseType != null && voBaseType._g265 == _g387.InterfaceType)
+      else if (voBaseType != null && voBaseType._g265 == TypeKind.InterfaceType)
       {
         _isInterface = true;
       }
@@ -179,7 +179,7 @@ partial class _g4159 : _g769
           _isNullable = true;
           // Nullable(Of Decimal) keeps the decimal conversion, so values still go through the
           // decimal conversion.
-          if (_g672.Length > 0 && Copyright_LorriVik_g2636.Copyright_LorriVik_g2706(_g1814._g1829(_g672)) == Copyright_LorriVik_g386.Decimal)
+          if (_g672.Length > 0 && Copyright_LorriVik_g2636.Copyright_LorriVik_g2706(_g1814._g1829(_g672)) == BuiltInType.Decimal)
           {
             voConvertToDecimal = true;
           }
@@ -217,7 +217,7 @@ partial class _g4159 : _g769
       }
       else
       {
-        if (voUnitType != null && voUnitType._g265 == _g387.DotNetStructType)
+        if (voUnitType != null && voUnitType._g265 == TypeKind.DotNetStructType)
         {
           if (voStructTypeName.Length > 0)
           {
@@ -302,7 +302,7 @@ partial class _g4159 : _g769
         _baseMembers = voUnitType._g262;
       }
 
-      _valueConverter = new _g3908(_g333, _g672, _g334);
+      _valueConverter = new InitializerValueConverter(_g333, _g672, _g334);
 
       // An array type builds a second descriptor for the same name with no suffix. That descriptor
       // describes the object reached after indexing, so a[i] converts as the element.
@@ -353,7 +353,7 @@ partial class _g4159 : _g769
 		/// Namespaces starting with "System." are not expanded further, so only user-declared
 		/// hierarchies are walked.
 		/// </summary>
-		private void AddInterfaceFlags(_g414 interfaceType, string typeName, int typeArgumentCount, bool hasBaseType)
+		private void AddInterfaceFlags(TypeReference interfaceType, string typeName, int typeArgumentCount, bool hasBaseType)
     {
       if (interfaceType != null)
       {
@@ -363,7 +363,7 @@ partial class _g4159 : _g769
         {
           if (CodeModel.Instance._g2282(interfaceType._g417, interfaceType._g267, out var voParentBaseType))
           {
-            var vrInterfaceNamespaces = new HashSet<_g414>();
+            var vrInterfaceNamespaces = new HashSet<TypeReference>();
             CodeModel.Instance._g2287(voParentBaseType._g268, voParentBaseType._g267, vrInterfaceNamespaces);
             foreach (var voInterfaceNamespace in vrInterfaceNamespaces)
             {
@@ -384,7 +384,7 @@ partial class _g4159 : _g769
             var vrNamespaces = LibraryMapping.Instance._g147(interfaceType._g417, interfaceType._g267);
             if (vrNamespaces != null)
             {
-              foreach (_g687 voNamespace in vrNamespaces)
+              foreach (TypeReference voNamespace in vrNamespaces)
               {
                 AddTypeFlags(voNamespace._g268, voNamespace._g267);
               }
@@ -395,7 +395,7 @@ partial class _g4159 : _g769
 
       if (hasBaseType)
       {
-        var vrInterfaceNamespaces = new HashSet<_g414>();
+        var vrInterfaceNamespaces = new HashSet<TypeReference>();
         CodeModel.Instance._g2287(typeName, typeArgumentCount, vrInterfaceNamespaces);
         foreach (var voInterfaceNamespace in vrInterfaceNamespaces)
         {
@@ -406,7 +406,7 @@ partial class _g4159 : _g769
             var vrNamespaces = LibraryMapping.Instance._g147(voInterfaceNamespace._g417, voInterfaceNamespace._g267);
             if (vrNamespaces != null)
             {
-              foreach (_g687 voNamespace in vrNamespaces)
+              foreach (TypeReference voNamespace in vrNamespaces)
               {
                 AddTypeFlags(voNamespace._g268, voNamespace._g267);
               }
@@ -419,7 +419,7 @@ partial class _g4159 : _g769
         var vrNamespaces = LibraryMapping.Instance._g147(typeName, typeArgumentCount);
         if (vrNamespaces != null)
         {
-          foreach (_g687 voNamespace in vrNamespaces)
+          foreach (TypeReference voNamespace in vrNamespaces)
           {
             AddTypeFlags(voNamespace._g268, voNamespace._g267);
           }
@@ -484,7 +484,7 @@ partial class _g4159 : _g769
     /// Lazily loads and caches System.Array members once for all instances. If the lookup leaves
     /// the list null, the lookup is repeated on the next access.
     /// </summary>
-    private static List<_g2252> ArrayMembers {
+    private static List<CommonMethodParameters.KnownMethod> ArrayMembers {
       get {
         if (_arrayMembersCache == null)
         {
@@ -594,7 +594,7 @@ partial class _g4159 : _g769
             var vmEndBracket = _g350._g377(line, vmStartBracket, _g2628, out var voCurlyBracketsCount);
             if (vmEndBracket > -1)
             {
-              _g3442._g3527(ref line, _g2628, vmStartBracket, ref vmEndBracket);
+              TransFunctions._g3527(ref line, _g2628, vmStartBracket, ref vmEndBracket);
 
               position = vmEndBracket + 1;
 
@@ -753,7 +753,7 @@ partial class _g4159 : _g769
 
             if (tokenEnd < line.Length && StringSearch.NextNonSpaceChar(line, tokenEnd) == '.')
             {
-              if (_g3442.Copyright_LorriVik_g2261(ref line, vmToken, "System.Array",ArrayMembers, tokenStart, tokenEnd))
+              if (TransFunctions.Copyright_LorriVik_g2261(ref line, vmToken, "System.Array",ArrayMembers, tokenStart, tokenEnd))
               {
                 replacedMemberAccess = true;
               }
@@ -813,19 +813,19 @@ partial class _g4159 : _g769
 
             if (voObjectType._isString)
             {
-              _g3442._g3508(ref line, vmToken, ref tokenStart, ref tokenEnd);
+              TransFunctions._g3508(ref line, vmToken, ref tokenStart, ref tokenEnd);
               _g304._g320(ref line, vmToken, ref tokenStart, ref tokenEnd);
             }
             else if (voObjectType._isChar)
             {
-              _g3442._g3450(ref line, vmToken, ref tokenStart, ref tokenEnd);
+              TransFunctions._g3450(ref line, vmToken, ref tokenStart, ref tokenEnd);
             }
             else if (voObjectType._isObject)
             {
-              _g3442._g3510(ref line, tokenStart, tokenEnd);
-              _g3442.Copyright_LorriVik_g3511(ref line, vmToken, ref tokenStart, ref tokenEnd);
+              TransFunctions._g3510(ref line, tokenStart, tokenEnd);
+              TransFunctions.Copyright_LorriVik_g3511(ref line, vmToken, ref tokenStart, ref tokenEnd);
             }
-            else if (vmIsFirstObject && line.IndexOf('.') > -1 && voObjectType._baseMembers != null && _g3442.Copyright_LorriVik_g2261(ref line, vmToken, voObjectType._g333, voObjectType._baseMembers, tokenStart, tokenEnd))
+            else if (vmIsFirstObject && line.IndexOf('.') > -1 && voObjectType._baseMembers != null && TransFunctions.Copyright_LorriVik_g2261(ref line, vmToken, voObjectType._g333, voObjectType._baseMembers, tokenStart, tokenEnd))
             {
               replacedMemberAccess = true;
               break;
@@ -833,7 +833,7 @@ partial class _g4159 : _g769
 
             if (voObjectType._g2630)
             {
-              _g3442._g3460(ref line, ref tokenStart, ref tokenEnd);
+              TransFunctions._g3460(ref line, ref tokenStart, ref tokenEnd);
             }
             else if (voObjectType._isList)
             {
@@ -1124,9 +1124,9 @@ partial class _g4159 : _g769
 		private static void GetLambdaBody(string line, int lambdaIndex, out string lambdaBody)
     {
       var vmRightOfLambda = lambdaIndex + 2;
-      if (StringSearch.IsInside(line, lambdaIndex, _g348.Round))
+      if (StringSearch.IsInside(line, lambdaIndex, BracketKind.Round))
       {
-        var vmStartBracket = StringSearch.EnclosingBracket(line, lambdaIndex, _g348.Round);
+        var vmStartBracket = StringSearch.EnclosingBracket(line, lambdaIndex, BracketKind.Round);
         var vmEndBracket = StringSearch.MatchingBracket(line, vmStartBracket);
         if (vmEndBracket > -1)
         {
@@ -1149,7 +1149,7 @@ partial class _g4159 : _g769
     {
       // When the declaration check rewrites the line, the token is found again from the start of
       // the line, because its offsets may have moved.
-      if (!skipDeclarationCheck && _g3442.Copyright_LorriVik_g3451(ref line, token, tokenStart, typeName, typeArguments))
+      if (!skipDeclarationCheck && TransFunctions.Copyright_LorriVik_g3451(ref line, token, tokenStart, typeName, typeArguments))
       {
         tokenStart = StringSearch.IndexOfWord(line, token, 0, true);
         tokenEnd = tokenStart + token.Length;
@@ -1167,7 +1167,7 @@ partial class _g4159 : _g769
         }
         else
         {
-          _g3442._g3529(ref line, vmStartBracket, arrayRank);
+          TransFunctions._g3529(ref line, vmStartBracket, arrayRank);
         }
       }
 

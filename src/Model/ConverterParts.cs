@@ -28,8 +28,8 @@ internal partial class ClassInfo
 		}
 	}
 
-	public List<_g2252> _g835 => BaseTypes.Select(LibraryMapping.FamilyOfType).Where(f => f.Length > 0).Select(CommonMethodParameters.MembersOf).FirstOrDefault();
-	public List<_g2252> _g262 => _g835;
+	public List<CommonMethodParameters.KnownMethod> _g835 => BaseTypes.Select(LibraryMapping.FamilyOfType).Where(f => f.Length > 0).Select(CommonMethodParameters.MembersOf).FirstOrDefault();
+	public List<CommonMethodParameters.KnownMethod> _g262 => _g835;
 }
 
 internal sealed partial class CodeModel
@@ -61,13 +61,13 @@ internal sealed partial class CodeModel
 		return type != null;
 	}
 
-	public void _g2287(string typeName, int typeArgumentCount, HashSet<_g414> interfaces) => AddInterfaces(FindType(typeName), interfaces, 0);
+	public void _g2287(string typeName, int typeArgumentCount, HashSet<TypeReference> interfaces) => AddInterfaces(FindType(typeName), interfaces, 0);
 
 	/// <summary>
 	/// The interfaces a type of the code implements, with those of its bases and of those
 	/// interfaces.
 	/// </summary>
-	private void AddInterfaces(TypeSymbol type, HashSet<_g414> interfaces, int depth)
+	private void AddInterfaces(TypeSymbol type, HashSet<TypeReference> interfaces, int depth)
 	{
 		if (type == null || depth > 16)
 			return;
@@ -84,9 +84,9 @@ internal sealed partial class CodeModel
 	/// <summary>
 	/// The framework members a type not otherwise described has, by its library family.
 	/// </summary>
-	public List<Copyright_LorriVik_g561> _g4219(string typeName, int typeArgumentCount, out bool found)
+	public List<CommonMethodParameters.KnownMethod> _g4219(string typeName, int typeArgumentCount, out bool found)
 	{
-		List<Copyright_LorriVik_g561> members = CommonMethodParameters.MembersOf(LibraryMapping.FamilyOfType(typeName));
+		List<CommonMethodParameters.KnownMethod> members = CommonMethodParameters.MembersOf(LibraryMapping.FamilyOfType(typeName));
 		found = members != null;
 		return members;
 	}
@@ -159,7 +159,7 @@ internal static partial class TransFunctions
 		return true;
 	}
 
-	public static bool Copyright_LorriVik_g2261(ref string line, string token, string typeName, List<_g2252> members, int tokenStart, int tokenEnd) => CommonMethodParameters.ConvertMemberAfter(ref line, members, tokenStart, ref tokenEnd);
+	public static bool Copyright_LorriVik_g2261(ref string line, string token, string typeName, List<CommonMethodParameters.KnownMethod> members, int tokenStart, int tokenEnd) => CommonMethodParameters.ConvertMemberAfter(ref line, members, tokenStart, ref tokenEnd);
 
 	/// <summary>
 	/// The members of a String, "s.Chars(i)" is "s[i]" (ExpressionConverter's string methods).
@@ -285,7 +285,7 @@ internal static partial class _g554
 	/// Converts the member used after the token by the framework members its type has;
 	/// convertedCount counts the conversions.
 	/// </summary>
-	public static void _g560(ref string line, string token, string typeName, List<Copyright_LorriVik_g561> members, List<string> excluded, ref int convertedCount, ref int tokenStart, ref int tokenEnd)
+	public static void _g560(ref string line, string token, string typeName, List<CommonMethodParameters.KnownMethod> members, List<string> excluded, ref int convertedCount, ref int tokenStart, ref int tokenEnd)
 	{
 		if (CommonMethodParameters.ConvertMemberAfter(ref line, members, tokenStart, ref tokenEnd))
 			convertedCount++;

@@ -1,9 +1,4 @@
 global using DataTypeInfo = _g4159;
-global using _g387 = TypeKind;
-global using _g414 = TypeReference;
-global using _g687 = TypeReference;
-global using _g2252 = CommonMethodParameters.KnownMethod;
-global using Copyright_LorriVik_g561 = CommonMethodParameters.KnownMethod;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -284,18 +279,18 @@ internal sealed partial class LibraryMapping
 	/// <summary>
 	/// The interfaces a framework type implements that decide how its members convert.
 	/// </summary>
-	public List<_g687> _g147(string typeName, int typeArgumentCount)
+	public List<TypeReference> _g147(string typeName, int typeArgumentCount)
 	{
 		string simple = typeName.Substring(typeName.LastIndexOf('.') + 1);
 		if (CollectionTypes.IsDictionaryType(simple))
-			return new List<_g687> { new TypeReference("IDictionary", typeArgumentCount), new TypeReference("ICollection", 1), new TypeReference("IEnumerable", 1) };
+			return new List<TypeReference> { new TypeReference("IDictionary", typeArgumentCount), new TypeReference("ICollection", 1), new TypeReference("IEnumerable", 1) };
 		if (CollectionTypes.IsListType(simple))
-			return new List<_g687> { new TypeReference("ICollection", typeArgumentCount), new TypeReference("IEnumerable", typeArgumentCount) };
+			return new List<TypeReference> { new TypeReference("ICollection", typeArgumentCount), new TypeReference("IEnumerable", typeArgumentCount) };
 		return null;
 	}
 
 	/// <summary>
 	/// The members of a framework type that Python writes otherwise (Length of an array is len).
 	/// </summary>
-	public void _g133(string typeName, int typeArgumentCount, out List<_g2252> members) => members = CommonMethodParameters.MembersOf(typeName == "System.Array" ? "Array" : FamilyOfType(typeName));
+	public void _g133(string typeName, int typeArgumentCount, out List<CommonMethodParameters.KnownMethod> members) => members = CommonMethodParameters.MembersOf(typeName == "System.Array" ? "Array" : FamilyOfType(typeName));
 }

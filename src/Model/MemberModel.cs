@@ -1,9 +1,5 @@
-global using _g842 = MemberInfoBase;
-global using Copyright_LorriVik_g4121 = MethodMemberInfo;
 global using ParameterInfo = MethodParameter;
 global using MemberDeclaration = RenameKind;
-global using _g384 = CodeOrigin;
-global using Copyright_LorriVik_g2026 = ReferenceMatcher;
 global using ImplicitMemberConverter = CodeModel;
 global using ArgumentConverter = HelperClassesVBToPython;
 global using HoistingConverter = HelperClassesVBToPython;

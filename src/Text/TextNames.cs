@@ -1,12 +1,9 @@
-global using _g348 = BracketKind;
 global using BracketType = BracketKind;
 global using GroupingType = BracketKind;
-global using Copyright_LorriVik_g2351 = OperatorLevel;
 global using ChangeToType = OperatorLevel;
 global using OperatorPrecedence = OperatorLevel;
 global using FindParsingDirection = OperatorLevel;
 global using Comments = CommentHelper;
-global using _g846 = Copyright_LorriVik_g846;
 using System;
 using System.Collections.Generic;
 using S = StringSearch;

@@ -24,7 +24,7 @@ internal static class _g2104
 		// The target is a single member chain: no space outside brackets and literals.
 		int offset = line.Length - line.TrimStart().Length;
 		for (int i = 0; i < assigned.Length; i++)
-			if (char.IsWhiteSpace(assigned[i]) && !StringSearch.IsInside(line, offset + i, _g348.Round) && !StringSearch.IsInside(line, offset + i, _g348.Square) && !StringSearch.IsInsideLiteral(line, offset + i))
+			if (char.IsWhiteSpace(assigned[i]) && !StringSearch.IsInside(line, offset + i, BracketKind.Round) && !StringSearch.IsInside(line, offset + i, BracketKind.Square) && !StringSearch.IsInsideLiteral(line, offset + i))
 				return false;
 		value = line.Substring(equals + 1).Trim();
 		if (value.Length == 0)
@@ -106,7 +106,7 @@ internal static class _g2104
 			return argument;
 		bool single = argument[0] != '-' && argument[0] != '+';
 		for (int i = 0; single && i < argument.Length; i++)
-			single = !char.IsWhiteSpace(argument[i]) || StringSearch.IsInside(argument, i, _g348.Round) || StringSearch.IsInside(argument, i, _g348.Square) || StringSearch.IsInsideLiteral(argument, i);
+			single = !char.IsWhiteSpace(argument[i]) || StringSearch.IsInside(argument, i, BracketKind.Round) || StringSearch.IsInside(argument, i, BracketKind.Square) || StringSearch.IsInsideLiteral(argument, i);
 		return single ? argument : "(" + argument + ")";
 	}
 }

@@ -68,7 +68,7 @@ internal static partial class _g3638
 	public static bool _g3673(string line)
 	{
 		int index = StringSearch.IndexOfWord(line, "Default", 0, false);
-		return index > -1 && !StringSearch.IsInside(line, index, _g348.Round);
+		return index > -1 && !StringSearch.IsInside(line, index, BracketKind.Round);
 	}
 
 	/// <summary>
@@ -96,7 +96,7 @@ internal static partial class _g3638
 		returnsTuple = false;
 		int asIndex = -1;
 		for (int found = -1; (found = StringSearch.IndexOfWord(line, _g3180._g3185, found + 1, false)) > -1;)
-			if (!StringSearch.IsInside(line, found, _g348.Round) && !StringSearch.IsInsideLiteral(line, found))
+			if (!StringSearch.IsInside(line, found, BracketKind.Round) && !StringSearch.IsInsideLiteral(line, found))
 				asIndex = found;
 		if (asIndex == -1)
 			return "";
@@ -104,7 +104,7 @@ internal static partial class _g3638
 		foreach (string clause in new[] {" Implements ", " Handles ", "="})
 		{
 			int end = StringSearch.IndexOfOutsideLiterals(type, clause, 0, false, false);
-			if (end > -1 && !StringSearch.IsInside(type, end, _g348.Round))
+			if (end > -1 && !StringSearch.IsInside(type, end, BracketKind.Round))
 				type = type.Substring(0, end);
 		}
 		type = type.Trim();

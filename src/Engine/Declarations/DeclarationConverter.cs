@@ -1,6 +1,4 @@
 global using DeclarationConverter = HelperClassesVBToPython;
-global using _g3933 = HelperClassesVBToPython;
-global using _g2636 = Copyright_LorriVik_g2636;
 global using BraceContext = MethodState;
 using System;
 using System.Collections.Generic;

@@ -127,7 +127,7 @@ internal static partial class HelperCodeRegistry
     /// </summary>
     internal static void AddHelperImports(ref string code)
     {
-        string imports = string.Concat(entries.Where(entry => entry.Key != _g3989.MainFunction && entry.Value.IsUsed)
+        string imports = string.Concat(entries.Where(entry => entry.Key != HelperClass.MainFunction && entry.Value.IsUsed)
             .Select(entry => "from " + Path.GetFileNameWithoutExtension(entry.Value.FileName) + " import " + Regex.Match(entry.Value.Text, @"\bclass (\w+)\s*[:(]").Groups[1].Value + "\r\n"));
         if (imports.Length > 0)
             code = imports + "\r\n" + code;

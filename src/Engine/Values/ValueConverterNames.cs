@@ -1,4 +1,3 @@
-global using _g3908 = InitializerValueConverter;
 global using Expression = InitializerValueConverter;
 global using TypeDescriptor = InitializerValueConverter;
 global using RegisteredType = TypeSymbol;
