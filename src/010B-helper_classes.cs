@@ -51,17 +51,17 @@ internal class EnumConverter
             HelperClassesVBToPython.RemoveAccessModifiers(ref line);
         // The Shadows modifier has no Python equivalent, so a warning is raised and the keyword is
         // removed before the header is rebuilt.
-        if(StringSearch.IndexOfWord(line, _g3180._g3293, 0, true) > -1)
+        if(StringSearch.IndexOfWord(line, Keywords.Shadows, 0, true) > -1)
         {
             ConversionNotes.Add(ConversionMessageType.NoEquivalentToShadows);
-            line = StringSearch.ReplaceAll(line, _g3180._g3293 + " ", "", false, true);
+            line = StringSearch.ReplaceAll(line, Keywords.Shadows + " ", "", false, true);
         }
         // Without an explicit underlying type, the enum is treated as Int. That choice decides how
         // ConvertMember's _g3442._g3492 call handles member values.
-        int pos = StringSearch.IndexOfWord(line, _g3180._g3185, 0, true);
+        int pos = StringSearch.IndexOfWord(line, Keywords.As, 0, true);
         if(pos > -1)
         {
-            underlyingTypeName = line.Substring(pos + _g3180._g3185.Length).Trim();
+            underlyingTypeName = line.Substring(pos + Keywords.As.Length).Trim();
             underlyingType = Copyright_LorriVik_g2636.Copyright_LorriVik_g2706(underlyingTypeName);
         }
         else
@@ -86,7 +86,7 @@ internal class EnumConverter
         if(!endsWithoutComma)
             for(int i = lineIndex + 1; i < lines.Count; i++)
             {
-                if(StringSearch.IsMatchAt(lines[i], 0, _g3180._g3207, true, false, true))
+                if(StringSearch.IsMatchAt(lines[i], 0, Keywords.EndEnum, true, false, true))
                     break;
                 if(lines[i].IndexOf('=') > -1)
                 {

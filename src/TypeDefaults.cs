@@ -64,18 +64,18 @@ internal static class TypeDefaults
         attributes = "";
         arraySuffix = "";
         parameterText = parameterText.Trim();
-        // A parameter counts as a tuple when it contains "(" and the keyword held in _g3180._g3185
+        // A parameter counts as a tuple when it contains "(" and the keyword held in Keywords.As
         // is followed by " (". Attribute and array-suffix extraction are skipped for tuples.
-        var isTuple = parameterText.IndexOf('(') > -1 && StringSearch.IndexOfOutsideLiterals(parameterText, _g3180._g3185 + " (", 0, false, true) > -1;
+        var isTuple = parameterText.IndexOf('(') > -1 && StringSearch.IndexOfOutsideLiterals(parameterText, Keywords.As + " (", 0, false, true) > -1;
         if(isTuple)
             ConversionNotes.Add(ConversionMessageType.TupleVariable);
         if(!isTuple)
             HelperClassesVBToPython.ExtractTypeArguments(ref parameterText, out attributes, true, -1, -1);
 
-        if(StringSearch.IndexOfWord(parameterText, _g3180._g3273 + " ", 0, true) > -1)
+        if(StringSearch.IndexOfWord(parameterText, Keywords.Optional + " ", 0, true) > -1)
         {
             isOptional = true;
-            parameterText = StringSearch.ReplaceText(parameterText, _g3180._g3273 + " ", "", false, false, true);
+            parameterText = StringSearch.ReplaceText(parameterText, Keywords.Optional + " ", "", false, false, true);
             // The default value after "=" is discarded, so only the name and type remain to be
             // split. An "=" at position 0 is left in place.
             int equalsPos = parameterText.IndexOf('=');
@@ -85,24 +85,24 @@ internal static class TypeDefaults
         else 
             isOptional = false;
 
-        if(StringSearch.IndexOfWord(parameterText, _g3180._g3279, 0, true) > -1)
+        if(StringSearch.IndexOfWord(parameterText, Keywords.ParamArray, 0, true) > -1)
         {
             isParamArray = true;
-            parameterText = StringSearch.ReplaceText(parameterText, _g3180._g3279 + " ", "", false, false, true);
+            parameterText = StringSearch.ReplaceText(parameterText, Keywords.ParamArray + " ", "", false, false, true);
         }
         else
             isParamArray = false;
 
-        // If the text has neither passing keyword, _g3180._g3187 is prefixed. After that, arr[0]
+        // If the text has neither passing keyword, Keywords.ByVal is prefixed. After that, arr[0]
         // is always a passing keyword and arr[1] is the name.
-        if(!StringSearch.IsMatchAt(parameterText, 0, _g3180._g3186, false, false, true) && !StringSearch.IsMatchAt(parameterText, 0, _g3180._g3187, false, false, true))
-            parameterText = _g3180._g3187 + " " + parameterText;
+        if(!StringSearch.IsMatchAt(parameterText, 0, Keywords.ByRef, false, false, true) && !StringSearch.IsMatchAt(parameterText, 0, Keywords.ByVal, false, false, true))
+            parameterText = Keywords.ByVal + " " + parameterText;
 
         if(!isTuple)
             Functions.ExtractArrayBrackets(ref parameterText, out arraySuffix, "");
         
         string[] arr = StringSearch.SplitOutside(parameterText, ' ', false);
-        if(arr[0].Trim() == _g3180._g3186)
+        if(arr[0].Trim() == Keywords.ByRef)
             passing = "ref";
         else
             passing = "";
@@ -128,7 +128,7 @@ internal static class TypeDefaults
         // lines leave endIndex at -1.
         if(EndsWithLambdaHeader(line, out isFunctionLambda, out isSubLambda))
         {
-            if(StringSearch.IsMatchAt(line, 0, _g3180._g3247, true, false, true) || StringSearch.IsMatchAt(line, 0, _g3180._g3205, true, false, true))
+            if(StringSearch.IsMatchAt(line, 0, Keywords.If, true, false, true) || StringSearch.IsMatchAt(line, 0, Keywords.ElseIf, true, false, true))
             {
                 int indentation = 1;
                 for(int i = lineIndex + 1; i < lines.Count; i++)
@@ -144,9 +144,9 @@ internal static class TypeDefaults
                         // If App._g64 is set after the comment split, the search stops with false.
                         if(App.CancelConversion)
                             return false;
-                        if(StringSearch.IsMatchAt(current, 0, _g3180._g3247, false, false, true))
+                        if(StringSearch.IsMatchAt(current, 0, Keywords.If, false, false, true))
                             indentation++;
-                        else if(StringSearch.IsMatchAt(current, 0, _g3180._g3212, false, false, true))
+                        else if(StringSearch.IsMatchAt(current, 0, Keywords.EndIf, false, false, true))
                         {
                             indentation--;
                             // A depth counter starting at 1 lets nested blocks of the same kind
@@ -161,7 +161,7 @@ internal static class TypeDefaults
                     }
                 }
             }
-            else if(StringSearch.IsMatchAt(line, 0, _g3180._g3306, true, false, true))
+            else if(StringSearch.IsMatchAt(line, 0, Keywords.While, true, false, true))
             {
                 int indentation = 1;
             	for(int i = lineIndex + 1; i < lines.Count; i++)
@@ -173,9 +173,9 @@ internal static class TypeDefaults
                         _g292._g299(ref current, out comment);
                         if(App.CancelConversion)
                             return false;
-                        if(StringSearch.IsMatchAt(current, 0, _g3180._g3306, false, false, true))
+                        if(StringSearch.IsMatchAt(current, 0, Keywords.While, false, false, true))
                             indentation++;
-                        else if(StringSearch.IsMatchAt(current, 0, _g3180._g3225, false, false, true))
+                        else if(StringSearch.IsMatchAt(current, 0, Keywords.EndWhile, false, false, true))
                         {
                             indentation--;
                             if(indentation == 0)
@@ -187,7 +187,7 @@ internal static class TypeDefaults
                     }
                 }
             }
-            else if(StringSearch.IsMatchAt(line, 0, _g3180._g3203, true, false, true) || StringSearch.IsMatchAt(line, 0, _g3180._g3202, true, false, true))
+            else if(StringSearch.IsMatchAt(line, 0, Keywords.DoWhile, true, false, true) || StringSearch.IsMatchAt(line, 0, Keywords.DoUntil, true, false, true))
             {
                 int indentation = 1;
                 for(int i = lineIndex + 1; i < lines.Count; i++)
@@ -199,9 +199,9 @@ internal static class TypeDefaults
                         _g292._g299(ref current, out comment);
                         if(App.CancelConversion)
                             return false;
-                        if(StringSearch.IsMatchAt(current, 0, _g3180._g3201, false, false, true))
+                        if(StringSearch.IsMatchAt(current, 0, Keywords.Do, false, false, true))
                             indentation++;
-                        else if(StringSearch.IsMatchAt(current, 0, _g3180._g3256, false, false, true))
+                        else if(StringSearch.IsMatchAt(current, 0, Keywords.Loop, false, false, true))
                         {
                             indentation--;
                             if(indentation == 0)
@@ -226,12 +226,12 @@ internal static class TypeDefaults
                         if(App.CancelConversion)
                             return false;
                         bool closed = false;
-                        if(StringSearch.IsMatchAt(current, 0, _g3180._g3209, false, false, true))
+                        if(StringSearch.IsMatchAt(current, 0, Keywords.EndFunction, false, false, true))
                         {
                             indentation--;
                             closed = true;
                         }
-                        else if(StringSearch.IsMatchAt(current, 0, _g3180._g3220, false, false, true))
+                        else if(StringSearch.IsMatchAt(current, 0, Keywords.EndSub, false, false, true))
                         {
                             indentation--;
                             closed = true;
@@ -268,8 +268,8 @@ internal static class TypeDefaults
                 string header = line.Substring(0, pos).TrimEnd();
                 // A header followed by its matching End keyword is a one-line lambda, not an open
                 // block.
-                isFunction = StringSearch.IsMatchEndingAt(header, -1, _g3180._g3244, false, false, true) && !StringSearch.IsMatchEndingAt(header, -1, _g3180._g3209, false, false, true);
-                isSub = !isFunction && StringSearch.IsMatchEndingAt(header, -1, _g3180._g3298, false, false, true) && !StringSearch.IsMatchEndingAt(header, -1, _g3180._g3220, false, false, true);
+                isFunction = StringSearch.IsMatchEndingAt(header, -1, Keywords.Function, false, false, true) && !StringSearch.IsMatchEndingAt(header, -1, Keywords.EndFunction, false, false, true);
+                isSub = !isFunction && StringSearch.IsMatchEndingAt(header, -1, Keywords.Sub, false, false, true) && !StringSearch.IsMatchEndingAt(header, -1, Keywords.EndSub, false, false, true);
                 if(isFunction || isSub)
                     return true;
             }

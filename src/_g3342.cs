@@ -79,7 +79,7 @@ internal static class _g3342
 
 				if (_g1842._g1847(newText))
 				{
-					if (Start > 0 && (newText == _g3180._g3199 || newText == _g3180._g3227))
+					if (Start > 0 && (newText == Keywords.Delegate || newText == Keywords.Enum))
 					{
 						// String may be part of As Delegate or As Enum
 						string before = line.Substring(0, Start).TrimEnd();
@@ -88,9 +88,9 @@ internal static class _g3342
 						    StringSearch.IsMatchEndingAt(before, -1, "New", false, false, true) || 
 						    StringSearch.IsMatchEndingAt(before, -1, "Of", false, false, true))
 						{
-							if (newText == _g3180._g3199)
+							if (newText == Keywords.Delegate)
 								line = StringSearch.ReplaceRange(line, Start, End + 1 - Start, "System.Delegate");
-							else if (newText == _g3180._g3227)
+							else if (newText == Keywords.Enum)
 								line = StringSearch.ReplaceRange(line, Start, End + 1 - Start, "System.Enum");
 							// The replacement has no brackets, so the search carries on from Start
 							// + 1 and does not find this spot again.
@@ -107,7 +107,7 @@ internal static class _g3342
 					{
 						// A name that is a target keyword but a type or an enum-like member access
 						// ("Name.") is not escaped. This also applies when it follows As or New.
-						if (!Copyright_LorriVik_g2636._g2703(newText) && newText != _g3180._g3227 ||
+						if (!Copyright_LorriVik_g2636._g2703(newText) && newText != Keywords.Enum ||
 						    (End - 1 >= line.Length || line[End - 1] != '.' || !char.IsUpper(newText[0])) &&
 						    !StringSearch.IsMatchEndingAt(line, Start - 1, " As ", false, false, false) &&
 						    !StringSearch.IsMatchEndingAt(line, Start - 1, " New ", false, false, false))
@@ -220,7 +220,7 @@ internal static class _g3342
 					type = keyword;
 					search = false;
 				}
-				else if (seek == _g3180._g3293 || seek == _g3180.Copyright_LorriVik_g3286 || seek == _g3180._g3192 || seek == _g3180._g3294 || seek == _g3180._g3308)
+				else if (seek == Keywords.Shadows || seek == Keywords.ReadOnly || seek == Keywords.Const || seek == Keywords.Shared || seek == Keywords.WithEvents)
 				{
 					keyLoc = StringSearch.IndexOfOutsideLiterals(line, seek, startIndex, false, true);
 				}
@@ -240,9 +240,9 @@ internal static class _g3342
 			line = line.Substring(0, Index).TrimEnd(' ');
 			// For example "Dim a, b As Integer" gives "Dim a As Integer" and newLine "Dim b As
 			// Integer", since VB gives a the type of b.
-			if (StringSearch.IndexOfOutsideLiterals(line, " " + _g3180._g3185 + " ", 0, false, true) == -1)
+			if (StringSearch.IndexOfOutsideLiterals(line, " " + Keywords.As + " ", 0, false, true) == -1)
 			{
-				int typeIndex = StringSearch.IndexOfOutsideLiterals(initialization, " " + _g3180._g3185 + " ", 0, false, true);
+				int typeIndex = StringSearch.IndexOfOutsideLiterals(initialization, " " + Keywords.As + " ", 0, false, true);
 				if (typeIndex > -1)
 				{
 					string nextSection = StringSearch.SplitOutside(initialization.Substring(typeIndex), ',', false)[0];
@@ -262,9 +262,9 @@ internal static class _g3342
 	{
 		if (line.IndexOf(',') == -1)
 			return;
-		if (Copyright_LorriVik_g846._g857(line, _g3180._g3287) > -1)
+		if (Copyright_LorriVik_g846._g857(line, Keywords.ReDim) > -1)
 		{
-			if (StringSearch.IsMatchAt(line, 0, _g3180._g3288, true, false, true))
+			if (StringSearch.IsMatchAt(line, 0, Keywords.ReDimPreserve, true, false, true))
 			{
 				int Index = FindDeclarationSplitComma(line);
 				if (Index > 0)
@@ -273,10 +273,10 @@ internal static class _g3342
 					line = line.Substring(0, Index).TrimEnd(' ');
 					string indent = StringSearch.CurrentIndentation;
 					index++;
-					lines.Insert(index, indent + _g3180._g3288 + " " + initialization);
+					lines.Insert(index, indent + Keywords.ReDimPreserve + " " + initialization);
 				}
 			}
-			else if (StringSearch.IsMatchAt(line, 0, _g3180._g3287, true, false, true))
+			else if (StringSearch.IsMatchAt(line, 0, Keywords.ReDim, true, false, true))
 			{
 				int Index = FindDeclarationSplitComma(line);
 				if (Index > 0)
@@ -285,7 +285,7 @@ internal static class _g3342
 					line = line.Substring(0, Index).TrimEnd(' ');
 					string indent = StringSearch.CurrentIndentation;
 					index++;
-					lines.Insert(index, indent + _g3180._g3287 + " " + initialization);
+					lines.Insert(index, indent + Keywords.ReDim + " " + initialization);
 				}
 			}
 		}
@@ -321,12 +321,12 @@ internal static class _g3342
 		{
 			int Start = -1;
 			// This loop only returns on cancel or breaks. Its result is not used further here.
-			while ((Start = Copyright_LorriVik_g846._g857(source, _g3180._g3249 + " System.Collections", Start + 1)) > -1)
+			while ((Start = Copyright_LorriVik_g846._g857(source, Keywords.Imports + " System.Collections", Start + 1)) > -1)
 			{
 				if (App.CancelConversion)
 					return "";
 
-				int end = Start + (_g3180._g3249 + " System.Collections").Length;
+				int end = Start + (Keywords.Imports + " System.Collections").Length;
 				if (end < source.Length && StringSearch.NextNonSpaceChar(source, end) != '.')
 					break;
 			}
@@ -393,18 +393,18 @@ internal static class _g3342
 				{
 					// Xml namespace imports have no equivalent in the target, so the line is
 					// commented out with a warning.
-					if (StringSearch.IsMatchAt(Log, 0, _g3180._g3249 + " <", true, true, true) || StringSearch.IsMatchAt(Log, 0, _g3180._g3249 + "<", true, true, true))
+					if (StringSearch.IsMatchAt(Log, 0, Keywords.Imports + " <", true, true, true) || StringSearch.IsMatchAt(Log, 0, Keywords.Imports + "<", true, true, true))
 					{
 						ConversionNotes.Add(ConversionMessageType.TargetLanguageDoesNotAllowImportingXMLNamespaces);
 						Log = CommentHelper.CommentOut(Log);
 						lineDone = true;
 					}
-					else if (StringSearch.IsMatchAt(Log, 0, _g3180._g3249 + " ", true, false, false) && Log.IndexOf(',') > -1)
+					else if (StringSearch.IsMatchAt(Log, 0, Keywords.Imports + " ", true, false, false) && Log.IndexOf(',') > -1)
 					{
-						int keyLoc = StringSearch.IndexOfOutsideLiterals(Log, _g3180._g3249 + " ", 0, false, false);
+						int keyLoc = StringSearch.IndexOfOutsideLiterals(Log, Keywords.Imports + " ", 0, false, false);
 						// An import that lists several namespaces becomes one import per
 						// namespace. The original line is dropped with continue.
-						string[] namespaces = StringSearch.SplitOutside(Log.Substring(keyLoc + (_g3180._g3249 + " ").Length).Trim(), ',', false);
+						string[] namespaces = StringSearch.SplitOutside(Log.Substring(keyLoc + (Keywords.Imports + " ").Length).Trim(), ',', false);
 						if (namespaces.Length > 1)
 						{
 							string indent = StringSearch.LeadingWhitespace(Log);
@@ -412,7 +412,7 @@ internal static class _g3342
 							for (int j2 = 0; j2 < namespaces.Length; j2++)
 							{
 								insertIndex++;
-								Lines.Insert(insertIndex, indent + _g3180._g3249 + " " + namespaces[j2].Trim());
+								Lines.Insert(insertIndex, indent + Keywords.Imports + " " + namespaces[j2].Trim());
 							}
 							continue;
 						}
@@ -1013,24 +1013,24 @@ internal static class _g3342
 					_g2353._g2394(ref Log);
 
 					// Remove Dim when it accompanies another modifier
-					if (Copyright_LorriVik_g846._g857(Log, _g3180._g3200) > -1)
+					if (Copyright_LorriVik_g846._g857(Log, Keywords.Dim) > -1)
 					{
-						Log = StringSearch.ReplaceAll(Log, _g3180.Copyright_LorriVik_g3281 + " " + _g3180._g3200, _g3180.Copyright_LorriVik_g3281, false, true);
-						Log = StringSearch.ReplaceAll(Log, _g3180._g3200 + " " + _g3180.Copyright_LorriVik_g3281, _g3180.Copyright_LorriVik_g3281, false, true);
-						Log = StringSearch.ReplaceAll(Log, _g3180._g3284 + " " + _g3180._g3200, _g3180._g3284, false, true);
-						Log = StringSearch.ReplaceAll(Log, _g3180._g3200 + " " + _g3180._g3284, _g3180._g3284, false, true);
-						Log = StringSearch.ReplaceAll(Log, _g3180._g3243 + " " + _g3180._g3200, _g3180._g3243, false, true);
-						Log = StringSearch.ReplaceAll(Log, _g3180._g3200 + " " + _g3180._g3243, _g3180._g3243, false, true);
-						Log = StringSearch.ReplaceAll(Log, _g3180._g3283 + " " + _g3180._g3200, _g3180._g3283, false, true);
-						Log = StringSearch.ReplaceAll(Log, _g3180._g3200 + " " + _g3180._g3283, _g3180._g3283, false, true);
-						Log = StringSearch.ReplaceAll(Log, _g3180._g3294 + " " + _g3180._g3200, _g3180._g3294, false, true);
-						Log = StringSearch.ReplaceAll(Log, _g3180._g3200 + " " + _g3180._g3294, _g3180._g3294, false, true);
-						Log = StringSearch.ReplaceAll(Log, _g3180._g3308 + " " + _g3180._g3200, _g3180._g3308, false, true);
-						Log = StringSearch.ReplaceAll(Log, _g3180._g3200 + " " + _g3180._g3308, _g3180._g3308, false, true);
-						Log = StringSearch.ReplaceAll(Log, _g3180.Copyright_LorriVik_g3286 + " " + _g3180._g3200, _g3180.Copyright_LorriVik_g3286, false, true);
-						Log = StringSearch.ReplaceAll(Log, _g3180._g3200 + " " + _g3180.Copyright_LorriVik_g3286, _g3180.Copyright_LorriVik_g3286, false, true);
-						Log = StringSearch.ReplaceAll(Log, _g3180._g3293 + " " + _g3180._g3200, _g3180._g3293, false, true);
-						Log = StringSearch.ReplaceAll(Log, _g3180._g3200 + " " + _g3180._g3293, _g3180._g3293, false, true);
+						Log = StringSearch.ReplaceAll(Log, Keywords.Private + " " + Keywords.Dim, Keywords.Private, false, true);
+						Log = StringSearch.ReplaceAll(Log, Keywords.Dim + " " + Keywords.Private, Keywords.Private, false, true);
+						Log = StringSearch.ReplaceAll(Log, Keywords.Public + " " + Keywords.Dim, Keywords.Public, false, true);
+						Log = StringSearch.ReplaceAll(Log, Keywords.Dim + " " + Keywords.Public, Keywords.Public, false, true);
+						Log = StringSearch.ReplaceAll(Log, Keywords.Friend + " " + Keywords.Dim, Keywords.Friend, false, true);
+						Log = StringSearch.ReplaceAll(Log, Keywords.Dim + " " + Keywords.Friend, Keywords.Friend, false, true);
+						Log = StringSearch.ReplaceAll(Log, Keywords.Protected + " " + Keywords.Dim, Keywords.Protected, false, true);
+						Log = StringSearch.ReplaceAll(Log, Keywords.Dim + " " + Keywords.Protected, Keywords.Protected, false, true);
+						Log = StringSearch.ReplaceAll(Log, Keywords.Shared + " " + Keywords.Dim, Keywords.Shared, false, true);
+						Log = StringSearch.ReplaceAll(Log, Keywords.Dim + " " + Keywords.Shared, Keywords.Shared, false, true);
+						Log = StringSearch.ReplaceAll(Log, Keywords.WithEvents + " " + Keywords.Dim, Keywords.WithEvents, false, true);
+						Log = StringSearch.ReplaceAll(Log, Keywords.Dim + " " + Keywords.WithEvents, Keywords.WithEvents, false, true);
+						Log = StringSearch.ReplaceAll(Log, Keywords.ReadOnly + " " + Keywords.Dim, Keywords.ReadOnly, false, true);
+						Log = StringSearch.ReplaceAll(Log, Keywords.Dim + " " + Keywords.ReadOnly, Keywords.ReadOnly, false, true);
+						Log = StringSearch.ReplaceAll(Log, Keywords.Shadows + " " + Keywords.Dim, Keywords.Shadows, false, true);
+						Log = StringSearch.ReplaceAll(Log, Keywords.Dim + " " + Keywords.Shadows, Keywords.Shadows, false, true);
 					}
 
 					// Track whether we are inside an enum block
@@ -1038,13 +1038,13 @@ internal static class _g3342
 					{
 						// An Enum declaration is only tracked when it has no modifiers, or the
 						// access and shadowing modifiers listed here.
-						int index = StringSearch.IndexOfWord(Log, _g3180._g3227, 0, true);
+						int index = StringSearch.IndexOfWord(Log, Keywords.Enum, 0, true);
 						string beginning = Log.Substring(0, index).Trim();
 
-						if (beginning.Length == 0 || beginning == _g3180._g3284 || beginning == _g3180.Copyright_LorriVik_g3281 || beginning == _g3180._g3243 || beginning == _g3180._g3283 || beginning == _g3180.Copyright_LorriVik_g3281 + " " + _g3180._g3283 || beginning == _g3180._g3283 + " " + _g3180._g3243)
+						if (beginning.Length == 0 || beginning == Keywords.Public || beginning == Keywords.Private || beginning == Keywords.Friend || beginning == Keywords.Protected || beginning == Keywords.Private + " " + Keywords.Protected || beginning == Keywords.Protected + " " + Keywords.Friend)
 							inEnum = true;
 					}
-					else if (inEnum && Log.Trim() == _g3180._g3207)
+					else if (inEnum && Log.Trim() == Keywords.EndEnum)
 					{
 						inEnum = false;
 					}
@@ -1100,10 +1100,10 @@ internal static class _g3342
 							string before = Log.Substring(0, colonIndex).TrimEnd();
 							// Handles "Dim x: x = 5". The second statement is folded into the
 							// declaration, then any further colon is handled as usual.
-							if (StringSearch.IsMatchAt(Log, 0, _g3180._g3200, true, false, true) && before.IndexOf('=') == -1)
+							if (StringSearch.IsMatchAt(Log, 0, Keywords.Dim, true, false, true) && before.IndexOf('=') == -1)
 							{
-								int declarationIndex = StringSearch.IndexOfWord(Log, _g3180._g3200, 0, true);
-								string varName = _g1842.Copyright_LorriVik_g1851(Log, declarationIndex + _g3180._g3200.Length);
+								int declarationIndex = StringSearch.IndexOfWord(Log, Keywords.Dim, 0, true);
+								string varName = _g1842.Copyright_LorriVik_g1851(Log, declarationIndex + Keywords.Dim.Length);
 								if (StringSearch.StartsWith(StringSearch.RemoveWhitespace(nextStatement), varName + "="))
 								{
 									// rewrite 'Dim x: x = 5' as 'Dim x = 5'
@@ -1132,7 +1132,7 @@ internal static class _g3342
 								string newLog = StringSearch.LeadingWhitespace(Log) + nextStatement;
 								// An End If split off from a single-line form loses one indent
 								// level, to line up with its If.
-								if (nextStatement == _g3180._g3212 && StringSearch.StartsWith(newLog, StringSearch.IndentUnit))
+								if (nextStatement == Keywords.EndIf && StringSearch.StartsWith(newLog, StringSearch.IndentUnit))
 									newLog = newLog.Substring(StringSearch.IndentUnit.Length);
 								insertIndex++;
 								Lines.Insert(insertIndex, newLog);
@@ -1285,10 +1285,10 @@ internal static class _g3342
 					}
 
 					// Same rule for CType(True|False, T) with a numeric target type.
-					if (Copyright_LorriVik_g846._g857(Log, _g3180.Copyright_LorriVik_g3196) > -1)
+					if (Copyright_LorriVik_g846._g857(Log, Keywords.CType) > -1)
 					{
 						int castIndex = -1;
-						while ((castIndex = StringSearch.IndexOfWord(Log, _g3180.Copyright_LorriVik_g3196 + "(", castIndex + 1, true)) > -1)
+						while ((castIndex = StringSearch.IndexOfWord(Log, Keywords.CType + "(", castIndex + 1, true)) > -1)
 						{
 							int openPar = Log.IndexOf('(', castIndex);
 							int closePar = StringSearch.MatchingBracket(Log, openPar);
@@ -1340,7 +1340,7 @@ internal static class _g3342
 
 					TransFunctions._g3479(ref Log);
 
-					Log = StringSearch.ReplaceAll(Log, _g3180.Copyright_LorriVik_g3276 + " ", "", false, true);
+					Log = StringSearch.ReplaceAll(Log, Keywords.Overloads + " ", "", false, true);
 					HelperClassesVBToPython.ReplaceKeywords(ref Log);
 					_g544._g552(ref Log);
 
@@ -1366,7 +1366,7 @@ internal static class _g3342
 					if (StringSearch.IsMatchEndingAt(Log, Log.Length - 1, "Class MyApplication", true, true, true))
 					{
 						int j = _g2353._g2405(Lines, i + 1);
-						if (j > -1 && Lines[j].Trim() == _g3180.Copyright_LorriVik_g3206)
+						if (j > -1 && Lines[j].Trim() == Keywords.EndClass)
 						{
 							Log = CommentHelper.CommentOut(Log);
 							Lines[j] = _g292._g293 + _g3054._g3135(Lines[j].TrimEnd('\r'));
@@ -1471,7 +1471,7 @@ internal static class _g3342
 						}
 					}
 
-					if (Copyright_LorriVik_g846._g857(Log, _g3180._g3272) > -1)
+					if (Copyright_LorriVik_g846._g857(Log, Keywords.Operator) > -1)
 					{
 						Log = StringSearch.ReplaceAll(Log, "Operator&", "Operator & ", false, true);
 						Log = StringSearch.ReplaceAll(Log, "Operator^", "Operator ^", false, true);
@@ -1492,7 +1492,7 @@ internal static class _g3342
 							Log = StringSearch.ReplaceAll(Log, "CChar(\"\")", "vbNullChar", true, false);
 							Log = StringSearch.ReplaceAll(Log, "System.Convert.ToChar(\"\")", "vbNullChar", true, false);
 							Log = StringSearch.ReplaceAll(Log, "Convert.ToChar(\"\")", "vbNullChar", true, false);
-							if (Copyright_LorriVik_g846._g857(Log, _g3180.Copyright_LorriVik_g3196) > -1)
+							if (Copyright_LorriVik_g846._g857(Log, Keywords.CType) > -1)
 							{
 								Log = StringSearch.ReplaceAll(Log, "CType(\"\", Char)", "vbNullChar", true, false);
 								Log = StringSearch.ReplaceAll(Log, "CType(\"\",Char)", "vbNullChar", true, false);
@@ -1505,9 +1505,9 @@ internal static class _g3342
 
 					// A statement that lists several targets after the keyword in _g3267 gets one
 					// extra copy of the keyword line for each comma.
-					if (StringSearch.IsMatchAt(Log, 0, _g3180._g3267, true, false, true) && Log.Trim() != _g3180._g3267)
+					if (StringSearch.IsMatchAt(Log, 0, Keywords.Next, true, false, true) && Log.Trim() != Keywords.Next)
 					{
-						int startA = StringSearch.IndexOfWord(Log, _g3180._g3267, 0, true) + _g3180._g3267.Length;
+						int startA = StringSearch.IndexOfWord(Log, Keywords.Next, 0, true) + Keywords.Next.Length;
 						int commaCount = StringSearch.CountChar(Log.Substring(startA).Trim(), ',');
 
 						if (commaCount > 0)
@@ -1515,7 +1515,7 @@ internal static class _g3342
 							for (int x = 1; x <= commaCount; x++)
 							{
 								insertIndex++;
-								Lines.Insert(insertIndex, StringSearch.LeadingWhitespace(Log) + _g3180._g3267);
+								Lines.Insert(insertIndex, StringSearch.LeadingWhitespace(Log) + Keywords.Next);
 							}
 						}
 					}
@@ -1528,8 +1528,8 @@ internal static class _g3342
 						ConvertNullableConstructors(ref Log);
 					}
 
-					Log = StringSearch.ReplaceText(Log, _g3180._g3295 + " " + _g3180._g3200, _g3180._g3295, false, false, true);
-					Log = StringSearch.ReplaceText(Log, _g3180._g3200 + " " + _g3180._g3295, _g3180._g3295, false, false, true);
+					Log = StringSearch.ReplaceText(Log, Keywords.Static + " " + Keywords.Dim, Keywords.Static, false, false, true);
+					Log = StringSearch.ReplaceText(Log, Keywords.Dim + " " + Keywords.Static, Keywords.Static, false, false, true);
 
 					ConvertTypeCharacters(ref Log);
 				}
@@ -1775,7 +1775,7 @@ internal static class _g3342
 								// The identifier is a procedure name. A type character on a
 								// function adds the return type after its parameter list; without
 								// parentheses it goes right after the name.
-								if (StringSearch.IsMatchEndingAt(typeBefore, -1, _g3180._g3298, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, _g3180._g3244, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, _g3180._g3282, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, _g3180._g3272, false, false, true))
+								if (StringSearch.IsMatchEndingAt(typeBefore, -1, Keywords.Sub, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, Keywords.Function, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, Keywords.Property, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, Keywords.Operator, false, false, true))
 								{
 									if (StringSearch.NextNonSpaceChar(line, index + 1) == '(')
 									{
@@ -1786,7 +1786,7 @@ internal static class _g3342
 											string paramType = GetTypeCharacterType(TypeCharacters[i]);
 											if (paramType.Length > 0)
 											{
-												line = line.Insert(endPar + 1, " " + _g3180._g3185 + " " + paramType);
+												line = line.Insert(endPar + 1, " " + Keywords.As + " " + paramType);
 											}
 										}
 									}
@@ -1795,29 +1795,29 @@ internal static class _g3342
 										string paramType = GetTypeCharacterType(TypeCharacters[i]);
 										if (paramType.Length > 0)
 										{
-											line = line.Insert(index + 1, " " + _g3180._g3185 + " " + paramType);
+											line = line.Insert(index + 1, " " + Keywords.As + " " + paramType);
 										}
 									}
 								}
-								else if (StringSearch.IsMatchEndingAt(typeBefore, -1, _g3180._g3200, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, _g3180._g3192, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, _g3180._g3295, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, _g3180._g3294, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, _g3180.Copyright_LorriVik_g3286, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, _g3180.Copyright_LorriVik_g3281, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, _g3180._g3284, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, _g3180._g3283, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, _g3180._g3243, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, _g3180._g3187, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, _g3180.Copyright_LorriVik_g3186, false, false, true))
+								else if (StringSearch.IsMatchEndingAt(typeBefore, -1, Keywords.Dim, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, Keywords.Const, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, Keywords.Static, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, Keywords.Shared, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, Keywords.ReadOnly, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, Keywords.Private, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, Keywords.Public, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, Keywords.Protected, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, Keywords.Friend, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, Keywords.ByVal, false, false, true) || StringSearch.IsMatchEndingAt(typeBefore, -1, Keywords.ByRef, false, false, true))
 								{
 									string paramType = GetTypeCharacterType(TypeCharacters[i]);
 									if (paramType.Length > 0)
-										line = line.Insert(index + 1, " " + _g3180._g3185 + " " + paramType);
+										line = line.Insert(index + 1, " " + Keywords.As + " " + paramType);
 								}
 								else if (StringSearch.EndsWith(typeBefore, '(') || StringSearch.EndsWith(typeBefore, ','))
 								{
-									if (StringSearch.IndexOfWord(line, _g3180._g3298, 0, true) > -1 || StringSearch.IndexOfWord(line, _g3180._g3244, 0, true) > -1 || StringSearch.IndexOfWord(line, _g3180._g3282, 0, true) > -1 || StringSearch.IndexOfWord(line, _g3180._g3272, 0, true) > -1)
+									if (StringSearch.IndexOfWord(line, Keywords.Sub, 0, true) > -1 || StringSearch.IndexOfWord(line, Keywords.Function, 0, true) > -1 || StringSearch.IndexOfWord(line, Keywords.Property, 0, true) > -1 || StringSearch.IndexOfWord(line, Keywords.Operator, 0, true) > -1)
 									{
 										string type = GetTypeCharacterType(TypeCharacters[i]);
 										if (type.Length > 0)
-											line = line.Insert(index + 1, " " + _g3180._g3185 + " " + type);
+											line = line.Insert(index + 1, " " + Keywords.As + " " + type);
 									}
-									else if (StringSearch.EndsWith(typeBefore, ',') && !StringSearch.IsInside(line, index, BracketKind.Round) && (StringSearch.IsMatchAt(typeBefore, 0, _g3180._g3200, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180._g3192, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180._g3295, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180._g3294, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180.Copyright_LorriVik_g3286, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180.Copyright_LorriVik_g3281, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180._g3284, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180._g3283, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, _g3180._g3243, false, false, true)))
+									else if (StringSearch.EndsWith(typeBefore, ',') && !StringSearch.IsInside(line, index, BracketKind.Round) && (StringSearch.IsMatchAt(typeBefore, 0, Keywords.Dim, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, Keywords.Const, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, Keywords.Static, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, Keywords.Shared, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, Keywords.ReadOnly, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, Keywords.Private, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, Keywords.Public, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, Keywords.Protected, false, false, true) || StringSearch.IsMatchAt(typeBefore, 0, Keywords.Friend, false, false, true)))
 									{
 										string type = GetTypeCharacterType(TypeCharacters[i]);
 										if (type.Length > 0)
-											line = line.Insert(index + 1, " " + _g3180._g3185 + " " + type);
+											line = line.Insert(index + 1, " " + Keywords.As + " " + type);
 									}
 								}
 								else if (TypeCharacters[i] == '&')
@@ -1904,7 +1904,7 @@ internal static class _g3342
 									// In an "As New ..." clause, the initial value is moved into
 									// an " = value" assignment. The arguments are removed first,
 									// then the "new " keyword, so the earlier indexes stay valid.
-									if (StringSearch.IsMatchEndingAt(line, Start - 1, _g3180._g3185, true, false, true))
+									if (StringSearch.IsMatchEndingAt(line, Start - 1, Keywords.As, true, false, true))
 									{
 										line = line.Insert(firstValParEnd + 1, " = null");
 										// remove the arguments
@@ -1918,7 +1918,7 @@ internal static class _g3342
 								}
 								else
 								{
-									if (StringSearch.IsMatchEndingAt(line, Start - 1, _g3180._g3185, true, false, true))
+									if (StringSearch.IsMatchEndingAt(line, Start - 1, Keywords.As, true, false, true))
 									{
 										line = line.Insert(firstValParEnd + 1, " = " + firstValue);
 										// remove the arguments
@@ -1933,7 +1933,7 @@ internal static class _g3342
 								// "Dim x = New System.Nullable(Of T)(v)" has been reduced to "Dim
 								// x = v". The nullable type is kept by inserting an As clause
 								// before the '=', and only outside any bracket.
-								if (StringSearch.IsMatchAt(line, 0, _g3180._g3200 + " ", true, false, true) && StringSearch.PreviousNonSpaceChar(line, Start - 1) == '=' && StringSearch.EnclosingKind(line, line.LastIndexOf('=', Start - 1)) == BracketKind.None)
+								if (StringSearch.IsMatchAt(line, 0, Keywords.Dim + " ", true, false, true) && StringSearch.PreviousNonSpaceChar(line, Start - 1) == '=' && StringSearch.EnclosingKind(line, line.LastIndexOf('=', Start - 1)) == BracketKind.None)
 								{
 									int equalIndex = line.LastIndexOf('=', Start);
 									string prevWord1 = _g1842._g1849(line, equalIndex - 1);
@@ -1942,7 +1942,7 @@ internal static class _g3342
 										int prevWord1Loc = StringSearch.LastIndexOf(line, prevWord1, equalIndex);
 
 										string prevWord2 = _g1842._g1849(line, prevWord1Loc - 1);
-										if (StringSearch.CompareIgnoreCase(prevWord2, _g3180._g3200))
+										if (StringSearch.CompareIgnoreCase(prevWord2, Keywords.Dim))
 										{
 											// declare the variable with the nullable type
 											line = line.Insert(equalIndex, " As System.Nullable" + typeStr + " ");
@@ -2002,11 +2002,11 @@ internal static class _g3342
 		if (line.IndexOf('(') > -1)
 		{
 			int Start = -1;
-			while ((Start = StringSearch.IndexOfWord(line, _g3180.Copyright_LorriVik_g3196, Start + 1, true)) > -1)
+			while ((Start = StringSearch.IndexOfWord(line, Keywords.CType, Start + 1, true)) > -1)
 			{
 				if (App.CancelConversion)
 					return;
-				if (StringSearch.NextNonSpaceChar(line, Start + _g3180.Copyright_LorriVik_g3196.Length) == '(')
+				if (StringSearch.NextNonSpaceChar(line, Start + Keywords.CType.Length) == '(')
 				{
 					int firstPar = line.IndexOf('(', Start);
 					int secondPar = StringSearch.MatchingBracket(line, firstPar);
@@ -2431,8 +2431,8 @@ internal static class _g3342
 	/// </summary>
 	private static void MoveModifiersToFront(ref string line)
 	{
-		line = StringSearch.ReplaceText(line, _g3180._g3243 + " " + _g3180._g3283, _g3180._g3283 + " " + _g3180._g3243, false, false, true);
-		line = StringSearch.ReplaceText(line, _g3180._g3283 + " " + _g3180.Copyright_LorriVik_g3281, _g3180.Copyright_LorriVik_g3281 + " " + _g3180._g3283, false, false, true);
+		line = StringSearch.ReplaceText(line, Keywords.Friend + " " + Keywords.Protected, Keywords.Protected + " " + Keywords.Friend, false, false, true);
+		line = StringSearch.ReplaceText(line, Keywords.Protected + " " + Keywords.Private, Keywords.Private + " " + Keywords.Protected, false, false, true);
 
 		string Tempvar = line.Trim();
 
@@ -2452,25 +2452,25 @@ internal static class _g3342
 			attrPrefix = "";
 
 		string keyWord;
-		if (StringSearch.IndexOfOutsideLiterals(Tempvar, " " + _g3180._g3284 + " ", 0, false, true) > -1)
-			keyWord = _g3180._g3284 + " ";
-		else if (StringSearch.IndexOfOutsideLiterals(Tempvar, " " + _g3180.Copyright_LorriVik_g3281 + " ", 0, false, true) > -1)
-			keyWord = _g3180.Copyright_LorriVik_g3281 + " ";
-		else if (StringSearch.IndexOfOutsideLiterals(Tempvar, " " + _g3180._g3283 + " " + _g3180._g3243 + " ", 0, false, true) > -1)
-			keyWord = _g3180._g3283 + " " + _g3180._g3243 + " ";
-		else if (StringSearch.IndexOfOutsideLiterals(Tempvar, " " + _g3180.Copyright_LorriVik_g3281 + " " + _g3180._g3283 + " ", 0, false, true) > -1)
-			keyWord = _g3180.Copyright_LorriVik_g3281 + " " + _g3180._g3283 + " ";
-		else if (StringSearch.IndexOfOutsideLiterals(Tempvar, " " + _g3180._g3243 + " ", 0, false, true) > -1)
+		if (StringSearch.IndexOfOutsideLiterals(Tempvar, " " + Keywords.Public + " ", 0, false, true) > -1)
+			keyWord = Keywords.Public + " ";
+		else if (StringSearch.IndexOfOutsideLiterals(Tempvar, " " + Keywords.Private + " ", 0, false, true) > -1)
+			keyWord = Keywords.Private + " ";
+		else if (StringSearch.IndexOfOutsideLiterals(Tempvar, " " + Keywords.Protected + " " + Keywords.Friend + " ", 0, false, true) > -1)
+			keyWord = Keywords.Protected + " " + Keywords.Friend + " ";
+		else if (StringSearch.IndexOfOutsideLiterals(Tempvar, " " + Keywords.Private + " " + Keywords.Protected + " ", 0, false, true) > -1)
+			keyWord = Keywords.Private + " " + Keywords.Protected + " ";
+		else if (StringSearch.IndexOfOutsideLiterals(Tempvar, " " + Keywords.Friend + " ", 0, false, true) > -1)
 		{
-			if (StringSearch.IndexOfOutsideLiterals(Tempvar, _g3180._g3283 + " " + _g3180._g3243, 0, false, true) == -1)
-				keyWord = _g3180._g3243 + " ";
+			if (StringSearch.IndexOfOutsideLiterals(Tempvar, Keywords.Protected + " " + Keywords.Friend, 0, false, true) == -1)
+				keyWord = Keywords.Friend + " ";
 			else
 				keyWord = "";
 		}
-		else if (StringSearch.IndexOfOutsideLiterals(Tempvar, " " + _g3180._g3283 + " ", 0, false, true) > -1)
+		else if (StringSearch.IndexOfOutsideLiterals(Tempvar, " " + Keywords.Protected + " ", 0, false, true) > -1)
 		{
-			if (StringSearch.IndexOfOutsideLiterals(Tempvar, _g3180._g3283 + " " + _g3180._g3243, 0, false, true) == -1 && StringSearch.IndexOfOutsideLiterals(Tempvar, _g3180.Copyright_LorriVik_g3281 + " " + _g3180._g3283, 0, false, true) == -1)
-				keyWord = _g3180._g3283 + " ";
+			if (StringSearch.IndexOfOutsideLiterals(Tempvar, Keywords.Protected + " " + Keywords.Friend, 0, false, true) == -1 && StringSearch.IndexOfOutsideLiterals(Tempvar, Keywords.Private + " " + Keywords.Protected, 0, false, true) == -1)
+				keyWord = Keywords.Protected + " ";
 			else
 				keyWord = "";
 		}
@@ -2504,20 +2504,20 @@ internal static class _g3342
 	{
 		line = StringSearch.ReplaceAll(line, "ElseIf", "Else If", true, true);
 
-		int thenIndex = StringSearch.IndexOfWord(line, _g3180._g3300, 0, true);
+		int thenIndex = StringSearch.IndexOfWord(line, Keywords.Then, 0, true);
 
 		string objectName = "";
 		int choicePos = -1;
 		if (line.IndexOf('(') > -1)
 		{
-			choicePos = StringSearch.IndexOfWord(line, _g3180._g3244 + "(", 0, true);
+			choicePos = StringSearch.IndexOfWord(line, Keywords.Function + "(", 0, true);
 			if (choicePos > -1)
-				objectName = _g3180._g3244;
+				objectName = Keywords.Function;
 			else
 			{
-				choicePos = StringSearch.IndexOfWord(line, _g3180._g3298 + "(", 0, true);
+				choicePos = StringSearch.IndexOfWord(line, Keywords.Sub + "(", 0, true);
 				if (choicePos > -1)
-					objectName = _g3180._g3298;
+					objectName = Keywords.Sub;
 			}
 		}
 
@@ -2535,7 +2535,7 @@ internal static class _g3342
 			if (closeParen > -1 && closeParen + 1 < line.Length)
 			{
 				string restOfStrLit = line.Substring(closeParen + 1).TrimStart();
-				if (StringSearch.IsMatchAt(restOfStrLit, 0, _g3180._g3247, false, false, true))
+				if (StringSearch.IsMatchAt(restOfStrLit, 0, Keywords.If, false, false, true))
 				{
 					line = line.Substring(0, closeParen + 1);
 					int thirdParenCount = 0;
@@ -2569,15 +2569,15 @@ internal static class _g3342
 			}
 		}
 
-		if (StringSearch.IsMatchAt(line, 0, _g3180._g3247, true, false, true) || StringSearch.IsMatchAt(line, 0, "Else If", true, false, true))
+		if (StringSearch.IsMatchAt(line, 0, Keywords.If, true, false, true) || StringSearch.IsMatchAt(line, 0, "Else If", true, false, true))
 		{
 			if (thenIndex == -1)
-				line = line + " " + _g3180._g3300;
-			else if (!StringSearch.IsMatchEndingAt(line, line.Length - 1, _g3180._g3300, true, false, true))
+				line = line + " " + Keywords.Then;
+			else if (!StringSearch.IsMatchEndingAt(line, line.Length - 1, Keywords.Then, true, false, true))
 			{
-				string restOfStrLit = line.Substring(thenIndex + _g3180._g3300.Length).Trim();
+				string restOfStrLit = line.Substring(thenIndex + Keywords.Then.Length).Trim();
 
-				line = line.Substring(0, thenIndex + _g3180._g3300.Length).TrimEnd();
+				line = line.Substring(0, thenIndex + Keywords.Then.Length).TrimEnd();
 
 				bool needsEndIf;
 				// "Then: stmt" means the If was already written as a block, so no End If is added.
@@ -2594,12 +2594,12 @@ internal static class _g3342
 				if (needsEndIf)
 				{
 					// an Else part goes onto its own line
-					int thenCount = StringSearch.Count(firstLine, _g3180._g3300);
+					int thenCount = StringSearch.Count(firstLine, Keywords.Then);
 					// More Else than Then in the body means an Else belongs to this If. It is
 					// moved to its own line.
-					if (StringSearch.Count(firstLine, _g3180._g3204) > thenCount)
+					if (StringSearch.Count(firstLine, Keywords.Else) > thenCount)
 					{
-						int elseLoc = StringSearch.LastIndexOfWord(firstLine, _g3180._g3204, -1, true);
+						int elseLoc = StringSearch.LastIndexOfWord(firstLine, Keywords.Else, -1, true);
 						secondLine = StringSearch.LeadingWhitespace(line) + firstLine.Substring(elseLoc);
 						firstLine = firstLine.Substring(0, elseLoc).TrimEnd();
 					}
@@ -2616,23 +2616,23 @@ internal static class _g3342
 
 				// End If is only added for a plain If, not an ElseIf, and not when the body
 				// already ends with End If.
-				if (needsEndIf && StringSearch.IsMatchAt(line, 0, _g3180._g3247, true, false, true) && !StringSearch.IsMatchEndingAt(firstLine, firstLine.Length - 1, _g3180._g3212, true, false, true))
+				if (needsEndIf && StringSearch.IsMatchAt(line, 0, Keywords.If, true, false, true) && !StringSearch.IsMatchEndingAt(firstLine, firstLine.Length - 1, Keywords.EndIf, true, false, true))
 				{
 					index++;
-					lines.Insert(index, StringSearch.LeadingWhitespace(line) + _g3180._g3212);
+					lines.Insert(index, StringSearch.LeadingWhitespace(line) + Keywords.EndIf);
 				}
 			}
 		}
 
-		int elseIndex = StringSearch.IndexOfWord(line, _g3180._g3204, 0, true);
+		int elseIndex = StringSearch.IndexOfWord(line, Keywords.Else, 0, true);
 		// The Else check skips lines that start with the keyword kept in _g3189, and an Else that
 		// sits inside square brackets (an escaped name).
-		if (elseIndex > -1 && !StringSearch.IsMatchAt(line, 0, _g3180._g3189, true, false, true) && !StringSearch.IsInside(line, elseIndex, BracketKind.Square))
+		if (elseIndex > -1 && !StringSearch.IsMatchAt(line, 0, Keywords.Case, true, false, true) && !StringSearch.IsInside(line, elseIndex, BracketKind.Square))
 		{
-			if (StringSearch.IsMatchAt(line, 0, _g3180._g3204, true, false, true) && line.Trim() != _g3180._g3204 && !StringSearch.IsMatchAt(line, 0, "Else If", true, false, true))
+			if (StringSearch.IsMatchAt(line, 0, Keywords.Else, true, false, true) && line.Trim() != Keywords.Else && !StringSearch.IsMatchAt(line, 0, "Else If", true, false, true))
 			{
-				string restOfStrLit = line.Substring(elseIndex + _g3180._g3204.Length).Trim();
-				line = line.Substring(0, elseIndex + _g3180._g3204.Length).TrimEnd();
+				string restOfStrLit = line.Substring(elseIndex + Keywords.Else.Length).Trim();
+				line = line.Substring(0, elseIndex + Keywords.Else.Length).TrimEnd();
 
 				if (StringSearch.StartsWith(restOfStrLit, ':'))
 				{
@@ -2648,7 +2648,7 @@ internal static class _g3342
 				// Searches for Else past the indent and at least one character in. A line starting
 				// with Else was handled above.
 				int indentLength = line.Length - line.TrimStart().Length;
-				elseIndex = StringSearch.IndexOfWord(line, _g3180._g3204, indentLength + 1, true);
+				elseIndex = StringSearch.IndexOfWord(line, Keywords.Else, indentLength + 1, true);
 
 				int colonIndex = StringSearch.IndexOfOutsideLiterals(line, ':', 0);
 				if (elseIndex > -1)
@@ -2906,7 +2906,7 @@ internal static class _g3342
 					int endParentheses = StringSearch.MatchingBracket(line, openParentheses);
 					if (endParentheses > -1)
 					{
-						if (endParentheses + 1 < line.Length && StringSearch.IsMatchAt(line, endParentheses + 1, _g3180._g3185, true, false, true))
+						if (endParentheses + 1 < line.Length && StringSearch.IsMatchAt(line, endParentheses + 1, Keywords.As, true, false, true))
 							isNullableType = true;
 						else
 						{
@@ -2917,9 +2917,9 @@ internal static class _g3342
 								string nextToLast = _g1842._g1849(line, idIndex - 1);
 								if (nextToLast.Length > 0)
 								{
-									if (StringSearch.CompareIgnoreCase(nextToLast, "new") || nextToLast == _g3180._g3185)
+									if (StringSearch.CompareIgnoreCase(nextToLast, "new") || nextToLast == Keywords.As)
 										isNullableType = true;
-									else if (nextToLast == _g3180._g3200 || nextToLast == _g3180._g3295 || nextToLast == _g3180._g3284 || nextToLast == _g3180.Copyright_LorriVik_g3281 || nextToLast == _g3180._g3283 || nextToLast == _g3180._g3243 || nextToLast == _g3180._g3294 || nextToLast == _g3180.Copyright_LorriVik_g3286)
+									else if (nextToLast == Keywords.Dim || nextToLast == Keywords.Static || nextToLast == Keywords.Public || nextToLast == Keywords.Private || nextToLast == Keywords.Protected || nextToLast == Keywords.Friend || nextToLast == Keywords.Shared || nextToLast == Keywords.ReadOnly)
 									{
 										line = line.Remove(Start, 1);
 										// In an array declaration like "Dim a?(3)" only the '?' is
@@ -2957,7 +2957,7 @@ internal static class _g3342
 							int tokenStart = StringSearch.LastIndexOf(line, token, Start);
 
 							string leftToken = line.Substring(0, tokenStart).Trim();
-							if (leftToken == _g3180._g3200 || leftToken == _g3180._g3295)
+							if (leftToken == Keywords.Dim || leftToken == Keywords.Static)
 							{
 								int equalLoc = line.IndexOf('=', Start + 1);
 								string numType;
@@ -2975,12 +2975,12 @@ internal static class _g3342
 							}
 						}
 					}
-					if (StringSearch.IsMatchAt(line, possibleOpenBlockIndex, _g3180._g3185, true, false, true))
+					if (StringSearch.IsMatchAt(line, possibleOpenBlockIndex, Keywords.As, true, false, true))
 					{
-						int seenAs = StringSearch.IndexOfOutsideLiterals(line, _g3180._g3185, possibleOpenBlockIndex, false, true);
-						string rest = StringSearch.ExpressionAfter(line, seenAs + _g3180._g3185.Length, OperatorLevel.None);
+						int seenAs = StringSearch.IndexOfOutsideLiterals(line, Keywords.As, possibleOpenBlockIndex, false, true);
+						string rest = StringSearch.ExpressionAfter(line, seenAs + Keywords.As.Length, OperatorLevel.None);
 
-						int restOffset = Copyright_LorriVik_g846._g857(line, rest, seenAs + _g3180._g3185.Length);
+						int restOffset = Copyright_LorriVik_g846._g857(line, rest, seenAs + Keywords.As.Length);
 
 						// "x? As T" becomes "x As System.Nullable(Of T)". The type is replaced
 						// before the '?' is removed, because the removal moves the later indexes.
@@ -3487,14 +3487,14 @@ internal static class _g3342
 		}
 		// Each keyword operator at the end of the line continues it, unless it follows '.' and is
 		// therefore a member name, such as "obj.Is".
-		if (StringSearch.IsMatchEndingAt(line, -1, _g3180._g3274, false, false, true) && !StringSearch.IsMatchEndingAt(line, -1, ".or", false, false, false) ||
-		    StringSearch.IsMatchEndingAt(line, -1, _g3180._g3275, false, false, true) && !StringSearch.IsMatchEndingAt(line, -1, ".orelse", false, false, false) ||
-		    StringSearch.IsMatchEndingAt(line, -1, _g3180._g3183, false, false, true) && !StringSearch.IsMatchEndingAt(line, -1, ".and", false, false, false) ||
-		    StringSearch.IsMatchEndingAt(line, -1, _g3180._g3184, false, false, true) && !StringSearch.IsMatchEndingAt(line, -1, ".andalso", false, false, false) ||
-		    StringSearch.IsMatchEndingAt(line, -1, _g3180.Copyright_LorriVik_g3311, false, false, true) && !StringSearch.IsMatchEndingAt(line, -1, ".xor", false, false, false) ||
-		    StringSearch.IsMatchEndingAt(line, -1, _g3180._g3253, false, false, true) && !StringSearch.IsMatchEndingAt(line, -1, ".is", false, false, false) ||
-		    StringSearch.IsMatchEndingAt(line, -1, _g3180._g3254, false, false, true) && !StringSearch.IsMatchEndingAt(line, -1, ".isnot", false, false, false) ||
-		    StringSearch.IsMatchEndingAt(line, -1, _g3180._g3250, false, false, true) && !StringSearch.IsMatchEndingAt(line, -1, ".in", false, false, false) ||
+		if (StringSearch.IsMatchEndingAt(line, -1, Keywords.Or, false, false, true) && !StringSearch.IsMatchEndingAt(line, -1, ".or", false, false, false) ||
+		    StringSearch.IsMatchEndingAt(line, -1, Keywords.OrElse, false, false, true) && !StringSearch.IsMatchEndingAt(line, -1, ".orelse", false, false, false) ||
+		    StringSearch.IsMatchEndingAt(line, -1, Keywords.And, false, false, true) && !StringSearch.IsMatchEndingAt(line, -1, ".and", false, false, false) ||
+		    StringSearch.IsMatchEndingAt(line, -1, Keywords.AndAlso, false, false, true) && !StringSearch.IsMatchEndingAt(line, -1, ".andalso", false, false, false) ||
+		    StringSearch.IsMatchEndingAt(line, -1, Keywords.Xor, false, false, true) && !StringSearch.IsMatchEndingAt(line, -1, ".xor", false, false, false) ||
+		    StringSearch.IsMatchEndingAt(line, -1, Keywords.Is, false, false, true) && !StringSearch.IsMatchEndingAt(line, -1, ".is", false, false, false) ||
+		    StringSearch.IsMatchEndingAt(line, -1, Keywords.IsNot, false, false, true) && !StringSearch.IsMatchEndingAt(line, -1, ".isnot", false, false, false) ||
+		    StringSearch.IsMatchEndingAt(line, -1, Keywords.In, false, false, true) && !StringSearch.IsMatchEndingAt(line, -1, ".in", false, false, false) ||
 		    StringSearch.IsMatchEndingAt(line, -1, "Of", false, false, true) && !StringSearch.IsMatchEndingAt(line, -1, ".of", false, false, false) ||
 		    StringSearch.IsMatchEndingAt(line, -1, "Mod", false, false, true) && !StringSearch.IsMatchEndingAt(line, -1, ".mod", false, false, false) ||
 		    StringSearch.IsMatchEndingAt(line, -1, "Like", false, false, true) && !StringSearch.IsMatchEndingAt(line, -1, ".like", false, false, false))
@@ -3507,8 +3507,8 @@ internal static class _g3342
 			{
 				bool skipNextLine = false;
 				// A For Each header whose In keyword is on the next line.
-				if (StringSearch.IsMatchAt(line, 0, _g3180._g3242, true, false, true) &&
-				    (lines[nextLine].Trim() == _g3180._g3250 || StringSearch.IsMatchAt(lines[nextLine], 0, _g3180._g3250 + " ", true, false, false)))
+				if (StringSearch.IsMatchAt(line, 0, Keywords.ForEach, true, false, true) &&
+				    (lines[nextLine].Trim() == Keywords.In || StringSearch.IsMatchAt(lines[nextLine], 0, Keywords.In + " ", true, false, false)))
 				{
 					// In keyword on the next line
 					skipNextLine = true;
@@ -3525,7 +3525,7 @@ internal static class _g3342
 					}
 					else if (StringSearch.IndexOfWord(line, "from", 0, false) > -1 && !StringSearch.IsMatchAt(line, 0, "from", true, false, false) || StringSearch.IndexOfWord(line, "aggregate", 0, false) > -1 && !StringSearch.IsMatchAt(line, 0, "aggregate", true, false, false))
 					{
-						if (StringSearch.IsMatchEndingAt(line, -1, _g3180._g3300, false, false, true))
+						if (StringSearch.IsMatchEndingAt(line, -1, Keywords.Then, false, false, true))
 							return false;
 
 						string previousWord = _g1842._g1849(line, -1);
@@ -3549,7 +3549,7 @@ internal static class _g3342
 							{
 								// The keyword checked here on the next line is only joined after
 								// Take or Skip.
-								if (nextWord != _g3180.Copyright_LorriVik_g3306 || previousWord == "Take" || previousWord == "Skip")
+								if (nextWord != Keywords.While || previousWord == "Take" || previousWord == "Skip")
 								{
 									skipNextLine = true;
 									isQueryContinuation = true;
@@ -3622,7 +3622,7 @@ internal static class _g3342
 			if (App.CancelConversion)
 				return;
 			// "Operator ^" declares the operator and is not an expression.
-			if (StringSearch.CompareIgnoreCase(_g1842._g1848(line, Start - 1), _g3180._g3272))
+			if (StringSearch.CompareIgnoreCase(_g1842._g1848(line, Start - 1), Keywords.Operator))
 				continue;
 
 			// Gets the base.

@@ -80,7 +80,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
         {
             _g292._g299(ref text, out string _);
         }
-        if (this.Copyright_LorriVik_g2931 && text != _g3180._g3219)
+        if (this.Copyright_LorriVik_g2931 && text != Keywords.EndSet)
         {
             this.setterLines.Add(line);
             captured = true;
@@ -154,7 +154,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
                     list.Clear();
                     flag = true;
                 }
-                else if (!flag3 && text2 == _g3180.Copyright_LorriVik_g3211)
+                else if (!flag3 && text2 == Keywords.EndGet)
                 {
                     flag = false;
                     flag3 = true;
@@ -167,7 +167,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
                 }
                 else
                 {
-                    if (!flag4 && text2 == _g3180._g3219)
+                    if (!flag4 && text2 == Keywords.EndSet)
                     {
                         flag2 = false;
                         flag4 = true;
@@ -177,7 +177,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
                         // When the end line is reached after a getter or setter was seen, the held
                         // lines go back in right after it, in their original order, and the scan
                         // stops.
-                        if ((flag3 || flag4) && text2 == _g3180._g3217)
+                        if ((flag3 || flag4) && text2 == Keywords.EndProperty)
                         {
                             int num = 0;
                             foreach (string value in list)
@@ -252,11 +252,11 @@ internal class _g3830 : Copyright_LorriVik_g2906
         for (int j = lineIndex + 1; j < lines.Count; j++)
         {
             string text6 = lines[j].Trim();
-            if (StringSearch.IsMatchAt(text6, 0, _g3180._g3217, false, false, true) || text6 == _g3180._g3245)
+            if (StringSearch.IsMatchAt(text6, 0, Keywords.EndProperty, false, false, true) || text6 == Keywords.Get)
             {
                 break;
             }
-            if (text6 == _g3180._g3284 + " " + _g3180._g3245 || text6 == _g3180.Copyright_LorriVik_g3281 + " " + _g3180._g3245 || text6 == _g3180._g3243 + " " + _g3180._g3245 || text6 == _g3180._g3283 + " " + _g3180._g3245 || text6 == _g3180._g3283 + " " + _g3180._g3243 + " " + _g3180._g3245)
+            if (text6 == Keywords.Public + " " + Keywords.Get || text6 == Keywords.Private + " " + Keywords.Get || text6 == Keywords.Friend + " " + Keywords.Get || text6 == Keywords.Protected + " " + Keywords.Get || text6 == Keywords.Protected + " " + Keywords.Friend + " " + Keywords.Get)
             {
                 text5 = _g3638.Copyright_LorriVik_g3701(text6);
                 break;
@@ -284,11 +284,11 @@ internal class _g3830 : Copyright_LorriVik_g2906
                 lineIndex = lineIndex + 1;
                 if (this._g2913)
                 {
-                    lines.Insert(lineIndex, _g3180._g3244 + " get(" + this.Copyright_LorriVik_g2921 + ") As " + text);
+                    lines.Insert(lineIndex, Keywords.Function + " get(" + this.Copyright_LorriVik_g2921 + ") As " + text);
                 }
                 else
                 {
-                    lines.Insert(lineIndex, _g3180._g3262 + " " + _g3180._g3244 + " get(" + this.Copyright_LorriVik_g2921 + ") As " + text);
+                    lines.Insert(lineIndex, Keywords.MustOverride + " " + Keywords.Function + " get(" + this.Copyright_LorriVik_g2921 + ") As " + text);
                 }
             }
             else
@@ -300,11 +300,11 @@ internal class _g3830 : Copyright_LorriVik_g2906
                     lineIndex = lineIndex + 1;
                     if (this._g2913)
                     {
-                        lines.Insert(lineIndex, _g3180._g3244 + " " + _g1855._g1872(this._g2923) + "(" + this.Copyright_LorriVik_g2921 + ") As " + text);
+                        lines.Insert(lineIndex, Keywords.Function + " " + _g1855._g1872(this._g2923) + "(" + this.Copyright_LorriVik_g2921 + ") As " + text);
                     }
                     else
                     {
-                        lines.Insert(lineIndex, _g3180._g3262 + " " + _g3180._g3244 + " " + _g1855._g1872(this._g2923) + "(" + this.Copyright_LorriVik_g2921 + ") As " + text);
+                        lines.Insert(lineIndex, Keywords.MustOverride + " " + Keywords.Function + " " + _g1855._g1872(this._g2923) + "(" + this.Copyright_LorriVik_g2921 + ") As " + text);
                     }
                 }
                 else
@@ -312,11 +312,11 @@ internal class _g3830 : Copyright_LorriVik_g2906
                     lineIndex = lineIndex + 1;
                     if (this._g2913)
                     {
-                        lines.Insert(lineIndex, _g3180._g3244 + " " + _g1855._g1872(this._g2923) + "() As " + text);
+                        lines.Insert(lineIndex, Keywords.Function + " " + _g1855._g1872(this._g2923) + "() As " + text);
                     }
                     else
                     {
-                        lines.Insert(lineIndex, _g3180._g3262 + " " + _g3180._g3244 + " " + _g1855._g1872(this._g2923) + "() As " + text);
+                        lines.Insert(lineIndex, Keywords.MustOverride + " " + Keywords.Function + " " + _g1855._g1872(this._g2923) + "() As " + text);
                     }
                 }
             }
@@ -332,11 +332,11 @@ internal class _g3830 : Copyright_LorriVik_g2906
             // the header.
             if (this._g2913)
             {
-                lines.Insert(lineIndex, _g3180._g3298 + " set(" + this.Copyright_LorriVik_g2921 + ", ByVal value As " + this._g2918 + this._g2920 + this._g2919 + ")");
+                lines.Insert(lineIndex, Keywords.Sub + " set(" + this.Copyright_LorriVik_g2921 + ", ByVal value As " + this._g2918 + this._g2920 + this._g2919 + ")");
             }
             else
             {
-                lines.Insert(lineIndex, ((this._g2910.Length > 0) ? (this._g2910 + " ") : "") + _g3180._g3262 + " " + _g3180._g3298 + " set(" + this.Copyright_LorriVik_g2921 + ", ByVal value As " + this._g2918 + this._g2920 + this._g2919 + ")");
+                lines.Insert(lineIndex, ((this._g2910.Length > 0) ? (this._g2910 + " ") : "") + Keywords.MustOverride + " " + Keywords.Sub + " set(" + this.Copyright_LorriVik_g2921 + ", ByVal value As " + this._g2918 + this._g2920 + this._g2919 + ")");
             }
         }
         else
@@ -346,11 +346,11 @@ internal class _g3830 : Copyright_LorriVik_g2906
                 lineIndex = lineIndex + 1;
                 if (this._g2913)
                 {
-                    lines.Insert(lineIndex, _g3180._g3298 + " " + _g1855._g1875(this._g2923) + "(" + this.Copyright_LorriVik_g2921 + ", ByVal value As " + this._g2918 + this._g2920 + this._g2919 + ")");
+                    lines.Insert(lineIndex, Keywords.Sub + " " + _g1855._g1875(this._g2923) + "(" + this.Copyright_LorriVik_g2921 + ", ByVal value As " + this._g2918 + this._g2920 + this._g2919 + ")");
                 }
                 else
                 {
-                    lines.Insert(lineIndex, ((this._g2910.Length > 0) ? (this._g2910 + " ") : "") + _g3180._g3262 + " " + _g3180._g3298 + " " + _g1855._g1875(this._g2923) + "(" + this.Copyright_LorriVik_g2921 + ", ByVal value As " + this._g2918 + this._g2920 + this._g2919 + ")");
+                    lines.Insert(lineIndex, ((this._g2910.Length > 0) ? (this._g2910 + " ") : "") + Keywords.MustOverride + " " + Keywords.Sub + " " + _g1855._g1875(this._g2923) + "(" + this.Copyright_LorriVik_g2921 + ", ByVal value As " + this._g2918 + this._g2920 + this._g2919 + ")");
                 }
             }
             else
@@ -358,11 +358,11 @@ internal class _g3830 : Copyright_LorriVik_g2906
                 lineIndex = lineIndex + 1;
                 if (this._g2913)
                 {
-                    lines.Insert(lineIndex, _g3180._g3298 + " " + _g1855._g1875(this._g2923) + "(ByVal value As " + this._g2918 + this._g2920 + this._g2919 + ")");
+                    lines.Insert(lineIndex, Keywords.Sub + " " + _g1855._g1875(this._g2923) + "(ByVal value As " + this._g2918 + this._g2920 + this._g2919 + ")");
                 }
                 else
                 {
-                    lines.Insert(lineIndex, ((this._g2910.Length > 0) ? (this._g2910 + " ") : "") + _g3180._g3262 + " " + _g3180._g3298 + " " + _g1855._g1875(this._g2923) + "(ByVal value As " + this._g2918 + this._g2920 + this._g2919 + ")");
+                    lines.Insert(lineIndex, ((this._g2910.Length > 0) ? (this._g2910 + " ") : "") + Keywords.MustOverride + " " + Keywords.Sub + " " + _g1855._g1875(this._g2923) + "(ByVal value As " + this._g2918 + this._g2920 + this._g2919 + ")");
                 }
             }
         }
@@ -402,7 +402,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
         {
             if (this._g167)
             {
-                text3 = text2 + " " + _g3180._g3294 + " ";
+                text3 = text2 + " " + Keywords.Shared + " ";
             }
             else
             {
@@ -413,7 +413,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
         {
             if (this._g167)
             {
-                text3 = _g3180._g3294 + " ";
+                text3 = Keywords.Shared + " ";
             }
             else
             {
@@ -422,26 +422,26 @@ internal class _g3830 : Copyright_LorriVik_g2906
         }
         if (this.Copyright_LorriVik_g2916)
         {
-            text3 = text3 + _g3180._g3277 + " ";
+            text3 = text3 + Keywords.Overridable + " ";
         }
         if (this.Copyright_LorriVik_g2911)
         {
-            text3 = text3 + _g3180.Copyright_LorriVik_g3271 + " ";
+            text3 = text3 + Keywords.NotOverridable + " ";
         }
         if (this._g2912)
         {
-            text3 = text3 + _g3180._g3278 + " ";
+            text3 = text3 + Keywords.Overrides + " ";
         }
         if (this._g2915)
         {
-            text3 = text3 + _g3180._g3262 + " ";
+            text3 = text3 + Keywords.MustOverride + " ";
         }
         string text4 = this.Copyright_LorriVik_g2921;
         // Default values are removed from the parameter text, because the setter adds value after
         // those parameters. For example "a As Integer = 1, b" becomes "a As Integer, b".
         if (this._g2940)
         {
-            text4 = StringSearch.ReplaceAll(text4, _g3180._g3273 + " ", "", true, true);
+            text4 = StringSearch.ReplaceAll(text4, Keywords.Optional + " ", "", true, true);
             int num;
             while ((num = text4.IndexOf('=')) > -1)
             {
@@ -516,7 +516,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
     private void ConvertOperatorDeclaration(ref string line)
     {
         string text = _g3638.Copyright_LorriVik_g3681(line);
-        if ((StringSearch.CompareIgnoreCase(text, "CType") && StringSearch.IndexOfWord(line, "Widening Operator", 0, true) > -1) || StringSearch.CompareIgnoreCase(text, "Like") || StringSearch.CompareIgnoreCase(text, "IsTrue") || StringSearch.CompareIgnoreCase(text, "IsFalse") || StringSearch.IndexOfWord(line, _g3180._g3272 + " \\", 0, true) > -1 || StringSearch.IndexOfWord(line, _g3180._g3272 + " ^", 0, true) > -1)
+        if ((StringSearch.CompareIgnoreCase(text, "CType") && StringSearch.IndexOfWord(line, "Widening Operator", 0, true) > -1) || StringSearch.CompareIgnoreCase(text, "Like") || StringSearch.CompareIgnoreCase(text, "IsTrue") || StringSearch.CompareIgnoreCase(text, "IsFalse") || StringSearch.IndexOfWord(line, Keywords.Operator + " \\", 0, true) > -1 || StringSearch.IndexOfWord(line, Keywords.Operator + " ^", 0, true) > -1)
         {
             ConversionNotes.Add(ConversionMessageType.OperatorOverloadNotConverted);
             return;
@@ -541,21 +541,21 @@ internal class _g3830 : Copyright_LorriVik_g2906
         // restore them later.
         if (this._g2915)
         {
-            line = StringSearch.ReplaceAll(line, _g3180._g3262 + " ", "", false, true);
+            line = StringSearch.ReplaceAll(line, Keywords.MustOverride + " ", "", false, true);
         }
         if (this._g2912)
         {
-            line = StringSearch.ReplaceAll(line, _g3180._g3278 + " ", "", false, true);
+            line = StringSearch.ReplaceAll(line, Keywords.Overrides + " ", "", false, true);
         }
         if (this.Copyright_LorriVik_g2911)
         {
-            line = StringSearch.ReplaceAll(line, _g3180.Copyright_LorriVik_g3271 + " ", "", false, true);
+            line = StringSearch.ReplaceAll(line, Keywords.NotOverridable + " ", "", false, true);
         }
         if (this.Copyright_LorriVik_g2916)
         {
-            line = StringSearch.ReplaceAll(line, _g3180._g3277 + " ", "", false, true);
+            line = StringSearch.ReplaceAll(line, Keywords.Overridable + " ", "", false, true);
         }
-        line = StringSearch.ReplaceAll(line, _g3180._g3199 + " ", "delegate ", false, true);
+        line = StringSearch.ReplaceAll(line, Keywords.Delegate + " ", "delegate ", false, true);
         bool markStatic = false;
         // A shared or module Main keeps its attributes but is never marked static.
         if ((this._g167 || inModule) && !inInterface && (StringSearch.IndexOfWord(line, "Sub Main", 0, false) > -1 || (StringSearch.IndexOfWord(line, "Function Main", 0, false) > -1 && StringSearch.IndexOfWord(line, "As Integer", 0, true) > -1)))
@@ -577,7 +577,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
                 markStatic = (this._g2924 && (inModule || this._g167));
             }
         }
-        if (inModule && !inInterface && !suppressShared && StringSearch.IndexOfWord(line, _g3180._g3294 + " ", 0, true) == -1)
+        if (inModule && !inInterface && !suppressShared && StringSearch.IndexOfWord(line, Keywords.Shared + " ", 0, true) == -1)
         {
             TransFunctions._g3497(ref line, markStatic);
         }
@@ -585,7 +585,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
         {
             if (this._g167)
             {
-                line = StringSearch.ReplaceAll(line, _g3180._g3294 + " ", "", false, true);
+                line = StringSearch.ReplaceAll(line, Keywords.Shared + " ", "", false, true);
             }
         }
         TransFunctions._g3520(ref line);
@@ -629,23 +629,23 @@ internal class _g3830 : Copyright_LorriVik_g2906
         }
         if (this._g403)
         {
-            int num4 = StringSearch.IndexOfWord(line, _g3180.Copyright_LorriVik_g3286 + " ", 0, true);
+            int num4 = StringSearch.IndexOfWord(line, Keywords.ReadOnly + " ", 0, true);
             // A modifier found inside round brackets does not count. With neither modifier, the
             // property has both a getter and a setter.
             if (num4 > -1 && !StringSearch.IsInside(line, num4, BracketKind.Round))
             {
                 this._g2938 = true;
                 this._g2939 = false;
-                line = StringSearch.ReplaceAll(line, _g3180.Copyright_LorriVik_g3286 + " ", "", false, true);
+                line = StringSearch.ReplaceAll(line, Keywords.ReadOnly + " ", "", false, true);
             }
             else
             {
-                int num5 = StringSearch.IndexOfWord(line, _g3180._g3310 + " ", 0, true);
+                int num5 = StringSearch.IndexOfWord(line, Keywords.WriteOnly + " ", 0, true);
                 if (num5 > -1 && !StringSearch.IsInside(line, num5, BracketKind.Round))
                 {
                     this._g2939 = true;
                     this._g2938 = false;
-                    line = StringSearch.ReplaceAll(line, _g3180._g3310 + " ", "", false, true);
+                    line = StringSearch.ReplaceAll(line, Keywords.WriteOnly + " ", "", false, true);
                 }
                 else
                 {
@@ -659,14 +659,14 @@ internal class _g3830 : Copyright_LorriVik_g2906
             if (this._g2925)
             {
                 // VB operator tokens are mapped to Python ones: Mod becomes % and = becomes ==.
-                line = StringSearch.ReplaceAll(line, _g3180._g3272 + " Mod", _g3180._g3272 + " %", false, true);
-                line = StringSearch.ReplaceAll(line, _g3180._g3272 + " =", _g3180._g3272 + " ==", false, true);
+                line = StringSearch.ReplaceAll(line, Keywords.Operator + " Mod", Keywords.Operator + " %", false, true);
+                line = StringSearch.ReplaceAll(line, Keywords.Operator + " =", Keywords.Operator + " ==", false, true);
             }
             else
             {
                 if (!this.Copyright_LorriVik_g401)
                 {
-                    line = StringSearch.ReplaceAll(line, _g3180._g3298 + " ", "def ", false, true);
+                    line = StringSearch.ReplaceAll(line, Keywords.Sub + " ", "def ", false, true);
                 }
             }
         }
@@ -724,10 +724,10 @@ internal class _g3830 : Copyright_LorriVik_g2906
                     this.ConvertOperatorDeclaration(ref line);
                 } else if (this.Copyright_LorriVik_g401)
                 {
-                    line = StringSearch.ReplaceText(line, _g3180._g3244, "def", false, false, true);
+                    line = StringSearch.ReplaceText(line, Keywords.Function, "def", false, false, true);
                 } else
                 {
-                    line = StringSearch.ReplaceText(line, _g3180._g3282, "def", false, false, true);
+                    line = StringSearch.ReplaceText(line, Keywords.Property, "def", false, false, true);
                 }
             }
             else
@@ -772,12 +772,12 @@ internal class _g3830 : Copyright_LorriVik_g2906
                     this.ConvertOperatorDeclaration(ref line);
                 } else if (this.Copyright_LorriVik_g401)
                 {
-                    line = StringSearch.ReplaceText(line, _g3180._g3244, "def", false, false, true);
+                    line = StringSearch.ReplaceText(line, Keywords.Function, "def", false, false, true);
                 } else if (this._g403)
                 {
-                    line = StringSearch.ReplaceText(line, _g3180._g3282, "def", false, false, true);
+                    line = StringSearch.ReplaceText(line, Keywords.Property, "def", false, false, true);
                 }
-                line = StringSearch.ReplaceText(line, _g3180._g3185 + " " + text3, "", false, false, true).TrimEnd(' ');
+                line = StringSearch.ReplaceText(line, Keywords.As + " " + text3, "", false, false, true).TrimEnd(' ');
             }
             this._g2918 = text2;
             this.returnConverter = new InitializerValueConverter(this._g2933, this._g2935, this.Copyright_LorriVik_g2936);
@@ -790,7 +790,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
                     if (_g3638._g3673(line))
                     {
                         this._g2917 = true;
-                        line = StringSearch.ReplaceAll(line, _g3180._g3198 + " ", "", false, true);
+                        line = StringSearch.ReplaceAll(line, Keywords.Default + " ", "", false, true);
                     }
                     else
                     {

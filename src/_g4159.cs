@@ -979,9 +979,9 @@ partial class _g4159 : _g769
         }
         else
         {
-          if (vmLeftOverNextToken == _g3180._g3182)
+          if (vmLeftOverNextToken == Keywords.AddressOf)
           {
-            var vmNextNonWhiteSpaceCharacter = StringSearch.IndexOfWord(line, _g3180._g3182, vmAssignmentCharacter + 1, true) + _g3180._g3182.Length;
+            var vmNextNonWhiteSpaceCharacter = StringSearch.IndexOfWord(line, Keywords.AddressOf, vmAssignmentCharacter + 1, true) + Keywords.AddressOf.Length;
             vmNewValue = _g1842._g1852(line, vmNextNonWhiteSpaceCharacter);
             voReplacedParametersString = true;
             vmIsAddressOf = true;

@@ -88,7 +88,7 @@ internal static class OperatorParser
 	/// <summary>
 	/// The operator a use of a VB operator (+, Mod, Not...) with one or two operands calls.
 	/// </summary>
-	public static OperatorType GetOperatorType(string vbOperator, bool isUnary) => GetOperatorType(_g3180._g3272 + " " + vbOperator + (isUnary ? "(X)" : "(X, Y)"));
+	public static OperatorType GetOperatorType(string vbOperator, bool isUnary) => GetOperatorType(Keywords.Operator + " " + vbOperator + (isUnary ? "(X)" : "(X, Y)"));
 }
 
 internal static partial class AssignmentParser
@@ -105,7 +105,7 @@ internal static partial class AssignmentParser
 		if (close < 0)
 			return "";
 		string rest = declaration.Substring(close + 1).Trim();
-		return StringSearch.IsMatchAt(rest, 0, _g3180._g3185, false, true, true) ? rest.Substring(_g3180._g3185.Length).Trim() : "";
+		return StringSearch.IsMatchAt(rest, 0, Keywords.As, false, true, true) ? rest.Substring(Keywords.As.Length).Trim() : "";
 	}
 }
 

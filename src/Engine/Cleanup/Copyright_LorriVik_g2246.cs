@@ -18,7 +18,7 @@ internal static class Copyright_LorriVik_g2246
 			return;
 		string statement = code.TrimStart();
 		// The split only knows the keywords in their usual casing.
-		foreach (string keyword in new[] {_g3180._g3288, _g3180._g3287})
+		foreach (string keyword in new[] {Keywords.ReDimPreserve, Keywords.ReDim})
 			if (StringSearch.IsMatchAt(statement, 0, keyword, false, true, true))
 			{
 				statement = keyword + statement.Substring(keyword.Length);

@@ -77,10 +77,10 @@ internal static partial class _g3638
 	/// </summary>
 	public static string Copyright_LorriVik_g3681(string line)
 	{
-		int keyword = StringSearch.IndexOfWord(line, _g3180._g3272, 0, false);
+		int keyword = StringSearch.IndexOfWord(line, Keywords.Operator, 0, false);
 		if (keyword == -1)
 			return "";
-		int start = keyword + _g3180._g3272.Length;
+		int start = keyword + Keywords.Operator.Length;
 		int open = line.IndexOf('(', start);
 		return (open == -1 ? line.Substring(start) : line.Substring(start, open - start)).Trim();
 	}
@@ -95,12 +95,12 @@ internal static partial class _g3638
 	{
 		returnsTuple = false;
 		int asIndex = -1;
-		for (int found = -1; (found = StringSearch.IndexOfWord(line, _g3180._g3185, found + 1, false)) > -1;)
+		for (int found = -1; (found = StringSearch.IndexOfWord(line, Keywords.As, found + 1, false)) > -1;)
 			if (!StringSearch.IsInside(line, found, BracketKind.Round) && !StringSearch.IsInsideLiteral(line, found))
 				asIndex = found;
 		if (asIndex == -1)
 			return "";
-		string type = line.Substring(asIndex + _g3180._g3185.Length);
+		string type = line.Substring(asIndex + Keywords.As.Length);
 		foreach (string clause in new[] {" Implements ", " Handles ", "="})
 		{
 			int end = StringSearch.IndexOfOutsideLiterals(type, clause, 0, false, false);

@@ -102,24 +102,24 @@ internal class Copyright_LorriVik_g2906
         for (int i = 0; i < words.Length; i++)
         {
             string word = words[i];
-            if (Is(word, _g3180._g3294))
+            if (Is(word, Keywords.Shared))
                 _g167 = true;
-            else if (Is(word, _g3180._g3278))
+            else if (Is(word, Keywords.Overrides))
                 _g2912 = true;
-            else if (Is(word, _g3180._g3277))
+            else if (Is(word, Keywords.Overridable))
                 Copyright_LorriVik_g2916 = true;
-            else if (Is(word, _g3180.Copyright_LorriVik_g3271))
+            else if (Is(word, Keywords.NotOverridable))
                 Copyright_LorriVik_g2911 = true;
-            else if (Is(word, _g3180._g3262))
+            else if (Is(word, Keywords.MustOverride))
                 _g2915 = true;
-            else if (Is(word, _g3180._g3244) || Is(word, _g3180._g3298) || Is(word, _g3180._g3282) || Is(word, _g3180._g3272))
+            else if (Is(word, Keywords.Function) || Is(word, Keywords.Sub) || Is(word, Keywords.Property) || Is(word, Keywords.Operator))
             {
-                Copyright_LorriVik_g401 = Is(word, _g3180._g3244);
-                _g403 = Is(word, _g3180._g3282);
-                _g2925 = Is(word, _g3180._g3272);
+                Copyright_LorriVik_g401 = Is(word, Keywords.Function);
+                _g403 = Is(word, Keywords.Property);
+                _g2925 = Is(word, Keywords.Operator);
                 // An operator's name is its symbol or keyword, which may stand right before "(".
                 _g2923 = _g2925 ? string.Join(" ", words, i + 1, words.Length - i - 1) : (i + 1 < words.Length ? words[i + 1] : "");
-                _g2924 = Is(word, _g3180._g3298) && Is(_g2923, "New");
+                _g2924 = Is(word, Keywords.Sub) && Is(_g2923, "New");
                 return;
             }
         }

@@ -53,7 +53,7 @@ internal static partial class _g554
         { "+", "op_unary_plus" }, { "-", "op_unary_negation" }, { "Not", "op_logical_not" }, { "CType", "op_explicit" }
     };
 
-    private static readonly Regex OperatorToken = new Regex(@"(?:\bNarrowing\s+)?\b" + Regex.Escape(_g3180._g3272) + @"\s*(?:(<=|>=|<>|!=|<<|>>|==|[-+*/%&=<>])|\b(Mod|And|Or|Xor|Not|CType)\s*)(?=\s*\()", RegexOptions.IgnoreCase);
+    private static readonly Regex OperatorToken = new Regex(@"(?:\bNarrowing\s+)?\b" + Regex.Escape(Keywords.Operator) + @"\s*(?:(<=|>=|<>|!=|<<|>>|==|[-+*/%&=<>])|\b(Mod|And|Or|Xor|Not|CType)\s*)(?=\s*\()", RegexOptions.IgnoreCase);
 
     public static void _g555(ref string line)
     {

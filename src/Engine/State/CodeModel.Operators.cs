@@ -15,7 +15,7 @@ internal sealed partial class CodeModel
     /// </summary>
     public static string OperatorMethodName(string vbOperator, bool isUnary)
     {
-        string header = _g3180._g3272 + " " + vbOperator + (isUnary ? "(X)" : "(X, Y)");
+        string header = Keywords.Operator + " " + vbOperator + (isUnary ? "(X)" : "(X, Y)");
         _g554._g555(ref header);
         string name = header.Substring(0, header.IndexOf('(')).Trim();
         return name.StartsWith("op_", StringComparison.Ordinal) ? name : "op_" + vbOperator.ToLowerInvariant();
