@@ -62,7 +62,7 @@ internal class EnumConverter
         if(pos > -1)
         {
             underlyingTypeName = line.Substring(pos + Keywords.As.Length).Trim();
-            underlyingType = Copyright_LorriVik_g2636.Copyright_LorriVik_g2706(underlyingTypeName);
+            underlyingType = Copyright_LorriVik_g2636.BuiltInTypeOf(underlyingTypeName);
         }
         else
         {
@@ -71,7 +71,7 @@ internal class EnumConverter
         }
         // The header is rebuilt as a Python class deriving from Enum. Any "As type" clause is
         // dropped from the output line but kept in underlyingTypeName.
-        line = StringSearch.LeadingWhitespace(line) + "class " + _g3638._g3708(line) + "(Enum):";
+        line = StringSearch.LeadingWhitespace(line) + "class " + _g3638.GetEnumName(line) + "(Enum):";
     }
 
     public void ConvertMember(ref string line, List<string> lines, int lineIndex)
@@ -97,7 +97,7 @@ internal class EnumConverter
         
         if(Options.Python.EnumItemsAllCaps)
         {
-            string memberName = _g1842.Copyright_LorriVik_g1851(line, 0);
+            string memberName = _g1842.WordAt(line, 0);
             line = StringSearch.ReplaceAll(line, memberName, memberName.ToUpper(), false, true);
         }
         // Trailing commas and spaces are stripped so that an appended " = n" sits directly after
@@ -141,11 +141,11 @@ internal static partial class HelperCodeRegistry
 
         public void MarkUsed()
         {
-            // The class name is passed on only when App._g4 is set. The MainFunction entry has an
+            // The class name is passed on only when App.IsSnippetConversion is set. The MainFunction entry has an
             // empty class name and is never passed.
             IsUsed = true;
-            if(App._g4 && className.Length > 0)
-                _g284._g287(className);
+            if(App.IsSnippetConversion && className.Length > 0)
+                _g284.RegisterHelperClass(className);
         }
 
         public void Reset()
@@ -252,7 +252,7 @@ internal static partial class HelperCodeRegistry
                     contents = entries[key].Text + "\r\n";
                 if(Options.Dest.UseSlashNLineEndings)
                     contents = contents.Replace("\r\n", "\n");
-                Dorbevo_VB_Converter_To_Cs.Classes.FileHelper.WriteAllText(path, contents, new System.Text.UTF8Encoding(_g1077._g1085));
+                Dorbevo_VB_Converter_To_Cs.Classes.FileHelper.WriteAllText(path, contents, new System.Text.UTF8Encoding(_g1077.WriteByteOrderMark));
             }
         }
     }
@@ -274,19 +274,19 @@ internal static partial class HelperCodeRegistry
     public static void AddMainFunction(int mainParameterCount)
     {
         mainFunctionText = "";
-        moduleName = TypeContext.Instance._g2233();
-        // An empty module name is replaced by "snippet" only when App._g4 is set. Otherwise the
+        moduleName = TypeContext.Instance.GetModuleName();
+        // An empty module name is replaced by "snippet" only when App.IsSnippetConversion is set. Otherwise the
         // file name becomes "helper__main" plus the extension.
-        if(App._g4 && moduleName.Length == 0)
+        if(App.IsSnippetConversion && moduleName.Length == 0)
             moduleName = "snippet";
         MarkUsed(HelperClass.MainFunction);
         SetFileName(HelperClass.MainFunction, "helper_" + moduleName.ToLower() + "_main" + App.TargetFileExt);
 
-        string className = TypeContext.Instance._g2242;
+        string className = TypeContext.Instance.CurrentTypePath;
         if(className.Length > 0)
             className += ".";
         // In a folder or project, main() stands in a file of its own and imports what it calls.
-        if(!App._g4 && className.Length > 0)
+        if(!App.IsSnippetConversion && className.Length > 0)
             mainFunctionText += "from " + moduleName + " import " + className.Substring(0, className.IndexOf('.')) + "\r\n\r\n";
 
         mainFunctionText += "def main():";
@@ -297,7 +297,7 @@ internal static partial class HelperCodeRegistry
         mainFunctionText += "\r\n";
         mainFunctionText += "\r\nif __name__ == \"__main__\":";
         mainFunctionText += "\r\n" + StringSearch.IndentUnit + "main()";
-        if(!App._g4)
+        if(!App.IsSnippetConversion)
             mainFunctionText += "\r\n";
     }
 }

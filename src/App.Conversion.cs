@@ -26,33 +26,33 @@ public static partial class App
 	/// True while a project or folder is converted, false for a snippet.
 	/// </summary>
 	public static bool IsProjectConversion { get; set; }
-	public static bool _g4 => !IsProjectConversion;
+	public static bool IsSnippetConversion => !IsProjectConversion;
 	public static bool EnableExtraAnalysis { get; set; }
 
 	/// <summary>
 	/// The line the cleanup and final passes work on, and the original line of the main pass.
 	/// </summary>
 	public static string ExamineLineConvert { get; set; } = "";
-	public static string Copyright_LorriVik_g1 { get => ExamineLineConvert; set => ExamineLineConvert = value; }
+	public static string CurrentLine { get => ExamineLineConvert; set => ExamineLineConvert = value; }
 	public static string ExamineLineSource { get; set; } = "";
 	public static string CurrentProgram => ExamineLineSource;
 
 	public static bool IsPython => PythonConversion;
 	public static bool languageIsPython => PythonConversion;
-	public static bool _g23 => PythonConversion;
+	public static bool TargetIsPython => PythonConversion;
 	public static bool IsToPython => PythonConversion;
 	public static bool IsJava => JavaConversion;
 	public static bool languageIsJava => JavaConversion;
-	public static bool _g22 => JavaConversion;
+	public static bool TargetIsJava => JavaConversion;
 	public static bool JavaSource => JavaCode;
 	public static bool IsCSharp => CSharpConversion;
 	public static bool languageIsCSharp => CSharpConversion;
-	public static bool _g9 => CSharpConversion;
+	public static bool TargetIsCSharp => CSharpConversion;
 	public static bool CSharpSource => CSharpCode;
 	public static bool IsCpp => CPlusConversion;
 	public static bool IsToCpp => CPlusConversion;
 	public static bool languageIsCpp => CPlusConversion;
-	public static bool Copyright_LorriVik_g21 => CPlusConversion;
+	public static bool TargetIsCpp => CPlusConversion;
 	public static bool CppSource => CPlusCode;
 	public static bool IsVBToCSharp => VBCode && CSharpConversion;
 	public static bool IsCSharpToVB => CSharpCode && VBConversion;

@@ -6,7 +6,7 @@ internal static partial class Copyright_LorriVik_g2636
 	/// KeyNotFoundException, while TryGetValue returns false. A null key throws
 	/// ArgumentNullException.
 	/// </summary>
-	private static readonly System.Collections.Generic.Dictionary<string, BuiltInType> _g2645 = new System.Collections.Generic.Dictionary<string, BuiltInType>()
+	private static readonly System.Collections.Generic.Dictionary<string, BuiltInType> BuiltInTypesByName = new System.Collections.Generic.Dictionary<string, BuiltInType>()
 	{
 	};
 	private static readonly System.Collections.Generic.Dictionary<string, BuiltInType> Copyright_LorriVik_g2646 = new System.Collections.Generic.Dictionary<string, BuiltInType>()
@@ -39,7 +39,7 @@ internal static partial class Copyright_LorriVik_g2636
 	/// </summary>
 	private static readonly System.Collections.Generic.List<string> _g2653 = new System.Collections.Generic.List<string> ();
 
-	private static readonly System.Collections.Generic.List<_g2667> _g2654 = new System.Collections.Generic.List<Copyright_LorriVik_g2636._g2667>()
+	private static readonly System.Collections.Generic.List<_g2667> LiteralSuffixes = new System.Collections.Generic.List<Copyright_LorriVik_g2636._g2667>()
 	{
 	};
 
@@ -81,7 +81,7 @@ internal static partial class Copyright_LorriVik_g2636
 	/// Same key rules as the maps above: exact casing, no null keys, and no duplicate keys. Adding
 	/// a key twice with Add throws ArgumentException.
 	/// </summary>
-	private static readonly System.Collections.Generic.Dictionary<string, _g412> _g2663 = new System.Collections.Generic.Dictionary<string, Copyright_LorriVik_g2636._g412>()
+	private static readonly System.Collections.Generic.Dictionary<string, _g412> CastFunctions = new System.Collections.Generic.Dictionary<string, Copyright_LorriVik_g2636._g412>()
 	{
 	};
 
@@ -105,5 +105,5 @@ internal static partial class Copyright_LorriVik_g2636
 	/// A static readonly field can be assigned only in its declaration or in a static constructor.
 	/// After type initialization, no code can replace the array, but its elements stay writable.
 	/// </summary>
-	private static readonly System.Char[] _g2724;
+	private static readonly System.Char[] TypeCharacters;
 }

@@ -48,7 +48,7 @@ internal class MemberEntry
             ParameterCount = Parameters.Count;
             RequiredParameterCount = requiredParameterCount;
             // Only the last parameter can be a ParamArray, so only that one is checked.
-            HasParamArray = ParameterCount > 0 && Parameters[ParameterCount - 1]._g784;
+            HasParamArray = ParameterCount > 0 && Parameters[ParameterCount - 1].IsParameterArray;
         }
 
         IsOverloaded = isOverloaded;
@@ -76,7 +76,7 @@ internal class MemberEntry
     {
         get
         {
-            return Scope._g653;
+            return Scope.MentionedTypeParameterCount;
         }
     }
 

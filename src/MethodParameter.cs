@@ -15,36 +15,36 @@ internal partial class MethodParameter : _g780
     {
         get
         {
-            return (MethodParameter)base._g738;
+            return (MethodParameter)base.Clone;
         }
     }
 
     private void UpdateTypeInfo()
     {
-        TypeInfo = new InitializerValueConverter(_g333, _g335, _g334);
+        TypeInfo = new InitializerValueConverter(DeclaredTypeName, DeclaredTypeArguments, DeclaredArraySuffix);
     }
 
     public void SetTypeNames(string locationClassName, string derivationClassName, string interfaceClassName)
     {
-        // The three class names are replaced between the _g739 and _g788 calls, and only then is
+        // The three class names are replaced between the Clear and RefreshGenericContext calls, and only then is
         // TypeInfo rebuilt from the new names.
-        _g778._g739();
-        _g333 = locationClassName;
-        _g335 = derivationClassName;
-        _g334 = interfaceClassName;
-        _g788();
+        GenericContext.Clear();
+        DeclaredTypeName = locationClassName;
+        DeclaredTypeArguments = derivationClassName;
+        DeclaredArraySuffix = interfaceClassName;
+        RefreshGenericContext();
         UpdateTypeInfo();
     }
 
     public InitializerValueConverter ResolveTypeInfo(string memberName, string qualifier, out bool resolved)
     {
-        string locationClassName = _g333;
-        string derivationClassName = _g335;
-        string interfaceClassName = _g334;
+        string locationClassName = DeclaredTypeName;
+        string derivationClassName = DeclaredTypeArguments;
+        string interfaceClassName = DeclaredArraySuffix;
 
         // Locals receive the names by ref, so a failed lookup leaves the parameter's own fields
         // unchanged and returns the current TypeInfo.
-        if(_g1814._g1818(qualifier, _g778, memberName, ref locationClassName, ref derivationClassName, ref interfaceClassName, false))
+        if(_g1814.TryBindMemberType(qualifier, GenericContext, memberName, ref locationClassName, ref derivationClassName, ref interfaceClassName, false))
         {
             resolved = true;
             return new InitializerValueConverter(locationClassName, derivationClassName, interfaceClassName);

@@ -199,7 +199,7 @@ internal static partial class TransFunctions
 		if (!expression.Contains("("))
 			return;
 
-		foreach (string typeName in _g3480)
+		foreach (string typeName in CastFunctionNames)
 		{
 			int index = -1;
 			while ((index = JavaCharIterator.IndexOfWord(expression, typeName, index + 1, true)) > -1)
@@ -496,7 +496,7 @@ internal static partial class TransFunctions
 		if (!expression.Contains("("))
 			return;
 
-		foreach (string typeName in _g3482)
+		foreach (string typeName in SystemConvertMethods)
 		{
 			string methodName = "System.Convert." + typeName;
 			int methodNameIndex = -1;
@@ -688,7 +688,7 @@ internal static partial class TransFunctions
 	{
 		if (expression.IndexOf('=') > -1 || expression.IndexOf('<') > -1)
 		{
-			foreach (string text in Copyright_LorriVik_g3486)
+			foreach (string text in NothingComparisonOperators)
 			{
 				// The operator is separated from Nothing by a space so that the search below
 				// matches one standard form.

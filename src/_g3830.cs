@@ -10,35 +10,35 @@ internal class _g3830 : Copyright_LorriVik_g2906
     private List<string> setterLines = new List<string>();
     private List<string> preSetterLines = new List<string>();
 
-    public bool _g3835 { get; private set; }
+    public bool HasOptionalParameters { get; private set; }
 
-    new public _g3830 _g738
+    new public _g3830 Copy
     {
         get
         {
-            _g3830 @_g3830 = (_g3830)(object)base._g738;
-            @_g3830.staticLocalNames = _g904._g738(this.staticLocalNames, null);
-            @_g3830.setterLines = _g904._g738(this.setterLines, null);
-            @_g3830.preSetterLines = _g904._g738(this.preSetterLines, null);
+            _g3830 @_g3830 = (_g3830)(object)base.Copy;
+            @_g3830.staticLocalNames = _g904.Clone(this.staticLocalNames, null);
+            @_g3830.setterLines = _g904.Clone(this.setterLines, null);
+            @_g3830.preSetterLines = _g904.Clone(this.preSetterLines, null);
             return @_g3830;
         }
     }
 
-    public void Copyright_LorriVik_g3836(ref string line)
+    public void RewriteReturnStatement(ref string line)
     {
         // A return that names the method itself (the VB way of returning its own result) is
-        // rewritten to return the value held in _g2952.
-        if ((this.Copyright_LorriVik_g401 || this._g2930) && StringSearch.CompareIgnoreCase(line.Trim(), "return " + this._g2923))
+        // rewritten to return the value held in DefaultReturnValue.
+        if ((this.IsFunctionDeclaration || this.InsideGetter) && StringSearch.CompareIgnoreCase(line.Trim(), "return " + this.MemberName))
         {
-            line = StringSearch.LeadingWhitespace(line) + "return " + this._g2952 + ";";
+            line = StringSearch.LeadingWhitespace(line) + "return " + this.DefaultReturnValue + ";";
         }
         else
         {
             // Otherwise the expression after "return" is passed through the return-type converter.
             // The line changes only when the converter reports that it made a change.
-            if (this.Copyright_LorriVik_g401 || this._g403 || this._g2925)
+            if (this.IsFunctionDeclaration || this.IsPropertyDeclaration || this.IsOperatorDeclaration)
             {
-                int num = Copyright_LorriVik_g846._g857(line, "return");
+                int num = Copyright_LorriVik_g846.IndexOf(line, "return");
                 if (num > -1)
                 {
                     string text = line.Substring(num + "return".Length).Trim();
@@ -51,7 +51,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
         }
     }
 
-    public void _g3837(string name)
+    public void AddStaticLocal(string name)
     {
         this.staticLocalNames.Add(name);
     }
@@ -61,26 +61,26 @@ internal class _g3830 : Copyright_LorriVik_g2906
     /// names, for example counter in Foo becomes Foo_counter. Nothing is renamed when the method
     /// has no name.
     /// </summary>
-    public void _g3838(ref string line)
+    public void RenameStaticLocals(ref string line)
     {
-        if (this.staticLocalNames.Count > 0 && this._g2923.Length > 0)
+        if (this.staticLocalNames.Count > 0 && this.MemberName.Length > 0)
         {
             for (int i = 0; i < this.staticLocalNames.Count; i++)
             {
-                line = StringSearch.ReplaceAll(line, this.staticLocalNames[i], this._g2923 + "_" + this.staticLocalNames[i], true, true);
+                line = StringSearch.ReplaceAll(line, this.staticLocalNames[i], this.MemberName + "_" + this.staticLocalNames[i], true, true);
             }
         }
     }
 
-    public void _g3839(ref string line, out bool captured)
+    public void CaptureSetterLine(ref string line, out bool captured)
     {
         captured = false;
         string text = line.TrimStart(new char[0]);
-        if (!StringSearch.IsMatchAt(text, 0, _g292._g295, true, true, true))
+        if (!StringSearch.IsMatchAt(text, 0, _g292.CommentPrefix, true, true, true))
         {
-            _g292._g299(ref text, out string _);
+            _g292.SplitComment(ref text, out string _);
         }
-        if (this.Copyright_LorriVik_g2931 && text != Keywords.EndSet)
+        if (this.InsideSetter && text != Keywords.EndSet)
         {
             this.setterLines.Add(line);
             captured = true;
@@ -89,32 +89,32 @@ internal class _g3830 : Copyright_LorriVik_g2906
 
     /// <summary>
     /// An exit from a function, operator or property must still return something. It uses the named
-    /// return variable when there is one, otherwise the value in _g2952. Subs get a bare return.
+    /// return variable when there is one, otherwise the value in DefaultReturnValue. Subs get a bare return.
     /// </summary>
-    public void _g3840(ref string line, Copyright_LorriVik_g4031._g4033 context)
+    public void RewriteExitStatement(ref string line, Copyright_LorriVik_g4031._g4033 context)
     {
-        if (this.Copyright_LorriVik_g401 || this._g2925 || this._g2930)
+        if (this.IsFunctionDeclaration || this.IsOperatorDeclaration || this.InsideGetter)
         {
-            if (this._g2909.Length > 0)
+            if (this.ResultVariable.Length > 0)
             {
                 // If the next statement already starts with return, a bare return is enough here.
-                if (StringSearch.IsMatchAt(context.Copyright_LorriVik_g4036, 0, "return", true, false, true))
+                if (StringSearch.IsMatchAt(context.PreviousLine, 0, "return", true, false, true))
                 {
                     line = StringSearch.LeadingWhitespace(line) + "return";
                 }
                 else
                 {
-                    line = StringSearch.LeadingWhitespace(line) + "return " + this._g2909;
+                    line = StringSearch.LeadingWhitespace(line) + "return " + this.ResultVariable;
                 }
             }
             else
             {
-                line = StringSearch.LeadingWhitespace(line) + "return " + this._g2952;
-                // The fallback return value is used on this path, so the context flag _g3397 is
+                line = StringSearch.LeadingWhitespace(line) + "return " + this.DefaultReturnValue;
+                // The fallback return value is used on this path, so the context flag IsReachable is
                 // cleared.
-                if (context._g4054)
+                if (context.TrackReturnPaths)
                 {
-                    context._g4035._g3397 = false;
+                    context.ReturnPaths.IsReachable = false;
                 }
             }
         }
@@ -124,10 +124,10 @@ internal class _g3830 : Copyright_LorriVik_g2906
         }
     }
 
-    public void Copyright_LorriVik_g3841(ref string line, List<string> lines, int lineIndex, bool keepName, StringBuilder outsideLines)
+    public void ConvertPropertyHeader(ref string line, List<string> lines, int lineIndex, bool keepName, StringBuilder outsideLines)
     {
         this.preSetterLines.Clear();
-        if (!this._g2913 && !this._g2915)
+        if (!this.InInterface && !this.IsMustOverride)
         {
             List<string> list = new List<string>();
             bool flag = false;
@@ -142,10 +142,10 @@ internal class _g3830 : Copyright_LorriVik_g2906
                 string text = lines[i].TrimEnd(new char[0]);
                 string text2 = text.TrimStart(new char[0]);
                 string _ = default(string);
-                _g292._g299(ref text2, out _);
+                _g292.SplitComment(ref text2, out _);
                 // A getter start flushes the pending loose lines to outsideLines, so they end up
                 // outside the property body.
-                if (!flag3 && _g3638._g3690(text2))
+                if (!flag3 && _g3638.IsGetterHeader(text2))
                 {
                     foreach (string text3 in list)
                     {
@@ -159,7 +159,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
                     flag = false;
                     flag3 = true;
                 }
-                else if (!flag4 && _g3638._g3689(text2))
+                else if (!flag4 && _g3638.IsSetterHeader(text2))
                 {
                     this.preSetterLines.AddRange(list);
                     list.Clear();
@@ -209,13 +209,13 @@ internal class _g3830 : Copyright_LorriVik_g2906
             }
         }
         // A property that has a setter starts from an empty setter line list.
-        if (this._g2939)
+        if (this.HasSetter)
         {
             this.setterLines.Clear();
         }
         // Only the getter side is renamed, and only when the property name does not already start
         // with "get", which avoids renaming it twice.
-        if (!this._g2938 || StringSearch.IsMatchAt(this._g2923, 0, "get", false, false, true))
+        if (!this.HasGetter || StringSearch.IsMatchAt(this.MemberName, 0, "get", false, false, true))
         {
             return;
         }
@@ -225,26 +225,26 @@ internal class _g3830 : Copyright_LorriVik_g2906
         int num4;
         if (num3 > -1)
         {
-            num4 = _g3054._g3112(line, this._g2923, num3, false);
+            num4 = _g3054.LastIndexOf(line, this.MemberName, num3, false);
         }
         else
         {
-            num4 = _g3054._g3112(line, this._g2923, line.Length - 1, false);
+            num4 = _g3054.LastIndexOf(line, this.MemberName, line.Length - 1, false);
         }
         if (!keepName)
         {
             string text4;
-            // An indexed default property (_g2917) becomes a method named "get"; any other
-            // property takes the name produced by _g1872.
-            if (this._g2917)
+            // An indexed default property (IsDefaultProperty) becomes a method named "get"; any other
+            // property takes the name produced by GetterName.
+            if (this.IsDefaultProperty)
             {
                 text4 = "get";
             }
             else
             {
-                text4 = _g1855._g1872(this._g2923);
+                text4 = _g1855.GetterName(this.MemberName);
             }
-            line = StringSearch.ReplaceRange(line, num4, this._g2923.Length, text4);
+            line = StringSearch.ReplaceRange(line, num4, this.MemberName.Length, text4);
         }
         string text5 = "";
         // Looks ahead for a modifier line before the end of the property; only the listed exact
@@ -258,7 +258,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
             }
             if (text6 == Keywords.Public + " " + Keywords.Get || text6 == Keywords.Private + " " + Keywords.Get || text6 == Keywords.Friend + " " + Keywords.Get || text6 == Keywords.Protected + " " + Keywords.Get || text6 == Keywords.Protected + " " + Keywords.Friend + " " + Keywords.Get)
             {
-                text5 = _g3638.Copyright_LorriVik_g3701(text6);
+                text5 = _g3638.GetAccessModifiers(text6);
                 break;
             }
         }
@@ -269,100 +269,100 @@ internal class _g3830 : Copyright_LorriVik_g2906
     }
 
     /// <summary>
-    /// Inserts VB-style getter and setter headers after the current line, renamed through _g1872
-    /// and _g1875. lineIndex moves forward past each inserted header so that later inserts go after
+    /// Inserts VB-style getter and setter headers after the current line, renamed through GetterName
+    /// and SetterName. lineIndex moves forward past each inserted header so that later inserts go after
     /// it.
     /// </summary>
-    public void _g3842(ref string line, List<string> lines, ref int lineIndex)
+    public void InsertAccessorHeaders(ref string line, List<string> lines, ref int lineIndex)
     {
-        string text = this._g2918 + this._g2920 + this._g2919;
-        if (this._g2938)
+        string text = this.ReturnTypeName + this.ReturnTypeArguments + this.ReturnArrayRank;
+        if (this.HasGetter)
         {
             // An indexed default property becomes get(params) and set(params, value).
-            if (this._g2917)
+            if (this.IsDefaultProperty)
             {
                 lineIndex = lineIndex + 1;
-                if (this._g2913)
+                if (this.InInterface)
                 {
-                    lines.Insert(lineIndex, Keywords.Function + " get(" + this.Copyright_LorriVik_g2921 + ") As " + text);
+                    lines.Insert(lineIndex, Keywords.Function + " get(" + this.ParameterText + ") As " + text);
                 }
                 else
                 {
-                    lines.Insert(lineIndex, Keywords.MustOverride + " " + Keywords.Function + " get(" + this.Copyright_LorriVik_g2921 + ") As " + text);
+                    lines.Insert(lineIndex, Keywords.MustOverride + " " + Keywords.Function + " get(" + this.ParameterText + ") As " + text);
                 }
             }
             else
             {
-                // A parameterized property (_g2940) keeps its parameters in the accessor
+                // A parameterized property (IsParameterizedProperty) keeps its parameters in the accessor
                 // signature.
-                if (this._g2940)
+                if (this.IsParameterizedProperty)
                 {
                     lineIndex = lineIndex + 1;
-                    if (this._g2913)
+                    if (this.InInterface)
                     {
-                        lines.Insert(lineIndex, Keywords.Function + " " + _g1855._g1872(this._g2923) + "(" + this.Copyright_LorriVik_g2921 + ") As " + text);
+                        lines.Insert(lineIndex, Keywords.Function + " " + _g1855.GetterName(this.MemberName) + "(" + this.ParameterText + ") As " + text);
                     }
                     else
                     {
-                        lines.Insert(lineIndex, Keywords.MustOverride + " " + Keywords.Function + " " + _g1855._g1872(this._g2923) + "(" + this.Copyright_LorriVik_g2921 + ") As " + text);
+                        lines.Insert(lineIndex, Keywords.MustOverride + " " + Keywords.Function + " " + _g1855.GetterName(this.MemberName) + "(" + this.ParameterText + ") As " + text);
                     }
                 }
                 else
                 {
                     lineIndex = lineIndex + 1;
-                    if (this._g2913)
+                    if (this.InInterface)
                     {
-                        lines.Insert(lineIndex, Keywords.Function + " " + _g1855._g1872(this._g2923) + "() As " + text);
+                        lines.Insert(lineIndex, Keywords.Function + " " + _g1855.GetterName(this.MemberName) + "() As " + text);
                     }
                     else
                     {
-                        lines.Insert(lineIndex, Keywords.MustOverride + " " + Keywords.Function + " " + _g1855._g1872(this._g2923) + "() As " + text);
+                        lines.Insert(lineIndex, Keywords.MustOverride + " " + Keywords.Function + " " + _g1855.GetterName(this.MemberName) + "() As " + text);
                     }
                 }
             }
         }
-        if (!this._g2939)
+        if (!this.HasSetter)
         {
             return;
         }
-        if (this._g2917)
+        if (this.IsDefaultProperty)
         {
             lineIndex = lineIndex + 1;
-            // When _g2913 is set, the _g3262 keyword and the access prefix (_g2910) are left off
+            // When InInterface is set, the _g3262 keyword and the access prefix (AccessModifier) are left off
             // the header.
-            if (this._g2913)
+            if (this.InInterface)
             {
-                lines.Insert(lineIndex, Keywords.Sub + " set(" + this.Copyright_LorriVik_g2921 + ", ByVal value As " + this._g2918 + this._g2920 + this._g2919 + ")");
+                lines.Insert(lineIndex, Keywords.Sub + " set(" + this.ParameterText + ", ByVal value As " + this.ReturnTypeName + this.ReturnTypeArguments + this.ReturnArrayRank + ")");
             }
             else
             {
-                lines.Insert(lineIndex, ((this._g2910.Length > 0) ? (this._g2910 + " ") : "") + Keywords.MustOverride + " " + Keywords.Sub + " set(" + this.Copyright_LorriVik_g2921 + ", ByVal value As " + this._g2918 + this._g2920 + this._g2919 + ")");
+                lines.Insert(lineIndex, ((this.AccessModifier.Length > 0) ? (this.AccessModifier + " ") : "") + Keywords.MustOverride + " " + Keywords.Sub + " set(" + this.ParameterText + ", ByVal value As " + this.ReturnTypeName + this.ReturnTypeArguments + this.ReturnArrayRank + ")");
             }
         }
         else
         {
-            if (this._g2940)
+            if (this.IsParameterizedProperty)
             {
                 lineIndex = lineIndex + 1;
-                if (this._g2913)
+                if (this.InInterface)
                 {
-                    lines.Insert(lineIndex, Keywords.Sub + " " + _g1855._g1875(this._g2923) + "(" + this.Copyright_LorriVik_g2921 + ", ByVal value As " + this._g2918 + this._g2920 + this._g2919 + ")");
+                    lines.Insert(lineIndex, Keywords.Sub + " " + _g1855.SetterName(this.MemberName) + "(" + this.ParameterText + ", ByVal value As " + this.ReturnTypeName + this.ReturnTypeArguments + this.ReturnArrayRank + ")");
                 }
                 else
                 {
-                    lines.Insert(lineIndex, ((this._g2910.Length > 0) ? (this._g2910 + " ") : "") + Keywords.MustOverride + " " + Keywords.Sub + " " + _g1855._g1875(this._g2923) + "(" + this.Copyright_LorriVik_g2921 + ", ByVal value As " + this._g2918 + this._g2920 + this._g2919 + ")");
+                    lines.Insert(lineIndex, ((this.AccessModifier.Length > 0) ? (this.AccessModifier + " ") : "") + Keywords.MustOverride + " " + Keywords.Sub + " " + _g1855.SetterName(this.MemberName) + "(" + this.ParameterText + ", ByVal value As " + this.ReturnTypeName + this.ReturnTypeArguments + this.ReturnArrayRank + ")");
                 }
             }
             else
             {
                 lineIndex = lineIndex + 1;
-                if (this._g2913)
+                if (this.InInterface)
                 {
-                    lines.Insert(lineIndex, Keywords.Sub + " " + _g1855._g1875(this._g2923) + "(ByVal value As " + this._g2918 + this._g2920 + this._g2919 + ")");
+                    lines.Insert(lineIndex, Keywords.Sub + " " + _g1855.SetterName(this.MemberName) + "(ByVal value As " + this.ReturnTypeName + this.ReturnTypeArguments + this.ReturnArrayRank + ")");
                 }
                 else
                 {
-                    lines.Insert(lineIndex, ((this._g2910.Length > 0) ? (this._g2910 + " ") : "") + Keywords.MustOverride + " " + Keywords.Sub + " " + _g1855._g1875(this._g2923) + "(ByVal value As " + this._g2918 + this._g2920 + this._g2919 + ")");
+                    lines.Insert(lineIndex, ((this.AccessModifier.Length > 0) ? (this.AccessModifier + " ") : "") + Keywords.MustOverride + " " + Keywords.Sub + " " + _g1855.SetterName(this.MemberName) + "(ByVal value As " + this.ReturnTypeName + this.ReturnTypeArguments + this.ReturnArrayRank + ")");
                 }
             }
         }
@@ -372,35 +372,35 @@ internal class _g3830 : Copyright_LorriVik_g2906
     /// Writes the setter as a separate Sub. It does nothing unless this is a property that is
     /// abstract or has a setter.
     /// </summary>
-    public void _g3843(List<string> lines, ref int lineIndex, bool isAbstract)
+    public void InsertSetterSub(List<string> lines, ref int lineIndex, bool isAbstract)
     {
-        if (!this._g403 || (!(isAbstract || this._g2915) && !this._g2939))
+        if (!this.IsPropertyDeclaration || (!(isAbstract || this.IsMustOverride) && !this.HasSetter))
         {
             return;
         }
         string text;
-        if (this._g2932.Length > 0)
+        if (this.SetterParameterName.Length > 0)
         {
-            text = this._g2932;
+            text = this.SetterParameterName;
         }
         else
         {
             text = "value";
         }
         string text2;
-        // If _g2914 is empty, the setter access falls back to _g2910, the property access.
-        if (this._g2914.Length > 0)
+        // If SetterAccessModifier is empty, the setter access falls back to AccessModifier, the property access.
+        if (this.SetterAccessModifier.Length > 0)
         {
-            text2 = this._g2914;
+            text2 = this.SetterAccessModifier;
         }
         else
         {
-            text2 = this._g2910;
+            text2 = this.AccessModifier;
         }
         string text3;
         if (text2.Length > 0)
         {
-            if (this._g167)
+            if (this.IsSharedMember)
             {
                 text3 = text2 + " " + Keywords.Shared + " ";
             }
@@ -411,7 +411,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
         }
         else
         {
-            if (this._g167)
+            if (this.IsSharedMember)
             {
                 text3 = Keywords.Shared + " ";
             }
@@ -420,26 +420,26 @@ internal class _g3830 : Copyright_LorriVik_g2906
                 text3 = "";
             }
         }
-        if (this.Copyright_LorriVik_g2916)
+        if (this.IsOverridable)
         {
             text3 = text3 + Keywords.Overridable + " ";
         }
-        if (this.Copyright_LorriVik_g2911)
+        if (this.IsNotOverridable)
         {
             text3 = text3 + Keywords.NotOverridable + " ";
         }
-        if (this._g2912)
+        if (this.IsOverride)
         {
             text3 = text3 + Keywords.Overrides + " ";
         }
-        if (this._g2915)
+        if (this.IsMustOverride)
         {
             text3 = text3 + Keywords.MustOverride + " ";
         }
-        string text4 = this.Copyright_LorriVik_g2921;
+        string text4 = this.ParameterText;
         // Default values are removed from the parameter text, because the setter adds value after
         // those parameters. For example "a As Integer = 1, b" becomes "a As Integer, b".
-        if (this._g2940)
+        if (this.IsParameterizedProperty)
         {
             text4 = StringSearch.ReplaceAll(text4, Keywords.Optional + " ", "", true, true);
             int num;
@@ -458,7 +458,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
                     num--;
                 }
                 int num2;
-                int num3 = Copyright_LorriVik_g846._g857(text4, ",", num);
+                int num3 = Copyright_LorriVik_g846.IndexOf(text4, ",", num);
                 if (num3 > -1)
                 {
                     num2 = num3;
@@ -484,18 +484,18 @@ internal class _g3830 : Copyright_LorriVik_g2906
         }
         this.preSetterLines.Clear();
         string item2;
-        if (this._g2917)
+        if (this.IsDefaultProperty)
         {
-            item2 = text3 + "Sub set(" + text4 + ", ByVal " + text + " As " + this._g2918 + this._g2920 + this._g2919 + ")";
+            item2 = text3 + "Sub set(" + text4 + ", ByVal " + text + " As " + this.ReturnTypeName + this.ReturnTypeArguments + this.ReturnArrayRank + ")";
         }
         else
         {
-            item2 = text3 + "Sub " + _g1855._g1875(this._g2923) + "(" + (this._g2940 ? (text4 + ", ") : "") + "ByVal " + text + " As " + this._g2918 + this._g2920 + this._g2919 + ")";
+            item2 = text3 + "Sub " + _g1855.SetterName(this.MemberName) + "(" + (this.IsParameterizedProperty ? (text4 + ", ") : "") + "ByVal " + text + " As " + this.ReturnTypeName + this.ReturnTypeArguments + this.ReturnArrayRank + ")";
         }
         lineIndex = lineIndex + 1;
         lines.Insert(lineIndex, item2);
         // Abstract setters get a header only, with no body and no End Sub.
-        if (isAbstract || this._g2915)
+        if (isAbstract || this.IsMustOverride)
         {
             return;
         }
@@ -515,13 +515,13 @@ internal class _g3830 : Copyright_LorriVik_g2906
     /// </summary>
     private void ConvertOperatorDeclaration(ref string line)
     {
-        string text = _g3638.Copyright_LorriVik_g3681(line);
+        string text = _g3638.GetOperatorSymbol(line);
         if ((StringSearch.CompareIgnoreCase(text, "CType") && StringSearch.IndexOfWord(line, "Widening Operator", 0, true) > -1) || StringSearch.CompareIgnoreCase(text, "Like") || StringSearch.CompareIgnoreCase(text, "IsTrue") || StringSearch.CompareIgnoreCase(text, "IsFalse") || StringSearch.IndexOfWord(line, Keywords.Operator + " \\", 0, true) > -1 || StringSearch.IndexOfWord(line, Keywords.Operator + " ^", 0, true) > -1)
         {
             ConversionNotes.Add(ConversionMessageType.OperatorOverloadNotConverted);
             return;
         }
-        _g554._g555(ref line);
+        _g554.ConvertOperatorName(ref line);
         line = StringSearch.LeadingWhitespace(line) + "def " + line.TrimStart(new char[0]);
     }
 
@@ -529,36 +529,36 @@ internal class _g3830 : Copyright_LorriVik_g2906
     /// Converts a VB declaration line in place into a Python def header. It sets the parameter,
     /// return-type and property-kind state that the other methods in this class read.
     /// </summary>
-    public void _g3845(string attributeText, ref string line, bool inInterface, bool inModule, bool suppressShared, bool convertDefaults, List<string> parameterComments, List<string> lines, int lineIndex, bool isDelegate, Copyright_LorriVik_g4031._g4033 context, out bool returnsTuple)
+    public void ConvertDeclaration(string attributeText, ref string line, bool inInterface, bool inModule, bool suppressShared, bool convertDefaults, List<string> parameterComments, List<string> lines, int lineIndex, bool isDelegate, Copyright_LorriVik_g4031._g4033 context, out bool returnsTuple)
     {
         returnsTuple = false;
         parameterComments.Clear();
-        this.Copyright_LorriVik_g2941(line, attributeText, inInterface, suppressShared, inModule);
-        TransFunctions._g3539(ref line);
+        this.ReadDeclaration(line, attributeText, inInterface, suppressShared, inModule);
+        TransFunctions.RemoveMethodTypeParameters(ref line);
         line = StringSearch.ReplaceAll(line, "Async", "async", false, true);
         HelperClassesVBToPython.SetObjectReferenceCreation(ref line, out var _);
         // Modifier keywords are removed here, but their flags are kept so the setter header can
         // restore them later.
-        if (this._g2915)
+        if (this.IsMustOverride)
         {
             line = StringSearch.ReplaceAll(line, Keywords.MustOverride + " ", "", false, true);
         }
-        if (this._g2912)
+        if (this.IsOverride)
         {
             line = StringSearch.ReplaceAll(line, Keywords.Overrides + " ", "", false, true);
         }
-        if (this.Copyright_LorriVik_g2911)
+        if (this.IsNotOverridable)
         {
             line = StringSearch.ReplaceAll(line, Keywords.NotOverridable + " ", "", false, true);
         }
-        if (this.Copyright_LorriVik_g2916)
+        if (this.IsOverridable)
         {
             line = StringSearch.ReplaceAll(line, Keywords.Overridable + " ", "", false, true);
         }
         line = StringSearch.ReplaceAll(line, Keywords.Delegate + " ", "delegate ", false, true);
         bool markStatic = false;
         // A shared or module Main keeps its attributes but is never marked static.
-        if ((this._g167 || inModule) && !inInterface && (StringSearch.IndexOfWord(line, "Sub Main", 0, false) > -1 || (StringSearch.IndexOfWord(line, "Function Main", 0, false) > -1 && StringSearch.IndexOfWord(line, "As Integer", 0, true) > -1)))
+        if ((this.IsSharedMember || inModule) && !inInterface && (StringSearch.IndexOfWord(line, "Sub Main", 0, false) > -1 || (StringSearch.IndexOfWord(line, "Function Main", 0, false) > -1 && StringSearch.IndexOfWord(line, "As Integer", 0, true) > -1)))
         {
             if (attributeText.Length > 0)
             {
@@ -574,21 +574,21 @@ internal class _g3830 : Copyright_LorriVik_g2906
             }
             else
             {
-                markStatic = (this._g2924 && (inModule || this._g167));
+                markStatic = (this.IsConstructorDeclaration && (inModule || this.IsSharedMember));
             }
         }
         if (inModule && !inInterface && !suppressShared && StringSearch.IndexOfWord(line, Keywords.Shared + " ", 0, true) == -1)
         {
-            TransFunctions._g3497(ref line, markStatic);
+            TransFunctions.AddStaticMethodDecorator(ref line, markStatic);
         }
         else
         {
-            if (this._g167)
+            if (this.IsSharedMember)
             {
                 line = StringSearch.ReplaceAll(line, Keywords.Shared + " ", "", false, true);
             }
         }
-        TransFunctions._g3520(ref line);
+        TransFunctions.AddMissingParameterList(ref line);
         // num is the index just after '('; num2 is the last index inside the matching ')'. If the
         // parentheses are empty, num2 < num.
         int num = line.IndexOf('(') + 1;
@@ -598,44 +598,44 @@ internal class _g3830 : Copyright_LorriVik_g2906
         // converted before the parameters are processed.
         if (text.Trim().IndexOf('<') > -1)
         {
-            HelperClassesVBToPython._g3543(ref text);
+            HelperClassesVBToPython.ConvertAngleBracketsToOf(ref text);
             line = line.Substring(0, num2 + 2) + text;
         }
         if (num2 >= num)
         {
             int num3 = 1 + num2 - num;
-            this.Copyright_LorriVik_g2921 = line.Substring(num, num3);
-            string convertedParameters = HelperClassesVBToPython._g3963(this.Copyright_LorriVik_g2921, out var hasOptional, convertDefaults, parameterComments, context);
-            this._g3835 = hasOptional;
+            this.ParameterText = line.Substring(num, num3);
+            string convertedParameters = HelperClassesVBToPython.ConvertParameters(this.ParameterText, out var hasOptional, convertDefaults, parameterComments, context);
+            this.HasOptionalParameters = hasOptional;
             // Instance members and non-delegates get "self" as their first parameter, both when
             // the parameter list is empty and when it is not.
-            if (!this._g167 && !isDelegate)
+            if (!this.IsSharedMember && !isDelegate)
             {
                 convertedParameters = "self, " + convertedParameters;
             }
-            line = StringSearch.ReplaceRange(line, num, this.Copyright_LorriVik_g2921.Length, convertedParameters);
+            line = StringSearch.ReplaceRange(line, num, this.ParameterText.Length, convertedParameters);
             // The parameter count is the number of comma-separated entries, split by a helper that
             // is given the separator and false, and 0 when there are no parameters.
-            this._g2937 = ((this.Copyright_LorriVik_g2921.Length != 0) ? StringSearch.SplitOutside(this.Copyright_LorriVik_g2921, ',', false).Length : 0);
+            this.ParameterCount = ((this.ParameterText.Length != 0) ? StringSearch.SplitOutside(this.ParameterText, ',', false).Length : 0);
         }
         else
         {
-            this.Copyright_LorriVik_g2921 = "";
-            if (!this._g167 && !isDelegate)
+            this.ParameterText = "";
+            if (!this.IsSharedMember && !isDelegate)
             {
                 line = line.Insert(num, "self");
             }
-            this._g2937 = 0;
+            this.ParameterCount = 0;
         }
-        if (this._g403)
+        if (this.IsPropertyDeclaration)
         {
             int num4 = StringSearch.IndexOfWord(line, Keywords.ReadOnly + " ", 0, true);
             // A modifier found inside round brackets does not count. With neither modifier, the
             // property has both a getter and a setter.
             if (num4 > -1 && !StringSearch.IsInside(line, num4, BracketKind.Round))
             {
-                this._g2938 = true;
-                this._g2939 = false;
+                this.HasGetter = true;
+                this.HasSetter = false;
                 line = StringSearch.ReplaceAll(line, Keywords.ReadOnly + " ", "", false, true);
             }
             else
@@ -643,20 +643,20 @@ internal class _g3830 : Copyright_LorriVik_g2906
                 int num5 = StringSearch.IndexOfWord(line, Keywords.WriteOnly + " ", 0, true);
                 if (num5 > -1 && !StringSearch.IsInside(line, num5, BracketKind.Round))
                 {
-                    this._g2939 = true;
-                    this._g2938 = false;
+                    this.HasSetter = true;
+                    this.HasGetter = false;
                     line = StringSearch.ReplaceAll(line, Keywords.WriteOnly + " ", "", false, true);
                 }
                 else
                 {
-                    this._g2938 = true;
-                    this._g2939 = true;
+                    this.HasGetter = true;
+                    this.HasSetter = true;
                 }
             }
         }
         else
         {
-            if (this._g2925)
+            if (this.IsOperatorDeclaration)
             {
                 // VB operator tokens are mapped to Python ones: Mod becomes % and = becomes ==.
                 line = StringSearch.ReplaceAll(line, Keywords.Operator + " Mod", Keywords.Operator + " %", false, true);
@@ -664,42 +664,42 @@ internal class _g3830 : Copyright_LorriVik_g2906
             }
             else
             {
-                if (!this.Copyright_LorriVik_g401)
+                if (!this.IsFunctionDeclaration)
                 {
                     line = StringSearch.ReplaceAll(line, Keywords.Sub + " ", "def ", false, true);
                 }
             }
         }
-        if (inInterface || this._g2915)
+        if (inInterface || this.IsMustOverride)
         {
             // In interfaces and abstract members, the name may be changed by the overload registry
             // before the line is emitted.
-            if (this._g2923.Length > 0 && !this._g2924 && !this._g2925 && !this._g403 && !isDelegate && CodeModel.Instance.TryGetRenamedMethod(out string newName, out RenameKind renameKind))
+            if (this.MemberName.Length > 0 && !this.IsConstructorDeclaration && !this.IsOperatorDeclaration && !this.IsPropertyDeclaration && !isDelegate && CodeModel.Instance.TryGetRenamedMethod(out string newName, out RenameKind renameKind))
             {
                 if (renameKind != 0)
                 {
-                    CodeModel.Instance.RegisterRename(this._g2923, renameKind);
+                    CodeModel.Instance.RegisterRename(this.MemberName, renameKind);
                 }
-                line = StringSearch.ReplaceAll(line, this._g2923, newName, false, true);
+                line = StringSearch.ReplaceAll(line, this.MemberName, newName, false, true);
             }
         }
-        if (this.Copyright_LorriVik_g401 || this._g403 || this._g2925)
+        if (this.IsFunctionDeclaration || this.IsPropertyDeclaration || this.IsOperatorDeclaration)
         {
-            string text2 = _g3638._g3683(line, out returnsTuple);
+            string text2 = _g3638.GetReturnType(line, out returnsTuple);
             // Tuple-returning methods are not converted. The header and its whole body are
-            // commented out with the _g295 prefix, and the method returns early.
+            // commented out with the CommentPrefix prefix, and the method returns early.
             if (returnsTuple)
             {
                 ConversionNotes.Add(ConversionMessageType.TupleReturningMethod);
-                line = _g292._g295 + App.Copyright_LorriVik_g1;
+                line = _g292.CommentPrefix + App.CurrentLine;
                 if (lines != null)
                 {
-                    int num6 = _g3750.Copyright_LorriVik_g3766(lines, lineIndex);
+                    int num6 = _g3750.FindEndLine(lines, lineIndex);
                     if (num6 > -1)
                     {
                         for (int i = lineIndex + 1; i <= num6; i++)
                         {
-                            lines[i] = _g292._g295 + lines[i];
+                            lines[i] = _g292.CommentPrefix + lines[i];
                         }
                     }
                 }
@@ -718,11 +718,11 @@ internal class _g3830 : Copyright_LorriVik_g2906
             }
             if (flag2)
             {
-                this._g2953(text2);
-                if (this._g2925)
+                this.SetReturnType(text2);
+                if (this.IsOperatorDeclaration)
                 {
                     this.ConvertOperatorDeclaration(ref line);
-                } else if (this.Copyright_LorriVik_g401)
+                } else if (this.IsFunctionDeclaration)
                 {
                     line = StringSearch.ReplaceText(line, Keywords.Function, "def", false, false, true);
                 } else
@@ -733,17 +733,17 @@ internal class _g3830 : Copyright_LorriVik_g2906
             else
             {
                 string text3 = text2;
-                this._g2920 = _g1814.Copyright_LorriVik_g1831(text2);
-                if (this._g2920.Length > 0)
+                this.ReturnTypeArguments = _g1814.GetGenericPart(text2);
+                if (this.ReturnTypeArguments.Length > 0)
                 {
                     HelperClassesVBToPython.ExtractTypeArguments(ref text2, out string genericPart, true, -1, -1);
-                    this._g2935 = genericPart;
+                    this.DeclaredReturnTypeArguments = genericPart;
                 }
                 else
                 {
-                    this._g2935 = "";
+                    this.DeclaredReturnTypeArguments = "";
                 }
-                this._g2919 = "";
+                this.ReturnArrayRank = "";
                 if (!returnsTuple)
                 {
                     int num7 = text2.IndexOf('(');
@@ -752,7 +752,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
                         int num8 = StringSearch.MatchingBracket(text2, num7);
                         if (num8 > -1)
                         {
-                            this._g2919 = text2.Substring(num7, 1 + num8 - num7);
+                            this.ReturnArrayRank = text2.Substring(num7, 1 + num8 - num7);
                         }
                     }
                 }
@@ -762,39 +762,39 @@ internal class _g3830 : Copyright_LorriVik_g2906
                     Functions.ExtractArrayBrackets(ref text2, out arrayPart, "");
                     if (arrayPart.Length > 0)
                     {
-                        this._g2254 = true;
-                        this.Copyright_LorriVik_g2936 = arrayPart;
+                        this.ReturnsArray = true;
+                        this.DeclaredReturnArrayBrackets = arrayPart;
                     }
                 }
-                this._g2953(text2);
-                if (this._g2925)
+                this.SetReturnType(text2);
+                if (this.IsOperatorDeclaration)
                 {
                     this.ConvertOperatorDeclaration(ref line);
-                } else if (this.Copyright_LorriVik_g401)
+                } else if (this.IsFunctionDeclaration)
                 {
                     line = StringSearch.ReplaceText(line, Keywords.Function, "def", false, false, true);
-                } else if (this._g403)
+                } else if (this.IsPropertyDeclaration)
                 {
                     line = StringSearch.ReplaceText(line, Keywords.Property, "def", false, false, true);
                 }
                 line = StringSearch.ReplaceText(line, Keywords.As + " " + text3, "", false, false, true).TrimEnd(' ');
             }
-            this._g2918 = text2;
-            this.returnConverter = new InitializerValueConverter(this._g2933, this._g2935, this.Copyright_LorriVik_g2936);
-            if (this._g403)
+            this.ReturnTypeName = text2;
+            this.returnConverter = new InitializerValueConverter(this.DeclaredReturnType, this.DeclaredReturnTypeArguments, this.DeclaredReturnArrayBrackets);
+            if (this.IsPropertyDeclaration)
             {
-                if (this.Copyright_LorriVik_g2921.Length > 0)
+                if (this.ParameterText.Length > 0)
                 {
                     // A property with parameters is either an indexed default property (the _g3198
                     // keyword is removed) or a parameterized property.
-                    if (_g3638._g3673(line))
+                    if (_g3638.HasDefaultModifier(line))
                     {
-                        this._g2917 = true;
+                        this.IsDefaultProperty = true;
                         line = StringSearch.ReplaceAll(line, Keywords.Default + " ", "", false, true);
                     }
                     else
                     {
-                        this._g2940 = true;
+                        this.IsParameterizedProperty = true;
                     }
                 }
                 // Properties always end up with a call-style header, so "()" is added when there
@@ -806,31 +806,31 @@ internal class _g3830 : Copyright_LorriVik_g2906
             }
             if (Options.Python.IncludeTypeHints)
             {
-                line = line + " -> " + Copyright_LorriVik_g4226._g4227(this._g2918, this._g2920, this._g2919, context, false);
+                line = line + " -> " + Copyright_LorriVik_g4226.ConvertTypeName(this.ReturnTypeName, this.ReturnTypeArguments, this.ReturnArrayRank, context, false);
             }
         }
-        else if (Options.Python.IncludeTypeHints && !this._g2924)
+        else if (Options.Python.IncludeTypeHints && !this.IsConstructorDeclaration)
         {
             line = line + " -> None";
         }
         line = line + ":";
         // Names declared more than once are reported as overloads. Shared methods, properties and
         // operators are skipped.
-        if (!this._g2924 && !this._g403 && !this._g2925 && this._g2923.Length > 0 && CodeModel.Instance.OverloadCount(this._g2923) > 1)
+        if (!this.IsConstructorDeclaration && !this.IsPropertyDeclaration && !this.IsOperatorDeclaration && this.MemberName.Length > 0 && CodeModel.Instance.OverloadCount(this.MemberName) > 1)
         {
             ConversionNotes.Add(ConversionMessageType.MethodOverloads);
         }
         // An abstract or interface method gets a body of "pass" followed by its end line.
         // Inserting both at lineIndex+1 in reverse order puts "pass" first.
-        if ((this._g2915 || inInterface) && !isDelegate)
+        if ((this.IsMustOverride || inInterface) && !isDelegate)
         {
-            if (this.Copyright_LorriVik_g401)
+            if (this.IsFunctionDeclaration)
             {
                 lines.Insert(lineIndex + 1, "End Function");
                 lines.Insert(lineIndex + 1, "pass");
                 return;
             }
-            if (!this._g403)
+            if (!this.IsPropertyDeclaration)
             {
                 lines.Insert(lineIndex + 1, "End Sub");
                 lines.Insert(lineIndex + 1, "pass");
@@ -843,48 +843,48 @@ internal class _g3830 : Copyright_LorriVik_g2906
     /// method into output. That method calls this member with the same arguments, so callers can
     /// use either name.
     /// </summary>
-    public void Copyright_LorriVik_g3846(ref string line, StringBuilder output, int parameterCount, List<_g4027> parameters)
+    public void WriteImplementationForwarders(ref string line, StringBuilder output, int parameterCount, List<_g4027> parameters)
     {
-        if (this._g2940 || this._g2922 == null)
+        if (this.IsParameterizedProperty || this.ImplementedNames == null)
         {
             return;
         }
         List<string> seenNames = new List<string>();
         bool flag = false;
-        for (int i = 0; i < this._g2922.Count; i++)
+        for (int i = 0; i < this.ImplementedNames.Count; i++)
         {
             string baseName;
-            if (this._g2922[i].LastIndexOf('.') > -1)
+            if (this.ImplementedNames[i].LastIndexOf('.') > -1)
             {
-                baseName = _g1842._g1848(this._g2922[i], -1);
+                baseName = _g1842.WordBefore(this.ImplementedNames[i], -1);
             }
             else
             {
-                baseName = this._g2922[i];
+                baseName = this.ImplementedNames[i];
             }
             // An implemented name equal to this member's own name produces no forwarder; only the
             // line itself is changed, and only once.
-            if (baseName == this._g2923)
+            if (baseName == this.MemberName)
             {
                 if (!flag)
                 {
-                    TransFunctions.Copyright_LorriVik_g3496(ref line);
+                    TransFunctions.RemovePrivateMarking(ref line);
                     flag = true;
                 }
                 continue;
             }
-            if (!(baseName != this._g2923) || seenNames.Contains(baseName))
+            if (!(baseName != this.MemberName) || seenNames.Contains(baseName))
             {
                 continue;
             }
             seenNames.Add(baseName);
             string text = StringSearch.LeadingWhitespace(line);
             string text2 = line;
-            if (!this._g2917)
+            if (!this.IsDefaultProperty)
             {
-                TransFunctions.Copyright_LorriVik_g3496(ref text2);
+                TransFunctions.RemovePrivateMarking(ref text2);
             }
-            if (this._g2915)
+            if (this.IsMustOverride)
             {
                 text2 = StringSearch.ReplaceAll(text2, "abstract ", "", false, true);
                 if (StringSearch.IsMatchEndingAt(text2, -1, '}', true))
@@ -897,20 +897,20 @@ internal class _g3830 : Copyright_LorriVik_g2906
                 }
             }
             // Indexed default properties get no forwarding methods.
-            if (this._g2917)
+            if (this.IsDefaultProperty)
             {
                 continue;
             }
-            string targetName = _g1842._g1848(this._g2922[i], -1);
+            string targetName = _g1842.WordBefore(this.ImplementedNames[i], -1);
             int num2 = -1;
             // The name is renamed only when it directly precedes the parameter list of a header
             // ending in "):". Otherwise the entry is skipped.
             if (StringSearch.EndsWith(text2, "):"))
             {
                 int num3 = StringSearch.MatchingBracket(text2, text2.Length - 2);
-                if (num3 > -1 && StringSearch.IsMatchEndingAt(text2, num3 - 1, this._g2923, true, false, true))
+                if (num3 > -1 && StringSearch.IsMatchEndingAt(text2, num3 - 1, this.MemberName, true, false, true))
                 {
-                    num2 = StringSearch.LastIndexOfWord(text2, this._g2923, num3, true);
+                    num2 = StringSearch.LastIndexOfWord(text2, this.MemberName, num3, true);
                 }
             }
             if (num2 <= -1)
@@ -919,43 +919,43 @@ internal class _g3830 : Copyright_LorriVik_g2906
             }
             // A property forwards through its generated getter and setter methods, not under the
             // property name.
-            if (this._g403)
+            if (this.IsPropertyDeclaration)
             {
-                if (this._g2938)
+                if (this.HasGetter)
                 {
                     string text3 = text2;
-                    text3 = StringSearch.ReplaceRange(text3, num2, this._g2923.Length, _g1855._g1872(targetName));
+                    text3 = StringSearch.ReplaceRange(text3, num2, this.MemberName.Length, _g1855.GetterName(targetName));
                     string text4 = "\r\n" + text3;
-                    text4 = text4 + "\r\n" + text + StringSearch.IndentUnit + "return self." + _g1855._g1872(this._g2923) + "()";
+                    text4 = text4 + "\r\n" + text + StringSearch.IndentUnit + "return self." + _g1855.GetterName(this.MemberName) + "()";
                     output.Append(text4);
                 }
-                if (this._g2939)
+                if (this.HasSetter)
                 {
                     string text5 = text2;
-                    text5 = StringSearch.ReplaceRange(text5, num2, this._g2923.Length, _g1855._g1875(targetName));
+                    text5 = StringSearch.ReplaceRange(text5, num2, this.MemberName.Length, _g1855.SetterName(targetName));
                     text5 = text5.Insert(text5.Length - 2, ", value");
                     string text6 = "\r\n" + text5;
-                    text6 = text6 + "\r\n" + text + StringSearch.IndentUnit + "self." + _g1855._g1875(this._g2923) + "(value)";
+                    text6 = text6 + "\r\n" + text + StringSearch.IndentUnit + "self." + _g1855.SetterName(this.MemberName) + "(value)";
                     output.Append(text6);
                 }
             }
             else
             {
-                text2 = StringSearch.ReplaceRange(text2, num2, this._g2923.Length, targetName);
+                text2 = StringSearch.ReplaceRange(text2, num2, this.MemberName.Length, targetName);
                 string text7 = "\r\n" + text2;
-                if (this.Copyright_LorriVik_g401)
+                if (this.IsFunctionDeclaration)
                 {
-                    text7 = text7 + "\r\n" + text + StringSearch.IndentUnit + "return self." + this._g2923 + "(";
+                    text7 = text7 + "\r\n" + text + StringSearch.IndentUnit + "return self." + this.MemberName + "(";
                 }
                 else
                 {
-                    text7 = text7 + "\r\n" + text + StringSearch.IndentUnit + "self." + this._g2923 + "(";
+                    text7 = text7 + "\r\n" + text + StringSearch.IndentUnit + "self." + this.MemberName + "(";
                 }
                 // Arguments come from the caller's parameter list; parameterCount must not exceed
                 // parameters.Count.
                 for (int j = 0; j < parameterCount; j++)
                 {
-                    text7 += parameters[j]._g652;
+                    text7 += parameters[j].Name;
                     if (j < parameterCount - 1)
                     {
                         text7 += ", ";
@@ -968,9 +968,9 @@ internal class _g3830 : Copyright_LorriVik_g2906
     }
 
     /// <summary>
-    /// True only for a member that has none of the shared, _g2924 or other modifier flags.
+    /// True only for a member that has none of the shared, IsConstructorDeclaration or other modifier flags.
     /// </summary>
-    public bool _g3847 => !this._g167 && !this._g2924 && !this.Copyright_LorriVik_g2916 && !this._g2912 && !this.Copyright_LorriVik_g2911;
+    public bool HasNoModifiers => !this.IsSharedMember && !this.IsConstructorDeclaration && !this.IsOverridable && !this.IsOverride && !this.IsNotOverridable;
 
-    public string _g3848 => this._g2918;
+    public string ReturnType => this.ReturnTypeName;
 }

@@ -9,62 +9,62 @@ using System.Text;
 internal class _g4150 : MemberInfoBase
 {
 	private readonly MethodMemberInfo delegateTarget;
-	public readonly bool _g4152;
-	public readonly bool _g4153;
+	public readonly bool IsReadOnly;
+	public readonly bool IsWithEvents;
 
-	public _g4159 _g4124 { get; private set; }
-	public RenameKind _g4125 { get; private set; }
-	public string Copyright_LorriVik_g4126 { get; private set; }
+	public _g4159 FieldType { get; private set; }
+	public RenameKind Declaration { get; private set; }
+	public string NewName { get; private set; }
 
 	public _g4150(string name, bool isShared, string containerName, string containerNamespace, bool isPublic, string listText, string typeName, string variableName, bool isModuleLevel, bool isReadOnly, bool isWithEvents, bool isConstant, bool isPrivate, bool isArray, string replacementName, RenameKind kind, int lineIndex)
 		: base(name, isShared, isPrivate, isModuleLevel, isPublic, isConstant, containerName, containerNamespace, lineIndex)
 	{
-		_g4152 = isReadOnly;
-		_g4153 = isWithEvents;
-		_g4125 = kind;
-		Copyright_LorriVik_g4126 = replacementName;
+		IsReadOnly = isReadOnly;
+		IsWithEvents = isWithEvents;
+		Declaration = kind;
+		NewName = replacementName;
 
-		_g4124 = new _g4159(listText, typeName, variableName, new _g734(listText, typeName), isArray);
+		FieldType = new _g4159(listText, typeName, variableName, new _g734(listText, typeName), isArray);
 
-		// A delegate target is built only when _g4124 reports component info, so delegateTarget
+		// A delegate target is built only when FieldType reports component info, so delegateTarget
 		// stays null otherwise and every delegate path below is skipped.
 		_g3978 componentInfo;
-		if (_g4124.Copyright_LorriVik_g4186(out componentInfo))
+		if (FieldType.TryGetTypeMapping(out componentInfo))
 		{
-			delegateTarget = new MethodMemberInfo(_g652, containerName, containerNamespace, listText, typeName, variableName, false, isPublic, isConstant, false, componentInfo.Copyright_LorriVik_g401, false, false, false, false, false, false, false, componentInfo._g164, componentInfo._g165, componentInfo.Copyright_LorriVik_g166, false, replacementName, RenameKind.None, false, false, isArray);
+			delegateTarget = new MethodMemberInfo(MemberName, containerName, containerNamespace, listText, typeName, variableName, false, isPublic, isConstant, false, componentInfo.IsInModule, false, false, false, false, false, false, false, componentInfo.ParameterCount, componentInfo.RequiredParameterCount, componentInfo.Parameters, false, replacementName, RenameKind.None, false, false, isArray);
 		}
 	}
 
-	public new _g4150 _g738
+	public new _g4150 Clone
 	{
 		get
 		{
-			return (_g4150)base._g738;
+			return (_g4150)base.Clone;
 		}
 	}
 
-	public override bool Copyright_LorriVik_g771(string name, bool ignoreCase, out string list, out string typeName, out string variableName)
+	public override bool ResolveMemberType(string name, bool ignoreCase, out string list, out string typeName, out string variableName)
 	{
-		return _g4124.Copyright_LorriVik_g771(name, ignoreCase, out list, out typeName, out variableName, false);
+		return FieldType.ResolveMemberType(name, ignoreCase, out list, out typeName, out variableName, false);
 	}
 
-	public override bool _g823(string name, out string list, out string typeName, out string variableName)
+	public override bool ResolveElementType(string name, out string list, out string typeName, out string variableName)
 	{
-		return _g4124._g823(name, out list, out typeName, out variableName, false);
+		return FieldType.ResolveElementType(name, out list, out typeName, out variableName, false);
 	}
 
-	public bool _g4154(ref string line, ref int position, string scopeName, StringBuilder builder, List<string> lines, ref int lineIndex, bool isStatement, out bool cancelled, Dictionary<string, int> lookup, Copyright_LorriVik_g4031._g4033 state)
+	public bool ConvertGlobalReference(ref string line, ref int position, string scopeName, StringBuilder builder, List<string> lines, ref int lineIndex, bool isStatement, out bool cancelled, Dictionary<string, int> lookup, Copyright_LorriVik_g4031._g4033 state)
 	{
 		cancelled = false;
 
-		// An empty _g744 turns off this lookup entirely, and the method returns false without
+		// An empty OwnerModuleName turns off this lookup entirely, and the method returns false without
 		// touching line.
-		if (_g744.Length > 0)
+		if (OwnerModuleName.Length > 0)
 		{
 			string locationName;
 			int startIndex, length;
 
-			if (ReferenceMatcher.IsFieldReference(line, _g652, position, Scope.Global, _g167, Copyright_LorriVik_g821, _g822, _g820, out locationName, scopeName, out startIndex, out length, isStatement, CodeOrigin.UserCode, _g4124._g4182))
+			if (ReferenceMatcher.IsFieldReference(line, MemberName, position, Scope.Global, IsSharedMember, DeclaringClassName, DeclaringClassTypeParameters, DeclaringNamespace, out locationName, scopeName, out startIndex, out length, isStatement, CodeOrigin.UserCode, FieldType.IsIndexable))
 			{
 				// A direct match wins, so the delegate forms are only tried when the member itself
 				// is not found at position.
@@ -95,21 +95,21 @@ internal class _g4150 : MemberInfoBase
 			string expression, variableName;
 
 			// Invoke method.
-			if (ReferenceMatcher.IsMemberReference(line, _g652 + ".Invoke", position, scope, _g167, Copyright_LorriVik_g821, _g822, _g820, out expression, out variableName, scopeName, out lineStart, out lineEnd, delegateTarget._g829, false, isStatement, CodeOrigin.UserCode, null, false, false))
+			if (ReferenceMatcher.IsMemberReference(line, MemberName + ".Invoke", position, scope, IsSharedMember, DeclaringClassName, DeclaringClassTypeParameters, DeclaringNamespace, out expression, out variableName, scopeName, out lineStart, out lineEnd, delegateTarget.CallSignature, false, isStatement, CodeOrigin.UserCode, null, false, false))
 			{
 				bool objectChanged = false;
 
-				if (delegateTarget.ConvertReference(ref line, ref lineStart, ref position, ref lineEnd, _g652 + ".Invoke", ref expression, variableName, builder, lines, ref lineIndex, lookup, true, out bool styleConverted, ref objectChanged, true, state))
+				if (delegateTarget.ConvertReference(ref line, ref lineStart, ref position, ref lineEnd, MemberName + ".Invoke", ref expression, variableName, builder, lines, ref lineIndex, lookup, true, out bool styleConverted, ref objectChanged, true, state))
 				{
 					return true;
 				}
 			}
 			// Invoke method (no parentheses).
-			else if (ReferenceMatcher.IsMemberReference(line, _g652, position, scope, _g167, Copyright_LorriVik_g821, _g822, _g820, out expression, out variableName, scopeName, out lineStart, out lineEnd, delegateTarget._g829, false, isStatement, CodeOrigin.UserCode, null, false, false))
+			else if (ReferenceMatcher.IsMemberReference(line, MemberName, position, scope, IsSharedMember, DeclaringClassName, DeclaringClassTypeParameters, DeclaringNamespace, out expression, out variableName, scopeName, out lineStart, out lineEnd, delegateTarget.CallSignature, false, isStatement, CodeOrigin.UserCode, null, false, false))
 			{
 				bool objectChanged = false;
 
-				if (delegateTarget.ConvertReference(ref line, ref lineStart, ref position, ref lineEnd, _g652, ref expression, variableName, builder, lines, ref lineIndex, lookup, true, out bool styleConverted, ref objectChanged, true, state))
+				if (delegateTarget.ConvertReference(ref line, ref lineStart, ref position, ref lineEnd, MemberName, ref expression, variableName, builder, lines, ref lineIndex, lookup, true, out bool styleConverted, ref objectChanged, true, state))
 				{
 					return true;
 				}
@@ -119,21 +119,21 @@ internal class _g4150 : MemberInfoBase
 		return false;
 	}
 
-	public void Copyright_LorriVik_g4156(ref string line, string scopeName, StringBuilder builder, List<string> lines, int firstLine, ref int lineIndex, bool isStatement, out bool cancelled, Dictionary<string, int> lookup, Copyright_LorriVik_g4031._g4033 state)
+	public void ConvertClassLevelReferences(ref string line, string scopeName, StringBuilder builder, List<string> lines, int firstLine, ref int lineIndex, bool isStatement, out bool cancelled, Dictionary<string, int> lookup, Copyright_LorriVik_g4031._g4033 state)
 	{
 		ConvertReferences(ref line, Scope.ClassLevel, builder, lines, firstLine, ref lineIndex, scopeName, isStatement, out cancelled, lookup, state);
 	}
 
-	public void _g4157(ref string line, string classScopeName, string globalScopeName, StringBuilder builder, List<string> lines, int firstLine, ref int lineIndex, bool isStatement, out bool cancelled, Dictionary<string, int> lookup, Copyright_LorriVik_g4031._g4033 state)
+	public void ConvertSharedOrGlobalReferences(ref string line, string classScopeName, string globalScopeName, StringBuilder builder, List<string> lines, int firstLine, ref int lineIndex, bool isStatement, out bool cancelled, Dictionary<string, int> lookup, Copyright_LorriVik_g4031._g4033 state)
 	{
 		cancelled = false;
-		if (_g167)
+		if (IsSharedMember)
 		{
 			ConvertReferences(ref line, Scope.ClassLevel, builder, lines, firstLine, ref lineIndex, classScopeName, isStatement, out cancelled, lookup, state);
 			if (cancelled)
 				return;
 		}
-		else if (_g818 || _g819)
+		else if (IsInModule || IsGlobalMember)
 		{
 			ConvertReferences(ref line, Scope.Global, builder, lines, firstLine, ref lineIndex, globalScopeName, isStatement, out cancelled, lookup, state);
 			if (cancelled)
@@ -141,7 +141,7 @@ internal class _g4150 : MemberInfoBase
 		}
 	}
 
-	public void _g4158(ref string line, string scopeName, StringBuilder builder, List<string> lines, int firstLine, ref int lineIndex, bool isStatement, out bool cancelled, Dictionary<string, int> lookup, Copyright_LorriVik_g4031._g4033 state)
+	public void ConvertLocalReferences(ref string line, string scopeName, StringBuilder builder, List<string> lines, int firstLine, ref int lineIndex, bool isStatement, out bool cancelled, Dictionary<string, int> lookup, Copyright_LorriVik_g4031._g4033 state)
 	{
 		ConvertReferences(ref line, Scope.Local, builder, lines, firstLine, ref lineIndex, scopeName, isStatement, out cancelled, lookup, state);
 	}
@@ -154,9 +154,9 @@ internal class _g4150 : MemberInfoBase
 		// begins one past the previous hit, so the loop always moves forward even when nothing is
 		// rewritten.
 		int pos = -1;
-		bool ignoreCase = _g3342._g3358(_g652);
+		bool ignoreCase = _g3342.IsUnescapedKeyword(MemberName);
 
-		while ((pos = StringSearch.IndexOfOutsideLiterals(line, _g652, pos + 1, false, ignoreCase)) > -1)
+		while ((pos = StringSearch.IndexOfOutsideLiterals(line, MemberName, pos + 1, false, ignoreCase)) > -1)
 		{
 			// The loop stops early once App._g64 is set, leaving line with only the edits made so
 			// far.
@@ -166,7 +166,7 @@ internal class _g4150 : MemberInfoBase
 			string locationName;
 			int startIndex, length;
 
-			if (ReferenceMatcher.IsFieldReference(line, _g652, pos, scope, _g167, Copyright_LorriVik_g821, _g822, _g820, out locationName, scopeName, out startIndex, out length, isStatement, CodeOrigin.UserCode, _g4124._g4182))
+			if (ReferenceMatcher.IsFieldReference(line, MemberName, pos, scope, IsSharedMember, DeclaringClassName, DeclaringClassTypeParameters, DeclaringNamespace, out locationName, scopeName, out startIndex, out length, isStatement, CodeOrigin.UserCode, FieldType.IsIndexable))
 			{
 				// ApplyReference moves pos past any text it inserts. Without this, the next search
 				// would find the same name again and insert a second prefix.
@@ -177,9 +177,9 @@ internal class _g4150 : MemberInfoBase
 				// This is only done for unqualified class-level hits that still read as the
 				// original name. "this" and "base" are excluded because they are already object
 				// references.
-				if (locationName.Length == 0 && scope == Scope.ClassLevel && _g652 != "this" && _g652 != "base" && pos < line.Length && StringSearch.IsMatchAt(line, pos, _g652, false, false, false))
+				if (locationName.Length == 0 && scope == Scope.ClassLevel && MemberName != "this" && MemberName != "base" && pos < line.Length && StringSearch.IsMatchAt(line, pos, MemberName, false, false, false))
 				{
-					CodeModel.Instance._g4210(ref line, pos, scopeName, builder, lines, firstLine, ref lineIndex, isStatement, lookup, state);
+					CodeModel.Instance.QualifyUnqualifiedReference(ref line, pos, scopeName, builder, lines, firstLine, ref lineIndex, isStatement, lookup, state);
 				}
 			}
 		}
@@ -188,13 +188,13 @@ internal class _g4150 : MemberInfoBase
 		{
 			bool objectChanged = false;
 
-			// The ".Invoke" form runs first, for the same prefix reason as in _g4154.
+			// The ".Invoke" form runs first, for the same prefix reason as in ConvertGlobalReference.
 			// objectChanged is shared between both passes.
-			delegateTarget._g4135(ref line, _g652 + ".Invoke", scope, scopeName, isStatement, builder, lines, firstLine, ref lineIndex, lookup, out cancelled, ref objectChanged, true, state, true);
+			delegateTarget.ConvertReferencesByName(ref line, MemberName + ".Invoke", scope, scopeName, isStatement, builder, lines, firstLine, ref lineIndex, lookup, out cancelled, ref objectChanged, true, state, true);
 			if (cancelled)
 				return;
 
-			delegateTarget._g4135(ref line, _g652, scope, scopeName, isStatement, builder, lines, firstLine, ref lineIndex, lookup, out cancelled, ref objectChanged, true, state, true);
+			delegateTarget.ConvertReferencesByName(ref line, MemberName, scope, scopeName, isStatement, builder, lines, firstLine, ref lineIndex, lookup, out cancelled, ref objectChanged, true, state, true);
 		}
 	}
 
@@ -203,11 +203,11 @@ internal class _g4150 : MemberInfoBase
 		// The owner name is inserted only for a shared member with no qualifier, and only when
 		// state asks for it. After "Owner." is inserted, position and length both grow by its
 		// length so they still cover the name.
-		if (qualifier.Length == 0 && state != null && state._g4048 && _g167 && Copyright_LorriVik_g821.Length > 0)
+		if (qualifier.Length == 0 && state != null && state.InsideMethod && IsSharedMember && DeclaringClassName.Length > 0)
 		{
-			qualifier = Copyright_LorriVik_g821;
+			qualifier = DeclaringClassName;
 
-			string mainObjectReferenceToInsert = Copyright_LorriVik_g821 + ".";
+			string mainObjectReferenceToInsert = DeclaringClassName + ".";
 			line = line.Insert(position, mainObjectReferenceToInsert);
 
 			position += mainObjectReferenceToInsert.Length;
@@ -216,9 +216,9 @@ internal class _g4150 : MemberInfoBase
 
 		int oldStartIndex = startIndex;
 
-		// _g4124 may rewrite the text before the name and move startIndex, so the change in
+		// FieldType may rewrite the text before the name and move startIndex, so the change in
 		// startIndex is added to position to keep it pointing at the name.
-		_g4124._g4195(ref line, qualifier, false, ref startIndex, ref length, "", out cancelled, out bool skip);
+		FieldType.ConvertValueAccess(ref line, qualifier, false, ref startIndex, ref length, "", out cancelled, out bool skip);
 
 		if (cancelled || skip)
 			return;
@@ -226,30 +226,30 @@ internal class _g4150 : MemberInfoBase
 		position += startIndex - oldStartIndex;
 
 		// Correct the upper/lower case of the first letter if more appropriate
-		if (position < line.Length && !StringSearch.IsMatchAt(line, position, _g652, false, true, true) && StringSearch.IsMatchAt(line, position, _g652, false, false, false))
+		if (position < line.Length && !StringSearch.IsMatchAt(line, position, MemberName, false, true, true) && StringSearch.IsMatchAt(line, position, MemberName, false, false, false))
 		{
-			line = StringSearch.ReplaceRange(line, position, _g652.Length, _g652);
+			line = StringSearch.ReplaceRange(line, position, MemberName.Length, MemberName);
 		}
 
 		// The check is repeated because the steps above may have moved position, and the name must
 		// still be at that spot before it is replaced or prefixed.
-		if (_g652 != "this" && _g652 != "base" && position < line.Length && StringSearch.IsMatchAt(line, position, _g652, false, false, false))
+		if (MemberName != "this" && MemberName != "base" && position < line.Length && StringSearch.IsMatchAt(line, position, MemberName, false, false, false))
 		{
 			// Remove original object reference. (If not replacing with another object reference.)
 			string primaryObjectReferenceToInsert = "";
-			if (Copyright_LorriVik_g4126.Length > 0)
+			if (NewName.Length > 0)
 			{
 				// Insert main object reference or remove original object reference.
-				if (_g845 && qualifier.Length == 0 && !_g167 && !_g843)
+				if (IsClassMember && qualifier.Length == 0 && !IsSharedMember && !IsConstantMember)
 					primaryObjectReferenceToInsert = "this";
 
-                // The replacement name takes the place of exactly _g652.Length characters at
+                // The replacement name takes the place of exactly MemberName.Length characters at
                 // position. position then still points at the start of the new name, so "this."
                 // goes in front of it.
-                line = StringSearch.ReplaceRange(line, position, _g652.Length, Copyright_LorriVik_g4126);
+                line = StringSearch.ReplaceRange(line, position, MemberName.Length, NewName);
 			}
 			// Insert main object reference.
-			else if (_g845 && qualifier.Length == 0 && !_g167 && !_g843)
+			else if (IsClassMember && qualifier.Length == 0 && !IsSharedMember && !IsConstantMember)
 				primaryObjectReferenceToInsert = "this";
 
 			// Insert object reference.
@@ -262,15 +262,15 @@ internal class _g4150 : MemberInfoBase
 		}
 	}
 
-	public void _g4139(List<string> names, List<string> declarations)
+	public void UpdateRenamedType(List<string> names, List<string> declarations)
 	{
-		// The lists are paired by index, so mismatched counts or a null list leave _g4124
+		// The lists are paired by index, so mismatched counts or a null list leave FieldType
 		// unchanged.
 		if (names != null && declarations != null && names.Count == declarations.Count)
 		{
 			for (int i = 0; i < names.Count; i++)
 			{
-				if (_g4124._g333 == names[i])
+				if (FieldType.DeclaredTypeName == names[i])
 				{
 					string list, typeName, variableName;
 					TypeNameParser.ParseTypeName(declarations[i], out list, out typeName, out variableName);
@@ -278,7 +278,7 @@ internal class _g4150 : MemberInfoBase
 
 					// Only the first matching name is used. The rebuilt _g4159 is always non-array
 					// and gets a default _g734.
-					_g4124 = new _g4159(list, typeName, variableName, new _g734(), false);
+					FieldType = new _g4159(list, typeName, variableName, new _g734(), false);
 
 					break;
 				}

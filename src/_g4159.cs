@@ -34,19 +34,19 @@ partial class _g4159 : _g769
     private _g4159 _elementType;
     private _g4159 _indexerType;
 
-    public readonly int _g4179;
+    public readonly int InheritedTypeArgumentCount;
 
-    public bool _g4184 { get; private set; }
+    public bool IsCollectionType { get; private set; }
 
-    public readonly string _g4180 = "";
+    public readonly string InheritedTypeName = "";
 
-    public readonly bool Copyright_LorriVik_g4181;
+    public readonly bool IsDeclaration;
 
-    public readonly bool _g4182;
+    public readonly bool IsIndexable;
 
-    public readonly bool _g4183;
+    public readonly bool IsCopiedByValue;
 
-    public readonly bool _g3010;
+    public readonly bool IsEnumerator;
 
     private static List<CommonMethodParameters.KnownMethod> _arrayMembersCache;
 
@@ -54,56 +54,56 @@ partial class _g4159 : _g769
 
     /// <summary>
     /// Builds a type descriptor from a type name, an optional generic argument string and an
-    /// optional array suffix. The flags set here decide which rewrite path _g4195 takes for each
+    /// optional array suffix. The flags set here decide which rewrite path ConvertValueAccess takes for each
     /// use of a variable of this type. Empty strings mean no type arguments and not an array.
     /// </summary>
     public _g4159(string typeName, string typeArguments, string arraySuffix, _g734 context, bool isDeclaration)
     {
-      _g778 = context;
+      GenericContext = context;
 
       if (typeArguments.Length > 0)
       {
-        _g672 = typeArguments;
-        _g267 = TypeArgumentParser.CountTypeArguments(_g672);
+        DeclaredTypeArguments = typeArguments;
+        TypeArgumentCount = TypeArgumentParser.CountTypeArguments(DeclaredTypeArguments);
       }
 
       if (arraySuffix.Length > 0)
       {
-        _g2629 = true;
+        IsArrayType = true;
         string xml = arraySuffix;
-        _g304._g309(ref xml);
-        _g334 = xml;
-        _g2628 = StringSearch.CountChar(_g334, '[');
+        _g304.ConvertArraySuffix(ref xml);
+        DeclaredArraySuffix = xml;
+        ArrayRank = StringSearch.CountChar(DeclaredArraySuffix, '[');
       }
 
-      _g333 = typeName;
+      DeclaredTypeName = typeName;
 
       // Looks up the type in the known declarations. At most one of the base, unit, generic and
       // struct results drives the branches below, and the generic and struct names are empty
       // strings when not found.
-      _g773(isDeclaration, out var voBaseType, out var voUnitType, out var voGenericTypeName, out var voStructTypeName);
+      ClassifyTypeName(isDeclaration, out var voBaseType, out var voUnitType, out var voGenericTypeName, out var voStructTypeName);
 
       TypeReference voInterfaceType = null;
       if (voBaseType != null)
       {
-        voInterfaceType = voBaseType.Copyright_LorriVik_g266;
+        voInterfaceType = voBaseType.FirstBaseType;
         if (voInterfaceType != null)
         {
-          _g4180 = voInterfaceType._g417;
-          _g4179 = voInterfaceType._g267;
+          InheritedTypeName = voInterfaceType.TypeName;
+          InheritedTypeArgumentCount = voInterfaceType.TypeArgumentCount;
         }
       }
-      else if (voUnitType != null && voUnitType.Copyright_LorriVik_g266 != null)
+      else if (voUnitType != null && voUnitType.FirstBaseType != null)
       {
-        _g4180 = voUnitType.Copyright_LorriVik_g266._g268;
-        _g4179 = voUnitType.Copyright_LorriVik_g266._g267;
+        InheritedTypeName = voUnitType.FirstBaseType.Name;
+        InheritedTypeArgumentCount = voUnitType.FirstBaseType.TypeArgumentCount;
       }
 
-      Copyright_LorriVik_g4181 = isDeclaration;
+      IsDeclaration = isDeclaration;
 
       _hasUnitType = voUnitType != null;
 
-      BuiltInType vmPredefinedType = Copyright_LorriVik_g2636.Copyright_LorriVik_g2706(_g333);
+      BuiltInType vmPredefinedType = Copyright_LorriVik_g2636.BuiltInTypeOf(DeclaredTypeName);
 
       var voConvertToFloat   = false;
       var voConvertToDouble  = false;
@@ -112,7 +112,7 @@ partial class _g4159 : _g769
 
       // The predefined-type check comes first, so built-ins never fall through to the enum,
       // interface or collection detection below.
-      if (Copyright_LorriVik_g2636._g2692(vmPredefinedType))
+      if (Copyright_LorriVik_g2636.IsIntegralType(vmPredefinedType))
       {
         voIsPrimitiveType = true;
       }
@@ -147,15 +147,15 @@ partial class _g4159 : _g769
           _isString = true;
         }
       }
-      else if (voUnitType != null && voUnitType._g265 == TypeKind.EnumType)
+      else if (voUnitType != null && voUnitType.DeclaredKind == TypeKind.EnumType)
       {
-        _g2630 = true;
+        IsEnum = true;
       }
-      else if (voBaseType != null && voBaseType._g265 == TypeKind.EnumType)
+      else if (voBaseType != null && voBaseType.DeclaredKind == TypeKind.EnumType)
       {
-        _g2630 = true;
+        IsEnum = true;
       }
-      else if (voBaseType != null && voBaseType._g265 == TypeKind.InterfaceType)
+      else if (voBaseType != null && voBaseType.DeclaredKind == TypeKind.InterfaceType)
       {
         _isInterface = true;
       }
@@ -166,30 +166,30 @@ partial class _g4159 : _g769
         // base, generic or struct type. This keeps declared classes that share an enum's name from
         // being treated as enums.
         if (voBaseType == null && voGenericTypeName.Length == 0 && voStructTypeName.Length == 0 &&
-            _g3549._g139(_g333, out vmEnumName))
+            _g3549.TryGetEnumName(DeclaredTypeName, out vmEnumName))
         {
-          _g2630 = true;
+          IsEnum = true;
         }
-        else if (_g333 == "IEnumerator" || _g333 == "System.Collections.Generic.IEnumerator" || _g333 == "System.Collections.IEnumerator")
+        else if (DeclaredTypeName == "IEnumerator" || DeclaredTypeName == "System.Collections.Generic.IEnumerator" || DeclaredTypeName == "System.Collections.IEnumerator")
         {
-          _g3010 = true;
+          IsEnumerator = true;
         }
         else if (voGenericTypeName.Length > 0 && voGenericTypeName == "System.Nullable")
         {
           _isNullable = true;
           // Nullable(Of Decimal) keeps the decimal conversion, so values still go through the
           // decimal conversion.
-          if (_g672.Length > 0 && Copyright_LorriVik_g2636.Copyright_LorriVik_g2706(_g1814._g1829(_g672)) == BuiltInType.Decimal)
+          if (DeclaredTypeArguments.Length > 0 && Copyright_LorriVik_g2636.BuiltInTypeOf(_g1814.LastTypeArgument(DeclaredTypeArguments)) == BuiltInType.Decimal)
           {
             voConvertToDecimal = true;
           }
         }
         else
         {
-          AddTypeFlags(_g333, _g267);
+          AddTypeFlags(DeclaredTypeName, TypeArgumentCount);
           if (voGenericTypeName.Length == 0)
           {
-            AddInterfaceFlags(voInterfaceType, _g333, _g267, voBaseType != null);
+            AddInterfaceFlags(voInterfaceType, DeclaredTypeName, TypeArgumentCount, voBaseType != null);
           }
         }
       }
@@ -202,59 +202,59 @@ partial class _g4159 : _g769
         _isSimpleValueType = true;
       }
 
-      if (!_isString && !_isSimpleValueType && !_g2630)
+      if (!_isString && !_isSimpleValueType && !IsEnum)
       {
         _isComplexType = true;
       }
 
-      if (voIsPrimitiveType || _isSimpleValueType || Copyright_LorriVik_g2636._g2703(_g333))
+      if (voIsPrimitiveType || _isSimpleValueType || Copyright_LorriVik_g2636.IsBuiltInTypeName(DeclaredTypeName))
       {
-        _g4183 = false;
+        IsCopiedByValue = false;
       }
-      else if (_g2630)
+      else if (IsEnum)
       {
-        _g4183 = false;
+        IsCopiedByValue = false;
       }
       else
       {
-        if (voUnitType != null && voUnitType._g265 == TypeKind.DotNetStructType)
+        if (voUnitType != null && voUnitType.DeclaredKind == TypeKind.DotNetStructType)
         {
           if (voStructTypeName.Length > 0)
           {
-            _g4183 = true;
+            IsCopiedByValue = true;
           }
           else
           {
-            _g4183 = false;
+            IsCopiedByValue = false;
           }
         }
-        else if (_g1049._g144(_g333))
+        else if (_g1049.IsStructureType(DeclaredTypeName))
         {
-          _g4183 = true;
+          IsCopiedByValue = true;
         }
         else
         {
-          _g4183 = false;
+          IsCopiedByValue = false;
         }
 
         // Type mappings are looked up only for types not already marked by the struct or custom
         // check above. Custom, generic and struct mappings are mutually exclusive, chosen by which
         // lookup produced a name.
-        if (_g4183 == false)
+        if (IsCopiedByValue == false)
         {
           if (voGenericTypeName.Length > 0)
           {
-            _genericTypeMapping = LibraryMapping.Instance._g3867(voGenericTypeName, _g267);
+            _genericTypeMapping = LibraryMapping.Instance.FindGenericTypeMapping(voGenericTypeName, TypeArgumentCount);
             _hasTypeMapping = (_genericTypeMapping != null);
           }
           else if (voStructTypeName.Length > 0)
           {
-            _genericTypeMapping = LibraryMapping.Instance._g3868(voStructTypeName, _g267);
+            _genericTypeMapping = LibraryMapping.Instance.FindStructTypeMapping(voStructTypeName, TypeArgumentCount);
             _hasTypeMapping = (_genericTypeMapping != null);
           }
           else
           {
-            _customTypeMapping = CodeModel.Instance._g4224(typeName, _g267);
+            _customTypeMapping = CodeModel.Instance.FindDelegateMapping(typeName, TypeArgumentCount);
             _hasTypeMapping = (_customTypeMapping != null);
           }
         }
@@ -263,69 +263,69 @@ partial class _g4159 : _g769
         {
           // A non-generic name recognised as a known collection is flagged without collecting
           // member data. Any other type gathers member data from the first matching source.
-          if (_g672.Length == 0 && _g3638._g3695(typeName))
+          if (DeclaredTypeArguments.Length == 0 && _g3638.IsVisualBasicCollection(typeName))
           {
-            Copyright_LorriVik_g2631 = true;
+            HasIndexer = true;
             _isKnownCollection = true;
           }
           else
           {
             if (voGenericTypeName.Length > 0)
             {
-              _g685 = LibraryMapping.Instance._g137(voGenericTypeName, _g267);
+              Indexers = LibraryMapping.Instance.GetGenericCollectionIndexers(voGenericTypeName, TypeArgumentCount);
             }
             else if (voStructTypeName.Length > 0)
             {
-              _g685 = LibraryMapping.Instance._g138(voStructTypeName, _g267);
+              Indexers = LibraryMapping.Instance.GetStructIndexers(voStructTypeName, TypeArgumentCount);
             }
             else if (voBaseType != null)
             {
-              _g685 = CodeModel.Instance._g204(voBaseType._g268, _g267);
+              Indexers = CodeModel.Instance.DefaultPropertiesOf(voBaseType.TypeName, TypeArgumentCount);
             }
             else
             {
-              _g685 = _g1049.Copyright_LorriVik_g136(typeName, _g267);
+              Indexers = _g1049.NonGenericCollectionIndexers(typeName, TypeArgumentCount);
             }
 
             // A non-null but empty member list counts as having no members.
-            Copyright_LorriVik_g2631 = (_g685 != null && _g685.Count > 0);
+            HasIndexer = (Indexers != null && Indexers.Count > 0);
           }
         }
       }
 
       if (voBaseType != null)
       {
-        _baseMembers = voBaseType._g835;
+        _baseMembers = voBaseType.InheritedFrameworkMembers;
       }
       else if (voUnitType != null)
       {
-        _baseMembers = voUnitType._g262;
+        _baseMembers = voUnitType.BaseFrameworkMembers;
       }
 
-      _valueConverter = new InitializerValueConverter(_g333, _g672, _g334);
+      _valueConverter = new InitializerValueConverter(DeclaredTypeName, DeclaredTypeArguments, DeclaredArraySuffix);
 
       // An array type builds a second descriptor for the same name with no suffix. That descriptor
       // describes the object reached after indexing, so a[i] converts as the element.
-      if (_g334.Length > 0)
+      if (DeclaredArraySuffix.Length > 0)
       {
-        _arrayObjectType = new _g4159(typeName, _g672, "", _g778, isDeclaration);
+        _arrayObjectType = new _g4159(typeName, DeclaredTypeArguments, "", GenericContext, isDeclaration);
       }
-      else if (_isSimpleValueType == false && _isString == false && _hasTypeMapping == false && _g2630 == false && _isNullable == false)
+      else if (_isSimpleValueType == false && _isString == false && _hasTypeMapping == false && IsEnum == false && _isNullable == false)
       {
         ResolveElementTypes(isDeclaration, _isKnownCollection);
       }
 
       // Arrays, types with member data and strings all count as indexable.
-      _g4182 = (_g2629 || Copyright_LorriVik_g2631 || _isString);
+      IsIndexable = (IsArrayType || HasIndexer || _isString);
     }
 
-    public bool _g4185 => _g4182;
+    public bool SupportsIndexing => IsIndexable;
 
     /// <summary>
     /// Custom mappings win over generic ones when both are present. Returns false and sets
     /// typeMapping to null when no mapping applies.
     /// </summary>
-    public bool Copyright_LorriVik_g4186(out _g3978 typeMapping)
+    public bool TryGetTypeMapping(out _g3978 typeMapping)
     {
       if (_hasTypeMapping)
       {
@@ -357,17 +357,17 @@ partial class _g4159 : _g769
     {
       if (interfaceType != null)
       {
-        AddTypeFlags(interfaceType._g417, interfaceType._g267);
+        AddTypeFlags(interfaceType.TypeName, interfaceType.TypeArgumentCount);
 
-        if (StringSearch.StartsWith(interfaceType._g417, "System.") == false)
+        if (StringSearch.StartsWith(interfaceType.TypeName, "System.") == false)
         {
-          if (CodeModel.Instance._g2282(interfaceType._g417, interfaceType._g267, out var voParentBaseType))
+          if (CodeModel.Instance.TryFindType(interfaceType.TypeName, interfaceType.TypeArgumentCount, out var voParentBaseType))
           {
             var vrInterfaceNamespaces = new HashSet<TypeReference>();
-            CodeModel.Instance._g2287(voParentBaseType._g268, voParentBaseType._g267, vrInterfaceNamespaces);
+            CodeModel.Instance.CollectInterfaces(voParentBaseType.TypeName, voParentBaseType.TypeArgumentCount, vrInterfaceNamespaces);
             foreach (var voInterfaceNamespace in vrInterfaceNamespaces)
             {
-              AddTypeFlags(voInterfaceNamespace._g417, voInterfaceNamespace._g267);
+              AddTypeFlags(voInterfaceNamespace.TypeName, voInterfaceNamespace.TypeArgumentCount);
             }
 
             // When this application flag is set, recursion into the parent interface chain stops
@@ -377,16 +377,16 @@ partial class _g4159 : _g769
               return;
             }
 
-            AddInterfaceFlags(voParentBaseType.Copyright_LorriVik_g266, voParentBaseType._g268, voParentBaseType._g267, true);
+            AddInterfaceFlags(voParentBaseType.FirstBaseType, voParentBaseType.TypeName, voParentBaseType.TypeArgumentCount, true);
           }
           else
           {
-            var vrNamespaces = LibraryMapping.Instance._g147(interfaceType._g417, interfaceType._g267);
+            var vrNamespaces = LibraryMapping.Instance.GetImplementedInterfaces(interfaceType.TypeName, interfaceType.TypeArgumentCount);
             if (vrNamespaces != null)
             {
               foreach (TypeReference voNamespace in vrNamespaces)
               {
-                AddTypeFlags(voNamespace._g268, voNamespace._g267);
+                AddTypeFlags(voNamespace.Name, voNamespace.TypeArgumentCount);
               }
             }
           }
@@ -396,19 +396,19 @@ partial class _g4159 : _g769
       if (hasBaseType)
       {
         var vrInterfaceNamespaces = new HashSet<TypeReference>();
-        CodeModel.Instance._g2287(typeName, typeArgumentCount, vrInterfaceNamespaces);
+        CodeModel.Instance.CollectInterfaces(typeName, typeArgumentCount, vrInterfaceNamespaces);
         foreach (var voInterfaceNamespace in vrInterfaceNamespaces)
         {
-          AddTypeFlags(voInterfaceNamespace._g417, voInterfaceNamespace._g267);
+          AddTypeFlags(voInterfaceNamespace.TypeName, voInterfaceNamespace.TypeArgumentCount);
 
-          if (StringSearch.StartsWith(voInterfaceNamespace._g417, "System.") == false)
+          if (StringSearch.StartsWith(voInterfaceNamespace.TypeName, "System.") == false)
           {
-            var vrNamespaces = LibraryMapping.Instance._g147(voInterfaceNamespace._g417, voInterfaceNamespace._g267);
+            var vrNamespaces = LibraryMapping.Instance.GetImplementedInterfaces(voInterfaceNamespace.TypeName, voInterfaceNamespace.TypeArgumentCount);
             if (vrNamespaces != null)
             {
               foreach (TypeReference voNamespace in vrNamespaces)
               {
-                AddTypeFlags(voNamespace._g268, voNamespace._g267);
+                AddTypeFlags(voNamespace.Name, voNamespace.TypeArgumentCount);
               }
             }
           }
@@ -416,12 +416,12 @@ partial class _g4159 : _g769
       }
       else if (StringSearch.StartsWith(typeName, "System.") == false)
       {
-        var vrNamespaces = LibraryMapping.Instance._g147(typeName, typeArgumentCount);
+        var vrNamespaces = LibraryMapping.Instance.GetImplementedInterfaces(typeName, typeArgumentCount);
         if (vrNamespaces != null)
         {
           foreach (TypeReference voNamespace in vrNamespaces)
           {
-            AddTypeFlags(voNamespace._g268, voNamespace._g267);
+            AddTypeFlags(voNamespace.Name, voNamespace.TypeArgumentCount);
           }
         }
       }
@@ -429,21 +429,21 @@ partial class _g4159 : _g769
 
     /// <summary>
     /// Sets at most one of the list, dictionary, collection or enumerable flags per call. Repeated
-    /// calls from interface walking can set several of them across calls, and _g4195 checks them in
+    /// calls from interface walking can set several of them across calls, and ConvertValueAccess checks them in
     /// the order list, enumerable, dictionary, collection. Unrecognised names add simple imports
     /// instead, possibly duplicating entries.
     /// </summary>
     private void AddTypeFlags(string typeName, int typeArgumentCount)
     {
-      if (_g304._g328(typeName))
+      if (_g304.IsListFamilyType(typeName))
       {
         _isList = true;
-        _g4184 = true;
+        IsCollectionType = true;
       }
       else if (CollectionTypes.IsDictionaryType(typeName))
       {
         _isDictionary  = true;
-        _g4184 = true;
+        IsCollectionType = true;
 
         if (typeName == "Hashtable" || typeName == "System.Collections.Hashtable")
         {
@@ -470,7 +470,7 @@ partial class _g4159 : _g769
             break;
 
           default:
-            var vrVBSimpleImports = CodeModel.Instance._g4219(typeName, typeArgumentCount, out _);
+            var vrVBSimpleImports = CodeModel.Instance.FrameworkMembersOf(typeName, typeArgumentCount, out _);
             if (vrVBSimpleImports != null)
             {
               _simpleImports.AddRange(vrVBSimpleImports);
@@ -488,28 +488,28 @@ partial class _g4159 : _g769
       get {
         if (_arrayMembersCache == null)
         {
-          LibraryMapping.Instance._g133("System.Array", 0, out _arrayMembersCache);
+          LibraryMapping.Instance.GetFrameworkMembers("System.Array", 0, out _arrayMembersCache);
         }
         return _arrayMembersCache;
       }
     }
 
-    public bool Copyright_LorriVik_g4191 => _elementType != null && _elementType._g2630;
+    public bool HasEnumElementType => _elementType != null && _elementType.IsEnum;
 
     /// <summary>
     /// Reports the type reached through the indexer, or two levels deep when asked and available.
     /// Without an indexer type it returns false with empty strings.
     /// </summary>
-    public override bool _g770(bool useNestedIndexerType, out string typeName, out string typeArguments, out string arraySuffix)
+    public override bool TryGetIndexerType(bool useNestedIndexerType, out string typeName, out string typeArguments, out string arraySuffix)
     {
       if (_indexerType != null) {
 			  if (useNestedIndexerType && _indexerType._indexerType != null) {
-				  typeName = _indexerType._indexerType._g333;
-				  typeArguments               = _indexerType._indexerType._g672;
+				  typeName = _indexerType._indexerType.DeclaredTypeName;
+				  typeArguments               = _indexerType._indexerType.DeclaredTypeArguments;
 				  arraySuffix               = "";
 			  } else {
-				  typeName = _indexerType._g333;
-				  typeArguments               = _indexerType._g672;
+				  typeName = _indexerType.DeclaredTypeName;
+				  typeArguments               = _indexerType.DeclaredTypeArguments;
 				  arraySuffix               = "";
 			  }
         return true;
@@ -526,38 +526,38 @@ partial class _g4159 : _g769
       // Generic types that take an element type build a descriptor for the first type argument.
       // That argument is skipped when it is empty or contains '(', which keeps nested generic
       // argument lists from being parsed as an element.
-      if (_g672.Length > 0)
+      if (DeclaredTypeArguments.Length > 0)
       {
-        _g2627 = _g2353._g2374(_g333);
+        HasElementType = _g2353.IsCollectionType(DeclaredTypeName);
 
-        if (_g2627)
+        if (HasElementType)
         {
-          var vmRank = _g1814._g1829(_g672);
+          var vmRank = _g1814.LastTypeArgument(DeclaredTypeArguments);
           if (vmRank.Length == 0)
           {
-            _g2627 = false;
+            HasElementType = false;
           }
           else if (StringSearch.StartsWith(vmRank, '('))
           {
-            _g2627 = false;
+            HasElementType = false;
           }
           else
           {
-            Copyright_LorriVik_g2631 = true;
+            HasIndexer = true;
             TypeNameParser.ParseTypeName(vmRank, out var voChars, out var voCapitalChars, out var voUnderscoreChars);
             _elementType = new _g4159(voChars, voCapitalChars, voUnderscoreChars, new _g734(), isDeclaration);
           }
         }
       }
-      else if (Copyright_LorriVik_g2631 && !isKnownCollection && !_isResolvingIndexerType && _g685 != null)
+      else if (HasIndexer && !isKnownCollection && !_isResolvingIndexerType && Indexers != null)
       {
-        _g685[0]._g657(out var voFileName, out var voNamespace, out var voParentClass);
-        var vmSnakeCaseFileName = _g2353.Copyright_LorriVik_g2401(voFileName);
+        Indexers[0].GetValueType(out var voFileName, out var voNamespace, out var voParentClass);
+        var vmSnakeCaseFileName = _g2353.UnqualifiedName(voFileName);
 
         // Set before the nested construction and read by ResolveElementTypes, so a type whose
         // indexer type resolves back to its own source file does not recurse again. It is static,
         // so it covers only one resolution chain at a time.
-        _isResolvingIndexerType = _g333 == vmSnakeCaseFileName || StringSearch.EndsWith(_g333, "." + vmSnakeCaseFileName); // if called recursively break cycle
+        _isResolvingIndexerType = DeclaredTypeName == vmSnakeCaseFileName || StringSearch.EndsWith(DeclaredTypeName, "." + vmSnakeCaseFileName); // if called recursively break cycle
 
         try
         {
@@ -580,7 +580,7 @@ partial class _g4159 : _g769
     {
       adjustmentType = _g2625.None;
 
-      if (_g2629)
+      if (IsArrayType)
       {
         if (position < line.Length && StringSearch.NextNonSpaceChar(line, position) == '[')
         {
@@ -591,17 +591,17 @@ partial class _g4159 : _g769
           // a[] or a[,] is a declaration shape, not an element access.
           if (vmNextChar != ']' && vmNextChar != ',' && vmNextChar != '[')
           {
-            var vmEndBracket = _g350._g377(line, vmStartBracket, _g2628, out var voCurlyBracketsCount);
+            var vmEndBracket = _g350.EndOfIndexes(line, vmStartBracket, ArrayRank, out var voCurlyBracketsCount);
             if (vmEndBracket > -1)
             {
-              TransFunctions._g3527(ref line, _g2628, vmStartBracket, ref vmEndBracket);
+              TransFunctions.SplitArrayIndexes(ref line, ArrayRank, vmStartBracket, ref vmEndBracket);
 
               position = vmEndBracket + 1;
 
               // The matching bracket is found with the array rank. The element type is returned
               // only when the counted groups equal the rank, so a[1] on a two-dimensional array is
               // not treated as reaching the element.
-              if (voCurlyBracketsCount == _g2628)
+              if (voCurlyBracketsCount == ArrayRank)
               {
                 token += line.Substring(vmStartBracket, 1 + vmEndBracket - vmStartBracket);
 
@@ -615,7 +615,7 @@ partial class _g4159 : _g769
           }
         }
       }
-      else if (_g2627)
+      else if (HasElementType)
       {
         if (_elementType == null)
         {
@@ -634,7 +634,7 @@ partial class _g4159 : _g769
               token += line.Substring(position, 1 + vmEndBracket - position);
 
               position = vmEndBracket + 1;
-              adjustmentType = _g2625._g2364;
+              adjustmentType = _g2625.GenericCollectionElementType;
 
               return _elementType;
             }
@@ -649,7 +649,7 @@ partial class _g4159 : _g769
               token += line.Substring(position, 1 + vmArgumentEndBracket - position);
 
               position = vmArgumentEndBracket + 1;
-              adjustmentType = _g2625._g2364;
+              adjustmentType = _g2625.GenericCollectionElementType;
 
               return _elementType;
             }
@@ -683,17 +683,17 @@ partial class _g4159 : _g769
       return null;
     }
 
-    public void _g4195(ref string line, string declaredTypeName, bool skipDeclarationCheck, ref int tokenStart, ref int tokenEnd, string context, out bool isHandled, out bool replacedMemberAccess)
+    public void ConvertValueAccess(ref string line, string declaredTypeName, bool skipDeclarationCheck, ref int tokenStart, ref int tokenEnd, string context, out bool isHandled, out bool replacedMemberAccess)
     {
       isHandled = false;
       replacedMemberAccess = false;
 
-      var vmReplacementType   = _g333;
-      var vmReplacementFile   = _g672;
-      var vmReplacementAssemblyAttributeName = _g334;
+      var vmReplacementType   = DeclaredTypeName;
+      var vmReplacementFile   = DeclaredTypeArguments;
+      var vmReplacementAssemblyAttributeName = DeclaredArraySuffix;
 
       _g4159 voObjectType;
-      if (_g1814._g1818(context, _g778, declaredTypeName, ref vmReplacementType, ref vmReplacementFile, ref vmReplacementAssemblyAttributeName, false))
+      if (_g1814.TryBindMemberType(context, GenericContext, declaredTypeName, ref vmReplacementType, ref vmReplacementFile, ref vmReplacementAssemblyAttributeName, false))
       {
         voObjectType = new _g4159(vmReplacementType, vmReplacementFile, vmReplacementAssemblyAttributeName, new _g734(), false);
       }
@@ -702,7 +702,7 @@ partial class _g4159 : _g769
         voObjectType = this;
       }
 
-      var vmParenthesizedNonconstruct = _g2353._g2388(line, tokenStart, tokenEnd);
+      var vmParenthesizedNonconstruct = _g2353.IsParenthesizedToken(line, tokenStart, tokenEnd);
       // A token wrapped in parentheses is widened by one character on each side for the rewriters.
       // The finally block narrows it back, so callers get offsets on the original token even if a
       // rewrite throws.
@@ -722,7 +722,7 @@ partial class _g4159 : _g769
         // with the declared type and keeps going while the current type is an array, has an
         // element type or has an indexer type. GetIndexedType advances tokenEnd and returns the
         // next type, and it returns null to end the loop when no further index follows.
-        while (vmFirstIteration || voObjectType._g2627 || voObjectType._indexerType != null || voObjectType._g2629)
+        while (vmFirstIteration || voObjectType.HasElementType || voObjectType._indexerType != null || voObjectType.IsArrayType)
         {
           bool vmIsFirstObject;
           if (vmFirstIteration)
@@ -747,13 +747,13 @@ partial class _g4159 : _g769
           // so it sees the token in its current shape.
           voObjectType._valueConverter.ConvertAdjacentExpression(ref line, context, ref tokenStart, ref tokenEnd);
 
-          if (voObjectType._g2629)
+          if (voObjectType.IsArrayType)
           {
-            ConvertArrayAccess(ref line, vmToken, voObjectType._g333, voObjectType._g672 ,voObjectType._g334, voObjectType._g2628, skipDeclarationCheck, ref tokenStart, ref tokenEnd);
+            ConvertArrayAccess(ref line, vmToken, voObjectType.DeclaredTypeName, voObjectType.DeclaredTypeArguments ,voObjectType.DeclaredArraySuffix, voObjectType.ArrayRank, skipDeclarationCheck, ref tokenStart, ref tokenEnd);
 
             if (tokenEnd < line.Length && StringSearch.NextNonSpaceChar(line, tokenEnd) == '.')
             {
-              if (TransFunctions.Copyright_LorriVik_g2261(ref line, vmToken, "System.Array",ArrayMembers, tokenStart, tokenEnd))
+              if (TransFunctions.ConvertKnownMemberAccess(ref line, vmToken, "System.Array",ArrayMembers, tokenStart, tokenEnd))
               {
                 replacedMemberAccess = true;
               }
@@ -773,7 +773,7 @@ partial class _g4159 : _g769
               // For a mapped type, only an assignment recognised as a delegate target stops the
               // loop. Otherwise the loop continues, and because a mapped type is never an array,
               // indexed type or indexer owner, the while condition then ends it.
-              if (TryConvertDelegateAssignment(ref line, tokenStart, tokenEnd, voObjectType, voObjectType._g333, voObjectType._g672))
+              if (TryConvertDelegateAssignment(ref line, tokenStart, tokenEnd, voObjectType, voObjectType.DeclaredTypeName, voObjectType.DeclaredTypeArguments))
               {
                 break;
               }
@@ -788,13 +788,13 @@ partial class _g4159 : _g769
           {
             ConvertKnownCollectionAccess(ref line, vmToken, ref tokenStart, ref tokenEnd);
           }
-          else if (voObjectType.Copyright_LorriVik_g2631 && voObjectType._g685 != null && voObjectType._hasUnitType == false && voObjectType._g4184 == false)
+          else if (voObjectType.HasIndexer && voObjectType.Indexers != null && voObjectType._hasUnitType == false && voObjectType.IsCollectionType == false)
           {
-            if (!voObjectType.Copyright_LorriVik_g4181)
+            if (!voObjectType.IsDeclaration)
             {
-              foreach (Copyright_LorriVik_g651 voMemberData in voObjectType._g685)
+              foreach (Copyright_LorriVik_g651 voMemberData in voObjectType.Indexers)
               {
-                voMemberData._g660(ref line, vmToken, ref tokenStart, ref tokenEnd);
+                voMemberData.ConvertIndexAccess(ref line, vmToken, ref tokenStart, ref tokenEnd);
               }
             }
           }
@@ -803,41 +803,41 @@ partial class _g4159 : _g769
             if (voObjectType._simpleImports != null)
             {
               var vmCurrentModuleNamespaceCommentIndicatorsCount = 0;
-              _g554._g560(ref line, vmToken, voObjectType._g333, voObjectType._simpleImports, null, ref vmCurrentModuleNamespaceCommentIndicatorsCount, ref tokenStart, ref tokenEnd);
+              _g554.ConvertFrameworkMemberAccess(ref line, vmToken, voObjectType.DeclaredTypeName, voObjectType._simpleImports, null, ref vmCurrentModuleNamespaceCommentIndicatorsCount, ref tokenStart, ref tokenEnd);
             }
 
             if (voObjectType._isComplexType)
             {
-              _g1928._g1947(ref line, vmToken, ref tokenStart, ref tokenEnd);
+              _g1928.ConvertObjectMember(ref line, vmToken, ref tokenStart, ref tokenEnd);
             }
 
             if (voObjectType._isString)
             {
-              TransFunctions._g3508(ref line, vmToken, ref tokenStart, ref tokenEnd);
-              _g304._g320(ref line, vmToken, ref tokenStart, ref tokenEnd);
+              TransFunctions.ConvertStringMemberAccess(ref line, vmToken, ref tokenStart, ref tokenEnd);
+              _g304.ConvertStringMember(ref line, vmToken, ref tokenStart, ref tokenEnd);
             }
             else if (voObjectType._isChar)
             {
-              TransFunctions._g3450(ref line, vmToken, ref tokenStart, ref tokenEnd);
+              TransFunctions.ConvertCharMemberAccess(ref line, vmToken, ref tokenStart, ref tokenEnd);
             }
             else if (voObjectType._isObject)
             {
-              TransFunctions._g3510(ref line, tokenStart, tokenEnd);
-              TransFunctions.Copyright_LorriVik_g3511(ref line, vmToken, ref tokenStart, ref tokenEnd);
+              TransFunctions.ConvertObjectMemberAccess(ref line, tokenStart, tokenEnd);
+              TransFunctions.ConvertObjectNothingChecks(ref line, vmToken, ref tokenStart, ref tokenEnd);
             }
-            else if (vmIsFirstObject && line.IndexOf('.') > -1 && voObjectType._baseMembers != null && TransFunctions.Copyright_LorriVik_g2261(ref line, vmToken, voObjectType._g333, voObjectType._baseMembers, tokenStart, tokenEnd))
+            else if (vmIsFirstObject && line.IndexOf('.') > -1 && voObjectType._baseMembers != null && TransFunctions.ConvertKnownMemberAccess(ref line, vmToken, voObjectType.DeclaredTypeName, voObjectType._baseMembers, tokenStart, tokenEnd))
             {
               replacedMemberAccess = true;
               break;
             }
 
-            if (voObjectType._g2630)
+            if (voObjectType.IsEnum)
             {
-              TransFunctions._g3460(ref line, ref tokenStart, ref tokenEnd);
+              TransFunctions.ConvertEnumToString(ref line, ref tokenStart, ref tokenEnd);
             }
             else if (voObjectType._isList)
             {
-              _g304.Copyright_LorriVik_g326(ref line, vmToken, ref tokenStart, ref tokenEnd);
+              _g304.ConvertListMember(ref line, vmToken, ref tokenStart, ref tokenEnd);
 
               if (tokenEnd < line.Length && StringSearch.IsMatchAt(line, tokenEnd, ".append(", false, true, true))
               {
@@ -885,15 +885,15 @@ partial class _g4159 : _g769
             }
             else if (voObjectType._isEnumerable)
             {
-              _g304._g324(ref line, vmToken, ref tokenStart, ref tokenEnd);
+              _g304.ConvertEnumerableMember(ref line, vmToken, ref tokenStart, ref tokenEnd);
             }
             else if (voObjectType._isDictionary)
             {
-              _g304._g327(ref line, vmToken, ref tokenStart, ref tokenEnd, voObjectType._isConcurrentDictionary, voObjectType._isHashtable);
+              _g304.ConvertDictionaryMember(ref line, vmToken, ref tokenStart, ref tokenEnd, voObjectType._isConcurrentDictionary, voObjectType._isHashtable);
             }
             else if (voObjectType._isCollection)
             {
-              _g304._g325(ref line, vmToken, ref tokenStart, ref tokenEnd);
+              _g304.ConvertCollectionMember(ref line, vmToken, ref tokenStart, ref tokenEnd);
             }
           }
         }
@@ -950,7 +950,7 @@ partial class _g4159 : _g769
           }
         }
 
-        var vmLeftOverNextToken       = _g1842._g1852(line, vmAssignmentCharacter + 1);
+        var vmLeftOverNextToken       = _g1842.DottedNameAt(line, vmAssignmentCharacter + 1);
         var vmLambdaCharacter        = -1;
         var vmParametersString        = "";
         var voReplacedParametersString = false;
@@ -960,8 +960,8 @@ partial class _g4159 : _g769
         var vmIsAddressOf          = false;
         if (vmLeftOverNextToken == "new")
         {
-          var vmCharacter = Copyright_LorriVik_g846._g857(line, "new", vmAssignmentCharacter + 1);
-          _g544._g550(line, vmCharacter, out vmNewValue, out vmIsAddressOf, out var voEndIndex, out var voEndStatementIndex, out var voLambdaExpression);
+          var vmCharacter = Copyright_LorriVik_g846.IndexOf(line, "new", vmAssignmentCharacter + 1);
+          _g544.ReadDelegateCreation(line, vmCharacter, out vmNewValue, out vmIsAddressOf, out var voEndIndex, out var voEndStatementIndex, out var voLambdaExpression);
 
           if (vmNewValue.Length > 0)
           {
@@ -969,7 +969,7 @@ partial class _g4159 : _g769
           }
           else if (voLambdaExpression)
           {
-            vmLambdaCharacter = Copyright_LorriVik_g846._g857(line, "=>", voEndIndex);
+            vmLambdaCharacter = Copyright_LorriVik_g846.IndexOf(line, "=>", voEndIndex);
             if (voEndStatementIndex > -1)
             {
               vmLambdaExpressionContainsKeyword = true;
@@ -982,7 +982,7 @@ partial class _g4159 : _g769
           if (vmLeftOverNextToken == Keywords.AddressOf)
           {
             var vmNextNonWhiteSpaceCharacter = StringSearch.IndexOfWord(line, Keywords.AddressOf, vmAssignmentCharacter + 1, true) + Keywords.AddressOf.Length;
-            vmNewValue = _g1842._g1852(line, vmNextNonWhiteSpaceCharacter);
+            vmNewValue = _g1842.DottedNameAt(line, vmNextNonWhiteSpaceCharacter);
             voReplacedParametersString = true;
             vmIsAddressOf = true;
           }
@@ -998,7 +998,7 @@ partial class _g4159 : _g769
                 {
                   if (StringSearch.IsMatchAt(line, vmCloseBracket + 1, "=>", true, true, true))
                   {
-                    vmLambdaCharacter            = Copyright_LorriVik_g846._g857(line, "=>", vmCloseBracket + 1);
+                    vmLambdaCharacter            = Copyright_LorriVik_g846.IndexOf(line, "=>", vmCloseBracket + 1);
                     // The lambda counts as having a body only if at least one character follows
                     // "=>" beyond the next position.
                     vmLambdaExpressionContainsKeyword = (vmLambdaCharacter + 2 < line.Length - 1);
@@ -1014,7 +1014,7 @@ partial class _g4159 : _g769
                           vmParametersString += ", ";
                         }
 
-                        var vmArgument = _g1842._g1849(voArguments[viIndex].Trim(), -1);
+                        var vmArgument = _g1842.DottedNameBefore(voArguments[viIndex].Trim(), -1);
                         vmParametersString += vmArgument;
                       }
                     }
@@ -1025,10 +1025,10 @@ partial class _g4159 : _g769
             }
             else
             {
-              var vmConstructCharacter = Copyright_LorriVik_g846._g857(line, vmLeftOverNextToken, vmAssignmentCharacter + 1) + vmLeftOverNextToken.Length;
+              var vmConstructCharacter = Copyright_LorriVik_g846.IndexOf(line, vmLeftOverNextToken, vmAssignmentCharacter + 1) + vmLeftOverNextToken.Length;
               if (StringSearch.IsMatchAt(line, vmConstructCharacter, "=>", true, true, true))
               {
-                vmLambdaCharacter            = Copyright_LorriVik_g846._g857(line, "=>", vmConstructCharacter);
+                vmLambdaCharacter            = Copyright_LorriVik_g846.IndexOf(line, "=>", vmConstructCharacter);
                 vmLambdaExpressionContainsKeyword = (vmLambdaCharacter + 2 < line.Length - 1);
                 vmParametersString          = vmLeftOverNextToken;
               }
@@ -1053,11 +1053,11 @@ partial class _g4159 : _g769
           string vmFunctionToCall;
           if (objectType._customTypeMapping != null)
           {
-            vmFunctionToCall = objectType._customTypeMapping._g268;
+            vmFunctionToCall = objectType._customTypeMapping.PythonName;
           }
           else if (objectType._genericTypeMapping != null)
           {
-            vmFunctionToCall = objectType._genericTypeMapping._g268;
+            vmFunctionToCall = objectType._genericTypeMapping.PythonName;
           }
           else
           {
@@ -1066,12 +1066,12 @@ partial class _g4159 : _g769
 
           if (vmNewValue.Length > 0)
           {
-            var vmLeftOverCurrentModuleName = TypeContext.Instance._g2233();
+            var vmLeftOverCurrentModuleName = TypeContext.Instance.GetModuleName();
             // Unqualified names that pass the check are prefixed with the current module name. A
             // "this." prefix is replaced by the module name, or simply dropped when there is none.
             if (vmNewValue.IndexOf('.') == -1)
             {
-              if (vmLeftOverCurrentModuleName.Length > 0 && _g1842._g1847(vmNewValue))
+              if (vmLeftOverCurrentModuleName.Length > 0 && _g1842.IsIdentifier(vmNewValue))
               {
                 vmNewValue = vmLeftOverCurrentModuleName + "." + vmNewValue;
               }
@@ -1090,7 +1090,7 @@ partial class _g4159 : _g769
 
             // AddressOf targets that pass this lookup get None as the bound object. All other
             // function values bind to self.
-            if (vmIsAddressOf && CodeModel.Instance._g2340(vmNewValue))
+            if (vmIsAddressOf && CodeModel.Instance.IsSharedMethodReference(vmNewValue))
             {
               line = line.Substring(0, vmAssignmentCharacter + 1) + " " + vmFunctionToCall + "(" + vmNewValue + ", None)";
             }
@@ -1149,7 +1149,7 @@ partial class _g4159 : _g769
     {
       // When the declaration check rewrites the line, the token is found again from the start of
       // the line, because its offsets may have moved.
-      if (!skipDeclarationCheck && TransFunctions.Copyright_LorriVik_g3451(ref line, token, tokenStart, typeName, typeArguments))
+      if (!skipDeclarationCheck && TransFunctions.ConvertBoundedArrayDeclaration(ref line, token, tokenStart, typeName, typeArguments))
       {
         tokenStart = StringSearch.IndexOfWord(line, token, 0, true);
         tokenEnd = tokenStart + token.Length;
@@ -1167,11 +1167,11 @@ partial class _g4159 : _g769
         }
         else
         {
-          TransFunctions._g3529(ref line, vmStartBracket, arrayRank);
+          TransFunctions.ConvertIndexParentheses(ref line, vmStartBracket, arrayRank);
         }
       }
 
-      _g304._g308(ref line, token, ref tokenStart, ref tokenEnd);
+      _g304.ConvertArrayMember(ref line, token, ref tokenStart, ref tokenEnd);
     }
 
 		private static void ConvertKnownCollectionAccess(ref string line, string token, ref int tokenStart, ref int tokenEnd)

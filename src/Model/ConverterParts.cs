@@ -6,17 +6,17 @@ using System.Text.RegularExpressions;
 using MK = MemberSymbol.MemberKind;
 
 /// <summary>
-/// ClassInfo under the names the type descriptors read it by: _g265 its kind, _g268 its name,
-/// Copyright_LorriVik_g266 the first type it inherits, _g835 (or _g262) the framework members it
+/// ClassInfo under the names the type descriptors read it by: DeclaredKind its kind, PythonName its name,
+/// FirstBaseType the first type it inherits, InheritedFrameworkMembers (or BaseFrameworkMembers) the framework members it
 /// gets from a framework collection it inherits.
 /// </summary>
 internal partial class ClassInfo
 {
-	public TypeKind _g265 => Kind;
-	public string _g268 => Name;
-	public int _g267 => TypeParameterCount;
+	public TypeKind DeclaredKind => Kind;
+	public string TypeName => Name;
+	public int TypeArgumentCount => TypeParameterCount;
 
-	public TypeReference Copyright_LorriVik_g266
+	public TypeReference FirstBaseType
 	{
 		get
 		{
@@ -28,8 +28,8 @@ internal partial class ClassInfo
 		}
 	}
 
-	public List<CommonMethodParameters.KnownMethod> _g835 => BaseTypes.Select(LibraryMapping.FamilyOfType).Where(f => f.Length > 0).Select(CommonMethodParameters.MembersOf).FirstOrDefault();
-	public List<CommonMethodParameters.KnownMethod> _g262 => _g835;
+	public List<CommonMethodParameters.KnownMethod> InheritedFrameworkMembers => BaseTypes.Select(LibraryMapping.FamilyOfType).Where(f => f.Length > 0).Select(CommonMethodParameters.MembersOf).FirstOrDefault();
+	public List<CommonMethodParameters.KnownMethod> BaseFrameworkMembers => InheritedFrameworkMembers;
 }
 
 internal sealed partial class CodeModel
@@ -37,7 +37,7 @@ internal sealed partial class CodeModel
 	/// <summary>
 	/// The helper class a delegate type of the code is written as, with its invoke's signature.
 	/// </summary>
-	public _g3978 _g4224(string typeName, int typeArgumentCount)
+	public _g3978 FindDelegateMapping(string typeName, int typeArgumentCount)
 	{
 		if (!(FindType(typeName) is DelegateSymbol symbol) || symbol.TypeParameterCount != typeArgumentCount)
 			return null;
@@ -49,19 +49,19 @@ internal sealed partial class CodeModel
 	/// <summary>
 	/// The default properties (VB indexers) of a type of the code.
 	/// </summary>
-	public List<Copyright_LorriVik_g651> _g204(string typeName, int typeArgumentCount)
+	public List<Copyright_LorriVik_g651> DefaultPropertiesOf(string typeName, int typeArgumentCount)
 	{
 		MemberSymbol property = FindType(typeName)?.DefaultProperty;
 		return property == null ? null : new List<Copyright_LorriVik_g651> { new Copyright_LorriVik_g651(property.TypeName + (property.IsArray ? "()" : ""), property) };
 	}
 
-	public bool _g2282(string typeName, int typeArgumentCount, out ClassInfo type)
+	public bool TryFindType(string typeName, int typeArgumentCount, out ClassInfo type)
 	{
 		type = FindType(typeName);
 		return type != null;
 	}
 
-	public void _g2287(string typeName, int typeArgumentCount, HashSet<TypeReference> interfaces) => AddInterfaces(FindType(typeName), interfaces, 0);
+	public void CollectInterfaces(string typeName, int typeArgumentCount, HashSet<TypeReference> interfaces) => AddInterfaces(FindType(typeName), interfaces, 0);
 
 	/// <summary>
 	/// The interfaces a type of the code implements, with those of its bases and of those
@@ -84,7 +84,7 @@ internal sealed partial class CodeModel
 	/// <summary>
 	/// The framework members a type not otherwise described has, by its library family.
 	/// </summary>
-	public List<CommonMethodParameters.KnownMethod> _g4219(string typeName, int typeArgumentCount, out bool found)
+	public List<CommonMethodParameters.KnownMethod> FrameworkMembersOf(string typeName, int typeArgumentCount, out bool found)
 	{
 		List<CommonMethodParameters.KnownMethod> members = CommonMethodParameters.MembersOf(LibraryMapping.FamilyOfType(typeName));
 		found = members != null;
@@ -94,7 +94,7 @@ internal sealed partial class CodeModel
 	/// <summary>
 	/// True when the name reaches a shared method or one of a module, which needs no instance.
 	/// </summary>
-	public bool _g2340(string name)
+	public bool IsSharedMethodReference(string name)
 	{
 		int dot = LastTopLevelDot(name);
 		MemberSymbol member = dot < 0 ? FindInScope(name, m => m.IsCallable) : FindMember(Resolve(name.Substring(0, dot), out _), name.Substring(dot + 1), m => m.IsCallable);
@@ -104,7 +104,7 @@ internal sealed partial class CodeModel
 	/// <summary>
 	/// An unqualified shared or module member, or constant, at index gets the path of its type.
 	/// </summary>
-	public void _g4210(ref string line, int index, string scopeName, StringBuilder declarations, List<string> lines, int startLine, ref int lineIndex, bool isStatement, Dictionary<string, int> counters, ConversionPass.Context state)
+	public void QualifyUnqualifiedReference(ref string line, int index, string scopeName, StringBuilder declarations, List<string> lines, int startLine, ref int lineIndex, bool isStatement, Dictionary<string, int> counters, ConversionPass.Context state)
 	{
 		string name = Identifiers.GetIdentifierAt(line, index);
 		int before = ModelLexer.PrevNonSpace(line, index);
@@ -116,7 +116,7 @@ internal sealed partial class CodeModel
 			line = line.Insert(index, qualifier);
 	}
 
-	public void ConvertUnqualifiedReference(ref string line, int index, string scopeName, StringBuilder declarations, List<string> lines, int startLine, ref int lineIndex, bool ignoreCase, Dictionary<string, int> counters, ConversionPass.Context state) => _g4210(ref line, index, scopeName, declarations, lines, startLine, ref lineIndex, ignoreCase, counters, state);
+	public void ConvertUnqualifiedReference(ref string line, int index, string scopeName, StringBuilder declarations, List<string> lines, int startLine, ref int lineIndex, bool ignoreCase, Dictionary<string, int> counters, ConversionPass.Context state) => QualifyUnqualifiedReference(ref line, index, scopeName, declarations, lines, startLine, ref lineIndex, ignoreCase, counters, state);
 }
 
 /// <summary>
@@ -129,28 +129,28 @@ internal static partial class TransFunctions
 	/// Several indexes in one pair of brackets become one pair each, "a[i, j]" is "a[i][j]" (by
 	/// ConvertArrayAccess); close moves to the end of the indexes from open.
 	/// </summary>
-	public static void _g3527(ref string line, int rank, int open, ref int close)
+	public static void SplitArrayIndexes(ref string line, int rank, int open, ref int close)
 	{
 		ConvertArrayAccess(ref line);
-		close = _g350._g377(line, open, rank, out _);
+		close = _g350.EndOfIndexes(line, open, rank, out _);
 	}
 
 	/// <summary>
 	/// The parentheses of an array index become brackets, one pair per dimension.
 	/// </summary>
-	public static void _g3529(ref string line, int open, int rank)
+	public static void ConvertIndexParentheses(ref string line, int open, int rank)
 	{
 		int close = StringSearch.MatchingBracket(line, open);
 		if (close < 0)
 			return;
 		line = line.Substring(0, open) + "[" + line.Substring(open + 1, close - open - 1) + "]" + line.Substring(close + 1);
-		_g3527(ref line, rank, open, ref close);
+		SplitArrayIndexes(ref line, rank, open, ref close);
 	}
 
 	/// <summary>
 	/// "Dim a(n) As T", the bound written on the variable, becomes the list ArrayCreation makes.
 	/// </summary>
-	public static bool Copyright_LorriVik_g3451(ref string line, string token, int tokenStart, string typeName, string typeArguments)
+	public static bool ConvertBoundedArrayDeclaration(ref string line, string token, int tokenStart, string typeName, string typeArguments)
 	{
 		Match declaration = Regex.Match(line, @"^(\s*)Dim\s+" + Regex.Escape(token) + @"\s*(\([^()]*\))\s*As\s+\S+\s*$", RegexOptions.IgnoreCase);
 		if (!declaration.Success)
@@ -159,32 +159,32 @@ internal static partial class TransFunctions
 		return true;
 	}
 
-	public static bool Copyright_LorriVik_g2261(ref string line, string token, string typeName, List<CommonMethodParameters.KnownMethod> members, int tokenStart, int tokenEnd) => CommonMethodParameters.ConvertMemberAfter(ref line, members, tokenStart, ref tokenEnd);
+	public static bool ConvertKnownMemberAccess(ref string line, string token, string typeName, List<CommonMethodParameters.KnownMethod> members, int tokenStart, int tokenEnd) => CommonMethodParameters.ConvertMemberAfter(ref line, members, tokenStart, ref tokenEnd);
 
 	/// <summary>
 	/// The members of a String, "s.Chars(i)" is "s[i]" (ExpressionConverter's string methods).
 	/// </summary>
-	public static void _g3508(ref string line, string token, ref int tokenStart, ref int tokenEnd) => ExpressionConverter.ConvertStringMethods(ref line);
+	public static void ConvertStringMemberAccess(ref string line, string token, ref int tokenStart, ref int tokenEnd) => ExpressionConverter.ConvertStringMethods(ref line);
 
 	/// <summary>
 	/// A Char is a one-character str: its ToString() is str(c), as any value's.
 	/// </summary>
-	public static void _g3450(ref string line, string token, ref int tokenStart, ref int tokenEnd) => ConvertStringFormatting(ref line);
+	public static void ConvertCharMemberAccess(ref string line, string token, ref int tokenStart, ref int tokenEnd) => ConvertStringFormatting(ref line);
 
 	/// <summary>
 	/// An Object is converted by the members every object has.
 	/// </summary>
-	public static void _g3510(ref string line, int tokenStart, int tokenEnd) => _g1928._g1947(ref line, line.Substring(tokenStart, tokenEnd - tokenStart), ref tokenStart, ref tokenEnd);
+	public static void ConvertObjectMemberAccess(ref string line, int tokenStart, int tokenEnd) => _g1928.ConvertObjectMember(ref line, line.Substring(tokenStart, tokenEnd - tokenStart), ref tokenStart, ref tokenEnd);
 
 	/// <summary>
 	/// "o Is Nothing" on an Object, by the Nothing checks of the statement converter.
 	/// </summary>
-	public static void Copyright_LorriVik_g3511(ref string line, string token, ref int tokenStart, ref int tokenEnd) => ConvertNothingChecks(ref line);
+	public static void ConvertObjectNothingChecks(ref string line, string token, ref int tokenStart, ref int tokenEnd) => ConvertNothingChecks(ref line);
 
 	/// <summary>
 	/// An enum member's ToString() is its name.
 	/// </summary>
-	public static void _g3460(ref string line, ref int tokenStart, ref int tokenEnd)
+	public static void ConvertEnumToString(ref string line, ref int tokenStart, ref int tokenEnd)
 	{
 		Match call = Regex.Match(line.Substring(tokenEnd), @"^\s*\.\s*ToString\s*\(\s*\)");
 		if (call.Success)
@@ -198,7 +198,7 @@ internal static partial class _g350
 	/// The end of the index brackets from open, "[i][j]" or "[i, j]", taking at most rank indexes;
 	/// count receives how many were taken. -1 when a bracket is not closed.
 	/// </summary>
-	public static int _g377(string text, int open, int rank, out int count)
+	public static int EndOfIndexes(string text, int open, int rank, out int count)
 	{
 		count = 0;
 		int end = -1;
@@ -217,14 +217,14 @@ internal static partial class _g350
 
 internal static partial class _g2353
 {
-	public static bool _g2374(string typeName) => CollectionTypes.IsListType(typeName) || CollectionTypes.IsDictionaryType(typeName);
-	public static string Copyright_LorriVik_g2401(string typeName) => typeName.Substring(typeName.LastIndexOf('.') + 1);
+	public static bool IsCollectionType(string typeName) => CollectionTypes.IsListType(typeName) || CollectionTypes.IsDictionaryType(typeName);
+	public static string UnqualifiedName(string typeName) => typeName.Substring(typeName.LastIndexOf('.') + 1);
 
 	/// <summary>
 	/// True when the token between start and end is wrapped in its own parentheses: "(x)", not the
 	/// argument list of a call or index, "CStr(x)".
 	/// </summary>
-	public static bool _g2388(string line, int start, int end) => start > 0 && end < line.Length && line[start - 1] == '(' && line[end] == ')' && (ModelLexer.PrevNonSpace(line, start - 1) is int before && (before < 0 || !ModelLexer.IsPart(line[before]) && line[before] != ')' && line[before] != ']'));
+	public static bool IsParenthesizedToken(string line, int start, int end) => start > 0 && end < line.Length && line[start - 1] == '(' && line[end] == ')' && (ModelLexer.PrevNonSpace(line, start - 1) is int before && (before < 0 || !ModelLexer.IsPart(line[before]) && line[before] != ')' && line[before] != ']'));
 }
 
 internal static partial class _g3638
@@ -232,7 +232,7 @@ internal static partial class _g3638
 	/// <summary>
 	/// Microsoft.VisualBasic's Collection: its Add takes item, key, before and after.
 	/// </summary>
-	public static bool _g3695(string typeName) => typeName == "Collection" || typeName == "Microsoft.VisualBasic.Collection";
+	public static bool IsVisualBasicCollection(string typeName) => typeName == "Collection" || typeName == "Microsoft.VisualBasic.Collection";
 }
 
 internal static partial class _g1049
@@ -240,7 +240,7 @@ internal static partial class _g1049
 	/// <summary>
 	/// The indexer of a non-generic framework collection (ArrayList, Hashtable), which gives Object.
 	/// </summary>
-	public static List<Copyright_LorriVik_g651> Copyright_LorriVik_g136(string typeName, int typeArgumentCount) => typeArgumentCount == 0 && (CollectionTypes.IsListType(typeName) || CollectionTypes.IsDictionaryType(typeName)) ? new List<Copyright_LorriVik_g651> { new Copyright_LorriVik_g651("Object", null) } : null;
+	public static List<Copyright_LorriVik_g651> NonGenericCollectionIndexers(string typeName, int typeArgumentCount) => typeArgumentCount == 0 && (CollectionTypes.IsListType(typeName) || CollectionTypes.IsDictionaryType(typeName)) ? new List<Copyright_LorriVik_g651> { new Copyright_LorriVik_g651("Object", null) } : null;
 }
 
 internal static partial class _g1814
@@ -249,7 +249,7 @@ internal static partial class _g1814
 	/// The last type argument, the one an index or a Nullable gives: "&lt;String, Integer&gt;"
 	/// gives "Integer".
 	/// </summary>
-	public static string _g1829(string typeArguments) => TypeArguments.Split(typeArguments).LastOrDefault() ?? "";
+	public static string LastTypeArgument(string typeArguments) => TypeArguments.Split(typeArguments).LastOrDefault() ?? "";
 }
 
 internal static partial class _g544
@@ -260,7 +260,7 @@ internal static partial class _g544
 	/// lambda, endIndex is the end of its parameter list and endStatementIndex the start of its
 	/// body (-1 without one).
 	/// </summary>
-	public static void _g550(string line, int index, out string newValue, out bool isAddressOf, out int endIndex, out int endStatementIndex, out bool isLambda)
+	public static void ReadDelegateCreation(string line, int index, out string newValue, out bool isAddressOf, out int endIndex, out int endStatementIndex, out bool isLambda)
 	{
 		newValue = "";
 		endIndex = endStatementIndex = -1;
@@ -285,7 +285,7 @@ internal static partial class _g554
 	/// Converts the member used after the token by the framework members its type has;
 	/// convertedCount counts the conversions.
 	/// </summary>
-	public static void _g560(ref string line, string token, string typeName, List<CommonMethodParameters.KnownMethod> members, List<string> excluded, ref int convertedCount, ref int tokenStart, ref int tokenEnd)
+	public static void ConvertFrameworkMemberAccess(ref string line, string token, string typeName, List<CommonMethodParameters.KnownMethod> members, List<string> excluded, ref int convertedCount, ref int tokenStart, ref int tokenEnd)
 	{
 		if (CommonMethodParameters.ConvertMemberAfter(ref line, members, tokenStart, ref tokenEnd))
 			convertedCount++;

@@ -5,52 +5,52 @@ using System.Linq;
 using System.Text.RegularExpressions;
 
 /// <summary>
-/// A type as the member converters see it: name, type arguments ("&lt;Integer&gt;", _g267 of
-/// them), array brackets ("[]", _g2628 groups), the generic context it was declared in, whether it
-/// is an enum (_g2630), has an indexer (Copyright_LorriVik_g2631, the indexers in _g685) or is a
-/// generic collection with an element type (_g2627). DataTypeInfo (_g4159) builds on it.
+/// A type as the member converters see it: name, type arguments ("&lt;Integer&gt;", TypeArgumentCount of
+/// them), array brackets ("[]", ArrayRank groups), the generic context it was declared in, whether it
+/// is an enum (IsEnum), has an indexer (HasIndexer, the indexers in Indexers) or is a
+/// generic collection with an element type (HasElementType). DataTypeInfo (_g4159) builds on it.
 /// </summary>
 internal abstract class _g769
 {
-	public _g734 _g778 = new _g734();
-	public string _g333 = "", _g672 = "", _g334 = "";
-	public int _g267, _g2628;
-	public bool _g2629, _g2630, Copyright_LorriVik_g2631, _g2627;
-	public List<Copyright_LorriVik_g651> _g685;
+	public _g734 GenericContext = new _g734();
+	public string DeclaredTypeName = "", DeclaredTypeArguments = "", DeclaredArraySuffix = "";
+	public int TypeArgumentCount, ArrayRank;
+	public bool IsArrayType, IsEnum, HasIndexer, HasElementType;
+	public List<Copyright_LorriVik_g651> Indexers;
 
 	/// <summary>
 	/// Finds what the name is: a type of the converted code (baseType), a framework structure
 	/// (unitType, with its full name in structTypeName), or a framework generic type
 	/// (genericTypeName, such as "System.Nullable"). A declaration is looked up the same way.
 	/// </summary>
-	protected void _g773(bool isDeclaration, out ClassInfo baseType, out ClassInfo unitType, out string genericTypeName, out string structTypeName)
+	protected void ClassifyTypeName(bool isDeclaration, out ClassInfo baseType, out ClassInfo unitType, out string genericTypeName, out string structTypeName)
 	{
 		baseType = unitType = null;
 		genericTypeName = structTypeName = "";
-		string simple = _g333.Substring(_g333.LastIndexOf('.') + 1);
-		if (CodeModel.Instance.FindType(_g333) is TypeSymbol declared)
+		string simple = DeclaredTypeName.Substring(DeclaredTypeName.LastIndexOf('.') + 1);
+		if (CodeModel.Instance.FindType(DeclaredTypeName) is TypeSymbol declared)
 			baseType = declared;
-		else if (_g267 > 0 && (simple == "Nullable" || CollectionTypes.IsListType(simple) || CollectionTypes.IsDictionaryType(simple)))
+		else if (TypeArgumentCount > 0 && (simple == "Nullable" || CollectionTypes.IsListType(simple) || CollectionTypes.IsDictionaryType(simple)))
 			genericTypeName = simple == "Nullable" ? "System.Nullable" : "System.Collections.Generic." + simple;
-		else if (_g1049._g144(simple))
+		else if (_g1049.IsStructureType(simple))
 		{
 			structTypeName = "System." + simple;
 			unitType = new ClassInfo(simple, "System", TypeKind.DotNetStructType, new List<string>());
 		}
 	}
 
-	public abstract bool _g770(bool useNestedIndexerType, out string typeName, out string typeArguments, out string arraySuffix);
+	public abstract bool TryGetIndexerType(bool useNestedIndexerType, out string typeName, out string typeArguments, out string arraySuffix);
 
 	/// <summary>
 	/// The declared type of the member name of a type of the code; without exactMatch the name is
 	/// compared as VB does, ignoring case. The empty name is the indexer.
 	/// </summary>
-	public bool Copyright_LorriVik_g771(string name, bool exactMatch, out string typeName, out string typeArguments, out string arraySuffix, bool useNestedIndexerType)
+	public bool ResolveMemberType(string name, bool exactMatch, out string typeName, out string typeArguments, out string arraySuffix, bool useNestedIndexerType)
 	{
 		typeName = typeArguments = arraySuffix = "";
-		MemberSymbol member = CodeModel.Instance.FindType(_g333)?.All.FirstOrDefault(m => string.Equals(m.Name, name, exactMatch ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase));
+		MemberSymbol member = CodeModel.Instance.FindType(DeclaredTypeName)?.All.FirstOrDefault(m => string.Equals(m.Name, name, exactMatch ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase));
 		if (member == null || member.TypeName.Length == 0)
-			return name.Length == 0 && _g770(useNestedIndexerType, out typeName, out typeArguments, out arraySuffix);
+			return name.Length == 0 && TryGetIndexerType(useNestedIndexerType, out typeName, out typeArguments, out arraySuffix);
 		TypeNameParser.ParseTypeName(member.TypeName + (member.IsArray ? "()" : ""), out typeName, out typeArguments, out arraySuffix);
 		return true;
 	}
@@ -59,23 +59,23 @@ internal abstract class _g769
 	/// The type of an element of this type: one rank less of an array, the last type argument of a
 	/// generic collection, or what the indexer gives.
 	/// </summary>
-	public bool _g823(string name, out string typeName, out string typeArguments, out string arraySuffix, bool useNestedIndexerType)
+	public bool ResolveElementType(string name, out string typeName, out string typeArguments, out string arraySuffix, bool useNestedIndexerType)
 	{
-		typeName = _g333;
-		typeArguments = _g672;
+		typeName = DeclaredTypeName;
+		typeArguments = DeclaredTypeArguments;
 		arraySuffix = "";
-		if (_g2629)
+		if (IsArrayType)
 		{
-			arraySuffix = _g334.Substring(_g334.IndexOf(']') + 1);
+			arraySuffix = DeclaredArraySuffix.Substring(DeclaredArraySuffix.IndexOf(']') + 1);
 			return true;
 		}
-		string element = _g672.Length > 0 ? TypeArguments.Split(_g672).LastOrDefault() ?? "" : "";
-		if (element.Length > 0 && (CollectionTypes.IsListType(_g333) || CollectionTypes.IsDictionaryType(_g333)))
+		string element = DeclaredTypeArguments.Length > 0 ? TypeArguments.Split(DeclaredTypeArguments).LastOrDefault() ?? "" : "";
+		if (element.Length > 0 && (CollectionTypes.IsListType(DeclaredTypeName) || CollectionTypes.IsDictionaryType(DeclaredTypeName)))
 		{
 			TypeNameParser.ParseTypeName(element, out typeName, out typeArguments, out arraySuffix);
 			return true;
 		}
-		return _g770(useNestedIndexerType, out typeName, out typeArguments, out arraySuffix);
+		return TryGetIndexerType(useNestedIndexerType, out typeName, out typeArguments, out arraySuffix);
 	}
 }
 
@@ -84,81 +84,81 @@ internal abstract class _g769
 /// </summary>
 internal partial class _g4159
 {
-	public string TypeName => _g333;
-	public bool IsArray => _g2629;
-	public bool IsCollection => _g4184;
-	public bool IsIndexedType => _g4182;
-	public bool IsDelegate => Copyright_LorriVik_g4186(out _);
+	public string TypeName => DeclaredTypeName;
+	public bool IsArray => IsArrayType;
+	public bool IsCollection => IsCollectionType;
+	public bool IsIndexedType => IsIndexable;
+	public bool IsDelegate => TryGetTypeMapping(out _);
 
 	/// <summary>
 	/// A structure or a type mapped to a helper: its value is copied, not reached through.
 	/// </summary>
-	public bool IsReadOnly => _g4183;
+	public bool IsReadOnly => IsCopiedByValue;
 
-	public bool TryResolveMember(string expression, bool exactMatch, out string typeName, out string typeArguments, out string arraySuffix, bool useNestedIndexerType) => Copyright_LorriVik_g771(expression, exactMatch, out typeName, out typeArguments, out arraySuffix, useNestedIndexerType);
+	public bool TryResolveMember(string expression, bool exactMatch, out string typeName, out string typeArguments, out string arraySuffix, bool useNestedIndexerType) => ResolveMemberType(expression, exactMatch, out typeName, out typeArguments, out arraySuffix, useNestedIndexerType);
 
-	public bool TryResolveElementType(string expression, out string typeName, out string typeArguments, out string arraySuffix, bool useNestedIndexerType) => _g823(expression, out typeName, out typeArguments, out arraySuffix, useNestedIndexerType);
+	public bool TryResolveElementType(string expression, out string typeName, out string typeArguments, out string arraySuffix, bool useNestedIndexerType) => ResolveElementType(expression, out typeName, out typeArguments, out arraySuffix, useNestedIndexerType);
 
-	public void ConvertIndexing(ref string line, string declaredTypeName, bool skipDeclarationCheck, ref int tokenStart, ref int tokenEnd, string context, out bool isHandled, out bool replacedMemberAccess) => _g4195(ref line, declaredTypeName, skipDeclarationCheck, ref tokenStart, ref tokenEnd, context, out isHandled, out replacedMemberAccess);
+	public void ConvertIndexing(ref string line, string declaredTypeName, bool skipDeclarationCheck, ref int tokenStart, ref int tokenEnd, string context, out bool isHandled, out bool replacedMemberAccess) => ConvertValueAccess(ref line, declaredTypeName, skipDeclarationCheck, ref tokenStart, ref tokenEnd, context, out isHandled, out replacedMemberAccess);
 }
 
 /// <summary>
 /// How an index into a value changed its type: to the array's element (ArrayObjectType), to a
-/// generic collection's element (_g2364) or through a non-generic type's indexer.
+/// generic collection's element (GenericCollectionElementType) or through a non-generic type's indexer.
 /// </summary>
 internal enum _g2625
 {
-	None, ArrayObjectType, _g2364, NonGenericTypeWithIndexer
+	None, ArrayObjectType, GenericCollectionElementType, NonGenericTypeWithIndexer
 }
 
 /// <summary>
 /// A type named by another (a base type or an implemented interface), with its number of type
-/// arguments. _g417 and _g268 are both its name.
+/// arguments. TypeName and PythonName are both its name.
 /// </summary>
 internal sealed class TypeReference
 {
-	public readonly string _g268;
-	public readonly int _g267;
+	public readonly string Name;
+	public readonly int TypeArgumentCount;
 
 	public TypeReference(string name, int typeArgumentCount)
 	{
-		_g268 = name;
-		_g267 = typeArgumentCount;
+		Name = name;
+		TypeArgumentCount = typeArgumentCount;
 	}
 
-	public string _g417 => _g268;
+	public string TypeName => Name;
 
-	public override bool Equals(object obj) => obj is TypeReference other && string.Equals(other._g268, _g268, StringComparison.OrdinalIgnoreCase) && other._g267 == _g267;
+	public override bool Equals(object obj) => obj is TypeReference other && string.Equals(other.Name, Name, StringComparison.OrdinalIgnoreCase) && other.TypeArgumentCount == TypeArgumentCount;
 
-	public override int GetHashCode() => StringComparer.OrdinalIgnoreCase.GetHashCode(_g268) ^ _g267;
+	public override int GetHashCode() => StringComparer.OrdinalIgnoreCase.GetHashCode(Name) ^ TypeArgumentCount;
 }
 
 /// <summary>
-/// The helper class a delegate type of the code is written as (_g268, its Python path), with the
+/// The helper class a delegate type of the code is written as (PythonName, its Python path), with the
 /// signature of its invoke: the parameters, how many are required, and whether the delegate is
 /// declared in a module.
 /// </summary>
 internal sealed class _g3978
 {
-	public readonly string _g268;
-	public readonly bool Copyright_LorriVik_g401;
-	public readonly int _g164, _g165;
-	public readonly List<ParameterInfo> Copyright_LorriVik_g166;
+	public readonly string PythonName;
+	public readonly bool IsInModule;
+	public readonly int ParameterCount, RequiredParameterCount;
+	public readonly List<ParameterInfo> Parameters;
 
 	public _g3978(string pythonName, bool inModule, List<ParameterInfo> parameters)
 	{
-		_g268 = pythonName;
-		Copyright_LorriVik_g401 = inModule;
-		Copyright_LorriVik_g166 = parameters;
-		_g164 = parameters.Count;
-		_g165 = parameters.Count(p => !p.IsOptional && !p._g784);
+		PythonName = pythonName;
+		IsInModule = inModule;
+		Parameters = parameters;
+		ParameterCount = parameters.Count;
+		RequiredParameterCount = parameters.Count(p => !p.IsOptional && !p.IsParameterArray);
 	}
 }
 
 /// <summary>
 /// An indexer of a type: a default property of the code ("y(3)" is read "y.get(3)") or one a
 /// framework collection has, which Python writes with square brackets ("list(3)" is "list[3]").
-/// _g657 gives the type an index yields.
+/// GetValueType gives the type an index yields.
 /// </summary>
 internal sealed class Copyright_LorriVik_g651
 {
@@ -171,12 +171,12 @@ internal sealed class Copyright_LorriVik_g651
 		this.property = property;
 	}
 
-	public void _g657(out string typeName, out string typeArguments, out string arraySuffix) => TypeNameParser.ParseTypeName(typeText, out typeName, out typeArguments, out arraySuffix);
+	public void GetValueType(out string typeName, out string typeArguments, out string arraySuffix) => TypeNameParser.ParseTypeName(typeText, out typeName, out typeArguments, out arraySuffix);
 
 	/// <summary>
 	/// Rewrites an index written after the token; tokenEnd moves past it.
 	/// </summary>
-	public void _g660(ref string line, string token, ref int tokenStart, ref int tokenEnd)
+	public void ConvertIndexAccess(ref string line, string token, ref int tokenStart, ref int tokenEnd)
 	{
 		int open = ModelLexer.NextNonSpace(line, tokenEnd);
 		int close = open > -1 && line[open] == '(' ? ModelLexer.MatchClose(line, open) : -1;
@@ -193,7 +193,7 @@ internal sealed class Copyright_LorriVik_g651
 /// </summary>
 internal static class _g3549
 {
-	public static bool _g139(string name, out string enumName)
+	public static bool TryGetEnumName(string name, out string enumName)
 	{
 		TypeSymbol type = CodeModel.Instance.FindType(name);
 		enumName = type != null && type.IsEnum ? type.FullName : "";
@@ -210,21 +210,21 @@ internal static class _g304
 	/// <summary>
 	/// Array brackets with one pair per dimension, as Python nests lists: "(,)" gives "[][]".
 	/// </summary>
-	public static void _g309(ref string arraySuffix) => arraySuffix = string.Concat(ExpressionHelpers.BracketGroups(arraySuffix).Select(group => string.Concat(Enumerable.Repeat("[]", group.Count(c => c == ',') + 1))));
+	public static void ConvertArraySuffix(ref string arraySuffix) => arraySuffix = string.Concat(ExpressionHelpers.BracketGroups(arraySuffix).Select(group => string.Concat(Enumerable.Repeat("[]", group.Count(c => c == ',') + 1))));
 	/// <summary>
 	/// A list, whose members are the List family's; a set (HashSet, SortedSet) has its own.
 	/// </summary>
-	public static bool _g328(string typeName) => CollectionTypes.IsListType(typeName) && LibraryMapping.FamilyOfType(typeName) != "Set";
-	public static void _g320(ref string line, string token, ref int tokenStart, ref int tokenEnd) => CommonMethodParameters.ConvertMemberAfter(ref line, "Text", tokenStart, ref tokenEnd);
-	public static void Copyright_LorriVik_g326(ref string line, string token, ref int tokenStart, ref int tokenEnd) => CommonMethodParameters.ConvertMemberAfter(ref line, "List", tokenStart, ref tokenEnd);
-	public static void _g324(ref string line, string token, ref int tokenStart, ref int tokenEnd) => CommonMethodParameters.ConvertMemberAfter(ref line, "Array", tokenStart, ref tokenEnd);
-	public static void _g325(ref string line, string token, ref int tokenStart, ref int tokenEnd) => CommonMethodParameters.ConvertMemberAfter(ref line, "List", tokenStart, ref tokenEnd);
-	public static void _g308(ref string line, string token, ref int tokenStart, ref int tokenEnd) => CommonMethodParameters.ConvertMemberAfter(ref line, "Array", tokenStart, ref tokenEnd);
+	public static bool IsListFamilyType(string typeName) => CollectionTypes.IsListType(typeName) && LibraryMapping.FamilyOfType(typeName) != "Set";
+	public static void ConvertStringMember(ref string line, string token, ref int tokenStart, ref int tokenEnd) => CommonMethodParameters.ConvertMemberAfter(ref line, "Text", tokenStart, ref tokenEnd);
+	public static void ConvertListMember(ref string line, string token, ref int tokenStart, ref int tokenEnd) => CommonMethodParameters.ConvertMemberAfter(ref line, "List", tokenStart, ref tokenEnd);
+	public static void ConvertEnumerableMember(ref string line, string token, ref int tokenStart, ref int tokenEnd) => CommonMethodParameters.ConvertMemberAfter(ref line, "Array", tokenStart, ref tokenEnd);
+	public static void ConvertCollectionMember(ref string line, string token, ref int tokenStart, ref int tokenEnd) => CommonMethodParameters.ConvertMemberAfter(ref line, "List", tokenStart, ref tokenEnd);
+	public static void ConvertArrayMember(ref string line, string token, ref int tokenStart, ref int tokenEnd) => CommonMethodParameters.ConvertMemberAfter(ref line, "Array", tokenStart, ref tokenEnd);
 
 	/// <summary>
 	/// A Hashtable and a ConcurrentDictionary are dictionaries in Python as well.
 	/// </summary>
-	public static void _g327(ref string line, string token, ref int tokenStart, ref int tokenEnd, bool isConcurrent, bool isHashtable) => CommonMethodParameters.ConvertMemberAfter(ref line, "Dictionary", tokenStart, ref tokenEnd);
+	public static void ConvertDictionaryMember(ref string line, string token, ref int tokenStart, ref int tokenEnd, bool isConcurrent, bool isHashtable) => CommonMethodParameters.ConvertMemberAfter(ref line, "Dictionary", tokenStart, ref tokenEnd);
 }
 
 /// <summary>
@@ -233,7 +233,7 @@ internal static class _g304
 /// </summary>
 internal static class _g1928
 {
-	public static void _g1947(ref string line, string token, ref int tokenStart, ref int tokenEnd)
+	public static void ConvertObjectMember(ref string line, string token, ref int tokenStart, ref int tokenEnd)
 	{
 		Match call = Regex.Match(line.Substring(tokenEnd), @"^\s*\.\s*(Equals|GetType)\s*\(");
 		int open = tokenEnd + call.Length - 1;
@@ -256,15 +256,15 @@ internal static class _g1928
 /// </summary>
 internal sealed partial class LibraryMapping
 {
-	public _g3978 _g3867(string genericTypeName, int typeArgumentCount) => null;
+	public _g3978 FindGenericTypeMapping(string genericTypeName, int typeArgumentCount) => null;
 
-	public _g3978 _g3868(string structTypeName, int typeArgumentCount) => null;
+	public _g3978 FindStructTypeMapping(string structTypeName, int typeArgumentCount) => null;
 
 	/// <summary>
 	/// The indexer of a framework generic collection, as the framework declares it: List(Of T)'s
 	/// Item gives T, Dictionary(Of TKey, TValue)'s TValue.
 	/// </summary>
-	public List<Copyright_LorriVik_g651> _g137(string genericTypeName, int typeArgumentCount)
+	public List<Copyright_LorriVik_g651> GetGenericCollectionIndexers(string genericTypeName, int typeArgumentCount)
 	{
 		if (CollectionTypes.IsDictionaryType(genericTypeName))
 			return new List<Copyright_LorriVik_g651> { new Copyright_LorriVik_g651("TValue", null) };
@@ -274,12 +274,12 @@ internal sealed partial class LibraryMapping
 	/// <summary>
 	/// None of the framework structures known here (TimeSpan, Point, KeyValuePair...) has an indexer.
 	/// </summary>
-	public List<Copyright_LorriVik_g651> _g138(string structTypeName, int typeArgumentCount) => null;
+	public List<Copyright_LorriVik_g651> GetStructIndexers(string structTypeName, int typeArgumentCount) => null;
 
 	/// <summary>
 	/// The interfaces a framework type implements that decide how its members convert.
 	/// </summary>
-	public List<TypeReference> _g147(string typeName, int typeArgumentCount)
+	public List<TypeReference> GetImplementedInterfaces(string typeName, int typeArgumentCount)
 	{
 		string simple = typeName.Substring(typeName.LastIndexOf('.') + 1);
 		if (CollectionTypes.IsDictionaryType(simple))
@@ -292,5 +292,5 @@ internal sealed partial class LibraryMapping
 	/// <summary>
 	/// The members of a framework type that Python writes otherwise (Length of an array is len).
 	/// </summary>
-	public void _g133(string typeName, int typeArgumentCount, out List<CommonMethodParameters.KnownMethod> members) => members = CommonMethodParameters.MembersOf(typeName == "System.Array" ? "Array" : FamilyOfType(typeName));
+	public void GetFrameworkMembers(string typeName, int typeArgumentCount, out List<CommonMethodParameters.KnownMethod> members) => members = CommonMethodParameters.MembersOf(typeName == "System.Array" ? "Array" : FamilyOfType(typeName));
 }

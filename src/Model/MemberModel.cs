@@ -120,7 +120,7 @@ internal abstract class MemberInfoBase
 		ModuleName = ClassName;
 		MemberSymbol declaring = CodeModel.Instance.FindType(ClassName)?.Named(name).FirstOrDefault(m => m.TypeParameters.Count > 0) ?? CodeModel.Instance.CurrentMember;
 		TypeParameters = declaring != null && string.Equals(declaring.Name, name, StringComparison.OrdinalIgnoreCase) && declaring.TypeParameters.Count > 0;
-		Signature = new MemberSignature { Name = name, ParameterTypes = Parameters.Select(p => p._g333 + p._g335 + p._g334).ToList(), HasParamArray = Parameters.Count > 0 && Parameters[Parameters.Count - 1]._g784 };
+		Signature = new MemberSignature { Name = name, ParameterTypes = Parameters.Select(p => p.DeclaredTypeName + p.DeclaredTypeArguments + p.DeclaredArraySuffix).ToList(), HasParamArray = Parameters.Count > 0 && Parameters[Parameters.Count - 1].IsParameterArray };
 	}
 
 	/// <summary>
@@ -142,39 +142,39 @@ internal abstract class MemberInfoBase
 	/// </summary>
 	public virtual bool HasReturnType => isField;
 
-	public virtual bool TryResolveMember(string expression, bool exactMatch, out string typeName, out string typeArguments, out string arraySuffix) => Copyright_LorriVik_g771(expression, exactMatch, out typeName, out typeArguments, out arraySuffix);
+	public virtual bool TryResolveMember(string expression, bool exactMatch, out string typeName, out string typeArguments, out string arraySuffix) => ResolveMemberType(expression, exactMatch, out typeName, out typeArguments, out arraySuffix);
 
-	public virtual bool TryResolveElementType(string expression, out string typeName, out string typeArguments, out string arraySuffix) => _g823(expression, out typeName, out typeArguments, out arraySuffix);
+	public virtual bool TryResolveElementType(string expression, out string typeName, out string typeArguments, out string arraySuffix) => ResolveElementType(expression, out typeName, out typeArguments, out arraySuffix);
 
-	public abstract bool Copyright_LorriVik_g771(string name, bool exactMatch, out string typeName, out string typeArguments, out string arraySuffix);
+	public abstract bool ResolveMemberType(string name, bool exactMatch, out string typeName, out string typeArguments, out string arraySuffix);
 
-	public abstract bool _g823(string name, out string typeName, out string typeArguments, out string arraySuffix);
+	public abstract bool ResolveElementType(string name, out string typeName, out string typeArguments, out string arraySuffix);
 
-	public string _g652 => Name;
-	public bool _g167 => IsShared;
-	public string Copyright_LorriVik_g821 => ClassName;
-	public string _g822 => ClassTypeParameters;
-	public string _g820 => NamespaceName;
-	public bool _g818 => IsModuleMember;
-	public bool _g819 => IsGlobal;
-	public string _g744 => ModuleName;
-	public MemberInfoBase _g738 => Copy;
-	public MemberSignature _g829 => Signature;
-	public bool _g843 => IsConstant;
+	public string MemberName => Name;
+	public bool IsSharedMember => IsShared;
+	public string DeclaringClassName => ClassName;
+	public string DeclaringClassTypeParameters => ClassTypeParameters;
+	public string DeclaringNamespace => NamespaceName;
+	public bool IsInModule => IsModuleMember;
+	public bool IsGlobalMember => IsGlobal;
+	public string OwnerModuleName => ModuleName;
+	public MemberInfoBase Clone => Copy;
+	public MemberSignature CallSignature => Signature;
+	public bool IsConstantMember => IsConstant;
 
 	/// <summary>
 	/// A member of a class or structure, reached through an instance when it is not shared.
 	/// </summary>
-	public bool _g845 => !IsModuleMember && !IsGlobal && ClassName.Length > 0;
+	public bool IsClassMember => !IsModuleMember && !IsGlobal && ClassName.Length > 0;
 }
 
 internal partial class MethodMemberInfo
 {
-	public override bool Copyright_LorriVik_g771(string name, bool exactMatch, out string typeName, out string typeArguments, out string arraySuffix) => TryResolveMember(name, exactMatch, out typeName, out typeArguments, out arraySuffix);
+	public override bool ResolveMemberType(string name, bool exactMatch, out string typeName, out string typeArguments, out string arraySuffix) => TryResolveMember(name, exactMatch, out typeName, out typeArguments, out arraySuffix);
 
-	public override bool _g823(string name, out string typeName, out string typeArguments, out string arraySuffix) => TryResolveElementType(name, out typeName, out typeArguments, out arraySuffix);
+	public override bool ResolveElementType(string name, out string typeName, out string typeArguments, out string arraySuffix) => TryResolveElementType(name, out typeName, out typeArguments, out arraySuffix);
 
-	public void _g4135(ref string code, string name, Scope scope, string scopeName, bool ignoreCase, StringBuilder declarations, List<string> lines, int startLine, ref int lineIndex, Dictionary<string, int> tempCounters, out bool abort, ref bool changed, bool inLoop, ConversionPass.Context pass, bool invokeDelegate = false)
+	public void ConvertReferencesByName(ref string code, string name, Scope scope, string scopeName, bool ignoreCase, StringBuilder declarations, List<string> lines, int startLine, ref int lineIndex, Dictionary<string, int> tempCounters, out bool abort, ref bool changed, bool inLoop, ConversionPass.Context pass, bool invokeDelegate = false)
 		=> ConvertAllReferences(ref code, name, scope, scopeName, ignoreCase, declarations, lines, startLine, ref lineIndex, tempCounters, out abort, ref changed, inLoop, pass, invokeDelegate);
 }
 
@@ -348,8 +348,8 @@ internal static class Brackets
 
 internal static class AccessorNaming
 {
-	public static string GetGetterName(string name) => _g1855._g1872(name);
-	public static string GetSetterName(string name) => _g1855._g1875(name);
+	public static string GetGetterName(string name) => _g1855.GetterName(name);
+	public static string GetSetterName(string name) => _g1855.SetterName(name);
 }
 
 internal static class TypeSyntax
@@ -373,7 +373,7 @@ internal static class TypeParameterHelper
 		List<string> inferred = new List<string>();
 		for (int i = 0; i < values.Count && i < parameters.Count; i++)
 		{
-			if (parameters[i]._g778._g653 > 0 && parameters[i]._g335.Length == 0 && TypeInference.TryInferType(values[i].Trim(), out string typeName, out string typeArguments, out string arraySuffix, false, false))
+			if (parameters[i].GenericContext.MentionedTypeParameterCount > 0 && parameters[i].DeclaredTypeArguments.Length == 0 && TypeInference.TryInferType(values[i].Trim(), out string typeName, out string typeArguments, out string arraySuffix, false, false))
 				inferred.Add(typeName + typeArguments + arraySuffix);
 		}
 		return inferred.Count == 0 ? "" : "<" + string.Join(", ", inferred) + ">";
@@ -382,7 +382,7 @@ internal static class TypeParameterHelper
 
 internal static class NameRules
 {
-	public static bool RequiresExactCase(string name) => _g3342._g3358(name);
+	public static bool RequiresExactCase(string name) => _g3342.IsUnescapedKeyword(name);
 }
 
 internal static partial class HelperClassesVBToPython

@@ -76,7 +76,7 @@ internal static class OperatorParser
 	public static OperatorType GetOperatorType(string declaration)
 	{
 		string header = declaration;
-		_g554._g555(ref header);
+		_g554.ConvertOperatorName(ref header);
 		Match name = Regex.Match(header, @"\bop_(\w+)\s*\(");
 		if (!name.Success)
 			return OperatorType.OpNotConverted;

@@ -13,13 +13,13 @@ internal static class _g1983
 	/// <summary>
 	/// The Visual Basic reserved words in lower case, matched without case.
 	/// </summary>
-	public static readonly HashSet<string> _g2009 = new HashSet<string>(VBKeywords.Select(word => word.ToLowerInvariant()), StringComparer.OrdinalIgnoreCase);
+	public static readonly HashSet<string> VBReservedWords = new HashSet<string>(VBKeywords.Select(word => word.ToLowerInvariant()), StringComparer.OrdinalIgnoreCase);
 
 	/// <summary>
 	/// The target's reserved words; those that are not Visual Basic words get escaped wherever
 	/// they occur as names.
 	/// </summary>
-	public static readonly string[] _g2010 = "and as assert async await break class continue def del elif else except finally for from global if import in is lambda nonlocal not or pass raise return try while with yield".Split(' ');
+	public static readonly string[] PythonReservedWords = "and as assert async await break class continue def del elif else except finally for from global if import in is lambda nonlocal not or pass raise return try while with yield".Split(' ');
 
 	/// <summary>
 	/// The query keywords and the aggregate functions of query clauses.
@@ -35,18 +35,18 @@ internal static class _g1983
 	/// The reserved words and the built-in functions in their usual casing, which the cleanup pass
 	/// (FixKeywordCasing) restores.
 	/// </summary>
-	public static readonly string[] _g2014 = VBKeywords.Union(Functions).ToArray();
+	public static readonly string[] KeywordsAndFunctions = VBKeywords.Union(Functions).ToArray();
 
 	/// <summary>
 	/// The null literal written into the null-conditional rewrite.
 	/// </summary>
-	public const string _g2025 = "Nothing";
+	public const string NothingLiteral = "Nothing";
 
-	public static bool Copyright_LorriVik_g2001(string word) => _g2009.Contains(word);
+	public static bool IsVBReservedWord(string word) => VBReservedWords.Contains(word);
 
-	public static bool _g2003(string word) => QueryKeywords.Contains(word);
+	public static bool IsQueryKeyword(string word) => QueryKeywords.Contains(word);
 
-	public static bool _g2012(string word) => _g2010.Contains(word);
+	public static bool IsPythonReservedWord(string word) => PythonReservedWords.Contains(word);
 
 	public static bool IsBuiltInFunction(string word) => Functions.Contains(word, StringComparer.OrdinalIgnoreCase);
 }

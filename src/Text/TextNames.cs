@@ -17,11 +17,11 @@ internal static class _g3054
 	/// <summary>
 	/// True when the text holds a character that is not in chars.
 	/// </summary>
-	public static bool _g3095(string text, string chars) => !S.ContainsOnlyChars(text, chars);
-	public static int _g3112(string text, char value, int startIndex, bool wholeWord) => S.LastIndexOfOutsideLiterals(text, value.ToString(), startIndex, false, wholeWord);
-	public static int _g3112(string text, string value, int startIndex, bool wholeWord) => S.LastIndexOfOutsideLiterals(text, value, startIndex, false, wholeWord);
-	public static string _g3130(string text) => S.WordBefore(text, -1, true);
-	public static string _g3135(string text) => text.Trim();
+	public static bool ContainsOtherChars(string text, string chars) => !S.ContainsOnlyChars(text, chars);
+	public static int LastIndexOf(string text, char value, int startIndex, bool wholeWord) => S.LastIndexOfOutsideLiterals(text, value.ToString(), startIndex, false, wholeWord);
+	public static int LastIndexOf(string text, string value, int startIndex, bool wholeWord) => S.LastIndexOfOutsideLiterals(text, value, startIndex, false, wholeWord);
+	public static string LastDottedName(string text) => S.WordBefore(text, -1, true);
+	public static string Trim(string text) => text.Trim();
 }
 
 internal static class StringHelper
@@ -77,7 +77,7 @@ internal static class StringHelper
 
 internal static class Copyright_LorriVik_g846
 {
-	public static int _g857(string text, string value, int startIndex = 0) => TextUtil.IndexOfOrdinal(text, value, startIndex);
+	public static int IndexOf(string text, string value, int startIndex = 0) => TextUtil.IndexOfOrdinal(text, value, startIndex);
 }
 
 internal static class Helpers
@@ -186,19 +186,19 @@ internal static class Parentheses
 
 internal static class _g1842
 {
-	public static string Copyright_LorriVik_g1851(string text, int index) => S.WordAt(text, index, false);
-	public static bool _g1847(string text) => S.IsIdentifier(text, false);
-	public static string _g1848(string text, int index) => S.WordBefore(text, index, false);
-	public static string _g1849(string text, int index) => S.WordBefore(text, index, true);
-	public static string _g1852(string text, int index) => S.WordAt(text, index, true);
+	public static string WordAt(string text, int index) => S.WordAt(text, index, false);
+	public static bool IsIdentifier(string text) => S.IsIdentifier(text, false);
+	public static string WordBefore(string text, int index) => S.WordBefore(text, index, false);
+	public static string DottedNameBefore(string text, int index) => S.WordBefore(text, index, true);
+	public static string DottedNameAt(string text, int index) => S.WordAt(text, index, true);
 }
 
 internal static class _g292
 {
-	public static string _g293 => CommentHelper.SourceMarker;
-	public static string _g294 => CommentHelper.CommentMarker;
-	public static string _g295 => CommentHelper.CommentMarker;
-	public static void _g299(ref string line, out string comment) => CommentHelper.SplitComment(ref line, out comment, CommentHelper.SourceMarker, CommentHelper.CommentMarker);
+	public static string SourceMarker => CommentHelper.SourceMarker;
+	public static string CommentMarker => CommentHelper.CommentMarker;
+	public static string CommentPrefix => CommentHelper.CommentMarker;
+	public static void SplitComment(ref string line, out string comment) => CommentHelper.SplitComment(ref line, out comment, CommentHelper.SourceMarker, CommentHelper.CommentMarker);
 }
 
 internal static class CommentHelpers
@@ -228,7 +228,7 @@ internal static class StringHelper_Object
 
 internal static partial class _g2353
 {
-	public static int _g2405(List<string> lines, int start) => S.NextLineIndex(lines, start, false);
+	public static int NextNonBlankLineIndex(List<string> lines, int start) => S.NextLineIndex(lines, start, false);
 }
 
 internal static class TextHelper
@@ -330,7 +330,7 @@ internal static class Words
 
 internal static class _g904
 {
-	public static List<string> _g738(List<string> list, Func<string, string> copyItem) => CollectionHelper.Clone(list, copyItem);
+	public static List<string> Clone(List<string> list, Func<string, string> copyItem) => CollectionHelper.Clone(list, copyItem);
 }
 
 internal static class Lexer
@@ -344,7 +344,7 @@ internal static class _g1077
 	/// <summary>
 	/// Whether written files start with a UTF-8 byte order mark.
 	/// </summary>
-	public static bool _g1085;
+	public static bool WriteByteOrderMark;
 }
 
 internal static class StringMethods

@@ -11,7 +11,7 @@ internal static class Copyright_LorriVik_g2246
 	/// <summary>
 	/// "ReDim a(1), b(2)" becomes one ReDim (or ReDim Preserve) line per array.
 	/// </summary>
-	public static void _g2248(string line, List<string> lines, int index, out bool handled)
+	public static void ExpandReDim(string line, List<string> lines, int index, out bool handled)
 	{
 		handled = false;
 		if (line.IndexOf(',') == -1 || !SplitStatement(line, out string code, out string comment))
@@ -25,7 +25,7 @@ internal static class Copyright_LorriVik_g2246
 				break;
 			}
 		int last = index;
-		_g3342._g3362(ref statement, lines, ref last);
+		_g3342.SplitReDimStatement(ref statement, lines, ref last);
 		if (last == index)
 			return;
 		string indent = StringSearch.LeadingWhitespace(line);
@@ -37,7 +37,7 @@ internal static class Copyright_LorriVik_g2246
 	/// <summary>
 	/// "Erase a, b" sets each array to Nothing, one assignment line per array.
 	/// </summary>
-	public static void _g2249(string line, List<string> lines, int index, out bool handled)
+	public static void ExpandErase(string line, List<string> lines, int index, out bool handled)
 	{
 		handled = false;
 		if (line.IndexOf("Erase", System.StringComparison.OrdinalIgnoreCase) == -1 || !SplitStatement(line, out string code, out string comment))
@@ -59,13 +59,13 @@ internal static class Copyright_LorriVik_g2246
 	private static bool SplitStatement(string line, out string code, out string comment)
 	{
 		code = line;
-		_g292._g299(ref code, out string commentText);
+		_g292.SplitComment(ref code, out string commentText);
 		if (commentText.Length == 0)
 			comment = "";
 		else if (line.StartsWith(code, System.StringComparison.Ordinal))
 			comment = line.Substring(code.Length);
 		else
-			comment = " " + _g292._g293 + commentText;
+			comment = " " + _g292.SourceMarker + commentText;
 		string end = code.TrimEnd();
 		return !end.EndsWith(",") && !end.EndsWith(" _") && end != "_";
 	}

@@ -9,7 +9,7 @@ internal static class _g2104
 	/// expression from the statement start through the name. A comparison ("If x.name = 1 Then",
 	/// where the target does not start the statement), "==" and compound assignments give false.
 	/// </summary>
-	public static bool _g2115(string line, string name, int index, out string value, out string target)
+	public static bool IsAssignmentTarget(string line, string name, int index, out string value, out string target)
 	{
 		value = "";
 		target = "";
@@ -39,7 +39,7 @@ internal static class _g2104
 	/// operand stays in parentheses, so "CObj(a + b).ToString()" keeps its meaning. Calls with
 	/// another argument count, and members of the same name (".CObj("), are left alone.
 	/// </summary>
-	public static void _g2124(ref string line, string function, int argumentCount, bool parenthesize)
+	public static void ReplaceCallsByArgument(ref string line, string function, int argumentCount, bool parenthesize)
 	{
 		int start = -1;
 		while ((start = FindCall(line, function, start + 1, out int open, out int close)) > -1)
@@ -61,7 +61,7 @@ internal static class _g2104
 	/// "CShort(x)" becomes "(short)x". With parenthesize, an argument that is more than one operand
 	/// stays in parentheses: "(short)(a + b)".
 	/// </summary>
-	public static void _g2125(ref string line, string function, string typeName, bool parenthesize)
+	public static void ReplaceCallsByCast(ref string line, string function, string typeName, bool parenthesize)
 	{
 		int start = -1;
 		while ((start = FindCall(line, function, start + 1, out int open, out int close)) > -1)

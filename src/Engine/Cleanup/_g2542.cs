@@ -13,7 +13,7 @@ internal static class _g2542
 	/// strings only the double-quote forms change, since VB takes them as delimiters there too. A
 	/// string may run over line ends (multiline literal); a comment ends with its line.
 	/// </summary>
-	public static void _g3049(ref string source)
+	public static void NormalizeSpecialCharacters(ref string source)
 	{
 		if (source.IndexOfAny(SpecialChars) == -1)
 			return;
@@ -59,10 +59,10 @@ internal static class _g2542
 	/// Trims trailing white space from a line or a comment text. A line that is only the comment
 	/// marker becomes empty, and so does a comment text of blanks, so the caller can drop them.
 	/// </summary>
-	public static void _g3047(ref string line)
+	public static void TrimTrailingWhiteSpace(ref string line)
 	{
 		line = line.TrimEnd();
-		if (line.TrimStart() == _g292._g293)
+		if (line.TrimStart() == _g292.SourceMarker)
 			line = "";
 	}
 }

@@ -19,12 +19,12 @@ internal static partial class _g3638
 	/// <summary>
 	/// True for an Enum declaration line, with any attribute and modifiers before the keyword.
 	/// </summary>
-	public static bool Copyright_LorriVik_g3671(string line) => EnumHeader.IsMatch(line);
+	public static bool IsEnumDeclaration(string line) => EnumHeader.IsMatch(line);
 
 	/// <summary>
 	/// The name an Enum declaration declares.
 	/// </summary>
-	public static string _g3708(string line)
+	public static string GetEnumName(string line)
 	{
 		Match match = EnumHeader.Match(line);
 		return match.Success ? match.Groups[1].Value.Trim('[', ']') : "";
@@ -33,7 +33,7 @@ internal static partial class _g3638
 	/// <summary>
 	/// True when the line starts with an attribute block "&lt;...&gt;" that closes on the line.
 	/// </summary>
-	public static bool _g3649(string line)
+	public static bool StartsWithAttribute(string line)
 	{
 		string text = line.TrimStart();
 		if (text.Length < 2 || text[0] != '<' || text[1] == '=' || text[1] == '>')
@@ -45,18 +45,18 @@ internal static partial class _g3638
 	/// <summary>
 	/// True for the header of a property getter block: "Get", with any access modifiers.
 	/// </summary>
-	public static bool _g3690(string line) => Getter.IsMatch(line);
+	public static bool IsGetterHeader(string line) => Getter.IsMatch(line);
 
 	/// <summary>
 	/// True for the header of a property setter block: "Set" or "Set(value As T)", with any access
 	/// modifiers. A "Set x = y" statement does not count.
 	/// </summary>
-	public static bool _g3689(string line) => Setter.IsMatch(line);
+	public static bool IsSetterHeader(string line) => Setter.IsMatch(line);
 
 	/// <summary>
 	/// The access modifiers a line starts with, such as "Protected Friend", or "".
 	/// </summary>
-	public static string Copyright_LorriVik_g3701(string line)
+	public static string GetAccessModifiers(string line)
 	{
 		Match match = AccessPrefix.Match(line);
 		return match.Success ? Regex.Replace(match.Groups[1].Value.Trim(), @"\s+", " ") : "";
@@ -65,7 +65,7 @@ internal static partial class _g3638
 	/// <summary>
 	/// True when a property header carries the Default modifier (outside its parameter list).
 	/// </summary>
-	public static bool _g3673(string line)
+	public static bool HasDefaultModifier(string line)
 	{
 		int index = StringSearch.IndexOfWord(line, "Default", 0, false);
 		return index > -1 && !StringSearch.IsInside(line, index, BracketKind.Round);
@@ -75,7 +75,7 @@ internal static partial class _g3638
 	/// The operator an Operator declaration defines: the text between the keyword and its parameter
 	/// list, such as "+", "&lt;&gt;", "CType" or "IsTrue".
 	/// </summary>
-	public static string Copyright_LorriVik_g3681(string line)
+	public static string GetOperatorSymbol(string line)
 	{
 		int keyword = StringSearch.IndexOfWord(line, Keywords.Operator, 0, false);
 		if (keyword == -1)
@@ -91,7 +91,7 @@ internal static partial class _g3638
 	/// "As New T" gives T. returnsTuple is set for a tuple type "(T1, T2)". "" when there is no
 	/// return type.
 	/// </summary>
-	public static string _g3683(string line, out bool returnsTuple)
+	public static string GetReturnType(string line, out bool returnsTuple)
 	{
 		returnsTuple = false;
 		int asIndex = -1;
@@ -118,16 +118,16 @@ internal static partial class _g3638
 	/// True for the text between the '#' signs of a date literal: a date (month/day/year or
 	/// year-month-day), a time (h:mm[:ss] or h AM/PM), or a date and a time.
 	/// </summary>
-	public static bool _g3697(string text) => DateLiteral.IsMatch(text);
+	public static bool IsDateLiteralText(string text) => DateLiteral.IsMatch(text);
 
 	/// <summary>
 	/// True when the colon at colonIndex is part of a time inside a date literal "#...#", so it does
 	/// not separate statements.
 	/// </summary>
-	public static bool Copyright_LorriVik_g3696(string line, int colonIndex)
+	public static bool IsColonInDateLiteral(string line, int colonIndex)
 	{
 		int open = line.LastIndexOf('#', colonIndex);
 		int close = open == -1 ? -1 : line.IndexOf('#', colonIndex);
-		return close > -1 && _g3697(line.Substring(open + 1, close - open - 1));
+		return close > -1 && IsDateLiteralText(line.Substring(open + 1, close - open - 1));
 	}
 }

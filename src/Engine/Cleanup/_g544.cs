@@ -10,7 +10,7 @@ internal static partial class _g544
 	/// call becomes "f", the method itself. An AddressOf that is assigned, or passed to a New, is
 	/// left for the declaration passes, which build the delegate object from it.
 	/// </summary>
-	public static void _g552(ref string line)
+	public static void RemoveDelegateWrapping(ref string line)
 	{
 		if (line.IndexOf("AddressOf", System.StringComparison.OrdinalIgnoreCase) == -1 && line.IndexOf("Handler", System.StringComparison.OrdinalIgnoreCase) == -1)
 			return;

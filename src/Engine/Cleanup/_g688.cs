@@ -15,7 +15,7 @@ internal static class _g688
 	/// enclosing quote. A comment ends the scan. The lines and index are the caller's context; the
 	/// joined lines are already marked there.
 	/// </summary>
-	public static void _g690(ref string line, System.Collections.Generic.List<string> lines, int index)
+	public static void TidyInterpolatedStrings(ref string line, System.Collections.Generic.List<string> lines, int index)
 	{
 		if (line.IndexOf("$\"", System.StringComparison.Ordinal) == -1)
 			return;
@@ -56,7 +56,7 @@ internal static class _g688
 			end = line.Length;
 		string text = line.Substring(start + 1, end - start - 1);
 		if (inHole)
-			text = text.Replace(_g3342.Copyright_LorriVik_g3346, "").Replace(_g3342._g3347, "").Replace(_g3342._g3350, " ").Replace(_g3342._g3349, "\"\"");
+			text = text.Replace(_g3342.MultilineOpenTagMarker, "").Replace(_g3342.MultilineCloseTagMarker, "").Replace(_g3342.MultilineLineJoinMarker, " ").Replace(_g3342.MultilineDoubleQuoteMarker, "\"\"");
 		// A char literal ("a"c) keeps its double quotes.
 		bool isChar = end + 1 < line.Length && char.ToLower(line[end + 1]) == 'c' && (end + 2 >= line.Length || !StringSearch.IsWordChar(line[end + 2]));
 		char quote = inHole && !isChar && end < line.Length && text.IndexOf('"') == -1 && text.IndexOf('\'') == -1 ? '\'' : '"';
@@ -89,12 +89,12 @@ internal static class _g688
 			pos++;
 			if (c == '"')
 				break;
-			if (At(line, pos - 1, _g3342._g3350))
+			if (At(line, pos - 1, _g3342.MultilineLineJoinMarker))
 				textJoined = true;
 		}
 		string text = literal.ToString();
 		if (!textJoined)
-			text = text.Replace(_g3342.Copyright_LorriVik_g3346, "").Replace(_g3342._g3347, "").Replace(_g3342._g3349, "\"\"");
+			text = text.Replace(_g3342.MultilineOpenTagMarker, "").Replace(_g3342.MultilineCloseTagMarker, "").Replace(_g3342.MultilineDoubleQuoteMarker, "\"\"");
 		result.Append(text);
 		return pos;
 	}
@@ -113,18 +113,18 @@ internal static class _g688
 				pos = CopyLiteral(line, pos, literal, true);
 			else if (c == '$' && pos + 1 < line.Length && line[pos + 1] == '"')
 				pos = CopyInterpolated(line, pos, literal);
-			else if (At(line, pos, _g3342.Copyright_LorriVik_g3346) || At(line, pos, _g3342._g3347))
-				pos += At(line, pos, _g3342._g3347) ? _g3342._g3347.Length : _g3342.Copyright_LorriVik_g3346.Length;
-			else if (At(line, pos, _g3342._g3350))
+			else if (At(line, pos, _g3342.MultilineOpenTagMarker) || At(line, pos, _g3342.MultilineCloseTagMarker))
+				pos += At(line, pos, _g3342.MultilineCloseTagMarker) ? _g3342.MultilineCloseTagMarker.Length : _g3342.MultilineOpenTagMarker.Length;
+			else if (At(line, pos, _g3342.MultilineLineJoinMarker))
 			{
 				literal.Append(' ');
-				pos += _g3342._g3350.Length;
+				pos += _g3342.MultilineLineJoinMarker.Length;
 			}
-			else if (At(line, pos, _g3342._g3349))
+			else if (At(line, pos, _g3342.MultilineDoubleQuoteMarker))
 			{
 				// A doubled quote marked inside a hole is an empty literal.
 				literal.Append("''");
-				pos += _g3342._g3349.Length;
+				pos += _g3342.MultilineDoubleQuoteMarker.Length;
 			}
 			else
 			{

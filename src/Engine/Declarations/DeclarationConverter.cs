@@ -39,13 +39,13 @@ static partial class HelperClassesVBToPython
     /// modifiers stay for the callers that read them afterwards (ReadOnly, Shared, Shadows).
     /// </summary>
     public static void RemoveAccessModifiers(ref string line) => line = System.Text.RegularExpressions.Regex.Replace(line, @"^(\s*)(?:(?:Public|Private|Friend|Protected)\s+)+", "$1", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-    public static string _g3963(string parameters, out bool hasOptional, bool recordParameters, List<string> refParameters, PythonConversion.ConversionData data) => ConvertParameterList(parameters, out hasOptional, recordParameters, refParameters, data);
+    public static string ConvertParameters(string parameters, out bool hasOptional, bool recordParameters, List<string> refParameters, PythonConversion.ConversionData data) => ConvertParameterList(parameters, out hasOptional, recordParameters, refParameters, data);
 
     /// <summary>
     /// Puts angle-bracket type arguments back in VB form, "List&lt;T&gt;" as "List(Of T)", so the
     /// type-argument extraction finds them.
     /// </summary>
-    public static void _g3543(ref string text)
+    public static void ConvertAngleBracketsToOf(ref string text)
     {
         for (int open = text.IndexOf('<'); open > 0; open = text.IndexOf('<', open + 1))
         {

@@ -607,7 +607,7 @@ internal static class AttributeParser
 
 internal static class NamingConventions
 {
-    public static string ToSetterName(string propertyName) => _g1855._g1875(propertyName);
+    public static string ToSetterName(string propertyName) => _g1855.SetterName(propertyName);
 }
 
 internal static class ArrayCreation

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 
 /// <summary>
-/// The built-in type tables: VB and .NET type names (_g2645), literal type characters (_g2654),
-/// the VB conversion functions (_g2663) and the identifier type characters (_g2724).
+/// The built-in type tables: VB and .NET type names (BuiltInTypesByName), literal type characters (LiteralSuffixes),
+/// the VB conversion functions (CastFunctions) and the identifier type characters (TypeCharacters).
 /// </summary>
 internal static partial class Copyright_LorriVik_g2636
 {
@@ -40,9 +40,9 @@ internal static partial class Copyright_LorriVik_g2636
         void Add(BuiltInType type, string names, string systemNames)
         {
             foreach (string name in names.Split(' '))
-                _g2645[name] = type;
+                BuiltInTypesByName[name] = type;
             foreach (string name in systemNames.Split(' '))
-                _g2645[name] = _g2645["System." + name] = type;
+                BuiltInTypesByName[name] = BuiltInTypesByName["System." + name] = type;
         }
         Add(BuiltInType.Int, "Integer UInteger Short UShort", "Int32 UInt32 Int16 UInt16 Byte SByte");
         Add(BuiltInType.Long, "Long ULong", "Int64 UInt64");
@@ -57,38 +57,38 @@ internal static partial class Copyright_LorriVik_g2636
         Add(BuiltInType.IntPtr, "IntPtr", "IntPtr");
         Add(BuiltInType.UIntPtr, "UIntPtr", "UIntPtr");
         foreach (string pair in "US:UShort UI:UInteger UL:ULong S:Short I:Integer L:Long F:Single R:Double D:Decimal %:Integer &:Long @:Decimal !:Single #:Double".Split(' '))
-            _g2654.Add(new _g2667(pair.Substring(0, pair.IndexOf(':')), pair.Substring(pair.IndexOf(':') + 1)));
+            LiteralSuffixes.Add(new _g2667(pair.Substring(0, pair.IndexOf(':')), pair.Substring(pair.IndexOf(':') + 1)));
         foreach (string pair in "CBool:Boolean CByte:Byte CSByte:SByte CShort:Short CUShort:UShort CInt:Integer CUInt:UInteger CLng:Long CULng:ULong CSng:Single CDbl:Double CDec:Decimal CStr:String CChar:Char CObj:Object CDate:Date".Split(' '))
-            _g2663.Add(pair.Substring(0, pair.IndexOf(':')), new _g412(pair.Substring(pair.IndexOf(':') + 1)));
-        _g2724 = new[] { '%', '&', '@', '!', '#', '$' };
+            CastFunctions.Add(pair.Substring(0, pair.IndexOf(':')), new _g412(pair.Substring(pair.IndexOf(':') + 1)));
+        TypeCharacters = new[] { '%', '&', '@', '!', '#', '$' };
     }
 
     /// <summary>
     /// The built-in type of a type name; a nullable "T?" is its T. None for any other name.
     /// </summary>
-    public static BuiltInType Copyright_LorriVik_g2706(string typeName) => _g2645.TryGetValue(typeName.Trim().TrimEnd('?'), out BuiltInType type) ? type : BuiltInType.None;
+    public static BuiltInType BuiltInTypeOf(string typeName) => BuiltInTypesByName.TryGetValue(typeName.Trim().TrimEnd('?'), out BuiltInType type) ? type : BuiltInType.None;
 
     /// <summary>
     /// The integral types: each of them defaults to 0, and True converts to -1 in them.
     /// </summary>
-    public static bool _g2692(BuiltInType type) => type == BuiltInType.Int || type == BuiltInType.Long || type == BuiltInType.IntPtr || type == BuiltInType.UIntPtr;
+    public static bool IsIntegralType(BuiltInType type) => type == BuiltInType.Int || type == BuiltInType.Long || type == BuiltInType.IntPtr || type == BuiltInType.UIntPtr;
 
-    public static bool _g2692(string typeName) => _g2692(Copyright_LorriVik_g2706(typeName));
+    public static bool IsIntegralType(string typeName) => IsIntegralType(BuiltInTypeOf(typeName));
 
     /// <summary>
     /// The unsigned types, where True converts to the type's MaxValue.
     /// </summary>
-    public static bool Copyright_LorriVik_g2701(BuiltInType type) => type == BuiltInType.UIntPtr;
+    public static bool IsUnsignedType(BuiltInType type) => type == BuiltInType.UIntPtr;
 
     /// <summary>
     /// True for the name of a built-in type.
     /// </summary>
-    public static bool _g2703(string name) => Copyright_LorriVik_g2706(name) != BuiltInType.None;
+    public static bool IsBuiltInTypeName(string name) => BuiltInTypeOf(name) != BuiltInType.None;
 
     /// <summary>
     /// True for a numeric or character literal.
     /// </summary>
-    public static bool _g2678(string text) => LiteralConverter.TokenIsNumeric(text) || LiteralConverter.TypeAndAffixes(text, out string typeName, out _, out _, true, false) && typeName == "Char";
+    public static bool IsNumericOrCharLiteral(string text) => LiteralConverter.TokenIsNumeric(text) || LiteralConverter.TypeAndAffixes(text, out string typeName, out _, out _, true, false) && typeName == "Char";
 
     /// <summary>
     /// The type of a literal and the type character or suffix it carries: "5L" gives Long and "L",
@@ -127,7 +127,7 @@ internal static partial class Copyright_LorriVik_g2636
         if (!match.Success)
             return false;
         literalSuffix = match.Groups[2].Value;
-        foreach (_g2667 suffix in _g2654)
+        foreach (_g2667 suffix in LiteralSuffixes)
             if (string.Equals(suffix.Suffix, literalSuffix, StringComparison.OrdinalIgnoreCase))
                 typeName = suffix.TypeName;
         if (typeName.Length == 0)
@@ -137,16 +137,16 @@ internal static partial class Copyright_LorriVik_g2636
 
     private static readonly Regex NumericLiteral = new Regex(@"^[+-]?(&[Hh][0-9A-Fa-f]+|&[Oo][0-7]+|&[Bb][01]+|(?:\d+\.?\d*|\.\d+)(?:[Ee][+-]?\d+)?)(US|UI|UL|[SILFRD%&@!#])?$", RegexOptions.IgnoreCase);
 
-    internal static string CastTypeName(string castFunction) => _g2663.TryGetValue(castFunction, out _g412 cast) ? cast.TypeName : "";
+    internal static string CastTypeName(string castFunction) => CastFunctions.TryGetValue(castFunction, out _g412 cast) ? cast.TypeName : "";
 
-    internal static bool IsTypeCharacter(char c) => Array.IndexOf(_g2724, c) > -1;
+    internal static bool IsTypeCharacter(char c) => Array.IndexOf(TypeCharacters, c) > -1;
 }
 
 internal static class LiteralConverter
 {
-    public static BuiltInType ExpressionTypeFromString(string typeName) => Copyright_LorriVik_g2636.Copyright_LorriVik_g2706(typeName);
+    public static BuiltInType ExpressionTypeFromString(string typeName) => Copyright_LorriVik_g2636.BuiltInTypeOf(typeName);
 
-    public static bool ExpressionTypeIsIntegral(BuiltInType type) => Copyright_LorriVik_g2636._g2692(type);
+    public static bool ExpressionTypeIsIntegral(BuiltInType type) => Copyright_LorriVik_g2636.IsIntegralType(type);
 
     public static bool IsIntegralNot64Bit(BuiltInType type) => type == BuiltInType.Int;
 
@@ -172,7 +172,7 @@ internal static class LiteralConverter
 
 internal static class TypeInference
 {
-    public static BuiltInType GetBasicType(string typeName) => Copyright_LorriVik_g2636.Copyright_LorriVik_g2706(typeName);
+    public static BuiltInType GetBasicType(string typeName) => Copyright_LorriVik_g2636.BuiltInTypeOf(typeName);
 
     public static string GetTypeName(BuiltInType type)
     {
@@ -293,7 +293,7 @@ internal static class CastFunctions
 {
     public static string TargetTypeName(string castFunction) => Copyright_LorriVik_g2636.CastTypeName(castFunction);
 
-    public static BuiltInType TargetType(string castFunction) => Copyright_LorriVik_g2636.Copyright_LorriVik_g2706(TargetTypeName(castFunction));
+    public static BuiltInType TargetType(string castFunction) => Copyright_LorriVik_g2636.BuiltInTypeOf(TargetTypeName(castFunction));
 }
 
 /// <summary>
@@ -308,7 +308,7 @@ internal static class CastConverter
 
     public static string ConvertTypeName(string typeName)
     {
-        switch (Copyright_LorriVik_g2636.Copyright_LorriVik_g2706(typeName))
+        switch (Copyright_LorriVik_g2636.BuiltInTypeOf(typeName))
         {
             case BuiltInType.Int:
             case BuiltInType.Long:
@@ -376,7 +376,7 @@ internal static class Declarations
     /// </summary>
     public static bool IsVariableWithObjectAttached(string typeName)
     {
-        BuiltInType type = Copyright_LorriVik_g2636.Copyright_LorriVik_g2706(typeName);
+        BuiltInType type = Copyright_LorriVik_g2636.BuiltInTypeOf(typeName);
         return typeName.Length > 0 && (type == BuiltInType.None || type == BuiltInType.Object || type == BuiltInType.String);
     }
 }
@@ -460,5 +460,5 @@ internal static partial class _g1049
     /// <summary>
     /// A structure, of the framework or of the converted code, whose default is a new instance.
     /// </summary>
-    public static bool _g144(string typeName) => structures.Contains(typeName.Substring(typeName.LastIndexOf('.') + 1)) || CodeModel.Instance.FindType(typeName) is TypeSymbol type && type.Kind == TypeKind.DotNetStructType;
+    public static bool IsStructureType(string typeName) => structures.Contains(typeName.Substring(typeName.LastIndexOf('.') + 1)) || CodeModel.Instance.FindType(typeName) is TypeSymbol type && type.Kind == TypeKind.DotNetStructType;
 }

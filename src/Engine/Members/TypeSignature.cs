@@ -6,7 +6,7 @@ using System.Linq;
 
 /// <summary>
 /// The generic context a declared type was read in: the type declaring it with its type
-/// parameters, and the type parameters of the method around it. _g653 counts the ones the
+/// parameters, and the type parameters of the method around it. MentionedTypeParameterCount counts the ones the
 /// described type mentions: in Box(Of T), "List(Of T)" gives 1 and "Integer" gives 0.
 /// </summary>
 internal class _g734
@@ -15,7 +15,7 @@ internal class _g734
     private List<string> typeParameters = new List<string>();
     private List<string> methodTypeParameters = new List<string>();
 
-    public int _g653 { get; private set; }
+    public int MentionedTypeParameterCount { get; private set; }
 
     public _g734() {}
 
@@ -29,20 +29,20 @@ internal class _g734
         Describe(typeName + typeArguments);
     }
 
-    public _g734 _g738 => new _g734 { declaringType = declaringType, typeParameters = new List<string>(typeParameters), methodTypeParameters = new List<string>(methodTypeParameters), _g653 = _g653 };
+    public _g734 Copy => new _g734 { declaringType = declaringType, typeParameters = new List<string>(typeParameters), methodTypeParameters = new List<string>(methodTypeParameters), MentionedTypeParameterCount = MentionedTypeParameterCount };
 
     /// <summary>
     /// Forgets the context, as for a type replaced by a concrete one: nothing binds any more.
     /// </summary>
-    public void _g739()
+    public void Clear()
     {
         declaringType = "";
         typeParameters.Clear();
         methodTypeParameters.Clear();
-        _g653 = 0;
+        MentionedTypeParameterCount = 0;
     }
 
-    internal void Describe(string typeText) => _g653 = typeParameters.Concat(methodTypeParameters).Distinct(StringComparer.OrdinalIgnoreCase).Count(name => StringSearch.IndexOfWord(typeText, name, 0, false) > -1);
+    internal void Describe(string typeText) => MentionedTypeParameterCount = typeParameters.Concat(methodTypeParameters).Distinct(StringComparer.OrdinalIgnoreCase).Count(name => StringSearch.IndexOfWord(typeText, name, 0, false) > -1);
 
     /// <summary>
     /// Puts the type arguments of a use in place of the type parameters in the declared type. The
@@ -53,7 +53,7 @@ internal class _g734
     /// </summary>
     internal bool Bind(string typeArguments, string qualifier, bool matchCase, ref string typeName, ref string declaredArguments, ref string arraySuffix)
     {
-        if (_g653 == 0)
+        if (MentionedTypeParameterCount == 0)
             return false;
         var map = new Dictionary<string, string>(matchCase ? StringComparer.Ordinal : StringComparer.OrdinalIgnoreCase);
         Map(map, methodTypeParameters, TypeArguments.Split(typeArguments ?? ""));

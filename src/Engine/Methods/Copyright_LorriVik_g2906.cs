@@ -8,59 +8,59 @@ using System.Collections.Generic;
 /// </summary>
 internal class Copyright_LorriVik_g2906
 {
-    public string _g2923 = "";
-    public bool Copyright_LorriVik_g401;
-    public bool _g403;
-    public bool _g2925;
-    public bool _g2924;
-    public bool _g167;
+    public string MemberName = "";
+    public bool IsFunctionDeclaration;
+    public bool IsPropertyDeclaration;
+    public bool IsOperatorDeclaration;
+    public bool IsConstructorDeclaration;
+    public bool IsSharedMember;
 
-    public string _g2910 = "";
-    public bool _g2913;
-    public bool _g2912;
-    public bool Copyright_LorriVik_g2911;
-    public bool Copyright_LorriVik_g2916;
-    public bool _g2915;
+    public string AccessModifier = "";
+    public bool InInterface;
+    public bool IsOverride;
+    public bool IsNotOverridable;
+    public bool IsOverridable;
+    public bool IsMustOverride;
 
-    public string Copyright_LorriVik_g2921 = "";
-    public int _g2937;
-    public List<string> _g2922 = new List<string>();
+    public string ParameterText = "";
+    public int ParameterCount;
+    public List<string> ImplementedNames = new List<string>();
 
-    public string _g2918 = "";
-    public string _g2920 = "";
-    public string _g2919 = "";
-    public string _g2933 = "";
-    public string _g2935 = "";
-    public string Copyright_LorriVik_g2936 = "";
-    public bool _g2254;
+    public string ReturnTypeName = "";
+    public string ReturnTypeArguments = "";
+    public string ReturnArrayRank = "";
+    public string DeclaredReturnType = "";
+    public string DeclaredReturnTypeArguments = "";
+    public string DeclaredReturnArrayBrackets = "";
+    public bool ReturnsArray;
     /// <summary>
     /// The value a path that sets no result returns: the default of the return type.
     /// </summary>
-    public string _g2952 = "None";
+    public string DefaultReturnValue = "None";
     /// <summary>
     /// The variable that holds the result while the body runs (temp + name), or "" when the
     /// body needs none.
     /// </summary>
-    public string _g2909 = "";
+    public string ResultVariable = "";
 
-    public bool _g2917;
-    public bool _g2938;
-    public bool _g2939;
-    public bool _g2940;
-    public bool _g2930;
-    public bool Copyright_LorriVik_g2931;
-    public string _g2914 = "";
-    public string _g2932 = "";
+    public bool IsDefaultProperty;
+    public bool HasGetter;
+    public bool HasSetter;
+    public bool IsParameterizedProperty;
+    public bool InsideGetter;
+    public bool InsideSetter;
+    public string SetterAccessModifier = "";
+    public string SetterParameterName = "";
 
     /// <summary>
     /// A copy that can be changed without changing this one.
     /// </summary>
-    public Copyright_LorriVik_g2906 _g738
+    public Copyright_LorriVik_g2906 Copy
     {
         get
         {
             var copy = (Copyright_LorriVik_g2906)MemberwiseClone();
-            copy._g2922 = new List<string>(_g2922);
+            copy.ImplementedNames = new List<string>(ImplementedNames);
             return copy;
         }
     }
@@ -69,19 +69,19 @@ internal class Copyright_LorriVik_g2906
     /// Reads the header line. Members of a module are shared unless they belong to an interface
     /// or to a type nested in the module (suppressShared).
     /// </summary>
-    public void Copyright_LorriVik_g2941(string line, string accessModifier, bool inInterface, bool suppressShared, bool inModule)
+    public void ReadDeclaration(string line, string accessModifier, bool inInterface, bool suppressShared, bool inModule)
     {
         ReadHeader(line);
-        _g2910 = accessModifier;
-        _g2913 = inInterface;
+        AccessModifier = accessModifier;
+        InInterface = inInterface;
         if (inModule && !inInterface && !suppressShared)
-            _g167 = true;
+            IsSharedMember = true;
     }
 
-    public void _g2953(string typeName)
+    public void SetReturnType(string typeName)
     {
-        _g2933 = typeName;
-        _g2952 = TypeDefaults.DefaultValue(typeName, _g2920, false);
+        DeclaredReturnType = typeName;
+        DefaultReturnValue = TypeDefaults.DefaultValue(typeName, ReturnTypeArguments, false);
     }
 
     /// <summary>
@@ -96,30 +96,30 @@ internal class Copyright_LorriVik_g2906
             head = head.Substring(0, paren);
         string[] words = head.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
 
-        _g2923 = "";
-        Copyright_LorriVik_g401 = _g403 = _g2925 = _g2924 = _g167 = false;
-        _g2912 = Copyright_LorriVik_g2911 = Copyright_LorriVik_g2916 = _g2915 = false;
+        MemberName = "";
+        IsFunctionDeclaration = IsPropertyDeclaration = IsOperatorDeclaration = IsConstructorDeclaration = IsSharedMember = false;
+        IsOverride = IsNotOverridable = IsOverridable = IsMustOverride = false;
         for (int i = 0; i < words.Length; i++)
         {
             string word = words[i];
             if (Is(word, Keywords.Shared))
-                _g167 = true;
+                IsSharedMember = true;
             else if (Is(word, Keywords.Overrides))
-                _g2912 = true;
+                IsOverride = true;
             else if (Is(word, Keywords.Overridable))
-                Copyright_LorriVik_g2916 = true;
+                IsOverridable = true;
             else if (Is(word, Keywords.NotOverridable))
-                Copyright_LorriVik_g2911 = true;
+                IsNotOverridable = true;
             else if (Is(word, Keywords.MustOverride))
-                _g2915 = true;
+                IsMustOverride = true;
             else if (Is(word, Keywords.Function) || Is(word, Keywords.Sub) || Is(word, Keywords.Property) || Is(word, Keywords.Operator))
             {
-                Copyright_LorriVik_g401 = Is(word, Keywords.Function);
-                _g403 = Is(word, Keywords.Property);
-                _g2925 = Is(word, Keywords.Operator);
+                IsFunctionDeclaration = Is(word, Keywords.Function);
+                IsPropertyDeclaration = Is(word, Keywords.Property);
+                IsOperatorDeclaration = Is(word, Keywords.Operator);
                 // An operator's name is its symbol or keyword, which may stand right before "(".
-                _g2923 = _g2925 ? string.Join(" ", words, i + 1, words.Length - i - 1) : (i + 1 < words.Length ? words[i + 1] : "");
-                _g2924 = Is(word, Keywords.Sub) && Is(_g2923, "New");
+                MemberName = IsOperatorDeclaration ? string.Join(" ", words, i + 1, words.Length - i - 1) : (i + 1 < words.Length ? words[i + 1] : "");
+                IsConstructorDeclaration = Is(word, Keywords.Sub) && Is(MemberName, "New");
                 return;
             }
         }

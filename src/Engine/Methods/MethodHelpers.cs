@@ -9,9 +9,9 @@ using System.Text.RegularExpressions;
 /// </summary>
 internal static class _g1855
 {
-    public static string _g1872(string propertyName) => "get_" + ToSnakeCase(propertyName);
+    public static string GetterName(string propertyName) => "get_" + ToSnakeCase(propertyName);
 
-    public static string _g1875(string propertyName) => "set_" + ToSnakeCase(propertyName);
+    public static string SetterName(string propertyName) => "set_" + ToSnakeCase(propertyName);
 
     /// <summary>
     /// An underscore goes before each capital that follows a lower-case letter or digit, and before
@@ -55,7 +55,7 @@ internal static partial class _g554
 
     private static readonly Regex OperatorToken = new Regex(@"(?:\bNarrowing\s+)?\b" + Regex.Escape(Keywords.Operator) + @"\s*(?:(<=|>=|<>|!=|<<|>>|==|[-+*/%&=<>])|\b(Mod|And|Or|Xor|Not|CType)\s*)(?=\s*\()", RegexOptions.IgnoreCase);
 
-    public static void _g555(ref string line)
+    public static void ConvertOperatorName(ref string line)
     {
         Match match = OperatorToken.Match(line);
         if (!match.Success)
@@ -81,7 +81,7 @@ internal static partial class _g554
 /// </summary>
 internal static partial class _g1814
 {
-    public static string Copyright_LorriVik_g1831(string typeName)
+    public static string GetGenericPart(string typeName)
     {
         int start = typeName.IndexOf("(Of ", StringComparison.OrdinalIgnoreCase);
         if (start < 0)
@@ -100,7 +100,7 @@ internal static partial class _g1814
     /// in place of the type parameters it mentions (see _g734.Bind). matchCase compares the
     /// parameter names with case, which VB does not.
     /// </summary>
-    public static bool _g1818(string typeArguments, _g734 signature, string qualifier, ref string typeName, ref string declaredArguments, ref string arraySuffix, bool matchCase) => signature != null && signature.Bind(typeArguments, qualifier, matchCase, ref typeName, ref declaredArguments, ref arraySuffix);
+    public static bool TryBindMemberType(string typeArguments, _g734 signature, string qualifier, ref string typeName, ref string declaredArguments, ref string arraySuffix, bool matchCase) => signature != null && signature.Bind(typeArguments, qualifier, matchCase, ref typeName, ref declaredArguments, ref arraySuffix);
 }
 
 /// <summary>
@@ -113,7 +113,7 @@ internal static partial class _g3750
     private static readonly Regex Modifier = new Regex(@"^(Public|Private|Protected|Friend|Shared|Overrides|Overridable|NotOverridable|Overloads|Shadows|ReadOnly|WriteOnly|Default|Partial|Async|Iterator|Widening|Narrowing)$", RegexOptions.IgnoreCase);
     private static readonly Regex Lambda = new Regex(@"\b(Function|Sub)\s*\([^()]*\)\s*$", RegexOptions.IgnoreCase);
 
-    public static int Copyright_LorriVik_g3766(List<string> lines, int headerIndex)
+    public static int FindEndLine(List<string> lines, int headerIndex)
     {
         string keyword = BlockKeyword(lines[headerIndex]);
         if (keyword.Length == 0)
@@ -160,7 +160,7 @@ internal static partial class _g3750
 /// </summary>
 internal static class Copyright_LorriVik_g4226
 {
-    public static string _g4227(string typeName, string typeArguments, string arrayRank, Copyright_LorriVik_g4031._g4033 context, bool isTypeArgument) => HelperMethodsVBToPython.ConvertTypeName(typeName, typeArguments, arrayRank, context?.Data, isTypeArgument);
+    public static string ConvertTypeName(string typeName, string typeArguments, string arrayRank, Copyright_LorriVik_g4031._g4033 context, bool isTypeArgument) => HelperMethodsVBToPython.ConvertTypeName(typeName, typeArguments, arrayRank, context?.Data, isTypeArgument);
 }
 
 /// <summary>
@@ -168,11 +168,11 @@ internal static class Copyright_LorriVik_g4226
 /// </summary>
 internal class _g4027
 {
-    public readonly string _g652;
+    public readonly string Name;
 
     public _g4027(string name)
     {
-        _g652 = name;
+        Name = name;
     }
 }
 
@@ -180,8 +180,8 @@ internal static partial class Copyright_LorriVik_g4031
 {
     /// <summary>
     /// The conversion state under the names the shared passes use, a Context on PythonConversion's
-    /// ConversionData: Copyright_LorriVik_g4036 is the last line written (PreviousLine), _g4054 says
-    /// whether return paths are tracked and _g4035 holds them.
+    /// ConversionData: PreviousLine is the last line written (PreviousLine), TrackReturnPaths says
+    /// whether return paths are tracked and ReturnPaths holds them.
     /// </summary>
     internal class _g4033 : Context
     {
@@ -191,10 +191,10 @@ internal static partial class Copyright_LorriVik_g4031
 
         public static implicit operator _g4033(PythonConversion.ConversionData data) => data == null ? null : new _g4033(data);
 
-        public string Copyright_LorriVik_g4036 => Data.PreviousLine;
+        public string PreviousLine => Data.PreviousLine;
 
-        public bool _g4054 => Data.TrackReturnPaths;
+        public bool TrackReturnPaths => Data.TrackReturnPaths;
 
-        public ReturnPathTracker _g4035 => Data.ReturnPaths;
+        public ReturnPathTracker ReturnPaths => Data.ReturnPaths;
     }
 }

@@ -13,30 +13,30 @@ internal class MethodState : _g3830
 
     private bool inFragment;
 
-    public MethodState Clone => (MethodState)_g738;
+    public MethodState Clone => (MethodState)Copy;
 
-    public string Name => _g2923;
-    public bool IsFunction => Copyright_LorriVik_g401;
-    public bool IsProperty => _g403;
-    public bool IsOperator => _g2925;
-    public bool IsConstructor => _g2924;
-    public bool IsShared => _g167;
+    public string Name => MemberName;
+    public bool IsFunction => IsFunctionDeclaration;
+    public bool IsProperty => IsPropertyDeclaration;
+    public bool IsOperator => IsOperatorDeclaration;
+    public bool IsConstructor => IsConstructorDeclaration;
+    public bool IsShared => IsSharedMember;
 
     /// <summary>
     /// Properties are written as get_/set_ methods, so their own header, Get and Set lines are
     /// left out of the output.
     /// </summary>
-    public bool IsOmitted => _g403;
+    public bool IsOmitted => IsPropertyDeclaration;
 
     /// <summary>
     /// A property without a getter has no method to turn its header into.
     /// </summary>
-    public bool RemoveHeader => _g403 && !_g2938;
+    public bool RemoveHeader => IsPropertyDeclaration && !HasGetter;
 
-    public bool NeedsResultVariable => _g2909.Length > 0;
+    public bool NeedsResultVariable => ResultVariable.Length > 0;
 
-    public bool InSetter => Copyright_LorriVik_g2931;
-    public string SetterValueName => _g2932;
+    public bool InSetter => InsideSetter;
+    public string SetterValueName => SetterParameterName;
     public string SetterTypeName { get; private set; } = "";
     public string SetterTypeArguments { get; private set; } = "";
     /// <summary>
@@ -84,23 +84,23 @@ internal class MethodState : _g3830
         found = clause.Success;
         if (!found)
             return;
-        _g2922.Clear();
+        ImplementedNames.Clear();
         foreach (string name in clause.Groups[1].Value.Split(','))
         {
             if (name.Trim().Length > 0)
-                _g2922.Add(name.Trim());
+                ImplementedNames.Add(name.Trim());
         }
         line = line.Substring(0, clause.Index);
     }
 
     /// <summary>
-    /// Converts the header into a def line (see _g3845) and then prepares the body's return
+    /// Converts the header into a def line (see ConvertDeclaration) and then prepares the body's return
     /// values.
     /// </summary>
     public void ConvertHeader(string accessModifier, ref string line, bool inInterface, bool inModule, bool suppressShared, bool convertDefaults, List<string> parameterComments, List<string> lines, int lineIndex, bool isDelegate, PythonConversion.ConversionData data, out bool skipMethod)
     {
-        _g3845(accessModifier, ref line, inInterface, inModule, suppressShared, convertDefaults, parameterComments, lines, lineIndex, isDelegate, data, out skipMethod);
-        if (!skipMethod && !inInterface && !_g2915 && !isDelegate && lines != null)
+        ConvertDeclaration(accessModifier, ref line, inInterface, inModule, suppressShared, convertDefaults, parameterComments, lines, lineIndex, isDelegate, data, out skipMethod);
+        if (!skipMethod && !inInterface && !IsMustOverride && !isDelegate && lines != null)
             PrepareReturnValues(lines, lineIndex);
     }
 
@@ -112,20 +112,20 @@ internal class MethodState : _g3830
     /// </summary>
     private void PrepareReturnValues(List<string> lines, int lineIndex)
     {
-        if (!Copyright_LorriVik_g401 && !(_g403 && _g2938))
+        if (!IsFunctionDeclaration && !(IsPropertyDeclaration && HasGetter))
             return;
-        int end = _g3750.Copyright_LorriVik_g3766(lines, lineIndex);
+        int end = _g3750.FindEndLine(lines, lineIndex);
         if (end < 0)
             return;
-        Regex assignment = new Regex(@"^(\s*)" + Regex.Escape(_g2923) + @"\s*=(?!=)\s*(.*)$", RegexOptions.IgnoreCase);
+        Regex assignment = new Regex(@"^(\s*)" + Regex.Escape(MemberName) + @"\s*=(?!=)\s*(.*)$", RegexOptions.IgnoreCase);
         Regex exit = new Regex(@"^(Exit\s+(Function|Property)|End\s+(Function|Get))\b", RegexOptions.IgnoreCase);
-        bool inGetter = !_g403;
+        bool inGetter = !IsPropertyDeclaration;
         for (int i = lineIndex + 1; i < end; i++)
         {
             string text = lines[i].Trim();
-            if (_g403 && Regex.IsMatch(text, @"^End\s+Get\b", RegexOptions.IgnoreCase))
+            if (IsPropertyDeclaration && Regex.IsMatch(text, @"^End\s+Get\b", RegexOptions.IgnoreCase))
                 inGetter = false;
-            else if (_g403 && Regex.IsMatch(text, @"^(\w+\s+)?Get\b", RegexOptions.IgnoreCase))
+            else if (IsPropertyDeclaration && Regex.IsMatch(text, @"^(\w+\s+)?Get\b", RegexOptions.IgnoreCase))
                 inGetter = true;
             Match match = inGetter ? assignment.Match(lines[i]) : Match.Empty;
             if (!match.Success)
@@ -141,7 +141,7 @@ internal class MethodState : _g3830
             }
             else
             {
-                _g2909 = "temp" + _g2923;
+                ResultVariable = "temp" + MemberName;
             }
         }
     }
@@ -159,13 +159,13 @@ internal class MethodState : _g3830
     /// </summary>
     public void AddReturnVariable(List<string> lines, int lineIndex, ref int insertIndex)
     {
-        if (_g2909.Length == 0 || _g403)
+        if (ResultVariable.Length == 0 || IsPropertyDeclaration)
             return;
         insertIndex++;
         lines.Insert(insertIndex, Regex.Match(lines[lineIndex], @"^\s*").Value + Indent + ResultDeclaration);
     }
 
-    private string ResultDeclaration => "Dim " + _g2909 + " As " + _g2918 + _g2920 + _g2919;
+    private string ResultDeclaration => "Dim " + ResultVariable + " As " + ReturnTypeName + ReturnTypeArguments + ReturnArrayRank;
 
     private static string Indent => new string(' ', Options.Settings.SpaceIndent);
 
@@ -176,9 +176,9 @@ internal class MethodState : _g3830
     /// </summary>
     public void ConvertReturnValueAssignment(ref string line)
     {
-        if (_g2909.Length == 0 || _g2923.Length == 0 || !(Copyright_LorriVik_g401 || _g2930))
+        if (ResultVariable.Length == 0 || MemberName.Length == 0 || !(IsFunctionDeclaration || InsideGetter))
             return;
-        line = Regex.Replace(line, @"(?<![\w.])" + Regex.Escape(_g2923) + @"(?![\w(])", _g2909, RegexOptions.IgnoreCase);
+        line = Regex.Replace(line, @"(?<![\w.])" + Regex.Escape(MemberName) + @"(?![\w(])", ResultVariable, RegexOptions.IgnoreCase);
     }
 
     /// <summary>
@@ -192,22 +192,22 @@ internal class MethodState : _g3830
     /// </summary>
     public void ConvertResultVariable(ref string line, string variableName)
     {
-        if (_g2909.Length == 0 && (Copyright_LorriVik_g401 || _g2930))
-            _g2909 = variableName;
+        if (ResultVariable.Length == 0 && (IsFunctionDeclaration || InsideGetter))
+            ResultVariable = variableName;
         line = StringHelper.GetIndentation(line) + PythonConversion.PerformPythonAdjustments(line.Trim()).Trim();
     }
 
-    public void ConvertReturnStatement(ref string line) => Copyright_LorriVik_g3836(ref line);
+    public void ConvertReturnStatement(ref string line) => RewriteReturnStatement(ref line);
 
-    public void ConvertExitStatement(ref string line, PythonConversion.ConversionData data) => _g3840(ref line, data);
+    public void ConvertExitStatement(ref string line, PythonConversion.ConversionData data) => RewriteExitStatement(ref line, data);
 
-    public void SkipOmittedLine(ref string line, out bool skipLine) => _g3839(ref line, out skipLine);
+    public void SkipOmittedLine(ref string line, out bool skipLine) => CaptureSetterLine(ref line, out skipLine);
 
-    public void ConvertOmittedHeader(ref string line, List<string> lines, int lineIndex, bool keepName, StringBuilder outsideLines) => Copyright_LorriVik_g3841(ref line, lines, lineIndex, keepName, outsideLines);
+    public void ConvertOmittedHeader(ref string line, List<string> lines, int lineIndex, bool keepName, StringBuilder outsideLines) => ConvertPropertyHeader(ref line, lines, lineIndex, keepName, outsideLines);
 
-    public void SkipBody(ref string line, List<string> lines, ref int insertIndex) => _g3842(ref line, lines, ref insertIndex);
+    public void SkipBody(ref string line, List<string> lines, ref int insertIndex) => InsertAccessorHeaders(ref line, lines, ref insertIndex);
 
-    public void EndOmitted(List<string> lines, ref int insertIndex, bool isAbstract) => _g3843(lines, ref insertIndex, isAbstract);
+    public void EndOmitted(List<string> lines, ref int insertIndex, bool isAbstract) => InsertSetterSub(lines, ref insertIndex, isAbstract);
 
     /// <summary>
     /// Static locals are renamed only from start on.
@@ -215,7 +215,7 @@ internal class MethodState : _g3830
     public void ConvertStaticLocalAccess(ref string line, List<string> lines, int lineIndex, int start)
     {
         string rest = line.Substring(start);
-        _g3838(ref rest);
+        RenameStaticLocals(ref rest);
         line = line.Substring(0, start) + rest;
     }
 
@@ -225,7 +225,7 @@ internal class MethodState : _g3830
     public void ConvertConstructorHeader(ref string line, out int parameterCount)
     {
         line = Regex.Replace(line, @"\bdef\s+New\b", "def __init__", RegexOptions.IgnoreCase);
-        parameterCount = _g2937;
+        parameterCount = ParameterCount;
     }
 
     /// <summary>
@@ -235,18 +235,18 @@ internal class MethodState : _g3830
     /// </summary>
     public void AddImplementationAlias(ref string line, StringBuilder output, string name, string implementedName)
     {
-        if (name == _g2923 && !string.IsNullOrEmpty(implementedName) && !_g2922.Contains(implementedName))
-            _g2922.Add(implementedName);
+        if (name == MemberName && !string.IsNullOrEmpty(implementedName) && !ImplementedNames.Contains(implementedName))
+            ImplementedNames.Add(implementedName);
         var parameters = new List<_g4027>();
-        if (Copyright_LorriVik_g2921.Trim().Length > 0)
+        if (ParameterText.Trim().Length > 0)
         {
-            foreach (string parameter in StringSearch.SplitOutside(Copyright_LorriVik_g2921, ',', false))
+            foreach (string parameter in StringSearch.SplitOutside(ParameterText, ',', false))
             {
                 TypeDefaults.ParseParameter(parameter, out _, out string parameterName, out _, out _, out _, out _, out _);
                 parameters.Add(new _g4027(parameterName));
             }
         }
-        Copyright_LorriVik_g3846(ref line, output, parameters.Count, parameters);
+        WriteImplementationForwarders(ref line, output, parameters.Count, parameters);
     }
 
     /// <summary>
@@ -255,13 +255,13 @@ internal class MethodState : _g3830
     /// </summary>
     public void BeginGetter(int indentation)
     {
-        _g2930 = true;
-        GetterPrelude = _g403 && _g2909.Length > 0 ? new string(' ', indentation) + ResultDeclaration : "";
+        InsideGetter = true;
+        GetterPrelude = IsPropertyDeclaration && ResultVariable.Length > 0 ? new string(' ', indentation) + ResultDeclaration : "";
     }
 
     public void EndGetter()
     {
-        _g2930 = false;
+        InsideGetter = false;
         GetterPrelude = "";
     }
 
@@ -271,26 +271,26 @@ internal class MethodState : _g3830
     /// </summary>
     public void BeginSetter(int indentation, string accessModifier, string parameterType)
     {
-        Copyright_LorriVik_g2931 = true;
-        _g2914 = accessModifier;
-        SetterTypeArguments = _g1814.Copyright_LorriVik_g1831(parameterType);
+        InsideSetter = true;
+        SetterAccessModifier = accessModifier;
+        SetterTypeArguments = _g1814.GetGenericPart(parameterType);
         string typeName = SetterTypeArguments.Length > 0 ? parameterType.Replace(SetterTypeArguments, "") : parameterType;
         int rank = typeName.IndexOf('(');
         SetterIsArray = rank > -1 ? typeName.Substring(rank) : "";
         SetterTypeName = rank > -1 ? typeName.Substring(0, rank) : typeName;
 
-        _g2932 = "";
+        SetterParameterName = "";
         string setLine = App.ExamineLineConvert;
         int open = setLine.IndexOf('(');
         int close = setLine.LastIndexOf(')');
         if (!inFragment && open > -1 && close > open && setLine.Substring(open + 1, close - open - 1).Trim().Length > 0)
         {
             TypeDefaults.ParseParameter(setLine.Substring(open + 1, close - open - 1), out _, out string valueName, out _, out _, out _, out _, out _);
-            _g2932 = valueName;
+            SetterParameterName = valueName;
         }
     }
 
-    public void EndSetter() => Copyright_LorriVik_g2931 = false;
+    public void EndSetter() => InsideSetter = false;
 
     /// <summary>
     /// At the end of a function, operator or getter whose end can still be reached, a return is
@@ -301,10 +301,10 @@ internal class MethodState : _g3830
         if (trackReturnPaths && returnPaths != null && returnPaths.ReachesEnd && !Regex.IsMatch(previousLine.Trim(), @"^return\b", RegexOptions.IgnoreCase))
         {
             // A getter's End Get stands at the level of its body; End Function one level above.
-            string bodyIndentation = indentation.Replace("\t", Indent) + (_g403 ? "" : Indent);
-            if (_g2909.Length == 0 && !withoutNote)
+            string bodyIndentation = indentation.Replace("\t", Indent) + (IsPropertyDeclaration ? "" : Indent);
+            if (ResultVariable.Length == 0 && !withoutNote)
                 ConversionNotes.Add(output, MessageSeverity.Note, InsertedReturnNote);
-            output.Append("\r\n" + bodyIndentation + "return " + (_g2909.Length > 0 ? _g2909 : _g2952));
+            output.Append("\r\n" + bodyIndentation + "return " + (ResultVariable.Length > 0 ? ResultVariable : DefaultReturnValue));
         }
         trackReturnPaths = false;
     }

@@ -347,8 +347,8 @@ internal sealed partial class CodeModel
 
     /// <summary>
     /// Each field or constant the line names bare is converted by its _g4150, which qualifies
-    /// and renames every reference to it: a class's own at class level (Copyright_LorriVik_g4156),
-    /// another module's in that module's scope (_g4157). On a declaration only the initializer
+    /// and renames every reference to it: a class's own at class level (ConvertClassLevelReferences),
+    /// another module's in that module's scope (ConvertSharedOrGlobalReferences). On a declaration only the initializer
     /// after '=' is looked at.
     /// </summary>
     private void ConvertFields(ref string line, bool isDeclaration, StringBuilder output, List<string> lines, ref int lineIndex, Dictionary<string, int> localCounts, bool isStatement, ConversionData data)
@@ -371,9 +371,9 @@ internal sealed partial class CodeModel
             if (member == null || member.Owner == null)
                 continue;
             if (member.Owner.IsModule && member.Owner != Current)
-                member.Field._g4157(ref code, member.Owner.PythonPath, scopeName, output, lines, lineIndex, ref lineIndex, isStatement, out _, localCounts, data);
+                member.Field.ConvertSharedOrGlobalReferences(ref code, member.Owner.PythonPath, scopeName, output, lines, lineIndex, ref lineIndex, isStatement, out _, localCounts, data);
             else
-                member.Field.Copyright_LorriVik_g4156(ref code, scopeName, output, lines, lineIndex, ref lineIndex, isStatement, out _, localCounts, data);
+                member.Field.ConvertClassLevelReferences(ref code, scopeName, output, lines, lineIndex, ref lineIndex, isStatement, out _, localCounts, data);
         }
         line = line.Substring(0, from) + code;
     }

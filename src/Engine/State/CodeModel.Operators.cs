@@ -16,7 +16,7 @@ internal sealed partial class CodeModel
     public static string OperatorMethodName(string vbOperator, bool isUnary)
     {
         string header = Keywords.Operator + " " + vbOperator + (isUnary ? "(X)" : "(X, Y)");
-        _g554._g555(ref header);
+        _g554.ConvertOperatorName(ref header);
         string name = header.Substring(0, header.IndexOf('(')).Trim();
         return name.StartsWith("op_", StringComparison.Ordinal) ? name : "op_" + vbOperator.ToLowerInvariant();
     }

@@ -29,7 +29,7 @@ internal static partial class Copyright_LorriVik_g4031
         private PassLines Lines => passLines.GetValue(Data, data => new PassLines(data));
 
         public bool QualifySharedMembers => Data.InsideMethod;
-        public bool _g4048 => QualifySharedMembers;
+        public bool InsideMethod => QualifySharedMembers;
 
         public ref List<string> TemporaryNames => ref Data.PendingLines;
         public ref List<string> RequiresNonNullable => ref Data.PendingLines;

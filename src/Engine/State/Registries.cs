@@ -139,7 +139,7 @@ internal static partial class HelperCodeRegistry
 /// </summary>
 internal static class _g284
 {
-    public static void _g287(string className)
+    public static void RegisterHelperClass(string className)
     {
         if (CodeModel.Instance.FindType(className) == null)
             CodeModel.Instance.RegisterType(className, 0, null);

@@ -39,7 +39,7 @@ internal sealed class ReturnPathTracker
     /// True while the code being converted can still be reached; set to false by a return.
     /// </summary>
     public bool ReachesEnd { get; set; } = true;
-    public bool _g3397 { get => ReachesEnd; set => ReachesEnd = value; }
+    public bool IsReachable { get => ReachesEnd; set => ReachesEnd = value; }
 
     /// <summary>
     /// Opens a construct. canBeSkipped is true for a conditional (If, Case), whose branches may all

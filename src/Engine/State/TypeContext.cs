@@ -58,7 +58,7 @@ internal sealed class TypeContext
     /// </summary>
     public string ModuleName => filePath.Length > 0 ? Path.GetFileNameWithoutExtension(filePath) : types.Count > 0 ? types[0].Symbol.Name : "";
 
-    public string _g2233() => ModuleName;
+    public string GetModuleName() => ModuleName;
 
     public void PushNamespace(string name) => namespaces.Add(name);
 
@@ -133,7 +133,7 @@ internal sealed class TypeContext
     /// </summary>
     public string MemberQualifier => Top?.Symbol.PythonPath ?? "";
 
-    public string _g2242 => MemberQualifier;
+    public string CurrentTypePath => MemberQualifier;
 
     public void AddBaseType(string typeName, string typeArguments)
     {

@@ -20,7 +20,7 @@ static partial class TransFunctions
     /// </summary>
     public static void PrepareLine(ref string line)
     {
-        if (_g3638._g3649(line))
+        if (_g3638.StartsWithAttribute(line))
         {
             int open = line.IndexOf('<');
             line = line.Substring(0, open) + line.Substring(StringSearch.MatchingBracket(line, open) + 1).TrimStart();
@@ -301,7 +301,7 @@ static partial class TransFunctions
     }
 
     /// <summary>Drops the VB6 assignment keywords Let and Set in "Let x = 1" and "Set x = y".</summary>
-    public static void _g1949(ref string line)
+    public static void RemoveLetAndSet(ref string line)
     {
         string text = line.TrimStart();
         if ((StartsWord(text, "Let") || StartsWord(text, "Set")) && text.Length > 4 && (char.IsLetter(text[4]) || text[4] == '_') && Find(text, "=", 4, false, true) > 4)
@@ -309,7 +309,7 @@ static partial class TransFunctions
     }
 
     /// <summary>The VB6 loop end Wend is the End While VB.NET expects.</summary>
-    public static void _g3479(ref string line)
+    public static void ConvertWend(ref string line)
     {
         if (line.Trim() == "Wend")
             line = StringHelper.GetIndentation(line) + "End While";
@@ -335,7 +335,7 @@ static partial class TransFunctions
     }
 
     /// <summary>Removes a method's type-parameter list "(Of T)", so the first "(" is the parameter list.</summary>
-    public static void _g3539(ref string line)
+    public static void RemoveMethodTypeParameters(ref string line)
     {
         int open = MemberNameEnd(line);
         while (open > -1 && open < line.Length && line[open] == ' ')
@@ -348,7 +348,7 @@ static partial class TransFunctions
     }
 
     /// <summary>A member header without a parameter list gets "()" after its name.</summary>
-    public static void _g3520(ref string line)
+    public static void AddMissingParameterList(ref string line)
     {
         int end = MemberNameEnd(line);
         if (end > -1 && (end >= line.Length || line.Substring(end).TrimStart().Length == 0 || line.Substring(end).TrimStart()[0] != '('))
@@ -356,7 +356,7 @@ static partial class TransFunctions
     }
 
     /// <summary>A module member is shared: with markStatic its def gets the @staticmethod decorator.</summary>
-    public static void _g3497(ref string line, bool markStatic)
+    public static void AddStaticMethodDecorator(ref string line, bool markStatic)
     {
         if (markStatic)
             line = StringHelper.GetIndentation(line) + "@staticmethod\r\n" + line;
@@ -366,7 +366,7 @@ static partial class TransFunctions
     /// A member that implements an interface member under the same name must keep that name, so
     /// the private marking (the temporary prefix or the leading underscores) leaves its def name.
     /// </summary>
-    public static void Copyright_LorriVik_g3496(ref string line)
+    public static void RemovePrivateMarking(ref string line)
     {
         int def = Find(line, "def", 0, true, false);
         if (def < 0)

@@ -11,13 +11,13 @@ using System.Text;
 static partial class TransFunctions
 {
     /// <summary>Conversion functions rewritten by ConvertExplicitCastExpressions.</summary>
-    private static readonly string[] _g3480 = { "CBool", "CByte", "CChar", "CDate", "CDbl", "CDec", "CInt", "CLng", "CObj", "CSByte", "CShort", "CSng", "CStr", "CUInt", "CULng", "CUShort" };
+    private static readonly string[] CastFunctionNames = { "CBool", "CByte", "CChar", "CDate", "CDbl", "CDec", "CInt", "CLng", "CObj", "CSByte", "CShort", "CSng", "CStr", "CUInt", "CULng", "CUShort" };
 
     /// <summary>System.Convert methods rewritten by ConvertNonExplicitCastMethods.</summary>
-    private static readonly string[] _g3482 = { "ToBoolean", "ToByte", "ToChar", "ToDateTime", "ToDecimal", "ToDouble", "ToInt16", "ToInt32", "ToInt64", "ToSByte", "ToSingle", "ToString", "ToUInt16", "ToUInt32", "ToUInt64" };
+    private static readonly string[] SystemConvertMethods = { "ToBoolean", "ToByte", "ToChar", "ToDateTime", "ToDecimal", "ToDouble", "ToInt16", "ToInt32", "ToInt64", "ToSByte", "ToSingle", "ToString", "ToUInt16", "ToUInt32", "ToUInt64" };
 
     /// <summary>The comparison operators (already converted) whose Nothing operand may stand for "".</summary>
-    private static readonly string[] Copyright_LorriVik_g3486 = { "==", "!=" };
+    private static readonly string[] NothingComparisonOperators = { "==", "!=" };
 
     private static readonly string[] Comparisons = { "==", "!=", "<>", "<=", ">=", "<", ">", "IsNot", "Is" };
     private static readonly string[] Negated = { "!=", "==", "==", ">", "<", ">=", "<=", "Is", "IsNot" };
@@ -530,9 +530,9 @@ static partial class TransFunctions
         ConvertDirectCast(ref line);
         ConvertExplicitCastExpressions(ref line);
         ConvertNonExplicitCastMethods(ref line);
-        foreach (string function in _g3480)
+        foreach (string function in CastFunctionNames)
             if (CastConverter.CastFor(function).Length == 0)
-                _g2104._g2124(ref line, function, 1, true);
+                _g2104.ReplaceCallsByArgument(ref line, function, 1, true);
     }
 
     /// <summary>

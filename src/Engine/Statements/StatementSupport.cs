@@ -136,7 +136,7 @@ internal static partial class _g2353
     /// trailing comment keep theirs. A space between a name and its "(" goes, as in VB's own
     /// layout ("CInt (x)" is "CInt(x)"); after a keyword such as If, And or Set it stays.
     /// </summary>
-    public static void _g2394(ref string line)
+    public static void NormalizeSpaces(ref string line)
     {
         string indent = StringSearch.LeadingWhitespace(line);
         System.Text.StringBuilder result = new System.Text.StringBuilder(indent);
@@ -182,12 +182,12 @@ internal static partial class _g2353
         return StringSearch.WordBefore(text, -1, false);
     }
 
-    private static bool IsCallName(string word) => word.Length > 0 && !char.IsDigit(word[0]) && (!_g1983.Copyright_LorriVik_g2001(word) || _g1983.IsBuiltInFunction(word)) && !_g1983._g2003(word);
+    private static bool IsCallName(string word) => word.Length > 0 && !char.IsDigit(word[0]) && (!_g1983.IsVBReservedWord(word) || _g1983.IsBuiltInFunction(word)) && !_g1983.IsQueryKeyword(word);
 
     /// <summary>
     /// A documentation build keeps comment lines as they are; true when the line is one.
     /// </summary>
-    public static bool _g2433(ref string line)
+    public static bool IsCommentLine(ref string line)
     {
         line = line.TrimEnd();
         return line.TrimStart().StartsWith("//", StringComparison.Ordinal);
