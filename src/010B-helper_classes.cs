@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-internal class MethodDetails : _g3143
+internal class MethodDetails : MethodDetailsBase
 {
     public MethodDetails(string name, int index, bool isFunction, string returnType, string typeArguments, string modifiers, string declaration, int parameterCount, int requiredParameterCount, List<MethodParameter> parameters)
     {
@@ -62,7 +62,7 @@ internal class EnumConverter
         if(pos > -1)
         {
             underlyingTypeName = line.Substring(pos + Keywords.As.Length).Trim();
-            underlyingType = Copyright_LorriVik_g2636.BuiltInTypeOf(underlyingTypeName);
+            underlyingType = BuiltInTypeTables.BuiltInTypeOf(underlyingTypeName);
         }
         else
         {
@@ -71,7 +71,7 @@ internal class EnumConverter
         }
         // The header is rebuilt as a Python class deriving from Enum. Any "As type" clause is
         // dropped from the output line but kept in underlyingTypeName.
-        line = StringSearch.LeadingWhitespace(line) + "class " + _g3638.GetEnumName(line) + "(Enum):";
+        line = StringSearch.LeadingWhitespace(line) + "class " + DeclarationLines.GetEnumName(line) + "(Enum):";
     }
 
     public void ConvertMember(ref string line, List<string> lines, int lineIndex)
@@ -97,7 +97,7 @@ internal class EnumConverter
         
         if(Options.Python.EnumItemsAllCaps)
         {
-            string memberName = _g1842.WordAt(line, 0);
+            string memberName = WordSearch.WordAt(line, 0);
             line = StringSearch.ReplaceAll(line, memberName, memberName.ToUpper(), false, true);
         }
         // Trailing commas and spaces are stripped so that an appended " = n" sits directly after
@@ -145,7 +145,7 @@ internal static partial class HelperCodeRegistry
             // empty class name and is never passed.
             IsUsed = true;
             if(App.IsSnippetConversion && className.Length > 0)
-                _g284.RegisterHelperClass(className);
+                SnippetHelperTypes.RegisterHelperClass(className);
         }
 
         public void Reset()
@@ -252,7 +252,7 @@ internal static partial class HelperCodeRegistry
                     contents = entries[key].Text + "\r\n";
                 if(Options.Dest.UseSlashNLineEndings)
                     contents = contents.Replace("\r\n", "\n");
-                Dorbevo_VB_Converter_To_Cs.Classes.FileHelper.WriteAllText(path, contents, new System.Text.UTF8Encoding(_g1077.WriteByteOrderMark));
+                Dorbevo_VB_Converter_To_Cs.Classes.FileHelper.WriteAllText(path, contents, new System.Text.UTF8Encoding(OutputFileEncoding.WriteByteOrderMark));
             }
         }
     }

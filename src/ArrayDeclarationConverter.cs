@@ -17,7 +17,7 @@ internal class ArrayDeclarationConverter {
     public readonly List<RankSpecifierInfo> RankSpecifierInfoList;
     public readonly string VariableTypeName;
     public readonly int MultidimensionalArrayRank;
-    public readonly SizePermittedPositions SizePermittedRankSpecifierPositions;
+    public readonly MemberCallInfo SizePermittedRankSpecifierPositions;
     public readonly ConversionOptions Options;
 
     public ArrayDeclarationConverter(string pVariableTypeName, string pDeclaredElementType, string pVariableName, int pArrayUpperBounds, bool pArrayIsNonZeroLowerBounds, bool pIsReferenceType, bool pIsObject, int pRank, int pMultidimensionalArrayRank, List<RankSpecifierInfo> pRankSpecifierInfoList, bool pIsMultidimensionalArray, ConversionOptions pOptions) {
@@ -36,10 +36,10 @@ internal class ArrayDeclarationConverter {
 
         // Only the first and last three flags depend on this instance; the two false arguments are
         // fixed for every declaration converted here.
-        SizePermittedRankSpecifierPositions = new SizePermittedPositions(_arrayIsNonZeroLowerBounds, false, false, Rank > 0, Rank, MultidimensionalArrayRank, pIsMultidimensionalArray, IsReferenceType);
+        SizePermittedRankSpecifierPositions = new MemberCallInfo(_arrayIsNonZeroLowerBounds, false, false, Rank > 0, Rank, MultidimensionalArrayRank, pIsMultidimensionalArray, IsReferenceType);
     }
 
-    public bool ConvertArrayDeclaration(ref string s, int p, string expression, bool pIsDim, StringBuilder pBlockCommentBuilder, List<string> pHoistToOutsidePreBlock, ref int pHoistCounter, Dictionary<string, int> pMapVbHoistedNameAndTypeDescriptorIndexToCSharpHoistedName, ref bool pBlockNeedsIndentAdded, bool pDimIntIsBaseZeroMinusOne, bool pIndexIsBase0, HoistingState.ArrayHoistInfo pHoistArrayAsNonNullable) {
+    public bool ConvertArrayDeclaration(ref string s, int p, string expression, bool pIsDim, StringBuilder pBlockCommentBuilder, List<string> pHoistToOutsidePreBlock, ref int pHoistCounter, Dictionary<string, int> pMapVbHoistedNameAndTypeDescriptorIndexToCSharpHoistedName, ref bool pBlockNeedsIndentAdded, bool pDimIntIsBaseZeroMinusOne, bool pIndexIsBase0, ConversionPass.ArrayHoistInfo pHoistArrayAsNonNullable) {
         string collectionLeftNonInit;
         string rankSpecifiers;
         int endIndex;
@@ -64,7 +64,7 @@ internal class ArrayDeclarationConverter {
     /// Returns true when the rank section was handled, even if nothing was changed; s is only
     /// rewritten when some entry was converted or hoisted.
     /// </summary>
-    private bool ConvertRankSpecifiers(ref string s, string pRankSpecifiersFixed, bool pIsOverTyped, int p, StringBuilder pBlockCommentBuilder, List<string> pHoistToOutsidePreBlock, ref int pHoistCounter, Dictionary<string, int> pMapVbHoistedNameAndTypeDescriptorIndexToCSharpHoistedName, ref bool pBlockNeedsIndentAdded, bool pDimIntIsBaseZeroMinusOne, bool pIndexIsBase0, HoistingState.ArrayHoistInfo pHoistArrayAsNonNullable) {
+    private bool ConvertRankSpecifiers(ref string s, string pRankSpecifiersFixed, bool pIsOverTyped, int p, StringBuilder pBlockCommentBuilder, List<string> pHoistToOutsidePreBlock, ref int pHoistCounter, Dictionary<string, int> pMapVbHoistedNameAndTypeDescriptorIndexToCSharpHoistedName, ref bool pBlockNeedsIndentAdded, bool pDimIntIsBaseZeroMinusOne, bool pIndexIsBase0, ConversionPass.ArrayHoistInfo pHoistArrayAsNonNullable) {
         string typeName;
         if (pIsOverTyped)
             typeName = _declaredElementType;

@@ -1,4 +1,4 @@
-internal static partial class Copyright_LorriVik_g2636
+internal static partial class BuiltInTypeTables
 {
 	/// <summary>
 	/// These maps use the default string comparer, so lookups are case-sensitive and ordinal. A key
@@ -39,7 +39,7 @@ internal static partial class Copyright_LorriVik_g2636
 	/// </summary>
 	private static readonly System.Collections.Generic.List<string> _g2653 = new System.Collections.Generic.List<string> ();
 
-	private static readonly System.Collections.Generic.List<_g2667> LiteralSuffixes = new System.Collections.Generic.List<Copyright_LorriVik_g2636._g2667>()
+	private static readonly System.Collections.Generic.List<LiteralSuffix> LiteralSuffixes = new System.Collections.Generic.List<BuiltInTypeTables.LiteralSuffix>()
 	{
 	};
 
@@ -81,19 +81,19 @@ internal static partial class Copyright_LorriVik_g2636
 	/// Same key rules as the maps above: exact casing, no null keys, and no duplicate keys. Adding
 	/// a key twice with Add throws ArgumentException.
 	/// </summary>
-	private static readonly System.Collections.Generic.Dictionary<string, _g412> CastFunctions = new System.Collections.Generic.Dictionary<string, Copyright_LorriVik_g2636._g412>()
+	private static readonly System.Collections.Generic.Dictionary<string, ConversionFunction> CastFunctions = new System.Collections.Generic.Dictionary<string, BuiltInTypeTables.ConversionFunction>()
 	{
 	};
 
-	private static readonly System.Collections.Generic.Dictionary<string, _g412> _g2664 = new System.Collections.Generic.Dictionary<string, Copyright_LorriVik_g2636._g412>()
+	private static readonly System.Collections.Generic.Dictionary<string, ConversionFunction> _g2664 = new System.Collections.Generic.Dictionary<string, BuiltInTypeTables.ConversionFunction>()
 	{
 	};
 
-	private static readonly System.Collections.Generic.Dictionary<string, _g412> _g2665 = new System.Collections.Generic.Dictionary<string, Copyright_LorriVik_g2636._g412>()
+	private static readonly System.Collections.Generic.Dictionary<string, ConversionFunction> _g2665 = new System.Collections.Generic.Dictionary<string, BuiltInTypeTables.ConversionFunction>()
 	{
 	};
 
-	private static readonly System.Collections.Generic.Dictionary<string, _g412> Copyright_LorriVik_g2666 = new System.Collections.Generic.Dictionary<string, Copyright_LorriVik_g2636._g412>()
+	private static readonly System.Collections.Generic.Dictionary<string, ConversionFunction> Copyright_LorriVik_g2666 = new System.Collections.Generic.Dictionary<string, BuiltInTypeTables.ConversionFunction>()
 	{
 	};
 

@@ -2771,12 +2771,12 @@ static partial class HelperClassesVBToPython
     public static void ConvertSingleQuotedMultilineStrings(ref string fileText)
     {
         int tempTagIndex = -1;
-        while ((tempTagIndex = StringUtils.IndexOf(fileText, "\"" + _g3342.MultilineOpenTagMarker, tempTagIndex + 1)) > -1)
+        while ((tempTagIndex = StringUtils.IndexOf(fileText, "\"" + SourceCleanup.MultilineOpenTagMarker, tempTagIndex + 1)) > -1)
         {
             if (App.Cancelled)
                 return;
 
-            int tempCloseTagIndex = StringUtils.IndexOf(fileText, _g3342.MultilineCloseTagMarker, tempTagIndex + _g3342.MultilineOpenTagMarker.Length);
+            int tempCloseTagIndex = StringUtils.IndexOf(fileText, SourceCleanup.MultilineCloseTagMarker, tempTagIndex + SourceCleanup.MultilineOpenTagMarker.Length);
             if (tempCloseTagIndex == -1)
                 break;
 
@@ -2784,14 +2784,14 @@ static partial class HelperClassesVBToPython
             if (lastQuoteIndex == -1)
                 break;
 
-            int first = tempTagIndex + "\"".Length + _g3342.MultilineOpenTagMarker.Length;
+            int first = tempTagIndex + "\"".Length + SourceCleanup.MultilineOpenTagMarker.Length;
             string stringContent = fileText.Substring(first, tempCloseTagIndex - first);
 
             // Backslashes must be doubled before the quote markers become real quotes and before
             // escapes are added. Reversing the order would double the backslashes of the escapes
             // just inserted.
             stringContent = stringContent.Replace("\\", "\\\\");
-            stringContent = stringContent.Replace(_g3342.MultilineDoubleQuoteMarker, "\"");
+            stringContent = stringContent.Replace(SourceCleanup.MultilineDoubleQuoteMarker, "\"");
 
             int checkDoubleOpenIndex = -1;
             // Escapes runs of double quotes so they cannot close the triple-quoted result early. A
@@ -2833,7 +2833,7 @@ static partial class HelperClassesVBToPython
 
             // Line-join markers become real line breaks only after quote escaping. Quote runs are
             // therefore counted within the joined text as one continuous string.
-            stringContent = stringContent.Replace(_g3342.MultilineLineJoinMarker, "\r\n");
+            stringContent = stringContent.Replace(SourceCleanup.MultilineLineJoinMarker, "\r\n");
 
             // The replaced range runs from the opening quote of the open marker through the quote
             // that follows the close marker, so both marker quotes are consumed along with the

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 internal class MemberEntry
 {
-    public readonly _g385 Kind;
+    public readonly MemberEntryKind Kind;
     public readonly string Name;
     public readonly bool IsShared;
     public readonly string ClassName;
@@ -11,25 +11,25 @@ internal class MemberEntry
     public readonly bool IsFunction;
     public readonly bool IsPrivate;
     public readonly bool HasTypeInfo;
-    public readonly _g734 Scope;
-    public readonly _g400 CallInfo;
+    public readonly TypeSignature Scope;
+    public readonly MemberCallInfo CallInfo;
     public readonly int ParameterCount;
     public readonly int RequiredParameterCount;
     public readonly List<MethodParameter> Parameters;
     public readonly bool HasParamArray;
     public readonly bool IsOverloaded;
     public readonly bool IsDefault;
-    public readonly _g162 Accessibility;
-    private _g4159 typeInfo;
+    public readonly AccessLevel Accessibility;
+    private DataTypeInfo typeInfo;
     private readonly string typeName;
     private readonly string typeArguments;
     private readonly string arraySuffix;
     private readonly bool isNullable;
     private bool typeInfoCreated;
 
-    public MemberEntry(_g385 kind,
+    public MemberEntry(MemberEntryKind kind,
             string name, string typeName, bool isPrivate, bool isShared, string className, int lineIndex, bool isOverloaded, bool isDefault, string typeArguments, string arraySuffix,
-            List<MethodParameter> parameters, int requiredParameterCount, _g734 scope, bool isFunction, bool isNullable, bool isExtension, _g162 accessibility)
+            List<MethodParameter> parameters, int requiredParameterCount, TypeSignature scope, bool isFunction, bool isNullable, bool isExtension, AccessLevel accessibility)
     {
         Name = name;
         Kind = kind;
@@ -55,17 +55,17 @@ internal class MemberEntry
         IsDefault = isDefault;
         Scope = scope;
 
-        if(kind == _g385.Methods)
-            CallInfo = new _g400(isFunction, false, false, (ParameterCount > 0), ParameterCount, RequiredParameterCount, HasParamArray, isShared);
-        else if(kind == _g385.Properties)
-            CallInfo = new _g400(false, false, true, false, 0, 0, false, isShared);
+        if(kind == MemberEntryKind.Methods)
+            CallInfo = new MemberCallInfo(isFunction, false, false, (ParameterCount > 0), ParameterCount, RequiredParameterCount, HasParamArray, isShared);
+        else if(kind == MemberEntryKind.Properties)
+            CallInfo = new MemberCallInfo(false, false, true, false, 0, 0, false, isShared);
         
         IsFunction = isFunction;
         this.typeName = typeName;
         this.isNullable = isNullable;
         this.typeArguments = typeArguments;
         this.arraySuffix = arraySuffix;
-        HasTypeInfo = isFunction || kind == _g385.Fields || kind == _g385.Properties;
+        HasTypeInfo = isFunction || kind == MemberEntryKind.Fields || kind == MemberEntryKind.Properties;
         // A member with an empty type name never gets type information, even if it is a function,
         // field or property.
         if(HasTypeInfo && this.typeName.Length == 0)
@@ -80,7 +80,7 @@ internal class MemberEntry
         }
     }
 
-    public _g4159 TypeInfo
+    public DataTypeInfo TypeInfo
     {
         get
         {
@@ -88,7 +88,7 @@ internal class MemberEntry
             // instance.
             if(HasTypeInfo && !typeInfoCreated && typeName.Length > 0)
             {
-                typeInfo = new _g4159(typeName, typeArguments, arraySuffix, Scope, isNullable);
+                typeInfo = new DataTypeInfo(typeName, typeArguments, arraySuffix, Scope, isNullable);
                 typeInfoCreated = true;
             }
             return typeInfo;

@@ -1,9 +1,9 @@
-internal partial class MethodParameter : _g780
+internal partial class MethodParameter : MethodParameterBase
 {
     /// <summary>
     /// The type info is built in the constructor so that TypeInfo is never null after construction.
     /// </summary>
-    public MethodParameter(string name, bool isByRef, bool isOptional, string typeName, string typeArguments, string derivationClassName, string interfaceClassName, _g734 scope, bool isParamArray) : 
+    public MethodParameter(string name, bool isByRef, bool isOptional, string typeName, string typeArguments, string derivationClassName, string interfaceClassName, TypeSignature scope, bool isParamArray) : 
         base(name, typeName, isByRef, isOptional, isParamArray, typeArguments, derivationClassName, interfaceClassName, scope)
     {
         UpdateTypeInfo();
@@ -44,7 +44,7 @@ internal partial class MethodParameter : _g780
 
         // Locals receive the names by ref, so a failed lookup leaves the parameter's own fields
         // unchanged and returns the current TypeInfo.
-        if(_g1814.TryBindMemberType(qualifier, GenericContext, memberName, ref locationClassName, ref derivationClassName, ref interfaceClassName, false))
+        if(GenericTypeParts.TryBindMemberType(qualifier, GenericContext, memberName, ref locationClassName, ref derivationClassName, ref interfaceClassName, false))
         {
             resolved = true;
             return new InitializerValueConverter(locationClassName, derivationClassName, interfaceClassName);

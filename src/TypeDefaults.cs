@@ -5,7 +5,7 @@ internal static class TypeDefaults
     public static string DefaultValue(BuiltInType type)
     {
         // Every type matched by _g2636.IsIntegralType defaults to "0" before the switch is reached.
-        if(Copyright_LorriVik_g2636.IsIntegralType(type))
+        if(BuiltInTypeTables.IsIntegralType(type))
             return "0";
         switch(type)
         {
@@ -43,7 +43,7 @@ internal static class TypeDefaults
     {
         if(!skipIntrinsic)
         {
-            BuiltInType type = Copyright_LorriVik_g2636.BuiltInTypeOf(typeName);
+            BuiltInType type = BuiltInTypeTables.BuiltInTypeOf(typeName);
             if(type != BuiltInType.None)
                 return DefaultValue(type);
         }
@@ -52,7 +52,7 @@ internal static class TypeDefaults
         // Nullable defaults to "None" only when type arguments are present.
         if(typeName == "System.Nullable" && typeArguments.Length > 0)
             return "None";
-        if(_g1049.IsStructureType(typeName))
+        if(FrameworkTypes.IsStructureType(typeName))
             return "new " + typeName + "()";
         if(EnumRegistry.IsEnum(typeName))
             return "0";
@@ -134,13 +134,13 @@ internal static class TypeDefaults
                 for(int i = lineIndex + 1; i < lines.Count; i++)
                 {
                     string current = lines[i].Trim();
-                    // Blank lines, lines starting with _g292.CommentMarker (matched at the start of the
+                    // Blank lines, lines starting with CommentMarkers.CommentMarker (matched at the start of the
                     // trimmed line), lines starting with "#" and "ignore" placeholder lines are
                     // not counted.
-                    if(current.Length > 0 && !StringSearch.IsMatchAt(current, 0, _g292.CommentMarker, false, true, true) && current.TrimStart()[0] != '#' && current != "ignore")
+                    if(current.Length > 0 && !StringSearch.IsMatchAt(current, 0, CommentMarkers.CommentMarker, false, true, true) && current.TrimStart()[0] != '#' && current != "ignore")
                     {
                         string comment;
-                        _g292.SplitComment(ref current, out comment);
+                        CommentMarkers.SplitComment(ref current, out comment);
                         // If App._g64 is set after the comment split, the search stops with false.
                         if(App.CancelConversion)
                             return false;
@@ -167,10 +167,10 @@ internal static class TypeDefaults
             	for(int i = lineIndex + 1; i < lines.Count; i++)
             	{
                     string current = lines[i].Trim();
-                    if(current.Length > 0 && !StringSearch.IsMatchAt(current, 0, _g292.CommentMarker, false, true, true) && current.TrimStart()[0] != '#' && current != "ignore")
+                    if(current.Length > 0 && !StringSearch.IsMatchAt(current, 0, CommentMarkers.CommentMarker, false, true, true) && current.TrimStart()[0] != '#' && current != "ignore")
                     {
                         string comment;
-                        _g292.SplitComment(ref current, out comment);
+                        CommentMarkers.SplitComment(ref current, out comment);
                         if(App.CancelConversion)
                             return false;
                         if(StringSearch.IsMatchAt(current, 0, Keywords.While, false, false, true))
@@ -193,10 +193,10 @@ internal static class TypeDefaults
                 for(int i = lineIndex + 1; i < lines.Count; i++)
                 {
                     string current = lines[i].Trim();
-                    if(current.Length > 0 && !StringSearch.IsMatchAt(current, 0, _g292.CommentMarker, false, true, true) && current.TrimStart()[0] != '#' && current != "ignore")
+                    if(current.Length > 0 && !StringSearch.IsMatchAt(current, 0, CommentMarkers.CommentMarker, false, true, true) && current.TrimStart()[0] != '#' && current != "ignore")
                     {
                         string comment;
-                        _g292.SplitComment(ref current, out comment);
+                        CommentMarkers.SplitComment(ref current, out comment);
                         if(App.CancelConversion)
                             return false;
                         if(StringSearch.IsMatchAt(current, 0, Keywords.Do, false, false, true))
@@ -219,10 +219,10 @@ internal static class TypeDefaults
                 for(int i = lineIndex + 1; i < lines.Count; i++)
                 {
                     string current = lines[i].Trim();
-                    if(current.Length > 0 && !StringSearch.IsMatchAt(current, 0, _g292.CommentMarker, false, true, true) && current.TrimStart()[0] != '#' && current != "ignore")
+                    if(current.Length > 0 && !StringSearch.IsMatchAt(current, 0, CommentMarkers.CommentMarker, false, true, true) && current.TrimStart()[0] != '#' && current != "ignore")
                     {
                         string comment;
-                        _g292.SplitComment(ref current, out comment);
+                        CommentMarkers.SplitComment(ref current, out comment);
                         if(App.CancelConversion)
                             return false;
                         bool closed = false;

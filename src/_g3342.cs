@@ -1,4 +1,4 @@
-internal static class _g3342
+internal static class SourceCleanup
 {
 	private const string ColonMarker = "Quorvex_temp_colon";
 	private const string DashMarker = "Quorvex_temp_dash";
@@ -29,13 +29,13 @@ internal static class _g3342
 		NoState
 	}
 
-	static _g3342()
+	static SourceCleanup()
 	{
 		// Names listed in PythonReservedWords but not in VBReservedWords must always be escaped with '@' when they
 		// appear. "system" is added so a local named system does not clash with the System
 		// namespace.
-		foreach (string type in _g1983.PythonReservedWords)
-			if (!_g1983.VBReservedWords.Contains(type))
+		foreach (string type in NameLists.PythonReservedWords)
+			if (!NameLists.VBReservedWords.Contains(type))
 			{
 				EscapedNames.Add(type);
 				AllNames.Add(type);
@@ -77,7 +77,7 @@ internal static class _g3342
 			{
 				string newText = line.Substring(Start + 1, End - Start - 1);
 
-				if (_g1842.IsIdentifier(newText))
+				if (WordSearch.IsIdentifier(newText))
 				{
 					if (Start > 0 && (newText == Keywords.Delegate || newText == Keywords.Enum))
 					{
@@ -101,13 +101,13 @@ internal static class _g3342
 					// We remove the bracket.
 					line = line.Remove(End, 1);
 					line = line.Remove(Start, 1);
-					if (_g1983.IsPythonReservedWord(newText))
+					if (NameLists.IsPythonReservedWord(newText))
 						line = line.Substring(0, Start) + "@" + line.Substring(Start).TrimStart();
-					else if (_g1983.IsVBReservedWord(newText))
+					else if (NameLists.IsVBReservedWord(newText))
 					{
 						// A name that is a target keyword but a type or an enum-like member access
 						// ("Name.") is not escaped. This also applies when it follows As or New.
-						if (!Copyright_LorriVik_g2636.IsBuiltInTypeName(newText) && newText != Keywords.Enum ||
+						if (!BuiltInTypeTables.IsBuiltInTypeName(newText) && newText != Keywords.Enum ||
 						    (End - 1 >= line.Length || line[End - 1] != '.' || !char.IsUpper(newText[0])) &&
 						    !StringSearch.IsMatchEndingAt(line, Start - 1, " As ", false, false, false) &&
 						    !StringSearch.IsMatchEndingAt(line, Start - 1, " New ", false, false, false))
@@ -130,7 +130,7 @@ internal static class _g3342
 
 		if (line.IndexOf('.') > -1)
 		{
-			foreach (string strToAt in _g1983.VBReservedWords)
+			foreach (string strToAt in NameLists.VBReservedWords)
 			{
 				int Start3 = -1;
 				while ((Start3 = StringSearch.IndexOfOutsideLiterals(line, "." + strToAt, Start3 + 1, false, true)) > -1)
@@ -213,7 +213,7 @@ internal static class _g3342
 			do
 			{
 				int startIndex = keyLoc + seek.Length;
-				seek = _g1842.WordAt(line, startIndex);
+				seek = WordSearch.WordAt(line, startIndex);
 
 				if (seek.Length == 0)
 				{
@@ -262,7 +262,7 @@ internal static class _g3342
 	{
 		if (line.IndexOf(',') == -1)
 			return;
-		if (Copyright_LorriVik_g846.IndexOf(line, Keywords.ReDim) > -1)
+		if (OrdinalSearch.IndexOf(line, Keywords.ReDim) > -1)
 		{
 			if (StringSearch.IsMatchAt(line, 0, Keywords.ReDimPreserve, true, false, true))
 			{
@@ -314,14 +314,14 @@ internal static class _g3342
 		int Time = System.Environment.TickCount;
 		lineCount = 0;
 
-		_g2542.NormalizeSpecialCharacters(ref source);
+		CharacterCleanup.NormalizeSpecialCharacters(ref source);
 
 		var Lines = new System.Collections.Generic.List<string>(StringSearch.SplitLines(source));
 		if (App.TargetIsCpp)
 		{
 			int Start = -1;
 			// This loop only returns on cancel or breaks. Its result is not used further here.
-			while ((Start = Copyright_LorriVik_g846.IndexOf(source, Keywords.Imports + " System.Collections", Start + 1)) > -1)
+			while ((Start = OrdinalSearch.IndexOf(source, Keywords.Imports + " System.Collections", Start + 1)) > -1)
 			{
 				if (App.CancelConversion)
 					return "";
@@ -442,9 +442,9 @@ internal static class _g3342
 					{
 						// A keyword before a leading '.' keeps the space, so it is not glued onto
 						// the member. Otherwise the parts are joined with no space.
-						string previousWord = _g1842.DottedNameBefore(State.TrimEnd(), -1);
+						string previousWord = WordSearch.DottedNameBefore(State.TrimEnd(), -1);
 						if (previousWord.Length > 0 &&
-						    _g1983.IsVBReservedWord(previousWord))
+						    NameLists.IsVBReservedWord(previousWord))
 							Log = State + Log.Trim();
 						// make sure we do not add space 
 						else
@@ -461,9 +461,9 @@ internal static class _g3342
 				{
 					// Tabs in a comment line are only replaced in the indent, so tabs inside the
 					// comment text stay.
-					if (StringSearch.IsMatchAt(Log, 0, _g292.SourceMarker, true, true, true))
+					if (StringSearch.IsMatchAt(Log, 0, CommentMarkers.SourceMarker, true, true, true))
 					{
-						if (Copyright_LorriVik_g846.IndexOf(Log, "\t") > -1)
+						if (OrdinalSearch.IndexOf(Log, "\t") > -1)
 						{
 							int indent = Log.Length - Log.TrimStart().Length;
 							Log = Log.Substring(0, indent).Replace("\t", StringSearch.IndentUnit) + Log.Substring(indent);
@@ -474,23 +474,23 @@ internal static class _g3342
 				}
 
 				// if line is a comment, ok change comment symbol
-				if (!lineDone && !wasJoined && StringSearch.IsMatchAt(Log, 0, _g292.SourceMarker, true, true, true))
+				if (!lineDone && !wasJoined && StringSearch.IsMatchAt(Log, 0, CommentMarkers.SourceMarker, true, true, true))
 				{
 					// "'''" is a documentation comment and "''''" is not. Both change the marker,
 					// but only the plain comment path removes empty content.
 					if (StringSearch.IsMatchAt(Log, 0, "'''", true, true, true) && !StringSearch.IsMatchAt(Log, 0, "''''", true, true, true))
 					{
 						ConvertedCommentCount++;
-						Log = StringSearch.ReplaceText(Log, _g292.SourceMarker, _g292.CommentPrefix, false, false, true);
+						Log = StringSearch.ReplaceText(Log, CommentMarkers.SourceMarker, CommentMarkers.CommentPrefix, false, false, true);
 					}
 					else
 					{
-						_g2542.TrimTrailingWhiteSpace(ref Log);
+						CharacterCleanup.TrimTrailingWhiteSpace(ref Log);
 						// A comment that is empty after processing is dropped completely.
 						if (Log.Trim().Length == 0)
 							continue;
 						ConvertedCommentCount++;
-						Log = StringSearch.ReplaceText(Log, _g292.SourceMarker, _g292.CommentPrefix, false, false, true);
+						Log = StringSearch.ReplaceText(Log, CommentMarkers.SourceMarker, CommentMarkers.CommentPrefix, false, false, true);
 					}
 					lineDone = true;
 				}
@@ -501,13 +501,13 @@ internal static class _g3342
 					int remLoc = StringSearch.IndexOfWord(Log, "rem", 0, false);
 					if (remLoc > -1)
 					{
-						Log = StringSearch.ReplaceRange(Log, remLoc, 3, _g292.CommentPrefix);
+						Log = StringSearch.ReplaceRange(Log, remLoc, 3, CommentMarkers.CommentPrefix);
 						// The REM keyword is replaced by the comment marker, and one following
 						// space is removed. The marker is assumed to carry its own spacing.
-						if (remLoc + _g292.CommentPrefix.Length < Log.Length && char.IsWhiteSpace(Log[remLoc + _g292.CommentPrefix.Length]))
+						if (remLoc + CommentMarkers.CommentPrefix.Length < Log.Length && char.IsWhiteSpace(Log[remLoc + CommentMarkers.CommentPrefix.Length]))
 						{
 							// replace whitespace with the space needed after the comment symbol
-							Log = Log.Remove(remLoc + _g292.CommentPrefix.Length, 1);
+							Log = Log.Remove(remLoc + CommentMarkers.CommentPrefix.Length, 1);
 						}
 
 						ConvertedCommentCount++;
@@ -524,11 +524,11 @@ internal static class _g3342
 					{
 						// Either handler can take over the line, for example by rewriting Lines,
 						// and then the rest of the pipeline is skipped.
-						Copyright_LorriVik_g2246.ExpandReDim(Log, Lines, i, out bool continueProcess);
+						StatementExpansion.ExpandReDim(Log, Lines, i, out bool continueProcess);
 						if (continueProcess)
 							continue;
 
-						Copyright_LorriVik_g2246.ExpandErase(Log, Lines, i, out continueProcess);
+						StatementExpansion.ExpandErase(Log, Lines, i, out continueProcess);
 						if (continueProcess)
 							continue;
 
@@ -538,7 +538,7 @@ internal static class _g3342
 						bool hasInterpolatedString = StringSearch.IndexOfOutsideLiterals(Log, "$\"", 0, false, true) > -1;
 
 						if (!hasInterpolatedString)
-							_g292.SplitComment(ref Log, out strLine);
+							CommentMarkers.SplitComment(ref Log, out strLine);
 
 						JoinMultilineStringLiterals(ref Log, Lines, i, out bool inMultiLineString, out bool notClosed);
 
@@ -552,13 +552,13 @@ internal static class _g3342
 								MultilineLineBreakMarker, "").Replace(
 								MultilineDoubleQuoteMarker, "").Replace(
 								MultilineLineJoinMarker, "\r\n");
-							Log = _g292.CommentPrefix + Log;
+							Log = CommentMarkers.CommentPrefix + Log;
 							lineDone = true;
 						}
 						else if (hasInterpolatedString)
 						{
-							_g688.TidyInterpolatedStrings(ref Log, Lines, i);
-							_g292.SplitComment(ref Log, out strLine);
+							InterpolatedStringCleanup.TidyInterpolatedStrings(ref Log, Lines, i);
+							CommentMarkers.SplitComment(ref Log, out strLine);
 						}
 					}
 				}
@@ -575,7 +575,7 @@ internal static class _g3342
 						else if (StringSearch.IsMatchEndingAt(Log, Log.Length - 1, " _", true, true, true))
 						{
 							// if the next line is a comment the continuation character is dropped
-							if (i + 1 < Lines.Count && (StringSearch.IsMatchAt(Lines[i + 1], 0, _g292.SourceMarker, true, true, true) || IsRemComment(Lines[i + 1])))
+							if (i + 1 < Lines.Count && (StringSearch.IsMatchAt(Lines[i + 1], 0, CommentMarkers.SourceMarker, true, true, true) || IsRemComment(Lines[i + 1])))
 								Log = Log.TrimEnd(' ', '_');
 							else
 							{
@@ -598,7 +598,7 @@ internal static class _g3342
 								// Index of the last '[' of "<![CDATA[", so the content starts at
 								// xmllitQEnd + 1.
 								int xmllitQEnd = xmllit + "<![CDATA[".Length - 1;
-								int closeLoc = Copyright_LorriVik_g846.IndexOf(Log, "]]>", xmllitQEnd);
+								int closeLoc = OrdinalSearch.IndexOf(Log, "]]>", xmllitQEnd);
 								if (closeLoc > -1)
 								{
 									if (App.TargetIsCSharp)
@@ -621,7 +621,7 @@ internal static class _g3342
 									{
 										string line = Lines[j].TrimEnd();
 
-										closeLoc = Copyright_LorriVik_g846.IndexOf(line, "]]>", 0);
+										closeLoc = OrdinalSearch.IndexOf(line, "]]>", 0);
 										if (closeLoc > -1)
 										{
 											int closeEnd = closeLoc + 2;
@@ -751,11 +751,11 @@ internal static class _g3342
 														markculprit = true;
 													else
 													{
-														rootElement = _g1842.DottedNameAt(Log, xmllit + 1);
+														rootElement = WordSearch.DottedNameAt(Log, xmllit + 1);
 														// The root name is searched again after xmllit so
 														// that its end index can be checked for a
 														// self-closing "/>".
-														int rootElementEndingIndex = Copyright_LorriVik_g846.IndexOf(Log, rootElement, xmllit + 1) + rootElement.Length;
+														int rootElementEndingIndex = OrdinalSearch.IndexOf(Log, rootElement, xmllit + 1) + rootElement.Length;
 														if (StringSearch.IsMatchAt(Log, rootElementEndingIndex, "/>", true, true, true))
 															done = true;
 													}
@@ -789,7 +789,7 @@ internal static class _g3342
 													else
 													{
 														// Must be a partial xml literal
-														int nextLineIndex = _g2353.NextNonBlankLineIndex(Lines, ctr + 1);
+														int nextLineIndex = LineHelpers.NextNonBlankLineIndex(Lines, ctr + 1);
 														// The construct closes at the end of the line. The
 														// literal goes on only if the next non-skipped line
 														// starts with '<'.
@@ -813,7 +813,7 @@ internal static class _g3342
 													{
 														// if the xml literal is part of an expression, then
 														// it doesn't finish on this line.
-														int nextLineIndex = _g2353.NextNonBlankLineIndex(Lines, ctr + 1);
+														int nextLineIndex = LineHelpers.NextNonBlankLineIndex(Lines, ctr + 1);
 														// When the next line does not start with '<', the
 														// self-closing tag ends the expression.
 														if (nextLineIndex <= -1 || !StringSearch.IsMatchAt(Lines[nextLineIndex], 0, '<', true))
@@ -902,7 +902,7 @@ internal static class _g3342
 
 					App.CurrentLine = Log;
 
-					_g2542.TrimTrailingWhiteSpace(ref Log);
+					CharacterCleanup.TrimTrailingWhiteSpace(ref Log);
 
 					// Comment cleanup can leave nothing, for example a lone quote followed by
 					// blanks, and such a line is dropped.
@@ -913,7 +913,7 @@ internal static class _g3342
 					FixKeywordCasing(ref Log);
 					StringSearch.NormalizeIndentation(ref Log);
 
-					if (forDocumentation && _g2353.IsCommentLine(ref Log))
+					if (forDocumentation && LineHelpers.IsCommentLine(ref Log))
 						lineDone = true;
 				}
 
@@ -928,21 +928,21 @@ internal static class _g3342
 						// Spacing around = and <> before True, False, Nothing, Count and Length is
 						// made uniform so later passes can match one form. A named argument ":="
 						// is put back after each replacement.
-						if (Copyright_LorriVik_g846.IndexOf(Log, "True") > -1)
+						if (OrdinalSearch.IndexOf(Log, "True") > -1)
 						{
 							Log = StringSearch.ReplaceText(Log, "=True", " = True", true, true, true);
 							Log = StringSearch.ReplaceText(Log, ": = True", ":=True", true, true, true);
 							Log = StringSearch.ReplaceText(Log, "  = True", " = True", true, true, true);
 							Log = StringSearch.ReplaceText(Log, " =True", " = True", true, true, true);
 						}
-						if (Copyright_LorriVik_g846.IndexOf(Log, "False") > -1)
+						if (OrdinalSearch.IndexOf(Log, "False") > -1)
 						{
 							Log = StringSearch.ReplaceText(Log, "=False", " = False", true, true, true);
 							Log = StringSearch.ReplaceText(Log, ": = False", ":=False", true, true, true);
 							Log = StringSearch.ReplaceText(Log, "  = False", " = False", true, true, true);
 							Log = StringSearch.ReplaceText(Log, " =False", " = False", true, true, true);
 						}
-						if (Copyright_LorriVik_g846.IndexOf(Log, "Nothing") > -1)
+						if (OrdinalSearch.IndexOf(Log, "Nothing") > -1)
 						{
 							Log = StringSearch.ReplaceText(Log, "=Nothing", " = Nothing", true, true, true);
 							Log = StringSearch.ReplaceText(Log, ": = Nothing", ":=Nothing", true, true, true);
@@ -969,19 +969,19 @@ internal static class _g3342
 					// same for >
 					if (Log.IndexOf('>') > -1)
 					{
-						if (Copyright_LorriVik_g846.IndexOf(Log, "True") > -1)
+						if (OrdinalSearch.IndexOf(Log, "True") > -1)
 						{
 							Log = StringSearch.ReplaceText(Log, "<>True", " <> True", true, true, true);
 							Log = StringSearch.ReplaceText(Log, "  <> True", " <> True", true, true, true);
 							Log = StringSearch.ReplaceText(Log, " <>True", " <> True", true, true, true);
 						}
-						if (Copyright_LorriVik_g846.IndexOf(Log, "False") > -1)
+						if (OrdinalSearch.IndexOf(Log, "False") > -1)
 						{
 							Log = StringSearch.ReplaceText(Log, "<>False", " <> False", true, true, true);
 							Log = StringSearch.ReplaceText(Log, "  <> False", " <> False", true, true, true);
 							Log = StringSearch.ReplaceText(Log, " <>False", " <> False", true, true, true);
 						}
-						if (Copyright_LorriVik_g846.IndexOf(Log, "Nothing") > -1)
+						if (OrdinalSearch.IndexOf(Log, "Nothing") > -1)
 						{
 							Log = StringSearch.ReplaceText(Log, "<>Nothing", " <> Nothing", true, true, true);
 							Log = StringSearch.ReplaceText(Log, "  <> Nothing", " <> Nothing", true, true, true);
@@ -1010,10 +1010,10 @@ internal static class _g3342
 						}
 					}
 
-					_g2353.NormalizeSpaces(ref Log);
+					LineHelpers.NormalizeSpaces(ref Log);
 
 					// Remove Dim when it accompanies another modifier
-					if (Copyright_LorriVik_g846.IndexOf(Log, Keywords.Dim) > -1)
+					if (OrdinalSearch.IndexOf(Log, Keywords.Dim) > -1)
 					{
 						Log = StringSearch.ReplaceAll(Log, Keywords.Private + " " + Keywords.Dim, Keywords.Private, false, true);
 						Log = StringSearch.ReplaceAll(Log, Keywords.Dim + " " + Keywords.Private, Keywords.Private, false, true);
@@ -1034,7 +1034,7 @@ internal static class _g3342
 					}
 
 					// Track whether we are inside an enum block
-					if (!inEnum && _g3638.IsEnumDeclaration(Log))
+					if (!inEnum && DeclarationLines.IsEnumDeclaration(Log))
 					{
 						// An Enum declaration is only tracked when it has no modifiers, or the
 						// access and shadowing modifiers listed here.
@@ -1058,7 +1058,7 @@ internal static class _g3342
 						HelperClassesVBToPython.PreProcessPreprocessorDirectives(ref Log);
 						if (Log.Length == 0)
 							continue;
-						if (StringSearch.IsMatchAt(Log, 0, _g292.CommentPrefix, true, true, true) || (App.TargetIsCSharp || App.TargetIsCpp) && (StringSearch.IsMatchAt(Log, 0, "#pragma warning", true, true, true) || StringSearch.IsMatchAt(Log, 0, "#pragma warning", true, true, true)))
+						if (StringSearch.IsMatchAt(Log, 0, CommentMarkers.CommentPrefix, true, true, true) || (App.TargetIsCSharp || App.TargetIsCpp) && (StringSearch.IsMatchAt(Log, 0, "#pragma warning", true, true, true) || StringSearch.IsMatchAt(Log, 0, "#pragma warning", true, true, true)))
 							lineDone = true;
 						else if (App.TargetIsCSharp)
 						{
@@ -1090,10 +1090,10 @@ internal static class _g3342
 						{
 							string strToCheck = Log.Substring(0, colonIndex).Trim();
 
-							if ((!_g1842.IsIdentifier(strToCheck) || _g1983.IsVBReservedWord(strToCheck)) && !Numbers.IsNumeric(strToCheck))
+							if ((!WordSearch.IsIdentifier(strToCheck) || NameLists.IsVBReservedWord(strToCheck)) && !Numbers.IsNumeric(strToCheck))
 							    Log = Log.TrimEnd(':').TrimEnd();
 						}
-						else if (StringSearch.IndexOfOutsideLiterals(Log, "Assembly:", 0, false, false) == -1 && StringSearch.NextNonSpaceChar(Log, colonIndex + 1) != '=' && !_g3638.IsColonInDateLiteral(Log, colonIndex))
+						else if (StringSearch.IndexOfOutsideLiterals(Log, "Assembly:", 0, false, false) == -1 && StringSearch.NextNonSpaceChar(Log, colonIndex + 1) != '=' && !DeclarationLines.IsColonInDateLiteral(Log, colonIndex))
 						{
 							bool skipColonHandling = false;
 							string nextStatement = Log.Substring(colonIndex + 1).Trim();
@@ -1103,17 +1103,17 @@ internal static class _g3342
 							if (StringSearch.IsMatchAt(Log, 0, Keywords.Dim, true, false, true) && before.IndexOf('=') == -1)
 							{
 								int declarationIndex = StringSearch.IndexOfWord(Log, Keywords.Dim, 0, true);
-								string varName = _g1842.WordAt(Log, declarationIndex + Keywords.Dim.Length);
+								string varName = WordSearch.WordAt(Log, declarationIndex + Keywords.Dim.Length);
 								if (StringSearch.StartsWith(StringSearch.RemoveWhitespace(nextStatement), varName + "="))
 								{
 									// rewrite 'Dim x: x = 5' as 'Dim x = 5'
-									int varNameIndex = Copyright_LorriVik_g846.IndexOf(Log, varName, colonIndex);
+									int varNameIndex = OrdinalSearch.IndexOf(Log, varName, colonIndex);
 									Log = Log.Remove(varNameIndex, varName.Length);
 									Log = Log.Remove(colonIndex, 1);
 									StringSearch.CollapseSpaces(ref Log);
 
 									colonIndex = StringSearch.IndexOfOutsideLiterals(Log, ':', 0);
-									if (colonIndex > -1 && StringSearch.NextNonSpaceChar(Log, colonIndex + 1) != '=' && !_g3638.IsColonInDateLiteral(Log, colonIndex))
+									if (colonIndex > -1 && StringSearch.NextNonSpaceChar(Log, colonIndex + 1) != '=' && !DeclarationLines.IsColonInDateLiteral(Log, colonIndex))
 										nextStatement = Log.Substring(colonIndex + 1).Trim();
 									else
 										skipColonHandling = true;
@@ -1123,7 +1123,7 @@ internal static class _g3342
 							{
 								// A leading label keeps its colon, and the statement after it goes
 								// to the next line.
-								if (_g1842.IsIdentifier(before.Trim()) && !_g1983.IsVBReservedWord(before.Trim()))
+								if (WordSearch.IsIdentifier(before.Trim()) && !NameLists.IsVBReservedWord(before.Trim()))
 									// keep the label
 									Log = Log.Substring(0, colonIndex + 1);
 								else
@@ -1231,20 +1231,20 @@ internal static class _g3342
 						ConvertCTypeCalls(ref Log);
 						if (App.TargetIsJava && Log.IndexOf('(') > -1)
 						{
-							_g2104.ReplaceCallsByCast(ref Log, "CShort", "short", true);
-							_g2104.ReplaceCallsByCast(ref Log, "CInt", "int", true);
-							_g2104.ReplaceCallsByCast(ref Log, "CLng", "long", true);
-							_g2104.ReplaceCallsByCast(ref Log, "CByte", "byte", true);
-							_g2104.ReplaceCallsByCast(ref Log, "CSByte", "sbyte", true);
-							_g2104.ReplaceCallsByCast(ref Log, "CUShort", "ushort", true);
-							_g2104.ReplaceCallsByCast(ref Log, "CUInt", "uint", true);
-							_g2104.ReplaceCallsByCast(ref Log, "CULng", "ulong", true);
+							ConversionFunctionCalls.ReplaceCallsByCast(ref Log, "CShort", "short", true);
+							ConversionFunctionCalls.ReplaceCallsByCast(ref Log, "CInt", "int", true);
+							ConversionFunctionCalls.ReplaceCallsByCast(ref Log, "CLng", "long", true);
+							ConversionFunctionCalls.ReplaceCallsByCast(ref Log, "CByte", "byte", true);
+							ConversionFunctionCalls.ReplaceCallsByCast(ref Log, "CSByte", "sbyte", true);
+							ConversionFunctionCalls.ReplaceCallsByCast(ref Log, "CUShort", "ushort", true);
+							ConversionFunctionCalls.ReplaceCallsByCast(ref Log, "CUInt", "uint", true);
+							ConversionFunctionCalls.ReplaceCallsByCast(ref Log, "CULng", "ulong", true);
 						}
 
 						if (StringSearch.IsMatchAt(Log, 0, '<', true))
 						{
 							HelperClassesVBToPython.ReplaceKeywords(ref Log);
-							_g544.RemoveDelegateWrapping(ref Log);
+							DelegateCreation.RemoveDelegateWrapping(ref Log);
 						}
 						lineDone = true;
 					}
@@ -1254,7 +1254,7 @@ internal static class _g3342
 				{
 					// VB's True converts to -1 for signed types and to the maximum value for
 					// unsigned ones, and False converts to 0.
-					if (Log.IndexOf('(') > -1 && Copyright_LorriVik_g846.IndexOf(Log, "True") > -1)
+					if (Log.IndexOf('(') > -1 && OrdinalSearch.IndexOf(Log, "True") > -1)
 					{
 						Log = StringSearch.ReplaceAll(Log, "CShort(True)", "-1", true, true);
 						Log = StringSearch.ReplaceAll(Log, "CInt(True)", "-1", true, true);
@@ -1269,7 +1269,7 @@ internal static class _g3342
 						Log = StringSearch.ReplaceAll(Log, "CULng(True)", "ULong.MaxValue", true, true);
 						Log = StringSearch.ReplaceAll(Log, "CByte(True)", "Byte.MaxValue", true, true);
 					}
-					if (Log.IndexOf('(') > -1 && Copyright_LorriVik_g846.IndexOf(Log, "False") > -1)
+					if (Log.IndexOf('(') > -1 && OrdinalSearch.IndexOf(Log, "False") > -1)
 					{
 						Log = StringSearch.ReplaceAll(Log, "CShort(False)", "0", true, true);
 						Log = StringSearch.ReplaceAll(Log, "CUShort(False)", "0", true, true);
@@ -1285,7 +1285,7 @@ internal static class _g3342
 					}
 
 					// Same rule for CType(True|False, T) with a numeric target type.
-					if (Copyright_LorriVik_g846.IndexOf(Log, Keywords.CType) > -1)
+					if (OrdinalSearch.IndexOf(Log, Keywords.CType) > -1)
 					{
 						int castIndex = -1;
 						while ((castIndex = StringSearch.IndexOfWord(Log, Keywords.CType + "(", castIndex + 1, true)) > -1)
@@ -1301,13 +1301,13 @@ internal static class _g3342
 									string targetType = args[1].Trim();
 									if (StringSearch.CompareIgnoreCase(booleanValue, "True"))
 									{
-										BuiltInType numericType = Copyright_LorriVik_g2636.BuiltInTypeOf(targetType);
-										if (Copyright_LorriVik_g2636.IsUnsignedType(numericType))
+										BuiltInType numericType = BuiltInTypeTables.BuiltInTypeOf(targetType);
+										if (BuiltInTypeTables.IsUnsignedType(numericType))
 											Log = StringSearch.ReplaceRange(Log, castIndex, closePar + 1 - castIndex, targetType + ".MaxValue");
-										else if (Copyright_LorriVik_g2636.IsIntegralType(numericType))
+										else if (BuiltInTypeTables.IsIntegralType(numericType))
 											Log = StringSearch.ReplaceRange(Log, castIndex, closePar + 1 - castIndex, "-1");
 									}
-									else if (StringSearch.CompareIgnoreCase(booleanValue, "False") && Copyright_LorriVik_g2636.IsIntegralType(targetType))
+									else if (StringSearch.CompareIgnoreCase(booleanValue, "False") && BuiltInTypeTables.IsIntegralType(targetType))
 										Log = StringSearch.ReplaceRange(Log, castIndex, closePar + 1 - castIndex, "0");
 								}
 							}
@@ -1324,7 +1324,7 @@ internal static class _g3342
 
 					if (Log.IndexOf('(') > -1)
 					{
-						if (Copyright_LorriVik_g846.IndexOf(Log, "System.Drawing.Font(") > -1 || StringSearch.IndexOfOutsideLiterals(Log, "new Font(", 0, false, false) > -1)
+						if (OrdinalSearch.IndexOf(Log, "System.Drawing.Font(") > -1 || StringSearch.IndexOfOutsideLiterals(Log, "new Font(", 0, false, false) > -1)
 						{
 							// "12!" inside a Font call is a Single literal, so the type character
 							// becomes the F suffix.
@@ -1342,9 +1342,9 @@ internal static class _g3342
 
 					Log = StringSearch.ReplaceAll(Log, Keywords.Overloads + " ", "", false, true);
 					HelperClassesVBToPython.ReplaceKeywords(ref Log);
-					_g544.RemoveDelegateWrapping(ref Log);
+					DelegateCreation.RemoveDelegateWrapping(ref Log);
 
-					_g2104.ReplaceCallsByArgument(ref Log, "CObj", 1, true);
+					ConversionFunctionCalls.ReplaceCallsByArgument(ref Log, "CObj", 1, true);
 
 					if (Log.IndexOf('=') > -1)
 					{
@@ -1365,11 +1365,11 @@ internal static class _g3342
 
 					if (StringSearch.IsMatchEndingAt(Log, Log.Length - 1, "Class MyApplication", true, true, true))
 					{
-						int j = _g2353.NextNonBlankLineIndex(Lines, i + 1);
+						int j = LineHelpers.NextNonBlankLineIndex(Lines, i + 1);
 						if (j > -1 && Lines[j].Trim() == Keywords.EndClass)
 						{
 							Log = CommentHelper.CommentOut(Log);
-							Lines[j] = _g292.SourceMarker + _g3054.Trim(Lines[j].TrimEnd('\r'));
+							Lines[j] = CommentMarkers.SourceMarker + TextOperations.Trim(Lines[j].TrimEnd('\r'));
 							lineDone = true;
 						}
 					}
@@ -1471,7 +1471,7 @@ internal static class _g3342
 						}
 					}
 
-					if (Copyright_LorriVik_g846.IndexOf(Log, Keywords.Operator) > -1)
+					if (OrdinalSearch.IndexOf(Log, Keywords.Operator) > -1)
 					{
 						Log = StringSearch.ReplaceAll(Log, "Operator&", "Operator & ", false, true);
 						Log = StringSearch.ReplaceAll(Log, "Operator^", "Operator ^", false, true);
@@ -1492,7 +1492,7 @@ internal static class _g3342
 							Log = StringSearch.ReplaceAll(Log, "CChar(\"\")", "vbNullChar", true, false);
 							Log = StringSearch.ReplaceAll(Log, "System.Convert.ToChar(\"\")", "vbNullChar", true, false);
 							Log = StringSearch.ReplaceAll(Log, "Convert.ToChar(\"\")", "vbNullChar", true, false);
-							if (Copyright_LorriVik_g846.IndexOf(Log, Keywords.CType) > -1)
+							if (OrdinalSearch.IndexOf(Log, Keywords.CType) > -1)
 							{
 								Log = StringSearch.ReplaceAll(Log, "CType(\"\", Char)", "vbNullChar", true, false);
 								Log = StringSearch.ReplaceAll(Log, "CType(\"\",Char)", "vbNullChar", true, false);
@@ -1545,10 +1545,10 @@ internal static class _g3342
 				// line.
 				if (strLine.Length > 0)
 				{
-					_g2542.TrimTrailingWhiteSpace(ref strLine);
+					CharacterCleanup.TrimTrailingWhiteSpace(ref strLine);
 					if (strLine.Length > 0)
 					{
-						result.Append(" " + _g292.CommentPrefix + strLine);
+						result.Append(" " + CommentMarkers.CommentPrefix + strLine);
 						strLine = "";
 					}
 				}
@@ -1600,7 +1600,7 @@ internal static class _g3342
 			if (end > Start)
 			{
 				string datePart = line.Substring(Start + 1, end - Start - 1);
-				if (_g3638.IsDateLiteralText(datePart))
+				if (DeclarationLines.IsDateLiteralText(datePart))
 				{
 					string[] parts;
 					if (datePart.IndexOf('-') > -1)
@@ -1723,7 +1723,7 @@ internal static class _g3342
 						// Only a character glued to a numeric literal is a suffix. For example
 						// "10&" becomes "10L", and "1.5#" becomes "1.5R". After a space, '&' is
 						// concatenation.
-						if (line[Start - 1] != ' ' && Numbers.IsNumeric(_g3054.LastDottedName(line.Substring(0, Start))))
+						if (line[Start - 1] != ' ' && Numbers.IsNumeric(TextOperations.LastDottedName(line.Substring(0, Start))))
 						{
 							// numeric literal type suffixes
 							if (TypeCharacters[j] == '&')
@@ -1765,7 +1765,7 @@ internal static class _g3342
 					// after a space, quote or digit is left alone.
 					if (StringSearch.IsIdentifierStartChar(line[index - 1]))
 					{
-						string identifier = _g1842.WordBefore(line, index - 1);
+						string identifier = WordSearch.WordBefore(line, index - 1);
 						if (identifier.Length > 0)
 						{
 							int identifierIndex = StringSearch.LastIndexOf(line, identifier, index);
@@ -1936,12 +1936,12 @@ internal static class _g3342
 								if (StringSearch.IsMatchAt(line, 0, Keywords.Dim + " ", true, false, true) && StringSearch.PreviousNonSpaceChar(line, Start - 1) == '=' && StringSearch.EnclosingKind(line, line.LastIndexOf('=', Start - 1)) == BracketKind.None)
 								{
 									int equalIndex = line.LastIndexOf('=', Start);
-									string prevWord1 = _g1842.DottedNameBefore(line, equalIndex - 1);
+									string prevWord1 = WordSearch.DottedNameBefore(line, equalIndex - 1);
 									if (prevWord1.Length > 0)
 									{
 										int prevWord1Loc = StringSearch.LastIndexOf(line, prevWord1, equalIndex);
 
-										string prevWord2 = _g1842.DottedNameBefore(line, prevWord1Loc - 1);
+										string prevWord2 = WordSearch.DottedNameBefore(line, prevWord1Loc - 1);
 										if (StringSearch.CompareIgnoreCase(prevWord2, Keywords.Dim))
 										{
 											// declare the variable with the nullable type
@@ -2107,7 +2107,7 @@ internal static class _g3342
 		{
 			if (StringSearch.IsMatchAt(line, 0, element + " ", true, true, true))
 			{
-				int letLoc = Copyright_LorriVik_g846.IndexOf(line, element);
+				int letLoc = OrdinalSearch.IndexOf(line, element);
 				if (StringSearch.IsIdentifierStartChar(StringSearch.NextNonSpaceChar(line, letLoc + element.Length)))
 					// VB6 feature missing in VB.NET
 					return true;
@@ -2122,7 +2122,7 @@ internal static class _g3342
 
 		if (StringSearch.StartsWith(line, "VERSION "))
 		{
-			int versionLoc = Copyright_LorriVik_g846.IndexOf(line, "VERSION ");
+			int versionLoc = OrdinalSearch.IndexOf(line, "VERSION ");
 			if (char.IsDigit(StringSearch.NextNonSpaceChar(line, versionLoc + "VERSION ".Length)))
 				return true;
 		}
@@ -2142,8 +2142,8 @@ internal static class _g3342
 			if (!StringSearch.IsWithinLiteralOrComment(line, Start) && Start > 0 && Start < line.Length - 1)
 			{
 				string rightOperand = StringSearch.ExpressionAfter(line, Start + 1, OperatorLevel.None).Trim();
-				int rightOperandIndex = Copyright_LorriVik_g846.IndexOf(line, rightOperand, Start + 1);
-				bool rightOperandIsLiteral = rightOperand.Length > 0 && Copyright_LorriVik_g2636.IsNumericOrCharLiteral(rightOperand);
+				int rightOperandIndex = OrdinalSearch.IndexOf(line, rightOperand, Start + 1);
+				bool rightOperandIsLiteral = rightOperand.Length > 0 && BuiltInTypeTables.IsNumericOrCharLiteral(rightOperand);
 				// Handles a compound "&=" or "+=" with a literal on the right. The literal becomes
 				// a string: a char literal loses its c suffix, anything else gets .ToString(). The
 				// operator becomes '&'.
@@ -2176,7 +2176,7 @@ internal static class _g3342
 							continue;
 						}
 
-						leftOperandIsLiteral = leftOperand.Length > 0 && Copyright_LorriVik_g2636.IsNumericOrCharLiteral(leftOperand);
+						leftOperandIsLiteral = leftOperand.Length > 0 && BuiltInTypeTables.IsNumericOrCharLiteral(leftOperand);
 					}
 
 					if ((leftOperandIsLiteral || rightOperandIsLiteral) && line[Start] == '+')
@@ -2351,7 +2351,7 @@ internal static class _g3342
 
 				if (intlit.Length > 0 && Numbers.IsNumeric(intlit))
 				{
-					int intLitIndex = Copyright_LorriVik_g846.IndexOf(line, intlit, converted + 1);
+					int intLitIndex = OrdinalSearch.IndexOf(line, intlit, converted + 1);
 
 					// The integer must start right after "& ", a single space after the '&', or it
 					// is not a plain literal operand.
@@ -2437,7 +2437,7 @@ internal static class _g3342
 		string Tempvar = line.Trim();
 
 		string attrPrefix;
-		bool hasAttribute = _g3638.StartsWithAttribute(line);
+		bool hasAttribute = DeclarationLines.StartsWithAttribute(line);
 		if (hasAttribute)
 		{
 			int ind = line.IndexOf('<');
@@ -2705,7 +2705,7 @@ internal static class _g3342
 				}
 				else
 				{
-					varAttr = _g1842.WordAt(line, Start + 2);
+					varAttr = WordSearch.WordAt(line, Start + 2);
 					if (varAttr.Length == 0 || !StringSearch.IsMatchAt(line, Start, ".@" + varAttr, true, true, true))
 						continue;
 					line = StringSearch.ReplaceRange(line, Start + 1, 1 + varAttr.Length, "Foo");
@@ -2713,7 +2713,7 @@ internal static class _g3342
 
 				string assignment;
 				string assignedValue;
-				if (_g2104.IsAssignmentTarget(line, "Foo", Start + 1, out assignment, out assignedValue))
+				if (ConversionFunctionCalls.IsAssignmentTarget(line, "Foo", Start + 1, out assignment, out assignedValue))
 				{
 					// Everything after the attribute is the assignment, so the line is cut there
 					// and rebuilt as a call.
@@ -2868,7 +2868,7 @@ internal static class _g3342
 					continue;
 			}
 
-			string idAfter = _g1842.WordAt(line, Start + 1);
+			string idAfter = WordSearch.WordAt(line, Start + 1);
 			if (idAfter.Length > 0)
 			{
 				// A space after '!' is removed first, so the replaced length of 1 + idAfter.Length
@@ -2910,11 +2910,11 @@ internal static class _g3342
 							isNullableType = true;
 						else
 						{
-							string idBeforeParentheses = _g1842.DottedNameBefore(line, Start - 1);
+							string idBeforeParentheses = WordSearch.DottedNameBefore(line, Start - 1);
 							if (idBeforeParentheses.Length > 0)
 							{
 								int idIndex = StringSearch.LastIndexOf(line, idBeforeParentheses, Start);
-								string nextToLast = _g1842.DottedNameBefore(line, idIndex - 1);
+								string nextToLast = WordSearch.DottedNameBefore(line, idIndex - 1);
 								if (nextToLast.Length > 0)
 								{
 									if (StringSearch.CompareIgnoreCase(nextToLast, "new") || nextToLast == Keywords.As)
@@ -2951,7 +2951,7 @@ internal static class _g3342
 					}
 					else if (possibleOpenBlock == '=')
 					{
-						string token = _g1842.DottedNameBefore(line, Start - 1);
+						string token = WordSearch.DottedNameBefore(line, Start - 1);
 						if (token.Length > 0)
 						{
 							int tokenStart = StringSearch.LastIndexOf(line, token, Start);
@@ -2980,7 +2980,7 @@ internal static class _g3342
 						int seenAs = StringSearch.IndexOfOutsideLiterals(line, Keywords.As, possibleOpenBlockIndex, false, true);
 						string rest = StringSearch.ExpressionAfter(line, seenAs + Keywords.As.Length, OperatorLevel.None);
 
-						int restOffset = Copyright_LorriVik_g846.IndexOf(line, rest, seenAs + Keywords.As.Length);
+						int restOffset = OrdinalSearch.IndexOf(line, rest, seenAs + Keywords.As.Length);
 
 						// "x? As T" becomes "x As System.Nullable(Of T)". The type is replaced
 						// before the '?' is removed, because the removal moves the later indexes.
@@ -2996,7 +2996,7 @@ internal static class _g3342
 					int prevOpenPar = StringSearch.MatchingBracket(line, prevClosePar);
 					if (prevOpenPar > -1)
 					{
-						string expr = _g1842.DottedNameBefore(line, prevOpenPar - 1);
+						string expr = WordSearch.DottedNameBefore(line, prevOpenPar - 1);
 						if (expr.Length > 0)
 						{
 							int exprStart = StringSearch.LastIndexOf(line, expr, prevOpenPar);
@@ -3012,7 +3012,7 @@ internal static class _g3342
 				else
 				{
 					// insert nullable
-					string expr = _g1842.DottedNameBefore(line, Start - 1);
+					string expr = WordSearch.DottedNameBefore(line, Start - 1);
 					if (expr.Length > 0)
 					{
 						int exprStart = StringSearch.LastIndexOf(line, expr, Start);
@@ -3030,7 +3030,7 @@ internal static class _g3342
 	/// </summary>
 	public static bool ContainsMultilineMarker(string line)
 	{
-		return Copyright_LorriVik_g846.IndexOf(line, MultilineMarker) > -1;
+		return OrdinalSearch.IndexOf(line, MultilineMarker) > -1;
 	}
 
 	/// <summary>
@@ -3144,7 +3144,7 @@ internal static class _g3342
 					// Doubled quotes inside the joined literal are escaped quotes. They are marked
 					// so that later passes do not see them as the end of the literal. Marks stop
 					// at end, so quotes after the literal are left alone.
-					while (findBlankStrLiteral + 2 < line.Length && (findBlankStrLiteral = Copyright_LorriVik_g846.IndexOf(line, "\"\"", findBlankStrLiteral + 2)) > -1)
+					while (findBlankStrLiteral + 2 < line.Length && (findBlankStrLiteral = OrdinalSearch.IndexOf(line, "\"\"", findBlankStrLiteral + 2)) > -1)
 					{
 						if (App.CancelConversion)
 							return;
@@ -3247,7 +3247,7 @@ internal static class _g3342
 	/// Rewrites null-conditional access. When the chain starts the statement it becomes an If ...
 	/// &lt;&gt; Nothing block over three new lines, and wasSplit is set so the caller drops the
 	/// current line. Inside an expression it becomes a conditional that yields the null value kept
-	/// in _g1983.NothingLiteral when the receiver equals it.
+	/// in NameLists.NothingLiteral when the receiver equals it.
 	/// </summary>
 	private static void ConvertNullConditional(ref string line, System.Collections.Generic.List<string> lines, ref int index, out bool wasSplit)
 	{
@@ -3289,10 +3289,10 @@ internal static class _g3342
 					}
 					else if (methodCallPart.IndexOf('?') > -1)
 					{
-						line = StringSearch.ReplaceRange(line, argumentIndex, length, "(" + argument + " = " + _g1983.NothingLiteral + " ? " + _g1983.NothingLiteral + " : (" + methodCallPart + "))");
+						line = StringSearch.ReplaceRange(line, argumentIndex, length, "(" + argument + " = " + NameLists.NothingLiteral + " ? " + NameLists.NothingLiteral + " : (" + methodCallPart + "))");
 					}
 					else
-						line = StringSearch.ReplaceRange(line, argumentIndex, length, "(" + argument + " = " + _g1983.NothingLiteral + " ? " + _g1983.NothingLiteral + " : " + methodCallPart + ")");
+						line = StringSearch.ReplaceRange(line, argumentIndex, length, "(" + argument + " = " + NameLists.NothingLiteral + " ? " + NameLists.NothingLiteral + " : " + methodCallPart + ")");
 				}
 			}
 		}
@@ -3316,7 +3316,7 @@ internal static class _g3342
 			if (openBlock == '.')
 			{
 				int openIndex = line.IndexOf(openBlock, lastIndexEnd + 1);
-				string nextIdentifier = _g1842.DottedNameAt(line, openIndex + 1);
+				string nextIdentifier = WordSearch.DottedNameAt(line, openIndex + 1);
 				if (nextIdentifier.Length == 0)
 					return resultEnd;
 
@@ -3410,7 +3410,7 @@ internal static class _g3342
 			case '.':
 				// A trailing comma or period only continues the line when the helper's test passes
 				// on the trimmed line with ".".
-				if (_g3054.ContainsOtherChars(line.Trim(), "."))
+				if (TextOperations.ContainsOtherChars(line.Trim(), "."))
 					return true;
 				return false;
 			case '(':
@@ -3502,7 +3502,7 @@ internal static class _g3342
 
 		if (index + 1 < lines.Count)
 		{
-			int nextLine = _g2353.NextNonBlankLineIndex(lines, index + 1);
+			int nextLine = LineHelpers.NextNonBlankLineIndex(lines, index + 1);
 			if (nextLine > -1)
 			{
 				bool skipNextLine = false;
@@ -3528,20 +3528,20 @@ internal static class _g3342
 						if (StringSearch.IsMatchEndingAt(line, -1, Keywords.Then, false, false, true))
 							return false;
 
-						string previousWord = _g1842.DottedNameBefore(line, -1);
-						bool isKeyword = previousWord.Length > 0 && _g1983.IsQueryKeyword(previousWord);
-						string nextWord = _g1842.DottedNameAt(lines[nextLine], 0);
+						string previousWord = WordSearch.DottedNameBefore(line, -1);
+						bool isKeyword = previousWord.Length > 0 && NameLists.IsQueryKeyword(previousWord);
+						string nextWord = WordSearch.DottedNameAt(lines[nextLine], 0);
 
 						// These keywords can end a query clause, so a line ending in one of them
 						// is not joined on that basis alone. "Group" is joined only when the next
 						// line also starts with a query keyword.
 						if (isKeyword && previousWord != "Distinct" && previousWord != "Ascending" && previousWord != "Descending" && previousWord != "Count" && previousWord != "Order" && previousWord != "Sum" && previousWord != "Average" && previousWord != "Max" && previousWord != "Min" &&
-						    (previousWord != "Group" || nextWord.Length > 0 && _g1983.IsQueryKeyword(nextWord)))
+						    (previousWord != "Group" || nextWord.Length > 0 && NameLists.IsQueryKeyword(nextWord)))
 						{
 							isQueryContinuation = true;
 							skipNextLine = true;
 						}
-						else if (nextWord.Length > 0 && _g1983.IsQueryKeyword(nextWord))
+						else if (nextWord.Length > 0 && NameLists.IsQueryKeyword(nextWord))
 						{
 							// "Select Case" on the next line starts a new statement, not a query
 							// Select.
@@ -3592,7 +3592,7 @@ internal static class _g3342
 		bool hasOpenSquareBrace = line.IndexOf('[') > -1;
 		bool hasBang = line.IndexOf('!') > -1;
 
-		foreach (string functionName in _g1983.KeywordsAndFunctions)
+		foreach (string functionName in NameLists.KeywordsAndFunctions)
 		{
 			int Start = -1;
 			while ((Start = StringSearch.IndexOfWord(line, functionName, Start + 1, false)) > -1)
@@ -3622,7 +3622,7 @@ internal static class _g3342
 			if (App.CancelConversion)
 				return;
 			// "Operator ^" declares the operator and is not an expression.
-			if (StringSearch.CompareIgnoreCase(_g1842.WordBefore(line, Start - 1), Keywords.Operator))
+			if (StringSearch.CompareIgnoreCase(WordSearch.WordBefore(line, Start - 1), Keywords.Operator))
 				continue;
 
 			// Gets the base.
@@ -3646,7 +3646,7 @@ internal static class _g3342
 						// The span from the base start to the exponent end is found before the
 						// operands are reworked, so the replacement covers the original text.
 						int firstStart = StringSearch.LastIndexOf(line, firstValue, Start);
-						int lastEnd = Copyright_LorriVik_g846.IndexOf(line, lastValue, Start) + lastValue.Length;
+						int lastEnd = OrdinalSearch.IndexOf(line, lastValue, Start) + lastValue.Length;
 
 						firstValue = StringSearch.StripOuterParentheses(firstValue.Trim());
 						lastValue = StringSearch.StripOuterParentheses(lastValue.Trim());

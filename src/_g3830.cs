@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Linq;
 
-internal class _g3830 : Copyright_LorriVik_g2906
+internal class MethodConverter : MemberHeader
 {
     private InitializerValueConverter returnConverter;
     private List<string> staticLocalNames = new List<string>();
@@ -12,14 +12,14 @@ internal class _g3830 : Copyright_LorriVik_g2906
 
     public bool HasOptionalParameters { get; private set; }
 
-    new public _g3830 Copy
+    new public MethodConverter Copy
     {
         get
         {
-            _g3830 @_g3830 = (_g3830)(object)base.Copy;
-            @_g3830.staticLocalNames = _g904.Clone(this.staticLocalNames, null);
-            @_g3830.setterLines = _g904.Clone(this.setterLines, null);
-            @_g3830.preSetterLines = _g904.Clone(this.preSetterLines, null);
+            MethodConverter @_g3830 = (MethodConverter)(object)base.Copy;
+            @_g3830.staticLocalNames = ListHelper.Clone(this.staticLocalNames, null);
+            @_g3830.setterLines = ListHelper.Clone(this.setterLines, null);
+            @_g3830.preSetterLines = ListHelper.Clone(this.preSetterLines, null);
             return @_g3830;
         }
     }
@@ -38,7 +38,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
             // The line changes only when the converter reports that it made a change.
             if (this.IsFunctionDeclaration || this.IsPropertyDeclaration || this.IsOperatorDeclaration)
             {
-                int num = Copyright_LorriVik_g846.IndexOf(line, "return");
+                int num = OrdinalSearch.IndexOf(line, "return");
                 if (num > -1)
                 {
                     string text = line.Substring(num + "return".Length).Trim();
@@ -76,9 +76,9 @@ internal class _g3830 : Copyright_LorriVik_g2906
     {
         captured = false;
         string text = line.TrimStart(new char[0]);
-        if (!StringSearch.IsMatchAt(text, 0, _g292.CommentPrefix, true, true, true))
+        if (!StringSearch.IsMatchAt(text, 0, CommentMarkers.CommentPrefix, true, true, true))
         {
-            _g292.SplitComment(ref text, out string _);
+            CommentMarkers.SplitComment(ref text, out string _);
         }
         if (this.InsideSetter && text != Keywords.EndSet)
         {
@@ -91,7 +91,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
     /// An exit from a function, operator or property must still return something. It uses the named
     /// return variable when there is one, otherwise the value in DefaultReturnValue. Subs get a bare return.
     /// </summary>
-    public void RewriteExitStatement(ref string line, Copyright_LorriVik_g4031._g4033 context)
+    public void RewriteExitStatement(ref string line, ConversionPass.SharedPassContext context)
     {
         if (this.IsFunctionDeclaration || this.IsOperatorDeclaration || this.InsideGetter)
         {
@@ -142,10 +142,10 @@ internal class _g3830 : Copyright_LorriVik_g2906
                 string text = lines[i].TrimEnd(new char[0]);
                 string text2 = text.TrimStart(new char[0]);
                 string _ = default(string);
-                _g292.SplitComment(ref text2, out _);
+                CommentMarkers.SplitComment(ref text2, out _);
                 // A getter start flushes the pending loose lines to outsideLines, so they end up
                 // outside the property body.
-                if (!flag3 && _g3638.IsGetterHeader(text2))
+                if (!flag3 && DeclarationLines.IsGetterHeader(text2))
                 {
                     foreach (string text3 in list)
                     {
@@ -159,7 +159,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
                     flag = false;
                     flag3 = true;
                 }
-                else if (!flag4 && _g3638.IsSetterHeader(text2))
+                else if (!flag4 && DeclarationLines.IsSetterHeader(text2))
                 {
                     this.preSetterLines.AddRange(list);
                     list.Clear();
@@ -225,11 +225,11 @@ internal class _g3830 : Copyright_LorriVik_g2906
         int num4;
         if (num3 > -1)
         {
-            num4 = _g3054.LastIndexOf(line, this.MemberName, num3, false);
+            num4 = TextOperations.LastIndexOf(line, this.MemberName, num3, false);
         }
         else
         {
-            num4 = _g3054.LastIndexOf(line, this.MemberName, line.Length - 1, false);
+            num4 = TextOperations.LastIndexOf(line, this.MemberName, line.Length - 1, false);
         }
         if (!keepName)
         {
@@ -242,7 +242,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
             }
             else
             {
-                text4 = _g1855.GetterName(this.MemberName);
+                text4 = PropertyAccessorNames.GetterName(this.MemberName);
             }
             line = StringSearch.ReplaceRange(line, num4, this.MemberName.Length, text4);
         }
@@ -258,7 +258,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
             }
             if (text6 == Keywords.Public + " " + Keywords.Get || text6 == Keywords.Private + " " + Keywords.Get || text6 == Keywords.Friend + " " + Keywords.Get || text6 == Keywords.Protected + " " + Keywords.Get || text6 == Keywords.Protected + " " + Keywords.Friend + " " + Keywords.Get)
             {
-                text5 = _g3638.GetAccessModifiers(text6);
+                text5 = DeclarationLines.GetAccessModifiers(text6);
                 break;
             }
         }
@@ -300,11 +300,11 @@ internal class _g3830 : Copyright_LorriVik_g2906
                     lineIndex = lineIndex + 1;
                     if (this.InInterface)
                     {
-                        lines.Insert(lineIndex, Keywords.Function + " " + _g1855.GetterName(this.MemberName) + "(" + this.ParameterText + ") As " + text);
+                        lines.Insert(lineIndex, Keywords.Function + " " + PropertyAccessorNames.GetterName(this.MemberName) + "(" + this.ParameterText + ") As " + text);
                     }
                     else
                     {
-                        lines.Insert(lineIndex, Keywords.MustOverride + " " + Keywords.Function + " " + _g1855.GetterName(this.MemberName) + "(" + this.ParameterText + ") As " + text);
+                        lines.Insert(lineIndex, Keywords.MustOverride + " " + Keywords.Function + " " + PropertyAccessorNames.GetterName(this.MemberName) + "(" + this.ParameterText + ") As " + text);
                     }
                 }
                 else
@@ -312,11 +312,11 @@ internal class _g3830 : Copyright_LorriVik_g2906
                     lineIndex = lineIndex + 1;
                     if (this.InInterface)
                     {
-                        lines.Insert(lineIndex, Keywords.Function + " " + _g1855.GetterName(this.MemberName) + "() As " + text);
+                        lines.Insert(lineIndex, Keywords.Function + " " + PropertyAccessorNames.GetterName(this.MemberName) + "() As " + text);
                     }
                     else
                     {
-                        lines.Insert(lineIndex, Keywords.MustOverride + " " + Keywords.Function + " " + _g1855.GetterName(this.MemberName) + "() As " + text);
+                        lines.Insert(lineIndex, Keywords.MustOverride + " " + Keywords.Function + " " + PropertyAccessorNames.GetterName(this.MemberName) + "() As " + text);
                     }
                 }
             }
@@ -346,11 +346,11 @@ internal class _g3830 : Copyright_LorriVik_g2906
                 lineIndex = lineIndex + 1;
                 if (this.InInterface)
                 {
-                    lines.Insert(lineIndex, Keywords.Sub + " " + _g1855.SetterName(this.MemberName) + "(" + this.ParameterText + ", ByVal value As " + this.ReturnTypeName + this.ReturnTypeArguments + this.ReturnArrayRank + ")");
+                    lines.Insert(lineIndex, Keywords.Sub + " " + PropertyAccessorNames.SetterName(this.MemberName) + "(" + this.ParameterText + ", ByVal value As " + this.ReturnTypeName + this.ReturnTypeArguments + this.ReturnArrayRank + ")");
                 }
                 else
                 {
-                    lines.Insert(lineIndex, ((this.AccessModifier.Length > 0) ? (this.AccessModifier + " ") : "") + Keywords.MustOverride + " " + Keywords.Sub + " " + _g1855.SetterName(this.MemberName) + "(" + this.ParameterText + ", ByVal value As " + this.ReturnTypeName + this.ReturnTypeArguments + this.ReturnArrayRank + ")");
+                    lines.Insert(lineIndex, ((this.AccessModifier.Length > 0) ? (this.AccessModifier + " ") : "") + Keywords.MustOverride + " " + Keywords.Sub + " " + PropertyAccessorNames.SetterName(this.MemberName) + "(" + this.ParameterText + ", ByVal value As " + this.ReturnTypeName + this.ReturnTypeArguments + this.ReturnArrayRank + ")");
                 }
             }
             else
@@ -358,11 +358,11 @@ internal class _g3830 : Copyright_LorriVik_g2906
                 lineIndex = lineIndex + 1;
                 if (this.InInterface)
                 {
-                    lines.Insert(lineIndex, Keywords.Sub + " " + _g1855.SetterName(this.MemberName) + "(ByVal value As " + this.ReturnTypeName + this.ReturnTypeArguments + this.ReturnArrayRank + ")");
+                    lines.Insert(lineIndex, Keywords.Sub + " " + PropertyAccessorNames.SetterName(this.MemberName) + "(ByVal value As " + this.ReturnTypeName + this.ReturnTypeArguments + this.ReturnArrayRank + ")");
                 }
                 else
                 {
-                    lines.Insert(lineIndex, ((this.AccessModifier.Length > 0) ? (this.AccessModifier + " ") : "") + Keywords.MustOverride + " " + Keywords.Sub + " " + _g1855.SetterName(this.MemberName) + "(ByVal value As " + this.ReturnTypeName + this.ReturnTypeArguments + this.ReturnArrayRank + ")");
+                    lines.Insert(lineIndex, ((this.AccessModifier.Length > 0) ? (this.AccessModifier + " ") : "") + Keywords.MustOverride + " " + Keywords.Sub + " " + PropertyAccessorNames.SetterName(this.MemberName) + "(ByVal value As " + this.ReturnTypeName + this.ReturnTypeArguments + this.ReturnArrayRank + ")");
                 }
             }
         }
@@ -458,7 +458,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
                     num--;
                 }
                 int num2;
-                int num3 = Copyright_LorriVik_g846.IndexOf(text4, ",", num);
+                int num3 = OrdinalSearch.IndexOf(text4, ",", num);
                 if (num3 > -1)
                 {
                     num2 = num3;
@@ -490,7 +490,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
         }
         else
         {
-            item2 = text3 + "Sub " + _g1855.SetterName(this.MemberName) + "(" + (this.IsParameterizedProperty ? (text4 + ", ") : "") + "ByVal " + text + " As " + this.ReturnTypeName + this.ReturnTypeArguments + this.ReturnArrayRank + ")";
+            item2 = text3 + "Sub " + PropertyAccessorNames.SetterName(this.MemberName) + "(" + (this.IsParameterizedProperty ? (text4 + ", ") : "") + "ByVal " + text + " As " + this.ReturnTypeName + this.ReturnTypeArguments + this.ReturnArrayRank + ")";
         }
         lineIndex = lineIndex + 1;
         lines.Insert(lineIndex, item2);
@@ -515,13 +515,13 @@ internal class _g3830 : Copyright_LorriVik_g2906
     /// </summary>
     private void ConvertOperatorDeclaration(ref string line)
     {
-        string text = _g3638.GetOperatorSymbol(line);
+        string text = DeclarationLines.GetOperatorSymbol(line);
         if ((StringSearch.CompareIgnoreCase(text, "CType") && StringSearch.IndexOfWord(line, "Widening Operator", 0, true) > -1) || StringSearch.CompareIgnoreCase(text, "Like") || StringSearch.CompareIgnoreCase(text, "IsTrue") || StringSearch.CompareIgnoreCase(text, "IsFalse") || StringSearch.IndexOfWord(line, Keywords.Operator + " \\", 0, true) > -1 || StringSearch.IndexOfWord(line, Keywords.Operator + " ^", 0, true) > -1)
         {
             ConversionNotes.Add(ConversionMessageType.OperatorOverloadNotConverted);
             return;
         }
-        _g554.ConvertOperatorName(ref line);
+        OperatorDeclarations.ConvertOperatorName(ref line);
         line = StringSearch.LeadingWhitespace(line) + "def " + line.TrimStart(new char[0]);
     }
 
@@ -529,7 +529,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
     /// Converts a VB declaration line in place into a Python def header. It sets the parameter,
     /// return-type and property-kind state that the other methods in this class read.
     /// </summary>
-    public void ConvertDeclaration(string attributeText, ref string line, bool inInterface, bool inModule, bool suppressShared, bool convertDefaults, List<string> parameterComments, List<string> lines, int lineIndex, bool isDelegate, Copyright_LorriVik_g4031._g4033 context, out bool returnsTuple)
+    public void ConvertDeclaration(string attributeText, ref string line, bool inInterface, bool inModule, bool suppressShared, bool convertDefaults, List<string> parameterComments, List<string> lines, int lineIndex, bool isDelegate, ConversionPass.SharedPassContext context, out bool returnsTuple)
     {
         returnsTuple = false;
         parameterComments.Clear();
@@ -685,21 +685,21 @@ internal class _g3830 : Copyright_LorriVik_g2906
         }
         if (this.IsFunctionDeclaration || this.IsPropertyDeclaration || this.IsOperatorDeclaration)
         {
-            string text2 = _g3638.GetReturnType(line, out returnsTuple);
+            string text2 = DeclarationLines.GetReturnType(line, out returnsTuple);
             // Tuple-returning methods are not converted. The header and its whole body are
             // commented out with the CommentPrefix prefix, and the method returns early.
             if (returnsTuple)
             {
                 ConversionNotes.Add(ConversionMessageType.TupleReturningMethod);
-                line = _g292.CommentPrefix + App.CurrentLine;
+                line = CommentMarkers.CommentPrefix + App.CurrentLine;
                 if (lines != null)
                 {
-                    int num6 = _g3750.FindEndLine(lines, lineIndex);
+                    int num6 = MethodBlock.FindEndLine(lines, lineIndex);
                     if (num6 > -1)
                     {
                         for (int i = lineIndex + 1; i <= num6; i++)
                         {
-                            lines[i] = _g292.CommentPrefix + lines[i];
+                            lines[i] = CommentMarkers.CommentPrefix + lines[i];
                         }
                     }
                 }
@@ -733,7 +733,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
             else
             {
                 string text3 = text2;
-                this.ReturnTypeArguments = _g1814.GetGenericPart(text2);
+                this.ReturnTypeArguments = GenericTypeParts.GetGenericPart(text2);
                 if (this.ReturnTypeArguments.Length > 0)
                 {
                     HelperClassesVBToPython.ExtractTypeArguments(ref text2, out string genericPart, true, -1, -1);
@@ -787,7 +787,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
                 {
                     // A property with parameters is either an indexed default property (the _g3198
                     // keyword is removed) or a parameterized property.
-                    if (_g3638.HasDefaultModifier(line))
+                    if (DeclarationLines.HasDefaultModifier(line))
                     {
                         this.IsDefaultProperty = true;
                         line = StringSearch.ReplaceAll(line, Keywords.Default + " ", "", false, true);
@@ -806,7 +806,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
             }
             if (Options.Python.IncludeTypeHints)
             {
-                line = line + " -> " + Copyright_LorriVik_g4226.ConvertTypeName(this.ReturnTypeName, this.ReturnTypeArguments, this.ReturnArrayRank, context, false);
+                line = line + " -> " + ReturnTypeHint.ConvertTypeName(this.ReturnTypeName, this.ReturnTypeArguments, this.ReturnArrayRank, context, false);
             }
         }
         else if (Options.Python.IncludeTypeHints && !this.IsConstructorDeclaration)
@@ -843,7 +843,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
     /// method into output. That method calls this member with the same arguments, so callers can
     /// use either name.
     /// </summary>
-    public void WriteImplementationForwarders(ref string line, StringBuilder output, int parameterCount, List<_g4027> parameters)
+    public void WriteImplementationForwarders(ref string line, StringBuilder output, int parameterCount, List<NamedParameter> parameters)
     {
         if (this.IsParameterizedProperty || this.ImplementedNames == null)
         {
@@ -856,7 +856,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
             string baseName;
             if (this.ImplementedNames[i].LastIndexOf('.') > -1)
             {
-                baseName = _g1842.WordBefore(this.ImplementedNames[i], -1);
+                baseName = WordSearch.WordBefore(this.ImplementedNames[i], -1);
             }
             else
             {
@@ -901,7 +901,7 @@ internal class _g3830 : Copyright_LorriVik_g2906
             {
                 continue;
             }
-            string targetName = _g1842.WordBefore(this.ImplementedNames[i], -1);
+            string targetName = WordSearch.WordBefore(this.ImplementedNames[i], -1);
             int num2 = -1;
             // The name is renamed only when it directly precedes the parameter list of a header
             // ending in "):". Otherwise the entry is skipped.
@@ -924,18 +924,18 @@ internal class _g3830 : Copyright_LorriVik_g2906
                 if (this.HasGetter)
                 {
                     string text3 = text2;
-                    text3 = StringSearch.ReplaceRange(text3, num2, this.MemberName.Length, _g1855.GetterName(targetName));
+                    text3 = StringSearch.ReplaceRange(text3, num2, this.MemberName.Length, PropertyAccessorNames.GetterName(targetName));
                     string text4 = "\r\n" + text3;
-                    text4 = text4 + "\r\n" + text + StringSearch.IndentUnit + "return self." + _g1855.GetterName(this.MemberName) + "()";
+                    text4 = text4 + "\r\n" + text + StringSearch.IndentUnit + "return self." + PropertyAccessorNames.GetterName(this.MemberName) + "()";
                     output.Append(text4);
                 }
                 if (this.HasSetter)
                 {
                     string text5 = text2;
-                    text5 = StringSearch.ReplaceRange(text5, num2, this.MemberName.Length, _g1855.SetterName(targetName));
+                    text5 = StringSearch.ReplaceRange(text5, num2, this.MemberName.Length, PropertyAccessorNames.SetterName(targetName));
                     text5 = text5.Insert(text5.Length - 2, ", value");
                     string text6 = "\r\n" + text5;
-                    text6 = text6 + "\r\n" + text + StringSearch.IndentUnit + "self." + _g1855.SetterName(this.MemberName) + "(value)";
+                    text6 = text6 + "\r\n" + text + StringSearch.IndentUnit + "self." + PropertyAccessorNames.SetterName(this.MemberName) + "(value)";
                     output.Append(text6);
                 }
             }

@@ -6,17 +6,17 @@ using System.Text;
 /// Represents one declared member and converts references to it in source lines, including the
 /// owning-object prefix, letter case, replacement name and calls made through a delegate.
 /// </summary>
-internal class _g4150 : MemberInfoBase
+internal class FieldMemberInfo : MemberInfoBase
 {
 	private readonly MethodMemberInfo delegateTarget;
 	public readonly bool IsReadOnly;
 	public readonly bool IsWithEvents;
 
-	public _g4159 FieldType { get; private set; }
+	public DataTypeInfo FieldType { get; private set; }
 	public RenameKind Declaration { get; private set; }
 	public string NewName { get; private set; }
 
-	public _g4150(string name, bool isShared, string containerName, string containerNamespace, bool isPublic, string listText, string typeName, string variableName, bool isModuleLevel, bool isReadOnly, bool isWithEvents, bool isConstant, bool isPrivate, bool isArray, string replacementName, RenameKind kind, int lineIndex)
+	public FieldMemberInfo(string name, bool isShared, string containerName, string containerNamespace, bool isPublic, string listText, string typeName, string variableName, bool isModuleLevel, bool isReadOnly, bool isWithEvents, bool isConstant, bool isPrivate, bool isArray, string replacementName, RenameKind kind, int lineIndex)
 		: base(name, isShared, isPrivate, isModuleLevel, isPublic, isConstant, containerName, containerNamespace, lineIndex)
 	{
 		IsReadOnly = isReadOnly;
@@ -24,22 +24,22 @@ internal class _g4150 : MemberInfoBase
 		Declaration = kind;
 		NewName = replacementName;
 
-		FieldType = new _g4159(listText, typeName, variableName, new _g734(listText, typeName), isArray);
+		FieldType = new DataTypeInfo(listText, typeName, variableName, new TypeSignature(listText, typeName), isArray);
 
 		// A delegate target is built only when FieldType reports component info, so delegateTarget
 		// stays null otherwise and every delegate path below is skipped.
-		_g3978 componentInfo;
+		DelegateTypeMapping componentInfo;
 		if (FieldType.TryGetTypeMapping(out componentInfo))
 		{
 			delegateTarget = new MethodMemberInfo(MemberName, containerName, containerNamespace, listText, typeName, variableName, false, isPublic, isConstant, false, componentInfo.IsInModule, false, false, false, false, false, false, false, componentInfo.ParameterCount, componentInfo.RequiredParameterCount, componentInfo.Parameters, false, replacementName, RenameKind.None, false, false, isArray);
 		}
 	}
 
-	public new _g4150 Clone
+	public new FieldMemberInfo Clone
 	{
 		get
 		{
-			return (_g4150)base.Clone;
+			return (FieldMemberInfo)base.Clone;
 		}
 	}
 
@@ -53,7 +53,7 @@ internal class _g4150 : MemberInfoBase
 		return FieldType.ResolveElementType(name, out list, out typeName, out variableName, false);
 	}
 
-	public bool ConvertGlobalReference(ref string line, ref int position, string scopeName, StringBuilder builder, List<string> lines, ref int lineIndex, bool isStatement, out bool cancelled, Dictionary<string, int> lookup, Copyright_LorriVik_g4031._g4033 state)
+	public bool ConvertGlobalReference(ref string line, ref int position, string scopeName, StringBuilder builder, List<string> lines, ref int lineIndex, bool isStatement, out bool cancelled, Dictionary<string, int> lookup, ConversionPass.SharedPassContext state)
 	{
 		cancelled = false;
 
@@ -87,7 +87,7 @@ internal class _g4150 : MemberInfoBase
 		return false;
 	}
 
-	private bool ConvertDelegateInvocation(ref string line, Scope scope, string scopeName, bool isStatement, StringBuilder builder, List<string> lines, ref int lineIndex, Dictionary<string, int> lookup, ref int position, Copyright_LorriVik_g4031._g4033 state)
+	private bool ConvertDelegateInvocation(ref string line, Scope scope, string scopeName, bool isStatement, StringBuilder builder, List<string> lines, ref int lineIndex, Dictionary<string, int> lookup, ref int position, ConversionPass.SharedPassContext state)
 	{
 		if (delegateTarget != null)
 		{
@@ -119,12 +119,12 @@ internal class _g4150 : MemberInfoBase
 		return false;
 	}
 
-	public void ConvertClassLevelReferences(ref string line, string scopeName, StringBuilder builder, List<string> lines, int firstLine, ref int lineIndex, bool isStatement, out bool cancelled, Dictionary<string, int> lookup, Copyright_LorriVik_g4031._g4033 state)
+	public void ConvertClassLevelReferences(ref string line, string scopeName, StringBuilder builder, List<string> lines, int firstLine, ref int lineIndex, bool isStatement, out bool cancelled, Dictionary<string, int> lookup, ConversionPass.SharedPassContext state)
 	{
 		ConvertReferences(ref line, Scope.ClassLevel, builder, lines, firstLine, ref lineIndex, scopeName, isStatement, out cancelled, lookup, state);
 	}
 
-	public void ConvertSharedOrGlobalReferences(ref string line, string classScopeName, string globalScopeName, StringBuilder builder, List<string> lines, int firstLine, ref int lineIndex, bool isStatement, out bool cancelled, Dictionary<string, int> lookup, Copyright_LorriVik_g4031._g4033 state)
+	public void ConvertSharedOrGlobalReferences(ref string line, string classScopeName, string globalScopeName, StringBuilder builder, List<string> lines, int firstLine, ref int lineIndex, bool isStatement, out bool cancelled, Dictionary<string, int> lookup, ConversionPass.SharedPassContext state)
 	{
 		cancelled = false;
 		if (IsSharedMember)
@@ -141,12 +141,12 @@ internal class _g4150 : MemberInfoBase
 		}
 	}
 
-	public void ConvertLocalReferences(ref string line, string scopeName, StringBuilder builder, List<string> lines, int firstLine, ref int lineIndex, bool isStatement, out bool cancelled, Dictionary<string, int> lookup, Copyright_LorriVik_g4031._g4033 state)
+	public void ConvertLocalReferences(ref string line, string scopeName, StringBuilder builder, List<string> lines, int firstLine, ref int lineIndex, bool isStatement, out bool cancelled, Dictionary<string, int> lookup, ConversionPass.SharedPassContext state)
 	{
 		ConvertReferences(ref line, Scope.Local, builder, lines, firstLine, ref lineIndex, scopeName, isStatement, out cancelled, lookup, state);
 	}
 
-	private void ConvertReferences(ref string line, Scope scope, StringBuilder builder, List<string> lines, int firstLine, ref int lineIndex, string scopeName, bool isStatement, out bool cancelled, Dictionary<string, int> lookup, Copyright_LorriVik_g4031._g4033 state)
+	private void ConvertReferences(ref string line, Scope scope, StringBuilder builder, List<string> lines, int firstLine, ref int lineIndex, string scopeName, bool isStatement, out bool cancelled, Dictionary<string, int> lookup, ConversionPass.SharedPassContext state)
 	{
 		cancelled = false;
 
@@ -154,7 +154,7 @@ internal class _g4150 : MemberInfoBase
 		// begins one past the previous hit, so the loop always moves forward even when nothing is
 		// rewritten.
 		int pos = -1;
-		bool ignoreCase = _g3342.IsUnescapedKeyword(MemberName);
+		bool ignoreCase = SourceCleanup.IsUnescapedKeyword(MemberName);
 
 		while ((pos = StringSearch.IndexOfOutsideLiterals(line, MemberName, pos + 1, false, ignoreCase)) > -1)
 		{
@@ -198,7 +198,7 @@ internal class _g4150 : MemberInfoBase
 		}
 	}
 
-	private void ApplyReference(ref string line, ref string qualifier, ref int startIndex, ref int position, ref int length, Copyright_LorriVik_g4031._g4033 state, out bool cancelled)
+	private void ApplyReference(ref string line, ref string qualifier, ref int startIndex, ref int position, ref int length, ConversionPass.SharedPassContext state, out bool cancelled)
 	{
 		// The owner name is inserted only for a shared member with no qualifier, and only when
 		// state asks for it. After "Owner." is inserted, position and length both grow by its
@@ -276,9 +276,9 @@ internal class _g4150 : MemberInfoBase
 					TypeNameParser.ParseTypeName(declarations[i], out list, out typeName, out variableName);
 					TypeNames.Normalize(ref typeName, ref variableName);
 
-					// Only the first matching name is used. The rebuilt _g4159 is always non-array
-					// and gets a default _g734.
-					FieldType = new _g4159(list, typeName, variableName, new _g734(), false);
+					// Only the first matching name is used. The rebuilt DataTypeInfo is always non-array
+					// and gets a default TypeSignature.
+					FieldType = new DataTypeInfo(list, typeName, variableName, new TypeSignature(), false);
 
 					break;
 				}

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 
-partial class _g4159 : _g769
+partial class DataTypeInfo : DataTypeInfoBase
 {
     private readonly InitializerValueConverter       _valueConverter;
     private readonly bool              _hasTypeMapping;
-    private readonly _g3978             _customTypeMapping;
-    private readonly _g3978             _genericTypeMapping;
+    private readonly DelegateTypeMapping             _customTypeMapping;
+    private readonly DelegateTypeMapping             _genericTypeMapping;
     private readonly bool              _isSimpleValueType;
     private readonly bool              _isInterface;
     private readonly List<CommonMethodParameters.KnownMethod>      _baseMembers;
@@ -30,9 +30,9 @@ partial class _g4159 : _g769
     private bool _isCollection;
     private bool _isEnumerable;
 
-    private _g4159 _arrayObjectType;
-    private _g4159 _elementType;
-    private _g4159 _indexerType;
+    private DataTypeInfo _arrayObjectType;
+    private DataTypeInfo _elementType;
+    private DataTypeInfo _indexerType;
 
     public readonly int InheritedTypeArgumentCount;
 
@@ -57,7 +57,7 @@ partial class _g4159 : _g769
     /// optional array suffix. The flags set here decide which rewrite path ConvertValueAccess takes for each
     /// use of a variable of this type. Empty strings mean no type arguments and not an array.
     /// </summary>
-    public _g4159(string typeName, string typeArguments, string arraySuffix, _g734 context, bool isDeclaration)
+    public DataTypeInfo(string typeName, string typeArguments, string arraySuffix, TypeSignature context, bool isDeclaration)
     {
       GenericContext = context;
 
@@ -71,7 +71,7 @@ partial class _g4159 : _g769
       {
         IsArrayType = true;
         string xml = arraySuffix;
-        _g304.ConvertArraySuffix(ref xml);
+        CollectionMemberConverter.ConvertArraySuffix(ref xml);
         DeclaredArraySuffix = xml;
         ArrayRank = StringSearch.CountChar(DeclaredArraySuffix, '[');
       }
@@ -103,7 +103,7 @@ partial class _g4159 : _g769
 
       _hasUnitType = voUnitType != null;
 
-      BuiltInType vmPredefinedType = Copyright_LorriVik_g2636.BuiltInTypeOf(DeclaredTypeName);
+      BuiltInType vmPredefinedType = BuiltInTypeTables.BuiltInTypeOf(DeclaredTypeName);
 
       var voConvertToFloat   = false;
       var voConvertToDouble  = false;
@@ -112,7 +112,7 @@ partial class _g4159 : _g769
 
       // The predefined-type check comes first, so built-ins never fall through to the enum,
       // interface or collection detection below.
-      if (Copyright_LorriVik_g2636.IsIntegralType(vmPredefinedType))
+      if (BuiltInTypeTables.IsIntegralType(vmPredefinedType))
       {
         voIsPrimitiveType = true;
       }
@@ -166,7 +166,7 @@ partial class _g4159 : _g769
         // base, generic or struct type. This keeps declared classes that share an enum's name from
         // being treated as enums.
         if (voBaseType == null && voGenericTypeName.Length == 0 && voStructTypeName.Length == 0 &&
-            _g3549.TryGetEnumName(DeclaredTypeName, out vmEnumName))
+            EnumLookup.TryGetEnumName(DeclaredTypeName, out vmEnumName))
         {
           IsEnum = true;
         }
@@ -179,7 +179,7 @@ partial class _g4159 : _g769
           _isNullable = true;
           // Nullable(Of Decimal) keeps the decimal conversion, so values still go through the
           // decimal conversion.
-          if (DeclaredTypeArguments.Length > 0 && Copyright_LorriVik_g2636.BuiltInTypeOf(_g1814.LastTypeArgument(DeclaredTypeArguments)) == BuiltInType.Decimal)
+          if (DeclaredTypeArguments.Length > 0 && BuiltInTypeTables.BuiltInTypeOf(GenericTypeParts.LastTypeArgument(DeclaredTypeArguments)) == BuiltInType.Decimal)
           {
             voConvertToDecimal = true;
           }
@@ -207,7 +207,7 @@ partial class _g4159 : _g769
         _isComplexType = true;
       }
 
-      if (voIsPrimitiveType || _isSimpleValueType || Copyright_LorriVik_g2636.IsBuiltInTypeName(DeclaredTypeName))
+      if (voIsPrimitiveType || _isSimpleValueType || BuiltInTypeTables.IsBuiltInTypeName(DeclaredTypeName))
       {
         IsCopiedByValue = false;
       }
@@ -228,7 +228,7 @@ partial class _g4159 : _g769
             IsCopiedByValue = false;
           }
         }
-        else if (_g1049.IsStructureType(DeclaredTypeName))
+        else if (FrameworkTypes.IsStructureType(DeclaredTypeName))
         {
           IsCopiedByValue = true;
         }
@@ -263,7 +263,7 @@ partial class _g4159 : _g769
         {
           // A non-generic name recognised as a known collection is flagged without collecting
           // member data. Any other type gathers member data from the first matching source.
-          if (DeclaredTypeArguments.Length == 0 && _g3638.IsVisualBasicCollection(typeName))
+          if (DeclaredTypeArguments.Length == 0 && DeclarationLines.IsVisualBasicCollection(typeName))
           {
             HasIndexer = true;
             _isKnownCollection = true;
@@ -284,7 +284,7 @@ partial class _g4159 : _g769
             }
             else
             {
-              Indexers = _g1049.NonGenericCollectionIndexers(typeName, TypeArgumentCount);
+              Indexers = FrameworkTypes.NonGenericCollectionIndexers(typeName, TypeArgumentCount);
             }
 
             // A non-null but empty member list counts as having no members.
@@ -308,7 +308,7 @@ partial class _g4159 : _g769
       // describes the object reached after indexing, so a[i] converts as the element.
       if (DeclaredArraySuffix.Length > 0)
       {
-        _arrayObjectType = new _g4159(typeName, DeclaredTypeArguments, "", GenericContext, isDeclaration);
+        _arrayObjectType = new DataTypeInfo(typeName, DeclaredTypeArguments, "", GenericContext, isDeclaration);
       }
       else if (_isSimpleValueType == false && _isString == false && _hasTypeMapping == false && IsEnum == false && _isNullable == false)
       {
@@ -325,7 +325,7 @@ partial class _g4159 : _g769
     /// Custom mappings win over generic ones when both are present. Returns false and sets
     /// typeMapping to null when no mapping applies.
     /// </summary>
-    public bool TryGetTypeMapping(out _g3978 typeMapping)
+    public bool TryGetTypeMapping(out DelegateTypeMapping typeMapping)
     {
       if (_hasTypeMapping)
       {
@@ -435,7 +435,7 @@ partial class _g4159 : _g769
     /// </summary>
     private void AddTypeFlags(string typeName, int typeArgumentCount)
     {
-      if (_g304.IsListFamilyType(typeName))
+      if (CollectionMemberConverter.IsListFamilyType(typeName))
       {
         _isList = true;
         IsCollectionType = true;
@@ -528,11 +528,11 @@ partial class _g4159 : _g769
       // argument lists from being parsed as an element.
       if (DeclaredTypeArguments.Length > 0)
       {
-        HasElementType = _g2353.IsCollectionType(DeclaredTypeName);
+        HasElementType = LineHelpers.IsCollectionType(DeclaredTypeName);
 
         if (HasElementType)
         {
-          var vmRank = _g1814.LastTypeArgument(DeclaredTypeArguments);
+          var vmRank = GenericTypeParts.LastTypeArgument(DeclaredTypeArguments);
           if (vmRank.Length == 0)
           {
             HasElementType = false;
@@ -545,14 +545,14 @@ partial class _g4159 : _g769
           {
             HasIndexer = true;
             TypeNameParser.ParseTypeName(vmRank, out var voChars, out var voCapitalChars, out var voUnderscoreChars);
-            _elementType = new _g4159(voChars, voCapitalChars, voUnderscoreChars, new _g734(), isDeclaration);
+            _elementType = new DataTypeInfo(voChars, voCapitalChars, voUnderscoreChars, new TypeSignature(), isDeclaration);
           }
         }
       }
       else if (HasIndexer && !isKnownCollection && !_isResolvingIndexerType && Indexers != null)
       {
         Indexers[0].GetValueType(out var voFileName, out var voNamespace, out var voParentClass);
-        var vmSnakeCaseFileName = _g2353.UnqualifiedName(voFileName);
+        var vmSnakeCaseFileName = LineHelpers.UnqualifiedName(voFileName);
 
         // Set before the nested construction and read by ResolveElementTypes, so a type whose
         // indexer type resolves back to its own source file does not recurse again. It is static,
@@ -562,7 +562,7 @@ partial class _g4159 : _g769
         try
         {
           TypeNames.Normalize(ref voNamespace, ref voParentClass);
-          _indexerType = new _g4159(voFileName, voNamespace, voParentClass, new _g734(), isDeclaration);
+          _indexerType = new DataTypeInfo(voFileName, voNamespace, voParentClass, new TypeSignature(), isDeclaration);
         }
         finally
         {
@@ -576,9 +576,9 @@ partial class _g4159 : _g769
 		/// text to token. On no match it returns null with adjustmentType None, and position and
 		/// token are left unchanged.
 		/// </summary>
-		private _g4159 GetIndexedType(ref string line, ref string token, ref int position, out _g2625 adjustmentType)
+		private DataTypeInfo GetIndexedType(ref string line, ref string token, ref int position, out IndexAdjustmentType adjustmentType)
     {
-      adjustmentType = _g2625.None;
+      adjustmentType = IndexAdjustmentType.None;
 
       if (IsArrayType)
       {
@@ -591,7 +591,7 @@ partial class _g4159 : _g769
           // a[] or a[,] is a declaration shape, not an element access.
           if (vmNextChar != ']' && vmNextChar != ',' && vmNextChar != '[')
           {
-            var vmEndBracket = _g350.EndOfIndexes(line, vmStartBracket, ArrayRank, out var voCurlyBracketsCount);
+            var vmEndBracket = IndexBrackets.EndOfIndexes(line, vmStartBracket, ArrayRank, out var voCurlyBracketsCount);
             if (vmEndBracket > -1)
             {
               TransFunctions.SplitArrayIndexes(ref line, ArrayRank, vmStartBracket, ref vmEndBracket);
@@ -607,7 +607,7 @@ partial class _g4159 : _g769
 
                 if (_arrayObjectType != null)
                 {
-                  adjustmentType = _g2625.ArrayObjectType;
+                  adjustmentType = IndexAdjustmentType.ArrayObjectType;
                   return _arrayObjectType;
                 }
               }
@@ -634,7 +634,7 @@ partial class _g4159 : _g769
               token += line.Substring(position, 1 + vmEndBracket - position);
 
               position = vmEndBracket + 1;
-              adjustmentType = _g2625.GenericCollectionElementType;
+              adjustmentType = IndexAdjustmentType.GenericCollectionElementType;
 
               return _elementType;
             }
@@ -649,7 +649,7 @@ partial class _g4159 : _g769
               token += line.Substring(position, 1 + vmArgumentEndBracket - position);
 
               position = vmArgumentEndBracket + 1;
-              adjustmentType = _g2625.GenericCollectionElementType;
+              adjustmentType = IndexAdjustmentType.GenericCollectionElementType;
 
               return _elementType;
             }
@@ -672,7 +672,7 @@ partial class _g4159 : _g769
               token += line.Substring(position, 1 + vmEndBracket - position);
 
               position = vmEndBracket + 1;
-              adjustmentType = _g2625.NonGenericTypeWithIndexer;
+              adjustmentType = IndexAdjustmentType.NonGenericTypeWithIndexer;
 
               return _indexerType;
             }
@@ -692,17 +692,17 @@ partial class _g4159 : _g769
       var vmReplacementFile   = DeclaredTypeArguments;
       var vmReplacementAssemblyAttributeName = DeclaredArraySuffix;
 
-      _g4159 voObjectType;
-      if (_g1814.TryBindMemberType(context, GenericContext, declaredTypeName, ref vmReplacementType, ref vmReplacementFile, ref vmReplacementAssemblyAttributeName, false))
+      DataTypeInfo voObjectType;
+      if (GenericTypeParts.TryBindMemberType(context, GenericContext, declaredTypeName, ref vmReplacementType, ref vmReplacementFile, ref vmReplacementAssemblyAttributeName, false))
       {
-        voObjectType = new _g4159(vmReplacementType, vmReplacementFile, vmReplacementAssemblyAttributeName, new _g734(), false);
+        voObjectType = new DataTypeInfo(vmReplacementType, vmReplacementFile, vmReplacementAssemblyAttributeName, new TypeSignature(), false);
       }
       else
       {
         voObjectType = this;
       }
 
-      var vmParenthesizedNonconstruct = _g2353.IsParenthesizedToken(line, tokenStart, tokenEnd);
+      var vmParenthesizedNonconstruct = LineHelpers.IsParenthesizedToken(line, tokenStart, tokenEnd);
       // A token wrapped in parentheses is widened by one character on each side for the rewriters.
       // The finally block narrows it back, so callers get offsets on the original token even if a
       // rewrite throws.
@@ -792,7 +792,7 @@ partial class _g4159 : _g769
           {
             if (!voObjectType.IsDeclaration)
             {
-              foreach (Copyright_LorriVik_g651 voMemberData in voObjectType.Indexers)
+              foreach (IndexerInfo voMemberData in voObjectType.Indexers)
               {
                 voMemberData.ConvertIndexAccess(ref line, vmToken, ref tokenStart, ref tokenEnd);
               }
@@ -803,18 +803,18 @@ partial class _g4159 : _g769
             if (voObjectType._simpleImports != null)
             {
               var vmCurrentModuleNamespaceCommentIndicatorsCount = 0;
-              _g554.ConvertFrameworkMemberAccess(ref line, vmToken, voObjectType.DeclaredTypeName, voObjectType._simpleImports, null, ref vmCurrentModuleNamespaceCommentIndicatorsCount, ref tokenStart, ref tokenEnd);
+              OperatorDeclarations.ConvertFrameworkMemberAccess(ref line, vmToken, voObjectType.DeclaredTypeName, voObjectType._simpleImports, null, ref vmCurrentModuleNamespaceCommentIndicatorsCount, ref tokenStart, ref tokenEnd);
             }
 
             if (voObjectType._isComplexType)
             {
-              _g1928.ConvertObjectMember(ref line, vmToken, ref tokenStart, ref tokenEnd);
+              ObjectMemberConverter.ConvertObjectMember(ref line, vmToken, ref tokenStart, ref tokenEnd);
             }
 
             if (voObjectType._isString)
             {
               TransFunctions.ConvertStringMemberAccess(ref line, vmToken, ref tokenStart, ref tokenEnd);
-              _g304.ConvertStringMember(ref line, vmToken, ref tokenStart, ref tokenEnd);
+              CollectionMemberConverter.ConvertStringMember(ref line, vmToken, ref tokenStart, ref tokenEnd);
             }
             else if (voObjectType._isChar)
             {
@@ -837,7 +837,7 @@ partial class _g4159 : _g769
             }
             else if (voObjectType._isList)
             {
-              _g304.ConvertListMember(ref line, vmToken, ref tokenStart, ref tokenEnd);
+              CollectionMemberConverter.ConvertListMember(ref line, vmToken, ref tokenStart, ref tokenEnd);
 
               if (tokenEnd < line.Length && StringSearch.IsMatchAt(line, tokenEnd, ".append(", false, true, true))
               {
@@ -885,15 +885,15 @@ partial class _g4159 : _g769
             }
             else if (voObjectType._isEnumerable)
             {
-              _g304.ConvertEnumerableMember(ref line, vmToken, ref tokenStart, ref tokenEnd);
+              CollectionMemberConverter.ConvertEnumerableMember(ref line, vmToken, ref tokenStart, ref tokenEnd);
             }
             else if (voObjectType._isDictionary)
             {
-              _g304.ConvertDictionaryMember(ref line, vmToken, ref tokenStart, ref tokenEnd, voObjectType._isConcurrentDictionary, voObjectType._isHashtable);
+              CollectionMemberConverter.ConvertDictionaryMember(ref line, vmToken, ref tokenStart, ref tokenEnd, voObjectType._isConcurrentDictionary, voObjectType._isHashtable);
             }
             else if (voObjectType._isCollection)
             {
-              _g304.ConvertCollectionMember(ref line, vmToken, ref tokenStart, ref tokenEnd);
+              CollectionMemberConverter.ConvertCollectionMember(ref line, vmToken, ref tokenStart, ref tokenEnd);
             }
           }
         }
@@ -916,7 +916,7 @@ partial class _g4159 : _g769
 		/// false for comparisons with "==", for left sides other than the bare type name, and for
 		/// values it cannot classify.
 		/// </summary>
-		private static bool TryConvertDelegateAssignment(ref string line, int tokenStart, int tokenEnd, _g4159 objectType, string typeName, string typeArguments)
+		private static bool TryConvertDelegateAssignment(ref string line, int tokenStart, int tokenEnd, DataTypeInfo objectType, string typeName, string typeArguments)
     {
       if (tokenEnd >= line.Length)
       {
@@ -950,7 +950,7 @@ partial class _g4159 : _g769
           }
         }
 
-        var vmLeftOverNextToken       = _g1842.DottedNameAt(line, vmAssignmentCharacter + 1);
+        var vmLeftOverNextToken       = WordSearch.DottedNameAt(line, vmAssignmentCharacter + 1);
         var vmLambdaCharacter        = -1;
         var vmParametersString        = "";
         var voReplacedParametersString = false;
@@ -960,8 +960,8 @@ partial class _g4159 : _g769
         var vmIsAddressOf          = false;
         if (vmLeftOverNextToken == "new")
         {
-          var vmCharacter = Copyright_LorriVik_g846.IndexOf(line, "new", vmAssignmentCharacter + 1);
-          _g544.ReadDelegateCreation(line, vmCharacter, out vmNewValue, out vmIsAddressOf, out var voEndIndex, out var voEndStatementIndex, out var voLambdaExpression);
+          var vmCharacter = OrdinalSearch.IndexOf(line, "new", vmAssignmentCharacter + 1);
+          DelegateCreation.ReadDelegateCreation(line, vmCharacter, out vmNewValue, out vmIsAddressOf, out var voEndIndex, out var voEndStatementIndex, out var voLambdaExpression);
 
           if (vmNewValue.Length > 0)
           {
@@ -969,7 +969,7 @@ partial class _g4159 : _g769
           }
           else if (voLambdaExpression)
           {
-            vmLambdaCharacter = Copyright_LorriVik_g846.IndexOf(line, "=>", voEndIndex);
+            vmLambdaCharacter = OrdinalSearch.IndexOf(line, "=>", voEndIndex);
             if (voEndStatementIndex > -1)
             {
               vmLambdaExpressionContainsKeyword = true;
@@ -982,7 +982,7 @@ partial class _g4159 : _g769
           if (vmLeftOverNextToken == Keywords.AddressOf)
           {
             var vmNextNonWhiteSpaceCharacter = StringSearch.IndexOfWord(line, Keywords.AddressOf, vmAssignmentCharacter + 1, true) + Keywords.AddressOf.Length;
-            vmNewValue = _g1842.DottedNameAt(line, vmNextNonWhiteSpaceCharacter);
+            vmNewValue = WordSearch.DottedNameAt(line, vmNextNonWhiteSpaceCharacter);
             voReplacedParametersString = true;
             vmIsAddressOf = true;
           }
@@ -998,7 +998,7 @@ partial class _g4159 : _g769
                 {
                   if (StringSearch.IsMatchAt(line, vmCloseBracket + 1, "=>", true, true, true))
                   {
-                    vmLambdaCharacter            = Copyright_LorriVik_g846.IndexOf(line, "=>", vmCloseBracket + 1);
+                    vmLambdaCharacter            = OrdinalSearch.IndexOf(line, "=>", vmCloseBracket + 1);
                     // The lambda counts as having a body only if at least one character follows
                     // "=>" beyond the next position.
                     vmLambdaExpressionContainsKeyword = (vmLambdaCharacter + 2 < line.Length - 1);
@@ -1014,7 +1014,7 @@ partial class _g4159 : _g769
                           vmParametersString += ", ";
                         }
 
-                        var vmArgument = _g1842.DottedNameBefore(voArguments[viIndex].Trim(), -1);
+                        var vmArgument = WordSearch.DottedNameBefore(voArguments[viIndex].Trim(), -1);
                         vmParametersString += vmArgument;
                       }
                     }
@@ -1025,10 +1025,10 @@ partial class _g4159 : _g769
             }
             else
             {
-              var vmConstructCharacter = Copyright_LorriVik_g846.IndexOf(line, vmLeftOverNextToken, vmAssignmentCharacter + 1) + vmLeftOverNextToken.Length;
+              var vmConstructCharacter = OrdinalSearch.IndexOf(line, vmLeftOverNextToken, vmAssignmentCharacter + 1) + vmLeftOverNextToken.Length;
               if (StringSearch.IsMatchAt(line, vmConstructCharacter, "=>", true, true, true))
               {
-                vmLambdaCharacter            = Copyright_LorriVik_g846.IndexOf(line, "=>", vmConstructCharacter);
+                vmLambdaCharacter            = OrdinalSearch.IndexOf(line, "=>", vmConstructCharacter);
                 vmLambdaExpressionContainsKeyword = (vmLambdaCharacter + 2 < line.Length - 1);
                 vmParametersString          = vmLeftOverNextToken;
               }
@@ -1071,7 +1071,7 @@ partial class _g4159 : _g769
             // "this." prefix is replaced by the module name, or simply dropped when there is none.
             if (vmNewValue.IndexOf('.') == -1)
             {
-              if (vmLeftOverCurrentModuleName.Length > 0 && _g1842.IsIdentifier(vmNewValue))
+              if (vmLeftOverCurrentModuleName.Length > 0 && WordSearch.IsIdentifier(vmNewValue))
               {
                 vmNewValue = vmLeftOverCurrentModuleName + "." + vmNewValue;
               }
@@ -1171,7 +1171,7 @@ partial class _g4159 : _g769
         }
       }
 
-      _g304.ConvertArrayMember(ref line, token, ref tokenStart, ref tokenEnd);
+      CollectionMemberConverter.ConvertArrayMember(ref line, token, ref tokenStart, ref tokenEnd);
     }
 
 		private static void ConvertKnownCollectionAccess(ref string line, string token, ref int tokenStart, ref int tokenEnd)

@@ -1,5 +1,5 @@
 global using RankSpecifierInfo = MethodParameter;
-global using SizePermittedPositions = _g400;
+global using SizePermittedPositions = MemberCallInfo;
 global using RankSpecifierHelper = OptionalArguments;
 using System;
 using System.Collections.Generic;

@@ -37,22 +37,22 @@ internal sealed partial class CodeModel
 	/// <summary>
 	/// The helper class a delegate type of the code is written as, with its invoke's signature.
 	/// </summary>
-	public _g3978 FindDelegateMapping(string typeName, int typeArgumentCount)
+	public DelegateTypeMapping FindDelegateMapping(string typeName, int typeArgumentCount)
 	{
 		if (!(FindType(typeName) is DelegateSymbol symbol) || symbol.TypeParameterCount != typeArgumentCount)
 			return null;
 		List<ParameterInfo> parameters = ModelLexer.SplitTopLevel(symbol.Parameters.Trim('(', ')'), ',').Where(p => p.Trim().Length > 0)
 			.Select(p => new ParameterInfo(p.Trim(), false, false, "", "", "", "", null, false)).ToList();
-		return new _g3978(symbol.PythonPath, symbol.Outer != null && symbol.Outer.IsModule, parameters);
+		return new DelegateTypeMapping(symbol.PythonPath, symbol.Outer != null && symbol.Outer.IsModule, parameters);
 	}
 
 	/// <summary>
 	/// The default properties (VB indexers) of a type of the code.
 	/// </summary>
-	public List<Copyright_LorriVik_g651> DefaultPropertiesOf(string typeName, int typeArgumentCount)
+	public List<IndexerInfo> DefaultPropertiesOf(string typeName, int typeArgumentCount)
 	{
 		MemberSymbol property = FindType(typeName)?.DefaultProperty;
-		return property == null ? null : new List<Copyright_LorriVik_g651> { new Copyright_LorriVik_g651(property.TypeName + (property.IsArray ? "()" : ""), property) };
+		return property == null ? null : new List<IndexerInfo> { new IndexerInfo(property.TypeName + (property.IsArray ? "()" : ""), property) };
 	}
 
 	public bool TryFindType(string typeName, int typeArgumentCount, out ClassInfo type)
@@ -132,7 +132,7 @@ internal static partial class TransFunctions
 	public static void SplitArrayIndexes(ref string line, int rank, int open, ref int close)
 	{
 		ConvertArrayAccess(ref line);
-		close = _g350.EndOfIndexes(line, open, rank, out _);
+		close = IndexBrackets.EndOfIndexes(line, open, rank, out _);
 	}
 
 	/// <summary>
@@ -174,7 +174,7 @@ internal static partial class TransFunctions
 	/// <summary>
 	/// An Object is converted by the members every object has.
 	/// </summary>
-	public static void ConvertObjectMemberAccess(ref string line, int tokenStart, int tokenEnd) => _g1928.ConvertObjectMember(ref line, line.Substring(tokenStart, tokenEnd - tokenStart), ref tokenStart, ref tokenEnd);
+	public static void ConvertObjectMemberAccess(ref string line, int tokenStart, int tokenEnd) => ObjectMemberConverter.ConvertObjectMember(ref line, line.Substring(tokenStart, tokenEnd - tokenStart), ref tokenStart, ref tokenEnd);
 
 	/// <summary>
 	/// "o Is Nothing" on an Object, by the Nothing checks of the statement converter.
@@ -192,7 +192,7 @@ internal static partial class TransFunctions
 	}
 }
 
-internal static partial class _g350
+internal static partial class IndexBrackets
 {
 	/// <summary>
 	/// The end of the index brackets from open, "[i][j]" or "[i, j]", taking at most rank indexes;
@@ -215,7 +215,7 @@ internal static partial class _g350
 	}
 }
 
-internal static partial class _g2353
+internal static partial class LineHelpers
 {
 	public static bool IsCollectionType(string typeName) => CollectionTypes.IsListType(typeName) || CollectionTypes.IsDictionaryType(typeName);
 	public static string UnqualifiedName(string typeName) => typeName.Substring(typeName.LastIndexOf('.') + 1);
@@ -227,7 +227,7 @@ internal static partial class _g2353
 	public static bool IsParenthesizedToken(string line, int start, int end) => start > 0 && end < line.Length && line[start - 1] == '(' && line[end] == ')' && (ModelLexer.PrevNonSpace(line, start - 1) is int before && (before < 0 || !ModelLexer.IsPart(line[before]) && line[before] != ')' && line[before] != ']'));
 }
 
-internal static partial class _g3638
+internal static partial class DeclarationLines
 {
 	/// <summary>
 	/// Microsoft.VisualBasic's Collection: its Add takes item, key, before and after.
@@ -235,15 +235,15 @@ internal static partial class _g3638
 	public static bool IsVisualBasicCollection(string typeName) => typeName == "Collection" || typeName == "Microsoft.VisualBasic.Collection";
 }
 
-internal static partial class _g1049
+internal static partial class FrameworkTypes
 {
 	/// <summary>
 	/// The indexer of a non-generic framework collection (ArrayList, Hashtable), which gives Object.
 	/// </summary>
-	public static List<Copyright_LorriVik_g651> NonGenericCollectionIndexers(string typeName, int typeArgumentCount) => typeArgumentCount == 0 && (CollectionTypes.IsListType(typeName) || CollectionTypes.IsDictionaryType(typeName)) ? new List<Copyright_LorriVik_g651> { new Copyright_LorriVik_g651("Object", null) } : null;
+	public static List<IndexerInfo> NonGenericCollectionIndexers(string typeName, int typeArgumentCount) => typeArgumentCount == 0 && (CollectionTypes.IsListType(typeName) || CollectionTypes.IsDictionaryType(typeName)) ? new List<IndexerInfo> { new IndexerInfo("Object", null) } : null;
 }
 
-internal static partial class _g1814
+internal static partial class GenericTypeParts
 {
 	/// <summary>
 	/// The last type argument, the one an index or a Nullable gives: "&lt;String, Integer&gt;"
@@ -252,7 +252,7 @@ internal static partial class _g1814
 	public static string LastTypeArgument(string typeArguments) => TypeArguments.Split(typeArguments).LastOrDefault() ?? "";
 }
 
-internal static partial class _g544
+internal static partial class DelegateCreation
 {
 	/// <summary>
 	/// Reads the delegate created at index to the end of the line, "New T(AddressOf f)" or
@@ -279,7 +279,7 @@ internal static partial class _g544
 	}
 }
 
-internal static partial class _g554
+internal static partial class OperatorDeclarations
 {
 	/// <summary>
 	/// Converts the member used after the token by the framework members its type has;

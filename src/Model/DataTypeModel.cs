@@ -1,4 +1,3 @@
-global using DataTypeInfo = _g4159;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,15 +7,15 @@ using System.Text.RegularExpressions;
 /// A type as the member converters see it: name, type arguments ("&lt;Integer&gt;", TypeArgumentCount of
 /// them), array brackets ("[]", ArrayRank groups), the generic context it was declared in, whether it
 /// is an enum (IsEnum), has an indexer (HasIndexer, the indexers in Indexers) or is a
-/// generic collection with an element type (HasElementType). DataTypeInfo (_g4159) builds on it.
+/// generic collection with an element type (HasElementType). DataTypeInfo (DataTypeInfo) builds on it.
 /// </summary>
-internal abstract class _g769
+internal abstract class DataTypeInfoBase
 {
-	public _g734 GenericContext = new _g734();
+	public TypeSignature GenericContext = new TypeSignature();
 	public string DeclaredTypeName = "", DeclaredTypeArguments = "", DeclaredArraySuffix = "";
 	public int TypeArgumentCount, ArrayRank;
 	public bool IsArrayType, IsEnum, HasIndexer, HasElementType;
-	public List<Copyright_LorriVik_g651> Indexers;
+	public List<IndexerInfo> Indexers;
 
 	/// <summary>
 	/// Finds what the name is: a type of the converted code (baseType), a framework structure
@@ -32,7 +31,7 @@ internal abstract class _g769
 			baseType = declared;
 		else if (TypeArgumentCount > 0 && (simple == "Nullable" || CollectionTypes.IsListType(simple) || CollectionTypes.IsDictionaryType(simple)))
 			genericTypeName = simple == "Nullable" ? "System.Nullable" : "System.Collections.Generic." + simple;
-		else if (_g1049.IsStructureType(simple))
+		else if (FrameworkTypes.IsStructureType(simple))
 		{
 			structTypeName = "System." + simple;
 			unitType = new ClassInfo(simple, "System", TypeKind.DotNetStructType, new List<string>());
@@ -82,7 +81,7 @@ internal abstract class _g769
 /// <summary>
 /// DataTypeInfo's readable names.
 /// </summary>
-internal partial class _g4159
+internal partial class DataTypeInfo
 {
 	public string TypeName => DeclaredTypeName;
 	public bool IsArray => IsArrayType;
@@ -106,7 +105,7 @@ internal partial class _g4159
 /// How an index into a value changed its type: to the array's element (ArrayObjectType), to a
 /// generic collection's element (GenericCollectionElementType) or through a non-generic type's indexer.
 /// </summary>
-internal enum _g2625
+internal enum IndexAdjustmentType
 {
 	None, ArrayObjectType, GenericCollectionElementType, NonGenericTypeWithIndexer
 }
@@ -138,14 +137,14 @@ internal sealed class TypeReference
 /// signature of its invoke: the parameters, how many are required, and whether the delegate is
 /// declared in a module.
 /// </summary>
-internal sealed class _g3978
+internal sealed class DelegateTypeMapping
 {
 	public readonly string PythonName;
 	public readonly bool IsInModule;
 	public readonly int ParameterCount, RequiredParameterCount;
 	public readonly List<ParameterInfo> Parameters;
 
-	public _g3978(string pythonName, bool inModule, List<ParameterInfo> parameters)
+	public DelegateTypeMapping(string pythonName, bool inModule, List<ParameterInfo> parameters)
 	{
 		PythonName = pythonName;
 		IsInModule = inModule;
@@ -160,12 +159,12 @@ internal sealed class _g3978
 /// framework collection has, which Python writes with square brackets ("list(3)" is "list[3]").
 /// GetValueType gives the type an index yields.
 /// </summary>
-internal sealed class Copyright_LorriVik_g651
+internal sealed class IndexerInfo
 {
 	private readonly string typeText;
 	private readonly MemberSymbol property;
 
-	public Copyright_LorriVik_g651(string typeText, MemberSymbol property)
+	public IndexerInfo(string typeText, MemberSymbol property)
 	{
 		this.typeText = typeText;
 		this.property = property;
@@ -191,7 +190,7 @@ internal sealed class Copyright_LorriVik_g651
 /// <summary>
 /// Enums of the converted code, with the name they are declared under.
 /// </summary>
-internal static class _g3549
+internal static class EnumLookup
 {
 	public static bool TryGetEnumName(string name, out string enumName)
 	{
@@ -205,7 +204,7 @@ internal static class _g3549
 /// The framework collection types and the rewrites of their members on a value of such a type,
 /// by MethodParameters' tables: a token's type decides the family.
 /// </summary>
-internal static class _g304
+internal static class CollectionMemberConverter
 {
 	/// <summary>
 	/// Array brackets with one pair per dimension, as Python nests lists: "(,)" gives "[][]".
@@ -231,7 +230,7 @@ internal static class _g304
 /// The members every object has: "o.Equals(x)" is "o == x", "o.GetType()" "type(o)", and
 /// ToString is the statement converter's ("str(o)").
 /// </summary>
-internal static class _g1928
+internal static class ObjectMemberConverter
 {
 	public static void ConvertObjectMember(ref string line, string token, ref int tokenStart, ref int tokenEnd)
 	{
@@ -256,25 +255,25 @@ internal static class _g1928
 /// </summary>
 internal sealed partial class LibraryMapping
 {
-	public _g3978 FindGenericTypeMapping(string genericTypeName, int typeArgumentCount) => null;
+	public DelegateTypeMapping FindGenericTypeMapping(string genericTypeName, int typeArgumentCount) => null;
 
-	public _g3978 FindStructTypeMapping(string structTypeName, int typeArgumentCount) => null;
+	public DelegateTypeMapping FindStructTypeMapping(string structTypeName, int typeArgumentCount) => null;
 
 	/// <summary>
 	/// The indexer of a framework generic collection, as the framework declares it: List(Of T)'s
 	/// Item gives T, Dictionary(Of TKey, TValue)'s TValue.
 	/// </summary>
-	public List<Copyright_LorriVik_g651> GetGenericCollectionIndexers(string genericTypeName, int typeArgumentCount)
+	public List<IndexerInfo> GetGenericCollectionIndexers(string genericTypeName, int typeArgumentCount)
 	{
 		if (CollectionTypes.IsDictionaryType(genericTypeName))
-			return new List<Copyright_LorriVik_g651> { new Copyright_LorriVik_g651("TValue", null) };
-		return CollectionTypes.IsListType(genericTypeName) ? new List<Copyright_LorriVik_g651> { new Copyright_LorriVik_g651("T", null) } : null;
+			return new List<IndexerInfo> { new IndexerInfo("TValue", null) };
+		return CollectionTypes.IsListType(genericTypeName) ? new List<IndexerInfo> { new IndexerInfo("T", null) } : null;
 	}
 
 	/// <summary>
 	/// None of the framework structures known here (TimeSpan, Point, KeyValuePair...) has an indexer.
 	/// </summary>
-	public List<Copyright_LorriVik_g651> GetStructIndexers(string structTypeName, int typeArgumentCount) => null;
+	public List<IndexerInfo> GetStructIndexers(string structTypeName, int typeArgumentCount) => null;
 
 	/// <summary>
 	/// The interfaces a framework type implements that decide how its members convert.

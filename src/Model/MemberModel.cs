@@ -21,7 +21,7 @@ internal enum CodeOrigin
 /// <summary>
 /// The kinds of member a MemberEntry records.
 /// </summary>
-internal enum _g385
+internal enum MemberEntryKind
 {
 	Fields, Methods, Properties
 }
@@ -29,7 +29,7 @@ internal enum _g385
 /// <summary>
 /// VB's access levels.
 /// </summary>
-internal enum _g162
+internal enum AccessLevel
 {
 	Public, Protected, Friend, ProtectedFriend, Private
 }
@@ -38,12 +38,12 @@ internal enum _g162
 /// How a member is called: a function returns a value, a property is read without arguments,
 /// with its parameter counts and whether it takes a ParamArray or is shared.
 /// </summary>
-internal sealed class _g400
+internal sealed class MemberCallInfo
 {
 	public readonly bool IsFunction, IsEvent, IsProperty, HasParameters, HasParamArray, IsShared;
 	public readonly int ParameterCount, RequiredParameterCount;
 
-	public _g400(bool isFunction, bool isEvent, bool isProperty, bool hasParameters, int parameterCount, int requiredParameterCount, bool hasParamArray, bool isShared)
+	public MemberCallInfo(bool isFunction, bool isEvent, bool isProperty, bool hasParameters, int parameterCount, int requiredParameterCount, bool hasParamArray, bool isShared)
 	{
 		IsFunction = isFunction;
 		IsEvent = isEvent;
@@ -59,7 +59,7 @@ internal sealed class _g400
 /// <summary>
 /// A declared member as the reference converters see it: its name, the class declaring it (with
 /// its type parameters and namespace), whether it is shared, a module's or global, and for a
-/// method its parameters. A field (_g4150) is made with the first constructor, a method, property
+/// method its parameters. A field (FieldMemberInfo) is made with the first constructor, a method, property
 /// or event (MethodMemberInfo, Copyright_LorriVik_g4121) with the second. _g842 is the same class.
 /// </summary>
 internal abstract class MemberInfoBase
@@ -348,8 +348,8 @@ internal static class Brackets
 
 internal static class AccessorNaming
 {
-	public static string GetGetterName(string name) => _g1855.GetterName(name);
-	public static string GetSetterName(string name) => _g1855.SetterName(name);
+	public static string GetGetterName(string name) => PropertyAccessorNames.GetterName(name);
+	public static string GetSetterName(string name) => PropertyAccessorNames.SetterName(name);
 }
 
 internal static class TypeSyntax
@@ -382,7 +382,7 @@ internal static class TypeParameterHelper
 
 internal static class NameRules
 {
-	public static bool RequiresExactCase(string name) => _g3342.IsUnescapedKeyword(name);
+	public static bool RequiresExactCase(string name) => SourceCleanup.IsUnescapedKeyword(name);
 }
 
 internal static partial class HelperClassesVBToPython
@@ -417,7 +417,7 @@ internal sealed partial class MemberSymbol
 {
 	private MemberEntry entry;
 	private MethodMemberInfo info;
-	private _g4150 field;
+	private FieldMemberInfo field;
 
 	public MemberEntry Entry => entry ?? (entry = CreateEntry());
 
@@ -430,22 +430,22 @@ internal sealed partial class MemberSymbol
 	/// <summary>
 	/// The member as the reference converters see a field or constant; a module's is shared.
 	/// </summary>
-	public _g4150 Field => field ?? (field = CreateField());
+	public FieldMemberInfo Field => field ?? (field = CreateField());
 
 	private MemberEntry CreateEntry()
 	{
-		_g385 kind = Kind == MemberKind.Property ? _g385.Properties : IsValue ? _g385.Fields : _g385.Methods;
+		MemberEntryKind kind = Kind == MemberKind.Property ? MemberEntryKind.Properties : IsValue ? MemberEntryKind.Fields : MemberEntryKind.Methods;
 		TypeNameParser.ParseTypeName(TypeName + (IsArray ? "()" : ""), out string typeName, out string typeArguments, out string arraySuffix);
-		_g162 access = Enum.TryParse(Access.Replace(" ", ""), true, out _g162 level) ? level : _g162.Public;
+		AccessLevel access = Enum.TryParse(Access.Replace(" ", ""), true, out AccessLevel level) ? level : AccessLevel.Public;
 		return new MemberEntry(kind, Name, typeName, IsPrivate, IsShared, Owner?.Name ?? "", 0, (Owner?.Named(Name).Count() ?? 1) > 1, IsDefault, typeArguments, arraySuffix,
-			Parameters, RequiredCount, new _g734(), IsFunction || Kind == MemberKind.Property, typeName == "Nullable", false, access);
+			Parameters, RequiredCount, new TypeSignature(), IsFunction || Kind == MemberKind.Property, typeName == "Nullable", false, access);
 	}
 
-	private _g4150 CreateField()
+	private FieldMemberInfo CreateField()
 	{
 		TypeNameParser.ParseTypeName(TypeName + (IsArray ? "()" : ""), out string typeName, out string typeArguments, out string arraySuffix);
 		bool inModule = Owner != null && Owner.IsModule;
-		return new _g4150(Name, IsShared || inModule, Owner?.PythonPath ?? "", "", !IsPrivate, typeName, typeArguments, arraySuffix, inModule, IsReadOnly, false, Kind == MemberKind.Constant, IsPrivate, IsArray, PythonName, Rename, 0);
+		return new FieldMemberInfo(Name, IsShared || inModule, Owner?.PythonPath ?? "", "", !IsPrivate, typeName, typeArguments, arraySuffix, inModule, IsReadOnly, false, Kind == MemberKind.Constant, IsPrivate, IsArray, PythonName, Rename, 0);
 	}
 
 	private MethodMemberInfo CreateInfo()

@@ -132,7 +132,7 @@ public class CommonMethodParameters
 		/// </summary>
 		internal virtual bool ConvertOn(ref string line, string methodName, ref int methodNameStart) => false;
 
-		public virtual bool ConvertMethodCall(ref string line, StringBuilder output, List<string> lines, ref int lineIndex, bool isStatement, string indentation, Dictionary<string, int> counters, string methodName, int methodNameStart, ref bool modified, bool option, LineConverter.State state) => false;
+		public virtual bool ConvertMethodCall(ref string line, StringBuilder output, List<string> lines, ref int lineIndex, bool isStatement, string indentation, Dictionary<string, int> counters, string methodName, int methodNameStart, ref bool modified, bool option, ConversionPass.State state) => false;
 
 		/// <summary>
 		/// methodCalled is the dotted name the line ends with, methodCalledExtended the library
@@ -222,7 +222,7 @@ public class CommonMethodParameters
 	{
 		public OutArgumentMember(string name) : base(name, name, false) {}
 
-		public override bool ConvertMethodCall(ref string line, StringBuilder output, List<string> lines, ref int lineIndex, bool isStatement, string indentation, Dictionary<string, int> counters, string methodName, int methodNameStart, ref bool modified, bool option, LineConverter.State state)
+		public override bool ConvertMethodCall(ref string line, StringBuilder output, List<string> lines, ref int lineIndex, bool isStatement, string indentation, Dictionary<string, int> counters, string methodName, int methodNameStart, ref bool modified, bool option, ConversionPass.State state)
 		{
 			string type = HasName(methodName) ? Qualifier(line, methodNameStart, out _) : null;
 			ArgumentList(line, methodNameStart + methodName.Length, out int open, out int close);
@@ -327,7 +327,7 @@ public class CommonMethodParameters
 		/// <summary>
 		/// A statement "d.Add(k, v)" on a dictionary is the item assignment "d[k] = v".
 		/// </summary>
-		public override bool ConvertMethodCall(ref string line, StringBuilder output, List<string> lines, ref int lineIndex, bool isStatement, string indentation, Dictionary<string, int> counters, string methodName, int methodNameStart, ref bool modified, bool option, LineConverter.State state)
+		public override bool ConvertMethodCall(ref string line, StringBuilder output, List<string> lines, ref int lineIndex, bool isStatement, string indentation, Dictionary<string, int> counters, string methodName, int methodNameStart, ref bool modified, bool option, ConversionPass.State state)
 		{
 			if (NewName != "[]" || !HasName(methodName))
 				return false;

@@ -1,13 +1,12 @@
-global using ConversionPass = Copyright_LorriVik_g4031;
-global using LineConverter = Copyright_LorriVik_g4031;
-global using HoistingState = Copyright_LorriVik_g4031;
+global using LineConverter = ConversionPass;
+global using HoistingState = ConversionPass;
 using ConversionData = PythonConversion.ConversionData;
 
 /// <summary>
 /// The pass state (Context, around PythonConversion's ConversionData) under the names the method
 /// tables and the array declarations take it by.
 /// </summary>
-internal static partial class Copyright_LorriVik_g4031
+internal static partial class ConversionPass
 {
 	internal sealed class State : Context
 	{

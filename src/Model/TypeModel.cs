@@ -36,7 +36,7 @@ internal class TypeInfoBase
 }
 
 /// <summary>
-/// The operators a type can declare, named after the Python methods _g554 writes for them
+/// The operators a type can declare, named after the Python methods OperatorDeclarations writes for them
 /// (op_add is OpAdd). OpExplicitCast is a CType conversion; OpNotConverted an operator with no
 /// Python method (IsTrue, IsFalse, Like...). OperatorSymbol is the same enum.
 /// </summary>
@@ -76,7 +76,7 @@ internal static class OperatorParser
 	public static OperatorType GetOperatorType(string declaration)
 	{
 		string header = declaration;
-		_g554.ConvertOperatorName(ref header);
+		OperatorDeclarations.ConvertOperatorName(ref header);
 		Match name = Regex.Match(header, @"\bop_(\w+)\s*\(");
 		if (!name.Success)
 			return OperatorType.OpNotConverted;

@@ -12,7 +12,7 @@ using S = StringSearch;
 // StringSearch (or CommentHelper, Numbers, CodeGenerator); the flags keep the order
 // skipWhitespace, ignoreCase, wholeWord, and a leading "all" flag on the six-argument replaces.
 
-internal static class _g3054
+internal static class TextOperations
 {
 	/// <summary>
 	/// True when the text holds a character that is not in chars.
@@ -75,7 +75,7 @@ internal static class StringHelper
 	public static int FindTypeName(string text, string typeName, int startIndex, bool ignoreCase, bool wholeWord) => S.IndexOfOutsideLiterals(text, typeName, startIndex, ignoreCase, wholeWord);
 }
 
-internal static class Copyright_LorriVik_g846
+internal static class OrdinalSearch
 {
 	public static int IndexOf(string text, string value, int startIndex = 0) => TextUtil.IndexOfOrdinal(text, value, startIndex);
 }
@@ -184,7 +184,7 @@ internal static class Parentheses
 	public static string WithoutBeginningAndEnding(string text, int open, int close) => S.BracketContents(text, open, close);
 }
 
-internal static class _g1842
+internal static class WordSearch
 {
 	public static string WordAt(string text, int index) => S.WordAt(text, index, false);
 	public static bool IsIdentifier(string text) => S.IsIdentifier(text, false);
@@ -193,7 +193,7 @@ internal static class _g1842
 	public static string DottedNameAt(string text, int index) => S.WordAt(text, index, true);
 }
 
-internal static class _g292
+internal static class CommentMarkers
 {
 	public static string SourceMarker => CommentHelper.SourceMarker;
 	public static string CommentMarker => CommentHelper.CommentMarker;
@@ -226,7 +226,7 @@ internal static class StringHelper_Object
 	public static bool StartsEndsWithCurlyOrParen(string text) => text.Length > 1 && (text[0] == '(' || text[0] == '{') && S.MatchingBracket(text, 0) == text.Length - 1;
 }
 
-internal static partial class _g2353
+internal static partial class LineHelpers
 {
 	public static int NextNonBlankLineIndex(List<string> lines, int start) => S.NextLineIndex(lines, start, false);
 }
@@ -328,7 +328,7 @@ internal static class Words
 	public static bool IsWordStart(string text, int index) => S.IsWordStart(text, index);
 }
 
-internal static class _g904
+internal static class ListHelper
 {
 	public static List<string> Clone(List<string> list, Func<string, string> copyItem) => CollectionHelper.Clone(list, copyItem);
 }
@@ -339,7 +339,7 @@ internal static class Lexer
 	public static bool IsIdentifier(string text) => S.IsIdentifier(text, true);
 }
 
-internal static class _g1077
+internal static class OutputFileEncoding
 {
 	/// <summary>
 	/// Whether written files start with a UTF-8 byte order mark.

@@ -104,7 +104,7 @@ namespace VBtoPython
                         return;
                     string targetPath = TargetPath(file);
                     Directory.CreateDirectory(Path.GetDirectoryName(targetPath));
-                    Dorbevo_VB_Converter_To_Cs.Classes.FileHelper.WriteAllText(targetPath, pythonCode + (Options.Dest.UseSlashNLineEndings ? "\n" : "\r\n"), new UTF8Encoding(_g1077.WriteByteOrderMark));
+                    Dorbevo_VB_Converter_To_Cs.Classes.FileHelper.WriteAllText(targetPath, pythonCode + (Options.Dest.UseSlashNLineEndings ? "\n" : "\r\n"), new UTF8Encoding(OutputFileEncoding.WriteByteOrderMark));
                     // Each file forgets the helpers the one before it used, so they are written
                     // file by file.
                     HelperCodeRegistry.WriteHelperFiles(targetFolder);

@@ -222,7 +222,7 @@ namespace VBtoPython
         /// Scans each dot outside string literals from left to right and offers the name after it
         /// to each converter in turn; the first one that succeeds handles that call.
         /// </summary>
-        internal void ConvertMethodCalls(ref string line, StringBuilder output, List<string> lines, ref int lineIndex, bool isStatement, string indentation, Dictionary<string, int> counters, ref bool modified, bool option, LineConverter.State state)
+        internal void ConvertMethodCalls(ref string line, StringBuilder output, List<string> lines, ref int lineIndex, bool isStatement, string indentation, Dictionary<string, int> counters, ref bool modified, bool option, ConversionPass.State state)
         {
             if (line.IndexOf('(') == -1) // A method call needs an opening parenthesis
                 return;

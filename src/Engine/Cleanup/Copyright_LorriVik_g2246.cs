@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// sets handled, so the pass drops the original line. A trailing comment goes to the last new
 /// line. A line that is continued on the next one is left until the pass has joined it.
 /// </summary>
-internal static class Copyright_LorriVik_g2246
+internal static class StatementExpansion
 {
 	/// <summary>
 	/// "ReDim a(1), b(2)" becomes one ReDim (or ReDim Preserve) line per array.
@@ -25,7 +25,7 @@ internal static class Copyright_LorriVik_g2246
 				break;
 			}
 		int last = index;
-		_g3342.SplitReDimStatement(ref statement, lines, ref last);
+		SourceCleanup.SplitReDimStatement(ref statement, lines, ref last);
 		if (last == index)
 			return;
 		string indent = StringSearch.LeadingWhitespace(line);
@@ -59,13 +59,13 @@ internal static class Copyright_LorriVik_g2246
 	private static bool SplitStatement(string line, out string code, out string comment)
 	{
 		code = line;
-		_g292.SplitComment(ref code, out string commentText);
+		CommentMarkers.SplitComment(ref code, out string commentText);
 		if (commentText.Length == 0)
 			comment = "";
 		else if (line.StartsWith(code, System.StringComparison.Ordinal))
 			comment = line.Substring(code.Length);
 		else
-			comment = " " + _g292.SourceMarker + commentText;
+			comment = " " + CommentMarkers.SourceMarker + commentText;
 		string end = code.TrimEnd();
 		return !end.EndsWith(",") && !end.EndsWith(" _") && end != "_";
 	}

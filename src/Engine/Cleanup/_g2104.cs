@@ -1,7 +1,7 @@
 /// <summary>
 /// Calls of VB conversion functions and assignment targets, for the cleanup pass.
 /// </summary>
-internal static class _g2104
+internal static class ConversionFunctionCalls
 {
 	/// <summary>
 	/// True when the member name at index is the target of a plain assignment that makes up the

@@ -2,7 +2,7 @@
 /// Character cleanup of the source, before the cleanup pass splits it into lines, and of single
 /// lines and comment texts while it runs.
 /// </summary>
-internal static class _g2542
+internal static class CharacterCleanup
 {
 	private static readonly char[] SpecialChars = {'\u201C', '\u201D', '\uFF02', '\u2018', '\u2019', '\uFF07', '\u00A0'};
 
@@ -62,7 +62,7 @@ internal static class _g2542
 	public static void TrimTrailingWhiteSpace(ref string line)
 	{
 		line = line.TrimEnd();
-		if (line.TrimStart() == _g292.SourceMarker)
+		if (line.TrimStart() == CommentMarkers.SourceMarker)
 			line = "";
 	}
 }

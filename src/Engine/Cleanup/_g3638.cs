@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 /// Tests and parts of declaration lines (enum, property accessor, operator and method headers)
 /// and of date literals.
 /// </summary>
-internal static partial class _g3638
+internal static partial class DeclarationLines
 {
 	private const RegexOptions Options = RegexOptions.IgnoreCase | RegexOptions.CultureInvariant;
 	private const string Access = @"(?:(?:Public|Private|Friend|Protected)\s+)*";

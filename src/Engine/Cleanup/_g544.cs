@@ -1,7 +1,7 @@
 /// <summary>
 /// Delegate creation in the cleanup pass.
 /// </summary>
-internal static partial class _g544
+internal static partial class DelegateCreation
 {
 	/// <summary>
 	/// Drops delegate wrapping that the target does not need. The handler of AddHandler or

@@ -3,7 +3,7 @@ using System.Text;
 /// <summary>
 /// Tidies interpolated strings ($"...") after the cleanup pass has joined multiline literals.
 /// </summary>
-internal static class _g688
+internal static class InterpolatedStringCleanup
 {
 	/// <summary>
 	/// Within each interpolated string, a line join that fell inside a hole is only an expression
@@ -56,7 +56,7 @@ internal static class _g688
 			end = line.Length;
 		string text = line.Substring(start + 1, end - start - 1);
 		if (inHole)
-			text = text.Replace(_g3342.MultilineOpenTagMarker, "").Replace(_g3342.MultilineCloseTagMarker, "").Replace(_g3342.MultilineLineJoinMarker, " ").Replace(_g3342.MultilineDoubleQuoteMarker, "\"\"");
+			text = text.Replace(SourceCleanup.MultilineOpenTagMarker, "").Replace(SourceCleanup.MultilineCloseTagMarker, "").Replace(SourceCleanup.MultilineLineJoinMarker, " ").Replace(SourceCleanup.MultilineDoubleQuoteMarker, "\"\"");
 		// A char literal ("a"c) keeps its double quotes.
 		bool isChar = end + 1 < line.Length && char.ToLower(line[end + 1]) == 'c' && (end + 2 >= line.Length || !StringSearch.IsWordChar(line[end + 2]));
 		char quote = inHole && !isChar && end < line.Length && text.IndexOf('"') == -1 && text.IndexOf('\'') == -1 ? '\'' : '"';
@@ -89,12 +89,12 @@ internal static class _g688
 			pos++;
 			if (c == '"')
 				break;
-			if (At(line, pos - 1, _g3342.MultilineLineJoinMarker))
+			if (At(line, pos - 1, SourceCleanup.MultilineLineJoinMarker))
 				textJoined = true;
 		}
 		string text = literal.ToString();
 		if (!textJoined)
-			text = text.Replace(_g3342.MultilineOpenTagMarker, "").Replace(_g3342.MultilineCloseTagMarker, "").Replace(_g3342.MultilineDoubleQuoteMarker, "\"\"");
+			text = text.Replace(SourceCleanup.MultilineOpenTagMarker, "").Replace(SourceCleanup.MultilineCloseTagMarker, "").Replace(SourceCleanup.MultilineDoubleQuoteMarker, "\"\"");
 		result.Append(text);
 		return pos;
 	}
@@ -113,18 +113,18 @@ internal static class _g688
 				pos = CopyLiteral(line, pos, literal, true);
 			else if (c == '$' && pos + 1 < line.Length && line[pos + 1] == '"')
 				pos = CopyInterpolated(line, pos, literal);
-			else if (At(line, pos, _g3342.MultilineOpenTagMarker) || At(line, pos, _g3342.MultilineCloseTagMarker))
-				pos += At(line, pos, _g3342.MultilineCloseTagMarker) ? _g3342.MultilineCloseTagMarker.Length : _g3342.MultilineOpenTagMarker.Length;
-			else if (At(line, pos, _g3342.MultilineLineJoinMarker))
+			else if (At(line, pos, SourceCleanup.MultilineOpenTagMarker) || At(line, pos, SourceCleanup.MultilineCloseTagMarker))
+				pos += At(line, pos, SourceCleanup.MultilineCloseTagMarker) ? SourceCleanup.MultilineCloseTagMarker.Length : SourceCleanup.MultilineOpenTagMarker.Length;
+			else if (At(line, pos, SourceCleanup.MultilineLineJoinMarker))
 			{
 				literal.Append(' ');
-				pos += _g3342.MultilineLineJoinMarker.Length;
+				pos += SourceCleanup.MultilineLineJoinMarker.Length;
 			}
-			else if (At(line, pos, _g3342.MultilineDoubleQuoteMarker))
+			else if (At(line, pos, SourceCleanup.MultilineDoubleQuoteMarker))
 			{
 				// A doubled quote marked inside a hole is an empty literal.
 				literal.Append("''");
-				pos += _g3342.MultilineDoubleQuoteMarker.Length;
+				pos += SourceCleanup.MultilineDoubleQuoteMarker.Length;
 			}
 			else
 			{

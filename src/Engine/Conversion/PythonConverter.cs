@@ -103,7 +103,7 @@ internal static class PythonConverter
         OptionStatements.Reset();
         CodeModel.Instance.Scan(vbCode);
         ResetPass();
-        string code = _g3342.CleanSource(vbCode, out _, false, false, filePath);
+        string code = SourceCleanup.CleanSource(vbCode, out _, false, false, filePath);
         if (!StatementsOnly(code))
             RecordFields(StringHelper.SplitLines(code).ToList());
         ConversionNotes.Reset();
@@ -132,7 +132,7 @@ internal static class PythonConverter
     {
         HelperCodeRegistry.ResetAll();
         HelperClassesVBToPython.ResetHelperAnonymousTypeCounter();
-        _g3342.Reset();
+        SourceCleanup.Reset();
         ImportMarkers.Reset();
         MemberConverter.Reset();
         ConversionNotes.Reset();
@@ -143,7 +143,7 @@ internal static class PythonConverter
         App.CurrentFileName = filePath ?? "";
         ResetPass();
         OptionStatements.Reset();
-        string code = _g3342.CleanSource(vbCode, out _, false, false, filePath);
+        string code = SourceCleanup.CleanSource(vbCode, out _, false, false, filePath);
         if (App.CancelConversion)
             return "";
         try

@@ -436,7 +436,7 @@ internal static class DeclarationParser
     public static void InferConstantType(string declaration, ref string typeName, out int equalsIndex)
     {
         equalsIndex = App.FindWordPosition(declaration, '=', 0);
-        if (equalsIndex > -1 && Copyright_LorriVik_g2636.LiteralType(declaration.Substring(equalsIndex + 1).Trim(), out string literalType, out _))
+        if (equalsIndex > -1 && BuiltInTypeTables.LiteralType(declaration.Substring(equalsIndex + 1).Trim(), out string literalType, out _))
             typeName = literalType;
     }
 
@@ -607,7 +607,7 @@ internal static class AttributeParser
 
 internal static class NamingConventions
 {
-    public static string ToSetterName(string propertyName) => _g1855.SetterName(propertyName);
+    public static string ToSetterName(string propertyName) => PropertyAccessorNames.SetterName(propertyName);
 }
 
 internal static class ArrayCreation

@@ -6,16 +6,16 @@ using System.Text.RegularExpressions;
 /// The built-in type tables: VB and .NET type names (BuiltInTypesByName), literal type characters (LiteralSuffixes),
 /// the VB conversion functions (CastFunctions) and the identifier type characters (TypeCharacters).
 /// </summary>
-internal static partial class Copyright_LorriVik_g2636
+internal static partial class BuiltInTypeTables
 {
     /// <summary>
     /// A VB conversion function: the type it converts to.
     /// </summary>
-    internal sealed class _g412
+    internal sealed class ConversionFunction
     {
         public readonly string TypeName;
 
-        public _g412(string typeName)
+        public ConversionFunction(string typeName)
         {
             TypeName = typeName;
         }
@@ -24,18 +24,18 @@ internal static partial class Copyright_LorriVik_g2636
     /// <summary>
     /// A literal type character or suffix (such as "L" or "&amp;") and the type it gives.
     /// </summary>
-    internal sealed class _g2667
+    internal sealed class LiteralSuffix
     {
         public readonly string Suffix, TypeName;
 
-        public _g2667(string suffix, string typeName)
+        public LiteralSuffix(string suffix, string typeName)
         {
             Suffix = suffix;
             TypeName = typeName;
         }
     }
 
-    static Copyright_LorriVik_g2636()
+    static BuiltInTypeTables()
     {
         void Add(BuiltInType type, string names, string systemNames)
         {
@@ -57,9 +57,9 @@ internal static partial class Copyright_LorriVik_g2636
         Add(BuiltInType.IntPtr, "IntPtr", "IntPtr");
         Add(BuiltInType.UIntPtr, "UIntPtr", "UIntPtr");
         foreach (string pair in "US:UShort UI:UInteger UL:ULong S:Short I:Integer L:Long F:Single R:Double D:Decimal %:Integer &:Long @:Decimal !:Single #:Double".Split(' '))
-            LiteralSuffixes.Add(new _g2667(pair.Substring(0, pair.IndexOf(':')), pair.Substring(pair.IndexOf(':') + 1)));
+            LiteralSuffixes.Add(new LiteralSuffix(pair.Substring(0, pair.IndexOf(':')), pair.Substring(pair.IndexOf(':') + 1)));
         foreach (string pair in "CBool:Boolean CByte:Byte CSByte:SByte CShort:Short CUShort:UShort CInt:Integer CUInt:UInteger CLng:Long CULng:ULong CSng:Single CDbl:Double CDec:Decimal CStr:String CChar:Char CObj:Object CDate:Date".Split(' '))
-            CastFunctions.Add(pair.Substring(0, pair.IndexOf(':')), new _g412(pair.Substring(pair.IndexOf(':') + 1)));
+            CastFunctions.Add(pair.Substring(0, pair.IndexOf(':')), new ConversionFunction(pair.Substring(pair.IndexOf(':') + 1)));
         TypeCharacters = new[] { '%', '&', '@', '!', '#', '$' };
     }
 
@@ -127,7 +127,7 @@ internal static partial class Copyright_LorriVik_g2636
         if (!match.Success)
             return false;
         literalSuffix = match.Groups[2].Value;
-        foreach (_g2667 suffix in LiteralSuffixes)
+        foreach (LiteralSuffix suffix in LiteralSuffixes)
             if (string.Equals(suffix.Suffix, literalSuffix, StringComparison.OrdinalIgnoreCase))
                 typeName = suffix.TypeName;
         if (typeName.Length == 0)
@@ -137,20 +137,20 @@ internal static partial class Copyright_LorriVik_g2636
 
     private static readonly Regex NumericLiteral = new Regex(@"^[+-]?(&[Hh][0-9A-Fa-f]+|&[Oo][0-7]+|&[Bb][01]+|(?:\d+\.?\d*|\.\d+)(?:[Ee][+-]?\d+)?)(US|UI|UL|[SILFRD%&@!#])?$", RegexOptions.IgnoreCase);
 
-    internal static string CastTypeName(string castFunction) => CastFunctions.TryGetValue(castFunction, out _g412 cast) ? cast.TypeName : "";
+    internal static string CastTypeName(string castFunction) => CastFunctions.TryGetValue(castFunction, out ConversionFunction cast) ? cast.TypeName : "";
 
     internal static bool IsTypeCharacter(char c) => Array.IndexOf(TypeCharacters, c) > -1;
 }
 
 internal static class LiteralConverter
 {
-    public static BuiltInType ExpressionTypeFromString(string typeName) => Copyright_LorriVik_g2636.BuiltInTypeOf(typeName);
+    public static BuiltInType ExpressionTypeFromString(string typeName) => BuiltInTypeTables.BuiltInTypeOf(typeName);
 
-    public static bool ExpressionTypeIsIntegral(BuiltInType type) => Copyright_LorriVik_g2636.IsIntegralType(type);
+    public static bool ExpressionTypeIsIntegral(BuiltInType type) => BuiltInTypeTables.IsIntegralType(type);
 
     public static bool IsIntegralNot64Bit(BuiltInType type) => type == BuiltInType.Int;
 
-    public static bool TokenIsNumeric(string text) => Copyright_LorriVik_g2636.LiteralType(text.Trim(), out string typeName, out _) && typeName != "String" && typeName != "Char" && typeName != "Boolean";
+    public static bool TokenIsNumeric(string text) => BuiltInTypeTables.LiteralType(text.Trim(), out string typeName, out _) && typeName != "String" && typeName != "Char" && typeName != "Boolean";
 
     /// <summary>
     /// The type of an expression with its array suffix and, for a literal, its type character.
@@ -159,7 +159,7 @@ internal static class LiteralConverter
     public static bool TypeAndAffixes(string expression, out string typeName, out string arraySuffix, out string literalSuffix, bool literalsOnly, bool unknownAsObject)
     {
         arraySuffix = "";
-        if (Copyright_LorriVik_g2636.LiteralType(expression.Trim(), out typeName, out literalSuffix))
+        if (BuiltInTypeTables.LiteralType(expression.Trim(), out typeName, out literalSuffix))
             return true;
         return !literalsOnly && TypeInference.TryInferType(expression, out typeName, out _, out arraySuffix, false, unknownAsObject);
     }
@@ -172,7 +172,7 @@ internal static class LiteralConverter
 
 internal static class TypeInference
 {
-    public static BuiltInType GetBasicType(string typeName) => Copyright_LorriVik_g2636.BuiltInTypeOf(typeName);
+    public static BuiltInType GetBasicType(string typeName) => BuiltInTypeTables.BuiltInTypeOf(typeName);
 
     public static string GetTypeName(BuiltInType type)
     {
@@ -195,7 +195,7 @@ internal static class TypeInference
     {
         typeName = typeArguments = arrayBrackets = "";
         string text = expression.Trim();
-        if (Copyright_LorriVik_g2636.LiteralType(text, out typeName, out _))
+        if (BuiltInTypeTables.LiteralType(text, out typeName, out _))
             return true;
         if (!literalsOnly && text.Length > 0)
         {
@@ -291,9 +291,9 @@ internal static class TypeInference
 
 internal static class CastFunctions
 {
-    public static string TargetTypeName(string castFunction) => Copyright_LorriVik_g2636.CastTypeName(castFunction);
+    public static string TargetTypeName(string castFunction) => BuiltInTypeTables.CastTypeName(castFunction);
 
-    public static BuiltInType TargetType(string castFunction) => Copyright_LorriVik_g2636.BuiltInTypeOf(TargetTypeName(castFunction));
+    public static BuiltInType TargetType(string castFunction) => BuiltInTypeTables.BuiltInTypeOf(TargetTypeName(castFunction));
 }
 
 /// <summary>
@@ -308,7 +308,7 @@ internal static class CastConverter
 
     public static string ConvertTypeName(string typeName)
     {
-        switch (Copyright_LorriVik_g2636.BuiltInTypeOf(typeName))
+        switch (BuiltInTypeTables.BuiltInTypeOf(typeName))
         {
             case BuiltInType.Int:
             case BuiltInType.Long:
@@ -376,7 +376,7 @@ internal static class Declarations
     /// </summary>
     public static bool IsVariableWithObjectAttached(string typeName)
     {
-        BuiltInType type = Copyright_LorriVik_g2636.BuiltInTypeOf(typeName);
+        BuiltInType type = BuiltInTypeTables.BuiltInTypeOf(typeName);
         return typeName.Length > 0 && (type == BuiltInType.None || type == BuiltInType.Object || type == BuiltInType.String);
     }
 }
@@ -453,7 +453,7 @@ internal sealed class GeneratedParser
     }
 }
 
-internal static partial class _g1049
+internal static partial class FrameworkTypes
 {
     private static readonly HashSet<string> structures = new HashSet<string> { "TimeSpan", "Guid", "Point", "PointF", "Size", "SizeF", "Rectangle", "RectangleF", "Color", "KeyValuePair" };
 

@@ -2,9 +2,9 @@
 /// A parameter as the member tables keep it: its name, how it is passed, its declared type in
 /// the three parts _g3908 takes (DeclaredTypeName the name, DeclaredTypeArguments the type arguments, DeclaredArraySuffix the array
 /// brackets), the default value of an optional parameter, and the generic context the type was
-/// declared in (GenericContext), through which _g1814.TryBindMemberType binds it at a call.
+/// declared in (GenericContext), through which GenericTypeParts.TryBindMemberType binds it at a call.
 /// </summary>
-internal class _g780 : IParameter
+internal class MethodParameterBase : IParameter
 {
     public readonly string ParameterName;
     public readonly bool IsByRef;
@@ -16,7 +16,7 @@ internal class _g780 : IParameter
     public string DeclaredTypeArguments { get; protected set; }
     public string DeclaredArraySuffix { get; protected set; }
 
-    public _g734 GenericContext { get; private set; }
+    public TypeSignature GenericContext { get; private set; }
 
     bool IParameter.IsOptional => IsOptional;
     string IParameter.DefaultValue => DefaultValue;
@@ -32,7 +32,7 @@ internal class _g780 : IParameter
     /// </summary>
     public bool IsOut { get; set; }
 
-    public _g780(string name, string typeName, bool isByRef, bool isOptional, bool isParamArray, string typeArguments, string arraySuffix, string defaultValue, _g734 scope)
+    public MethodParameterBase(string name, string typeName, bool isByRef, bool isOptional, bool isParamArray, string typeArguments, string arraySuffix, string defaultValue, TypeSignature scope)
     {
         ParameterName = name;
         DeclaredTypeName = typeName ?? "";
@@ -44,18 +44,18 @@ internal class _g780 : IParameter
         DefaultValue = defaultValue ?? "";
         // Each parameter keeps its own copy of the context, so clearing it for one renamed type
         // leaves the member's other parameters theirs.
-        GenericContext = scope == null ? new _g734() : scope.Copy;
+        GenericContext = scope == null ? new TypeSignature() : scope.Copy;
         RefreshGenericContext();
     }
 
     /// <summary>
     /// A copy that can be changed without touching this parameter, its context included.
     /// </summary>
-    public _g780 Clone
+    public MethodParameterBase Clone
     {
         get
         {
-            _g780 copy = (_g780)MemberwiseClone();
+            MethodParameterBase copy = (MethodParameterBase)MemberwiseClone();
             copy.GenericContext = GenericContext.Copy;
             return copy;
         }
@@ -72,6 +72,6 @@ internal class _g780 : IParameter
 /// The base of the method records HelperCodeRegistry's callers build (MethodDetails). It declares
 /// no members of its own.
 /// </summary>
-internal abstract class _g3143
+internal abstract class MethodDetailsBase
 {
 }

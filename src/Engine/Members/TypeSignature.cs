@@ -1,4 +1,3 @@
-global using TypeSignature = _g734;
 
 using System;
 using System.Collections.Generic;
@@ -9,7 +8,7 @@ using System.Linq;
 /// parameters, and the type parameters of the method around it. MentionedTypeParameterCount counts the ones the
 /// described type mentions: in Box(Of T), "List(Of T)" gives 1 and "Integer" gives 0.
 /// </summary>
-internal class _g734
+internal class TypeSignature
 {
     private string declaringType = "";
     private List<string> typeParameters = new List<string>();
@@ -17,9 +16,9 @@ internal class _g734
 
     public int MentionedTypeParameterCount { get; private set; }
 
-    public _g734() {}
+    public TypeSignature() {}
 
-    public _g734(string typeName, string typeArguments)
+    public TypeSignature(string typeName, string typeArguments)
     {
         declaringType = TypeContext.Instance.GetCurrentTypeName();
         typeParameters.AddRange(TypeContext.Instance.GenericParameters);
@@ -29,7 +28,7 @@ internal class _g734
         Describe(typeName + typeArguments);
     }
 
-    public _g734 Copy => new _g734 { declaringType = declaringType, typeParameters = new List<string>(typeParameters), methodTypeParameters = new List<string>(methodTypeParameters), MentionedTypeParameterCount = MentionedTypeParameterCount };
+    public TypeSignature Copy => new TypeSignature { declaringType = declaringType, typeParameters = new List<string>(typeParameters), methodTypeParameters = new List<string>(methodTypeParameters), MentionedTypeParameterCount = MentionedTypeParameterCount };
 
     /// <summary>
     /// Forgets the context, as for a type replaced by a concrete one: nothing binds any more.

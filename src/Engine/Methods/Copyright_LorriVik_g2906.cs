@@ -3,10 +3,10 @@ using System.Collections.Generic;
 
 /// <summary>
 /// What the header of the method, property or operator being converted declares: its kind, name,
-/// modifiers, parameter text and return type. _g3830 (MethodState) converts the header and body
+/// modifiers, parameter text and return type. MethodConverter (MethodState) converts the header and body
 /// from these.
 /// </summary>
-internal class Copyright_LorriVik_g2906
+internal class MemberHeader
 {
     public string MemberName = "";
     public bool IsFunctionDeclaration;
@@ -55,11 +55,11 @@ internal class Copyright_LorriVik_g2906
     /// <summary>
     /// A copy that can be changed without changing this one.
     /// </summary>
-    public Copyright_LorriVik_g2906 Copy
+    public MemberHeader Copy
     {
         get
         {
-            var copy = (Copyright_LorriVik_g2906)MemberwiseClone();
+            var copy = (MemberHeader)MemberwiseClone();
             copy.ImplementedNames = new List<string>(ImplementedNames);
             return copy;
         }

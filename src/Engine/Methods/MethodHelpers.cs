@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 /// Property accessors become methods named get_/set_ plus the snake_case property name, for example
 /// ParameterizedProperty gives get_parameterized_property and set_parameterized_property.
 /// </summary>
-internal static class _g1855
+internal static class PropertyAccessorNames
 {
     public static string GetterName(string propertyName) => "get_" + ToSnakeCase(propertyName);
 
@@ -37,7 +37,7 @@ internal static class _g1855
 /// takes the spaces after it ("Operator And (X, Y)" gives "op_bitwise_and(X, Y)"); after a symbol
 /// they are kept. "Narrowing Operator CType(X)" gives "op_explicit(X)".
 /// </summary>
-internal static partial class _g554
+internal static partial class OperatorDeclarations
 {
     private static readonly Dictionary<string, string> BinaryNames = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
     {
@@ -79,7 +79,7 @@ internal static partial class _g554
 /// The generic part of a VB type name: "List(Of Integer)()" gives "(Of Integer)", "Integer()"
 /// gives "".
 /// </summary>
-internal static partial class _g1814
+internal static partial class GenericTypeParts
 {
     public static string GetGenericPart(string typeName)
     {
@@ -97,10 +97,10 @@ internal static partial class _g1814
 
     /// <summary>
     /// The declared type of a member reached through qualifier, with the type arguments of the use
-    /// in place of the type parameters it mentions (see _g734.Bind). matchCase compares the
+    /// in place of the type parameters it mentions (see TypeSignature.Bind). matchCase compares the
     /// parameter names with case, which VB does not.
     /// </summary>
-    public static bool TryBindMemberType(string typeArguments, _g734 signature, string qualifier, ref string typeName, ref string declaredArguments, ref string arraySuffix, bool matchCase) => signature != null && signature.Bind(typeArguments, qualifier, matchCase, ref typeName, ref declaredArguments, ref arraySuffix);
+    public static bool TryBindMemberType(string typeArguments, TypeSignature signature, string qualifier, ref string typeName, ref string declaredArguments, ref string arraySuffix, bool matchCase) => signature != null && signature.Bind(typeArguments, qualifier, matchCase, ref typeName, ref declaredArguments, ref arraySuffix);
 }
 
 /// <summary>
@@ -108,7 +108,7 @@ internal static partial class _g1814
 /// "Function Foo()" ends at its own "End Function". Multi-line lambdas of the same keyword nest.
 /// Declarations without a body (MustOverride) give -1.
 /// </summary>
-internal static partial class _g3750
+internal static partial class MethodBlock
 {
     private static readonly Regex Modifier = new Regex(@"^(Public|Private|Protected|Friend|Shared|Overrides|Overridable|NotOverridable|Overloads|Shadows|ReadOnly|WriteOnly|Default|Partial|Async|Iterator|Widening|Narrowing)$", RegexOptions.IgnoreCase);
     private static readonly Regex Lambda = new Regex(@"\b(Function|Sub)\s*\([^()]*\)\s*$", RegexOptions.IgnoreCase);
@@ -158,38 +158,38 @@ internal static partial class _g3750
 /// <summary>
 /// The Python type hint for a return type, for example "-> Optional[str]".
 /// </summary>
-internal static class Copyright_LorriVik_g4226
+internal static class ReturnTypeHint
 {
-    public static string ConvertTypeName(string typeName, string typeArguments, string arrayRank, Copyright_LorriVik_g4031._g4033 context, bool isTypeArgument) => HelperMethodsVBToPython.ConvertTypeName(typeName, typeArguments, arrayRank, context?.Data, isTypeArgument);
+    public static string ConvertTypeName(string typeName, string typeArguments, string arrayRank, ConversionPass.SharedPassContext context, bool isTypeArgument) => HelperMethodsVBToPython.ConvertTypeName(typeName, typeArguments, arrayRank, context?.Data, isTypeArgument);
 }
 
 /// <summary>
 /// A parameter of the member being converted, by name.
 /// </summary>
-internal class _g4027
+internal class NamedParameter
 {
     public readonly string Name;
 
-    public _g4027(string name)
+    public NamedParameter(string name)
     {
         Name = name;
     }
 }
 
-internal static partial class Copyright_LorriVik_g4031
+internal static partial class ConversionPass
 {
     /// <summary>
     /// The conversion state under the names the shared passes use, a Context on PythonConversion's
     /// ConversionData: PreviousLine is the last line written (PreviousLine), TrackReturnPaths says
     /// whether return paths are tracked and ReturnPaths holds them.
     /// </summary>
-    internal class _g4033 : Context
+    internal class SharedPassContext : Context
     {
-        public _g4033(PythonConversion.ConversionData data) : base(data)
+        public SharedPassContext(PythonConversion.ConversionData data) : base(data)
         {
         }
 
-        public static implicit operator _g4033(PythonConversion.ConversionData data) => data == null ? null : new _g4033(data);
+        public static implicit operator SharedPassContext(PythonConversion.ConversionData data) => data == null ? null : new SharedPassContext(data);
 
         public string PreviousLine => Data.PreviousLine;
 

@@ -4,10 +4,10 @@ using System.Text;
 using System.Text.RegularExpressions;
 
 /// <summary>
-/// The method being converted, under the names PythonConversion uses. The members that _g3830
+/// The method being converted, under the names PythonConversion uses. The members that MethodConverter
 /// already has forward to it.
 /// </summary>
-internal class MethodState : _g3830
+internal class MethodState : MethodConverter
 {
     private const string InsertedReturnNote = "Inserted the following 'return' since all code paths must return a value in Python:";
 
@@ -114,7 +114,7 @@ internal class MethodState : _g3830
     {
         if (!IsFunctionDeclaration && !(IsPropertyDeclaration && HasGetter))
             return;
-        int end = _g3750.FindEndLine(lines, lineIndex);
+        int end = MethodBlock.FindEndLine(lines, lineIndex);
         if (end < 0)
             return;
         Regex assignment = new Regex(@"^(\s*)" + Regex.Escape(MemberName) + @"\s*=(?!=)\s*(.*)$", RegexOptions.IgnoreCase);
@@ -237,13 +237,13 @@ internal class MethodState : _g3830
     {
         if (name == MemberName && !string.IsNullOrEmpty(implementedName) && !ImplementedNames.Contains(implementedName))
             ImplementedNames.Add(implementedName);
-        var parameters = new List<_g4027>();
+        var parameters = new List<NamedParameter>();
         if (ParameterText.Trim().Length > 0)
         {
             foreach (string parameter in StringSearch.SplitOutside(ParameterText, ',', false))
             {
                 TypeDefaults.ParseParameter(parameter, out _, out string parameterName, out _, out _, out _, out _, out _);
-                parameters.Add(new _g4027(parameterName));
+                parameters.Add(new NamedParameter(parameterName));
             }
         }
         WriteImplementationForwarders(ref line, output, parameters.Count, parameters);
@@ -273,7 +273,7 @@ internal class MethodState : _g3830
     {
         InsideSetter = true;
         SetterAccessModifier = accessModifier;
-        SetterTypeArguments = _g1814.GetGenericPart(parameterType);
+        SetterTypeArguments = GenericTypeParts.GetGenericPart(parameterType);
         string typeName = SetterTypeArguments.Length > 0 ? parameterType.Replace(SetterTypeArguments, "") : parameterType;
         int rank = typeName.IndexOf('(');
         SetterIsArray = rank > -1 ? typeName.Substring(rank) : "";

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 
 /// <summary>
-/// A parameter as named and omitted arguments need it: a ParameterInfo (_g780), as the code
+/// A parameter as named and omitted arguments need it: a ParameterInfo (MethodParameterBase), as the code
 /// model and the member converters keep it, or an array's rank specifier.
 /// </summary>
 internal interface IParameter

@@ -346,7 +346,7 @@ internal sealed partial class CodeModel
     }
 
     /// <summary>
-    /// Each field or constant the line names bare is converted by its _g4150, which qualifies
+    /// Each field or constant the line names bare is converted by its FieldMemberInfo, which qualifies
     /// and renames every reference to it: a class's own at class level (ConvertClassLevelReferences),
     /// another module's in that module's scope (ConvertSharedOrGlobalReferences). On a declaration only the initializer
     /// after '=' is looked at.

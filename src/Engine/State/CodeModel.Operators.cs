@@ -11,12 +11,12 @@ internal sealed partial class CodeModel
 {
     /// <summary>
     /// The Python method name of a VB operator, the same as its def gets: the header conversion
-    /// (_g554) is applied to a one- or two-parameter header of the operator.
+    /// (OperatorDeclarations) is applied to a one- or two-parameter header of the operator.
     /// </summary>
     public static string OperatorMethodName(string vbOperator, bool isUnary)
     {
         string header = Keywords.Operator + " " + vbOperator + (isUnary ? "(X)" : "(X, Y)");
-        _g554.ConvertOperatorName(ref header);
+        OperatorDeclarations.ConvertOperatorName(ref header);
         string name = header.Substring(0, header.IndexOf('(')).Trim();
         return name.StartsWith("op_", StringComparison.Ordinal) ? name : "op_" + vbOperator.ToLowerInvariant();
     }

@@ -401,7 +401,7 @@ internal sealed partial class CodeModel
             {
                 // An element of a library collection: "items(0)" of a List(Of Node) is a Node.
                 TypeNameParser.ParseTypeName(local, out string typeName, out string typeArguments, out string arraySuffix);
-                return new DataTypeInfo(typeName, typeArguments, arraySuffix, new _g734(), false).TryResolveElementType("", out string element, out _, out _, false) ? FindType(element) : null;
+                return new DataTypeInfo(typeName, typeArguments, arraySuffix, new TypeSignature(), false).TryResolveElementType("", out string element, out _, out _, false) ? FindType(element) : null;
             }
             if (local != null)
                 return ElementOrDefault(FindType(local), groups > 0, IsLocalArray(name));

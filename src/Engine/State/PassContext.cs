@@ -2,11 +2,11 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using ConversionData = PythonConversion.ConversionData;
 
-internal static partial class Copyright_LorriVik_g4031
+internal static partial class ConversionPass
 {
     /// <summary>
     /// The pass state the member converters use, on PythonConversion's ConversionData (also named
-    /// _g4033, ConversionPass.Context): shared members are written with their class inside methods;
+    /// SharedPassContext, ConversionPass.Context): shared members are written with their class inside methods;
     /// TemporaryNames are the statements written after the line (a ByRef argument's copy-back); a
     /// conversion that put statements before the line restarts it, dropping the statements queued
     /// for it and queueing a held block first.

@@ -137,7 +137,7 @@ internal static partial class HelperCodeRegistry
 /// <summary>
 /// A helper class name added to a snippet's output, known to the code model as a type.
 /// </summary>
-internal static class _g284
+internal static class SnippetHelperTypes
 {
     public static void RegisterHelperClass(string className)
     {

@@ -100,12 +100,12 @@ internal sealed partial class MemberSymbol : MemberSignature
     /// <summary>
     /// A default property (VB indexer) is read with get(...) and written with set(...).
     /// </summary>
-    public string GetterName => IsDefault ? "get" : _g1855.GetterName(Name);
+    public string GetterName => IsDefault ? "get" : PropertyAccessorNames.GetterName(Name);
 
     /// <summary>
     /// A setter declared "Private Set" is a private method of its own (SetterAccess).
     /// </summary>
-    public string SetterName => IsDefault ? "set" : Underscores(string.Equals(SetterAccess, "Private", StringComparison.OrdinalIgnoreCase)) + _g1855.SetterName(Name);
+    public string SetterName => IsDefault ? "set" : Underscores(string.Equals(SetterAccess, "Private", StringComparison.OrdinalIgnoreCase)) + PropertyAccessorNames.SetterName(Name);
 
     public MethodParameter FindParameter(string name) => Parameters.FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase));
 }

@@ -20,7 +20,7 @@ static partial class TransFunctions
     /// </summary>
     public static void PrepareLine(ref string line)
     {
-        if (_g3638.StartsWithAttribute(line))
+        if (DeclarationLines.StartsWithAttribute(line))
         {
             int open = line.IndexOf('<');
             line = line.Substring(0, open) + line.Substring(StringSearch.MatchingBracket(line, open) + 1).TrimStart();
@@ -282,7 +282,7 @@ static partial class TransFunctions
 
     /// <summary>
     /// Inside a type, MyClass means the current instance: "this" (the type name when isShared).
-    /// Fields read by their bare name are qualified by their _g4150 (CodeModel.ConvertFields).
+    /// Fields read by their bare name are qualified by their FieldMemberInfo (CodeModel.ConvertFields).
     /// </summary>
     public static void QualifyMembers(ref string line, bool isShared)
     {

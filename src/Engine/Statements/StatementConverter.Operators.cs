@@ -532,7 +532,7 @@ static partial class TransFunctions
         ConvertNonExplicitCastMethods(ref line);
         foreach (string function in CastFunctionNames)
             if (CastConverter.CastFor(function).Length == 0)
-                _g2104.ReplaceCallsByArgument(ref line, function, 1, true);
+                ConversionFunctionCalls.ReplaceCallsByArgument(ref line, function, 1, true);
     }
 
     /// <summary>

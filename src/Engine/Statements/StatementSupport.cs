@@ -129,7 +129,7 @@ internal static partial class Statements
     }
 }
 
-internal static partial class _g2353
+internal static partial class LineHelpers
 {
     /// <summary>
     /// Runs of spaces between tokens become one space; the indentation, string literals and a
@@ -182,7 +182,7 @@ internal static partial class _g2353
         return StringSearch.WordBefore(text, -1, false);
     }
 
-    private static bool IsCallName(string word) => word.Length > 0 && !char.IsDigit(word[0]) && (!_g1983.IsVBReservedWord(word) || _g1983.IsBuiltInFunction(word)) && !_g1983.IsQueryKeyword(word);
+    private static bool IsCallName(string word) => word.Length > 0 && !char.IsDigit(word[0]) && (!NameLists.IsVBReservedWord(word) || NameLists.IsBuiltInFunction(word)) && !NameLists.IsQueryKeyword(word);
 
     /// <summary>
     /// A documentation build keeps comment lines as they are; true when the line is one.

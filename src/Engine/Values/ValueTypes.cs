@@ -7,9 +7,9 @@ internal static class TypeHelper
     private static readonly HashSet<string> BooleanOperators = new HashSet<string> { "AndAlso", "OrElse", "Is", "IsNot", "Like", "TypeOf", "and", "or", "not", "is" };
     private static readonly Dictionary<string, BuiltInType> PythonConversions = new Dictionary<string, BuiltInType> { { "int", BuiltInType.Int }, { "float", BuiltInType.Double }, { "str", BuiltInType.String }, { "bool", BuiltInType.Boolean } };
 
-    public static BuiltInType GetIntrinsicType(string typeName) => Copyright_LorriVik_g2636.BuiltInTypeOf(typeName);
+    public static BuiltInType GetIntrinsicType(string typeName) => BuiltInTypeTables.BuiltInTypeOf(typeName);
 
-    public static bool IsIntegralType(BuiltInType type) => Copyright_LorriVik_g2636.IsIntegralType(type);
+    public static bool IsIntegralType(BuiltInType type) => BuiltInTypeTables.IsIntegralType(type);
 
     public static bool IsNumericType(BuiltInType type) => IsIntegralType(type) || type == BuiltInType.Float || type == BuiltInType.Double || type == BuiltInType.Decimal;
 
