@@ -158,7 +158,7 @@ internal class FieldMemberInfo : MemberInfoBase
 
 		while ((pos = StringSearch.IndexOfOutsideLiterals(line, MemberName, pos + 1, false, ignoreCase)) > -1)
 		{
-			// The loop stops early once App._g64 is set, leaving line with only the edits made so
+			// The loop stops early once App.CancelConversion is set, leaving line with only the edits made so
 			// far.
 			if (App.CancelConversion)
 				return;

@@ -38,7 +38,7 @@ internal class EnumConverter
     public void Reset()
     {
         // Until ConvertHeader runs, lastValue is "-1", so the first member without an explicit
-        // value is numbered from -1 onward, and the first one gets whatever _g2128._g2167 derives
+        // value is numbered from -1 onward, and the first one gets whatever Numbers.GetNextIntegral derives
         // from "-1".
         lastValue = "-1";
         underlyingTypeName = "";
@@ -57,7 +57,7 @@ internal class EnumConverter
             line = StringSearch.ReplaceAll(line, Keywords.Shadows + " ", "", false, true);
         }
         // Without an explicit underlying type, the enum is treated as Int. That choice decides how
-        // ConvertMember's _g3442._g3492 call handles member values.
+        // ConvertMember's TransFunctions.ProcessEnumMember call handles member values.
         int pos = StringSearch.IndexOfWord(line, Keywords.As, 0, true);
         if(pos > -1)
         {

@@ -16,11 +16,11 @@ internal class MethodConverter : MemberHeader
     {
         get
         {
-            MethodConverter @_g3830 = (MethodConverter)(object)base.Copy;
-            @_g3830.staticLocalNames = ListHelper.Clone(this.staticLocalNames, null);
-            @_g3830.setterLines = ListHelper.Clone(this.setterLines, null);
-            @_g3830.preSetterLines = ListHelper.Clone(this.preSetterLines, null);
-            return @_g3830;
+            MethodConverter copy = (MethodConverter)base.Copy;
+            copy.staticLocalNames = ListHelper.Clone(this.staticLocalNames, null);
+            copy.setterLines = ListHelper.Clone(this.setterLines, null);
+            copy.preSetterLines = ListHelper.Clone(this.preSetterLines, null);
+            return copy;
         }
     }
 
@@ -248,7 +248,7 @@ internal class MethodConverter : MemberHeader
         }
         string text5 = "";
         // Looks ahead for a modifier line before the end of the property; only the listed exact
-        // combinations of keyword and the _g3245 token count.
+        // combinations of keyword and the Keywords.Get token count.
         for (int j = lineIndex + 1; j < lines.Count; j++)
         {
             string text6 = lines[j].Trim();
@@ -328,7 +328,7 @@ internal class MethodConverter : MemberHeader
         if (this.IsDefaultProperty)
         {
             lineIndex = lineIndex + 1;
-            // When InInterface is set, the _g3262 keyword and the access prefix (AccessModifier) are left off
+            // When InInterface is set, the Keywords.MustOverride keyword and the access prefix (AccessModifier) are left off
             // the header.
             if (this.InInterface)
             {
@@ -445,7 +445,7 @@ internal class MethodConverter : MemberHeader
             int num;
             while ((num = text4.IndexOf('=')) > -1)
             {
-                // App._g64 being set stops the setter generation at this point.
+                // App.CancelConversion being set stops the setter generation at this point.
                 if (App.CancelConversion)
                 {
                     return;
@@ -785,7 +785,7 @@ internal class MethodConverter : MemberHeader
             {
                 if (this.ParameterText.Length > 0)
                 {
-                    // A property with parameters is either an indexed default property (the _g3198
+                    // A property with parameters is either an indexed default property (the Keywords.Default
                     // keyword is removed) or a parameterized property.
                     if (DeclarationLines.HasDefaultModifier(line))
                     {

@@ -74,14 +74,6 @@ public static class Options
 		public static bool SkipRefArgumentsInSelectCase { get => Get("skip_ref_args_case", false); set => DorbevoOptions.SetSimpleOption("skip_ref_args_case", value); }
 	}
 
-	public static class _g1966
-	{
-	}
-
-	public static class Copyright_LorriVik_g1966
-	{
-	}
-
 	public static class Instance
 	{
 		public static TargetFramework FrameworkForProject { get => GetEnum("framework", TargetFramework.DotNetFramework); set => DorbevoOptions.SetSimpleOption("framework", value); }

@@ -255,7 +255,7 @@ internal static class SourceCleanup
 
 
 	/// <summary>
-	/// Splits a multi-variable declaration led by either of the two keywords in _g3288 and _g3287
+	/// Splits a multi-variable declaration led by either of the two keywords in Keywords.ReDimPreserve and Keywords.ReDim
 	/// into two lines. The second line is inserted after index, and index is moved to it.
 	/// </summary>
 	public static void SplitReDimStatement(ref string line, System.Collections.Generic.List<string> lines, ref int index)
@@ -1503,7 +1503,7 @@ internal static class SourceCleanup
 						ConvertCTypeCalls(ref Log);
 					}
 
-					// A statement that lists several targets after the keyword in _g3267 gets one
+					// A statement that lists several targets after the keyword in Keywords.Next gets one
 					// extra copy of the keyword line for each comma.
 					if (StringSearch.IsMatchAt(Log, 0, Keywords.Next, true, false, true) && Log.Trim() != Keywords.Next)
 					{
@@ -2625,7 +2625,7 @@ internal static class SourceCleanup
 		}
 
 		int elseIndex = StringSearch.IndexOfWord(line, Keywords.Else, 0, true);
-		// The Else check skips lines that start with the keyword kept in _g3189, and an Else that
+		// The Else check skips lines that start with the keyword kept in Keywords.Case, and an Else that
 		// sits inside square brackets (an escaped name).
 		if (elseIndex > -1 && !StringSearch.IsMatchAt(line, 0, Keywords.Case, true, false, true) && !StringSearch.IsInside(line, elseIndex, BracketKind.Square))
 		{

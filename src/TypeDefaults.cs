@@ -4,7 +4,7 @@ internal static class TypeDefaults
 {
     public static string DefaultValue(BuiltInType type)
     {
-        // Every type matched by _g2636.IsIntegralType defaults to "0" before the switch is reached.
+        // Every type matched by BuiltInTypeTables.IsIntegralType defaults to "0" before the switch is reached.
         if(BuiltInTypeTables.IsIntegralType(type))
             return "0";
         switch(type)
@@ -36,7 +36,7 @@ internal static class TypeDefaults
     }
 
     /// <summary>
-    /// If skipIntrinsic is false, any type that _g2636._g2706 recognises is handled by the enum
+    /// If skipIntrinsic is false, any type that BuiltInTypeTables.BuiltInTypeOf recognises is handled by the enum
     /// overload first. Only unrecognised names fall through to the checks below.
     /// </summary>
     public static string DefaultValue(string typeName, string typeArguments, bool skipIntrinsic)
@@ -141,7 +141,7 @@ internal static class TypeDefaults
                     {
                         string comment;
                         CommentMarkers.SplitComment(ref current, out comment);
-                        // If App._g64 is set after the comment split, the search stops with false.
+                        // If App.CancelConversion is set after the comment split, the search stops with false.
                         if(App.CancelConversion)
                             return false;
                         if(StringSearch.IsMatchAt(current, 0, Keywords.If, false, false, true))

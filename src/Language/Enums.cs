@@ -1,6 +1,6 @@
 /// <summary>
 /// The built-in type of a variable, literal or expression. Also named VariableType, BasicType,
-/// ExpressionType, _g386 and Copyright_LorriVik_g386. NotApplicable (a name that is no built-in
+/// ExpressionType. NotApplicable (a name that is no built-in
 /// type) is None.
 /// </summary>
 public enum BuiltInType
@@ -52,7 +52,7 @@ public enum StatementType
 }
 
 /// <summary>
-/// A helper the converted code may need. Also named _g3989.
+/// A helper the converted code may need.
 /// </summary>
 public enum HelperClass
 {
@@ -78,7 +78,7 @@ public enum Scope
 }
 
 /// <summary>
-/// Why a method was renamed. Also named _g4200.
+/// Why a method was renamed.
 /// </summary>
 public enum RenameKind
 {

@@ -60,7 +60,7 @@ internal sealed class MemberCallInfo
 /// A declared member as the reference converters see it: its name, the class declaring it (with
 /// its type parameters and namespace), whether it is shared, a module's or global, and for a
 /// method its parameters. A field (FieldMemberInfo) is made with the first constructor, a method, property
-/// or event (MethodMemberInfo, Copyright_LorriVik_g4121) with the second. _g842 is the same class.
+/// or event (MethodMemberInfo) with the second.
 /// </summary>
 internal abstract class MemberInfoBase
 {

@@ -1,5 +1,5 @@
 /// <summary>
-/// Every note the conversion can write. The callers know it as NoteType, _g422, WarningMessages,
+/// Every note the conversion can write. The callers know it as NoteType, WarningMessages,
 /// ConversionMessages, LogStyle and CsToVbTransformation.
 /// </summary>
 public enum ConversionMessageType

@@ -6,8 +6,7 @@ using System.Text;
 
 /// <summary>
 /// The declaration converter under the names the main pass (DeclarationConverter, through a using
-/// alias) and the shared passes (_g3933) call it by; each forwards to its implementation in
-/// HelperClassesVBToPython.cs.
+/// alias) calls it by; each forwards to its implementation in HelperClassesVBToPython.cs.
 /// </summary>
 static partial class HelperClassesVBToPython
 {

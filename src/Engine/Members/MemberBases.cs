@@ -1,6 +1,6 @@
 /// <summary>
 /// A parameter as the member tables keep it: its name, how it is passed, its declared type in
-/// the three parts _g3908 takes (DeclaredTypeName the name, DeclaredTypeArguments the type arguments, DeclaredArraySuffix the array
+/// the three parts InitializerValueConverter takes (DeclaredTypeName the name, DeclaredTypeArguments the type arguments, DeclaredArraySuffix the array
 /// brackets), the default value of an optional parameter, and the generic context the type was
 /// declared in (GenericContext), through which GenericTypeParts.TryBindMemberType binds it at a call.
 /// </summary>

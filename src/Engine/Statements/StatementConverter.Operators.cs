@@ -5,7 +5,7 @@ using System.Text;
 
 /// <summary>
 /// Operator and literal conversions of the main pass. TransFunctions is the class PythonConversion
-/// calls StatementConverter and the cleanup pass calls _g3442. The main pass writes C-like
+/// calls StatementConverter. The main pass writes C-like
 /// operators (==, !=, &amp;&amp;, ||, !, null); the final pass turns them into Python.
 /// </summary>
 static partial class TransFunctions
