@@ -10,7 +10,6 @@ using Dorbevo_VB_Converter_To_Cs.Classes;
 using Dorbevo_VB_Converter_To_Cs.Main.Project;
 using Dorbevo_VB_Converter_To_Cs.Main.Settings;
 using Dorbevo_VB_Converter_To_Cs.Main.Snippet;
-using AppOptions = DorbevoOptions;
 
 public static class DorbevoOptions
 {
@@ -1168,7 +1167,7 @@ public static class DorbevoOptions
     private static void GetIgnoredAssemblies(string optionsFilePath)
     {
         // convert to new format
-        string asms = AppOptions.GetSimpleOption("ignored_assemblies", "");
+        string asms = DorbevoOptions.GetSimpleOption("ignored_assemblies", "");
         if (asms.Length > 0)
         {
             // Empty pieces, for example from "a::b", are dropped.
@@ -1177,7 +1176,7 @@ public static class DorbevoOptions
                 if (asm.Trim().Length > 0)
                     _instance.IgnoredAssemblies.Add(asm.Trim());
             }
-            AppOptions.RemoveSimpleOption("ignored_assemblies");
+            DorbevoOptions.RemoveSimpleOption("ignored_assemblies");
         }
 
         int iStart = optionsFilePath.IndexOfText("<ignored_assemblies>");

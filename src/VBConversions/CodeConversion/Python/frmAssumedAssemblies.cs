@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.Versioning;
 using System.Windows.Forms;
-using StringUtil = StringSearch;
-using CommonMethods = StringSearch;
 
 namespace VBConversions.CodeConversion.Python
 {
@@ -125,7 +123,7 @@ namespace VBConversions.CodeConversion.Python
 
 			// For example, "System.Xml.dll" has 14 characters, so the first 10 are kept and the
 			// result is "System.Xml".
-			if (StringUtil.EndsWith(text, ".dll"))
+			if (StringSearch.EndsWith(text, ".dll"))
 				text = text.Substring(0, text.Length - ".dll".Length);
 
 			if (!AssemblyNames.IsAssemblyName(text))
@@ -149,19 +147,19 @@ namespace VBConversions.CodeConversion.Python
 			}
 
 			// The add checks ignore case, but the delete checks use exact comparison.
-			if (optDotNetCoreAssemblies.Checked && CommonMethods.CompareIgnoreCase(text, AssemblyDirectories.CoreLibrary))
+			if (optDotNetCoreAssemblies.Checked && StringSearch.CompareIgnoreCase(text, AssemblyDirectories.CoreLibrary))
 			{
 				MsgBox.Show(this, $"The '{text}' assembly is always resolved for .NET Core.");
 				return;
 			}
 
-			if (optDotNetFrameworkAssemblies.Checked && CommonMethods.CompareIgnoreCase(text, AssemblyDirectories.CoreLib))
+			if (optDotNetFrameworkAssemblies.Checked && StringSearch.CompareIgnoreCase(text, AssemblyDirectories.CoreLib))
 			{
 				MsgBox.Show(this, $"The '{text}' assembly is always resolved for .NET Framework.");
 				return;
 			}
 
-			if (optDotNetFrameworkAssemblies.Checked && CommonMethods.CompareIgnoreCase(text, "System"))
+			if (optDotNetFrameworkAssemblies.Checked && StringSearch.CompareIgnoreCase(text, "System"))
 			{
 				MsgBox.Show(this, $"The '{text}' assembly is always resolved for .NET Framework.");
 				return;
@@ -422,7 +420,7 @@ namespace VBConversions.CodeConversion.Python
 
 			var exclusionInfo = $"{AssemblyDirectories.CoreLibrary}.dll is automatically resolved for every .NET Core project conversion.";
 			// Prevent duplicate and pointless entries.
-			if (StringUtil.EndsWithIgnoreCase(filename, AssemblyDirectories.CoreLibrary + ".dll"))
+			if (StringSearch.EndsWithIgnoreCase(filename, AssemblyDirectories.CoreLibrary + ".dll"))
 			{
 				MsgBox.Show(this, exclusionInfo);
 				return;
@@ -554,7 +552,7 @@ namespace VBConversions.CodeConversion.Python
 
 			var text = dlg.UserInput;
 
-			if (StringUtil.EndsWith(text, ".dll"))
+			if (StringSearch.EndsWith(text, ".dll"))
 				text = text.Substring(0, text.Length - ".dll".Length);
 
 			if (!AssemblyNames.IsAssemblyName(text))
