@@ -11,100 +11,100 @@ public static class Samples
 
   public static string DisplayedName(Sample sample)
   {
-    // The enum is compared through int casts, so any integer cast to Sample that matches no case
-    // falls to the default branch, not just named values.
-    switch ((int)sample)
+    // Any integer cast to Sample that matches no case falls to the default branch, not just named
+    // values.
+    switch (sample)
     {
-      case (int)Sample.Arrays:
+      case Sample.Arrays:
           {
             return "Arrays";
           }
-      case (int)Sample.Collections:
+      case Sample.Collections:
           {
             return "Collections";
           }
-      case (int)Sample.Delegates:
+      case Sample.Delegates:
           {
             return "Delegates";
           }
-      case (int)Sample.Enums:
+      case Sample.Enums:
           {
             return "Enums";
           }
-      case (int)Sample.ForLoops:
+      case Sample.ForLoops:
           {
             return "For Loops";
           }
-      case (int)Sample.GarbageInput:
+      case Sample.GarbageInput:
           {
             return "Garbage Input";
           }
-      case (int)Sample.IfElse:
+      case Sample.IfElse:
           {
             // "&&" is needed because Windows Forms controls that use mnemonics treat a single "&"
             // as the access-key prefix. The doubled form displays as one ampersand, "If/Else & If
             // Operator".
             return "If/Else && If Operator";
           }
-      case (int)Sample.Inheritance:
+      case Sample.Inheritance:
           {
             return "Inheritance";
           }
-      case (int)Sample.Interfaces:
+      case Sample.Interfaces:
           {
             return "Interfaces";
           }
-      case (int)Sample.LegacyFunctionReturnStyle:
+      case Sample.LegacyFunctionReturnStyle:
           {
             return "Legacy Function Return Style";
           }
-      case (int)Sample.LineContinuations:
+      case Sample.LineContinuations:
           {
             return "Line Continuations";
           }
-      case (int)Sample.Modules:
+      case Sample.Modules:
           {
             return "Modules";
           }
-      case (int)Sample.NamedArguments:
+      case Sample.NamedArguments:
           {
             return "Named Arguments";
           }
-      case (int)Sample.OperatorOverloading:
+      case Sample.OperatorOverloading:
           {
             return "Operator Overloading";
           }
-      case (int)Sample.OptionalParameters:
+      case Sample.OptionalParameters:
           {
             return "Optional Parameters";
           }
-      case (int)Sample.Properties:
+      case Sample.Properties:
           {
             return "Properties";
           }
-      case (int)Sample.SelectCase:
+      case Sample.SelectCase:
           {
             return "Select Case";
           }
-      case (int)Sample.StringFunctions:
+      case Sample.StringFunctions:
           {
             return "String Functions";
           }
-      case (int)Sample.StringLiterals:
+      case Sample.StringLiterals:
           {
             return "String Literals";
           }
-      case (int)Sample.TryCatchFinally:
+      case Sample.TryCatchFinally:
           {
             return "Try-Catch-Finally";
           }
-      case (int)Sample.TypeComparisonAndCasting:
+      case Sample.TypeComparisonAndCasting:
           {
             // Doubled ampersand for the same reason as "If/Else && If Operator": it is shown as a
             // single "&".
             return "Type Comparison && Casting";
           }
-      case (int)Sample.WhileLoops:
+      case Sample.WhileLoops:
           {
             return "While Loops";
           }
@@ -120,45 +120,45 @@ public static class Samples
     // The cases are in a different order than in DisplayedName (Collections sits after Modules
     // here). Order does not matter to a switch, but matching a new entry to the names list must be
     // done by enum value, not by position.
-    switch ((int)sample)
+    switch (sample)
     {
-      case (int)Sample.Arrays:
+      case Sample.Arrays:
           {
             source = ArraysSource();
             target = ArraysTarget();
             return;
           }
-      case (int)Sample.Delegates:
+      case Sample.Delegates:
           {
             source = DelegatesSource();
             target = DelegatesTarget();
             return;
           }
-      case (int)Sample.Enums:
+      case Sample.Enums:
           {
             source = EnumsSource();
             target = EnumsTarget();
             return;
           }
-      case (int)Sample.ForLoops:
+      case Sample.ForLoops:
           {
             source = ForLoopsSource();
             target = ForLoopsTarget();
             return;
           }
-      case (int)Sample.GarbageInput:
+      case Sample.GarbageInput:
           {
             source = GarbageInputSource();
             target = GarbageInputTarget();
             return;
           }
-      case (int)Sample.IfElse:
+      case Sample.IfElse:
           {
             source = IfElseSource();
             target = IfElseTarget();
             return;
           }
-      case (int)Sample.Inheritance:
+      case Sample.Inheritance:
           {
             // The Inheritance topic is served by the InheritanceKeywords pair. Renaming either
             // side must keep this mapping.
@@ -166,91 +166,91 @@ public static class Samples
             target = InheritanceKeywordsTarget();
             return;
           }
-      case (int)Sample.Interfaces:
+      case Sample.Interfaces:
           {
             source = InterfacesSource();
             target = InterfacesTarget();
             return;
           }
-      case (int)Sample.LegacyFunctionReturnStyle:
+      case Sample.LegacyFunctionReturnStyle:
           {
             source = LegacyFunctionReturnStyleSource();
             target = LegacyFunctionReturnStyleTarget();
             return;
           }
-      case (int)Sample.LineContinuations:
+      case Sample.LineContinuations:
           {
             source = LineContinuationsSource();
             target = LineContinuationsTarget();
             return;
           }
-      case (int)Sample.Modules:
+      case Sample.Modules:
           {
             source = ModulesSource();
             target = ModulesTarget();
             return;
           }
-      case (int)Sample.Collections:
+      case Sample.Collections:
           {
             source = CollectionsSource();
             target = CollectionsTarget();
             return;
           }
-      case (int)Sample.NamedArguments:
+      case Sample.NamedArguments:
           {
             source = NamedArgumentsSource();
             target = NamedArgumentsTarget();
             return;
           }
-      case (int)Sample.OperatorOverloading:
+      case Sample.OperatorOverloading:
           {
             source = OperatorOverloadingSource();
             target = OperatorOverloadingTarget();
             return;
           }
-      case (int)Sample.OptionalParameters:
+      case Sample.OptionalParameters:
           {
             source = OptionalParametersSource();
             target = OptionalParametersTarget();
             return;
           }
-      case (int)Sample.Properties:
+      case Sample.Properties:
           {
             source = PropertiesSource();
             target = PropertiesTarget();
             return;
           }
-      case (int)Sample.SelectCase:
+      case Sample.SelectCase:
           {
             source = SelectCaseSource();
             target = SelectCaseTarget();
             return;
           }
-      case (int)Sample.StringFunctions:
+      case Sample.StringFunctions:
           {
             source = StringFunctionsSource();
             target = StringFunctionsTarget();
             return;
           }
-      case (int)Sample.StringLiterals:
+      case Sample.StringLiterals:
           {
             source = StringLiteralsSource();
             target = StringLiteralsTarget();
             return;
           }
-      case (int)Sample.TryCatchFinally:
+      case Sample.TryCatchFinally:
           {
             source = TryCatchFinallySource();
             target = TryCatchFinallyTarget();
             return;
           }
-      case (int)Sample.TypeComparisonAndCasting:
+      case Sample.TypeComparisonAndCasting:
           {
             source = TypeComparisonAndCastingSource();
             target = TypeComparisonAndCastingTarget();
             return;
           }
-      case (int)Sample.WhileLoops:
+      case Sample.WhileLoops:
           {
             source = WhileLoopsSource();
             target = WhileLoopsTarget();
