@@ -9,8 +9,8 @@ namespace VBConversions.CodeConversion.Python
 	internal partial class frmAssumedAssemblies : BaseForm
 	{
 		private bool _initializing;
-		private readonly Dictionary<string, List<string>> _sdkDictionary;
-		private readonly Dictionary<string, List<string>> _coreAssemblyDictionary;
+		private readonly Dictionary<string, List<string>> _coreSdkDictionary;
+		private readonly Dictionary<string, List<string>> _frameworkSdkDictionary;
 
 		public frmAssumedAssemblies()
 		{
@@ -53,9 +53,9 @@ namespace VBConversions.CodeConversion.Python
 			lsvDotNetCoreProjectSDKs.Columns[0].Width = (int)(lsvDotNetCoreProjectSDKs.Width * 0.95); // "95%" doesn't work.
 
 			// Edits on the .NET Core tab change this dictionary directly, and OK passes it back to
-			// ConverterOptions.
-			_sdkDictionary = DorbevoOptions.NewNetCoreSdkDictionary;
-			foreach (var item in _sdkDictionary.Keys)
+			// DorbevoOptions.
+			_coreSdkDictionary = DorbevoOptions.NewNetCoreSdkDictionary;
+			foreach (var item in _coreSdkDictionary.Keys)
 				lsvDotNetCoreProjectSDKs.Items.Add(new ListViewItem(item));
 
 			cmdDeleteDotNetCoreProjectSDK.Enabled = false;
@@ -65,10 +65,9 @@ namespace VBConversions.CodeConversion.Python
 			lsvDotNetFrameworkAssembliesForSDK.Columns[0].Width = (int)(lsvDotNetFrameworkAssembliesForSDK.Width * 0.95); // "95%" doesn't work.
 			lsvDotNetFrameworkProjectSDKs.Columns[0].Width = (int)(lsvDotNetFrameworkProjectSDKs.Width * 0.95); // "95%" doesn't work.
 
-			// Despite its name, this field holds the .NET Framework project SDKs and their GAC
-			// assemblies.
-			_coreAssemblyDictionary = DorbevoOptions.NewNetFrameworkSdkDictionary;
-			foreach (var item in _coreAssemblyDictionary.Keys)
+			// The .NET Framework project SDKs and their GAC assemblies.
+			_frameworkSdkDictionary = DorbevoOptions.NewNetFrameworkSdkDictionary;
+			foreach (var item in _frameworkSdkDictionary.Keys)
 				lsvDotNetFrameworkProjectSDKs.Items.Add(new ListViewItem(item));
 
 			cmdDeleteDotNetFrameworkProjectSDK.Enabled = false;
@@ -231,8 +230,8 @@ namespace VBConversions.CodeConversion.Python
 			Program.MainForm.OptionsForm.MoveMapToManagedCode();
 			Program.MainForm.OptionsForm.SaveMapToSettingsFile();
 
-			DorbevoOptions.SetNetCoreSdks(_sdkDictionary);
-			DorbevoOptions.SetNetFrameworkSdks(_coreAssemblyDictionary);
+			DorbevoOptions.SetNetCoreSdks(_coreSdkDictionary);
+			DorbevoOptions.SetNetFrameworkSdks(_frameworkSdkDictionary);
 
 			DialogResult = DialogResult.OK;
 			Close();
@@ -313,7 +312,7 @@ namespace VBConversions.CodeConversion.Python
 			var SDK = lsvDotNetCoreProjectSDKs.SelectedItems[0].Text;
 
 			// An SDK shown in the list with no dictionary entry just shows an empty assembly list.
-			if (_sdkDictionary.TryGetValue(SDK, out var items))
+			if (_coreSdkDictionary.TryGetValue(SDK, out var items))
 			{
 				foreach (var item in items)
 					lsvDotNetCoreAssembliesForSDK.Items.Add(new ListViewItem(item));
@@ -348,8 +347,8 @@ namespace VBConversions.CodeConversion.Python
 			lsvDotNetCoreProjectSDKs.Items.Add(new ListViewItem(text));
 
 			// The guard keeps Add from throwing when the key is already present.
-			if (!_sdkDictionary.ContainsKey(text))
-				_sdkDictionary.Add(text, new List<string>());
+			if (!_coreSdkDictionary.ContainsKey(text))
+				_coreSdkDictionary.Add(text, new List<string>());
 		}
 
 		private void cmdDeleteDotNetCoreProjectSDK_Click(object sender, EventArgs e)
@@ -366,8 +365,8 @@ namespace VBConversions.CodeConversion.Python
 				return;
 			}
 
-			if (_sdkDictionary.ContainsKey(item))
-				_sdkDictionary.Remove(item);
+			if (_coreSdkDictionary.ContainsKey(item))
+				_coreSdkDictionary.Remove(item);
 
 			lsvDotNetCoreProjectSDKs.Items.RemoveAt(lsvDotNetCoreProjectSDKs.SelectedIndices[0]);
 			cmdDeleteDotNetCoreProjectSDK.Enabled = false;
@@ -434,9 +433,9 @@ namespace VBConversions.CodeConversion.Python
 			// a selection.
 			var SDK = lsvDotNetCoreProjectSDKs.SelectedItems[0].Text;
 
-			if (_sdkDictionary.ContainsKey(SDK))
+			if (_coreSdkDictionary.ContainsKey(SDK))
 			{
-				_sdkDictionary[SDK].Add(filename);
+				_coreSdkDictionary[SDK].Add(filename);
 			}
 		}
 
@@ -450,8 +449,8 @@ namespace VBConversions.CodeConversion.Python
 			// whenever an assembly is selected.
 			var SDK = lsvDotNetCoreProjectSDKs.SelectedItems[0].Text;
 
-			if (_sdkDictionary.ContainsKey(SDK))
-				_sdkDictionary[SDK].Remove(item);
+			if (_coreSdkDictionary.ContainsKey(SDK))
+				_coreSdkDictionary[SDK].Remove(item);
 
 			lsvDotNetCoreAssembliesForSDK.Items.RemoveAt(lsvDotNetCoreAssembliesForSDK.SelectedIndices[0]);
 			cmdDeleteDotNetCoreAssemblyFromSDK.Enabled = false;
@@ -474,7 +473,7 @@ namespace VBConversions.CodeConversion.Python
 
 			var SDK = lsvDotNetFrameworkProjectSDKs.SelectedItems[0].Text;
 
-			if (_coreAssemblyDictionary.TryGetValue(SDK, out var items))
+			if (_frameworkSdkDictionary.TryGetValue(SDK, out var items))
 			{
 				foreach (var item in items)
 					lsvDotNetFrameworkAssembliesForSDK.Items.Add(new ListViewItem(item));
@@ -507,8 +506,8 @@ namespace VBConversions.CodeConversion.Python
 
 			lsvDotNetFrameworkProjectSDKs.Items.Add(new ListViewItem(text));
 
-			if (!_coreAssemblyDictionary.ContainsKey(text))
-				_coreAssemblyDictionary.Add(text, new List<string>());
+			if (!_frameworkSdkDictionary.ContainsKey(text))
+				_frameworkSdkDictionary.Add(text, new List<string>());
 		}
 
 		private void cmdDeleteDotNetFrameworkProjectSDK_Click(object sender, EventArgs e)
@@ -524,8 +523,8 @@ namespace VBConversions.CodeConversion.Python
 				return;
 			}
 
-			if (_coreAssemblyDictionary.ContainsKey(item))
-				_coreAssemblyDictionary.Remove(item);
+			if (_frameworkSdkDictionary.ContainsKey(item))
+				_frameworkSdkDictionary.Remove(item);
 
 			lsvDotNetFrameworkProjectSDKs.Items.RemoveAt(lsvDotNetFrameworkProjectSDKs.SelectedIndices[0]);
 			cmdDeleteDotNetFrameworkProjectSDK.Enabled = false;
@@ -586,9 +585,9 @@ namespace VBConversions.CodeConversion.Python
 
 			var SDK = lsvDotNetFrameworkProjectSDKs.SelectedItems[0].Text;
 
-			if (_coreAssemblyDictionary.ContainsKey(SDK))
+			if (_frameworkSdkDictionary.ContainsKey(SDK))
 			{
-				_coreAssemblyDictionary[SDK].Add(text);
+				_frameworkSdkDictionary[SDK].Add(text);
 			}
 		}
 
@@ -600,8 +599,8 @@ namespace VBConversions.CodeConversion.Python
 			var item = lsvDotNetFrameworkAssembliesForSDK.SelectedItems[0].Text;
 			var SDK = lsvDotNetFrameworkProjectSDKs.SelectedItems[0].Text;
 
-			if (_coreAssemblyDictionary.ContainsKey(SDK))
-				_coreAssemblyDictionary[SDK].Remove(item);
+			if (_frameworkSdkDictionary.ContainsKey(SDK))
+				_frameworkSdkDictionary[SDK].Remove(item);
 
 			lsvDotNetFrameworkAssembliesForSDK.Items.RemoveAt(lsvDotNetFrameworkAssembliesForSDK.SelectedIndices[0]);
 			cmdDeleteDotNetFrameworkAssemblyFromSDK.Enabled = false;
