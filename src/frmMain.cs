@@ -145,18 +145,14 @@ internal class frmMain : Form
 			VBtoPython.CommandLineInterface.ShowConversionMessages(folder);
 	}
 
-	public frmMain OptionsForm => this;
-
 	/// <summary>
 	/// Applies the options' colour map to the code in both boxes.
 	/// </summary>
-	public void MoveMapToManagedCode()
+	public void RefreshHighlighting()
 	{
 		ShowSource(SourceBox.Text);
 		ShowTarget(TargetBox.Text);
 	}
-
-	public void SaveMapToSettingsFile() => DorbevoOptions.Export();
 
 	private void ShowOptionsDialog(Form dialog)
 	{

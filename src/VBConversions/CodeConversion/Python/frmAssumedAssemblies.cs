@@ -227,8 +227,8 @@ namespace VBConversions.CodeConversion.Python
 				DorbevoOptions.SetNetCoreSnippetAssemblies(assemblies);
 			}
 
-			Program.MainForm.OptionsForm.MoveMapToManagedCode();
-			Program.MainForm.OptionsForm.SaveMapToSettingsFile();
+			Program.MainForm.RefreshHighlighting();
+			DorbevoOptions.Export();
 
 			DorbevoOptions.SetNetCoreSdks(_coreSdkDictionary);
 			DorbevoOptions.SetNetFrameworkSdks(_frameworkSdkDictionary);
