@@ -19,9 +19,9 @@ public static class DorbevoOptions
     /// This holds every setting, so the static class keeps a single instance. Several of its fields
     /// are replaced wholesale by setters, not just filled.
     /// </summary>
-    private class DorbevoOptionsInstanceConstructor
+    private class OptionStore
     {
-        public Dictionary<string, string> DorbevoOptionsInstance = new Dictionary<string, string>();
+        public Dictionary<string, string> SimpleOptions = new Dictionary<string, string>();
         public List<StringReplacement> StringReplacements = new List<StringReplacement>();
         public Dictionary<SnippetColorItem, string> SnippetColorCodings = new Dictionary<SnippetColorItem, string>();
         public List<string> BypassConversionsTypes = new List<string>();
@@ -34,8 +34,8 @@ public static class DorbevoOptions
         public List<string> IgnoredAssemblies = new List<string>();
     }
 
-    private static readonly DorbevoOptionsInstanceConstructor _instance;
-    private static readonly string _AppOptions;
+    private static readonly OptionStore _instance;
+    private static readonly string _appOptionsFilePath;
 
     /// <summary>
     /// The static constructor runs on first use of the class. It loads the user's options file, or
@@ -43,18 +43,18 @@ public static class DorbevoOptions
     /// </summary>
     static DorbevoOptions()
     {
-        _instance = new DorbevoOptionsInstanceConstructor();
+        _instance = new OptionStore();
 
         Log.WriteLine("+ DorbevoOptions constructor");
 
         // The options file sits in the user profile and is named after the product. Any '/' in the
         // product name becomes a space so that it is not read as a path separator.
-        _AppOptions = App.UserProfile + Path.DirectorySeparatorChar.ToString() + App.ProductName.Replace('/', ' ') + OptionsFileExtension;
+        _appOptionsFilePath = App.UserProfile + Path.DirectorySeparatorChar.ToString() + App.ProductName.Replace('/', ' ') + OptionsFileExtension;
 
         // The return value is discarded. A missing, bad or failing file leaves whatever was parsed
         // so far, and MakeDefaultOptions runs only when the file does not exist at all.
-        if (File.Exists(_AppOptions))
-			_ = DorbevoOptions.ImportFromFile(_AppOptions, out _);
+        if (File.Exists(_appOptionsFilePath))
+			_ = DorbevoOptions.ImportFromFile(_appOptionsFilePath, out _);
 		else
 			MakeDefaultOptions();
 
@@ -106,7 +106,7 @@ public static class DorbevoOptions
     /// </summary>
     public static void Export()
     {
-        FileHelper.WriteAllText(_AppOptions, ConvertedOptionsString, Encoding.UTF8);
+        FileHelper.WriteAllText(_appOptionsFilePath, ConvertedOptionsString, Encoding.UTF8);
     }
 
 
@@ -230,7 +230,7 @@ public static class DorbevoOptions
         // The simple options and colour codings are replaced with new dictionaries, not cleared.
         // Any dictionary passed in earlier through SetSnippetColorCodingsDictionary is therefore
         // left untouched.
-        _instance.DorbevoOptionsInstance = new Dictionary<string, string>();
+        _instance.SimpleOptions = new Dictionary<string, string>();
         _instance.SnippetColorCodings = new Dictionary<SnippetColorItem, string>();
 
         if(NeedSnippetBypassTypes)
@@ -257,13 +257,13 @@ public static class DorbevoOptions
     {
         Log.WriteLine("+ MakeOptionsFileBackup");
 
-        if (File.Exists(_AppOptions))
+        if (File.Exists(_appOptionsFilePath))
         {
             // The weekday name is put before the extension, so up to seven rolling backups exist
             // (for example "... - Monday.opt"), and the same day's backup is overwritten.
-            string fileName = _AppOptions.Replace(OptionsFileExtension, " - " + DateTime.Now.DayOfWeek.ToString() + OptionsFileExtension);
+            string fileName = _appOptionsFilePath.Replace(OptionsFileExtension, " - " + DateTime.Now.DayOfWeek.ToString() + OptionsFileExtension);
 
-            File.Copy(_AppOptions, fileName, true);
+            File.Copy(_appOptionsFilePath, fileName, true);
 
             // Before a fixed cutoff date, older numbered "Bak" backups are renamed with a "
             // legacy" suffix so they are kept; after it, both the plain and the legacy copies are
@@ -277,7 +277,7 @@ public static class DorbevoOptions
                     {
                         if (i == 1)
                         {
-                            string fileNameBak = _AppOptions.Replace(App.ProductName + OptionsFileExtension, App.ProductName + " - Bak.opt");
+                            string fileNameBak = _appOptionsFilePath.Replace(App.ProductName + OptionsFileExtension, App.ProductName + " - Bak.opt");
                             if (File.Exists(fileNameBak))
                             {
                                 // The first backup has no number, so here the " legacy" marker is
@@ -292,7 +292,7 @@ public static class DorbevoOptions
                         }
                         else
                         {
-                            string fileNameBaki = _AppOptions.Replace(App.ProductName + OptionsFileExtension, App.ProductName + " - Bak"+ i.ToString() + OptionsFileExtension);
+                            string fileNameBaki = _appOptionsFilePath.Replace(App.ProductName + OptionsFileExtension, App.ProductName + " - Bak"+ i.ToString() + OptionsFileExtension);
                             if (File.Exists(fileNameBaki))
                             {
                                 string fileNameBakiLegacy = fileNameBaki.Replace(OptionsFileExtension, " legacy.opt");
@@ -312,11 +312,11 @@ public static class DorbevoOptions
                     {
                         // For i = 1 the name is "- Bak.opt" with no digit, the same as in the
                         // legacy branch above; for i = 2..5 it is "- Bak2.opt" and so on.
-                        string fileNameBaki = _AppOptions.Replace(App.ProductName + OptionsFileExtension, App.ProductName + " - Bak" + (i == 1 ? "" : i.ToString()) + OptionsFileExtension);
+                        string fileNameBaki = _appOptionsFilePath.Replace(App.ProductName + OptionsFileExtension, App.ProductName + " - Bak" + (i == 1 ? "" : i.ToString()) + OptionsFileExtension);
                         if (File.Exists(fileNameBaki))
                             File.Delete(fileNameBaki);
 
-                        string fileNameBakiLegacy = _AppOptions.Replace(App.ProductName + OptionsFileExtension, App.ProductName + " - Bak" + i.ToString() + " legacy.opt");
+                        string fileNameBakiLegacy = _appOptionsFilePath.Replace(App.ProductName + OptionsFileExtension, App.ProductName + " - Bak" + i.ToString() + " legacy.opt");
                         if (File.Exists(fileNameBakiLegacy))
                             File.Delete(fileNameBakiLegacy);
                     }
@@ -332,7 +332,7 @@ public static class DorbevoOptions
     [DebuggerHidden]
     public static string GetSimpleOption(string key, string defaultValue)
     {
-        if (_instance.DorbevoOptionsInstance.TryGetValue(key, out var mapped))
+        if (_instance.SimpleOptions.TryGetValue(key, out var mapped))
             return mapped;
 
         return defaultValue;
@@ -376,10 +376,10 @@ public static class DorbevoOptions
     [DebuggerHidden]
     public static void SetSimpleOption(string key, string val)
     {
-        if (_instance.DorbevoOptionsInstance.ContainsKey(key))
-            _instance.DorbevoOptionsInstance[key] = val;
+        if (_instance.SimpleOptions.ContainsKey(key))
+            _instance.SimpleOptions[key] = val;
         else
-            _instance.DorbevoOptionsInstance.Add(key, val);
+            _instance.SimpleOptions.Add(key, val);
     }
 
     [DebuggerHidden]
@@ -406,14 +406,14 @@ public static class DorbevoOptions
     [DebuggerHidden]
     public static void RemoveSimpleOption(string key)
     {
-        if (_instance.DorbevoOptionsInstance.ContainsKey(key))
-            _instance.DorbevoOptionsInstance.Remove(key);
+        if (_instance.SimpleOptions.ContainsKey(key))
+            _instance.SimpleOptions.Remove(key);
     }
 
     [DebuggerHidden]
     internal static bool SimpleOptionsContainsKey(string key)
     {
-        return _instance.DorbevoOptionsInstance.ContainsKey(key);
+        return _instance.SimpleOptions.ContainsKey(key);
     }
 
     private static string SimpleOptionsString
@@ -423,14 +423,14 @@ public static class DorbevoOptions
             StringBuilder buffer = new StringBuilder();
             buffer.Append("\r\n  <simple_options>");
 
-            List<string> AppOptionKeys = _instance.DorbevoOptionsInstance.Keys.ToList();
+            List<string> AppOptionKeys = _instance.SimpleOptions.Keys.ToList();
             AppOptionKeys.Sort();
             foreach (string key in AppOptionKeys)
             {
                 // Keys are sorted before writing, so the saved file is stable from one save to the
                 // next. ToVbLen20 is applied to the tag name only, not to the dictionary key.
                 string keyValue = key.ToVbLen20();
-                buffer.Append("\r\n    <" + keyValue + ">" + _instance.DorbevoOptionsInstance[key] + "</" + keyValue + ">");
+                buffer.Append("\r\n    <" + keyValue + ">" + _instance.SimpleOptions[key] + "</" + keyValue + ">");
             }
 
             buffer.Append("\r\n  </simple_options>");
@@ -444,13 +444,13 @@ public static class DorbevoOptions
     /// "&lt;key&gt;" inside the section is paired with the first "&lt;/key&gt;" after it. The first
     /// occurrence of a key wins, and later duplicates are skipped.
     /// </summary>
-    private static void GetSimpleOptions(string optionsFilePath)
+    private static void GetSimpleOptions(string optionsFileContent)
     {
-        _instance.DorbevoOptionsInstance = new Dictionary<string, string>();
-        int iStart = optionsFilePath.IndexOfText("<simple_options>");
+        _instance.SimpleOptions = new Dictionary<string, string>();
+        int iStart = optionsFileContent.IndexOfText("<simple_options>");
         if (iStart > -1)
         {
-            int iEnd = optionsFilePath.IndexOfText("</simple_options", iStart);
+            int iEnd = optionsFileContent.IndexOfText("</simple_options", iStart);
             if (iEnd > -1)
             {
                 int i = iStart;
@@ -458,16 +458,16 @@ public static class DorbevoOptions
                 {
                     // Searching from i + 1 moves past the current '<'. Stopping at iEnd keeps the
                     // scan inside the section; the closing tag itself is at iEnd.
-                    int iNextStart = optionsFilePath.IndexOf('<', i + 1);
+                    int iNextStart = optionsFileContent.IndexOf('<', i + 1);
                     i = iNextStart;
                     if (iNextStart <= -1 || i >= iEnd)
                         break;
 
-                    int iGT = optionsFilePath.IndexOf('>', i);
+                    int iGT = optionsFileContent.IndexOf('>', i);
                     // The key is the text between '<' and '>', trimmed. For "<  width >" it is
                     // "width".
-                    string key = optionsFilePath.Substring(i + 1, iGT - i - 1).Trim();
-                    int valEnd = optionsFilePath.IndexOfText("</" + key + ">", iGT);
+                    string key = optionsFileContent.Substring(i + 1, iGT - i - 1).Trim();
+                    int valEnd = optionsFileContent.IndexOfText("</" + key + ">", iGT);
                     if (valEnd > -1 && valEnd < iEnd)
                     {
                         string val;
@@ -476,10 +476,10 @@ public static class DorbevoOptions
                         if (valEnd == iGT + 1)
                             val = "";
                         else
-                            val = optionsFilePath.Substring(iGT + 1, valEnd - iGT - 1);
+                            val = optionsFileContent.Substring(iGT + 1, valEnd - iGT - 1);
 
-                        if (!_instance.DorbevoOptionsInstance.ContainsKey(key))
-                            _instance.DorbevoOptionsInstance.Add(key, val);
+                        if (!_instance.SimpleOptions.ContainsKey(key))
+                            _instance.SimpleOptions.Add(key, val);
 
 
                         // This jumps past the closing tag. If no closing tag is found, i stays at
@@ -508,38 +508,38 @@ public static class DorbevoOptions
     /// The parameter holds the file content. Tags that do not parse as a SnippetColorItem are
     /// skipped without moving the cursor past their value; scanning goes on from the next '&lt;'.
     /// </summary>
-    private static void GetSnippetColorCodings(string optionsFilePath)
+    private static void GetSnippetColorCodings(string optionsFileContent)
     {
         _instance.SnippetColorCodings = new Dictionary<SnippetColorItem, string>();
 
-        int iStart = optionsFilePath.IndexOfText("<snippet_color_codings>");
+        int iStart = optionsFileContent.IndexOfText("<snippet_color_codings>");
         if (iStart > -1)
         {
-            int iEnd = optionsFilePath.IndexOfText("</snippet_color_codings", iStart);
+            int iEnd = optionsFileContent.IndexOfText("</snippet_color_codings", iStart);
             if (iEnd > -1)
             {
                 int i = iStart;
                 while (true)
                 {
-                    int iNextStart = optionsFilePath.IndexOf('<', i + 1);
+                    int iNextStart = optionsFileContent.IndexOf('<', i + 1);
                     i = iNextStart;
                     if (iNextStart <= -1 || i >= iEnd)
                         break;
 
-                    int iGT = optionsFilePath.IndexOf('>', i);
-                    string key = optionsFilePath.Substring(i + 1, iGT - i - 1).Trim();
+                    int iGT = optionsFileContent.IndexOf('>', i);
+                    string key = optionsFileContent.Substring(i + 1, iGT - i - 1).Trim();
                     // Enum.TryParse also accepts numeric text, so "<3>" maps to whatever member
                     // has the value 3.
                     if (Enum.TryParse<SnippetColorItem>(key, out var keyActual))
                     {
-                        int valEnd = optionsFilePath.IndexOfText("</" + key + ">", iGT);
+                        int valEnd = optionsFileContent.IndexOfText("</" + key + ">", iGT);
                         if (valEnd > -1 && valEnd < iEnd)
                         {
                             string val;
                             if (valEnd == iGT + 1)
                                 val = "";
                             else
-                                val = optionsFilePath.Substring(iGT + 1, valEnd - iGT - 1);
+                                val = optionsFileContent.Substring(iGT + 1, valEnd - iGT - 1);
 
                             if (!_instance.SnippetColorCodings.ContainsKey(keyActual))
                                 _instance.SnippetColorCodings.Add(keyActual, val);
@@ -633,12 +633,12 @@ public static class DorbevoOptions
     /// The list is cleared only when a complete section exists. A file without it keeps the
     /// replacements already in memory.
     /// </summary>
-    private static void GetStringReplacements(string optionsFilePath)
+    private static void GetStringReplacements(string optionsFileContent)
     {
-        int iStart = optionsFilePath.IndexOfText("<string_replacements>");
+        int iStart = optionsFileContent.IndexOfText("<string_replacements>");
         if (iStart > -1)
         {
-            int iEnd = optionsFilePath.IndexOfText("</string_replacements", iStart);
+            int iEnd = optionsFileContent.IndexOfText("</string_replacements", iStart);
             if (iEnd > -1)
             {
                 ClearStringReplacements();
@@ -646,28 +646,28 @@ public static class DorbevoOptions
                 int iRepStart = iStart;
                 while (true)
                 {
-                    int iNextRepStart = optionsFilePath.IndexOfText("<replacement>", iRepStart + 1);
+                    int iNextRepStart = optionsFileContent.IndexOfText("<replacement>", iRepStart + 1);
                     iRepStart = iNextRepStart;
                     if (iNextRepStart <= -1 || iRepStart >= iEnd)
                         break;
 
-                    int iRepEnd = optionsFilePath.IndexOfText("</replacement>", iRepStart);
+                    int iRepEnd = optionsFileContent.IndexOfText("</replacement>", iRepStart);
                     if (iRepEnd == -1)
                         break;
 
-                    string find = optionsFilePath.GetTagValue("find", iRepStart, iRepEnd);
+                    string find = optionsFileContent.GetTagValue("find", iRepStart, iRepEnd);
 
-                    string replace = optionsFilePath.GetTagValue("replace", iRepStart, iRepEnd);
+                    string replace = optionsFileContent.GetTagValue("replace", iRepStart, iRepEnd);
 
                     // Each flag is true only when the exact text "true" is present; missing or
                     // other values count as false.
-                    bool active = optionsFilePath.GetTagValue("active", iRepStart, iRepEnd) == "true";
-                    bool regex = optionsFilePath.GetTagValue("regex", iRepStart, iRepEnd) == "true";
-                    bool matchCase = optionsFilePath.GetTagValue("match_case", iRepStart, iRepEnd) == "true";
-                    bool matchInStrings = optionsFilePath.GetTagValue("match_in_string_literals", iRepStart, iRepEnd) == "true";
-                    bool matchInComments = optionsFilePath.GetTagValue("match_in_comments", iRepStart, iRepEnd) == "true";
-                    bool matchWholeWord = optionsFilePath.GetTagValue("match_whole_word", iRepStart, iRepEnd) == "true";
-                    bool postConversion = optionsFilePath.GetTagValue("post_conversion", iRepStart, iRepEnd) == "true";
+                    bool active = optionsFileContent.GetTagValue("active", iRepStart, iRepEnd) == "true";
+                    bool regex = optionsFileContent.GetTagValue("regex", iRepStart, iRepEnd) == "true";
+                    bool matchCase = optionsFileContent.GetTagValue("match_case", iRepStart, iRepEnd) == "true";
+                    bool matchInStrings = optionsFileContent.GetTagValue("match_in_string_literals", iRepStart, iRepEnd) == "true";
+                    bool matchInComments = optionsFileContent.GetTagValue("match_in_comments", iRepStart, iRepEnd) == "true";
+                    bool matchWholeWord = optionsFileContent.GetTagValue("match_whole_word", iRepStart, iRepEnd) == "true";
+                    bool postConversion = optionsFileContent.GetTagValue("post_conversion", iRepStart, iRepEnd) == "true";
 
                     // The constructor order differs from the tag order: active, post_conversion,
                     // match_case, whole_word, comments, strings, regex.
@@ -789,12 +789,12 @@ public static class DorbevoOptions
     /// current "&lt;project_item&gt;" elements, which are the only ones written. Pairs from both
     /// are added to the same group.
     /// </summary>
-    private static void GetCSProjects(string optionsFilePath)
+    private static void GetCSProjects(string optionsFileContent)
     {
-        int iStart = optionsFilePath.IndexOfText("<project_groups>");
+        int iStart = optionsFileContent.IndexOfText("<project_groups>");
         if (iStart > -1)
         {
-            int iEnd = optionsFilePath.IndexOfText("</project_groups", iStart);
+            int iEnd = optionsFileContent.IndexOfText("</project_groups", iStart);
             if (iEnd > -1)
             {
                 _instance.ProjectGroups.Clear();
@@ -802,16 +802,16 @@ public static class DorbevoOptions
                 int iGroupStart = iStart;
                 while (true)
                 {
-                    int iGroupNextStart = optionsFilePath.IndexOfText("<group>", iGroupStart + 1);
+                    int iGroupNextStart = optionsFileContent.IndexOfText("<group>", iGroupStart + 1);
                     iGroupStart = iGroupNextStart;
                     if (iGroupNextStart <= -1 || iGroupStart >= iEnd)
                         break;
 
-                    int iGroupEnd = optionsFilePath.IndexOfText("</group>", iGroupStart);
+                    int iGroupEnd = optionsFileContent.IndexOfText("</group>", iGroupStart);
                     if (iGroupEnd == -1)
                         break;
 
-                    string groupName = optionsFilePath.GetTagValue("group_name", iGroupStart, iGroupEnd);
+                    string groupName = optionsFileContent.GetTagValue("group_name", iGroupStart, iGroupEnd);
 
                     // Dictionary.Add throws when a group name repeats in the file; the exception
                     // ends the whole import.
@@ -822,17 +822,17 @@ public static class DorbevoOptions
                     {
                         // This is bounded by iGroupEnd, so only pairs inside the current group are
                         // taken.
-                        int iGroupProjectFolderNextStart = optionsFilePath.IndexOfText("<project_folder_pair>", iGroupProjectFolderStart + 1);
+                        int iGroupProjectFolderNextStart = optionsFileContent.IndexOfText("<project_folder_pair>", iGroupProjectFolderStart + 1);
                         iGroupProjectFolderStart = iGroupProjectFolderNextStart;
                         if (iGroupProjectFolderNextStart <= -1 || iGroupProjectFolderStart >= iGroupEnd)
                             break;
 
-                        int iGroupProjectFolderEnd = optionsFilePath.IndexOfText("</project_folder_pair>", iGroupProjectFolderStart);
+                        int iGroupProjectFolderEnd = optionsFileContent.IndexOfText("</project_folder_pair>", iGroupProjectFolderStart);
                         if (iGroupProjectFolderEnd == -1)
                             break;
 
-                        string sourceProjectPath = optionsFilePath.GetTagValue("source_project", iGroupProjectFolderStart, iGroupProjectFolderEnd);
-                        string targetDirectory = optionsFilePath.GetTagValue("target_folder", iGroupProjectFolderStart, iGroupProjectFolderEnd);
+                        string sourceProjectPath = optionsFileContent.GetTagValue("source_project", iGroupProjectFolderStart, iGroupProjectFolderEnd);
+                        string targetDirectory = optionsFileContent.GetTagValue("target_folder", iGroupProjectFolderStart, iGroupProjectFolderEnd);
 
                         _instance.ProjectGroups[groupName].Add(new ProjectSourceFolderPair(sourceProjectPath, targetDirectory));
 
@@ -843,17 +843,17 @@ public static class DorbevoOptions
                     var iItemStart = iGroupStart;
                     while (true)
                     {
-                        var iItemNextStart = optionsFilePath.IndexOfText("<project_item>", iItemStart + 1);
+                        var iItemNextStart = optionsFileContent.IndexOfText("<project_item>", iItemStart + 1);
                         iItemStart = iItemNextStart;
                         if (iItemNextStart <= -1 || iItemStart >= iGroupEnd)
                             break;
 
-                        var iItemEnd = optionsFilePath.IndexOfText("</project_item>", iItemStart);
+                        var iItemEnd = optionsFileContent.IndexOfText("</project_item>", iItemStart);
                         if (iItemEnd == -1)
                             break;
 
-                        string sourceProjectPath = optionsFilePath.GetTagValue("source_project", iItemStart, iItemEnd);
-                        string targetDirectory = optionsFilePath.GetTagValue("target_folder", iItemStart, iItemEnd);
+                        string sourceProjectPath = optionsFileContent.GetTagValue("source_project", iItemStart, iItemEnd);
+                        string targetDirectory = optionsFileContent.GetTagValue("target_folder", iItemStart, iItemEnd);
                         _instance.ProjectGroups[groupName].Add(new ProjectSourceFolderPair(sourceProjectPath, targetDirectory));
 
                         iItemStart = iItemEnd;
@@ -1009,12 +1009,12 @@ public static class DorbevoOptions
     /// The parameter holds the file content. GetTagValue reads within the bounds of each
     /// "&lt;type&gt;" element.
     /// </summary>
-    private static void GetSnippetBypassTypes(string optionsFilePath)
+    private static void GetSnippetBypassTypes(string optionsFileContent)
     {
-        int iStart = optionsFilePath.IndexOfText("<bypass_conversion_types>");
+        int iStart = optionsFileContent.IndexOfText("<bypass_conversion_types>");
         if (iStart > -1)
         {
-            int iEnd = optionsFilePath.IndexOfText("</bypass_conversion_types", iStart);
+            int iEnd = optionsFileContent.IndexOfText("</bypass_conversion_types", iStart);
             if (iEnd > -1)
             {
                 _instance.BypassConversionsTypes.Clear();
@@ -1022,16 +1022,16 @@ public static class DorbevoOptions
                 int iTypeStart = iStart;
                 while (true)
                 {
-                    int iTypeNextStart = optionsFilePath.IndexOfText("<type>", iTypeStart + 1);
+                    int iTypeNextStart = optionsFileContent.IndexOfText("<type>", iTypeStart + 1);
                     iTypeStart = iTypeNextStart;
                     if (iTypeNextStart <= -1 || iTypeStart >= iEnd)
                         break;
 
-                    int iTypeEnd = optionsFilePath.IndexOfText("</type>", iTypeStart);
+                    int iTypeEnd = optionsFileContent.IndexOfText("</type>", iTypeStart);
                     if (iTypeEnd == -1)
                         break;
 
-                    string type = optionsFilePath.GetTagValue("type", iTypeStart, iTypeEnd);
+                    string type = optionsFileContent.GetTagValue("type", iTypeStart, iTypeEnd);
 
                     // Unlike the other readers, the cursor is not moved to iTypeEnd. The next
                     // search starts one character after the current "<type>", which still finds
@@ -1079,8 +1079,8 @@ public static class DorbevoOptions
             StringBuilder buffer = new StringBuilder();
             buffer.Append("\r\n  <assumed_imported_namespaces>");
 
-            foreach (string type in _instance.AssumedImportedNamespaces)
-                buffer.Append("\r\n    <namespace>" + type + "</namespace>");
+            foreach (string namespaceName in _instance.AssumedImportedNamespaces)
+                buffer.Append("\r\n    <namespace>" + namespaceName + "</namespace>");
 
             buffer.Append("\r\n  </assumed_imported_namespaces>");
 
@@ -1092,12 +1092,12 @@ public static class DorbevoOptions
     /// The list is replaced only when the section is complete. Otherwise the namespaces already in
     /// memory, such as the defaults, are kept.
     /// </summary>
-    private static void GetAssumedImportedNamespaces(string optionsFilePath)
+    private static void GetAssumedImportedNamespaces(string optionsFileContent)
     {
-        int iStart = optionsFilePath.IndexOfText("<assumed_imported_namespaces>");
+        int iStart = optionsFileContent.IndexOfText("<assumed_imported_namespaces>");
         if (iStart > -1)
         {
-            int iEnd = optionsFilePath.IndexOfText("</assumed_imported_namespaces", iStart);
+            int iEnd = optionsFileContent.IndexOfText("</assumed_imported_namespaces", iStart);
             if (iEnd > -1)
             {
                 _instance.AssumedImportedNamespaces.Clear();
@@ -1105,18 +1105,18 @@ public static class DorbevoOptions
                 int iNamespaceStart = iStart;
                 while (true)
                 {
-                    int iNamespaceNextStart = optionsFilePath.IndexOfText("<namespace>", iNamespaceStart + 1);
+                    int iNamespaceNextStart = optionsFileContent.IndexOfText("<namespace>", iNamespaceStart + 1);
                     iNamespaceStart = iNamespaceNextStart;
                     if (iNamespaceNextStart <= -1 || iNamespaceStart >= iEnd)
                         break;
 
-                    int iNamespaceEnd = optionsFilePath.IndexOfText("</namespace>", iNamespaceStart);
+                    int iNamespaceEnd = optionsFileContent.IndexOfText("</namespace>", iNamespaceStart);
                     if (iNamespaceEnd == -1)
                         break;
 
-                    string assemblyName = optionsFilePath.GetTagValue("namespace", iNamespaceStart, iNamespaceEnd);
+                    string namespaceName = optionsFileContent.GetTagValue("namespace", iNamespaceStart, iNamespaceEnd);
 
-                    _instance.AssumedImportedNamespaces.Add(assemblyName);
+                    _instance.AssumedImportedNamespaces.Add(namespaceName);
                 }
             }
         }
@@ -1164,7 +1164,7 @@ public static class DorbevoOptions
     /// ':'-separated simple option. They are moved into the list and the option is removed, so the
     /// next save writes only the new section.
     /// </summary>
-    private static void GetIgnoredAssemblies(string optionsFilePath)
+    private static void GetIgnoredAssemblies(string optionsFileContent)
     {
         // convert to new format
         string asms = DorbevoOptions.GetSimpleOption("ignored_assemblies", "");
@@ -1179,10 +1179,10 @@ public static class DorbevoOptions
             DorbevoOptions.RemoveSimpleOption("ignored_assemblies");
         }
 
-        int iStart = optionsFilePath.IndexOfText("<ignored_assemblies>");
+        int iStart = optionsFileContent.IndexOfText("<ignored_assemblies>");
         if (iStart > -1)
         {
-            int iEnd = optionsFilePath.IndexOfText("</ignored_assemblies", iStart);
+            int iEnd = optionsFileContent.IndexOfText("</ignored_assemblies", iStart);
             if (iEnd > -1)
             {
                 // When both formats are present, this clears the migrated names and only the
@@ -1192,16 +1192,16 @@ public static class DorbevoOptions
                 int iAssemblyStart = iStart;
                 while (true)
                 {
-                    int iAssemblyNextStart = optionsFilePath.IndexOfText("<assembly>", iAssemblyStart + 1);
+                    int iAssemblyNextStart = optionsFileContent.IndexOfText("<assembly>", iAssemblyStart + 1);
                     iAssemblyStart = iAssemblyNextStart;
                     if (iAssemblyNextStart <= -1 || iAssemblyStart >= iEnd)
                         break;
 
-                    int iAssemblyEnd = optionsFilePath.IndexOfText("</assembly>", iAssemblyStart);
+                    int iAssemblyEnd = optionsFileContent.IndexOfText("</assembly>", iAssemblyStart);
                     if (iAssemblyEnd == -1)
                         break;
 
-                    string assemblyName = optionsFilePath.GetTagValue("assembly", iAssemblyStart, iAssemblyEnd);
+                    string assemblyName = optionsFileContent.GetTagValue("assembly", iAssemblyStart, iAssemblyEnd);
 
                     _instance.IgnoredAssemblies.Add(assemblyName);
                 }
@@ -1261,12 +1261,12 @@ public static class DorbevoOptions
     /// The parameter holds the file content. The .NET Framework and .NET Core snippet sections both
     /// use "&lt;assembly_name&gt;"; each reader is bounded by its own section end.
     /// </summary>
-    private static void GetNetFrameworkSnippetAssemblies(string optionsFilePath)
+    private static void GetNetFrameworkSnippetAssemblies(string optionsFileContent)
     {
-        int iStart = optionsFilePath.IndexOfText("<dotnetframework_snippet_and_folder_assemblies>");
+        int iStart = optionsFileContent.IndexOfText("<dotnetframework_snippet_and_folder_assemblies>");
         if (iStart > -1)
         {
-            int iEnd = optionsFilePath.IndexOfText("</dotnetframework_snippet_and_folder_assemblies", iStart);
+            int iEnd = optionsFileContent.IndexOfText("</dotnetframework_snippet_and_folder_assemblies", iStart);
             if (iEnd > -1)
             {
                 _instance.NetFrameworkSnippetAssemblies.Clear();
@@ -1274,16 +1274,16 @@ public static class DorbevoOptions
                 int iAssemblyStart = iStart;
                 while (true)
                 {
-                    int iAssemblyNextStart = optionsFilePath.IndexOfText("<assembly_name>", iAssemblyStart + 1);
+                    int iAssemblyNextStart = optionsFileContent.IndexOfText("<assembly_name>", iAssemblyStart + 1);
                     iAssemblyStart = iAssemblyNextStart;
                     if (iAssemblyNextStart <= -1 || iAssemblyStart >= iEnd)
                         break;
 
-                    int iAssemblyEnd = optionsFilePath.IndexOfText("</assembly_name>", iAssemblyStart);
+                    int iAssemblyEnd = optionsFileContent.IndexOfText("</assembly_name>", iAssemblyStart);
                     if (iAssemblyEnd == -1)
                         break;
 
-                    string assemblyName = optionsFilePath.GetTagValue("assembly_name", iAssemblyStart, iAssemblyEnd);
+                    string assemblyName = optionsFileContent.GetTagValue("assembly_name", iAssemblyStart, iAssemblyEnd);
 
                     _instance.NetFrameworkSnippetAssemblies.Add(assemblyName);
                 }
@@ -1326,12 +1326,12 @@ public static class DorbevoOptions
         }
     }
 
-    private static void GetNetCoreSnippetAssemblies(string optionsFilePath)
+    private static void GetNetCoreSnippetAssemblies(string optionsFileContent)
     {
-        int iStart = optionsFilePath.IndexOfText("<dotnetcore_snippet_and_folder_assemblies>");
+        int iStart = optionsFileContent.IndexOfText("<dotnetcore_snippet_and_folder_assemblies>");
         if (iStart > -1)
         {
-            int iEnd = optionsFilePath.IndexOfText("</dotnetcore_snippet_and_folder_assemblies", iStart);
+            int iEnd = optionsFileContent.IndexOfText("</dotnetcore_snippet_and_folder_assemblies", iStart);
             if (iEnd > -1)
             {
                 _instance.NetCoreSnippetAssemblies.Clear();
@@ -1339,16 +1339,16 @@ public static class DorbevoOptions
                 int iAssemblyStart = iStart;
                 while (true)
                 {
-                    int iAssemblyNextStart = optionsFilePath.IndexOfText("<assembly_name>", iAssemblyStart + 1);
+                    int iAssemblyNextStart = optionsFileContent.IndexOfText("<assembly_name>", iAssemblyStart + 1);
                     iAssemblyStart = iAssemblyNextStart;
                     if (iAssemblyNextStart <= -1 || iAssemblyStart >= iEnd)
                         break;
 
-                    int iAssemblyEnd = optionsFilePath.IndexOfText("</assembly_name>", iAssemblyStart);
+                    int iAssemblyEnd = optionsFileContent.IndexOfText("</assembly_name>", iAssemblyStart);
                     if (iAssemblyEnd == -1)
                         break;
 
-                    string assemblyName = optionsFilePath.GetTagValue("assembly_name", iAssemblyStart, iAssemblyEnd);
+                    string assemblyName = optionsFileContent.GetTagValue("assembly_name", iAssemblyStart, iAssemblyEnd);
 
                     _instance.NetCoreSnippetAssemblies.Add(assemblyName);
                 }
@@ -1416,14 +1416,14 @@ public static class DorbevoOptions
     /// The parameter holds the file content. Each "&lt;sdk&gt;" becomes one key. A repeated
     /// sdk_name throws on Add and ends the import.
     /// </summary>
-    private static void GetNetFrameworkProjectSdks(string optionsFilePath)
+    private static void GetNetFrameworkProjectSdks(string optionsFileContent)
     {
         const string sdkTag = "dotnetframework_project_sdks";
 
-        int iSdkStart = optionsFilePath.IndexOfText("<" + sdkTag + ">");
+        int iSdkStart = optionsFileContent.IndexOfText("<" + sdkTag + ">");
         if (iSdkStart > -1)
         {
-            int iSdkEnd = optionsFilePath.IndexOfText("</" + sdkTag, iSdkStart);
+            int iSdkEnd = optionsFileContent.IndexOfText("</" + sdkTag, iSdkStart);
             if (iSdkEnd > -1)
             {
                 _instance.NetFrameworkSdks.Clear();
@@ -1431,16 +1431,16 @@ public static class DorbevoOptions
                 int iSdkKey = iSdkStart;
                 while (true)
                 {
-                    int iKeyNextStart = optionsFilePath.IndexOfText("<sdk>", iSdkKey + 1);
+                    int iKeyNextStart = optionsFileContent.IndexOfText("<sdk>", iSdkKey + 1);
                     iSdkKey = iKeyNextStart;
                     if (iKeyNextStart <= -1 || iSdkKey >= iSdkEnd)
                         break;
 
-                    int iKeyEnd = optionsFilePath.IndexOfText("</sdk>", iSdkKey);
+                    int iKeyEnd = optionsFileContent.IndexOfText("</sdk>", iSdkKey);
                     if (iKeyEnd == -1)
                         break;
 
-                    string sdkKey = optionsFilePath.GetTagValue("sdk_name", iSdkKey, iKeyEnd);
+                    string sdkKey = optionsFileContent.GetTagValue("sdk_name", iSdkKey, iKeyEnd);
 
                     _instance.NetFrameworkSdks.Add(sdkKey, new List<string>());
 
@@ -1449,16 +1449,16 @@ public static class DorbevoOptions
                     {
                         // This search is limited to iKeyEnd, so assembly names from the next SDK
                         // are not taken.
-                        int iAssemblyNextStart = optionsFilePath.IndexOfText("<assembly_name>", iAssemblyStart + 1);
+                        int iAssemblyNextStart = optionsFileContent.IndexOfText("<assembly_name>", iAssemblyStart + 1);
                         iAssemblyStart = iAssemblyNextStart;
                         if (iAssemblyNextStart <= -1 || iAssemblyStart >= iKeyEnd)
                             break;
 
-                        int iAssemblyEnd = optionsFilePath.IndexOfText("</assembly_name>", iAssemblyStart);
+                        int iAssemblyEnd = optionsFileContent.IndexOfText("</assembly_name>", iAssemblyStart);
                         if (iAssemblyEnd == -1)
                             break;
 
-                        string sdkVaue = optionsFilePath.GetTagValue("assembly_name", iAssemblyStart, iAssemblyEnd);
+                        string sdkVaue = optionsFileContent.GetTagValue("assembly_name", iAssemblyStart, iAssemblyEnd);
 
                         _instance.NetFrameworkSdks[sdkKey].Add(sdkVaue);
 
@@ -1550,14 +1550,14 @@ public static class DorbevoOptions
     /// The parameter holds the file content. It mirrors the .NET Framework reader but collects
     /// "&lt;path&gt;" values.
     /// </summary>
-    private static void GetNetCoreProjectSdks(string optionsFilePath)
+    private static void GetNetCoreProjectSdks(string optionsFileContent)
     {
         const string sdkTag = "dotnetcore_project_sdks";
 
-        int iSdkStart = optionsFilePath.IndexOfText("<" + sdkTag + ">");
+        int iSdkStart = optionsFileContent.IndexOfText("<" + sdkTag + ">");
         if (iSdkStart > -1)
         {
-            int iSdkEnd = optionsFilePath.IndexOfText("</" + sdkTag, iSdkStart);
+            int iSdkEnd = optionsFileContent.IndexOfText("</" + sdkTag, iSdkStart);
             if (iSdkEnd > -1)
             {
                 _instance.NetCoreSdks.Clear();
@@ -1565,32 +1565,32 @@ public static class DorbevoOptions
                 int iSdkKey = iSdkStart;
                 while (true)
                 {
-                    int iKeyNextStart = optionsFilePath.IndexOfText("<sdk>", iSdkKey + 1);
+                    int iKeyNextStart = optionsFileContent.IndexOfText("<sdk>", iSdkKey + 1);
                     iSdkKey = iKeyNextStart;
                     if (iKeyNextStart <= -1 || iSdkKey >= iSdkEnd)
                         break;
 
-                    int iKeyEnd = optionsFilePath.IndexOfText("</sdk>", iSdkKey);
+                    int iKeyEnd = optionsFileContent.IndexOfText("</sdk>", iSdkKey);
                     if (iKeyEnd == -1)
                         break;
 
-                    string sdkKey = optionsFilePath.GetTagValue("sdk_name", iSdkKey, iKeyEnd);
+                    string sdkKey = optionsFileContent.GetTagValue("sdk_name", iSdkKey, iKeyEnd);
 
                     _instance.NetCoreSdks.Add(sdkKey, new List<string>());
 
                     int iPathStart = iSdkKey;
                     while (true)
                     {
-                        int iPathNextStart = optionsFilePath.IndexOfText("<path>", iPathStart + 1);
+                        int iPathNextStart = optionsFileContent.IndexOfText("<path>", iPathStart + 1);
                         iPathStart = iPathNextStart;
                         if (iPathNextStart <= -1 || iPathStart >= iKeyEnd)
                             break;
 
-                        int iPathEnd = optionsFilePath.IndexOfText("</path>", iPathStart);
+                        int iPathEnd = optionsFileContent.IndexOfText("</path>", iPathStart);
                         if (iPathEnd == -1)
                             break;
 
-                        string sdkVaue = optionsFilePath.GetTagValue("path", iPathStart, iPathEnd);
+                        string sdkVaue = optionsFileContent.GetTagValue("path", iPathStart, iPathEnd);
 
                         _instance.NetCoreSdks[sdkKey].Add(sdkVaue);
 
