@@ -214,7 +214,7 @@ public static partial class App
 	public static string HelperClassPackageName => "corvane";
 	public static void SetCustomConversionInUse()
 	{
-		CustomConversionInUse = true;
+		customConversionEverInUse = true;
 	}
 
 	public static bool IsCustomConversionInUse
@@ -223,7 +223,7 @@ public static partial class App
 		{
 			// Two flags are checked: one per conversion, which StopConsideringTimeSavings resets,
 			// and one that stays set once SetCustomConversionInUse is called.
-			if (customConversionInUse || CustomConversionInUse)
+			if (customConversionInUse || customConversionEverInUse)
 				return true;
 			return false;
 		}
@@ -710,7 +710,7 @@ public static partial class App
 	private static readonly List<string> UnconvertedCustomNodeSyntax = new List<string>();
 	private static readonly List<string> UnconvertedCustomNodeSymbols = new List<string>();
 	private static DateTime? lastConversionTime;
-	private static bool CustomConversionInUse;
+	private static bool customConversionEverInUse;
 	private static bool customConversionInUse;
 	private static bool customUnconvertedNodes;
 
