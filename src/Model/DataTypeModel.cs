@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 /// A type as the member converters see it: name, type arguments ("&lt;Integer&gt;", TypeArgumentCount of
 /// them), array brackets ("[]", ArrayRank groups), the generic context it was declared in, whether it
 /// is an enum (IsEnum), has an indexer (HasIndexer, the indexers in Indexers) or is a
-/// generic collection with an element type (HasElementType). DataTypeInfo (DataTypeInfo) builds on it.
+/// generic collection with an element type (HasElementType). DataTypeInfo builds on it.
 /// </summary>
 internal abstract class DataTypeInfoBase
 {

@@ -180,7 +180,7 @@ internal static partial class ConversionPass
 {
     /// <summary>
     /// The conversion state under the names the shared passes use, a Context on PythonConversion's
-    /// ConversionData: PreviousLine is the last line written (PreviousLine), TrackReturnPaths says
+    /// ConversionData: PreviousLine is the last line written, TrackReturnPaths says
     /// whether return paths are tracked and ReturnPaths holds them.
     /// </summary>
     internal class SharedPassContext : Context

@@ -4,7 +4,7 @@ using System.Linq;
 
 /// <summary>
 /// Whole-line preparation of the main pass, declaration helpers, and the method-header steps the
-/// cleanup pass and MethodState call under the obfuscated names.
+/// cleanup pass and MethodState call.
 /// </summary>
 static partial class TransFunctions
 {
