@@ -38,13 +38,13 @@ internal class MethodConverter : MemberHeader
             // The line changes only when the converter reports that it made a change.
             if (this.IsFunctionDeclaration || this.IsPropertyDeclaration || this.IsOperatorDeclaration)
             {
-                int num = OrdinalSearch.IndexOf(line, "return");
-                if (num > -1)
+                int returnIndex = OrdinalSearch.IndexOf(line, "return");
+                if (returnIndex > -1)
                 {
-                    string text = line.Substring(num + "return".Length).Trim();
-                    if (this.returnConverter != null && this.returnConverter.TryConvert(ref text, "", false, false))
+                    string returnExpression = line.Substring(returnIndex + "return".Length).Trim();
+                    if (this.returnConverter != null && this.returnConverter.TryConvert(ref returnExpression, "", false, false))
                     {
-                        line = StringSearch.LeadingWhitespace(line) + "return " + text;
+                        line = StringSearch.LeadingWhitespace(line) + "return " + returnExpression;
                     }
                 }
             }
@@ -75,12 +75,12 @@ internal class MethodConverter : MemberHeader
     public void CaptureSetterLine(ref string line, out bool captured)
     {
         captured = false;
-        string text = line.TrimStart(new char[0]);
-        if (!StringSearch.IsMatchAt(text, 0, CommentMarkers.CommentPrefix, true, true, true))
+        string statement = line.TrimStart(new char[0]);
+        if (!StringSearch.IsMatchAt(statement, 0, CommentMarkers.CommentPrefix, true, true, true))
         {
-            CommentMarkers.SplitComment(ref text, out string _);
+            CommentMarkers.SplitComment(ref statement, out string _);
         }
-        if (this.InsideSetter && text != Keywords.EndSet)
+        if (this.InsideSetter && statement != Keywords.EndSet)
         {
             this.setterLines.Add(line);
             captured = true;
@@ -129,77 +129,76 @@ internal class MethodConverter : MemberHeader
         this.preSetterLines.Clear();
         if (!this.InInterface && !this.IsMustOverride)
         {
-            List<string> list = new List<string>();
-            bool flag = false;
-            bool flag2 = false;
+            List<string> heldLines = new List<string>();
+            bool inGetter = false;
+            bool inSetter = false;
             // Scans the lines after the property header: lines before a getter block go to the
             // output outside the property, lines before a setter block are kept for the setter,
             // and loose lines are pulled out and re-inserted after the end line.
-            bool flag3 = false;
-            bool flag4 = false;
+            bool getterSeen = false;
+            bool setterSeen = false;
             for (int i = lineIndex + 1; i < lines.Count; i++)
             {
-                string text = lines[i].TrimEnd(new char[0]);
-                string text2 = text.TrimStart(new char[0]);
-                string _ = default(string);
-                CommentMarkers.SplitComment(ref text2, out _);
+                string lineText = lines[i].TrimEnd(new char[0]);
+                string statement = lineText.TrimStart(new char[0]);
+                CommentMarkers.SplitComment(ref statement, out string _);
                 // A getter start flushes the pending loose lines to outsideLines, so they end up
                 // outside the property body.
-                if (!flag3 && DeclarationLines.IsGetterHeader(text2))
+                if (!getterSeen && DeclarationLines.IsGetterHeader(statement))
                 {
-                    foreach (string text3 in list)
+                    foreach (string heldLine in heldLines)
                     {
-                        outsideLines.Append("\r\n" + text3);
+                        outsideLines.Append("\r\n" + heldLine);
                     }
-                    list.Clear();
-                    flag = true;
+                    heldLines.Clear();
+                    inGetter = true;
                 }
-                else if (!flag3 && text2 == Keywords.EndGet)
+                else if (!getterSeen && statement == Keywords.EndGet)
                 {
-                    flag = false;
-                    flag3 = true;
+                    inGetter = false;
+                    getterSeen = true;
                 }
-                else if (!flag4 && DeclarationLines.IsSetterHeader(text2))
+                else if (!setterSeen && DeclarationLines.IsSetterHeader(statement))
                 {
-                    this.preSetterLines.AddRange(list);
-                    list.Clear();
-                    flag2 = true;
+                    this.preSetterLines.AddRange(heldLines);
+                    heldLines.Clear();
+                    inSetter = true;
                 }
                 else
                 {
-                    if (!flag4 && text2 == Keywords.EndSet)
+                    if (!setterSeen && statement == Keywords.EndSet)
                     {
-                        flag2 = false;
-                        flag4 = true;
+                        inSetter = false;
+                        setterSeen = true;
                     }
                     else
                     {
                         // When the end line is reached after a getter or setter was seen, the held
                         // lines go back in right after it, in their original order, and the scan
                         // stops.
-                        if ((flag3 || flag4) && text2 == Keywords.EndProperty)
+                        if ((getterSeen || setterSeen) && statement == Keywords.EndProperty)
                         {
-                            int num = 0;
-                            foreach (string value in list)
+                            int insertOffset = 0;
+                            foreach (string value in heldLines)
                             {
-                                num++;
-                                lines.Insert(i + num, value);
+                                insertOffset++;
+                                lines.Insert(i + insertOffset, value);
                             }
-                            list.Clear();
+                            heldLines.Clear();
                             break;
                         }
-                        if (!flag && !flag2)
+                        if (!inGetter && !inSetter)
                         {
                             // Loose lines lose one indent level of four spaces; for example 12
                             // leading spaces become 8. Lines indented four or fewer keep their
                             // indentation.
-                            int count = text.Length - text2.Length;
+                            int count = lineText.Length - statement.Length;
                             if (count > 4)
                             {
-                                int num2 = count - 4;
-                                text = new string(' ', num2) + text2;
+                                int newIndent = count - 4;
+                                lineText = new string(' ', newIndent) + statement;
                             }
-                            list.Add(text);
+                            heldLines.Add(lineText);
                             // The line is marked "ignore" rather than removed, so later indexes
                             // into lines stay valid during this scan.
                             lines[i] = "ignore";
@@ -221,48 +220,48 @@ internal class MethodConverter : MemberHeader
         }
         // When the header has no '(', the name search starts from the last character instead of
         // the parameter list.
-        int num3 = line.IndexOf('(');
-        int num4;
-        if (num3 > -1)
+        int parenIndex = line.IndexOf('(');
+        int nameIndex;
+        if (parenIndex > -1)
         {
-            num4 = TextOperations.LastIndexOf(line, this.MemberName, num3, false);
+            nameIndex = TextOperations.LastIndexOf(line, this.MemberName, parenIndex, false);
         }
         else
         {
-            num4 = TextOperations.LastIndexOf(line, this.MemberName, line.Length - 1, false);
+            nameIndex = TextOperations.LastIndexOf(line, this.MemberName, line.Length - 1, false);
         }
         if (!keepName)
         {
-            string text4;
+            string getterName;
             // An indexed default property (IsDefaultProperty) becomes a method named "get"; any other
             // property takes the name produced by GetterName.
             if (this.IsDefaultProperty)
             {
-                text4 = "get";
+                getterName = "get";
             }
             else
             {
-                text4 = PropertyAccessorNames.GetterName(this.MemberName);
+                getterName = PropertyAccessorNames.GetterName(this.MemberName);
             }
-            line = StringSearch.ReplaceRange(line, num4, this.MemberName.Length, text4);
+            line = StringSearch.ReplaceRange(line, nameIndex, this.MemberName.Length, getterName);
         }
-        string text5 = "";
+        string getterAccess = "";
         // Looks ahead for a modifier line before the end of the property; only the listed exact
         // combinations of keyword and the Keywords.Get token count.
         for (int j = lineIndex + 1; j < lines.Count; j++)
         {
-            string text6 = lines[j].Trim();
-            if (StringSearch.IsMatchAt(text6, 0, Keywords.EndProperty, false, false, true) || text6 == Keywords.Get)
+            string nextLine = lines[j].Trim();
+            if (StringSearch.IsMatchAt(nextLine, 0, Keywords.EndProperty, false, false, true) || nextLine == Keywords.Get)
             {
                 break;
             }
-            if (text6 == Keywords.Public + " " + Keywords.Get || text6 == Keywords.Private + " " + Keywords.Get || text6 == Keywords.Friend + " " + Keywords.Get || text6 == Keywords.Protected + " " + Keywords.Get || text6 == Keywords.Protected + " " + Keywords.Friend + " " + Keywords.Get)
+            if (nextLine == Keywords.Public + " " + Keywords.Get || nextLine == Keywords.Private + " " + Keywords.Get || nextLine == Keywords.Friend + " " + Keywords.Get || nextLine == Keywords.Protected + " " + Keywords.Get || nextLine == Keywords.Protected + " " + Keywords.Friend + " " + Keywords.Get)
             {
-                text5 = DeclarationLines.GetAccessModifiers(text6);
+                getterAccess = DeclarationLines.GetAccessModifiers(nextLine);
                 break;
             }
         }
-        if (text5.Length > 0)
+        if (getterAccess.Length > 0)
         {
             HelperClassesVBToPython.RemoveAccessModifiers(ref line);
         }
@@ -275,7 +274,7 @@ internal class MethodConverter : MemberHeader
     /// </summary>
     public void InsertAccessorHeaders(ref string line, List<string> lines, ref int lineIndex)
     {
-        string text = this.ReturnTypeName + this.ReturnTypeArguments + this.ReturnArrayRank;
+        string returnTypeText = this.ReturnTypeName + this.ReturnTypeArguments + this.ReturnArrayRank;
         if (this.HasGetter)
         {
             // An indexed default property becomes get(params) and set(params, value).
@@ -284,11 +283,11 @@ internal class MethodConverter : MemberHeader
                 lineIndex = lineIndex + 1;
                 if (this.InInterface)
                 {
-                    lines.Insert(lineIndex, Keywords.Function + " get(" + this.ParameterText + ") As " + text);
+                    lines.Insert(lineIndex, Keywords.Function + " get(" + this.ParameterText + ") As " + returnTypeText);
                 }
                 else
                 {
-                    lines.Insert(lineIndex, Keywords.MustOverride + " " + Keywords.Function + " get(" + this.ParameterText + ") As " + text);
+                    lines.Insert(lineIndex, Keywords.MustOverride + " " + Keywords.Function + " get(" + this.ParameterText + ") As " + returnTypeText);
                 }
             }
             else
@@ -300,11 +299,11 @@ internal class MethodConverter : MemberHeader
                     lineIndex = lineIndex + 1;
                     if (this.InInterface)
                     {
-                        lines.Insert(lineIndex, Keywords.Function + " " + PropertyAccessorNames.GetterName(this.MemberName) + "(" + this.ParameterText + ") As " + text);
+                        lines.Insert(lineIndex, Keywords.Function + " " + PropertyAccessorNames.GetterName(this.MemberName) + "(" + this.ParameterText + ") As " + returnTypeText);
                     }
                     else
                     {
-                        lines.Insert(lineIndex, Keywords.MustOverride + " " + Keywords.Function + " " + PropertyAccessorNames.GetterName(this.MemberName) + "(" + this.ParameterText + ") As " + text);
+                        lines.Insert(lineIndex, Keywords.MustOverride + " " + Keywords.Function + " " + PropertyAccessorNames.GetterName(this.MemberName) + "(" + this.ParameterText + ") As " + returnTypeText);
                     }
                 }
                 else
@@ -312,11 +311,11 @@ internal class MethodConverter : MemberHeader
                     lineIndex = lineIndex + 1;
                     if (this.InInterface)
                     {
-                        lines.Insert(lineIndex, Keywords.Function + " " + PropertyAccessorNames.GetterName(this.MemberName) + "() As " + text);
+                        lines.Insert(lineIndex, Keywords.Function + " " + PropertyAccessorNames.GetterName(this.MemberName) + "() As " + returnTypeText);
                     }
                     else
                     {
-                        lines.Insert(lineIndex, Keywords.MustOverride + " " + Keywords.Function + " " + PropertyAccessorNames.GetterName(this.MemberName) + "() As " + text);
+                        lines.Insert(lineIndex, Keywords.MustOverride + " " + Keywords.Function + " " + PropertyAccessorNames.GetterName(this.MemberName) + "() As " + returnTypeText);
                     }
                 }
             }
@@ -378,72 +377,72 @@ internal class MethodConverter : MemberHeader
         {
             return;
         }
-        string text;
+        string valueName;
         if (this.SetterParameterName.Length > 0)
         {
-            text = this.SetterParameterName;
+            valueName = this.SetterParameterName;
         }
         else
         {
-            text = "value";
+            valueName = "value";
         }
-        string text2;
+        string setterAccess;
         // If SetterAccessModifier is empty, the setter access falls back to AccessModifier, the property access.
         if (this.SetterAccessModifier.Length > 0)
         {
-            text2 = this.SetterAccessModifier;
+            setterAccess = this.SetterAccessModifier;
         }
         else
         {
-            text2 = this.AccessModifier;
+            setterAccess = this.AccessModifier;
         }
-        string text3;
-        if (text2.Length > 0)
+        string modifiers;
+        if (setterAccess.Length > 0)
         {
             if (this.IsSharedMember)
             {
-                text3 = text2 + " " + Keywords.Shared + " ";
+                modifiers = setterAccess + " " + Keywords.Shared + " ";
             }
             else
             {
-                text3 = text2 + " ";
+                modifiers = setterAccess + " ";
             }
         }
         else
         {
             if (this.IsSharedMember)
             {
-                text3 = Keywords.Shared + " ";
+                modifiers = Keywords.Shared + " ";
             }
             else
             {
-                text3 = "";
+                modifiers = "";
             }
         }
         if (this.IsOverridable)
         {
-            text3 = text3 + Keywords.Overridable + " ";
+            modifiers = modifiers + Keywords.Overridable + " ";
         }
         if (this.IsNotOverridable)
         {
-            text3 = text3 + Keywords.NotOverridable + " ";
+            modifiers = modifiers + Keywords.NotOverridable + " ";
         }
         if (this.IsOverride)
         {
-            text3 = text3 + Keywords.Overrides + " ";
+            modifiers = modifiers + Keywords.Overrides + " ";
         }
         if (this.IsMustOverride)
         {
-            text3 = text3 + Keywords.MustOverride + " ";
+            modifiers = modifiers + Keywords.MustOverride + " ";
         }
-        string text4 = this.ParameterText;
+        string setterParameters = this.ParameterText;
         // Default values are removed from the parameter text, because the setter adds value after
         // those parameters. For example "a As Integer = 1, b" becomes "a As Integer, b".
         if (this.IsParameterizedProperty)
         {
-            text4 = StringSearch.ReplaceAll(text4, Keywords.Optional + " ", "", true, true);
-            int num;
-            while ((num = text4.IndexOf('=')) > -1)
+            setterParameters = StringSearch.ReplaceAll(setterParameters, Keywords.Optional + " ", "", true, true);
+            int equalsIndex;
+            while ((equalsIndex = setterParameters.IndexOf('=')) > -1)
             {
                 // App.CancelConversion being set stops the setter generation at this point.
                 if (App.CancelConversion)
@@ -452,24 +451,24 @@ internal class MethodConverter : MemberHeader
                 }
                 // Drops the space before '=' so that removing from '=' up to the next comma leaves
                 // no trailing space.
-                if (text4[num - 1] == ' ')
+                if (setterParameters[equalsIndex - 1] == ' ')
                 {
-                    text4 = text4.Remove(num - 1, 1);
-                    num--;
+                    setterParameters = setterParameters.Remove(equalsIndex - 1, 1);
+                    equalsIndex--;
                 }
-                int num2;
-                int num3 = OrdinalSearch.IndexOf(text4, ",", num);
-                if (num3 > -1)
+                int defaultEnd;
+                int commaIndex = OrdinalSearch.IndexOf(setterParameters, ",", equalsIndex);
+                if (commaIndex > -1)
                 {
-                    num2 = num3;
+                    defaultEnd = commaIndex;
                 }
                 else
                 {
-                    num2 = text4.Length;
+                    defaultEnd = setterParameters.Length;
                 }
-                if (num2 > -1)
+                if (defaultEnd > -1)
                 {
-                    text4 = text4.Remove(num, num2 - num);
+                    setterParameters = setterParameters.Remove(equalsIndex, defaultEnd - equalsIndex);
                     continue;
                 }
                 break;
@@ -477,32 +476,32 @@ internal class MethodConverter : MemberHeader
         }
         // Lines found before the setter block go directly above the setter header, and then the
         // list is cleared.
-        foreach (string item in this.preSetterLines)
+        foreach (string preSetterLine in this.preSetterLines)
         {
             lineIndex = lineIndex + 1;
-            lines.Insert(lineIndex, item);
+            lines.Insert(lineIndex, preSetterLine);
         }
         this.preSetterLines.Clear();
-        string item2;
+        string setterHeader;
         if (this.IsDefaultProperty)
         {
-            item2 = text3 + "Sub set(" + text4 + ", ByVal " + text + " As " + this.ReturnTypeName + this.ReturnTypeArguments + this.ReturnArrayRank + ")";
+            setterHeader = modifiers + "Sub set(" + setterParameters + ", ByVal " + valueName + " As " + this.ReturnTypeName + this.ReturnTypeArguments + this.ReturnArrayRank + ")";
         }
         else
         {
-            item2 = text3 + "Sub " + PropertyAccessorNames.SetterName(this.MemberName) + "(" + (this.IsParameterizedProperty ? (text4 + ", ") : "") + "ByVal " + text + " As " + this.ReturnTypeName + this.ReturnTypeArguments + this.ReturnArrayRank + ")";
+            setterHeader = modifiers + "Sub " + PropertyAccessorNames.SetterName(this.MemberName) + "(" + (this.IsParameterizedProperty ? (setterParameters + ", ") : "") + "ByVal " + valueName + " As " + this.ReturnTypeName + this.ReturnTypeArguments + this.ReturnArrayRank + ")";
         }
         lineIndex = lineIndex + 1;
-        lines.Insert(lineIndex, item2);
+        lines.Insert(lineIndex, setterHeader);
         // Abstract setters get a header only, with no body and no End Sub.
         if (isAbstract || this.IsMustOverride)
         {
             return;
         }
-        foreach (string item3 in this.setterLines)
+        foreach (string setterLine in this.setterLines)
         {
             lineIndex = lineIndex + 1;
-            lines.Insert(lineIndex, item3);
+            lines.Insert(lineIndex, setterLine);
         }
         this.setterLines.Clear();
         lineIndex = lineIndex + 1;
@@ -515,8 +514,8 @@ internal class MethodConverter : MemberHeader
     /// </summary>
     private void ConvertOperatorDeclaration(ref string line)
     {
-        string text = DeclarationLines.GetOperatorSymbol(line);
-        if ((StringSearch.CompareIgnoreCase(text, "CType") && StringSearch.IndexOfWord(line, "Widening Operator", 0, true) > -1) || StringSearch.CompareIgnoreCase(text, "Like") || StringSearch.CompareIgnoreCase(text, "IsTrue") || StringSearch.CompareIgnoreCase(text, "IsFalse") || StringSearch.IndexOfWord(line, Keywords.Operator + " \\", 0, true) > -1 || StringSearch.IndexOfWord(line, Keywords.Operator + " ^", 0, true) > -1)
+        string operatorSymbol = DeclarationLines.GetOperatorSymbol(line);
+        if ((StringSearch.CompareIgnoreCase(operatorSymbol, "CType") && StringSearch.IndexOfWord(line, "Widening Operator", 0, true) > -1) || StringSearch.CompareIgnoreCase(operatorSymbol, "Like") || StringSearch.CompareIgnoreCase(operatorSymbol, "IsTrue") || StringSearch.CompareIgnoreCase(operatorSymbol, "IsFalse") || StringSearch.IndexOfWord(line, Keywords.Operator + " \\", 0, true) > -1 || StringSearch.IndexOfWord(line, Keywords.Operator + " ^", 0, true) > -1)
         {
             ConversionNotes.Add(ConversionMessageType.OperatorOverloadNotConverted);
             return;
@@ -589,22 +588,21 @@ internal class MethodConverter : MemberHeader
             }
         }
         TransFunctions.AddMissingParameterList(ref line);
-        // num is the index just after '('; num2 is the last index inside the matching ')'. If the
-        // parentheses are empty, num2 < num.
-        int num = line.IndexOf('(') + 1;
-        int num2 = StringSearch.MatchingBracket(line, num - 1) - 1;
-        string text = line.Substring(num2 + 2);
+        // parametersStart is the index just after '('; parametersEnd is the last index inside the
+        // matching ')'. If the parentheses are empty, parametersEnd < parametersStart.
+        int parametersStart = line.IndexOf('(') + 1;
+        int parametersEnd = StringSearch.MatchingBracket(line, parametersStart - 1) - 1;
+        string afterParameters = line.Substring(parametersEnd + 2);
         // Generic text after the closing parenthesis (for example an "As List(Of T)" part) is
         // converted before the parameters are processed.
-        if (text.Trim().IndexOf('<') > -1)
+        if (afterParameters.Trim().IndexOf('<') > -1)
         {
-            HelperClassesVBToPython.ConvertAngleBracketsToOf(ref text);
-            line = line.Substring(0, num2 + 2) + text;
+            HelperClassesVBToPython.ConvertAngleBracketsToOf(ref afterParameters);
+            line = line.Substring(0, parametersEnd + 2) + afterParameters;
         }
-        if (num2 >= num)
+        if (parametersEnd >= parametersStart)
         {
-            int num3 = 1 + num2 - num;
-            this.ParameterText = line.Substring(num, num3);
+            this.ParameterText = line.Substring(parametersStart, 1 + parametersEnd - parametersStart);
             string convertedParameters = HelperClassesVBToPython.ConvertParameters(this.ParameterText, out var hasOptional, convertDefaults, parameterComments, context);
             this.HasOptionalParameters = hasOptional;
             // Instance members and non-delegates get "self" as their first parameter, both when
@@ -613,7 +611,7 @@ internal class MethodConverter : MemberHeader
             {
                 convertedParameters = "self, " + convertedParameters;
             }
-            line = StringSearch.ReplaceRange(line, num, this.ParameterText.Length, convertedParameters);
+            line = StringSearch.ReplaceRange(line, parametersStart, this.ParameterText.Length, convertedParameters);
             // The parameter count is the number of comma-separated entries, split by a helper that
             // is given the separator and false, and 0 when there are no parameters.
             this.ParameterCount = ((this.ParameterText.Length != 0) ? StringSearch.SplitOutside(this.ParameterText, ',', false).Length : 0);
@@ -623,16 +621,16 @@ internal class MethodConverter : MemberHeader
             this.ParameterText = "";
             if (!this.IsSharedMember && !isDelegate)
             {
-                line = line.Insert(num, "self");
+                line = line.Insert(parametersStart, "self");
             }
             this.ParameterCount = 0;
         }
         if (this.IsPropertyDeclaration)
         {
-            int num4 = StringSearch.IndexOfWord(line, Keywords.ReadOnly + " ", 0, true);
+            int readOnlyIndex = StringSearch.IndexOfWord(line, Keywords.ReadOnly + " ", 0, true);
             // A modifier found inside round brackets does not count. With neither modifier, the
             // property has both a getter and a setter.
-            if (num4 > -1 && !StringSearch.IsInside(line, num4, BracketKind.Round))
+            if (readOnlyIndex > -1 && !StringSearch.IsInside(line, readOnlyIndex, BracketKind.Round))
             {
                 this.HasGetter = true;
                 this.HasSetter = false;
@@ -640,8 +638,8 @@ internal class MethodConverter : MemberHeader
             }
             else
             {
-                int num5 = StringSearch.IndexOfWord(line, Keywords.WriteOnly + " ", 0, true);
-                if (num5 > -1 && !StringSearch.IsInside(line, num5, BracketKind.Round))
+                int writeOnlyIndex = StringSearch.IndexOfWord(line, Keywords.WriteOnly + " ", 0, true);
+                if (writeOnlyIndex > -1 && !StringSearch.IsInside(line, writeOnlyIndex, BracketKind.Round))
                 {
                     this.HasSetter = true;
                     this.HasGetter = false;
@@ -685,7 +683,7 @@ internal class MethodConverter : MemberHeader
         }
         if (this.IsFunctionDeclaration || this.IsPropertyDeclaration || this.IsOperatorDeclaration)
         {
-            string text2 = DeclarationLines.GetReturnType(line, out returnsTuple);
+            string returnTypeText = DeclarationLines.GetReturnType(line, out returnsTuple);
             // Tuple-returning methods are not converted. The header and its whole body are
             // commented out with the CommentPrefix prefix, and the method returns early.
             if (returnsTuple)
@@ -694,10 +692,10 @@ internal class MethodConverter : MemberHeader
                 line = CommentMarkers.CommentPrefix + App.CurrentLine;
                 if (lines != null)
                 {
-                    int num6 = MethodBlock.FindEndLine(lines, lineIndex);
-                    if (num6 > -1)
+                    int endLineIndex = MethodBlock.FindEndLine(lines, lineIndex);
+                    if (endLineIndex > -1)
                     {
-                        for (int i = lineIndex + 1; i <= num6; i++)
+                        for (int i = lineIndex + 1; i <= endLineIndex; i++)
                         {
                             lines[i] = CommentMarkers.CommentPrefix + lines[i];
                         }
@@ -705,20 +703,20 @@ internal class MethodConverter : MemberHeader
                 }
                 return;
             }
-            bool flag2;
+            bool missingReturnType;
             // A missing return type is treated as Object.
-            if (text2.Length == 0)
+            if (returnTypeText.Length == 0)
             {
-                text2 = "Object";
-                flag2 = true;
+                returnTypeText = "Object";
+                missingReturnType = true;
             }
             else
             {
-                flag2 = false;
+                missingReturnType = false;
             }
-            if (flag2)
+            if (missingReturnType)
             {
-                this.SetReturnType(text2);
+                this.SetReturnType(returnTypeText);
                 if (this.IsOperatorDeclaration)
                 {
                     this.ConvertOperatorDeclaration(ref line);
@@ -732,11 +730,11 @@ internal class MethodConverter : MemberHeader
             }
             else
             {
-                string text3 = text2;
-                this.ReturnTypeArguments = GenericTypeParts.GetGenericPart(text2);
+                string originalReturnType = returnTypeText;
+                this.ReturnTypeArguments = GenericTypeParts.GetGenericPart(returnTypeText);
                 if (this.ReturnTypeArguments.Length > 0)
                 {
-                    HelperClassesVBToPython.ExtractTypeArguments(ref text2, out string genericPart, true, -1, -1);
+                    HelperClassesVBToPython.ExtractTypeArguments(ref returnTypeText, out string genericPart, true, -1, -1);
                     this.DeclaredReturnTypeArguments = genericPart;
                 }
                 else
@@ -746,27 +744,27 @@ internal class MethodConverter : MemberHeader
                 this.ReturnArrayRank = "";
                 if (!returnsTuple)
                 {
-                    int num7 = text2.IndexOf('(');
-                    if (num7 > -1)
+                    int rankStart = returnTypeText.IndexOf('(');
+                    if (rankStart > -1)
                     {
-                        int num8 = StringSearch.MatchingBracket(text2, num7);
-                        if (num8 > -1)
+                        int rankEnd = StringSearch.MatchingBracket(returnTypeText, rankStart);
+                        if (rankEnd > -1)
                         {
-                            this.ReturnArrayRank = text2.Substring(num7, 1 + num8 - num7);
+                            this.ReturnArrayRank = returnTypeText.Substring(rankStart, 1 + rankEnd - rankStart);
                         }
                     }
                 }
                 string arrayPart = "";
                 if (!returnsTuple)
                 {
-                    Functions.ExtractArrayBrackets(ref text2, out arrayPart, "");
+                    Functions.ExtractArrayBrackets(ref returnTypeText, out arrayPart, "");
                     if (arrayPart.Length > 0)
                     {
                         this.ReturnsArray = true;
                         this.DeclaredReturnArrayBrackets = arrayPart;
                     }
                 }
-                this.SetReturnType(text2);
+                this.SetReturnType(returnTypeText);
                 if (this.IsOperatorDeclaration)
                 {
                     this.ConvertOperatorDeclaration(ref line);
@@ -777,9 +775,9 @@ internal class MethodConverter : MemberHeader
                 {
                     line = StringSearch.ReplaceText(line, Keywords.Property, "def", false, false, true);
                 }
-                line = StringSearch.ReplaceText(line, Keywords.As + " " + text3, "", false, false, true).TrimEnd(' ');
+                line = StringSearch.ReplaceText(line, Keywords.As + " " + originalReturnType, "", false, false, true).TrimEnd(' ');
             }
-            this.ReturnTypeName = text2;
+            this.ReturnTypeName = returnTypeText;
             this.returnConverter = new InitializerValueConverter(this.DeclaredReturnType, this.DeclaredReturnTypeArguments, this.DeclaredReturnArrayBrackets);
             if (this.IsPropertyDeclaration)
             {
@@ -850,7 +848,7 @@ internal class MethodConverter : MemberHeader
             return;
         }
         List<string> seenNames = new List<string>();
-        bool flag = false;
+        bool privateMarkingRemoved = false;
         for (int i = 0; i < this.ImplementedNames.Count; i++)
         {
             string baseName;
@@ -866,10 +864,10 @@ internal class MethodConverter : MemberHeader
             // line itself is changed, and only once.
             if (baseName == this.MemberName)
             {
-                if (!flag)
+                if (!privateMarkingRemoved)
                 {
                     TransFunctions.RemovePrivateMarking(ref line);
-                    flag = true;
+                    privateMarkingRemoved = true;
                 }
                 continue;
             }
@@ -878,21 +876,21 @@ internal class MethodConverter : MemberHeader
                 continue;
             }
             seenNames.Add(baseName);
-            string text = StringSearch.LeadingWhitespace(line);
-            string text2 = line;
+            string indent = StringSearch.LeadingWhitespace(line);
+            string header = line;
             if (!this.IsDefaultProperty)
             {
-                TransFunctions.RemovePrivateMarking(ref text2);
+                TransFunctions.RemovePrivateMarking(ref header);
             }
             if (this.IsMustOverride)
             {
-                text2 = StringSearch.ReplaceAll(text2, "abstract ", "", false, true);
-                if (StringSearch.IsMatchEndingAt(text2, -1, '}', true))
+                header = StringSearch.ReplaceAll(header, "abstract ", "", false, true);
+                if (StringSearch.IsMatchEndingAt(header, -1, '}', true))
                 {
-                    int num = text2.LastIndexOf('{');
-                    if (num > -1)
+                    int braceIndex = header.LastIndexOf('{');
+                    if (braceIndex > -1)
                     {
-                        text2 = text2.Substring(0, num).TrimEnd(new char[0]);
+                        header = header.Substring(0, braceIndex).TrimEnd(new char[0]);
                     }
                 }
             }
@@ -902,18 +900,18 @@ internal class MethodConverter : MemberHeader
                 continue;
             }
             string targetName = WordSearch.WordBefore(this.ImplementedNames[i], -1);
-            int num2 = -1;
+            int nameIndex = -1;
             // The name is renamed only when it directly precedes the parameter list of a header
             // ending in "):". Otherwise the entry is skipped.
-            if (StringSearch.EndsWith(text2, "):"))
+            if (StringSearch.EndsWith(header, "):"))
             {
-                int num3 = StringSearch.MatchingBracket(text2, text2.Length - 2);
-                if (num3 > -1 && StringSearch.IsMatchEndingAt(text2, num3 - 1, this.MemberName, true, false, true))
+                int openParenIndex = StringSearch.MatchingBracket(header, header.Length - 2);
+                if (openParenIndex > -1 && StringSearch.IsMatchEndingAt(header, openParenIndex - 1, this.MemberName, true, false, true))
                 {
-                    num2 = StringSearch.LastIndexOfWord(text2, this.MemberName, num3, true);
+                    nameIndex = StringSearch.LastIndexOfWord(header, this.MemberName, openParenIndex, true);
                 }
             }
-            if (num2 <= -1)
+            if (nameIndex <= -1)
             {
                 continue;
             }
@@ -923,46 +921,44 @@ internal class MethodConverter : MemberHeader
             {
                 if (this.HasGetter)
                 {
-                    string text3 = text2;
-                    text3 = StringSearch.ReplaceRange(text3, num2, this.MemberName.Length, PropertyAccessorNames.GetterName(targetName));
-                    string text4 = "\r\n" + text3;
-                    text4 = text4 + "\r\n" + text + StringSearch.IndentUnit + "return self." + PropertyAccessorNames.GetterName(this.MemberName) + "()";
-                    output.Append(text4);
+                    string getterHeader = StringSearch.ReplaceRange(header, nameIndex, this.MemberName.Length, PropertyAccessorNames.GetterName(targetName));
+                    string getterForwarder = "\r\n" + getterHeader;
+                    getterForwarder = getterForwarder + "\r\n" + indent + StringSearch.IndentUnit + "return self." + PropertyAccessorNames.GetterName(this.MemberName) + "()";
+                    output.Append(getterForwarder);
                 }
                 if (this.HasSetter)
                 {
-                    string text5 = text2;
-                    text5 = StringSearch.ReplaceRange(text5, num2, this.MemberName.Length, PropertyAccessorNames.SetterName(targetName));
-                    text5 = text5.Insert(text5.Length - 2, ", value");
-                    string text6 = "\r\n" + text5;
-                    text6 = text6 + "\r\n" + text + StringSearch.IndentUnit + "self." + PropertyAccessorNames.SetterName(this.MemberName) + "(value)";
-                    output.Append(text6);
+                    string setterHeader = StringSearch.ReplaceRange(header, nameIndex, this.MemberName.Length, PropertyAccessorNames.SetterName(targetName));
+                    setterHeader = setterHeader.Insert(setterHeader.Length - 2, ", value");
+                    string setterForwarder = "\r\n" + setterHeader;
+                    setterForwarder = setterForwarder + "\r\n" + indent + StringSearch.IndentUnit + "self." + PropertyAccessorNames.SetterName(this.MemberName) + "(value)";
+                    output.Append(setterForwarder);
                 }
             }
             else
             {
-                text2 = StringSearch.ReplaceRange(text2, num2, this.MemberName.Length, targetName);
-                string text7 = "\r\n" + text2;
+                header = StringSearch.ReplaceRange(header, nameIndex, this.MemberName.Length, targetName);
+                string forwarder = "\r\n" + header;
                 if (this.IsFunctionDeclaration)
                 {
-                    text7 = text7 + "\r\n" + text + StringSearch.IndentUnit + "return self." + this.MemberName + "(";
+                    forwarder = forwarder + "\r\n" + indent + StringSearch.IndentUnit + "return self." + this.MemberName + "(";
                 }
                 else
                 {
-                    text7 = text7 + "\r\n" + text + StringSearch.IndentUnit + "self." + this.MemberName + "(";
+                    forwarder = forwarder + "\r\n" + indent + StringSearch.IndentUnit + "self." + this.MemberName + "(";
                 }
                 // Arguments come from the caller's parameter list; parameterCount must not exceed
                 // parameters.Count.
                 for (int j = 0; j < parameterCount; j++)
                 {
-                    text7 += parameters[j].Name;
+                    forwarder += parameters[j].Name;
                     if (j < parameterCount - 1)
                     {
-                        text7 += ", ";
+                        forwarder += ", ";
                     }
                 }
-                text7 += ")";
-                output.Append(text7);
+                forwarder += ")";
+                output.Append(forwarder);
             }
         }
     }
