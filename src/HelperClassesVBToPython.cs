@@ -2391,13 +2391,13 @@ static partial class HelperClassesVBToPython
                                         // The temporary tag marks the braces as a dictionary
                                         // literal, so the brace-to-list pass skips them.
                                         dictionaryData.Append("{ " + HelperClassesVBToPython.TempInitDictRefTag);
-                                        for (int i2 = 0; i2 < codePart.Length; i2++)
+                                        for (int partIndex = 0; partIndex < codePart.Length; partIndex++)
                                         {
-                                            if (i2 > 0)
+                                            if (partIndex > 0)
                                             {
                                                 dictionaryData.Append(", ");
                                             }
-                                            string nextAssignmentSet = codePart[i2].Trim();
+                                            string nextAssignmentSet = codePart[partIndex].Trim();
                                             if (StringUtils.StartsWith(nextAssignmentSet, '{') && StringUtils.EndsWith(nextAssignmentSet, '}'))
                                             {
                                                 nextAssignmentSet = nextAssignmentSet.Substring(1, nextAssignmentSet.Length - 2);

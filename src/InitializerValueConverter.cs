@@ -670,31 +670,31 @@ internal partial class InitializerValueConverter : VariableTypeDescriptor {
     }
 
     /// <summary>
-    /// Converts the expression next to the token at n: first the operand after the next word,
-    /// otherwise the operand before n. n and pEndIndex are moved by the change in length so callers
-    /// can keep scanning.
+    /// Converts the expression next to the token at tokenStart: first the operand after the next
+    /// word, otherwise the operand before tokenStart. tokenStart and pEndIndex are moved by the
+    /// change in length so callers can keep scanning.
     /// </summary>
-    public void ConvertAdjacentExpression(ref string s, string pUpperBoundExpr, ref int n, ref int pEndIndex) {
+    public void ConvertAdjacentExpression(ref string line, string pUpperBoundExpr, ref int tokenStart, ref int pEndIndex) {
         string pNextWord;
         bool pEqSanitized;
         // A token directly after a closing parenthesis is not converted.
-        if (n > 0 && StringHelper.PreviousNonSpaceChar(s, n - 1) == ')')
+        if (tokenStart > 0 && StringHelper.PreviousNonSpaceChar(line, tokenStart - 1) == ')')
             return;
 
-        if (pEndIndex < s.Length) {
-            pNextWord = ExpressionHelper.GetNextWord(s, pEndIndex, out pEqSanitized);
+        if (pEndIndex < line.Length) {
+            pNextWord = ExpressionHelper.GetNextWord(line, pEndIndex, out pEqSanitized);
             if (pNextWord.Length > 0) {
                 // What "+" (VB's "&") joins to a Char is text, not a value given to the Char.
                 if (_isChar && pNextWord == "+")
                     return;
-                int firstNonWhiteSpaceCharIndAfterNextWord = TextHelper.IndexOfFrom(s, pNextWord, pEndIndex) + pNextWord.Length;
+                int firstNonWhiteSpaceCharIndAfterNextWord = TextHelper.IndexOfFrom(line, pNextWord, pEndIndex) + pNextWord.Length;
 
                 string pRight =
-                    ExpressionHelper.GetExpressionToRight(s, firstNonWhiteSpaceCharIndAfterNextWord - 1,
+                    ExpressionHelper.GetExpressionToRight(line, firstNonWhiteSpaceCharIndAfterNextWord - 1,
                         ExpressionBoundary.None).Trim();
 
                 // An empty initializer "= {}" after an array bracket is left alone.
-                if (pRight == "{}" && pNextWord == "=" && StringHelper.PreviousNonSpaceChar(s, n - 1) == ']')
+                if (pRight == "{}" && pNextWord == "=" && StringHelper.PreviousNonSpaceChar(line, tokenStart - 1) == ']')
                     return;
 
                 int len = pRight.Length;
@@ -702,40 +702,40 @@ internal partial class InitializerValueConverter : VariableTypeDescriptor {
 
                 // The operand's position is found again by text search, so the first match after
                 // the operator is the one that gets replaced.
-                int pExpStart = TextHelper.IndexOfFrom(s,
+                int pExpStart = TextHelper.IndexOfFrom(line,
                     pRight, firstNonWhiteSpaceCharIndAfterNextWord);
                 
                 if (TryConvert(ref pRight, pUpperBoundExpr, false, pEqSanitized))
-                    s = TextHelper.ReplaceRange(s, pExpStart, len, pRight);
+                    line = TextHelper.ReplaceRange(line, pExpStart, len, pRight);
                 return;
             }
         }
 
-        if (n > 0) {
+        if (tokenStart > 0) {
             // Nothing on the left is converted when the token is followed by a member access.
-            if (pEndIndex < s.Length && StringHelper.NextNonSpaceChar(s, pEndIndex) == '.')
+            if (pEndIndex < line.Length && StringHelper.NextNonSpaceChar(line, pEndIndex) == '.')
                 return;
 
-            string pLeft = ExpressionHelper.GetPreviousWord(s, n);
+            string pLeft = ExpressionHelper.GetPreviousWord(line, tokenStart);
             if (pLeft.Length > 0) {
                 int firstNonWhiteSpaceCharIndBegPrevWord =
-                    TextHelper.LastIndexOfFrom(s, pLeft, n - 1);
+                    TextHelper.LastIndexOfFrom(line, pLeft, tokenStart - 1);
 
                 string pRight =
-                    ExpressionHelper.GetExpressionToLeft(s, firstNonWhiteSpaceCharIndBegPrevWord, ExpressionBoundary.None)
+                    ExpressionHelper.GetExpressionToLeft(line, firstNonWhiteSpaceCharIndBegPrevWord, ExpressionBoundary.None)
                         .Trim();
 
                 int len = pRight.Length;
                 if (len == 0) return;
 
-                int pExpStart = TextHelper.LastIndexOfFrom(s,
+                int pExpStart = TextHelper.LastIndexOfFrom(line,
                     pRight, firstNonWhiteSpaceCharIndBegPrevWord);
 
                 if (TryConvert(ref pRight, pUpperBoundExpr, false, true)) {
-                    s = TextHelper.ReplaceRange(s, pExpStart, len, pRight);
+                    line = TextHelper.ReplaceRange(line, pExpStart, len, pRight);
                     // Only the left-side rewrite shifts the indexes; a right-side rewrite lies
-                    // after n and pEndIndex, so they stay valid.
-                    n = n + (pRight.Length - len);
+                    // after tokenStart and pEndIndex, so they stay valid.
+                    tokenStart = tokenStart + (pRight.Length - len);
                     pEndIndex = pEndIndex + (pRight.Length - len);
                 }
             }

@@ -571,9 +571,9 @@ internal static class PythonPostProcessing
                     // Moves the term's indexes by the length difference of the replacement. For
                     // "!=" to "is not" (2 to 6 characters), the term shifts right by 4. For "=="
                     // to "is", it does not move.
-                    var num = pyOp.Length > opLen ? pyOp.Length - opLen : opLen - pyOp.Length;
-                    startIndex += num;
-                    endIndex += num;
+                    var lengthChange = pyOp.Length > opLen ? pyOp.Length - opLen : opLen - pyOp.Length;
+                    startIndex += lengthChange;
+                    endIndex += lengthChange;
                 }
 
                 if (op == "!=")

@@ -478,22 +478,22 @@ static partial class TransFunctions
         {
             if (op == " <= " && Parser.GetPriorNonSpaceChar(toVal, toVal.Length - 2) == '-')
             {
-                int i2 = toVal.LastIndexOf('-');
+                int minusIndex = toVal.LastIndexOf('-');
 
                 if (op == " <= ")
                 {
                     op = " < ";
-                    toVal = toVal.Substring(0, i2).TrimEnd();
+                    toVal = toVal.Substring(0, minusIndex).TrimEnd();
                 }
             }
             else if (op == " >= " && Parser.GetPriorNonSpaceChar(toVal, toVal.Length - 2) == '+')
             {
-                int i2 = toVal.LastIndexOf('+');
+                int plusIndex = toVal.LastIndexOf('+');
 
                 if (op == " >= ")
                 {
                     op = " > ";
-                    toVal = toVal.Substring(0, i2).TrimEnd();
+                    toVal = toVal.Substring(0, plusIndex).TrimEnd();
                 }
             }
         }
