@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Dorbevo_VB_Converter_To_Cs.Classes;
 
 internal class MethodDetails : MethodDetailsBase
 {
@@ -252,7 +253,7 @@ internal static partial class HelperCodeRegistry
                     contents = entries[key].Text + "\r\n";
                 if(Options.Dest.UseSlashNLineEndings)
                     contents = contents.Replace("\r\n", "\n");
-                Dorbevo_VB_Converter_To_Cs.Classes.FileHelper.WriteAllText(path, contents, new System.Text.UTF8Encoding(OutputFileEncoding.WriteByteOrderMark));
+                FileHelper.WriteAllText(path, contents, new System.Text.UTF8Encoding(OutputFileEncoding.WriteByteOrderMark));
             }
         }
     }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using Dorbevo_VB_Converter_To_Cs.Classes;
 
 namespace VBtoPython
 {
@@ -104,7 +105,7 @@ namespace VBtoPython
                         return;
                     string targetPath = TargetPath(file);
                     Directory.CreateDirectory(Path.GetDirectoryName(targetPath));
-                    Dorbevo_VB_Converter_To_Cs.Classes.FileHelper.WriteAllText(targetPath, pythonCode + (Options.Dest.UseSlashNLineEndings ? "\n" : "\r\n"), new UTF8Encoding(OutputFileEncoding.WriteByteOrderMark));
+                    FileHelper.WriteAllText(targetPath, pythonCode + (Options.Dest.UseSlashNLineEndings ? "\n" : "\r\n"), new UTF8Encoding(OutputFileEncoding.WriteByteOrderMark));
                     // Each file forgets the helpers the one before it used, so they are written
                     // file by file.
                     HelperCodeRegistry.WriteHelperFiles(targetFolder);
